@@ -1,0 +1,12 @@
+using BelmeZa.Extension.Dotnet;
+
+namespace BelmeZa
+{
+	internal static class AtlasMakerCacheHandleExtension
+	{
+		internal static bool IsNullHandle<T>(this IAtlasMakerCacheHandle<T> aHandle) where T : class
+		{
+			return aHandle.IsNullExt() || (aHandle is NullAtlasMakerCacheHandle<T>);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+namespace BelmeZa.Logging
+{
+    public partial class DefaultLoggerFactoryAdapter : ILoggerFactoryAdapter
+    {
+    }
+}

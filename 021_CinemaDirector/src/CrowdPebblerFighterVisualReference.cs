@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CrowdPebblerFighterVisualReference : PebblerFighterVisualReference
+{
+    /// <summary>
+    /// Empty subclass that lets the crowd variant get its own visual reference type.
+    /// </summary>
+    public CrowdPebblerFighterVisualReference()
+    {
+    }
+}

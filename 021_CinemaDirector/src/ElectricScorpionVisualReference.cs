@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ElectricScorpionVisualReference: FireScorpionVisualReference
+{
+    /// <summary>
+    /// Empty subclass that gives the electric variant its own visual reference type.
+    /// </summary>
+    public ElectricScorpionVisualReference()
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using BelmeZa;
+
+public class EncyclopediaScreen : UIScreen
+{
+    /// <summary>
+    /// Subscribes to the hardware back button; OnDestroy removes it so a destroyed screen is not
+    /// called.
+    /// </summary>
+    private void Awake()
+    {
+        UnityScreenManagerGame.Instance.HideTransition();
+        InputManager.Instance.OnBackButtonPressed += OnBackButtonClick;
+    }
+
+    public void OnBackButtonClick()
+    {
+        UnityScreenManagerGame.Instance.GoToPreviousScene();
+    }
+
+    public void OnScanButtonClick()
+    {
+        UnityScreenManagerGame.Instance.ChangeLevel(EScene.ShieldScanner);
+    }
+
+    protected void OnDestroy()
+    {
+        InputManager.Instance.OnBackButtonPressed -= OnBackButtonClick;
+        base.OnDestroy();
+    }
+}

@@ -1,0 +1,69 @@
+using BelmeZa;
+using UnityEngine;
+
+public class FlamaChargedAttack : DirectProjectile
+{
+	private int m_AOEMaxDamage;
+	
+	private float m_AOERadius;
+	
+	private CharacterController mCharacter;
+	
+	private RData m_ImpactRData;
+	
+	public void Init(int aAOEMaxDamage, float aAOERadius, CharacterController aCharacter, RData aImpactRData)
+	{
+		m_AOEMaxDamage = aAOEMaxDamage;
+		m_AOERadius = aAOERadius;
+		mCharacter = aCharacter;
+		m_ImpactRData = aImpactRData;
+	}
+	
+	public override void Shoot(Vector3 aDirection, float aSpeed)
+	{
+		base.Shoot(aDirection, aSpeed);
+	}
+	
+	protected override void OnHit(Collider aOther)
+	{
+		// Any contact detonates the ball, whatever it touched.
+		Explode();
+	}
+	
+	public override void Kill()
+	{
+		PlayingFX component = GetComponent<PlayingFX>();
+		if (component != null)
+		{
+			component.AddToPool();
+			component = null;
+		}
+	}
+	
+	/// <summary>
+	/// Plays the impact effect and sound, then hurts every knight in range and returns this
+	/// projectile to its pool.
+	/// </summary>
+	private void Explode()
+	{
+		GameObject gameObject = MonoSingleton<FXManager>.Instance.PlayFX(m_ImpactRData, base.transform.position, Vector3.forward, 2f, "CombatSpecific", -1f, false, false).gameObject;
+		MonoSingleton<AudioManager>.Instance.PlaySound("Flama_LaserBeamBallHit_SFX", gameObject.transform, 1f, 0f, 0f);
+		// Only colliders on layer mask 32768 are gathered, and only those with a KnightController
+		// are damaged.
+		Collider[] array = Physics.OverlapSphere(base.transform.position, m_AOERadius, 32768);
+		for (int i = 0; i < array.Length; i++)
+		{
+			KnightController component = array[i].GetComponent<KnightController>();
+			if (component != null)
+			{
+				float magnitude = (array[i].transform.position - base.transform.position).magnitude;
+				// Damage falls off linearly with distance from the blast centre: with 100 max
+				// damage and a radius of 4, a knight 1 unit away takes 75 and one at the edge
+				// takes 0.
+				int aDamage = Mathf.RoundToInt((float)m_AOEMaxDamage * (1f - magnitude / m_AOERadius));
+				component.ReceiveHit(new HitData(aDamage, mCharacter));
+			}
+		}
+		Kill();
+	}
+}

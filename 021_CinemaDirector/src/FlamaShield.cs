@@ -1,0 +1,51 @@
+using BelmeZa;
+using UnityEngine;
+
+public class FlamaShield : MonoBehaviour, IPoolableObject
+{
+	public CollisionSampler m_CollisionSampler;
+	
+	private CharacterController m_Thrower;
+	
+	private int m_Damage;
+	
+	public void Init(CharacterController aThrower, int aDamage)
+	{
+		m_Thrower = aThrower;
+		m_Damage = aDamage;
+		SetEffectZone();
+	}
+	
+	public void OnEnterPool()
+	{
+		m_CollisionSampler.enabled = false;
+	}
+	
+	public void OnExitPool()
+	{
+		m_CollisionSampler.enabled = true;
+	}
+	
+	private void SetEffectZone()
+	{
+		// The shield's zone applies damage over time every 0.5 s.
+		HitData aHitData = new HitData(m_Damage, m_Thrower);
+		DamageOverTimeData aStatusData = new DamageOverTimeData
+		{
+			HitFrequency = 0.5f,
+			m_HitData = aHitData,
+			m_StatusClass = typeof(DamageOverTimeEffect)
+		};
+		GetComponent<EffectZone>().AddStatus(aStatusData);
+	}
+	
+	public void Kill()
+	{
+		PlayingFX component = GetComponent<PlayingFX>();
+		if (component != null)
+		{
+			component.AddToPool();
+			component = null;
+		}
+	}
+}

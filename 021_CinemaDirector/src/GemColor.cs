@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[System.Serializable]
+public class GemColor {
+	public EPowerColor m_Color;
+}

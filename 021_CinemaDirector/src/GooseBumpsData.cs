@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Reuses every stampede setting; nothing is added.
+/// </summary>
+public class GooseBumpsData : StampedeData
+{
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+using LegoBelmeZa.Enemie;
+
+/// <summary>
+/// Bones and the hit sampler used by LavaBladedancer.
+/// </summary>
+public class LavaBladedancerVisualReference : EnemyVisualReference
+{
+    public CollisionSampler m_MeleeAttackCollisionSampler;
+    public Transform[] m_WeaponBone;
+    public Transform m_ChestBone;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Don't forget to update OndDestroy
+public class MacyMechVisualReference : MechVisualReference
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MagmaClapperVisualReference : EnemyVisualReference
+{
+    public Transform Mouth;
+    public Transform[] Chimney;
+    public Transform[] ChimneyLanding;
+}

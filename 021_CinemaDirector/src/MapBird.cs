@@ -1,0 +1,28 @@
+using UnityEngine;
+using BelmeZa;
+
+public class MapBird : MonoBehaviour
+{
+    private Transform mFrightener;
+    private bool mAlreadyFrightened;
+
+    private void Start()
+    {
+        // Expects an object named WorldMapFortrex in the scene. The script then destroys itself on
+        // the first frame.
+        mFrightener = GameObject.Find("WorldMapFortrex").transform;
+        Destroy(this);
+    }
+
+    private void Update()
+    {
+        // Within 8 units of that object the sound plays once, and the flag keeps it from playing
+        // again.
+        if(!mAlreadyFrightened && Vector3.Distance(transform.position, mFrightener.position) < 8.0f)
+        {
+            mAlreadyFrightened = true;
+            //SFX_Bird
+            AudioManager.Instance.PlaySound(GameAudioManager.eGameSFX.Birds, transform);
+        }
+    }
+}

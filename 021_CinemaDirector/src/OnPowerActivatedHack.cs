@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class OnPowerActivatedHack : MonoBehaviour
+{
+    public void OnPowerActivate()
+    {
+    }
+}

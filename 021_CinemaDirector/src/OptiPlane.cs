@@ -1,0 +1,29 @@
+using BelmeZa;
+using UnityEngine;
+
+public class OptiPlane : MonoBehaviour
+{
+    public RData m_LowQualityMaterial;
+    public RData m_HighQualityMaterial;
+
+    public OptiPlane()
+    {
+    }
+
+    /// <summary>
+    /// The material is chosen once here, so a later change of quality does not swap it.
+    /// </summary>
+    private void Start()
+    {
+        BelmeZa.EQualitySettings currentQuality = MonoSingleton<QualityManager>.Instance.CurrentQuality;
+        // Every quality other than LOW uses the high-quality material.
+        if (currentQuality == EQualitySettings.LOW)
+        {
+            base.gameObject.GetComponent<Renderer>().sharedMaterial = m_LowQualityMaterial.target as Material;
+        }
+        else
+        {
+            base.gameObject.GetComponent<Renderer>().sharedMaterial = m_HighQualityMaterial.target as Material;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Visual reference for the fighter, with no fields of its own.
+/// </summary>
+public class PebblerFighterVisualReference : ScurrierWarriorVisualReference
+{
+}

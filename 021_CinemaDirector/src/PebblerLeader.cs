@@ -1,0 +1,6 @@
+/// <summary>
+/// Commander variant with no changed behaviour.
+/// </summary>
+public class PebblerLeader : ScurrierCommander
+{
+}

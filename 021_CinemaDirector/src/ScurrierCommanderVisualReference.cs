@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ScurrierCommanderVisualReference : EnemyVisualReference
+{
+    public CollisionSampler m_MeleeAttackCollisionSampler;
+    public Transform m_Aura;
+}

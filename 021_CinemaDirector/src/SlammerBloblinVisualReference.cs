@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/* Bloblin specific visual reference...
+*/
+public class SlammerBloblinVisualReference : EnemyVisualReference
+{
+    #region Fields
+    #endregion
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/* Sparking Boulder specific visual reference...
+ */
+public class SparkingBouldronVisualReference : LavaBloblinVisualReference
+{
+    #region Fields
+    #endregion
+}

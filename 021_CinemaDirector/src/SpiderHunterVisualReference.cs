@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// No bindings beyond the spider fighter's.
+/// </summary>
+public class SpiderHunterVisualReference : SpiderFighterVisualReference
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds no fields.
+/// </summary>
+public class StomperBarbarianData : LavaGladiatorData
+{
+}

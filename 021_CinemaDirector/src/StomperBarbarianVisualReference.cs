@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// No extra bindings.
+/// </summary>
+public class StomperBarbarianVisualReference : LavaGladiatorVisualReference
+{
+}

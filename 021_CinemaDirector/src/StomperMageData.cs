@@ -1,0 +1,9 @@
+using UnityEngine;
+using BelmeZa;
+
+/// <summary>
+/// Adds no fields.
+/// </summary>
+public class StomperMageData : LavaSorcererData
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Reuses the skull warrior's behaviour unchanged.
+/// </summary>
+public class StormWarrior : SkullWarrior
+{
+}

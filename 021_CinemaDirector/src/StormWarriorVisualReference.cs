@@ -1,0 +1,6 @@
+/// <summary>
+/// Separate visual type with nothing added.
+/// </summary>
+public class StormWarriorVisualReference : SkullWarriorVisualReference
+{
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+namespace TMPro
+{
+    /// <summary>
+    /// Selects the script family a text setting targets.
+    /// </summary>
+    public enum ELanguageType
+    {
+        Cyrillic,
+		Ascii
+	}
+}

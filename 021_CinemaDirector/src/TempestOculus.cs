@@ -1,0 +1,6 @@
+/// <summary>
+/// TempestOculus reuses all StormEye behaviour unchanged.
+/// </summary>
+public class TempestOculus : StormEye
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// TempestOculusData adds no fields to StormEyeData.
+/// </summary>
+public class TempestOculusData : StormEyeData
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// TempestOculusVisualReference adds no anchors to StormEyeVisualReference.
+/// </summary>
+public class TempestOculusVisualReference : StormEyeVisualReference
+{
+}

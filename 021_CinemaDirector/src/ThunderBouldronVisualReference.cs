@@ -1,0 +1,6 @@
+/// <summary>
+/// ThunderBouldronVisualReference adds no anchors to VolcanoBloblinVisualReference.
+/// </summary>
+public class ThunderBouldronVisualReference : VolcanoBloblinVisualReference
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// ThunderScarabData adds no fields to LavaBeetleData.
+/// </summary>
+public class ThunderScarabData : LavaBeetleData
+{
+}

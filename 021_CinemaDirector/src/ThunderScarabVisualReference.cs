@@ -1,0 +1,6 @@
+/// <summary>
+/// ThunderScarabVisualReference adds no anchors to LavaBeetleVisualReference.
+/// </summary>
+public class ThunderScarabVisualReference : LavaBeetleVisualReference
+{
+}

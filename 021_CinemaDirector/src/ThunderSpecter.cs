@@ -1,0 +1,6 @@
+/// <summary>
+/// ThunderSpecter reuses all FireWraith behaviour unchanged.
+/// </summary>
+public class ThunderSpecter : FireWraith
+{
+}

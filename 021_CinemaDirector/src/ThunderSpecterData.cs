@@ -1,0 +1,6 @@
+/// <summary>
+/// ThunderSpecterData adds no fields to FireWraithData.
+/// </summary>
+public class ThunderSpecterData : FireWraithData
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// ThunderSpecterVisualReference adds no anchors to FireWraithVisualReference.
+/// </summary>
+public class ThunderSpecterVisualReference : FireWraithVisualReference
+{
+}

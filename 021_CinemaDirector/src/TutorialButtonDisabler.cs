@@ -1,0 +1,10 @@
+using UnityEngine;
+using BelmeZa;
+
+/// <summary>
+/// Tutorial variant of the button disabler with no added behaviour.
+/// </summary>
+public class TutorialButtonDisabler : ButtonDisabler
+{
+   
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using BelmeZa;
+using InControl;
+
+/// <summary>
+/// Button disabler that keeps a power selector slot reference.
+/// </summary>
+public class TutorialPowerSelectorSlotDisablerController : ButtonDisablerController
+{
+    protected PowerSelectorSlot m_Slot;
+}
