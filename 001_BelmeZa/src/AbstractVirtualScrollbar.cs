@@ -171,9 +171,10 @@ namespace BelmeZa {
             // Raise the flag before assigning the value, because setting Scrollbar.value fires
             // onValueChanged synchronously and the flag makes OnScrollChanged skip that one event,
             // so moving the handle from code never feeds back into ApplyScroll and moves the
-            // content a second time.
+            // content a second time. It is lowered after, as an unchanged value raises no event.
             m_BypassNextScroll = true;
             m_ScrollBar.value = aValue;
+            m_BypassNextScroll = false;
         }
 
         /// <summary>
@@ -207,9 +208,7 @@ namespace BelmeZa {
         /// </summary>
         /// <param name="aValue">The location of the handle.</param>
         protected virtual void OnScrollChanged(float aValue) {
-            // Only the first change after SetHandleValue is skipped. If the assigned value equals
-            // the current one, Unity raises no event, so the flag stays set and the next real user
-            // change is swallowed instead.
+            // Only the change made by SetHandleValue is skipped.
             if (m_BypassNextScroll) {
                 m_BypassNextScroll = false;
                 return;

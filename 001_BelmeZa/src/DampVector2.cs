@@ -14,19 +14,20 @@ namespace BelmeZa
 
         protected DampFloat m_DampingX              = null;
         protected DampFloat m_DampingY              = null;
+        private Vector2     m_LastValue;
 
         private DampVector2(Vector2 aSpeed, float aStartTime, Vector2 aStartPosition, Vector2 aEndPosition)
         {
             m_DampingX = DampFloat.StartWithEndPosition(aSpeed.x, aStartTime, aStartPosition.x, aEndPosition.x);
             m_DampingY = DampFloat.StartWithEndPosition(aSpeed.y, aStartTime, aStartPosition.y, aEndPosition.y);
+            m_LastValue = aStartPosition;
         }
 
         public bool Update(float aCurrentTime, out Vector2 aValue)
         {
-            // A finished or missing axis reports 0, not its end position, in every Update after
-            // the one where it finishes.
-            float x = 0;
-            float y = 0;
+            // A finished or missing axis keeps reporting its last value (its end, or its start).
+            float x = m_LastValue.x;
+            float y = m_LastValue.y;
             bool finishedX = m_DampingX == null || m_DampingX.Update(aCurrentTime, out x);
             bool finishedY = m_DampingY == null || m_DampingY.Update(aCurrentTime, out y);
 
@@ -46,7 +47,7 @@ namespace BelmeZa
             }
 
             bool finished = finishedX && finishedY;
-            aValue = new Vector2(x,y);
+            aValue = m_LastValue = new Vector2(x,y);
             return finished;
         }
 

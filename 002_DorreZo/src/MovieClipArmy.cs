@@ -16,16 +16,14 @@ namespace DorreZo {
 		void Start() {
 			// Starts the camera rig offset from the spawned crowd.
 			transform.position = new Vector3(50f, 0.0f, -30.0f);
-			// Skin and animation counts come from armature 0, so skeletonId should refer to an
-			// armature with at least as many of each.
-			numSkins = asset.library.skeletons.armatures[0].skins.Length;
-			numAnims = asset.library.skeletons.armatures[0].anims.Length;
+			// Skin and animation counts come from the armature every clip is made of.
+			numSkins = asset.library.skeletons.armatures[skeletonId].skins.Length;
+			numAnims = asset.library.skeletons.armatures[skeletonId].anims.Length;
 			rand = new System.Random();
 			for (int i = 0; i < count; ++i) {
 				GameObject go = new GameObject();
 				RuntimeMovieClip clip = go.AddComponent<RuntimeMovieClip>();
-				// rand.Next stays below the count, so skin and animation indices are always valid
-				// for armature 0.
+				// rand.Next stays below the count, so skin and animation indices are always valid.
 				clip.Init(asset.library, skeletonId, (byte)rand.Next(numSkins), (byte)rand.Next(numAnims), 0, false, true, false, float.NaN, -1, true, 0, true,
 					true);
 				// Random speeds from 0 to 2 keep the clips out of sync.

@@ -34,7 +34,7 @@ namespace BelmeZa
 
 		public RData GetEntry(int aEnumIndex)
 		{
-			if (m_AtlasByRes.IsNullExt())
+			if (m_AtlasByRes.IsNull())
 			{
 				Rebuild();
 			}
@@ -42,7 +42,7 @@ namespace BelmeZa
 			RData lRes = null;
 			// T is expected to be an enum; the boxed int is unboxed to T, which only succeeds when
 			// T's underlying type is int.
-			m_AtlasByRes.TryGetValue((T)(System.ValueType)aEnumIndex, out lRes);
+			m_AtlasByRes.TryGetValue((T)(object)aEnumIndex, out lRes);
 			return lRes;
 		}
 

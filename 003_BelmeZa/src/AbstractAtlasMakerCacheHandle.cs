@@ -76,7 +76,6 @@ namespace BelmeZa
 	{
 		public event Action LoadComplete;
 
-		private static ICachePersistencyController s_CachePersistency;
 		/// <summary>
 		/// A ushort, so more than 65535 IncreaseCount calls without a matching release wrap around
 		/// to 0.
@@ -99,16 +98,7 @@ namespace BelmeZa
 
 		protected static ICachePersistencyController CachePersistency
 		{
-			get { return s_CachePersistency; }
-		}
-
-		/// <summary>
-		/// The controller is captured once, when the type is first used. A controller set later
-		/// through AtlasMakerCache is not seen by the handles.
-		/// </summary>
-		static AbstractAtlasMakerCacheHandle()
-		{
-			s_CachePersistency = AtlasMakerCache.CachePersistency;
+			get { return AtlasMakerCache.CachePersistency; }
 		}
 
 		protected AbstractAtlasMakerCacheHandle()
@@ -132,7 +122,7 @@ namespace BelmeZa
 
 		protected void SafeInvokeLoadComplete()
 		{
-			LoadComplete.SafeInvokeExt();
+			LoadComplete.SafeInvoke();
 		}
 
 		protected void SetState(AtlasMakerCacheState aState)

@@ -32,9 +32,9 @@ namespace BelmeZa
 
 		protected AllalorEvent<int, bool> m_StateUpdated;
 
-		protected AtlasData AtlasData => m_SpriteController.IsNotNullExt() ? m_SpriteController.AtlasData : null;
+		protected AtlasData AtlasData => m_SpriteController.IsNotNull() ? m_SpriteController.AtlasData : null;
 
-		protected UnityEngine.Texture2D Texture => m_SpriteController.IsNotNullExt() ? m_SpriteController.Texture : null;
+		protected UnityEngine.Texture2D Texture => m_SpriteController.IsNotNull() ? m_SpriteController.Texture : null;
 
 		void ISpriteSelectableOverride.ClearStateUpdate()
 		{
@@ -149,10 +149,10 @@ namespace BelmeZa
 		private void OnAtlasChanged()
 		{
 			// Clearing the atlas releases the texture but keeps the controller for later reuse.
-			if (Atlas.IsNullExt())
+			if (Atlas.IsNull())
 			{
 				// release old controller if any and return
-				if (m_SpriteController.IsNotNullExt())
+				if (m_SpriteController.IsNotNull())
 				{
 					m_SpriteController.ReleaseAtlasTexture();
 				}
@@ -196,7 +196,7 @@ namespace BelmeZa
 		protected void ReleaseControllers()
 		{
 			// Controllers are released only in play mode. In the editor the reference is kept.
-			if (Application.isPlaying && m_SpriteController.IsNotNullExt())
+			if (Application.isPlaying && m_SpriteController.IsNotNull())
 			{
 				m_SpriteController.Release();
 				m_SpriteController = null;
@@ -209,7 +209,7 @@ namespace BelmeZa
 		protected void UpdateSelectionStateSprite()
 		{
 			// check atlas data & texture
-			if (this.AtlasData.IsNullExt() || !Texture) return;
+			if (this.AtlasData.IsNull() || !Texture) return;
 
             // Names not found in the atlas yield whatever FindSpriteData returns for them.
             SpriteStateData spriteStateData = new SpriteStateData()
@@ -226,7 +226,7 @@ namespace BelmeZa
 
 		private SpriteDataController GetSpriteController()
 		{
-			if (m_SpriteController.IsNullExt())
+			if (m_SpriteController.IsNull())
 			{
 				// The controller calls back into Refresh and RefreshSpriteState once loading
 				// finishes.

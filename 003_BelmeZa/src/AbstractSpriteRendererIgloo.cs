@@ -73,7 +73,7 @@ namespace BelmeZa
 		{
 			get
 			{
-				return m_SpriteController.IsNotNullExt() ? m_SpriteController.AtlasData : null;
+				return m_SpriteController.IsNotNull() ? m_SpriteController.AtlasData : null;
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace BelmeZa
 		{
 			get
 			{
-				return m_SpriteController.IsNotNullExt() ? m_SpriteController.Texture : null;
+				return m_SpriteController.IsNotNull() ? m_SpriteController.Texture : null;
 			}
 		}
 		
@@ -90,7 +90,7 @@ namespace BelmeZa
 			get
 			{
 				// Lazily built 4x4 invisible sprite; rebuilt if the cached one was destroyed.
-				if (m_InvisibleSprite.IsNullExt())
+				if (m_InvisibleSprite.IsNull())
 				{
 					m_InvisibleSprite = ImageIglooUtils.CreateInvisibleSprite(4, 4);
 				}
@@ -135,9 +135,9 @@ namespace BelmeZa
 		{
 			// The shared invisible sprite is not released through the controller; only a loaded
 			// sprite is.
-			if (Sprite.IsNotNullExt() && Sprite != InvisibleSprite)
+			if (Sprite.IsNotNull() && Sprite != InvisibleSprite)
 			{
-				if (m_SpriteController.IsNotNullExt())
+				if (m_SpriteController.IsNotNull())
 					m_SpriteController.ReleaseSprite();
 				
 				RefreshSprite(InvisibleSprite);
@@ -151,11 +151,11 @@ namespace BelmeZa
 		
 		private void OnAtlasChanged ()
 		{
-			if ( Atlas.IsNullExt())
+			if ( Atlas.IsNull())
 			{
 				ClearSprite();
 
-			    if (m_SpriteController.IsNotNullExt())
+			    if (m_SpriteController.IsNotNull())
 				    m_SpriteController.ReleaseAtlasTexture();
 				
 				return;
@@ -167,10 +167,10 @@ namespace BelmeZa
 		{			
 			// Without atlas data nothing happens here; Refresh picks up m_SpriteName once the
 			// controller reports the atlas has loaded.
-			if ( AtlasData.IsNotNullExt () ) {
+			if ( AtlasData.IsNotNull () ) {
 				
 				m_SpriteData = AtlasData.FindSpriteData ( m_SpriteName );
-				if (m_SpriteData.IsNullExt()) {
+				if (m_SpriteData.IsNull()) {
 					ClearSprite ();
 					return;
 				}
@@ -186,7 +186,7 @@ namespace BelmeZa
 		{			
 			//Atlas has not been initialized, probably because Refresh is called in OnRebuildRequested
 			//before Awake/Start etc.  This can happen when we have animated sub sprites.
-			if ( AtlasData.IsNullExt() || Texture.IsNullExt() ) {
+			if ( AtlasData.IsNull() || Texture.IsNull() ) {
 				return;	
 			}			
 			
@@ -196,7 +196,7 @@ namespace BelmeZa
 			}
 						
 			m_SpriteData = AtlasData.FindSpriteData( SpriteName );
-			if (m_SpriteData.IsNullExt()) {
+			if (m_SpriteData.IsNull()) {
 				m_Logger.Log ( String.Format( "{0}::Refresh -- Couldn't load spritedata for sprite {1}", GetType(), SpriteName ) );
 				ClearSprite ();
 				return;
@@ -247,11 +247,11 @@ namespace BelmeZa
 		private void RefreshSprite(Sprite aSprite)
 		{
 			// The controller can call back after this component has been destroyed.
-			if (this.IsDestroyedExt()) return;
+			if (this.IsDestroyed()) return;
 			
 			Sprite = aSprite;
 			var spriteRenderer = GetComponent<SpriteRenderer>();
-			if (spriteRenderer.IsNullExt()) return;
+			if (spriteRenderer.IsNull()) return;
 			spriteRenderer.sprite = aSprite;
 		}
 		
@@ -276,7 +276,7 @@ namespace BelmeZa
 			// Controllers are released only in play mode, so edit-mode destruction leaves them
 			// alone.
 			if (Application.isPlaying &&
-			    m_SpriteController.IsNotNullExt())
+			    m_SpriteController.IsNotNull())
 			{
 				m_SpriteController.Release();
 				m_SpriteController = null;
@@ -285,7 +285,7 @@ namespace BelmeZa
 		
 		private SpriteDataController GetSpriteController()
 		{
-			if (m_SpriteController.IsNullExt())
+			if (m_SpriteController.IsNull())
 			{
 				m_SpriteController = new SpriteDataController(Refresh, RefreshSprite, this);
 			}

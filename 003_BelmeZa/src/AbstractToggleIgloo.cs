@@ -34,7 +34,7 @@ namespace BelmeZa
 		{
 			get
 			{
-				return m_SpriteController.IsNotNullExt() ? m_SpriteController.AtlasData : null;
+				return m_SpriteController.IsNotNull() ? m_SpriteController.AtlasData : null;
 			}
 		}
 
@@ -42,7 +42,7 @@ namespace BelmeZa
 		{
 			get
 			{
-				return m_SpriteController.IsNotNullExt() ? m_SpriteController.Texture : null;
+				return m_SpriteController.IsNotNull() ? m_SpriteController.Texture : null;
 			}
 		}
 		
@@ -61,7 +61,7 @@ namespace BelmeZa
 				// Selectable.Transition; the setter instead casts by number, so the values must
 				// match as well.
 				var t = Enum.Parse(typeof(UGUITransitionState), base.transition.ToString());
-				return t.IsNullExt() ? UGUITransitionState.None : (UGUITransitionState)t;
+				return t.IsNull() ? UGUITransitionState.None : (UGUITransitionState)t;
 			}
 			set
 			{
@@ -241,9 +241,9 @@ namespace BelmeZa
 		
 		private void OnAtlasChanged ()
 		{
-			if ( Atlas.IsNullExt())
+			if ( Atlas.IsNull())
 			{
-			    if (m_SpriteController.IsNotNullExt())
+			    if (m_SpriteController.IsNotNull())
 				    m_SpriteController.ReleaseAtlasTexture();
 				
 				return;
@@ -275,7 +275,7 @@ namespace BelmeZa
 		protected virtual void ReleaseControllers()
 		{
 			if (Application.isPlaying &&
-			    m_SpriteController.IsNotNullExt())
+			    m_SpriteController.IsNotNull())
 			{
 				m_SpriteController.Release();
 				m_SpriteController = null;
@@ -284,7 +284,7 @@ namespace BelmeZa
 		
 		protected void UpdateSelectionStateSprite()
 		{
-			if ( AtlasData.IsNullExt() || !Texture )
+			if ( AtlasData.IsNull() || !Texture )
 			{
 				return;	
 			}
@@ -304,7 +304,7 @@ namespace BelmeZa
 		
 		private SpriteDataController GetSpriteController()
 		{
-			if (m_SpriteController.IsNullExt())
+			if (m_SpriteController.IsNull())
 			{
 				m_SpriteController = new SpriteDataController(Refresh, RefreshSpriteState, this);
 			}

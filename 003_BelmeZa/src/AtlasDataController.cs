@@ -26,17 +26,22 @@ namespace BelmeZa
         {
             if (m_TextureHandle.IsNotNull())
             {
-                m_TextureHandle.LoadComplete -= TextureLoaded;
+                m_TextureHandle.LoadComplete -= TextureHandleLoaded;
             }
             Texture = aTexture;
             m_TextureLoadedCallback();
         }
 
-        public void Release()
+        private void TextureHandleLoaded()
+        {
+            TextureLoaded(m_TextureHandle.CachedObject);
+        }
+
+        public virtual void Release()
         {
             if (m_TextureHandle.IsNotNull())
             {
-                m_TextureHandle.LoadComplete -= TextureLoaded;
+                m_TextureHandle.LoadComplete -= TextureHandleLoaded;
             }
 
             // With no atlas data loaded there is nothing to release, and the fields are left as
@@ -57,11 +62,11 @@ namespace BelmeZa
             AtlasData = null;
         }
 
-        public void LoadTexture(AtlasData aAtlasData)
+        public void LoadTexture(RData aAtlasData)
         {
             // Assigned before the null check, so passing null clears AtlasData but keeps the
             // current handle and texture.
-            AtlasData = aAtlasData;
+            AtlasData = aAtlasData.IsNull() ? null : aAtlasData.target as AtlasData;
             if (AtlasData.IsNull())
             {
                 return;
@@ -72,12 +77,12 @@ namespace BelmeZa
             if (m_TextureHandle.IsNotNull())
             {
                 m_TextureHandle.Release();
-                m_TextureHandle.LoadComplete -= TextureLoaded;
+                m_TextureHandle.LoadComplete -= TextureHandleLoaded;
             }
             
             if (AtlasMakerCacheManager.IsCachingEnabled)
             {
-                m_TextureHandle = AtlasMakerCache.LoadAtlas(AtlasData);
+                m_TextureHandle = AtlasMakerCache.LoadAtlas(aAtlasData);
 
                 // An already cached texture completes synchronously, so the callback fires before
                 // LoadTexture returns.
@@ -87,7 +92,7 @@ namespace BelmeZa
                 }
                 else
                 {
-                    m_TextureHandle.LoadComplete += TextureLoaded;
+                    m_TextureHandle.LoadComplete += TextureHandleLoaded;
                 }
 
             }

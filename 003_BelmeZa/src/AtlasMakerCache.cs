@@ -48,7 +48,7 @@ namespace BelmeZa
 
 		public static ITextureCacheHandle LoadAtlas(IRData aAtlasData)
 		{
-			if (s_CacheManagerInstance.IsNullExt())
+			if (s_CacheManagerInstance.IsNull())
 			{
 				m_Logger.LogError(string.Format("ERROR:: Missing instance of \"{0}\". Make sure it's instantiated in your scene. Cannot load requested atlas.", typeof(AtlasMakerCacheManager)));
 				// A null-object handle is returned so callers never have to check for null.
@@ -85,19 +85,19 @@ namespace BelmeZa
 
 		public static IAtlasMakerCacheHandle<Sprite> LoadSprite(SpriteData aSpriteData, Texture2D aTexture, float aPixelPerUnit, bool aHorizontalFlip = false, bool aVerticalFlip = false)
 		{
-			if (s_CacheManagerInstance.IsNullExt())
+			if (s_CacheManagerInstance.IsNull())
 			{
 				m_Logger.LogError(string.Format("ERROR:: Missing instance of \"{0}\". Make sure it's instantiated in your scene. Cannot load requested sprite.", typeof(AtlasMakerCacheManager)));
 				return new NullAtlasMakerCacheHandle<Sprite>();
 			}
 
-			if (aSpriteData.IsNullExt())
+			if (aSpriteData.IsNull())
 			{
 				m_Logger.LogError("ERROR:: Provided SpriteData is null.");
 				return new NullAtlasMakerCacheHandle<Sprite>();
 			}
 
-			if (aTexture.IsNullExt())
+			if (aTexture.IsNull())
 			{
 				m_Logger.LogError("ERROR:: Provided Texture2D is null.");
 				return new NullAtlasMakerCacheHandle<Sprite>();
@@ -119,19 +119,19 @@ namespace BelmeZa
 
 		public static IAtlasMakerCacheHandle<Sprite> LoadSprite(SpriteData aSpriteData, Texture2D aTexture, float aPixelPerUnit, Vector2 aPivotOverride)
 		{
-			if (s_CacheManagerInstance.IsNullExt())
+			if (s_CacheManagerInstance.IsNull())
 			{
 				m_Logger.LogError(string.Format("ERROR:: Missing instance of \"{0}\". Make sure it's instantiated in your scene. Cannot load requested sprite.", typeof(AtlasMakerCacheManager)));
 				return new NullAtlasMakerCacheHandle<Sprite>();
 			}
 
-			if (aSpriteData.IsNullExt())
+			if (aSpriteData.IsNull())
 			{
 				m_Logger.LogError("ERROR:: Provided SpriteData is null.");
 				return new NullAtlasMakerCacheHandle<Sprite>();
 			}
 
-			if (aTexture.IsNullExt())
+			if (aTexture.IsNull())
 			{
 				m_Logger.LogError("ERROR:: Provided Texture2D is null.");
 				return new NullAtlasMakerCacheHandle<Sprite>();

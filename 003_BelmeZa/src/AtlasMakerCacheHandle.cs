@@ -1,4 +1,5 @@
 using System.Collections;
+using BelmeZa.Extension.Unity;
 using UnityEngine.UI;
 
 namespace BelmeZa

@@ -6,7 +6,7 @@ namespace BelmeZa
 	{
 		internal static bool IsNullHandle<T>(this IAtlasMakerCacheHandle<T> aHandle) where T : class
 		{
-			return aHandle.IsNullExt() || (aHandle is NullAtlasMakerCacheHandle<T>);
+			return aHandle.IsNull() || (aHandle is NullAtlasMakerCacheHandle<T>);
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using System.Collections;
-using BelmeZa.AtlasMaker.Bridge;
 using BelmeZa.Logging;
 using UnityEngine;
 

@@ -30,7 +30,7 @@ namespace BelmeZa
 		/// </summary>
 		public void ReleaseAll()
 		{
-			if (m_Handle.IsNotNullExt())
+			if (m_Handle.IsNotNull())
 			{
 				m_Handle.Release();
 				m_Handle = null;

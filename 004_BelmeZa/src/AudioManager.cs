@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using Logger = BelmeZa.Logging.TaggedLogger;
 using BelmeZa.CommonInterface.RData;
-using BelmeZa.CommonInterface.Audio;
 using BelmeZa.Extension.Unity;
 
 namespace BelmeZa
@@ -101,11 +100,11 @@ namespace BelmeZa
 		public abstract Coroutine ChangeSoundBanks(List<RData> aBanksToLoad, Action<List<RData>> aLoadCompleteCallback);
 		public abstract Coroutine ChangeSoundBanks<E>(List<RDataAndEnum<E>> aBanksToLoad, Action<List<RDataAndEnum<E>>> aLoadCompleteCallback);
 		
-		public abstract Coroutine LoadSoundBanks(List<RData> aBanks, Action<List<RData>> aLoadCompleteCallback);
+		public abstract Coroutine LoadSoundBanks(List<RData> aBanks, Action<List<RData>> aLoadCompleteCallback = null);
 		public abstract Coroutine LoadSoundBank(RData aBank, Action<RData> aLoadCompleteCallback);
 
 		public abstract Coroutine LoadSoundBanks(List<SoundBankInfo> aSoundBankInfos, Action<List<SoundBankInfo>> aLoadCompleteCallback);
-		public abstract Coroutine LoadSoundBank(SoundBankInfo aSoundBankInfo, Action<SoundBankInfo> aLoadCompleteCallback);
+		public abstract Coroutine LoadSoundBank(SoundBankInfo aSoundBankInfo, Action<SoundBankInfo> aLoadCompleteCallback = null);
 		
 		public abstract Coroutine LoadSoundBanks<E>(List<RDataAndEnum<E>> aSoundBanks, Action<List<RDataAndEnum<E>>> aLoadCompleteCallback);
 		public abstract Coroutine LoadSoundBank<E>(RDataAndEnum<E> aSoundBank, Action<RDataAndEnum<E>> aLoadCompleteCallback);
@@ -479,7 +478,7 @@ namespace BelmeZa
 			// follows this object.
 			GameObject lBank = (GameObject)Instantiate(aBank.m_RData.target);
 
-			lBank.transform.ChangeParentExt(transform, true);
+			lBank.transform.ChangeParent(transform, true);
 			
 			T lComp = GetSoundBankComponent(lBank);
 			// Dictionary.Add throws if this RData is already present; the loaded and loading

@@ -243,9 +243,8 @@ namespace BelmeZa
                         }
                         else
                         {
-                            // Called with no arguments, so a method bound to a key with one
-                            // parameter receives none and Invoke will throw.
-                            m_KeyMethods[key].m_Set.Invoke(null, null);
+                            // Called with the cheat's parameter values (its defaults, if any).
+                            m_KeyMethods[key].m_Set.Invoke(null, m_KeyMethods[key].m_ParameterValue);
                         }
                     }
                 }

@@ -281,7 +281,7 @@ namespace BelmeZa
             lScrollRectTransform.anchorMax = new Vector2(1f, 0.9f);
             lScrollRectTransform.offsetMin = Vector2.zero;
             lScrollRectTransform.offsetMax = Vector2.zero;
-            m_ContentRect = lScrollRectTransform.FindChildByNameExt("Content").GetComponent<RectTransform>();
+            m_ContentRect = lScrollRectTransform.FindChildByName("Content").GetComponent<RectTransform>();
 
             UGuiFactory.SimpleDraggable lResize = UGuiFactory.CreateSimpleDraggable("Resizer", m_Canvas, m_MainSprite, m_MainMaterial);
             RectTransform lChildrenRectTransform = lResize.GetComponent<RectTransform>();

@@ -27,6 +27,12 @@ namespace BelmeZa
 
         private static readonly Queue<ConsolePlusEvent> mHistory = new Queue<ConsolePlusEvent>(MAX_HISTORY_SIZE);
 
+        // The program's log lines reach the hub from its first use on.
+        static ConsolePlusMsgListener()
+        {
+            ConsolePlusAppender.Attach();
+        }
+
         #endregion Variables
 
         #region Properties

@@ -60,13 +60,13 @@ namespace BelmeZa
         /// matching colour.
         /// </summary>
         private static readonly string[] m_ColorStrings = new string[] {
-            "<color=" + m_LogTextColors[0].ToColorTagExt() + ">Custom</color>",
-            "<color=" + m_LogTextColors[1].ToColorTagExt() + ">Red</color>",
-            "<color=" + m_LogTextColors[2].ToColorTagExt() + ">Green</color>",
-            "<color=" + m_LogTextColors[3].ToColorTagExt() + ">Blue</color>",
-            "<color=" + m_LogTextColors[4].ToColorTagExt() + ">Yellow</color>",
-            "<color=" + m_LogTextColors[5].ToColorTagExt() + ">Black</color>",
-            "<color=" + m_LogTextColors[6].ToColorTagExt() + ">White</color>"
+            "<color=" + m_LogTextColors[0].ToColorTag() + ">Custom</color>",
+            "<color=" + m_LogTextColors[1].ToColorTag() + ">Red</color>",
+            "<color=" + m_LogTextColors[2].ToColorTag() + ">Green</color>",
+            "<color=" + m_LogTextColors[3].ToColorTag() + ">Blue</color>",
+            "<color=" + m_LogTextColors[4].ToColorTag() + ">Yellow</color>",
+            "<color=" + m_LogTextColors[5].ToColorTag() + ">Black</color>",
+            "<color=" + m_LogTextColors[6].ToColorTag() + ">White</color>"
         };
         
         /// <summary>

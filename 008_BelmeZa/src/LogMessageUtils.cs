@@ -21,12 +21,11 @@ namespace BelmeZa
         /// <returns></returns>
         public static List<string> Crop(string aStr)
         {
-            // With integer division, strings shorter than two full pieces (fewer than 24576
-            // characters) give 0 or 1 and are returned whole.
+            // Strings that fit in one piece are returned whole.
             var fullNumStrings = aStr.Length / mMaxLengthMessage;
             var ret = new List<string>(fullNumStrings);
 
-            if (fullNumStrings <= 1)
+            if (aStr.Length <= mMaxLengthMessage)
             {
                 ret.Add(aStr);
             }
@@ -66,8 +65,7 @@ namespace BelmeZa
 		/// <param name="aParam">Parameter used when displaying the log messages in Unity console; this can be null if no object really is involved</param>
 		public static void CropAndLog(string aStr, ILogHandler aLogHandler, LogType aLogType, Object aParam=null)
         {
-            // Short messages are logged once; longer ones go through Crop, which still keeps
-            // strings under 24576 characters as one piece.
+            // Short messages are logged once; longer ones go through Crop.
             if (aStr.Length <= mMaxLengthMessage)
             {
                 aLogHandler.LogFormat(aLogType, aParam, aStr);

@@ -32,9 +32,8 @@ namespace BelmeZa
 
       public static void SetLayerOnChildren(this Transform aTarget, LayerMask aLayerMask, bool aSetOnSelfToo = true)
       {
-         // LayerMask.value is the bitmask, not a layer index, e.g. layer 3 gives 8, which is
-         // assigned as the layer number.
-         SetLayerOnChildren(aTarget, aLayerMask.value, aSetOnSelfToo);
+         // LayerMask.value is the bitmask; its bit index is the layer number.
+         SetLayerOnChildren(aTarget, (int)Mathf.Log(aLayerMask.value, 2), aSetOnSelfToo);
       }
       public static void SetLayerOnChildren(this Transform aTarget, string aLayerName, bool aSetOnSelfToo = true)
       {

@@ -189,7 +189,7 @@ namespace BelmeZa
         {
             get
             {
-                if(m_List.IsNotNullExt() == false)
+                if(m_List.IsNotNull() == false)
                 {
                     return 0;
                 }
@@ -225,7 +225,7 @@ namespace BelmeZa
         /// Clears m_List in place, so a list shared with other components is emptied for them as
         /// well.
         /// </summary>
-        protected void Destroy()
+        protected void OnDestroy()
         {
             m_List.Clear();
 
@@ -331,7 +331,7 @@ namespace BelmeZa
 
             if (m_AutoParent)
             {
-                newGO.transform.ChangeParentExt(transform, true);
+                newGO.transform.ChangeParent(transform, true);
             }
 
             if (!m_AutoParent && m_SetDontDestroyable )

@@ -14,9 +14,9 @@ namespace BelmeZa
         /// </summary>
         private readonly List<object> m_Objects = new List<object>();
 
-        protected void Destroy()
+        protected void OnDestroy()
         {
-            base.Destroy();
+            base.OnDestroy();
 
             m_Objects.Clear();
         }

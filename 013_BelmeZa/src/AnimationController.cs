@@ -132,16 +132,15 @@ public class AnimationController
     /// </summary>
     private void Reset()
     {
+        m_AnimPosition = m_AnimTimeScale > 0 ? 0f : m_AnimInfo.m_AnimLen;
         RecalcPositions();
 
         if (m_AnimTimeScale > 0)
         {
-            m_AnimPosition = 0f;
             TriggerFirstFrame(false);
         }
         else
         {
-            m_AnimPosition = m_AnimInfo.m_AnimLen;
             TriggerLastFrame(false);
         }
     }

@@ -1,5 +1,6 @@
 using BelmeZa.Extension.Unity;
 using BelmeZa.Logging;
+using LogType = UnityEngine.LogType;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -464,7 +465,7 @@ namespace BelmeZa
             // The child object is named from the id's ToString, so ids with equal text give
             // objects of the same name.
             var lGo = new GameObject(aPoolId.ToString());
-            lGo.transform.ChangeParentExt(transform, true);
+            lGo.transform.ChangeParent(transform, true);
             return (IPool)lGo.AddComponent(aPoolOption.GetImplementationType());
         }
         #endregion

@@ -1,5 +1,6 @@
 using BelmeZa.Extension.Unity;
 using BelmeZa.Logging;
+using LogType = UnityEngine.LogType;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -51,8 +52,8 @@ namespace BelmeZa
 
             var lGo = new GameObject(aPoolGroupName);
 			// Parented with false, unlike the pools inside a group which pass true to
-			// ChangeParentExt.
-			lGo.transform.ChangeParentExt(transform, false);
+			// ChangeParent.
+			lGo.transform.ChangeParent(transform, false);
             var lPoolGroup = lGo.AddComponent<PoolGroup>();
             lPoolGroup.Init(aPoolGroupName);
             m_PoolGroups.Add(aPoolGroupName, lPoolGroup);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 
 using BelmeZa.Logging;
 

@@ -160,8 +160,7 @@ namespace BelmeZa
     {
       m_LogicInitArguments = aInitArgsArguments;
       m_Persistent = m_LogicInitArguments.m_PersistentDataPath;
-      // Profile folders deleted by DestroyProfile live under "/User/", while LoadProfileList scans
-      // USER_DIRECTORY; the two paths differ.
+      // Profile folders live under "/User/": user files, DestroyProfile and LoadProfileList use it.
       m_PersistentUser = m_LogicInitArguments.m_PersistentDataPath + "/User/";
       m_Logger = m_LogicInitArguments.m_Logger;
       s_SaveMethodAdvanced = m_LogicInitArguments.m_SaveMethodAdvanced;
@@ -182,7 +181,9 @@ namespace BelmeZa
         Load,
         Save,
         Reset,
-        0
+        0,
+        false,
+        true
         );
       InstanceAdvanced.Register(
         lRegInfo
@@ -334,7 +335,7 @@ namespace BelmeZa
 
     public void LoadProfileList()
     {
-      string lFolder = m_LogicInitArguments.m_PersistentDataPath + USER_DIRECTORY;
+      string lFolder = m_PersistentUser;
       // The browser build has no profile folders, so the list comes only from saved data.
       if (m_LogicInitArguments.m_IsWebPlayer || !m_LogicInitArguments.m_DirectoryWrapper.Exists(lFolder))
       {

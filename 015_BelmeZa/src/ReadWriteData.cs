@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 
 using BelmeZa.Logging;
 
@@ -108,10 +109,17 @@ namespace BelmeZa
 
       using (MemoryStream data = new MemoryStream())
       {
-        // The existing file is always passed through Decrypt here, whatever m_EncryptData says.
-        // This is the only way the other managers' sections get carried over.
-        byte[] decryptedBytes = EncryptData.Decrypt(m_FStream);
-        data.Write(decryptedBytes, 0, decryptedBytes.Length);
+        // The existing file is read the way LoadFromFile reads it: decrypted when the last
+        // registration encrypts, so the other managers' sections get carried over.
+        if (aRegsData.Count == 0 || aRegsData[aRegsData.Count - 1].m_EncryptData)
+        {
+          byte[] decryptedBytes = EncryptData.Decrypt(m_FStream);
+          data.Write(decryptedBytes, 0, decryptedBytes.Length);
+        }
+        else
+        {
+          m_FStream.CopyTo(data);
+        }
         data.Seek(0, SeekOrigin.Begin);
 
         using (BinaryReader reader = new BinaryReader(data))

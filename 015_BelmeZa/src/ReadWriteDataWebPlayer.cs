@@ -6,6 +6,7 @@ using System.IO;
 using BelmeZa.Logging;
 
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 
 using OptimizedSerialization;
 
@@ -116,7 +117,7 @@ namespace BelmeZa
         var lRegInfo = aRegsData[lRegIndex];
         if (lDictionary.ContainsKey(lRegInfo.m_ManagerId))
         {
-          if (lRegInfo.m_LoadFunction != null)
+          if (lRegInfo.IsLoadCallbackDefined)
           {
             using (var lMemoryStream = new MemoryStream(lDictionary[lRegInfo.m_ManagerId]))
             using (var lBinRead = new BinaryReader(lMemoryStream))
@@ -127,7 +128,7 @@ namespace BelmeZa
                 OptzSerializer<int>.Read(lBinRead, out lDataVersion);
                 // The version passed here is the one written at save time, not the current
                 // registration version.
-                lRegInfo.m_LoadFunction(lBinRead, lDataVersion);
+                lRegInfo.InvokeLoad(lBinRead, lDataVersion);
 
               }
               catch (Exception aE)
@@ -161,7 +162,8 @@ namespace BelmeZa
 
     public ELoadResult LoadPartialFromFile(string aPath, string aManagerId, List<SaveMethodGlobal.RegistrationInfo> aRegsData)
     {
-      var lIter = LoadPartialFromFileAsync(aPath, aManagerId, aRegsData);
+      // Every section is kept under one index, so a partial load loads them all.
+      var lIter = LoadFromFileAsync(aPath, aRegsData);
       while (lIter.MoveNext())
         {}
       return m_LastLoadResult;
@@ -169,8 +171,7 @@ namespace BelmeZa
 
     public System.Collections.IEnumerator LoadPartialFromFileAsync(string aPath, string aManagerId, List<SaveMethodGlobal.RegistrationInfo> aRegsData)
     {
-      // Yields the nested iterator as one item, so the outer drain loop never runs its body and no
-      // section is loaded; the result field keeps its previous value.
+      // Yields the nested iterator for the coroutine runner to step through.
       yield return LoadFromFileAsync(aPath, aRegsData);
     }
 

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.IO;
 using System.Text;
 using BelmeZa.Logging;
+using LogType = UnityEngine.LogType;
 
 using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
@@ -32,6 +33,7 @@ namespace BelmeZa
 
 		public enum AssetBundleError
 		{
+			None,
 			DownloadFailed,
 			ParsingBinaryFailed,
 			NotEnoughDiskSpace,
@@ -42,6 +44,9 @@ namespace BelmeZa
 			AddingError,
 			ConfigurationLoading,
 			CheckIntegrityFailed,
+			NOT_ENOUGH_SPACE = NotEnoughDiskSpace,
+			OnAssetBundleError_AssetBundleNotFound,
+			OnCheckForUpdatesFailed,
 		}
 
 		class ParallelDownload
@@ -298,7 +303,7 @@ else
 			InitFileWriter();
 
 			// Registers load, save and reset with the profile, tagged with SERIALIZE_VERSION.
-			ProfileManager.InstanceQuick.Register(DATA_FILE_NAME, BundleLoadAsync, 100, BundleSave, BundleReset, SERIALIZE_VERSION);
+			ProfileManager.InstanceQuick.Register(DATA_FILE_NAME, BundleLoadAsync, 100, BundleSave, BundleReset, SERIALIZE_VERSION, false, false);
 		}
 
 		protected void OnDestroy()
@@ -769,7 +774,7 @@ else
 			}
 else
             {
-				this.StartCoroutine(CheckParallelDownload());
+				Coroutine checkRoutine = this.StartCoroutine(CheckParallelDownload());
 				
 				foreach(KeyValuePair<string, BundleInfos> bundle in aAssetbundleUpdate.m_BundlesInfoToUpdate)
 				{
@@ -817,7 +822,7 @@ else
 									pending.m_WWWRequest.Dispose();
 								}
 								m_ParallelDownloads.Clear();
-								this.StopCoroutine(CheckParallelDownload());
+								this.StopCoroutine(checkRoutine);
 							}
 							
 							if (bundle.Value.m_LinkedToStreamedScene)
@@ -848,6 +853,7 @@ else
 					// This waits for downloads still in flight after the last bundle was queued.
 					yield return null;
 				}
+				this.StopCoroutine(checkRoutine);
 
 				// Files stay in the temp folder and the bookkeeping stays unchanged unless every
 				// download succeeded.
@@ -1260,7 +1266,7 @@ else
 					
 					if (key.EndsWith(STREAMED_SCENE_TAG))
 					{
-						key.Remove(key.Length-STREAMED_SCENE_TAG.Length);
+						key = key.Remove(key.Length-STREAMED_SCENE_TAG.Length);
 					}
 					
 					BundleInfos info = m_BundlesInfo[key];

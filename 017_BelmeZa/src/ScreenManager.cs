@@ -179,7 +179,7 @@ namespace BelmeZa
                 for (int i = 0; i < m_Layer.Count; i++)
                 {
                     Transform t = new GameObject(string.Format("{0} - {1}", i, m_Layer[i].m_LayerName)).transform;
-                    t.ChangeParentExt(transform, true);
+                    t.ChangeParent(transform, true);
                     m_LayerObjects.Add(m_Layer[i].LayerId, t);
                 }
 
@@ -1160,11 +1160,11 @@ namespace BelmeZa
                     s_Logger.LogFormat(LogType.Warning,"InsertScreen - The layer {0} isn't created in the manager. Verify that this Layer is part of the initial configuration.", aScreen.m_Layer);
 
                     Transform t = new GameObject(string.Format("{0} - {1}", m_LayerObjects.Count, aScreen.m_Layer.m_LayerID)).transform;
-                    t.ChangeParentExt(transform, true);
+                    t.ChangeParent(transform, true);
                     m_LayerObjects.Add(aScreen.m_Layer.m_LayerID, t);
                 }
 
-                aScreen.m_UIScreen.transform.ChangeParentExt(m_LayerObjects[aScreen.m_Layer.m_LayerID], true);
+                aScreen.m_UIScreen.transform.ChangeParent(m_LayerObjects[aScreen.m_Layer.m_LayerID], true);
             }
 
             if ( insertPosition < m_CurrentScreens[aScreen.m_Layer.m_LayerID].Count - 1 &&
@@ -1300,7 +1300,7 @@ namespace BelmeZa
         {
             aShowScreen.Load();
             yield return HideScreen(aHideScreen);
-            ScreenInfos screen = new ScreenInfos(aShowScreen, null, null, 0, false, true, null);
+            ScreenInfos screen = new ScreenInfos(aShowScreen, null, null, 0, false, null, null);
             this.StartCoroutineAdvanced(ShowScreen_Internal(screen, true, false));
         }
 
@@ -1308,7 +1308,7 @@ namespace BelmeZa
         {
             aShowScreen.Load();
             yield return HideScreen(aHideScreen);
-            ScreenInfos screen = new ScreenInfos(aShowScreen, null, null, 0, false, true, null);
+            ScreenInfos screen = new ScreenInfos(aShowScreen, null, null, 0, false, null, null);
             this.StartCoroutineAdvanced(ShowScreen_Internal(screen, true, false));
         }
 

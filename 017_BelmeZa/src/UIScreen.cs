@@ -18,7 +18,7 @@ namespace BelmeZa
 		{
 		}
 
-		protected void OnDestroy()
+		protected override void OnDestroy()
 		{
 			base.OnDestroy();
 			if (ScreenManager.IsEnabled && ScreenManager.Instance.ContainsScreen(this))

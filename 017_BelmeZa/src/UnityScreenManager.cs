@@ -18,7 +18,7 @@ namespace BelmeZa
 			{
 				l_Mono.enabled = aAllowInput;
 			}
-			((ScreenService.IInputEnabledNotifier)aScreen.m_UIScreen).NotifyInputEnabledChanged(aAllowInput);
+			((BelmeZa.CommonInterface.ScreenService.IInputEnabledNotifier)aScreen.m_UIScreen).NotifyInputEnabledChanged(aAllowInput);
 		}
 	}
 }

@@ -38,6 +38,15 @@ namespace BelmeZa
         }
         
         
+        /// <summary>
+        /// The tier indexes of the game's resolutions (index 0 is the main reference).
+        /// </summary>
+        public static class Resolution
+        {
+            public const int HD = 0;
+            public const int SD = 1;
+        }
+
         public int m_CurrentResolution = 0;
 
         public List<ResolutionData> m_ResolutionData = null;

@@ -2,6 +2,7 @@ using System;
 using BelmeZa;
 using BelmeZa.Logging;
 using UnityEngine;
+using LogType = UnityEngine.LogType;
 
 namespace BelmeZa
 {
@@ -75,9 +76,7 @@ namespace BelmeZa
 
             if (s_OverrideResolutionIndex != -1)
             {
-                // The override is used as a list position, not matched against m_ResolutionIndex.
-                // It must be within the list bounds.
-                return aConfig.m_ResolutionData[s_OverrideResolutionIndex];
+                return aConfig.m_ResolutionData.Find(aData => aData.m_ResolutionIndex == s_OverrideResolutionIndex);
             }
             
             foreach(ResolutionData iResData in aConfig.m_ResolutionData)
@@ -120,10 +119,10 @@ namespace BelmeZa
 
                 if (Application.isEditor && Application.isPlaying)
                 {
-                    // Play mode in the editor is never cached and indexes by list position, so
-                    // switching the config's current tier takes effect at once. For example, a
-                    // reference height of 720 over a main height of 1440 gives 0.5.
-                    return ((float)ResolutionIglooConfig.Instance.m_ResolutionData[ResolutionIglooConfig.Instance.m_CurrentResolution].m_ReferenceHeight / 
+                    // Play mode in the editor is never cached, so switching the config's current tier
+                    // takes effect at once. For example, a reference height of 720 over a main height
+                    // of 1440 gives 0.5.
+                    return ((float)ResolutionIglooConfig.GetResolutionData(ResolutionIglooConfig.Instance.m_CurrentResolution).m_ReferenceHeight / 
                            (float)MainResolutionReference.m_ReferenceHeight);
                 }
                 

@@ -58,7 +58,7 @@ namespace BelmeZa
             canvas.renderMode = RenderMode.ScreenSpaceOverlay;
             canvas.sortingOrder = aSortOrder;
             // Called on the root after the canvas child is parented under it.
-            goRoot.SetLayerOnChildrenExt(LayerMask.NameToLayer("UI"), true);
+            goRoot.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
 
             return goRoot;
         }
@@ -86,7 +86,7 @@ namespace BelmeZa
         {
             var goComponent = new GameObject(aObjectName);
             // The layer is set while the object has no children yet.
-            goComponent.SetLayerOnChildrenExt(LayerMask.NameToLayer("UI"), true);
+            goComponent.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
             goComponent.transform.SetParent(aParent);
             var image = goComponent.AddComponent<Image>();
             image.sprite = aSprite;
@@ -98,7 +98,7 @@ namespace BelmeZa
         public static SimpleDraggable CreateSimpleDraggable(string aObjectName, Transform aParent, Sprite aSprite, Material aMaterial)
         {
             var goComponent = new GameObject(aObjectName);
-            goComponent.SetLayerOnChildrenExt(LayerMask.NameToLayer("UI"), true);
+            goComponent.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
             goComponent.transform.SetParent(aParent);
             var draggable = goComponent.AddComponent<SimpleDraggable>();
             draggable.sprite = aSprite;
@@ -115,7 +115,7 @@ namespace BelmeZa
         public static Button CreateButtonWithLabel(string aButtonName, string aLabelText, int aFontSize, Transform aParent, Sprite aSprite, Material aMaterial)
         {
             var goButton = new GameObject(aButtonName);
-            goButton.SetLayerOnChildrenExt(LayerMask.NameToLayer("UI"), true);
+            goButton.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
             var button = goButton.AddComponent<Button>();
             var image = goButton.AddComponent<Image>();
             // The Image is added after the Button, so it is assigned as target graphic explicitly.
@@ -147,7 +147,7 @@ namespace BelmeZa
         public static Text CreateLabel(string aLabelName, string aLabelText, int aFontSize, Transform aParent)
         {
             var goLabel = new GameObject(aLabelName);
-            goLabel.SetLayerOnChildrenExt(LayerMask.NameToLayer("UI"), true);
+            goLabel.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
             var text = goLabel.AddComponent<Text>();
 
             goLabel.transform.SetParent(aParent);
@@ -204,7 +204,7 @@ namespace BelmeZa
             }
 
             // Set last so the layer also reaches the viewport and scrollbars created above.
-            goScrollview.SetLayerOnChildrenExt(LayerMask.NameToLayer("UI"), true);
+            goScrollview.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
 
             return scrollView;
         }
@@ -273,7 +273,7 @@ namespace BelmeZa
             handleImage.sprite = aSprite;
             scrollbar.targetGraphic = handleImage;
             scrollbar.handleRect = handleRectTransform;
-            goScrollbar.SetLayerOnChildrenExt(LayerMask.NameToLayer("UI"), true);
+            goScrollbar.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
 
             return scrollbar;
         }

@@ -108,7 +108,7 @@ namespace ObreVik.Net
                 }
             }
             if (DownloadDataCompleted != null)
-                DownloadDataCompleted(aEvent.Result, aEvent.Error, aEvent.Cancelled);
+                DownloadDataCompleted(aEvent.Error == null && !aEvent.Cancelled ? aEvent.Result : null, aEvent.Error, aEvent.Cancelled);
         }
 
         protected class InternalWebClient : WebClient

@@ -44,7 +44,7 @@ namespace BelmeZa.AtlasMaker.Bridge
 		public string MainResolutionReferenceName
 		{
 			// Empty string when no main resolution reference is set.
-			get { return ResolutionManager.MainResolutionReference.IsNotNullExt() ? ResolutionManager.MainResolutionReference.m_ResolutionNameInEnum : string.Empty; }
+			get { return ResolutionManager.MainResolutionReference.IsNotNull() ? ResolutionManager.MainResolutionReference.m_ResolutionNameInEnum : string.Empty; }
 		}
 	}
 
@@ -83,7 +83,7 @@ namespace BelmeZa.AtlasMaker.Bridge
 		{
 			RData lData = aAtlas.GetEntry(aEnumIndex);
 
-			if (lData.IsNullExt())
+			if (lData.IsNull())
 			{
 				m_Logger.LogWarning(string.Format("Error retrieving the atlas data for atlas: {0}, enum index: {1}", aAtlas.name, aEnumIndex));
 				return null;

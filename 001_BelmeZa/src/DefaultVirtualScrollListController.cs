@@ -1,0 +1,9 @@
+namespace BelmeZa
+{
+    /// <summary>
+    /// The list controller with the default metadata.
+    /// </summary>
+    public class DefaultVirtualScrollListController : AbstractVirtualScrollListController<VirtualScrollItemMetaData>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelmeZa
+{
+    /// <summary>
+    /// Moves the list from the pointer drags under its mask.
+    /// </summary>
+    public interface IDragBehaviour : IVirtualScrollListComponent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelmeZa
+{
+   public enum CoroutineExState
+   {
+      Running,
+      Paused,
+      Finished,
+   }
+}

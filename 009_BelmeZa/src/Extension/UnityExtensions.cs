@@ -1,0 +1,10 @@
+namespace BelmeZa.Extension.Unity
+{
+   public static class UnityExtensions
+   {
+      public static void Destroy(this UnityEngine.Object aObject)
+      {
+         UnityEngine.Object.Destroy(aObject);
+      }
+   }
+}

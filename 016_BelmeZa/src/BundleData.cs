@@ -1,0 +1,13 @@
+using System;
+
+namespace BelmeZa
+{
+	/// <summary>
+	/// One asset a bundle holds.
+	/// </summary>
+	[Serializable]
+	public class BundleData
+	{
+		public RData m_RData;
+	}
+}

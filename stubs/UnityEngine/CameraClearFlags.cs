@@ -1,0 +1,5 @@
+// Engine stand-in: CameraClearFlags, what a camera clears before drawing.
+namespace UnityEngine
+{
+	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+}

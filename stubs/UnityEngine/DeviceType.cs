@@ -1,0 +1,11 @@
+// Engine stand-in: kinds of device.
+namespace UnityEngine
+{
+    public enum DeviceType
+    {
+        Unknown = 0,
+        Handheld = 1,
+        Console = 2,
+        Desktop = 3
+    }
+}

@@ -1,0 +1,54 @@
+// Engine stand-in: ExecuteEvents, sends an event to the enabled handlers on a GameObject or up its parents.
+using System.Linq;
+
+namespace UnityEngine.EventSystems
+{
+	public static class ExecuteEvents
+	{
+		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+		public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, e) => h.OnPointerEnter((PointerEventData)e);
+		public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, e) => h.OnPointerExit((PointerEventData)e);
+		public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
+		public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
+		public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
+		public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
+		public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
+		public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
+		public static readonly EventFunction<IScrollHandler> scrollHandler = (h, e) => h.OnScroll((PointerEventData)e);
+		public static readonly EventFunction<ISelectHandler> selectHandler = (h, e) => h.OnSelect(e);
+		public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, e) => h.OnDeselect(e);
+		public static readonly EventFunction<ISubmitHandler> submitHandler = (h, e) => h.OnSubmit(e);
+
+		private static T[] Handlers<T>(GameObject target)
+		{
+			return target == null ? new T[0] : target.GetComponents<Component>().Where(c => c is T && (!(c is Behaviour) || ((Behaviour)c).isActiveAndEnabled)).Cast<T>().ToArray();
+		}
+
+		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+		{
+			var lHandlers = Handlers<T>(target);
+			foreach (var lHandler in lHandlers) functor(lHandler, eventData);
+			return lHandlers.Length > 0;
+		}
+
+		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
+		{
+			return Handlers<T>(go).Length > 0;
+		}
+
+		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+		{
+			for (var t = root != null ? root.transform : null; t != null; t = t.parent)
+				if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
+			return null;
+		}
+
+		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+		{
+			var lHandler = GetEventHandler<T>(root);
+			Execute(lHandler, eventData, callbackFunction);
+			return lHandler;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+// Engine stand-in: IEventSystemHandler, the base of every EventSystems handler interface.
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler
+	{
+	}
+}

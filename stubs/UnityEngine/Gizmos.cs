@@ -1,0 +1,11 @@
+// Engine stand-in: Gizmos, editor scene-view drawing; only the colour is kept, shapes draw nothing.
+namespace UnityEngine
+{
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+	}
+}

@@ -1,0 +1,10 @@
+// Engine stand-in: HideFlags, kept on objects and never acted on.
+namespace UnityEngine
+{
+	[System.Flags]
+	public enum HideFlags
+	{
+		None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
+		DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
+	}
+}

@@ -1,0 +1,5 @@
+// Engine stand-in: LoadSceneMode.
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single = 0, Additive = 1 }
+}

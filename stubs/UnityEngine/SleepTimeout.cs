@@ -1,0 +1,9 @@
+// Engine stand-in: special values for Screen.sleepTimeout.
+namespace UnityEngine
+{
+    public sealed class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+}

@@ -1,0 +1,22 @@
+// Engine stand-in: SpriteRenderer keeping the sprite and settings it is given.
+namespace UnityEngine
+{
+	public class SpriteRenderer : Renderer
+	{
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+		public bool flipX { get; set; }
+		public bool flipY { get; set; }
+
+		public override Bounds bounds
+		{
+			get
+			{
+				if (sprite == null) return base.bounds;
+				Bounds lBounds = sprite.bounds;
+				lBounds.center += transform.position;
+				return lBounds;
+			}
+		}
+	}
+}

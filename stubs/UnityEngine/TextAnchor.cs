@@ -1,0 +1,5 @@
+// Engine stand-in: TextAnchor, where text or children sit in their rect.
+namespace UnityEngine
+{
+	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
+}

@@ -1,0 +1,5 @@
+// Engine stand-in: texture wrap modes.
+namespace UnityEngine
+{
+	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+}

@@ -1,0 +1,7 @@
+// Engine stand-in: Outline, a shadow drawn on four sides.
+namespace UnityEngine.UI
+{
+	public class Outline : Shadow
+	{
+	}
+}

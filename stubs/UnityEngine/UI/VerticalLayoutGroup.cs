@@ -1,0 +1,7 @@
+// Engine stand-in: VerticalLayoutGroup, a column layout (settings only).
+namespace UnityEngine.UI
+{
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+	{
+	}
+}
