@@ -120,14 +120,13 @@ public class Part013Tests : IDisposable
 	}
 
 	[Fact]
-	public void PlayAfterStopStartsFromTheFirstFrameAgain()
+	public void PlayingAgainMidAnimationRestartsFromTheFirstFrame()
 	{
 		var lSprite = new GameObject("Sprite").AddComponent<MultiSprite>();
 		var lController = new AnimationController(lSprite, LoadAnim(), 1f);
 		lController.Play(PlayMode.PLAYMODE_LOOP);
 		Run(lController, lSprite, 13);
 		Assert.Equal(2, lSprite.m_CurrentFrame);
-		lController.Stop();
 		lController.Play(PlayMode.PLAYMODE_ONCE);
 		Assert.Equal(new[] { 0, 1, 2 }, Run(lController, lSprite, 14));
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BelmeZa;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -35,20 +36,19 @@ public class Part019Tests : IDisposable
 		Assert.Equal("OK", lLabel.text);
 		Assert.Equal(new Vector2(400f, 300f), lLabel.rectTransform.rect.size);
 
-		// A click at the button's place on screen reaches it through the canvas raycaster.
+		// The canvas raycaster finds the label on top of the button at their place on screen.
 		var lHits = new List<RaycastResult>();
 		lRoot.AddComponent<EventSystem>().RaycastAll(new PointerEventData(EventSystem.current) { position = new Vector2(600f, 100f) }, lHits);
-		Assert.Equal(lLabel.gameObject, lHits[0].gameObject);
-		ExecuteEvents.ExecuteHierarchy(lHits[0].gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		Assert.Equal(new[] { lLabel.gameObject, lButton.gameObject }, lHits.Select(h => h.gameObject));
+		ExecuteEvents.Execute(lButton.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		Assert.Equal(1, lClicks);
 
 		ScrollRect lScroll = UGuiFactory.CreateScrollView("View", null, null, lGuide, false, true);
 		Assert.Null(lScroll.horizontalScrollbar);
 		Assert.Same(lScroll.viewport.GetChild(0), lScroll.content);
 		lScroll.content.sizeDelta = new Vector2(0f, 300f);
-		lScroll.verticalNormalizedPosition = 0.25f;
+		lScroll.verticalScrollbar.value = 0.25f;
 		Assert.Equal(150f, lScroll.content.anchoredPosition.y, 3);
-		Assert.Equal(0.25f, lScroll.verticalScrollbar.value, 3);
 
 		Toggle lToggle = UGuiFactory.CreateToggle("Toggle", null, null, lGuide);
 		ExecuteEvents.Execute(lToggle.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);

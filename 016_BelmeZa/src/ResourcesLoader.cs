@@ -44,9 +44,9 @@ namespace BelmeZa
 			AddingError,
 			ConfigurationLoading,
 			CheckIntegrityFailed,
-			NOT_ENOUGH_SPACE = NotEnoughDiskSpace,
 			OnAssetBundleError_AssetBundleNotFound,
 			OnCheckForUpdatesFailed,
+			NOT_ENOUGH_SPACE = NotEnoughDiskSpace,
 		}
 
 		class ParallelDownload

@@ -134,7 +134,7 @@ namespace DorreZo
 			{
 				GotoAndPlay(animDataId);
 			}
-			else
+			else if (data.anims.Length > 0)
 			{
 				Goto(0);
 			}

@@ -27,7 +27,7 @@ namespace UnityEngine
 		}
 
 		/// The viewport rect in pixels of the target texture, or of the screen.
-		public Rect pixelRect
+		private Rect PixelRect
 		{
 			get
 			{
@@ -35,13 +35,11 @@ namespace UnityEngine
 				float lH = targetTexture != null ? targetTexture.height : Screen.height;
 				return new Rect(m_Rect.x * lW, m_Rect.y * lH, m_Rect.width * lW, m_Rect.height * lH);
 			}
-			set { var lW = targetTexture != null ? targetTexture.width : Screen.width; var lH = targetTexture != null ? targetTexture.height : Screen.height; rect = new Rect(value.x / lW, value.y / lH, value.width / lW, value.height / lH); }
 		}
 
-		public int pixelWidth => (int)pixelRect.width;
-		public int pixelHeight => (int)pixelRect.height;
-		public float aspect { get { return m_Aspect > 0f ? m_Aspect : pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f; } set { m_Aspect = value; } }
-		public void ResetAspect() { m_Aspect = -1f; }
+		public int pixelWidth => (int)PixelRect.width;
+		public int pixelHeight => (int)PixelRect.height;
+		public float aspect { get { return m_Aspect > 0f ? m_Aspect : PixelRect.height > 0f ? PixelRect.width / PixelRect.height : 1f; } set { m_Aspect = value; } }
 
 		public static Camera[] allCameras => FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
 		public static int allCamerasCount => allCameras.Length;
@@ -68,13 +66,13 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 lViewport = WorldToViewportPoint(position);
-			Rect lPixels = pixelRect;
+			Rect lPixels = PixelRect;
 			return new Vector3(lPixels.x + lViewport.x * lPixels.width, lPixels.y + lViewport.y * lPixels.height, lViewport.z);
 		}
 
-		public Vector3 ScreenToViewportPoint(Vector3 position)
+		private Vector3 ScreenToViewportPoint(Vector3 position)
 		{
-			Rect lPixels = pixelRect;
+			Rect lPixels = PixelRect;
 			return new Vector3((position.x - lPixels.x) / lPixels.width, (position.y - lPixels.y) / lPixels.height, position.z);
 		}
 

@@ -9,6 +9,5 @@ namespace UnityEngine
 		public void SetColor(Color color) { m_Color = color; }
 		public float GetAlpha() { return m_Color.a; }
 		public void SetAlpha(float alpha) { m_Color.a = alpha; }
-		public bool cull { get; set; }
 	}
 }

@@ -8,9 +8,6 @@ namespace UnityEngine
 {
 	public class RectTransform : Transform
 	{
-		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-
 		[SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		[SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 		[SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
@@ -47,12 +44,6 @@ namespace UnityEngine
 		{
 			get { return (Vector2)localPosition - AnchorReference; }
 			set { Vector2 lPosition = AnchorReference + value; localPosition = new Vector3(lPosition.x, lPosition.y, localPosition.z); }
-		}
-
-		public Vector3 anchoredPosition3D
-		{
-			get { Vector2 lPosition = anchoredPosition; return new Vector3(lPosition.x, lPosition.y, localPosition.z); }
-			set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
 		}
 
 		/// Lower-left corner relative to the lower-left anchor.
@@ -97,29 +88,14 @@ namespace UnityEngine
 				if (aRect.GetChild(i) is RectTransform) Collect((RectTransform)aRect.GetChild(i), aKept);
 		}
 
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 lSize = m_SizeDelta;
-			lSize[(int)axis] = size - ParentRect.size[(int)axis] * (m_AnchorMax[(int)axis] - m_AnchorMin[(int)axis]);
-			sizeDelta = lSize;
-		}
-
-		/// Bottom-left, top-left, top-right, bottom-right.
-		public void GetLocalCorners(Vector3[] fourCornersArray)
-		{
-			Rect lRect = rect;
-			fourCornersArray[0] = new Vector3(lRect.xMin, lRect.yMin, 0f);
-			fourCornersArray[1] = new Vector3(lRect.xMin, lRect.yMax, 0f);
-			fourCornersArray[2] = new Vector3(lRect.xMax, lRect.yMax, 0f);
-			fourCornersArray[3] = new Vector3(lRect.xMax, lRect.yMin, 0f);
-		}
-
+		/// Bottom-left, top-left, top-right, bottom-right, in world space.
 		public void GetWorldCorners(Vector3[] fourCornersArray)
 		{
-			GetLocalCorners(fourCornersArray);
-			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
+			Rect lRect = rect;
+			fourCornersArray[0] = TransformPoint(new Vector3(lRect.xMin, lRect.yMin, 0f));
+			fourCornersArray[1] = TransformPoint(new Vector3(lRect.xMin, lRect.yMax, 0f));
+			fourCornersArray[2] = TransformPoint(new Vector3(lRect.xMax, lRect.yMax, 0f));
+			fourCornersArray[3] = TransformPoint(new Vector3(lRect.xMax, lRect.yMin, 0f));
 		}
-
-		public void ForceUpdateRectTransforms() { }
 	}
 }

@@ -18,21 +18,10 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
-		{
-			localPoint = Vector2.zero;
-			Vector3 lWorld;
-			if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out lWorld)) return false;
-			localPoint = rect.InverseTransformPoint(lWorld);
-			return true;
-		}
-
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
-
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
-			Vector2 lLocal;
-			return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out lLocal) && rect.rect.Contains(lLocal);
+			Vector3 lWorld;
+			return ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out lWorld) && rect.rect.Contains((Vector2)rect.InverseTransformPoint(lWorld));
 		}
 	}
 }

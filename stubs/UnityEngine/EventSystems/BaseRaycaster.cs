@@ -6,7 +6,5 @@ namespace UnityEngine.EventSystems
 	public abstract class BaseRaycaster : UIBehaviour
 	{
 		public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
-
-		public abstract Camera eventCamera { get; }
 	}
 }

@@ -5,26 +5,25 @@ namespace UnityEngine.EventSystems
 {
 	public class EventSystem : UIBehaviour
 	{
+		private bool m_Selecting;
+
 		public static EventSystem current { get; set; }
 
 		public GameObject currentSelectedGameObject { get; private set; }
-		public GameObject firstSelectedGameObject { get; set; }
-		public bool alreadySelecting { get; private set; }
 
 		protected override void OnEnable() { current = this; }
 
 		protected override void OnDisable() { if (current == this) current = null; }
 
-		public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
-
-		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+		public void SetSelectedGameObject(GameObject selected)
 		{
-			if (alreadySelecting || selected == currentSelectedGameObject) return;
-			alreadySelecting = true;
-			ExecuteEvents.Execute(currentSelectedGameObject, pointer, ExecuteEvents.deselectHandler);
+			if (m_Selecting || selected == currentSelectedGameObject) return;
+			m_Selecting = true;
+			var lEvent = new BaseEventData(this);
+			ExecuteEvents.Execute(currentSelectedGameObject, lEvent, ExecuteEvents.deselectHandler);
 			currentSelectedGameObject = selected;
-			ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
-			alreadySelecting = false;
+			ExecuteEvents.Execute(selected, lEvent, ExecuteEvents.selectHandler);
+			m_Selecting = false;
 		}
 
 		/// Hits of every active raycaster, the front-most first.
@@ -34,13 +33,6 @@ namespace UnityEngine.EventSystems
 			foreach (var lRaycaster in FindObjectsOfType<BaseRaycaster>())
 				if (lRaycaster.IsActive()) lRaycaster.Raycast(eventData, raycastResults);
 			raycastResults.Sort((a, b) => b.sortingOrder != a.sortingOrder ? b.sortingOrder.CompareTo(a.sortingOrder) : b.depth.CompareTo(a.depth));
-		}
-
-		public bool IsPointerOverGameObject()
-		{
-			var lResults = new List<RaycastResult>();
-			RaycastAll(new PointerEventData(this) { position = Input.mousePosition }, lResults);
-			return lResults.Count > 0;
 		}
 	}
 }

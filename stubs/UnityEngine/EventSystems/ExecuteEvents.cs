@@ -1,4 +1,4 @@
-// Engine stand-in: ExecuteEvents, sends an event to the enabled handlers on a GameObject or up its parents.
+// Engine stand-in: ExecuteEvents, sends an event to the enabled handlers on a GameObject.
 using System.Linq;
 
 namespace UnityEngine.EventSystems
@@ -30,25 +30,6 @@ namespace UnityEngine.EventSystems
 			var lHandlers = Handlers<T>(target);
 			foreach (var lHandler in lHandlers) functor(lHandler, eventData);
 			return lHandlers.Length > 0;
-		}
-
-		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-		{
-			return Handlers<T>(go).Length > 0;
-		}
-
-		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-		{
-			for (var t = root != null ? root.transform : null; t != null; t = t.parent)
-				if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
-			return null;
-		}
-
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-		{
-			var lHandler = GetEventHandler<T>(root);
-			Execute(lHandler, eventData, callbackFunction);
-			return lHandler;
 		}
 	}
 }

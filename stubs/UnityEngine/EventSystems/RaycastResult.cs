@@ -5,15 +5,7 @@ namespace UnityEngine.EventSystems
 	{
 		public GameObject gameObject;
 		public BaseRaycaster module;
-		public float distance;
-		public int index;
 		public int depth;
 		public int sortingOrder;
-		public Vector3 worldPosition;
-		public Vector2 screenPosition;
-
-		public bool isValid => module != null && gameObject != null;
-
-		public void Clear() { this = default(RaycastResult); }
 	}
 }

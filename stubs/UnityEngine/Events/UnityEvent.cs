@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEvent and UnityEvent<T..>, listeners added, removed and invoked in order.
+// Engine stand-in: UnityEvent and UnityEvent<T>, listeners added, removed and invoked in order.
 using System;
 
 namespace UnityEngine.Events
@@ -17,21 +17,5 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
 		public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
 		public void Invoke(T0 arg0) { foreach (var l in Listeners<UnityAction<T0>>()) l(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (var l in Listeners<UnityAction<T0, T1>>()) l(arg0, arg1); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (var l in Listeners<UnityAction<T0, T1, T2>>()) l(arg0, arg1, arg2); }
 	}
 }

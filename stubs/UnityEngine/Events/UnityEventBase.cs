@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 
 		public void RemoveAllListeners() { m_Listeners.Clear(); }
 
-		public int GetPersistentEventCount() { return 0; }
-
 		/// A copy, so a listener may add or remove listeners while the event runs.
 		protected T[] Listeners<T>() where T : class { return m_Listeners.ConvertAll(d => d as T).ToArray(); }
 	}

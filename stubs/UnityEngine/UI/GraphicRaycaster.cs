@@ -7,46 +7,24 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(Canvas))]
 	public class GraphicRaycaster : BaseRaycaster
 	{
-		public bool ignoreReversedGraphics = true;
-
-		public override Camera eventCamera
-		{
-			get
-			{
-				var lCanvas = GetComponent<Canvas>();
-				return lCanvas == null || lCanvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : lCanvas.worldCamera;
-			}
-		}
-
-		private static bool BlocksRaycasts(Transform aTransform)
-		{
-			for (var t = aTransform; t != null; t = t.parent)
-			{
-				var lGroup = t.GetComponent<CanvasGroup>();
-				if (lGroup == null || !lGroup.enabled) continue;
-				if (!lGroup.blocksRaycasts) return false;
-				if (lGroup.ignoreParentGroups) break;
-			}
-			return true;
-		}
-
 		/// Graphics later in the hierarchy are drawn on top, so they get a greater depth.
 		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
 		{
 			var lCanvas = GetComponent<Canvas>();
+			Camera lCamera = lCanvas == null || lCanvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : lCanvas.worldCamera;
 			var lGraphics = GetComponentsInChildren<Graphic>();
 			for (int i = 0; i < lGraphics.Length; i++)
 			{
 				var lGraphic = lGraphics[i];
-				if (!lGraphic.raycastTarget || !lGraphic.IsActive() || !BlocksRaycasts(lGraphic.transform)) continue;
-				if (!RectTransformUtility.RectangleContainsScreenPoint(lGraphic.rectTransform, eventData.position, eventCamera)) continue;
+				if (!lGraphic.raycastTarget || !lGraphic.IsActive()) continue;
+				if (System.Array.Exists(lGraphic.GetComponentsInParent<CanvasGroup>(), g => g.enabled && !g.blocksRaycasts)) continue;
+				if (!RectTransformUtility.RectangleContainsScreenPoint(lGraphic.rectTransform, eventData.position, lCamera)) continue;
 				resultAppendList.Add(new RaycastResult
 				{
 					gameObject = lGraphic.gameObject,
 					module = this,
 					depth = i,
-					sortingOrder = lCanvas != null ? lCanvas.sortingOrder : 0,
-					screenPosition = eventData.position
+					sortingOrder = lCanvas != null ? lCanvas.sortingOrder : 0
 				});
 			}
 		}

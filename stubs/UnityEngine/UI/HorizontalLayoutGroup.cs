@@ -1,4 +1,4 @@
-// Engine stand-in: HorizontalLayoutGroup, a row layout (settings only).
+// Engine stand-in: HorizontalLayoutGroup, a row layout (children are not moved).
 namespace UnityEngine.UI
 {
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup

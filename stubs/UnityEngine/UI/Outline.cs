@@ -1,4 +1,4 @@
-// Engine stand-in: Outline, a shadow drawn on four sides.
+// Engine stand-in: Outline, a shadow on four sides (nothing is drawn).
 namespace UnityEngine.UI
 {
 	public class Outline : Shadow

@@ -16,20 +16,14 @@ namespace UnityEngine.UI
 		[SerializeField] private Direction m_Direction = Direction.LeftToRight;
 		[SerializeField] private float m_Value;
 		[SerializeField] private float m_Size = 0.2f;
-		[SerializeField] private int m_NumberOfSteps;
 		[SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
 
 		public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; UpdateVisuals(); } }
 		public Direction direction { get { return m_Direction; } set { m_Direction = value; UpdateVisuals(); } }
 		public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); UpdateVisuals(); } }
-		public int numberOfSteps { get { return m_NumberOfSteps; } set { m_NumberOfSteps = value; Set(m_Value); } }
 		public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-		public float value
-		{
-			get { return m_NumberOfSteps > 1 ? Mathf.Round(m_Value * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1) : m_Value; }
-			set { Set(value); }
-		}
+		public float value { get { return m_Value; } set { Set(value); } }
 
 		private int Axis => (m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft) ? 0 : 1;
 		private bool Reverse => m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom;
@@ -37,11 +31,11 @@ namespace UnityEngine.UI
 		/// onValueChanged is raised only when the value changes.
 		private void Set(float input)
 		{
-			float lOld = value;
-			m_Value = Mathf.Clamp01(input);
-			if (lOld == value) return;
+			float lValue = Mathf.Clamp01(input);
+			if (m_Value == lValue) return;
+			m_Value = lValue;
 			UpdateVisuals();
-			m_OnValueChanged.Invoke(value);
+			m_OnValueChanged.Invoke(lValue);
 		}
 
 		private void UpdateVisuals()

@@ -10,7 +10,6 @@ namespace UnityEngine.UI
 
 		protected enum SelectionState { Normal = 0, Highlighted = 1, Pressed = 2, Disabled = 3 }
 
-		[SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
 		[SerializeField] private Transition m_Transition = Transition.ColorTint;
 		[SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
 		[SerializeField] private SpriteState m_SpriteState;
@@ -23,7 +22,6 @@ namespace UnityEngine.UI
 		private bool m_PointerDown;
 		private bool m_HasSelection;
 
-		public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
 		public Transition transition { get { return m_Transition; } set { m_Transition = value; OnSetProperty(); } }
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; OnSetProperty(); } }
 		public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; OnSetProperty(); } }
@@ -51,13 +49,8 @@ namespace UnityEngine.UI
 		/// False when this or an enclosing CanvasGroup forbids interaction.
 		public virtual bool IsInteractable()
 		{
-			for (var t = transform; t != null; t = t.parent)
-			{
-				var lGroup = t.GetComponent<CanvasGroup>();
-				if (lGroup == null || !lGroup.enabled) continue;
-				if (!lGroup.interactable) return false;
-				if (lGroup.ignoreParentGroups) break;
-			}
+			foreach (var lGroup in GetComponentsInParent<CanvasGroup>())
+				if (lGroup.enabled && !lGroup.interactable) return false;
 			return m_Interactable;
 		}
 
@@ -120,8 +113,7 @@ namespace UnityEngine.UI
 		public virtual void OnPointerDown(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left) return;
-			if (IsInteractable() && m_Navigation.mode != Navigation.Mode.None && EventSystem.current != null)
-				EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+			if (IsInteractable()) Select();
 			m_PointerDown = true;
 			EvaluateAndTransition(false);
 		}

@@ -21,14 +21,5 @@ namespace UnityEngine.UI
 		public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
 		public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
 		public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
-
-		public void SetAllTogglesOff()
-		{
-			bool lOld = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (var lToggle in m_Toggles.ToArray()) lToggle.isOn = false;
-			m_AllowSwitchOff = lOld;
-		}
 	}
 }

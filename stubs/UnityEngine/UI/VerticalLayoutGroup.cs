@@ -1,4 +1,4 @@
-// Engine stand-in: VerticalLayoutGroup, a column layout (settings only).
+// Engine stand-in: VerticalLayoutGroup, a column layout (children are not moved).
 namespace UnityEngine.UI
 {
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
