@@ -194,8 +194,7 @@ public class Part016Tests : IDisposable
         // An app older than the config's minimum takes nothing from it.
         settings.mAppVersion = 1;
         Run(loader.UpdateRData(settings));
-        Assert.Equal("x", string.Join(",", m_Errors.ConvertAll(e => ((int)e).ToString() + e)));
-        Assert.Equal(new[] { ResourcesLoader.AssetBundleError.DeprecatedApplication }, m_Errors);
+        Assert.Equal(ResourcesLoader.AssetBundleError.DeprecatedApplication, Assert.Single(m_Errors));
         Assert.False(loader.LocalConfigExist);
 
         // A download that fails leaves the bundle unavailable.
@@ -205,7 +204,7 @@ public class Part016Tests : IDisposable
         Run(loader.CheckForUpdates(settings));
         m_Server.Dispose();
         Run(loader.UpdateAllBundle());
-        Assert.Equal(new[] { ResourcesLoader.AssetBundleError.DownloadFailed }, m_Errors);
+        Assert.Equal(ResourcesLoader.AssetBundleError.DownloadFailed, Assert.Single(m_Errors));
         Assert.False(loader.IsBundleAvailable("Bundled/Texts"));
     }
 

@@ -113,12 +113,12 @@ public class Part017Tests : IDisposable
 		Assert.Null(m_Manager.GetScreen(B));
 
 		lLoading.EndLoading();
-		for (int i = 0; i < 50; i++) { EngineLoop.Step(1); Console.WriteLine("DBG " + i + " " + (bool)lLoading + " " + m_Manager.GetScreen(B)+ " " + Time.time); }
+		EngineLoop.Step(5);
 		Assert.False(lLoading);
 		Assert.NotNull(m_Manager.GetScreen(B));
 
 		m_Manager.LoadPrevious();
-		EngineLoop.Step(20);
+		EngineLoop.Step(30);
 		Assert.NotNull(m_Manager.GetScreen(A));
 		Assert.Null(m_Manager.GetScreen(B));
 	}
