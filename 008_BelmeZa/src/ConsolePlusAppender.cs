@@ -82,7 +82,7 @@ namespace BelmeZa
         private static bool IsLoggingFrame(StackFrame aFrame)
         {
             Type type = aFrame.GetMethod() == null ? null : aFrame.GetMethod().DeclaringType;
-            return type == null || type.Assembly == typeof(Application).Assembly || type.Namespace == "BelmeZa.Logging" || type == typeof(ConsolePlusAppender);
+            return type == null || type == typeof(ConsolePlusAppender) || (type.Namespace ?? "").StartsWith("UnityEngine") || type.Namespace == "BelmeZa.Logging";
         }
     }
 }

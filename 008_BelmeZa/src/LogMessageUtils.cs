@@ -25,7 +25,7 @@ namespace BelmeZa
             var fullNumStrings = aStr.Length / mMaxLengthMessage;
             var ret = new List<string>(fullNumStrings);
 
-            if (aStr.Length <= mMaxLengthMessage)
+            if (fullNumStrings <= 1)
             {
                 ret.Add(aStr);
             }
