@@ -61,7 +61,7 @@ public class Part002Tests : IDisposable
 		var lClip = lGo.AddComponent<RuntimeMovieClip>();
 		lClip.Init(lLibrary, 0, 0, 0, 0, false, true, false, float.NaN, -1, true, 0, true, true);
 		foreach (Type t in new[] { typeof(AnimationEvents), typeof(ChildAnimations), typeof(Customization), typeof(FeatureGroups), typeof(CustomShaders),
-			typeof(BasicOperations), typeof(MovieClipDebugEvents), typeof(MovieClipDebugInfo), typeof(MovieClipShowBonesDebug) })
+			typeof(BasicOperations), typeof(AnimationEvents).Assembly.GetType("DorreZo.MovieClipDebugEvents"), typeof(MovieClipDebugInfo), typeof(MovieClipShowBonesDebug) })
 			lGo.AddComponent(t);
 
 		EngineLoop.Step();
@@ -71,6 +71,8 @@ public class Part002Tests : IDisposable
 		Assert.Equal(1, lClip.shaderId);
 
 		EngineLoop.Step(3);
+		lGo.SendMessage("OnGUI");
+		lGo.SendMessage("OnDrawGizmos");
 		Assert.Equal(60, lClip.currentTimeMilSec);
 		Assert.Equal(60, lClip.FindChildSkeleton("my-child", false).currentTimeMilSec);
 		EngineLoop.Step(2);

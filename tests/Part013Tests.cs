@@ -29,7 +29,7 @@ public class Part013Tests : IDisposable
 	}
 
 	// Animation version 8 at 10 fps: three frames (0, 0.1, 0.2 s) of one cell and one attach point.
-	static byte[] Anim()
+	static byte[] Anim(string aAttachName = "hand")
 	{
 		var lStream = new MemoryStream();
 		var w = new BinaryWriter(lStream);
@@ -45,7 +45,7 @@ public class Part013Tests : IDisposable
 				w.Write((byte)1);
 			}
 		}
-		w.Write((byte)1); w.Write((ushort)4); w.Write(Encoding.ASCII.GetBytes("hand")); w.Write((short)0); w.Write((short)5); w.Write((short)-6);
+		w.Write((byte)1); w.Write((ushort)aAttachName.Length); w.Write(Encoding.ASCII.GetBytes(aAttachName)); w.Write((short)0); w.Write((short)5); w.Write((short)-6);
 		w.Write((ushort)1); w.Write("extra"); w.Write((ushort)9);
 		w.Write(0x41574946u);
 		return lStream.ToArray();
@@ -129,5 +129,14 @@ public class Part013Tests : IDisposable
 		Assert.Equal(2, lSprite.m_CurrentFrame);
 		lController.Play(PlayMode.PLAYMODE_ONCE);
 		Assert.Equal(new[] { 0, 1, 2 }, Run(lController, lSprite, 14));
+	}
+
+	[Fact]
+	public void LongAttachPointNamesAreCutWithoutShiftingTheReadsAfterThem()
+	{
+		var lInfo = new AnimInfo();
+		lInfo.Load(Anim(new string('n', 300)));
+		Assert.Equal(0, lInfo.GetAttachPointIndex(new string('n', 255)));
+		Assert.Equal(new Vector2(5f, -6f), lInfo.m_AttachPointOffset[0]);
 	}
 }

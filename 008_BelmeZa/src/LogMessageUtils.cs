@@ -25,7 +25,7 @@ namespace BelmeZa
             var fullNumStrings = aStr.Length / mMaxLengthMessage;
             var ret = new List<string>(fullNumStrings);
 
-            if (fullNumStrings <= 1)
+            if (aStr.Length <= mMaxLengthMessage)
             {
                 ret.Add(aStr);
             }

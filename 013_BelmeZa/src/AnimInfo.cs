@@ -361,14 +361,13 @@ public class AnimInfo
             for (byte _attachIdx = 0; _attachIdx < _attachPointCount; ++_attachIdx)
             {
                 var _nameLength = _reader.ReadUInt16();
-                // Lengths of 256 or more are clamped to 255 characters; any characters left in a
-                // longer name are not skipped, so the reads after it start inside the name.
+                var _name = new string(_reader.ReadChars(_nameLength));
+                // Names of 256 characters or more are cut to 255.
                 if (_nameLength >= ATTACH_POINT_NAME_LIMIT)
                 {
-                    _nameLength = ATTACH_POINT_NAME_LIMIT - 1;
+                    _name = _name.Substring(0, ATTACH_POINT_NAME_LIMIT - 1);
                 }
 
-                var _name = new string(_reader.ReadChars(_nameLength));
                 var _index = _reader.ReadInt16();
                 // Add throws ArgumentException on a duplicate name or a duplicate index, which
                 // aborts the load.

@@ -111,9 +111,9 @@ public class ScreenAnalytics
 
 		m_Manager.SetupParameter("End Condition", aEndCondition, 2, ref _parameterPairArray);
 		string _powerIDString = aPowerID.ToString();
-		if(aPowerID == EPower._NONE)
+		if(aPowerID == EPower.NONE)
 		{
-			// EPower._NONE is sent under a readable label instead of the enum name.
+			// EPower.NONE is sent under a readable label instead of the enum name.
 			_powerIDString = "NOPOWERSCANNED";	//When the quest is shown or a pure character is scanned
 		}
 		m_Manager.SetupParameter("Power ID", _powerIDString, 3, ref _parameterPairArray);
@@ -137,11 +137,11 @@ public class ScreenAnalytics
 		if (MonoSingleton<LegoIdManager>.Instance.Config.country != string.Empty)
 		{
 			// Each scanned power sends its own country event. Slots left as _NONE are skipped.
-			if (aPowerID != EPower._NONE)
+			if (aPowerID != EPower.NONE)
 				LogPowerScanCountry(aPowerID);
-			if (aPowerID2 != EPower._NONE)
+			if (aPowerID2 != EPower.NONE)
 				LogPowerScanCountry(aPowerID2);
-			if (aPowerID3 != EPower._NONE)
+			if (aPowerID3 != EPower.NONE)
 				LogPowerScanCountry(aPowerID3);
 		}
 

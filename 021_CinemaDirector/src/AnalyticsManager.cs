@@ -4,15 +4,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using BelmeZa;
-using BelmeZa.Console;
 using System.Diagnostics;
-using ObreVik.Cheat;
 using LEGO;
 using LEGO.Tracking; 
 using LEGO.Tracking.Interfaces;
-using LEGO.Tracking.Utility;  
-using LEGO.Tracking.Components;
-using LEGO.Tracking.Vendor.Interfaces; 
 
 //Managing Analytics Systems
 //Global might not be the best place for him.
@@ -105,7 +100,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>,ISavedGameDataAp
         string[] lParameters;
         CreateParameterArray(2, out lParameters);
         SetupParameter("Test_Text", aParameterValue, 2, ref lParameters);
-        LogEventWithParameters(AnalyticsEvent.FrimaAnalyticsTest, lParameters);
+        LogEventWithParameters(AnalyticsEvent.AnalyticsTest, lParameters);
     }
 
     /// <summary>

@@ -1,8 +1,6 @@
 using BelmeZa.Core;
-using BelmeZa.ResourcesLoader;
 using ObreVik;
 using System;
-using Core;
 using UnityEngine;
 using Vuforia;
 

@@ -465,7 +465,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
     private void HandleLateError(ResourcesLoader.AssetBundleError arg1, string arg2, string arg3)
     {
         string errorTrace = arg1.ToString() + " on file : " + arg2 + ", error : " + arg3;
-        Trace.Log(errorTrace);
+        Debug.Log(errorTrace);
         if(!m_HadLateError)
         {
             CheckAssetBundleUpdateDone(aSuccess: false, aError: arg1);
@@ -520,7 +520,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
     private void HandleOnAssetBundleLoadError(ResourcesLoader.AssetBundleError arg1, string arg2, string arg3)
     {
         string errorTrace = arg1.ToString() + " on file : " + arg2 + ", error : " + arg3;
-        Trace.Log(errorTrace);
+        Debug.Log(errorTrace);
         if (!m_HasAssetBundleError)
         {
             CheckAssetBundleUpdateDone(aSuccess: false, aError: arg1);

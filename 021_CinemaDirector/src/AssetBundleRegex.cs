@@ -66,7 +66,7 @@ public class AssetBundleRegex : ScriptableObject
                     assetBundleRegex = m_AssetBundleInfoList[i].regexValue;
                     break;
                 case EAssetBundleType.RETINA:
-                    // RETINA patterns get "HD" only at RETINA_HD resolution. All other resolutions
+                    // RETINA patterns get "HD" only at HD resolution. All other resolutions
                     // get "SD".
                     assetBundleRegex = string.Format(m_AssetBundleInfoList[i].regexValue, CurrentRetinaValue);
                     break;
@@ -84,7 +84,7 @@ public class AssetBundleRegex : ScriptableObject
     {
         get
         {
-            if (ResolutionIglooConfig.Instance.m_CurrentResolution == EScreenResolution.RETINA_HD)
+            if (ResolutionIglooConfig.Instance.m_CurrentResolution == (int)EScreenResolution.HD)
             {
                 return RETINA_HD;
             }

@@ -297,7 +297,7 @@ public class BattleAnalytics
 	{
 		// None entries are skipped and duplicates are added once, so the map can hold fewer than
 		// three powers.
-		if(aPower != EPower.None)
+		if(aPower != EPower.NONE)
 		{
             if (!m_PowerUsedByPower.ContainsKey(aPower))
             {

@@ -74,3 +74,13 @@ public class VehicleBlueprint : Blueprint
         return "UI_ICO_Blueprint_" + m_Knight.ToString() + "_" + m_VehiclePartType.ToString();
     }
 }
+
+/// <summary>
+/// Saved tally of one blueprint id (earned or spent).
+/// </summary>
+[System.Serializable]
+public class BlueprintData
+{
+    public string m_BlueprintId;
+    public uint m_StackCount;
+}

@@ -159,7 +159,7 @@ public class BossGauntletPopup : UIScreen
 		m_IsRankUpdated = true;
 		CloudServices.Instance.GetRank(MonoSingleton<LegoIdManager>.Instance.Token, delegate(EAsyncResult boardResult, ScoreEntry score)
 		{
-			if (boardResult == EAsyncResult.COMPLETED)
+			if (boardResult == EAsyncResult.SUCCESS)
 			{
 				m_RankLabel.text = score.m_Rank.ToString();
 				// Only positive server times are saved. A zero entry means no time was recorded,

@@ -81,7 +81,7 @@ public abstract class CharacterController : HitableObject , IPoolableObject
 
     protected Dictionary<System.Type, DictionaryLock> mStatusImmunity = new Dictionary<Type, DictionaryLock>();
 
-    protected EHitStrength mHitStrenghtResistance = EHitStrength.None;
+    protected EHitStrength mHitStrenghtResistance = EHitStrength.MIN;
 
     #region final stat values
     protected CharacterStatusValue mChanceToMiss = new CharacterStatusValue(0.0f, 0.0f, 1);
@@ -1276,10 +1276,10 @@ public abstract class CharacterController : HitableObject , IPoolableObject
     public abstract void GetHurt();
 
     /// <summary>
-    /// Resurects the character
+    /// Resurects the character; only knights come back, so the others do nothing.
     /// </summary>
     /// <param name="aHealthPerc"></param>
-    public abstract void Resurect(float aHealthPerc);
+    public virtual void Resurect(float aHealthPerc) { }
 
     protected abstract void ChangeState(Enum aState);
     #endregion

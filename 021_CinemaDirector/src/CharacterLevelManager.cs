@@ -66,7 +66,7 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
 	public int GetEndBattleXP(EMissionDifficulty aMissionDifficulty, int aMissionId, bool aBattleWon)
 	{
 		// Any active challenge or a repeat clear of the mission uses the reduced challenge rate.
-		bool flag = MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId != EChallengeId.None || MonoSingleton<ProgressionManager>.Instance.IsMissionCompletedMoreThanOnce(aMissionId);
+		bool flag = MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId != EChallenge.NONE || MonoSingleton<ProgressionManager>.Instance.IsMissionCompletedMoreThanOnce(aMissionId);
 		float num = 0f;
 		int levelXPRequired = GetLevelXPRequired(CharacterLevelIndex);
 		int levelXPRequired2 = GetLevelXPRequired(CharacterLevelIndex + 1);

@@ -1,4 +1,3 @@
-using BestHTTP;
 using BelmeZa;
 using I2.Loc;
 using I2.Loc.SimpleJSON;
@@ -25,6 +24,8 @@ internal class CloudServices
     private static readonly string WEEKLY_EVENT_DATA = "monstrox";
     private static readonly string AUTH_HEADER_KEY = "Authorization";
     private static readonly string SCORES_RESOURCE = "leaderboard";
+    private static readonly string BOARD_RESOURCE = "leaderboard/board";
+    private static readonly string MISSION_QUERY = "mission=";
 
     private ScoreEntry m_CloudScore;
 
@@ -352,6 +353,51 @@ internal class CloudServices
         }
         );
 
+    }
+
+    /// <summary>
+    /// The board of one weekly boss mission, read from its "scores" array; empty on failure.
+    /// </summary>
+    public void GetBoard(int aMissionId, Action<EAsyncResult, ScoreEntry[]> aResponseHandler)
+    {
+        RequestResource(BOARD_RESOURCE, MISSION_QUERY + aMissionId, null, null, (result, response, responseBytes) =>
+        {
+            List<ScoreEntry> scores = new List<ScoreEntry>();
+            JSONNode json = result == EAsyncResult.SUCCESS ? JSON.Parse(response) : null;
+            JSONArray array = json != null ? json["scores"].AsArray : null;
+            for (int i = 0; array != null && i < array.Count; i++)
+            {
+                scores.Add(ParseScoreEntry(array[i]));
+            }
+            aResponseHandler(result, scores.ToArray());
+        });
+    }
+
+    /// <summary>
+    /// The player's own entry for one weekly boss mission; null on failure.
+    /// </summary>
+    public void GetScore(string aAuthorizationToken, int aMissionId, Action<EAsyncResult, ScoreEntry> aResponseHandler)
+    {
+        RequestResource(SCORES_RESOURCE, MISSION_QUERY + aMissionId, aAuthorizationToken, null, (result, response, responseBytes) =>
+        {
+            JSONNode json = result == EAsyncResult.SUCCESS ? JSON.Parse(response) : null;
+            aResponseHandler(result, json != null ? ParseScoreEntry(json) : null);
+        });
+    }
+
+    private ScoreEntry ParseScoreEntry(JSONNode aJson)
+    {
+        ScoreEntry score = new ScoreEntry();
+        score.m_Rank = aJson["rank"].AsInt;
+        score.m_Score = aJson["score"].AsInt;
+        score.m_Username = aJson["username"].Value;
+        JSONArray powers = aJson["powers"].AsArray;
+        score.m_Powers = new EPower[powers != null ? powers.Count : 0];
+        for (int i = 0; i < score.m_Powers.Length; i++)
+        {
+            score.m_Powers[i] = (EPower)powers[i].AsInt;
+        }
+        return score;
     }
 
     public void PostScore(string aAuthorizationToken, Action<EAsyncResult> aResponseHandler = null)

@@ -239,7 +239,7 @@ public class CombatLoader
 		// The reminder and its sound bank are skipped for no challenge, for random missions and in
 		// power try-out scenes. The curse and reward pools below still follow their own
 		// conditions.
-		if (ChallengeManager.Instance.CurrentChallengeId != EChallenge.DEFAULT_NONE && ChallengeManager.Instance.CurrentChallengeId != EChallenge.RANDOM_MISSION && !isTryPowerScene)
+		if (ChallengeManager.Instance.CurrentChallengeId != EChallenge.NONE && ChallengeManager.Instance.CurrentChallengeId != EChallenge.RANDOM_MISSION && !isTryPowerScene)
 		{
 			// Timer and curse start only when the reminder is hidden, through the callback.
 			ChallengeManager.Instance.ShowChallengeReminder(false, false, OnHideChallengeReminderCallback);
@@ -257,7 +257,7 @@ public class CombatLoader
 		}
 
 		// Challenge reward pools are also added in Lavaland even without a challenge.
-		if (ChallengeManager.Instance.CurrentChallengeId != EChallenge.DEFAULT_NONE || mMissionData.m_MissionZone == EZone.Lavaland)
+		if (ChallengeManager.Instance.CurrentChallengeId != EChallenge.NONE || mMissionData.m_MissionZone == EZone.Lavaland)
 		{
 			FXManager.Instance.AddCombatSpecificPool(FXToRDataMapper.GetValue(EFX.CHALLENGE_BIT), 1, false);
 			FXManager.Instance.AddCombatSpecificPool(FXToRDataMapper.GetValue(EFX.CHALLENGE_BIT_BRONZE), 1, false);
@@ -355,7 +355,7 @@ public class CombatLoader
 
 	private void OnHideChallengeReminderCallback()
 	{
-		if (ChallengeManager.Instance.CurrentChallengeId != EChallenge.DEFAULT_NONE && ChallengeManager.Instance.CurrentChallengeId != EChallenge.RANDOM_MISSION)
+		if (ChallengeManager.Instance.CurrentChallengeId != EChallenge.NONE && ChallengeManager.Instance.CurrentChallengeId != EChallenge.RANDOM_MISSION)
 		{
 			ChallengeManager.Instance.StartChallengeTimer();
 			ChallengeManager.Instance.StartChallengeCurse();

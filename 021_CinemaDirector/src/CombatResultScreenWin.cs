@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using BelmeZa;
-using AnalyticsManager;
 using ObreVik;
 using I2.Loc;
 
@@ -179,7 +178,7 @@ public class CombatResultScreenWin : UIScreen
         {
             OnContinue();
         }
-        else if (m_MissionData.m_OverrideEndLevelNextScene != EScene.Unknown)
+        else if (m_MissionData.m_OverrideEndLevelNextScene != EScene.NONE)
         {
             MonoSingleton<UnityScreenManagerGame>.Instance.ChangeLevel(m_MissionData.m_OverrideEndLevelNextScene, true);
         }
@@ -210,7 +209,7 @@ public class CombatResultScreenWin : UIScreen
 		// A mission scene override wins over the chosen upgrade destination. SetupButtons shows
 		// only the map button in that case, so this branch matters only if the upgrade buttons are
 		// reached anyway.
-		if(m_MissionData.m_OverrideEndLevelNextScene != EScene.Unknown)
+		if(m_MissionData.m_OverrideEndLevelNextScene != EScene.NONE)
 		{
 			MonoSingleton<UnityScreenManagerGame>.Instance.ChangeLevel(m_MissionData.m_OverrideEndLevelNextScene, true);
 		}
@@ -395,7 +394,7 @@ public class CombatResultScreenWin : UIScreen
 	{
 		// A scene override forces a single, wide map button, since exit always leads to that
 		// scene.
-		if(m_MissionData.m_OverrideEndLevelNextScene != EScene.Unknown)
+		if(m_MissionData.m_OverrideEndLevelNextScene != EScene.NONE)
 		{
 			SetupBools ();
 			m_Use1SelectionMapButton = true;

@@ -5,5 +5,6 @@ public enum EDialogDirection
 {
 	None = 0,
 	Left,
-	Right
+	Right,
+	Anim
 }

@@ -3,6 +3,7 @@
 /// </summary>
 public enum ENotifIconStep
 {
+  None = -1,
   /// <summary>
   /// Implicit values start at 0, so WorldMapFortrex is 0 and GarageBtn is 1.
   /// </summary>

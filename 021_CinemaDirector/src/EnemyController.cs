@@ -1088,7 +1088,7 @@ public abstract class EnemyController : CharacterController
 
             // Loot here is for enemies without an outro cutscene and outside arenas; outro enemies
             // drop in OutroDialogCutSceneEnded after the cutscene.
-            if (m_isCreatedByPower == false && m_LootDropped == false && GetEnemyData().m_OutroCutscene == CutsceneList.none && CombatManager.Instance.MissionData.BattleType  != EBattleType.ARENA)
+            if (m_isCreatedByPower == false && m_LootDropped == false && GetEnemyData().m_OutroCutscene == ECutscene.None && CombatManager.Instance.MissionData.BattleType  != EBattleType.ARENA)
             {
                 m_LootDropped = true;
                 this.SpawnMemoryBitOnDeath();
@@ -1109,7 +1109,7 @@ public abstract class EnemyController : CharacterController
                 EnemyData lEnemyData = GetEnemyData();
                 // Outro cutscenes are skipped in mech missions and when no combat HUD exists; the
                 // enemy then goes straight to KO.
-                if (CombatManager.Instance.IsCurrentMissionMech() == false && lEnemyData.m_OutroCutscene != CutsceneList.none && CombatManager.Instance.CombatHUD != null)
+                if (CombatManager.Instance.IsCurrentMissionMech() == false && lEnemyData.m_OutroCutscene != ECutscene.None && CombatManager.Instance.CombatHUD != null)
                 {
                     m_OutroPlaying = true;
                     if (m_OnBossOutroCutsceneStart != null)

@@ -211,7 +211,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 
 		MonoSingleton<CombatManager>.Instance.CombatHUD.gameObject.SetActive(true);
 
-        if(MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId != EChallenge.None && MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId != EChallenge.RANDOM_MISSION)
+        if(MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId != EChallenge.NONE && MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId != EChallenge.RANDOM_MISSION)
         {
             if(MonoSingleton<ChallengeManager>.Instance.GetCurrentMission().BattleType == EBattleType.BOSS)
                 MonoSingleton<ChallengeManager>.Instance.StartTimerAfterIntroCutscene();

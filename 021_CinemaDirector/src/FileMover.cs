@@ -105,7 +105,7 @@ public static class FileMover
     /// </summary>
     public static void MoveAllSaveFilesInternalToExternal()
     {
-        if (AndroidPermissionGranter.Instance.GetWriteExternalStoragePermissionStatus() != AndroidPermissionGranter.PermissionResult.GRANTED)
+        if (AndroidPermissionGranter.Instance.GetWriteExternalStoragePermissionStatus() != AndroidPermissionGranter.EAndroidPermissionStatus.GRANTED)
         {
             return;
         }
@@ -118,7 +118,7 @@ public static class FileMover
 
     public static void MoveAllSaveFilesExternalToInternal()
     {
-        if (AndroidPermissionGranter.Instance.GetWriteExternalStoragePermissionStatus() != AndroidPermissionGranter.PermissionResult.GRANTED)
+        if (AndroidPermissionGranter.Instance.GetWriteExternalStoragePermissionStatus() != AndroidPermissionGranter.EAndroidPermissionStatus.GRANTED)
         {
             return;
         }

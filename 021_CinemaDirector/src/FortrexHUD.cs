@@ -1,7 +1,6 @@
 using System;
 using BelmeZa;
 using UnityEngine;
-using GameDataEditor;
 using BestHTTP;
 using UnityEngine.UI;
 

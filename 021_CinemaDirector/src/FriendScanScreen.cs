@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using TMPro;
 using BelmeZa;
 
-[AddComponentMenu(EScreen.FriendScanScreen + " Screen", 90)]
+[AddComponentMenu(nameof(EScreen.FriendScanScreen) + " Screen", 90)]
 public class FriendScanScreen : UIScreen
 {
 	/// <summary>

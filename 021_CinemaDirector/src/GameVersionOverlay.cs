@@ -2,7 +2,7 @@ using UnityEngine;
 using TMPro;
 using BelmeZa;
 
-[AddComponentMenu(EScreen.GameVersionOverlay + " Screen", 80)]
+[AddComponentMenu("GameVersionOverlay Screen", 80)]
 public class GameVersionOverlay : UIScreen
 {
 	#region mebers

@@ -7,7 +7,7 @@ using BelmeZa;
 /// Full-screen input catcher. It forwards the screen-space pointer positions of presses and
 /// releases to gameplay listeners.
 /// </summary>
-[AddComponentMenu(EScreen.GameplayClickablePanel + " Screen", 80)]
+[AddComponentMenu(nameof(EScreen.GameplayClickablePanel) + " Screen", 80)]
 public class GameplayClickablePanel : UIScreen
 {
     public event Action<Vector2> OnMouseDown;

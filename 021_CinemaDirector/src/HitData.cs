@@ -3,14 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using BelmeZa;
 
-public enum EHitStrength
-{
-    WEAK,
-    NORMAL,
-    STRONG,
-    CRITTER
-}
-
 /// <summary>
 /// One hit's damage and presentation; instances can be reused through the reset methods.
 /// </summary>

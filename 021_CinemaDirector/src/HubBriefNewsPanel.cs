@@ -53,7 +53,7 @@ public class HubBriefNewsPanel : HubItemsLoader
 
 		// On failure nothing is populated, and the loading display is left as ShowLoading set it.
 		HubData.Instance.GetNewsItems(false, (result, aHubItemData) => {
-			if (result == EAsyncResult.Success)
+			if (result == EAsyncResult.SUCCESS)
 			{
 				PopulateContainer(aHubItemData, m_Container, GetItem);
 			}

@@ -32,7 +32,7 @@ public class HubBriefVideosPanel : HubItemsLoader
         // null-checked.
         HubData.Instance.GetVideoItems(false, (result, items) =>
 		{
-			if (result == EAsyncResult.Success)
+			if (result == EAsyncResult.SUCCESS)
 			{
 				if (m_ConnexionErrorText != null)
 					m_ConnexionErrorText.SetActive (false);

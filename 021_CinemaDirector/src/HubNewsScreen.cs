@@ -57,7 +57,7 @@ public class HubNewsScreen : HubItemsLoader
 	protected override void LoadContents()
 	{
 		HubData.Instance.GetNewsItems(false, (result, aHubItemData) => {
-			if (result == EAsyncResult.Success)
+			if (result == EAsyncResult.SUCCESS)
 			{
 				// An empty list shows an info popup, but initialization still completes.
 				if(aHubItemData.Length > 0)

@@ -42,7 +42,7 @@ public class HubVideosScreen : HubItemsLoader
     {
         HubData.Instance.GetVideoItems(false, delegate (EAsyncResult result, HubItemData[] aHubItemData)
         {
-            if (result == EAsyncResult.Success)
+            if (result == EAsyncResult.SUCCESS)
             {
                 // An empty list still runs OnInitializationComplete below, so the loading box is
                 // hidden behind the info popup.

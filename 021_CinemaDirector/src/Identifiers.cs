@@ -212,6 +212,7 @@ internal enum ESide
 };
 public enum EZone
 {
+  Onboarding = 0,
   Knightonia = 1,
   Rockland = 2,
   Wasteland = 3,

@@ -78,6 +78,7 @@ public class InputManager : MonoSingleton<InputManager>
 
 	public event Action OnButtonReleased;
 	public event Action OnButtonClick;
+	public event Action OnBackButtonPressed { add { RegisterBackButton(value); } remove { UnregisterBackButton(value); } }
 
 	public void RegisterBackButton(Action aAction)
 	{

@@ -4,7 +4,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using BelmeZa;
-using BelmeZa.EnumMapper;
 using UnityEngine.UI;
 
 /// <summary>

@@ -130,7 +130,7 @@ public class LeaderboardPopup : UIScreen
 		CloudServices.Instance.GetBoard(missionId, delegate(EAsyncResult boardResult, ScoreEntry[] scores)
 		{
 			HideLoading();
-			if (boardResult == EAsyncResult.OK && scores.Length > 0)
+			if (boardResult == EAsyncResult.SUCCESS && scores.Length > 0)
 			{
 				PopulateLeaderboard(scores);
 			}
@@ -142,7 +142,7 @@ public class LeaderboardPopup : UIScreen
 		
 		CloudServices.Instance.GetScore(token, missionId, delegate(EAsyncResult boardResult, ScoreEntry playerScore)
 		{
-			if (boardResult == EAsyncResult.OK)
+			if (boardResult == EAsyncResult.SUCCESS)
 			{
 				DisplayPlayerScore(playerScore);
 			}

@@ -1,17 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Core.Mathf;
 using BelmeZa;
 using TMPro;
 using UnityEngine.UI;
 using I2.Loc;
 
-using CompareUtil = Core.Comparison.CompareUtil;
 using UnityEngine;
-using PoolBehaviour = BelmeZa.PoolBehaviour;
-using Coordinate = BelmeZa.Coordinate;
-using GameObjectUtil = BelmeZa.GameUtil.GameObjectUtil;
 
 public class MechMissionComboSaved : UIScreen
 {

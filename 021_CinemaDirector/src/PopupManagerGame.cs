@@ -335,7 +335,7 @@ public class PopupManagerGame : MonoSingleton<PopupManagerGame>
 		}
 	}
 
-	public void ShowTVPowerRewardPopup(Action aCallback)
+	public void ShowTVPowerRewardPopup(Action aCallback = null)
 	{
 		MonoSingleton<OnboardingManager>.Instance.GiveForbiddenFailSafe();
 		MonoSingleton<ProgressionManager>.Instance.TVPowerRewardReceived = true;

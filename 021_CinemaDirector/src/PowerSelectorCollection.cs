@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using BelmeZa;
-using BelmeZa.RData;
 
 using UnityEngine;
 

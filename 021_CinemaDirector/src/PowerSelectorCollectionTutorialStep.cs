@@ -24,10 +24,10 @@ public class PowerSelectorCollectionTutorialStep : ScreenTutorialStep
 
     public override void Init()
     {
-        // With EPower.None, PowerUnlocked keeps whatever value it had before.
-        if(PowerToSelect != EPower.None)
+        // With EPower.NONE, PowerUnlocked keeps whatever value it had before.
+        if(PowerToSelect != EPower.NONE)
         {
-            PowerSelectorManager.PowerUnlocked = PowerUtil.GetPowerData(PowerToSelect);
+            PowerSelectorManager.PowerUnlocked = PowerToSelect;
         }
         
 

@@ -40,7 +40,7 @@ public class PowerSharer : MonoBehaviour
         m_CurrentTimeZone = TimeZone.CurrentTimeZone.GetUtcOffset(new DateTime());
 
         //Calculate power level from current Power XP
-        PowerUserProgress lProgression = ProgressionManager.PowerProgressionManager.GetProgression(aPower);
+        PowerProgression lProgression = ProgressionManager.PowerProgressionManager.GetProgression(aPower);
         int lCalculatedPowerLevel = Mathf.RoundToInt(lProgression.PowerXP / 20f);
 
         //Encode provided data in to QR Code.

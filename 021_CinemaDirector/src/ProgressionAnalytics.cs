@@ -56,7 +56,7 @@ public class ProgressionAnalytics
     [Conditional("ENABLE_ANALYTICS")]
     public void LogSubTutorialProgressionStepCompleted(EOnboardingStep aOnboardingStep)
     {
-        if (aOnboardingStep == EOnboardingStep.IntroScanVideo)
+        if (aOnboardingStep == EOnboardingStep.PlayIntroVideo)
         {
             LogOnboardingStep(AnalyticsEvent.Tutorial2016_02IntroVideoAndScan);
         }

@@ -19,7 +19,7 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
 	public KnightEquipmentProgressionManager EquipmentProgression = new KnightEquipmentProgressionManager();
 	public GarageProgressionManager GarageProgression = new GarageProgressionManager();
 	public ZoneProgressionManager ZoneProgression = new ZoneProgressionManager();
-	public PowerQuestProgressionManager PowerQuestProgression;
+	public PowerQuestProgressionManager PowerQuestProgression = new PowerQuestProgressionManager();
     public BossProgressionManager BossProgressionManager = new BossProgressionManager();
 
 	//Point in the world map where the player has placed the Fortrex, in Local Space of the worldmap
@@ -63,6 +63,11 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
     /// Values run from 0 to 6, with -1 meaning no day recorded yet.
     /// </summary>
     public int m_LastDayPlayed = -1;                                //from 0 to 6 with 0 = Monday
+
+    //Daily bonus chest
+    public int m_DailyBonusChoosedChest = -1;
+    public PersistentTimer m_DailyBonusTimer = new PersistentTimer("DailyBonusTimer");
+    public bool m_DailyBonusTutorialDone = false;
 
     #region Member Variables
 

@@ -52,7 +52,15 @@ public static class QRCodeHandler
             }
         };
 
-        return lQRWriter.Write(aTextToEncode);
+        // Rows run bottom-up, as a texture's pixels do.
+        ZXing.Common.BitMatrix lMatrix = lQRWriter.Encode(aTextToEncode);
+        Color32[] lPixels = new Color32[lMatrix.Width * lMatrix.Height];
+        for (int i = 0; i < lPixels.Length; ++i)
+        {
+            bool lIsDark = lMatrix[i % lMatrix.Width, lMatrix.Height - 1 - i / lMatrix.Width];
+            lPixels[i] = lIsDark ? new Color32(0, 0, 0, 255) : new Color32(255, 255, 255, 255);
+        }
+        return lPixels;
     }
 
     private static BarcodeReader m_BarcodeReader;

@@ -240,7 +240,7 @@ public class QuestMenu : UIScreen
 	{
 		// Waits until layout has run before snapping to the first card.
 		yield return new WaitForEndOfFrame();
-		m_ScrollList.GoTo(0);
+		m_ScrollList.GoTo(0, true);
 	}
 
     public void HideWithoutPopup()

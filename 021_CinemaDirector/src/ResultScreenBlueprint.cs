@@ -690,7 +690,7 @@ public class ResultScreenBlueprint : UIScreen, IBlueprintAnimReceiver {
         ProgressionManager.Instance.m_SelectedKnightType = EKnightType.None;
 		m_KnightToSelectForUpgrade = EKnightType.None;
 
-		if (m_MissionData.m_OverrideEndLevelNextScene != EScreen.None) {
+		if (m_MissionData.m_OverrideEndLevelNextScene != EScene.NONE) {
 			m_ActiveButtons.Add(EButtonType.ButtonMap);
 
 			SetupButtonsSizePosition();

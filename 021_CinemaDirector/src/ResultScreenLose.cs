@@ -114,7 +114,7 @@ public class ResultScreenLose : UIScreen
         bool canShowNotification = false;
         var equipSlotTypes = (EBlueprintEquipmentSlotType[])System.Enum.GetValues(typeof(EBlueprintEquipmentSlotType));
         KnightEquipmentProgressionManager manager = MonoSingleton<ProgressionManager>.Instance.EquipmentProgression;
-        List<EKnightType> knightList = MonoSingleton<ProgressionManager>.Instance.GetUnlockedKnightList();
+        IList<EKnightType> knightList = MonoSingleton<ProgressionManager>.Instance.GetUnlockedKnightList();
         foreach (EKnightType kt in knightList) {
             if (kt == EKnightType.None) {
                 continue;

@@ -106,7 +106,7 @@ public class ResultScreenManager : MonoSingleton<ResultScreenManager>
         // the onboarding routes run.
         if (OnContinue != null) {
             OnContinue();
-        } else if (m_MissionData.m_OverrideEndLevelNextScene != EScene.None) {
+        } else if (m_MissionData.m_OverrideEndLevelNextScene != EScene.NONE) {
             MonoSingleton<UnityScreenManagerGame>.Instance.ChangeLevel(m_MissionData.m_OverrideEndLevelNextScene);
         } else if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep == EOnboardingStep.LoadMainMenu) {
             ScreenInfo screenInfo = new ScreenInfo(EScreen.MainMenu);

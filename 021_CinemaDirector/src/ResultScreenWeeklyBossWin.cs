@@ -44,7 +44,7 @@ using UnityEngine.UI;
 
         void GetScoreResult(EAsyncResult boardResult, ScoreEntry playerScore)
         {
-            if (boardResult != EAsyncResult.Ok)
+            if (boardResult != EAsyncResult.SUCCESS)
             {
                 return;
             }

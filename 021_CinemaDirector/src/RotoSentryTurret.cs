@@ -83,8 +83,8 @@ public class RotoSentryTurret : MonoBehaviour, IPoolableObject
             // Follow target if he is alive
             m_RotateTarget = m_TargetPos;
             m_RotateTarget.y = 0;
-            // The KING size aims lower than other enemies.
-            if (m_Target.GetEnemyData().m_EnemySize == EnemyData.Size.KING)
+            // The BIG size aims lower than other enemies.
+            if (m_Target.GetEnemyData().m_EnemySize == EEnemySize.BIG)
             {
                 m_RotateTarget.y = -Y_TARGET_OFFSET;
             }

@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using Vuforia;
 
 using BelmeZa;
-using BelmeZa.Utilities;
-using BelmeZa.Utilities.Callback;
 
 public class ScanScreensController : MonoBehaviour
 {
@@ -291,7 +289,7 @@ public class ScanScreensController : MonoBehaviour
 
         m_ComboScanUI.gameObject.SetActive(false);
         m_ComboScanUI.HideTargetFrame();
-        m_ComboScanUI.SetComboScanMode(CombatTransitionManager.Instance.NextScanType != EScanType.Single);
+        m_ComboScanUI.SetComboScanMode(CombatTransitionManager.Instance.NextScanType != EScanType.ScanOnlyPower);
 
         if (CombatTransitionManager.Instance.NextScanType == EScanType.MechMissionIntro)
         {
@@ -869,7 +867,7 @@ public class ScanScreensController : MonoBehaviour
     /// </summary>
     void FakeScanData()
     {
-        if(ComboPowerManager.Instance.m_ScanPower1 == EPower.None)
+        if(ComboPowerManager.Instance.m_ScanPower1 == EPower.NONE)
         {
             TrySavedComboPower(EPower.FIRE_TORNADO, EPower.ZAP_ZAP, EPower.INCINERATE, true);
         }

@@ -198,7 +198,7 @@ public class Scanner : MonoBehaviour
 				MechIntroScanFlowController aScanFlow = gameObject.GetComponent<MechIntroScanFlowController>();
 				aScanFlow.StopSpecificCoroutines();
 				aScanFlow.DeleteCurrentMech();
-				aScanFlow.Destroy();
+				Destroy(aScanFlow);
 			}
 			m_ComboScanFlowController = gameObject.AddComponent<MechIntroScanFlowController>();
 			(m_ComboScanFlowController as MechIntroScanFlowController).Init(this);
@@ -626,7 +626,6 @@ public class Scanner : MonoBehaviour
 
 	public void OnShieldOnMechFocusOut ()
 	{
-		SetToolTipsEnable(false);
 		if(!m_StateMachine.CompareState(COMBO_SCAN_STATE.Evaluation))
 			ChangeState(COMBO_SCAN_STATE.SingleScanFinished);
 	}
@@ -803,9 +802,9 @@ public class Scanner : MonoBehaviour
 		SetScanDetectedFX (aValue);
 		
 		// Switching to the mode that is already active stops here, after the FX reset.
-		if((m_ScanType == EScanType.ScanOnlyCombo && aValue) || (m_ScanType == EScanType.LightSpyScan && !aValue))
+		if((m_ScanType == EScanType.ScanOnlyCombo && aValue) || (m_ScanType == EScanType.ScanOnlyPower && !aValue))
 			return;
-		m_ScanType = (aValue) ? EScanType.ScanOnlyCombo : EScanType.LightSpyScan;
+		m_ScanType = (aValue) ? EScanType.ScanOnlyCombo : EScanType.ScanOnlyPower;
 		
 		MonoSingleton<ProgressionManager>.Instance.LastScanType = m_ScanType;
 		

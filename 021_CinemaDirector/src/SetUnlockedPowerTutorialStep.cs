@@ -12,9 +12,9 @@ public class SetUnlockedPowerTutorialStep : AbstractTutorialStep
 	{
 		base.Begin( aReset );
 
-		if ( PowerToDisplayOnlocked != EPower.None )
+		if ( PowerToDisplayOnlocked != EPower.NONE )
 		{
-			PowerSelectorManager.PowerUnlocked = PowerUtil.GetPowerData( PowerToDisplayOnlocked );
+			PowerSelectorManager.PowerUnlocked = PowerToDisplayOnlocked;
 		}
 
 		Complete();

@@ -3,9 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 
-#if ENABLE_ANALYTICS
-using AnalyticsManager;
-#endif
 
 using Vuforia;
 using BelmeZa;
@@ -95,7 +92,7 @@ public class ShieldScannerUI : UIScreen
 		}
 
 #if ENABLE_ANALYTICS
-		ScreenAnalytics.StartLogScanScreenEvent();
+		AnalyticsManager.ScreenAnalytics.StartLogScanScreenEvent();
 #endif
 	}
 
@@ -331,7 +328,7 @@ public class ShieldScannerUI : UIScreen
 				actionName = "BackButton-1stScan";
 			}
 #if ENABLE_ANALYTICS
-			ScreenAnalytics.EndLogScanScreenEvent(actionName, EPower.NONE, EPower.NONE, EPower.NONE, -1);
+			AnalyticsManager.ScreenAnalytics.EndLogScanScreenEvent(actionName, EPower.NONE, EPower.NONE, EPower.NONE, -1);
 #endif
 			if (OnBackRequested != null)
 			{

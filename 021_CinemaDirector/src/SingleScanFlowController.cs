@@ -1,5 +1,4 @@
 using System.Collections;
-using Cross.FX;
 using BelmeZa;
 using I2.Loc;
 using UnityEngine;

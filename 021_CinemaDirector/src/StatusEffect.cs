@@ -7,7 +7,7 @@ using BelmeZa;
 /// Base timed effect: counts down while its duration is not -1 and ends once; EndEffect is guarded
 /// so it runs a single time.
 /// </summary>
-public class StatusEffect : UnityBehaviour
+public class StatusEffect : UnityBehaviour, IStatusEffect
 {
     public bool m_IsForbiddenGPI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BelmeZa;
-using BelmeZa.UI;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System;
@@ -163,21 +162,15 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 				MonoSingleton<InventoryManager>.Instance.Clear();
 			}
 			// The following thresholds set up starting state for steps the player skipped into.
-			// For example, starting at index 3 unlocks INITIAL_POWER and locks the charge attack,
-			// but leaves scan energy as it is.
+			// For example, starting at index 3 unlocks INITIAL_POWER.
 			if (mCurrentTutorialStepIndex < 1)
 			{
 				SetInitialPower();
-				ProgressionManager.PowerProgressionManager.ScanEnergy = ProgressionManager.PowerProgressionManager.ScanEnergyMax;
 			}
 			if (mCurrentTutorialStepIndex < 4)
 			{
-				PowerSelectorManager.PowerUnlocked = PowerUtil.GetPowerData(INITIAL_POWER);
+				PowerSelectorManager.PowerUnlocked = INITIAL_POWER;
 				ProgressionManager.PowerProgressionManager.UnlockPower(INITIAL_POWER, 0);
-			}
-			if (mCurrentTutorialStepIndex <= 5)
-			{
-				MonoSingleton<ProgressionManager>.Instance.LockChargeAttackForTutorial();
 			}
 
 			MonoSingleton<CoroutineManager>.Instance.StartCoroutine(LoadAndStartCurrentTutorialStep());
@@ -208,30 +201,30 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 		return mTutorialArrow;
 	}
 
-	public void ShowTutorialArrow(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.VerticalTop , float aOffset = 0)
+	public void ShowTutorialArrow(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Down , float aOffset = 0)
 	{
 		mTutorialArrow.SetTarget(aObject, aObjectCamera, aOrientation, aOffset);
 		mTutorialArrow.ShowOnlyArrow();
 	}
 
-	public void ShowTutorialArrowAndTouchScreenMarker(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.VerticalTop, float aOffset = 0)
+	public void ShowTutorialArrowAndTouchScreenMarker(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Down, float aOffset = 0)
 	{
 		mTutorialArrow.SetTargetAndShow(aObject, aObjectCamera, aOrientation, aOffset);
 	}
 
-	public void SetTutorialArrowTarget(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.VerticalTop, float aOffset = 0)
+	public void SetTutorialArrowTarget(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Down, float aOffset = 0)
 	{
 		mTutorialArrow.SetTarget(aObject, aObjectCamera, aOrientation, aOffset);
 	}
 
 	//doesn't show the arrow, just the screen touch
-	public void ShowTutorialScreenTouchMarker(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.VerticalTop, float aOffset = 0)
+	public void ShowTutorialScreenTouchMarker(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Down, float aOffset = 0)
 	{
 		mTutorialArrow.SetTarget(aObject, aObjectCamera, aOrientation, aOffset);
 		mTutorialArrow.ShowOnlyScreenTouch(false);
 	}
 
-	public void ShowTutorialScreenTouchMarkerWithHand(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.VerticalTop, float aOffset = 0)
+	public void ShowTutorialScreenTouchMarkerWithHand(Transform aObject, Camera aObjectCamera, TutorialArrowScreen.ArrowOrientation aOrientation = TutorialArrowScreen.ArrowOrientation.Down, float aOffset = 0)
 	{
 		mTutorialArrow.SetTarget(aObject, aObjectCamera, aOrientation, aOffset);
 		mTutorialArrow.ShowOnlyScreenTouch(true);
@@ -320,8 +313,6 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 			MonoSingleton<CombatManager>.Instance.OnTutorialBattleFightLost -= OnTutorialBattleFightLost;
 		}
 
-		AnalyticsManager.ProgressionAnalytics.LogSubTutorialProgressionStepCompleted(TutorialStepList[mCurrentTutorialStepIndex].name);
-
 		mCurrentTutorialStepIndex++;
 		if (mCurrentTutorialStepIndex >= TutorialStepList.Length)
 		{
@@ -347,7 +338,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 		powerProgressionManager.ClearProgression();
 		if(StartDebugNexIndex > 0)
 		{
-			PowerSelectorManager.PowerUnlocked = PowerUtil.GetPowerData(INITIAL_POWER);
+			PowerSelectorManager.PowerUnlocked = INITIAL_POWER;
 			powerProgressionManager.UnlockPower(INITIAL_POWER, 0);
 		}
 	}
@@ -456,7 +447,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 			{
 				StartCoroutine(BackToWaitStartMissionTutorialStep());
 
-				MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(aMissionData, false, false);
+				MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(aMissionData, false);
 			}
 			else
 			{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BelmeZa;
-using InControl;
 
 /// <summary>
 /// Button disabler that keeps a power selector slot reference.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BelmeZa;
-using InControl;
 
 /// <summary>
 /// Empty component kept only so scenes can attach it.

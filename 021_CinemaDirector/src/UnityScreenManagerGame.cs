@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using BelmeZa;
-using LEGOTracking;
 
 /// <summary>
 /// Drives level and screen changes through ScreenManager and keeps a back-navigation stack that
@@ -59,6 +58,7 @@ public class UnityScreenManagerGame : MonoSingleton<UnityScreenManagerGame>
     bool m_IsTransitioning = false;
 
     public event Action OnTransitionScreenDisplayed;
+    public event Action<int> OnLevelLoadDone;
 
     List<EScene> m_AdditivesScenes = null;
 
@@ -287,6 +287,7 @@ public class UnityScreenManagerGame : MonoSingleton<UnityScreenManagerGame>
         }
         // The transition screen is not hidden here; HideTransition must be called separately.
         m_IsTransitioning = false;
+        if (OnLevelLoadDone != null) OnLevelLoadDone((int)aLevel);
     }
 
     public IEnumerator ShowTransitionScreen()
@@ -355,6 +356,7 @@ public class UnityScreenManagerGame : MonoSingleton<UnityScreenManagerGame>
             FrameRateProfiler.Instance.StartSampling();
         }
         m_IsTransitioning = false;
+        if (OnLevelLoadDone != null) OnLevelLoadDone((int)aLevel);
     }
 
     public void HideTransition()

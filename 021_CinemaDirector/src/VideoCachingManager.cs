@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Collections;
-using LEGOID;
 using System.Collections.Generic;
 using System.IO;
 using I2.Loc;

@@ -16,11 +16,9 @@ public class Wallet
 
     public void Init()
     {
-        // Only the RunScore slot is created; other currency types index a null container until set
-        // elsewhere.
         mEarnedCurrencyByCurrencyType = new CurrencyContainer[3];
 
-        mEarnedCurrencyByCurrencyType[(int)ECurrencyType.RunScore] = new CurrencyContainer();
+        mEarnedCurrencyByCurrencyType[(int)ECurrencyType.MemoryBit] = new CurrencyContainer();
     }
 
     public int GetStoredCurrencyByType(ECurrencyType aType)

@@ -27,10 +27,10 @@ public class Where2GoManager : MonoSingleton<Where2GoManager>
 	HostInfo m_HostInfo;
 	/// <summary>
 	/// The client version is appended to the chosen URL, so each build reads its own redirect
-	/// entry.
+	/// entry. A host or a test points them at another server.
 	/// </summary>
-	const string WHERE_2_GO_REGULAR_URL = @"http://redirect.game.example/whereto/";
-	const string WHERE_2_GO_SSL_URL = @"https://redirect.game.example/whereto/";
+	public static string WHERE_2_GO_REGULAR_URL = @"http://redirect.game.example/whereto/";
+	public static string WHERE_2_GO_SSL_URL = @"https://redirect.game.example/whereto/";
 	string m_Where2GoLocalPath = null;
 	bool m_IsAssetServerUrlGet = false;
 	string m_AssetServerURL = @"https://cdn.game.example/live/";
@@ -101,7 +101,7 @@ public class Where2GoManager : MonoSingleton<Where2GoManager>
 		if (aSuccesfulConnection == false && File.Exists(m_Where2GoLocalPath))
 		{
 			// We are attempting at loading a localy store file
-			Log("ACHTUNG no where2go response found, locating local file");
+			Debug.Log("ACHTUNG no where2go response found, locating local file");
 			// Success now means only that the file existed and parsed. The file's contents are not
 			// checked here.
 			aSuccesfulConnection = LoadWhere2GoCachedFile();

@@ -25,8 +25,8 @@ public class ZoneProgressionManager : ISavedGameDataApplicator
 	{
 		m_TouchPointVideoTimer = new PersistentTimer("TouchPointTimer");
 
-		// Vicinity is always unlocked, so a fresh profile has a starting zone.
-		m_UnlockedZone[(int)EZone.Vicinity] = true;
+		// The onboarding zone is always unlocked, so a fresh profile has a starting zone.
+		m_UnlockedZone[(int)EZone.Onboarding] = true;
 	}
 	#endregion
 

@@ -109,7 +109,7 @@ public class ZoneRequirementBossScreen : UIScreen {
         {
             m_LevelCheckbox.SetActive(true);
         }
-        m_ZoneImage.ChangeSprite(string.Format(FORMAT_SPRITE_ZONE, m_ZoneRequirement.Zone));
+        m_ZoneImage.ChangeSprite(string.Format(FORMAT_SPRITE_ZONE, m_ZoneRequirement.m_Zone));
     }
 
     private IEnumerator UpdateBossRequirement()

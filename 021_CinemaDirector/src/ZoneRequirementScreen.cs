@@ -112,7 +112,7 @@ public class ZoneRequirementScreen : UIScreen
       LevelCheckbox.SetActive(true);
     }
 
-    switch(ZoneRequirement.Zone)
+    switch(ZoneRequirement.m_Zone)
     {
       case EZone.Knightonia:
         m_ZoneImage.ChangeSprite("UiZoneKnightonia_Ui");

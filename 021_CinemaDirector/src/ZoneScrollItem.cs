@@ -95,7 +95,7 @@ public class ZoneScrollItem : VirtualScrollItem
         {
             l_ZoneName = "LavaLands";
         }
-        if(panelData.m_Zone == EZone.ZONE_01_NEW)
+        if(panelData.m_Zone == EZone.Onboarding)
         {
             l_ZoneName = "Onboarding";
         }

@@ -38,6 +38,7 @@ namespace UnityEngine
 			s_Invokes.Clear(); s_Destroys.Clear(); s_Operations.Clear();
 			s_FixedSteps = 0;
 			Time.Reset();
+			Physics.Reset();
 			Resources.ClearCache();
 			SceneManagement.SceneManager.Reset();
 			Input.NextFrame(true);
@@ -69,6 +70,7 @@ namespace UnityEngine
 				try
 				{
 					Call("FixedUpdate");
+					Physics.Step();
 					s_FixedSteps++;
 					Tick(Coroutine.PhaseFixed);
 				}

@@ -7,5 +7,7 @@ namespace UnityEngine
 
 		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 }

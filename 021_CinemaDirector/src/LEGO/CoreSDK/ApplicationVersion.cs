@@ -1,4 +1,4 @@
-using LEGO.LEGOSDK;
+using static LEGO.LEGOSDK;
 using System;
 
 namespace LEGO.CoreSDK

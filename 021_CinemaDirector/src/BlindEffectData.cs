@@ -1,0 +1,7 @@
+/// <summary>
+/// Settings of a BlindEffect: the chance the blinded character misses.
+/// </summary>
+public class BlindEffectData : StatusEffectData
+{
+    public float mMissChance;
+}

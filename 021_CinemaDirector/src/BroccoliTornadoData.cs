@@ -1,0 +1,6 @@
+using UnityEngine;
+using BelmeZa;
+
+public class BroccoliTornadoData : AbstractTornadoData
+{
+}

@@ -1,0 +1,7 @@
+public enum CHARACTER_TYPE
+{
+    NONE,
+    KNIGHT,
+    KNIGHT_MECH,
+    ENEMY
+}

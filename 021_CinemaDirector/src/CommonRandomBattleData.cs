@@ -1,0 +1,7 @@
+using UnityEngine;
+using BelmeZa;
+
+[System.Serializable]
+public class CommonRandomBattleData
+{
+}

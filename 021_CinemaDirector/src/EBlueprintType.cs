@@ -1,0 +1,5 @@
+public enum EBlueprintType
+{
+    Equipment,
+    Vehicle
+}

@@ -1,0 +1,15 @@
+public enum EChallenge
+{
+    NONE,
+    TEAM_FORCED,
+    SINGLE_FORCED,
+    SINGLE_FREE,
+    ENEMY_IMMUNITY,
+    ENEMY_MORE_DAMAGE,
+    ENEMY_MORE_HEALTH,
+    KNIGHT_IS_SLOWER,
+    TIMER,
+    CURSE,
+    NO_HEALTH_ITEM,
+    RANDOM_MISSION
+}

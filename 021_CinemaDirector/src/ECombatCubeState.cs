@@ -1,0 +1,4 @@
+public enum ECombatCubeState
+{
+    STATE_ACTIVE
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using BelmeZa;
+
+public class EMissionEventMap : EnumMapper<EMissionEvent, RData>
+{
+}

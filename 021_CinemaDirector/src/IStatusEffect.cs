@@ -1,0 +1,6 @@
+/// <summary>
+/// A status effect on a character (StatusEffect).
+/// </summary>
+public interface IStatusEffect
+{
+}

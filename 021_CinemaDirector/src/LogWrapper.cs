@@ -1,0 +1,6 @@
+/// <summary>
+/// Logger handed to CSVLoggerProxy.Init; the proxy only tests it for null.
+/// </summary>
+public class LogWrapper
+{
+}

@@ -1,0 +1,8 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class NotifIconSaveData
+{
+    public List<ENotifIconFlow> m_Flow = new List<ENotifIconFlow>();
+}

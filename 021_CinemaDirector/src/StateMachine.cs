@@ -1,0 +1,15 @@
+using System;
+
+/// <summary>
+/// The state machine of weapons and a few enemies; AddStates registers a state's actions at once.
+/// </summary>
+public class StateMachine : StateMachineGame
+{
+    public void AddStates(Enum aState, Action aOnEnter = null, Action aOnExit = null, Action aOnUpdate = null)
+    {
+        AddState(aState);
+        AddState(aState, TypeActionState.OnEnter, aOnEnter);
+        AddState(aState, TypeActionState.OnExit, aOnExit);
+        AddState(aState, TypeActionState.Update, aOnUpdate);
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the Vuforia library: the tracker manager with its object tracker and data sets (a data set loads when its
+// file exists; nothing is tracked).
+using System.IO;
+
+namespace Vuforia
+{
+	public class VuforiaUnity
+	{
+		public enum StorageType { STORAGE_APP, STORAGE_APPRESOURCE, STORAGE_ABSOLUTE }
+	}
+
+	public class TrackerManager
+	{
+		private static readonly TrackerManager s_Instance = new TrackerManager();
+		private readonly ObjectTracker m_ObjectTracker = new ObjectTracker();
+
+		public static TrackerManager Instance { get { return s_Instance; } }
+
+		public T GetTracker<T>() where T : Tracker { return m_ObjectTracker as T; }
+	}
+
+	public abstract class Tracker
+	{
+		public bool Start() { return true; }
+		public void Stop() { }
+	}
+
+	public class ObjectTracker : Tracker
+	{
+		public DataSet CreateDataSet() { return new DataSet(); }
+		public bool ActivateDataSet(DataSet aDataSet) { return true; }
+	}
+
+	public class DataSet
+	{
+		public static bool Exists(string aPath, VuforiaUnity.StorageType aStorageType) { return File.Exists(aPath); }
+		public bool Load(string aPath, VuforiaUnity.StorageType aStorageType) { return Exists(aPath, aStorageType); }
+	}
+}
