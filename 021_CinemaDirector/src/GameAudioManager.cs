@@ -215,7 +215,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>, ExternalAudioIn
 			m_PlayingVO.m_AudioObjectName = m_PlayingVO.m_AudioObject.name;
 			m_PlayingVO.m_VOType = aVOType;
 			
-			if (aVOType != VOType.SecondaryQueued || aVOType != VOType.QuoteVO)
+			if (aVOType != VOType.SecondaryQueued && aVOType != VOType.QuoteVO)
 			{
 				m_SecondaryQueue.Clear();
 				
@@ -543,7 +543,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>, ExternalAudioIn
 			if (!MonoSingleton<BelmeZa.AudioManager>.Instance.IsSoundBankLoaded(soundBank))
 			{
 				if (aMusic == m_MusicWithIntroToPlay) yield break;
-				m_MusicToPlay = aMusic;
+				m_MusicWithIntroToPlay = aMusic;
 				LoadSoundBankMusic(aMusic, true, EMusicType.WITH_INTRO);
 			}
 			else

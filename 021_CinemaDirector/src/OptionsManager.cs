@@ -170,7 +170,7 @@ public class OptionsManager : MonoSingleton<OptionsManager> {
 		string descVideo = LocalizationManager.GetTermTranslation ("ChangeLanguagePopup/Desc02");
 		GenericPopupInfo.EButtonId[] buttons = new GenericPopupInfo.EButtonId[]{GenericPopupInfo.EButtonId.CONFIRM, GenericPopupInfo.EButtonId.CANCEL};
 
-		MonoSingleton<PopupManagerGame>.Instance.ShowOptionLanguagePopup(title, description, descVideo, OnConfirmLanguageClick, buttons, OnCancelLanguageClick);
+		MonoSingleton<PopupManagerGame>.Instance.ShowOptionLanguagePopup(title, description, descVideo, OnConfirmLanguageClick, buttons, OnCancelLanguageClickVO);
 	}
 
 	private void OnConfirmLanguageClick()
@@ -230,7 +230,7 @@ public class OptionsManager : MonoSingleton<OptionsManager> {
         if (MonoSingleton<UnityScreenManagerGame>.Instance.ContainsActiveScreen(EScreenMap.Value[EScreen.Preloader].m_Screen))
             ScreenManager.Instance.HideScreen(EScreenMap.Value[EScreen.Preloader].m_Screen);
         if (OnLanguageCanceled != null)
-            OnLanguageCanceled(mInitialLanguageCodeVO, false);
+            OnLanguageCanceled(mInitialLanguageCode, false);
         m_IsChangingLanguage = false;
     }
 

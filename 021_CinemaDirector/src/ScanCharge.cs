@@ -1,7 +1,5 @@
 using UnityEngine;
 using BelmeZa;
-using BelmeZa.EnumMapper;
-using BelmeZa.RData;
 using TMPro;
 
 #region public class ScanCharge : MonoBehaviour

@@ -1,4 +1,4 @@
-// Stand-in for the LEGO ID SDK: the account is signed out until Login or Register signs it in (no account service is
+// Stand-in for the account (sign-in) SDK: the account is signed out until Login or Register signs it in (no account service is
 // reached); web requests are plain HTTP requests.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the LEGO SDK core: no service is reached, so the app configuration it would download is empty and the
+// Stand-in for the publisher SDK core: no service is reached, so the app configuration it would download is empty and the
 // policy pages close as soon as shown.
 using System;
 using LEGO.CoreSDK;

@@ -1,4 +1,4 @@
-// Stand-in for the LEGO tracking SDK: the tracker takes states, events and timed actions and sends nothing anywhere.
+// Stand-in for the tracking SDK: the tracker takes states, events and timed actions and sends nothing anywhere.
 using System.Collections.Generic;
 using LEGO.Tracking.Interfaces;
 
