@@ -240,7 +240,7 @@ public class AlgebraGamblePower : Power
             l_TestPos.z = aPos.z + Mathf.Sin(COMPLETE_REVOLUTION / (i + 1) * Mathf.Deg2Rad) * RAYCAST_ANGLE_DISTANCE;
 
             l_Ray = new Ray(l_TestPos, Vector3.up * -1);
-            if(Physics.Raycast(l_Ray, out l_RaycastHit, RAYCAST_MAX_DISTANCE, 1 << (int)EPhysicsLayer.FLOOR))
+            if(Physics.Raycast(l_Ray, out l_RaycastHit, RAYCAST_MAX_DISTANCE, 1 << LayerConstants.GROUND))
             {
                 l_CurrentY = l_RaycastHit.point.y + Y_OFFSET;
 

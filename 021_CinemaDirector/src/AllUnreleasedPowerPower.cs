@@ -15,7 +15,7 @@ public class AllUnreleasedPowerPower : Power
 	{
 		// The cast assumes the data registered for this power is an AllUnreleasedPowerData;
 		// otherwise the field becomes null.
-		mTypedPowerData = PowerUtil.GetPowerData(EPower.ALL_UNRELEASED_POWER) as AllUnreleasedPowerData;
+		mTypedPowerData = PowerUtil.GetPowerData(EPower.ALL_UNRELEASED_POWER).SpecificData as AllUnreleasedPowerData;
 		SetPowerData(mTypedPowerData);
 		// UnleashPower is passed as the callback the caster invokes when the cast goes off.
 		mCaster.CastPower(EPower.ALL_UNRELEASED_POWER, UnleashPower);
@@ -28,7 +28,7 @@ public class AllUnreleasedPowerPower : Power
 		// active. If your power could be canceled midway through its animation
 		// for some reason, you should override ManagePowerDone() instead and
 		// let it handle telling the PowerActivationManager this.
-		PowerActivationManager.Instance.ForcePowerDone(mTypedPowerData.PowerID);
+		PowerActivationManager.Instance.ForcePowerDone(mTypedPowerData.GenericData.PowerID);
 	}
 	
 	protected override void ManagePowerDone(bool a_IsPowerCanceled)

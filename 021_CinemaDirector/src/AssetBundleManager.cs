@@ -250,6 +250,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
     public void CheckAssetBundleUpdate(string aChangeLanguage = "")
     {
         m_HasAssetBundleError = false;
+        m_HadLateError = false;
         m_IsDownloadingAssetBundle = true;
 		
         if (AssetBundleActive)
@@ -433,7 +434,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
             }
             else
             {
-                HandleOnAssetBundleLoadError(ResourcesLoader.AssetBundleError.OnAssetBundleError_AssetBundleNotFound, string.Empty, string.Empty);
+                HandleOnAssetBundleLoadError(ResourcesLoader.AssetBundleError.NotEnoughDiskSpace, string.Empty, string.Empty);
             }
         }
         m_PreloaderScreen.UpdateProgressionData(1.0f);

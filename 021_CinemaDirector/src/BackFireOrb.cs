@@ -34,7 +34,7 @@ public class BackFireOrb : MonoBehaviour
 
     public Vector3 m_OffsetBackFireCenter;
 
-    public void Init(KnightController aCaster, BackFireData aPowerData, float aStartAngle)
+    public void Init(KnightController aCaster, BackFireData aPowerData, float aStartAngle = 0f)
     {
         m_TrailRender = gameObject.GetComponentInChildren<TrailRenderer>();
         m_TrailRender.enabled = true;

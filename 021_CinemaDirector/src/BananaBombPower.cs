@@ -4,6 +4,7 @@ using UnityEngine;
 public class BananaBombPower : Power
 {
     const string BANANA_DROP_SOUND = "Falling_SFX";
+    const int ENEMY_LAYER_MASK = 1 << 16;
 
     BananaBombData mTypedPowerData;
     BananaBomb m_BananaBomb;

@@ -5,6 +5,8 @@ using UnityEngine;
 
 public class BattleCryPower : Power
 {
+    private const int ENEMY_LAYER_MASK = 1 << 16;
+    private const string POWER_POOL = "Power";
     BattleCryData m_TypedPowerData;
     List<StunnedEffect> m_StunnedEffectList;
     StunnedEffectData m_StunnedEffectData;

@@ -71,7 +71,7 @@ public class BattleTutorialStep : AbstractTutorialStep
 		// Always passes false, whatever aReset is.
 		base.Begin (false);
 
-		MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat (mMissionData, false, false);
+		MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat (mMissionData, false);
 
 		ScreenManager.OnLevelChanged += OnBattleArenaLoaded;
 	}

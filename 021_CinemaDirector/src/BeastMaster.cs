@@ -1,6 +1,6 @@
+using static StateMachineGame;
 using System.Collections.Generic;
 using BelmeZa;
-using StateMachineGame;
 using UnityEngine;
 
 /// <summary>

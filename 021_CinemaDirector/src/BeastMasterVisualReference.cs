@@ -1,6 +1,9 @@
 using UnityEngine;
-using BelmeZa;
 
+/// <summary>
+/// The beast master's visual: the guides its arrows fly through.
+/// </summary>
 public class BeastMasterVisualReference : EnemyVisualReference
 {
+    public Transform[] m_ShotGuides;
 }

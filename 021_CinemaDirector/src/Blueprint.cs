@@ -8,6 +8,7 @@ public abstract class Blueprint : Item
 
     public EBlueprintType m_BlueprintType;
     public ERarity m_Rarity;
+    public string m_FlashSpriteName;
 
     public Blueprint()
     {

@@ -43,16 +43,6 @@ public class BlueprintRequiredPopupInfo : GenericPopupInfo
         UpdateKnightBlueprints(rIsKnight, rKnightSpriteName);
         // Both updates always run so the set not in use is hidden and its textures unloaded.
         UpdateVehicleBlueprints(!rIsKnight, rKnightSpriteName);
-        // The third entry is optional; only a true value there lets the garage menu show popups
-        // again.
-        if (rInfos.Length >= 3)
-        {
-            bool rCloseScreen = (bool)rInfos[2];
-            if (rCloseScreen)
-            {
-                GarageManager.Instance.GarageScreen.m_MenuPart.AllowShowingPopup();
-            }
-        }
 
         InitBack(EButtonId.CLOSE);
     }

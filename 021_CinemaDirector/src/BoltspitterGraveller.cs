@@ -56,7 +56,7 @@ public class BoltspitterGraveller : FireSpitterGloblin
         HitData tDamageData = new HitData(m_SpitterExplosionDamage, this);
         tDamageData.HitStrength = EHitStrength.MEDIUM;
         // Allied spitters hurt enemies; every other spitter hurts knights.
-        int tLayer = IsAlly() ? LayerMaskConstants.ENEMIES : LayerMaskConstants.KNIGHT;
+        int tLayer = (int)(IsAlly() ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT);
         List<CharacterController> tCharactersInRange = CombatEnemyUtil.GetCharactersInRange(transform.position, m_ExplosionRadius, tLayer);
 
         // inflict damage

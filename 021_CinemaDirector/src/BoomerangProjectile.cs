@@ -72,7 +72,7 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
             return;
         // Every enemy on that layer inside the radius is hit, not just the one touched, so one
         // contact can damage a group; the list is rebuilt on every trigger.
-        this.m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(this.transform.position, this.m_Data.m_BoomerangRadius, (CharacterController) null, 65536);
+        this.m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(this.transform.position, this.m_Data.m_BoomerangRadius, (List<CharacterController>) null, 65536);
         this.ApplyDamageToAllEnemies();
         MonoSingleton<AudioManager>.Instance.PlaySound("Boomerang_Hit", 1f, 0.0f, 0.0f);
     }

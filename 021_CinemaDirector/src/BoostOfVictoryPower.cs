@@ -79,7 +79,7 @@ public class BoostOfVictoryPower : Power
     {
         // The list is replaced, so subscriptions on a previous list that stayed non-empty are not
         // re-added twice, only when it emptied.
-        this.m_Enemies = CombatEnemyUtil.GetEnemyAliveListExcept((CharacterController) null);
+        this.m_Enemies = CombatEnemyUtil.GetEnemyAliveListExcept(null);
         for (int index = 0; index < this.m_Enemies.Count; ++index)
             this.m_Enemies[index].DeathReached += new System.Action<CharacterController>(this.DeathReached);
     }

@@ -1,8 +1,10 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using BelmeZa;
 using I2.Loc;
 using I2.Loc.SimpleJSON;
+using BelmeZa;
 using TMPro;
 using UnityEngine.UI;
 

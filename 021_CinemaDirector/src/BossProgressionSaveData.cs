@@ -3,8 +3,8 @@ using System;
 [Serializable]
 public class BossProgressionSaveData
 {
-    public DateTime m_LastWeeklyBossTime;
-    public DateTime m_CurrentWeeklyBossTime;
+    public double m_LastWeeklyBossTime;
+    public double m_CurrentWeeklyBossTime;
     public int m_GauntletState;
     public int[] m_NbTryOnCurrentGauntlet = new int[(int)BossProgressionManager.EGauntletState.ALL_BOSSES_DONE];
     public int[] m_GauntletBossTimes = new int[(int)BossProgressionManager.EGauntletState.ALL_BOSSES_DONE];

@@ -135,7 +135,7 @@ public class BowmasterPower : Power
     {
         PlayingFX fx = PlayPowerFX(m_TypedPowerData.m_CastingFx, mCaster.Position, Vector3.zero, m_TypedPowerData.m_CastingFxDuration + m_TypedPowerData.m_WaitingTimeFadeParticules, m_TypedPowerData.m_CastingFxDuration);
         fx.SetFxColor(m_TypedPowerData.m_CastingFxColorArray);
-        fx.SetFollowParent(mCaster.VisualTransform);
+        fx.SetFollowParent(mCaster.VisualTransform, Vector3.zero);
     }
 
     protected override void ManagePowerDone(bool a_IsPowerCanceled)

@@ -1,6 +1,16 @@
+using System.Collections.Generic;
 using UnityEngine;
 using BelmeZa;
 
+/// <summary>
+/// Tuning of the Broom Of Doom power.
+/// </summary>
 public class BroomOfDoomData : PowerData
 {
+    public float m_ActivationFXDuration;
+    public float m_ActivationFXFadeTime;
+    public RData m_ActivationFX;
+    public List<FXColor> m_ActivationColor;
+    public string m_SfxHitLinkage;
+    public float m_AttackRange;
 }

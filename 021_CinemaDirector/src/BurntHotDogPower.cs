@@ -1,8 +1,5 @@
-using Combat;
-using FX;
 using BelmeZa;
 using UnityEngine;
-using Util;
 
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Combat;
 using System.Collections;
 using BelmeZa;
 

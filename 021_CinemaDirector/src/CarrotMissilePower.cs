@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Combat;
 using System.Collections.Generic;
-using Util;
 
 /// <summary>
 /// The power ends on its own after the rain, the explosion delay and the longest spark flight.

@@ -62,7 +62,7 @@ public class ChallengeTutorialStep : ScreenTutorialStep
         yield return new WaitForSeconds(WAITING_FEEDBACK_TIME);
 
         // Show the crafting screen and wait until it is closed
-        RData craftingRdata = EScreenMap.GetValue(EScreen.Crafting).m_Screen;
+        RData craftingRdata = EScreenMap.GetValue(EScreen.CraftGemScreen).m_Screen;
         yield return ScreenManager.Instance.ShowScreen(craftingRdata);
 
         // The camera pan must not start while crafting is open, so this polls every frame until
@@ -122,7 +122,7 @@ public class ChallengeTutorialStep : ScreenTutorialStep
         if (ui_MissionConfirm != null)
         {
             ui_MissionConfirm.gameObject.SetActive(true);
-            ui_MissionConfirm.ResetEnabledButton();
+            ui_MissionConfirm.ActiveAllButtons();
         }
 
         if (hud != null)

@@ -65,7 +65,7 @@ public class ChangeLevelTutorialStep : AbstractTutorialStep
     {
         BelmeZa.MonoSingleton<UnityScreenManagerGame>.Instance.OnLevelLoadDone -= OnWaitForPreviousLevelLoadDone;
 
-        BelmeZa.MonoSingleton<BelmeZa.CoroutineManager>.Instance.StartCoroutine(WaitForUIToBeReady());
+        BelmeZa.MonoSingleton<CoroutineManager>.Instance.StartCoroutine(WaitForUIToBeReady());
     }
 
     private IEnumerator WaitForUIToBeReady()
@@ -135,7 +135,7 @@ public class ChangeLevelTutorialStep : AbstractTutorialStep
            || activeSceneName == "AvaloniaFight_2" 
            || activeSceneName == "ForestFight")
         {
-            BelmeZa.MonoSingleton<CombatTransitionManager>.Instance.EndCombat(LevelToLoad, true, null, true);
+            BelmeZa.MonoSingleton<CombatTransitionManager>.Instance.EndCombat(LevelToLoad, true, null);
         }
         else if (IsFromSplashScreen)
         {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BelmeZa;
-using EnumeratorExtension;
 using System.Collections.Generic;
 using System;
 using System.Linq;
@@ -991,7 +990,7 @@ public abstract class CharacterController : HitableObject , IPoolableObject
         }
     }
 
-    public void Heal(int aHealAmount, List<EElement> aPowerElement, EPowerColor aPowerColor)
+    public void Heal(int aHealAmount, List<EElement> aPowerElement = null, EPowerColor aPowerColor = EPowerColor.NONE)
     {
         HealEffectData data = new HealEffectData(aHealAmount);
         data.m_PowerElement = aPowerElement;
@@ -999,7 +998,7 @@ public abstract class CharacterController : HitableObject , IPoolableObject
         Heal(data);
     }
 
-    public void Heal(float aHealPerc, List<EElement> aPowerElement, EPowerColor aPowerColor)
+    public void Heal(float aHealPerc, List<EElement> aPowerElement = null, EPowerColor aPowerColor = EPowerColor.NONE)
     {
         HealEffectData data = new HealEffectData(aHealPerc);
         data.m_PowerElement = aPowerElement;
@@ -1109,7 +1108,7 @@ public abstract class CharacterController : HitableObject , IPoolableObject
     /// </summary>
     /// <typeparam name="T"></typeparam>
     /// <returns></returns>
-    public virtual T AddStatusEffect<T>(EPowerColor a_PowerColor, bool a_ForceEffect = false) where T : StatusEffect
+    public virtual T AddStatusEffect<T>(EPowerColor a_PowerColor = EPowerColor.NONE, bool a_ForceEffect = false) where T : StatusEffect
     {
         if (a_ForceEffect)
         {
@@ -1263,7 +1262,7 @@ public abstract class CharacterController : HitableObject , IPoolableObject
     /// Goes into stun state
     /// </summary>
     /// <param name="aStunDuration"></param>
-    public abstract bool GoStun(float aStunDuration, EPowerColor aPowerColor);
+    public abstract bool GoStun(float aStunDuration, EPowerColor aPowerColor = EPowerColor.NONE);
 
     /// <summary>
     /// Removes stun from the player

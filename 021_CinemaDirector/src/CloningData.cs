@@ -1,6 +1,14 @@
+using System.Collections.Generic;
 using UnityEngine;
 using BelmeZa;
 
+/// <summary>
+/// Tuning of the Cloning power.
+/// </summary>
 public class CloningData : PowerData
 {
+    public int m_CloneCount;
+    public string m_LoopSfxLinkage;
+    public float m_LoopSfxSpawnInDuration;
+    public int m_CloneMaxHP;
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using BelmeZa;
 using System;
-using LEGOID;
 
 
 /// <summary>

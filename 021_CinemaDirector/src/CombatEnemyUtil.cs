@@ -151,7 +151,7 @@ public class CombatEnemyUtil
         return farthestCharacterController;
     }
 
-    public static List<CharacterController> GetEnemyAliveListExcept(List<CharacterController> aExceptedEnemies)
+    public static List<CharacterController> GetEnemyAliveListExcept(List<CharacterController> aExceptedEnemies = null)
     {
         List<CharacterController> enemies = GetTargetableEnemyList();
         if (aExceptedEnemies != null)
@@ -240,7 +240,7 @@ public class CombatEnemyUtil
         return GetRandomCharacterInRange(aOriginPosition, aRange, 65536, aExceptedEnemies);
     }
 
-    public static CharacterController GetRandomCharacterInRange(Vector3 aOriginPosition, float aRange, int aLayerMask, List<CharacterController> aExceptedEnemies = null)
+    public static CharacterController GetRandomCharacterInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = 65536, List<CharacterController> aExceptedEnemies = null)
     {
         return PickInListRandomCharacter(GetCharactersInRange(aOriginPosition, aRange, aLayerMask), aExceptedEnemies);
     }
@@ -274,7 +274,7 @@ public class CombatEnemyUtil
         return null;
     }
 
-    public static List<CharacterController> GetEnemiesInRangeExcept(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedEnnemies)
+    public static List<CharacterController> GetEnemiesInRangeExcept(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedEnnemies = null)
     {
         return GetCharactersInRange(aOriginPosition, aRange, 65536, aExceptedEnnemies);
     }
@@ -308,7 +308,7 @@ public class CombatEnemyUtil
         return destructibles;
     }
 
-    public static List<CharacterController> GetCharactersInRange(Vector3 aOriginPosition, float aRange, int aLayerMask, List<CharacterController> aExceptedCharacter = null)
+    public static List<CharacterController> GetCharactersInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = 65536, List<CharacterController> aExceptedCharacter = null)
     {
         // OverlapSphere tests colliders, so a character whose collider only touches the sphere is
         // included. One character with several colliders can appear more than once.
@@ -383,7 +383,7 @@ public class CombatEnemyUtil
         return result;
     }
 
-    public static Vector3 GetRandomZoneTarget(CharacterController aFrom, float aRadius, int aLayerMask, float aYOffset = 0)
+    public static Vector3 GetRandomZoneTarget(CharacterController aFrom, float aRadius, int aLayerMask = 65536, float aYOffset = 0)
     {
         Vector3 result = Vector3.zero;
         CharacterController lRandomEnnemy = GetRandomCharacterInRange(aFrom.transform.position, aRadius, aLayerMask);

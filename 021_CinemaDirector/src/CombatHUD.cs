@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using BelmeZa;
+using BelmeZa.Extension.Unity;
 using ObreVik;
 
 public class CombatHUD : UIScreen

@@ -135,6 +135,7 @@ public class CombatManager : MonoSingleton<CombatManager>
     public event System.Action OnIntroAnimCompleted;
     public event System.Action OnKnightSelected;
     public event System.Action OnTutorialBattleFightLost;
+    public event System.Action OnCombatWin;
     public event System.Action OnBattleEventDone;
     public event System.Action GamePaused;
     public event System.Action GameResumed;
@@ -1858,6 +1859,7 @@ public class CombatManager : MonoSingleton<CombatManager>
     {
 		yield return new WaitForSeconds(aDelayTime);
 
+        if (OnCombatWin != null) OnCombatWin();
         AnalyticsManager.BattleAnalytics.EndBattle(EBattleResult.Win, GetControlledKnight().HP, MissionData);
 
         MonoSingleton<PowerActivationManager>.Instance.CancelAllPower();

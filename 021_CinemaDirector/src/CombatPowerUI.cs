@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 
 using BelmeZa;
-using BelmeZa.Debug;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,9 @@
 using UnityEngine;
-using BelmeZa;
 
+/// <summary>
+/// The level's entrance: where the characters spawn.
+/// </summary>
 public class CombatZoneEntrance : MonoBehaviour
 {
+    public Transform m_CharacterSpawnPoint;
 }

@@ -40,7 +40,7 @@ public class CraftGemScreen : UIScreen {
 	public CraftingCelebration m_CraftingCelebration;
 	private Coroutine CelebrationAnimation = null;
 
-	private EPowerColor m_LastRequirementColor = EPowerColor.Count;
+	private EPowerColor m_LastRequirementColor = EPowerColor.NONE;
 	private EChallengeRarity m_LastRequirementRarity = EChallengeRarity.COUNT;
 
 	bool m_BackButtonBlockedByCelebration = false;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BelmeZa;
-using EftarTheCalm;
 
 /// <summary>
 /// Places a strike zone on the closest foe, or straight ahead of the caster when no foe is found,

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using BelmeZa;
-using EftarTheCalm;
 
 /// <summary>
 /// Tuning values for Crystal Balls. Durations are in seconds and are scaled by colour through

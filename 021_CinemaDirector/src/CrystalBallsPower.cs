@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using BelmeZa;
-using EftarTheCalm;
 
 /// <summary>
 /// Casts Crystal Balls. It shows the main orb near the closest foe, then after WAIT_TO_ATRRACT it

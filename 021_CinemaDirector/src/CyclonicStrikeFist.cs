@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using EftarTheCalm;
 using BelmeZa;
 using System.Collections.Generic;
 

@@ -51,7 +51,7 @@ public class DailyBonusPopup : UIScreen
         // Currency rewards pass the quantity as the image name; blueprint rewards pass the
         // blueprint sprite name.
         string rImageName = m_DailyBonusLoot.m_ItemType == EItemType.Currency ? m_DailyBonusLoot.m_QuantityGiven.ToString() : m_DailyBonusLoot.m_BlueprintGiven.m_SpriteName;
-        ERewardType rRewardType = m_DailyBonusLoot.m_ItemType == EItemType.Currency ? ERewardType.CURRENCY : ERewardType.BLUEPRINT;
+        ERewardType rRewardType = m_DailyBonusLoot.m_ItemType == EItemType.Currency ? ERewardType.REWARD_MEMORY_BITS : ERewardType.REWARD_BLUEPRINT;
 
         if (OnPopupClosed != null)
         {

@@ -85,7 +85,7 @@ public class DebugConsole : UIScreen
     
 	public void OnCloseButton()
     {
-        ScreenManager.Instance.HideScreen(EScreenMap.GetValue(EScreen.DebugConsole).m_Screen);
+        ScreenManager.Instance.HideScreen(EScreenMap.GetValue(EScreen.DebugNexConsole).m_Screen);
     }
 
 	// Methods
@@ -97,7 +97,7 @@ public class DebugConsole : UIScreen
 	private void RefreshSections()
 	{
 
-		DebugUtil.RefreshDebugDisplaySection();
+		DebugUtil.RefreshDebugDisplaySections();
         DebugUtil.FeedTutorialDebugDisplay();
         DebugUtil.FeedMemoryProfilerDisplaySection();
 	}

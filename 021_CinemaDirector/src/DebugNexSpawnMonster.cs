@@ -17,8 +17,8 @@ public class DebugNexSpawnMonster : UIScreen
     {
         m_ButtonBase = transform.FindChild("Button").gameObject;
 
-        // Starts at 1, so enum value 0 gets no button; NB_ENEMY is the count and also gets none.
-        for (int i = 1; i < (int)EEnemy.NB_ENEMY; ++i)
+        // Starts at 1, so enum value 0 gets no button; COUNT is the count and also gets none.
+        for (int i = 1; i < (int)EEnemy.COUNT; ++i)
         {
             this.AddButton((EEnemy)i);
         }

@@ -1,5 +1,3 @@
-using FrimaGame;
-using Cfg = FrimaGame.GCfg;
 using BelmeZa;
 
 /// <summary>

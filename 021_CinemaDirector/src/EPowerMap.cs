@@ -40,7 +40,7 @@ public class EPowerMap : EnumMapper<EPower, RData>
 		{
 			// The None key is skipped, and so are keys without an asset, so the list can be
 			// shorter than the enum.
-			if(aResult == EPower.None)
+			if(aResult == EPower.NONE)
 				continue;
 			
 			if(!RData.IsNullOrEmpty(Value[aResult]))

@@ -2,7 +2,6 @@ using BelmeZa;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using LabyrinthUtils;
 
 /// <summary>
 /// Storm cloud: appears over the view and paralyzes every targetable enemy, including ones that

@@ -15,12 +15,12 @@ public class EncyclopediaScreen : UIScreen
 
     public void OnBackButtonClick()
     {
-        UnityScreenManagerGame.Instance.GoToPreviousScene();
+        UnityScreenManagerGame.Instance.GoBack();
     }
 
     public void OnScanButtonClick()
     {
-        UnityScreenManagerGame.Instance.ChangeLevel(EScene.ShieldScanner);
+        CombatTransitionManager.Instance.BeginScan();
     }
 
     protected void OnDestroy()

@@ -689,7 +689,7 @@ public abstract class EnemyController : CharacterController
         }
     }
 
-    public override T AddStatusEffect<T>(EPowerColor a_PowerColor, bool a_ForceEffect = false)
+    public override T AddStatusEffect<T>(EPowerColor a_PowerColor = EPowerColor.NONE, bool a_ForceEffect = false)
     {
         T lStatusEffect = base.AddStatusEffect<T>(a_PowerColor, a_ForceEffect);
         if (lStatusEffect != null)
@@ -1472,9 +1472,9 @@ public abstract class EnemyController : CharacterController
     {
         Ray lRay = new Ray(transform.position + Vector3.up, mFleeDirection);
         RaycastHit lHit;
-        int lLayerMask = (int)LayerMaskConstants.HitableObject;
-        // Sphere-casts one unit ahead at chest height along the flee direction against hitable
-        // objects.
+        int lLayerMask = (int)LayerMaskConstants.ARENA_LIMIT;
+        // Sphere-casts one unit ahead at chest height along the flee direction against the arena
+        // limits.
         bool lHitAnObject = Physics.SphereCast(lRay, m_ColliderWidth, out lHit, 1, lLayerMask);
         if (lHitAnObject)
         {
@@ -1751,9 +1751,9 @@ public abstract class EnemyController : CharacterController
         lHitData.HitFXColors = aHitFXColors;
 
         // Keeps a layer set from outside when the override flag is on; otherwise power-created
-        // attackers hit the Hit layer.
+        // attackers hit the enemies and the others hit the knights.
         if(!m_IsOverridingHitLayer)
-            m_HitLayer = aCreateByPower ? LayerMaskConstants.Hit : LayerMaskConstants.HitEnemy;
+            m_HitLayer = aCreateByPower ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT;
 
         HitableObject lHitableObject;
         List<GameObject> lCollisions = aCollisionSampler.GetCollisions(m_HitLayer);
@@ -1903,8 +1903,8 @@ public abstract class EnemyController : CharacterController
     protected bool PoundAttack(Vector3 aPos, float aRadius, int aDamage, float aPoundDuration)
     {
         bool lPound = false;
-		// Allies hit the Hit layer and normal enemies hit HitEnemy.
-		int lHitLayer = (int)((IsAlly() == true) ? LayerMaskConstants.Hit : LayerMaskConstants.HitEnemy);
+		// Allies hit the enemies and normal enemies hit the knights.
+		int lHitLayer = (int)((IsAlly() == true) ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT);
         List<CharacterController> lCharacterList = CombatEnemyUtil.GetCharactersInRange(aPos, aRadius, lHitLayer);
 
         for (int i = 0; i < lCharacterList.Count; ++i)
@@ -2167,7 +2167,7 @@ public abstract class EnemyController : CharacterController
         return 0;
     }
 
-    public PlayingFX PlayEnemyFX(RData aRData, Vector3 aPos, Vector3 aOrientation, float aDuration, float aStartFadeTime = -1, string aPool = "CombatSpecific", bool aIsOptional = false)
+    public PlayingFX PlayEnemyFX(RData aRData, Vector3 aPos, Vector3 aOrientation = default(Vector3), float aDuration = 0f, float aStartFadeTime = -1, string aPool = "CombatSpecific", bool aIsOptional = false)
     {
         // No enemy FX play in the mech power trial scene; callers must handle null.
         if(UnityScreenManagerGame.Instance.CurrentLevel == EScene.TryPowerMech)

@@ -621,7 +621,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 			// used and 2, 1, 0 spawn in that order.
 			EnemySpawnData enemyToSpawn = aWave.EnemyInfo[amountToSpawn - 1];
 
-			if (enemyToSpawn.Enemy == EEnemy.None)
+			if (enemyToSpawn.Enemy == EEnemy.NONE)
 			{
 				amountToSpawn--;
 			}
@@ -712,7 +712,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 
 			EEnemy enemyToSpawn = aWave.EnemyToSpawnAroundPlayer [indexToSpawn];
 
-			if (enemyToSpawn == EEnemy.None) 
+			if (enemyToSpawn == EEnemy.NONE) 
 			{
 				indexToSpawn++;
 				amountToSpawn--;
@@ -963,7 +963,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 			for (int i = 0; i < toSpawnList.Count; i++) 
 			{
 				
-				if (toSpawnList [i] == EEnemy.None)
+				if (toSpawnList [i] == EEnemy.NONE)
 					continue;
 				// Entries past the number of initial spawn points are skipped instead of sharing a
 				// point.

@@ -791,7 +791,7 @@ public class EquipGemScreen : UIScreen
 			{
 				continue;
 			}
-			EPowerColor powerColor = currPower.GetPowerData().PowerColor;
+			EPowerColor powerColor = PowerUtil.GetPowerData(currPower).PowerColor;
 			PowerIconInfo info = m_PowerIconInfo[i];
 			ParticleSystem.MainModule fxMain = info.m_FX.main;
 			fxMain.startColor = MonoSingleton<ChallengeManager>.Instance.GetStudColor(powerColor, true);
@@ -802,7 +802,7 @@ public class EquipGemScreen : UIScreen
 
 	private int GetPowerBoost(EPower aPower)
 	{
-		EPowerColor powerColor = aPower.GetPowerData().PowerColor;
+		EPowerColor powerColor = PowerUtil.GetPowerData(aPower).PowerColor;
 		return MonoSingleton<CraftingManager>.Instance.GetEquippedGemPowerBoost(powerColor);
 	}
 

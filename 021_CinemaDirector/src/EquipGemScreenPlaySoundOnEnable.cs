@@ -1,6 +1,5 @@
 using UnityEngine;
 using BelmeZa;
-using Core;
 public class EquipGemScreenPlaySoundOnEnable : PlaySoundOnEnable {
 
 	protected override void OnEnable()

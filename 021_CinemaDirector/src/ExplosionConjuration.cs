@@ -1,7 +1,6 @@
 using UnityEngine;
 using BelmeZa;
 using System.Collections.Generic;
-using LabyrinthUtils;
 
 /// <summary>
 /// Giant bomb: slows all enemies as soon as it is placed in front of the caster, then hits every

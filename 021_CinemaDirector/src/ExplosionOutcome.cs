@@ -1,5 +1,4 @@
 using BelmeZa;
-using SolidUnity.Gameplay;
 using UnityEngine;
 
 /// <summary>

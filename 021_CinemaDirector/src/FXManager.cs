@@ -634,7 +634,7 @@ public class FXManager : MonoSingleton<FXManager>
 	/// <param name="aFX">FX Enumerator.</param>
 	/// <param name="aPoolGroupName">Pool group name.</param>
 	/// <param name="aIsOptional">If property is set to true function wont generate console.error if fx is missing</param>
-	public PlayingFX PlayFX(EFX aFX, float aDuration, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aInitRenderers = false, bool aIsOptional = false)
+	public PlayingFX PlayFX(EFX aFX, float aDuration = 0f, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aInitRenderers = false, bool aIsOptional = false)
 	{
 		RData fxRData = FXToRDataMapper.Value[aFX];
 
@@ -643,7 +643,7 @@ public class FXManager : MonoSingleton<FXManager>
 		return PlayFXByRData(fxRData, Vector3.zero, Vector3.zero, aDuration, aPoolGroupName, aFadeEffectStartTime, aInitRenderers, aIsOptional);
 	}
 
-	public PlayingFX PlayFX(EFX aFX, Vector3 aPos, Vector3 aOrientation, float aDuration, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aInitRenderers = false, bool aIsOptional = false)
+	public PlayingFX PlayFX(EFX aFX, Vector3 aPos, Vector3 aOrientation = default(Vector3), float aDuration = 0f, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aInitRenderers = false, bool aIsOptional = false)
 	{
 		RData fxRData = FXToRDataMapper.Value[aFX];
 
@@ -656,12 +656,12 @@ public class FXManager : MonoSingleton<FXManager>
 	/// <param name="aRData">FX RData.</param>
 	/// <param name="aPoolGroupName">Pool group name.</param>
 	/// <param name="aIsOptional">If property is set to true function wont generate console.error if fx is missing</param>
-	public PlayingFX PlayFX(RData aRData, float aDuration, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aInitRenderers = false, bool aIsOptional = false)
+	public PlayingFX PlayFX(RData aRData, float aDuration = 0f, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aInitRenderers = false, bool aIsOptional = false)
 	{
 		return PlayFXByRData(aRData, Vector3.zero, Vector3.zero, aDuration, aPoolGroupName, aFadeEffectStartTime, aInitRenderers, aIsOptional);
 	}
 
-	public PlayingFX PlayFX(RData aRData, Vector3 aPos, Vector3 aOrientation, float aDuration, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aInitRenderers = false, bool aIsOptional = false)
+	public PlayingFX PlayFX(RData aRData, Vector3 aPos, Vector3 aOrientation = default(Vector3), float aDuration = 0f, string aPoolGroupName = COMBAT_GENERIC_POOL_GROUP_NAME, float aFadeEffectStartTime = -1, bool aInitRenderers = false, bool aIsOptional = false)
 	{
 		return PlayFXByRData(aRData, aPos, aOrientation, aDuration, aPoolGroupName, aFadeEffectStartTime, aInitRenderers, aIsOptional);
 	}

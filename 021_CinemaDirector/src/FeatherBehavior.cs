@@ -1,5 +1,4 @@
 using BelmeZa;
-using SolidUnity.Gameplay;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -34,7 +34,7 @@ public class FireBreathAttack : MonoBehaviour
                 // with no thrower it stays on knights.
                 if (m_Thrower != null && m_Thrower.IsAlly())
                 {
-                    tLayerMask = LayerMaskConstants.ENEMIES;
+                    tLayerMask = LayerMaskConstants.ENEMY;
                 }
 
                 m_CurrentDelay = 0f;

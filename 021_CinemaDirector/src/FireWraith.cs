@@ -1,6 +1,5 @@
 using BelmeZa;
 using UnityEngine;
-using LEGOTracking;
 
 /// <summary>
 /// Fire boss with three attacks: a fist slam, a swing with two boomerang blades and a thrown lava

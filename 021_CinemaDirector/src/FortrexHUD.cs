@@ -53,7 +53,7 @@ public class FortrexHUD : UIScreen
         // During these tutorial steps only the highlighted button may close the menu, so back
         // shows a warning and leaves the handler registered.
         if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ClickPowerCollectionMenu || OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOnMechUpgrade ||
-            OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ClickPowerCollectionMenu2 || OnboardingManager.Instance.CurrentSingleOnboardingSubStep == (int)ESingleOnboardingPowerMasterySubStep.claimPowerCollectionButton ||
+            OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ClickPowerCollectionMenu2 || OnboardingManager.Instance.CurrentSingleOnboardingSubStep == (int)EPowerMasteryStep.ClickPowerCollection ||
             IsSinglePowerMasteryTutorialOngoing())
         {
             PopupManagerGame.Instance.ShowForbiddenBackButton();
@@ -74,13 +74,13 @@ public class FortrexHUD : UIScreen
     }
 
     /// <summary>
-    /// True while power mastery is not yet done, the player is past CompleteOneStageInNeedburgh and
+    /// True while power mastery is not yet done, the player is past DialogAvaScanVideo and
     /// some power is ready to master.
     /// </summary>
     bool IsSinglePowerMasteryTutorialOngoing()
     {
         bool singleOnboardingPowerMasteryCompleted = OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery);
-        if (singleOnboardingPowerMasteryCompleted || OnboardingManager.Instance.CurrentOnboardingStep <= EOnboardingStep.CompleteOneStageInNeedburgh)
+        if (singleOnboardingPowerMasteryCompleted || OnboardingManager.Instance.CurrentOnboardingStep <= EOnboardingStep.DialogAvaScanVideo)
         {
             return false;
         }
@@ -96,8 +96,8 @@ public class FortrexHUD : UIScreen
     /// </summary>
     void InitOnboarding()
     {
-        if (!OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery) && OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.CompleteOneStageInNeedburgh &&
-            ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster() != EPower.NONE && OnboardingManager.Instance.CurrentSingleOnboardingSubStep == (int)ESingleOnboardingPowerMasterySubStep.claimPowerCollectionButton)
+        if (!OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery) && OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo &&
+            ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster() != EPower.NONE && OnboardingManager.Instance.CurrentSingleOnboardingSubStep == (int)EPowerMasteryStep.ClickPowerCollection)
         {
             // Same conditions as IsSinglePowerMasteryTutorialOngoing, but only at the
             // claimPowerCollectionButton sub-step.
@@ -242,8 +242,8 @@ public class FortrexHUD : UIScreen
                 OnboardingManager.Instance.CompleteCurrentStep();
                 OnboardingManager.Instance.HideTutorialArrow();
             }
-            else if (!OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery) && OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.CompleteOneStageInNeedburgh &&
-                    ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster() != EPower.NONE && OnboardingManager.Instance.CurrentSingleOnboardingSubStep == (int)ESingleOnboardingPowerMasterySubStep.claimPowerCollectionButton)
+            else if (!OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery) && OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo &&
+                    ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster() != EPower.NONE && OnboardingManager.Instance.CurrentSingleOnboardingSubStep == (int)EPowerMasteryStep.ClickPowerCollection)
             {
                 OnboardingManager.Instance.CompleteSingleOnboardingSubStep();
                 OnboardingManager.Instance.HideTutorialArrow();

@@ -72,11 +72,11 @@ class FrameRateProfiler : BelmeZa.MonoSingleton<FrameRateProfiler>
 	}
 
 	/// <summary>
-	/// Resets the target rate to 30 and starts sampling, which also clears any earlier samples.
+	/// Keeps the target rate (30 until set) and starts sampling, which also clears any earlier samples.
 	/// </summary>
 	protected override void Init()
 	{
-		m_SampledData.Init(30);
+		m_SampledData.Init(m_SampledData.TargetFrameRate);
 		// Au démarrage on n'a pas encore commencé à prélever des données
 		m_IsSampling = false;
 

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 
 #if ENABLE_ANALYTICS
-using AnalyticsSchemas;
 #endif
 
 

@@ -1,5 +1,3 @@
-using DarkTonic.MasterAudio;
-using Frima.Extension.System;
 using BelmeZa;
 using BelmeZa.Extension.Unity;
 using I2.Loc;
@@ -212,7 +210,7 @@ public class GemInfoPanel : SnapingScrollListItem
 		m_StateMachine.SetState((int)m_NextState, true);
 	}
 
-	public void UpdateSlotStats(Gem gem, bool aDissolve, float aDelay, bool aWithSparkles, bool aUpdateState)
+	public void UpdateSlotStats(Gem gem, bool aDissolve = false, float aDelay = 0f, bool aWithSparkles = false, bool aUpdateState = true)
 	{
 		RemoveSparkles();
 		// Same gem: skip rebuilding the 3D gem and only refresh sparkles and state. Passing null

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using BelmeZa;
-using Item;
-using Skill.Element;
 using System.Linq;
 using UnityEngine;
 

@@ -65,7 +65,7 @@ public class GooGeyserPower : Power
         Collider tCollider = m_ActivateFx.GetComponent<Collider>();
         tCollider.enabled = true;
 
-        CharacterController lClosestTarget = CombatEnemyUtil.GetClosestTargetDirection((CharacterController)mCaster);
+        Vector3 lClosestTarget = CombatEnemyUtil.GetClosestTargetDirection((CharacterController)mCaster);
 
         Vector3 lClosestPointInArena = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(tCollider, mCaster.transform.position + (mCaster.transform.forward * mTypedPowerData.m_HitzoneSpawningDistance), 0);
 
@@ -102,7 +102,7 @@ public class GooGeyserPower : Power
 		MonoSingleton<GameAudioManager>.Instance.Play3DSound(mTypedPowerData.m_GeyserSfxLinkage, m_ActivateFx.transform.position);
 
         m_Hitzone.IsCollisionEnabled(true);
-        m_Hitzone.m_CollisionSampler.GetCollisions((int)CombatLayer.ENEMIES);
+        m_Hitzone.m_CollisionSampler.GetCollisions((int)LayerMaskConstants.ENEMY);
         m_Hitzone.m_CollisionSampler.OnCollisionStart += OnCollisionStart;
 
         lCurrentTimeCursor = 0.0f;

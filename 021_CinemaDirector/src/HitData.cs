@@ -35,7 +35,7 @@ public class HitData
     private List<EElement> m_DamageElement;
     private CharacterController m_Hitter; // null for forbidden
 
-    public HitData(int aDamage, CharacterController aHitter, List<EElement> aDamageElement)
+    public HitData(int aDamage, CharacterController aHitter = null, List<EElement> aDamageElement = null)
     {
         m_FlatDamage = aDamage;
         m_MinDamage = 0;
@@ -76,7 +76,7 @@ public class HitData
     /// <summary>
     /// re-use HitData
     /// </summary>
-    public void ResetHitData(int aFlatDamage, int aMinDamage, int aDamageRange, CharacterController aHitter = null, List<EElement> aDamageElement = null)
+    public void ResetHitData(int aFlatDamage, int aMinDamage = 0, int aDamageRange = 0, CharacterController aHitter = null, List<EElement> aDamageElement = null)
     {
         m_FlatDamage = aFlatDamage;
         m_MinDamage = aMinDamage;

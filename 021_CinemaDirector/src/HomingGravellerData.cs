@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using BelmeZa;
-using StateMachineGame;
 
 /// <summary>
 /// Data for a kamikaze-style enemy that adds an explosion effect and a list of hit effect colors to

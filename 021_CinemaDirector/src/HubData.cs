@@ -3,7 +3,6 @@ using BelmeZa;
 using I2.Loc;
 using I2.Loc.SimpleJSON;
 using System;
-using LEGOTracking;
 
 /// <summary>
 /// Caches news and video items per language; the getters only serve the cache and never load

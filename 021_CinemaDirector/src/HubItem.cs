@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using BelmeZa;
+using BelmeZa.Extension.Unity;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -240,7 +241,7 @@ public class HubItem : VirtualScrollItem
         LegoIdManager.Instance.OnConnectionSucceeded += OnConnectionSucceeded;
         LegoIdManager.Instance.OnConnectionFailed += OnConnectionFailed;
 
-        LegoIdManager.Instance.TryConnection(errorCode: EErrorCode.VIDEO_PLAY_BUT_OFFLINE, aShowDebugPopup: false, aShowLoadingPopup: true, aOnCancelCommand: null, aOnSkipCommand:null,aOnSkipKey: null);
+        LegoIdManager.Instance.TryConnection(EErrorCode.VIDEO_PLAY_BUT_OFFLINE, false);
         MonoSingleton<PopupManagerGame>.Instance.OpenLoadingPopup();
 
         if (m_MainMenu != null)

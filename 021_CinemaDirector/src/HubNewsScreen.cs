@@ -23,9 +23,7 @@ public class HubNewsScreen : HubItemsLoader
 	{
 		if(m_UseMaxItemFromAppConfig == true)
 		{
-			var _AppConfig = MonoSingleton<ApplicationManager>.Instance.ApplicationConfig;
-			// Very low quality devices show the smaller news count from the app configuration.
-			m_MaxItemsCount = (MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQualityLevel.VeryLow) ?  _AppConfig.m_DisplayedNewsItemMinSpec : _AppConfig.m_DisplayedNewsItem;
+			m_MaxItemsCount = Where2GoManager.HostConfig.m_DisplayedNewsItem;
 		}
 	}
 
@@ -78,7 +76,7 @@ public class HubNewsScreen : HubItemsLoader
 				MonoSingleton<UnityScreenManagerGame>.Instance.GoBack(true);
 				MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(EScreen.IPHubNews);
 				MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(EScreen.IPHubVideo);
-				AnalyticsManager.ScreenAnalytics.EndLogIPHubScreenEvent();
+				AnalyticsManager.ScreenAnalytics.EndLogIPHUBScreenEvent();
 				return;
 			}
 		});

@@ -106,6 +106,7 @@ public enum EScreen
   LevelUpScreen = 28,
   IPHub = 29,
   IPHubVideo = 30,
+  IPHubNews = 31,
   CombatIntro = 32,
   TutorialArrow = 33,
   PopupMechUnlockLanceAxl = 37,

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using BelmeZa;
-using StateMachineGame;
 
 /// <summary>
 /// A condition that reads a public property by name through reflection and compares it to an

@@ -1674,7 +1674,7 @@ public abstract class KnightController : CharacterController
         ChangeState(KNIGHT_STATE.RESURECT);
     }
 
-	public override bool GoStun(float aStunDuration, EPowerColor aPowerColor)
+	public override bool GoStun(float aStunDuration, EPowerColor aPowerColor = EPowerColor.NONE)
 	{
 		CrowdControlParams stunParams = new CrowdControlParams();
 		stunParams.m_Duration = aStunDuration;

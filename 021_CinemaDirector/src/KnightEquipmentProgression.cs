@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Frima.Launcher;
 using BelmeZa;
 
 [Serializable]

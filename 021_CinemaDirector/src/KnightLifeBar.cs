@@ -50,7 +50,7 @@ public class KnightLifeBar : NexProgressBar
 	/// and name, then fades them back in while growing from 80% to full size. Any running bar
 	/// animation is stopped first so it cannot write stale values.
 	/// </summary>
-	public virtual IEnumerator SetCharacter(KnightController aCharacterController, float aFlashDelay)
+	public virtual IEnumerator SetCharacter(KnightController aCharacterController, float aFlashDelay = 0f)
 	{
 		base.StopAllCoroutines();
 		// Unsubscribe the old controller first, or its HP changes would keep animating this bar

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using BelmeZa;
 using BelmeZa.CommonInterface.RData;
-using GameLevel;
 using UnityEngine;
 
 public class KnightVisualController : MonoBehaviour

@@ -1,3 +1,4 @@
+using static StateMachineGame;
 using System.Collections;
 using BelmeZa;
 using UnityEngine;

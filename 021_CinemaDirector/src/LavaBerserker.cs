@@ -1,3 +1,4 @@
+using static StateMachineGame;
 using BelmeZa;
 using System.Collections;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.AI;
 using System.Collections.Generic;
 
-using LegoBelmeZa.Enemie;
 
 using BelmeZa;
 using BelmeZa.CommonInterface;

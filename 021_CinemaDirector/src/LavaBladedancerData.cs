@@ -1,7 +1,6 @@
 using UnityEngine;
 using BelmeZa;
 
-using LegoBelmeZa.Enemie;
 
 /// <summary>
 /// Tuning for LavaBladedancer. The arrays are indexed by speed level and should have matching

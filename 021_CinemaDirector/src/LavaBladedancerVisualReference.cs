@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using LegoBelmeZa.Enemie;
 
 /// <summary>
 /// Bones and the hit sampler used by LavaBladedancer.

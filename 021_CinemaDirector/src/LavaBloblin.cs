@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using BelmeZa.CommonInterface;
-using LegoBelmeZa.Enemie;
 
 using BelmeZa;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using BelmeZa.CommonInterface;
-using LegoBelmeZa.Enemie;
 
 using BelmeZa;
 /// <summary>

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using BelmeZa;
 using BelmeZa.CommonInterface;
 
-using LegoBelmeZa.Enemie;
-using LEGOMMO.PlayerData;
 
 /// <summary>
 /// Melee enemy whose war cry gives nearby enemies a damage multiplier and a hit visual for a

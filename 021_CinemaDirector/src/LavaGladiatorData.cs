@@ -1,6 +1,5 @@
 using UnityEngine;
 using BelmeZa;
-using LegoBelmeZa.Enemie;
 
 /// <summary>
 /// Tuning for LavaGladiator's war cry and attack.

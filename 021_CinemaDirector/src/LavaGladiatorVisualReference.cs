@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using BelmeZa.CommonInterface;
-using LegoBelmeZa.Enemie;
 
 /// <summary>
 /// Hit sampler and weapon trails, toggled during attacks.

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BelmeZa;
-using BelmeZa.Launcher.States;
 using UnityEngine;
 
 public class Lavaria : BossController

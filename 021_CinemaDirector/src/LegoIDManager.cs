@@ -385,6 +385,11 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
         }
 	}
 
+	public bool IsLoggedIn
+	{
+		get { return ModulesLEGOID.LEGOID(LEGOSDK.Modules).LoggedIn; }
+	}
+
 	public string Token
 	{
 		get

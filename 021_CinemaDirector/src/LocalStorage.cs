@@ -10,7 +10,7 @@ internal class LocalStorage
 {
     public const string GUEST_SAVE_ID = "Guest";
     private const string LAST_USER_KEY = "LocalStorage_LastUser";
-    private const string SAVE_FILE_FORMAT = "{0}/Resources/Configs/{1}Data.bytes";
+    private const string SAVE_FILE_FORMAT = "{0}/Resources/Configs/{1}Data" + SaveManager.SAVE_GAME_EXTENTION;
 
     public string m_LegoIDUserName;
 

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-using mBoxTools;
 
 using UnityEngine;
 

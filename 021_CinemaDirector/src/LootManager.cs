@@ -542,8 +542,8 @@ public class LootManager : MonoSingleton<LootManager>
 
     public void AddChestsToCombatPool()
     {
-        // Relies on the enum values between BRONZE and COUNT being consecutive.
-        for (ERarity lTypeInTable = ERarity.BRONZE; lTypeInTable < ERarity.COUNT; ++lTypeInTable)
+        // Relies on the chest rarities BRONZE to GOLD being consecutive.
+        for (ERarity lTypeInTable = ERarity.BRONZE; lTypeInTable <= ERarity.GOLD; ++lTypeInTable)
         {
             PoolChestIfNecessary(lTypeInTable);
         }
@@ -608,7 +608,7 @@ public class LootManager : MonoSingleton<LootManager>
             }
             
             // Check if we're past knight selection, and equip quest. To block all other knight drops from spoiling the equip onboarding loops.
-            if (blueprint.m_Knight != EKnightType.Clay && OnboardingManager.Instance.CurrentOnboardingStep < EOnboardingStep.EquipQuest_1_1)
+            if (blueprint.m_Knight != EKnightType.Clay && OnboardingManager.Instance.CurrentOnboardingStep < EOnboardingStep.UpgradeLvl01)
             {
                 continue;
             }
@@ -814,7 +814,7 @@ public class LootManager : MonoSingleton<LootManager>
 
         //if kniht specific battle
         //there are bowies for those missions.  We know there is no mech battles with this as it is not an option
-        if (m_MissionData != null && m_MissionData.m_KnightSpecificBattle < EKnightType.COUNT)
+        if (m_MissionData != null && m_MissionData.m_KnightSpecificBattle < EKnightType.None)
         {
             switch (m_MissionData.m_KnightSpecificBattle)
             {

@@ -1,6 +1,5 @@
 using BelmeZa;
 using System.Collections.Generic;
-using TsiU;
 using UnityEngine;
 
 /// <summary>

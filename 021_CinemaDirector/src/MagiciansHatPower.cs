@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using BelmeZa;
-using TsiU;
 
 public class MagiciansHatPower : Power
 {

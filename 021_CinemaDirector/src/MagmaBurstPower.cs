@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BelmeZa;
-using TsiU;
 
 /// <summary>
 /// Spawns m_NbOfPulses explosions evenly on a circle around the caster. After m_ExplosionCooldown

@@ -51,7 +51,7 @@ public class MagnetBehavior : CrowdControledBehaviour
 		GetComponent<Rigidbody>().velocity = Vector3.zero;
 	}
 
-	public override void Reset ()
+	public void Reset ()
 	{
 
 	}

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Core.Mathf;
 using BelmeZa;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-using CompareUtil = Core.Comparison.CompareUtil;
 using PoolManager = BelmeZa.PoolManager;
 
 public class MechMissionComboUI

@@ -1,5 +1,4 @@
 using BelmeZa;
-using LEGOID.Analytics;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

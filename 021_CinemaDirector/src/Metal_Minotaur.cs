@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using BelmeZa;
-using LEGOID.Analytics;
 
 /// <summary>
 /// Inspector settings for the metal giant form; m_SheildAlpha is on a 0 to 255 scale.

@@ -1,5 +1,4 @@
 using BelmeZa;
-using LEGOID.Analytics;
 using UnityEngine;
 
 public class MightOfTheMagicianData : PowerData

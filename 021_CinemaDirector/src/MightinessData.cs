@@ -1,4 +1,3 @@
-using LEGOID.Analytics;
 using UnityEngine;
 
 /// <summary>

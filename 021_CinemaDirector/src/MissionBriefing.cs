@@ -56,7 +56,7 @@ public class MissionBriefing : UIScreen
         MissionDesc.text = mFightData.m_MissionDescriptionID.Text;
         RequiredLevelText.text = string.Format(RequiredLevelText.text, mFightData.BattleLevelRequirement);
 
-        m_ExpText.text = mFightData.EndBattleXP.ToString();
+        m_ExpText.text = MonoSingleton<CharacterLevelManager>.Instance.GetEndBattleXP(mFightData.MissionDifficulty, mFightData.MissionOrder, true).ToString();
         SetFightTypeIcon();
         
         m_ChestImage.SpriteName = m_ChestString[(int)mFightData.BattleType];
@@ -127,7 +127,7 @@ public class MissionBriefing : UIScreen
 
     private void DisplayMaximumLoot()
     {       
-        MaximumLootText.text = string.Format(MaximumLootText.text, mFightData.EndBattleXP.ToString());
+        MaximumLootText.text = string.Format(MaximumLootText.text, MonoSingleton<CharacterLevelManager>.Instance.GetEndBattleXP(mFightData.MissionDifficulty, mFightData.MissionOrder, true).ToString());
     }
 
     private void SetFightTypeIcon()

@@ -262,7 +262,7 @@ public class MissionConfirm : UIScreen
 		}
 	}
 
-	private void ActiveAllButtons()
+	public void ActiveAllButtons()
 	{
 		for (int i = 0; i < m_ChallengeButtonList.Length; i++)
 		{

@@ -128,7 +128,7 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 	{
 		// Do some fail safe
 		UnlockInitialPowers();
-		if (m_CurrentOnboardingStep > EOnboardingStep.FirstLaunch)
+		if (m_CurrentOnboardingStep > EOnboardingStep.PlayIntroVideo)
 		{
 			ManageLoadedStep();
 		}
@@ -232,7 +232,7 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 	{
 		get
 		{
-			return m_CurrentOnboardingStep > EOnboardingStep.DoNotCrush;
+			return m_CurrentOnboardingStep > EOnboardingStep.PopupMechUpgrade;
 		}
 	}
 
@@ -264,7 +264,7 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 	{
 		get
 		{
-			return m_CurrentOnboardingStep > EOnboardingStep.WinMission_1_4;
+			return m_CurrentOnboardingStep > EOnboardingStep.PlayJestroIntro;
 		}
 	}
 
@@ -631,12 +631,12 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 		m_CurrentOnboardingStep = ValidateSaveStep(m_CurrentOnboardingStep);
 		m_CurrentOnboardingStepSaved = m_CurrentOnboardingStep;
 		
-		if (m_CurrentOnboardingStep > EOnboardingStep.ForceValidationMainMenu)
+		if (m_CurrentOnboardingStep > EOnboardingStep.WinMission_1_1)
 		{
 			UnlockMissionFailSafe((int)EAdventureMission.MechMonsters);
 		}
 
-		if (m_CurrentOnboardingStep > EOnboardingStep.LetsCrushAnimation)
+		if (m_CurrentOnboardingStep > EOnboardingStep.DialogAvaRealScan)
 		{
 			if (!ProgressionManager.PowerProgressionManager.IsPowerUnlocked(SECOND_POWER_UNLOCKED))
 			{
@@ -644,7 +644,7 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 			}
 		}
 
-		if (m_CurrentOnboardingStep > EOnboardingStep.OpenKnightUpgradeWindow)
+		if (m_CurrentOnboardingStep > EOnboardingStep.ShowArrowGoRight)
 		{
 			UnlockMissionFailSafe((int)EAdventureMission.MechMonsters2);
 		}
@@ -657,12 +657,12 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 			}
 		}
 
-		if (m_CurrentOnboardingStep > EOnboardingStep.WinMission_1_4)
+		if (m_CurrentOnboardingStep > EOnboardingStep.PlayJestroIntro)
 		{
 			UnlockMissionFailSafe((int)EAdventureMission.MingleWithMonsters);
 		}
 
-		if (m_CurrentOnboardingStep > EOnboardingStep.WinMission_2_1)
+		if (m_CurrentOnboardingStep > EOnboardingStep.CutSceneKnightsUnite)
 		{
 			UnlockMissionFailSafe((int)EAdventureMission.MonsterBuffet);
 		}

@@ -50,7 +50,7 @@ public class PauseScreen : UIScreen
             lDropDown.InitializeDropDown();
         }
         // Leaving battle is locked until onboarding is past the third-enemy fight.
-        BackToMapButton.interactable = OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.FightThirdEnemy;
+        BackToMapButton.interactable = OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.WinMission_1_1;
         SetChallengeSection();
     }
 

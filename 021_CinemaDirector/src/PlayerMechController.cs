@@ -1,7 +1,6 @@
 using BelmeZa;
 using UnityEngine;
 using System.Collections.Generic;
-using ParadoxNotion;
 
 [RequireComponent(typeof(MechCooldown))]
 public class PlayerMechController : PlayerKnightController

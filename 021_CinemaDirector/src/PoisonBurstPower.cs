@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using AllalorAtlasTag;
 
 /// <summary>
 /// Scatters m_NbPulses poison pulses on a ring around the caster; each bursts after a delay,

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BelmeZa;
 using UnityEngine;
-using AllalorAtlasTag;
 
 /// <summary>
 /// Tuning and asset references for the hug power, read by PorcupineHugPower at cast time.

@@ -2,7 +2,6 @@ using BelmeZa;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using AllalorAtlasTag;
 /// <summary>
 /// Grabs up to MAX_POSITION enemies into slots around the knight, stuns them and damages them over
 /// time, then knocks them back outward when the power ends.

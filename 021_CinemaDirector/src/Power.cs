@@ -414,7 +414,7 @@ public abstract class Power : UnityBehaviour
 
 	#endregion
 
-	protected PlayingFX PlayPowerFX(RData aRData, Vector3 aPos, Vector3 aOrientation, float aDuration, float aStartFadeTime = -1, bool aSlowSpawnIn = false)
+	protected PlayingFX PlayPowerFX(RData aRData, Vector3 aPos, Vector3 aOrientation = default(Vector3), float aDuration = 0f, float aStartFadeTime = -1, bool aSlowSpawnIn = false)
 	{
 		// Every power FX is tracked so termination can pool or fade it, and pooling removes it
 		// from the list.
@@ -425,7 +425,7 @@ public abstract class Power : UnityBehaviour
 		return fx;
 	}
 
-	protected PlayingFX PlayPowerFX(EFX aFX, Vector3 aPos, Vector3 aOrientation, float aDuration, float aStartFadeTime = -1, bool aSlowSpawnIn = false)
+	protected PlayingFX PlayPowerFX(EFX aFX, Vector3 aPos, Vector3 aOrientation = default(Vector3), float aDuration = 0f, float aStartFadeTime = -1, bool aSlowSpawnIn = false)
 	{
 		PlayingFX fx = MonoSingleton<FXManager>.Instance.PlayFX(aFX, aPos, aOrientation, aDuration, "Power", aStartFadeTime, aSlowSpawnIn);
 		m_PowerFXList.Add(fx);

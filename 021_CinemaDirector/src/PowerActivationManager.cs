@@ -119,7 +119,7 @@ public class PowerActivationManager : BelmeZa.MonoSingleton<PowerActivationManag
     }
 
     //  Activates a power and begins its duration.
-    public void ActivatePower(EPower aPower, float aDuration, bool aUseUnscaledDeltaTime)
+    public void ActivatePower(EPower aPower, float aDuration, bool aUseUnscaledDeltaTime = false)
     {
         // The duration runs as a coroutine on this singleton, so it only advances while this
         // object is active.

@@ -131,7 +131,7 @@ public class PowerCollection : UIScreen
 		{
 			m_PowerGrid.SetNextPage(EPower.RUSHING_STRIKE, false);
 		}
-		else if (!OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery) && OnboardingManager.Instance.CurrentOnboardingStep >= EOnboardingStep.MissionWin_1_6 && OnboardingManager.Instance.CurrentSingleOnboardingSubStep == 2)
+		else if (!OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery) && OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo && OnboardingManager.Instance.CurrentSingleOnboardingSubStep == 2)
 		{
 			EPower powerToScroll = ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster();
 			

@@ -1,5 +1,4 @@
 using BelmeZa;
-using ArabicSupport;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

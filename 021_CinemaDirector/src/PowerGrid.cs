@@ -148,13 +148,13 @@ public class PowerGrid : MonoBehaviour
 
 
         // Navigation stays locked while onboarding points at a specific power, or during the
-        // mastery tutorial sub-step 2 after the Catapult step. The matching unlock happens in
+        // mastery tutorial sub-step 2 after the DialogAvaScanVideo step. The matching unlock happens in
         // OnClickPower or at the end of WaitForUnlockedFinish.
         if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOnPower
             || MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOnSecondPower
             || (MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery) == false
              && MonoSingleton<OnboardingManager>.Instance.CurrentSingleOnboardingSubStep == 2
-             && MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.Catapult))
+             && MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo))
         {
             LockNavigation();
         }
@@ -345,7 +345,7 @@ public class PowerGrid : MonoBehaviour
         }
 
         if (!MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery)
-            && MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.Catapult
+            && MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo
             && MonoSingleton<OnboardingManager>.Instance.CurrentSingleOnboardingSubStep == 2
             && aPowerIconClicked.Power == ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster())
         {
@@ -826,10 +826,10 @@ public class PowerGrid : MonoBehaviour
         {
             aPowerIcon.SetIsCurrentlySelected();
             // Navigation stays locked if the mastery tutorial is still waiting for a power to be
-            // mastered after the Catapult step. The tutorial flow then takes over.
+            // mastered after the DialogAvaScanVideo step. The tutorial flow then takes over.
             if (MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery)
                 || ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster() == EPower.NONE
-                || MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep <= EOnboardingStep.Catapult)
+                || MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep <= EOnboardingStep.DialogAvaScanVideo)
             {
                 UnlockNavigation();
                 if (UnlockAllNavigation != null)

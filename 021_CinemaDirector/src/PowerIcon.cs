@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using BelmeZa;
-using Igloo.Extensions;
-using IglooTools;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -137,11 +135,11 @@ public class PowerIcon : GenericPowerIcon
         }
 
         // Onboarding gate, repeated in SetIsSelected and SetIsCurrentlySelected: the arrow and
-        // re-enabled button apply only while PowerMastery is incomplete, the main step has reached
-        // ShowArrowOnMainMenu, the single sub-step is 2, and this icon holds the first power ready
+        // re-enabled button apply only while PowerMastery is incomplete, the main step is past
+        // DialogAvaScanVideo, the single sub-step is 2, and this icon holds the first power ready
         // to master.
         if(!MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery)   &&
-           MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.ShowArrowOnMainMenu           &&
+           MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo           &&
            MonoSingleton<OnboardingManager>.Instance.CurrentSingleOnboardingSubStep == 2                                     &&
            aPower == ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster())
         {
@@ -208,7 +206,7 @@ public class PowerIcon : GenericPowerIcon
         // While the mastery tutorial is on sub-step 3, taps on any power other than the first one
         // ready to master are swallowed, so OnPowerSelected never fires for them.
         if (!MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery)                  &&
-                MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.ShowArrowOnMainMenu        &&
+                MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo        &&
                 MonoSingleton<OnboardingManager>.Instance.CurrentSingleOnboardingSubStep == 3                                                  &&
                 Power != ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster())
         {
@@ -248,7 +246,7 @@ public class PowerIcon : GenericPowerIcon
         m_Icon.color = Color.white;
 
         if (!MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery)                  &&
-                MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.ShowArrowOnMainMenu        &&
+                MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo        &&
                 MonoSingleton<OnboardingManager>.Instance.CurrentSingleOnboardingSubStep == 2                                                  &&
                 Power == ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster())
         {
@@ -267,7 +265,7 @@ public class PowerIcon : GenericPowerIcon
         PowerButton.interactable = false;
 
         if (!MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery)                  &&
-               MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.ShowArrowOnMainMenu        &&
+               MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaScanVideo        &&
                MonoSingleton<OnboardingManager>.Instance.CurrentSingleOnboardingSubStep == 2                                                  &&
                Power == ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster())
         {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using I2.Loc;
 using BelmeZa;
 using TMPro;
-using EPowerUnlockStatus = SimplePowerProgression.EPowerUnlockStatus;
 
 public class PowerIconCollection : PowerIcon
 {
@@ -39,7 +38,7 @@ public class PowerIconCollection : PowerIcon
 
 		bool isPowerNotSeen = (m_Parent != null)
 			&& aCurrentFrame == m_FrameAvailableSelectedSprite
-			&& MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.PowerSelectionComplete
+			&& MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.ClickPower
 			&& m_PowerProgression.HasNotification(!m_Parent.IsPowerSelector);
 
 		m_IconNotification.SetActive(isPowerNotSeen);

@@ -102,13 +102,13 @@ public class PowerProgressionManager : ISavedGameDataApplicator
     /// Returns a dictionary of all available powers 
     /// (including those not yet unlocked) by EPower.
     /// </summary>
-    public ReadOnlyDictionary<EPower, PowerProgression> 
+    public ObreVik.ReadOnlyDictionary<EPower, PowerProgression> 
         AvailablePowerProgresionByEPower
     {
         get
         {
             // This wraps the live dictionary, so later unlocks appear in it without a copy.
-            return new ReadOnlyDictionary<EPower, PowerProgression>(
+            return new ObreVik.ReadOnlyDictionary<EPower, PowerProgression>(
                 mPowerProgression);
         }
     }
@@ -826,7 +826,7 @@ public class PowerProgressionManager : ISavedGameDataApplicator
         
         // Porting back the powers to the list
         PowerProgressionData aNewElementData;
-        ReadOnlyDictionary<EPower, PowerProgression> aLoadedDictionary = AvailablePowerProgresionByEPower;
+        ObreVik.ReadOnlyDictionary<EPower, PowerProgression> aLoadedDictionary = AvailablePowerProgresionByEPower;
 
         foreach (KeyValuePair<EPower, PowerProgression> aKV in aLoadedDictionary)
         {

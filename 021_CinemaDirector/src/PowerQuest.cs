@@ -1,5 +1,4 @@
 using UnityEngine;
-using Frima.Launcher;
 using BelmeZa;
 
 /// <summary>

@@ -2,7 +2,6 @@ using BelmeZa;
 using System.Collections;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Experimental.Director;
 using UnityEngine.UI;
 
 public class PowerSelectorChallengeNotif : MonoBehaviour 

@@ -1,5 +1,4 @@
 using BelmeZa;
-using BelmeZa.RData;
 
 /// <summary>
 /// Grid for the selector screen that also gates clicks by tutorial step and locks Merlok powers

@@ -5,7 +5,6 @@ using I2.Loc;
 using BelmeZa;
 using BelmeZa.Logging;
 using BelmeZa.Extension;
-using BelmeZa.ResourcesLoader;
 
 /// <summary>
 /// Class with functions for power uses

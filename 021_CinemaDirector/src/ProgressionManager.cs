@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using ObreVik;
 using BelmeZa;
-using LEGO.AssetManagement;
-using LEGO.Common;
-using LEGOTrackingPACK;
 
 public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameDataApplicator
 {
@@ -84,7 +81,7 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
     private List<int> m_MonstroxMissionZapped = new List<int>();
     
     int mFightWinCount = 0;
-    EScanType m_LastScanType = EScanType.None;
+    EScanType m_LastScanType = EScanType.ScanOnlyPower;
 
     int mTeamLevel = 1;
     int mEarnedXP = 0;

@@ -15,7 +15,7 @@ public class ProgressionSaveData
     public bool m_TVPowerRewardReceived;
     public DateTime m_DeviceDateTime;
     public int m_StudSpawnDay;
-    public bool m_StudSpawned;
+    public int m_StudSpawned;
     public int m_StudType;
     public bool m_SonarDailyTutoShown;
     public List<WatchedCutscene> m_CutsceneWatched = new List<WatchedCutscene>();

@@ -53,7 +53,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 
 	public void Initialize()
 	{
-		for (int i = 0; i < (int)EQuestType.MAX; i++)
+		for (int i = 0; i < (int)EQuestType.COUNT; i++)
 		{
 			EQuestType questType = (EQuestType)i;
 
@@ -186,7 +186,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 
 	public void RefreshToastSystem()
 	{
-		for (int i = 0; i < (int)EQuestType.MAX ; i++)
+		for (int i = 0; i < (int)EQuestType.COUNT ; i++)
 		{
 			EQuestType questType = (EQuestType)i;
 			
@@ -207,7 +207,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 
 	public bool HasNotifIcon()
 	{
-		for (int i = 0; i < (int)EQuestType.MAX ; i++)
+		for (int i = 0; i < (int)EQuestType.COUNT ; i++)
 		{
 			EQuestType questType = (EQuestType)i;
 
@@ -488,7 +488,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 				}
 			}
 
-			for (int i = 0; i < (int)EQuestType.MAX; i++) // should include EQuestType.Own
+			for (int i = 0; i < (int)EQuestType.COUNT; i++) // should include EQuestType.Own
 			{
 				EQuestType questType = (EQuestType)i;
 				ApplyFromSaveGameDataByType(aSaveData, questType);
@@ -554,7 +554,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 			progressValues[i] = m_SharedQuestProgression[i];
 		}
 
-		for (int i = 0; i < (int)EQuestType.MAX; i++)
+		for (int i = 0; i < (int)EQuestType.COUNT; i++)
 		{
 			EQuestType questType = (EQuestType)i;
 			switch (questType)
@@ -604,7 +604,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 
 	public void MergeSaveGameData(SaveGameData aLocalSaveData, SaveGameData aCloudSaveData, SaveGameData aMergedSaveData)
 	{
-		for (int i = 0; i < (int)EQuestType.MAX; i++)
+		for (int i = 0; i < (int)EQuestType.COUNT; i++)
 		{
 			EQuestType questType = (EQuestType)i;
 			MergeSaveGameDataByType(aLocalSaveData, aCloudSaveData, aMergedSaveData, questType);
@@ -699,7 +699,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 	{
 		int questCompletedCount = 0;
 
-		for (int i = 0; i < (int)EQuestType.MAX; i++)
+		for (int i = 0; i < (int)EQuestType.COUNT; i++)
 		{
 			// Counts across the unfiltered lists, so every owned quest is included.
 			List<QuestData> quests = GetQuestDataListByType((EQuestType)i, false);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ProgressionManager;
 using BelmeZa;
 
 public class QuestPowerIcon : GenericPowerIcon

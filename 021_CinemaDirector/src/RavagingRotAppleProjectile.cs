@@ -1,13 +1,11 @@
 using System;
 using UnityEngine;
 using BelmeZa;
-using JetBrains.Annotations;
 
 /// <summary>
 /// Ballistic apple that reports where it landed when it hits ground or an enemy, then returns to
 /// the pool.
 /// </summary>
-[UsedImplicitly]
 public class RavagingRotAppleProjectile : Projectile, IPoolableObject
 {
     public Action<RavagingRotAppleProjectile, Vector3> OnHitGroundOrEnemy;

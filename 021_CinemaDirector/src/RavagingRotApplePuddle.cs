@@ -2,7 +2,6 @@ using UnityEngine;
 using BelmeZa;
 using System.Collections.Generic;
 using System.Collections;
-using JetBrains.Annotations;
 
 
 /// <summary>
@@ -11,7 +10,7 @@ using JetBrains.Annotations;
 /// </summary>
 public class RavagingRotApplePuddle : UnityBehaviour
 {
-    [UsedImplicitly] public CollisionSampler m_Sampler;
+    public CollisionSampler m_Sampler;
     public SphereCollider m_Collider;
 
     //attributes

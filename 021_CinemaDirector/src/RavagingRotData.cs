@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using BelmeZa;
 
 public class RavagingRotData : PowerData 
 {

@@ -585,7 +585,7 @@ public class ResultScreenBlueprint : UIScreen, IBlueprintAnimReceiver {
         m_CurrentBPState = EBlueprintState.Finished;
 
         m_WorldMapButton.SetActive(true);
-        if (OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.PlayerRewardedAKnight) {
+        if (OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.PopupMechUpgrade) {
             m_KnightUpgradeButton.SetActive(m_ActiveButtons.Contains(EButtonType.ButtonKnightUpgrade));
             m_MechUpgradeButton.SetActive(m_ActiveButtons.Contains(EButtonType.ButtonMechUpgrade));
             m_GarageButton.SetActive(m_ActiveButtons.Contains(EButtonType.ButtonGarage));

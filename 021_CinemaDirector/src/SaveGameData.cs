@@ -36,6 +36,12 @@ public class SaveGameData
     public int[] m_ShopItemBoughtByShopType = new int[4];
     public ShopBlueprintAnalyticCounterData[] m_BlueprintFlurryData;
 
+    public PersistentTimer m_RandomMissionTimer;
+    public RandomMissionTimerManager.MissionFlurry[] m_RandomMissionFlurry = new RandomMissionTimerManager.MissionFlurry[3]
+    {
+        new RandomMissionTimerManager.MissionFlurry(), new RandomMissionTimerManager.MissionFlurry(), new RandomMissionTimerManager.MissionFlurry()
+    };
+
     public Vector3 m_WorldMapFortrexPosition;
     public EZone m_WorldMapFortrexZone;
     public int m_CurrentArenaMissionIndex;

@@ -46,6 +46,8 @@ internal class SaveManager : MonoSingleton<SaveManager>
 
     public const int SAVE_VERSION_3_0 = 12;
 
+    public const string SAVE_GAME_EXTENTION = ".bytes";
+
     public List<int> m_VersionPlayed = new List<int>();
 
     private SaveGameSerializer m_SaveGameSerializer = new SaveGameSerializer();

@@ -1,7 +1,6 @@
 using BelmeZa;
 using System;
 using System.Collections;
-using Unity.Linq;
 using UnityEngine;
 
 /// <summary>

@@ -321,7 +321,7 @@ public class Shop
 
     private bool IsValidBlueprintForVehicleShop(ShopItemData aShopItem, EKnightType aKnight, int aSameBlueprintFrequency)
     {
-        VehicleData _VehicleData = MonoSingleton<VehiculeManager>.Instance.GetVehiculeDataByKnightType(aKnight);
+        VehiculeData _VehicleData = MonoSingleton<VehiculeManager>.Instance.GetVehiculeDataByKnightType(aKnight);
         // Aaron's vehicle also needs Lavaland unlocked before it can appear.
         if (_VehicleData == null || (aKnight == EKnightType.Aaron && !MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(EZone.Lavaland)))
         {

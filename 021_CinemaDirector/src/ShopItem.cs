@@ -1,4 +1,3 @@
-using ANSimpleJSON;
 using System;
 using BelmeZa;
 using UnityEngine;

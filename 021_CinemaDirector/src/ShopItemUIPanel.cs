@@ -52,7 +52,7 @@ public class ShopItemUIPanel : MonoBehaviour
 
 		m_ItemOwned.text = m_ShopItem.GetOwnedItemsText();
 
-		bool isCurrentShopEquipementsOrMech = m_ShopItem.m_ParentShopData.m_ShopType == EShopType.EquipementShop || m_ShopItem.m_ParentShopData.m_ShopType == EShopType.MechBlueprintShop;
+		bool isCurrentShopEquipementsOrMech = m_ShopItem.m_ParentShopData.m_ShopType == EShopType.KnightBlueprintShop || m_ShopItem.m_ParentShopData.m_ShopType == EShopType.MechBlueprintShop;
 
 		m_ProgressBar.gameObject.SetActive(isCurrentShopEquipementsOrMech || m_ShopItem.m_ParentShopData.m_ShopType == EShopType.VehicleBlueprintShop);
 		if (m_ProgressBar)

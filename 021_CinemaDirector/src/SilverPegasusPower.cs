@@ -1,5 +1,4 @@
 using UnityEngine;
-using BelmeZa.RData;
 using System.Collections.Generic;
 using BelmeZa;
 

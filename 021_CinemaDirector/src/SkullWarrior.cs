@@ -467,7 +467,7 @@ public class SkullWarrior : EnemyController
     private bool ApplyHit(CollisionSampler aSampler, int aDamage)
     {
         // An allied warrior hits the layer used for its side's opponents instead of players.
-        LayerMaskConstants mask = this.IsAlly() ? LayerMaskConstants.NEX17FENCE : LayerMaskConstants.PLAYER;
+        LayerMaskConstants mask = this.IsAlly() ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT;
         List<GameObject> sampleresult = aSampler.GetCollisions(mask);
 
         HitableObject hitableObject;

@@ -118,7 +118,7 @@ public class SlammerBloblin : PoundingBloblin
 
         bool hitSignal = false;
         // Only players within 1.5 units of the landing point are checked.
-        Collider[] hitTargets = Physics.OverlapSphere(this.transform.position, 1.5f, (int)LayerMaskConstants.PLAYER);
+        Collider[] hitTargets = Physics.OverlapSphere(this.transform.position, 1.5f, (int)LayerMaskConstants.KNIGHT);
         for(int i = 0; i < hitTargets.Length; i++)
         {
             // Screw this, grab that player

@@ -101,7 +101,7 @@ public class SlimeBlastBall : DirectProjectile
         // Spawn visuals
         Ray myRay = new Ray( transform.position + Vector3.up, -Vector3.up ); // start the raycast over so we get the real impact point
         RaycastHit hitInfo;
-        if( Physics.Raycast( myRay, out hitInfo, System.Single.PositiveInfinity, ( int ) LayerMaskConstants.COMBAT_ZONE )
+        if( Physics.Raycast( myRay, out hitInfo, System.Single.PositiveInfinity, ( int ) LayerMaskConstants.GROUND )
          || Physics.Raycast( myRay, out hitInfo, System.Single.PositiveInfinity, ( int ) LayerMaskConstants.ENEMY ) )
         {
             Vector3 hitPoint = hitInfo.point;
@@ -246,7 +246,7 @@ public class SlimeBlastRain : MonoBehaviour
         }
         else
         {
-            myRandomTarget = CombatEnemyUtil.GetRandomZoneTarget( m_Caster, m_radius, ( int ) LayerMaskConstants.PLAYER );
+            myRandomTarget = CombatEnemyUtil.GetRandomZoneTarget( m_Caster, m_radius, ( int ) LayerMaskConstants.KNIGHT );
         }
         m_LastProjectileFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_SlimeBlast, myRandomTarget, Vector3.forward, 0f, "Power" );
         if( !m_Caster.IsKnight() )

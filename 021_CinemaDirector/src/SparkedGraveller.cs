@@ -16,7 +16,7 @@ public class SparkedGraveller : FieryGoblin
         LayerMaskConstants enemyMask;
         {
             // Allies damage the layer of their side's opponents instead of players.
-            enemyMask = (IsAlly()) ? LayerMaskConstants.NEX17FENCE : LayerMaskConstants.PLAYER;
+            enemyMask = (IsAlly()) ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT;
         }
 
         List<CharacterController> targets = CombatEnemyUtil.GetCharactersInRange(transform.position, m_ExplosionRadius, (int)enemyMask);

@@ -1,7 +1,5 @@
 using UnityEngine;
-using CollisionCheck;
 using System.Collections;
-using CollisionCheck.Optimization;
 
 /// <summary>
 /// Moves along the trail colliders and hits the controlled knight at most once per

@@ -1,7 +1,7 @@
+using static StateMachineGame;
 using System.Collections;
 using System.Collections.Generic;
 using BelmeZa;
-using StateMachineGame;
 using UnityEngine;
 using static CharacterController;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BelmeZa;
-using Frima;
 
 //=========================================================================================
 public class StoneBurstPower : Power

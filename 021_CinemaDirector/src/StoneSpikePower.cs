@@ -1,6 +1,5 @@
 using UnityEngine;
 using BelmeZa;
-using Frima;
 
 //=========================================================================================
 public class StoneSpikePower : Power

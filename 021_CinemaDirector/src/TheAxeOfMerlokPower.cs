@@ -18,6 +18,7 @@ public class TheAxeOfMerlokPower : MerlokPower
     private const int CHARACTER_LAYER = 65536;
 
     private TheAxeOfMerlokData m_TypedPowerData;
+    private float FullPowerDuration;
     private Vector3 Lightning_Height = Vector3.up * 20.0f;
     private Vector3 Caster_Height = Vector3.forward + Vector3.up;
     private List<TargetingLightning> m_TargetingsLightning = new List<TargetingLightning>();

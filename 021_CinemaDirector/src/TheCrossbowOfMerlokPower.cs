@@ -14,6 +14,7 @@ public class TheCrossbowOfMerlokPower : MerlokPower
     /// </summary>
     private const float SOARING_EAGLE_ANIM_TIMING = 0.8f;
     protected TheCrossbowOfMerlokData m_TypedPowerData;
+    private float m_Duration;
 
     private PlayingFX m_CrossbowFX;
 

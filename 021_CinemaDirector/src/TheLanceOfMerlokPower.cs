@@ -10,6 +10,8 @@ using UnityEngine;
 public class TheLanceOfMerlokPower : MerlokPower
 {
     private TheLanceOfMerlokData m_TypedPowerData;
+    private float Duration;
+    private PlayingFX m_AuraFX;
     private Vector3 m_CenterPosition;
     private PlayingFX m_LanceFX;
     private HitData m_LanceHitData;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using BelmeZa;
-using LEGOEnum;
 using UnityEngine;
 
 /// <summary>

@@ -76,7 +76,7 @@ public class ThunderingThrashPower : Power
         // The icon outlives the remaining time by the particle fade wait, so its particles can
         // fade before it is pooled.
         m_ShockIcon = PlayPowerFX(m_Data.m_IconFX, m_PowerCaster.Position, Vector3.zero, RemainingTime + m_Data.m_WaitingTimeFadeParticules, RemainingTime);
-        m_ShockIcon.SetFollowParent(m_PowerCaster.transform);
+        m_ShockIcon.SetFollowParent(m_PowerCaster.transform, Vector3.zero);
         m_Head = m_ShockIcon.GetComponentInChildren<ThunderingThrashHead>();
         
         PlayPowerFX(m_Data.m_ElectrocuteFX, m_ShockIcon.transform.position, Vector3.zero, SHOCK_DURATION).SetParent(m_ShockIcon.transform);

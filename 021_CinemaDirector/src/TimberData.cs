@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using BelmeZa;
-using ScriptableObjects;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-using Extensions;
 
 /// <summary>
 /// Inspector-edited settings only; this class holds no behaviour of its own.

@@ -1,5 +1,4 @@
 using BelmeZa;
-using BelmeZa.RData;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

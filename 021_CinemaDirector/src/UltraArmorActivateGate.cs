@@ -1,4 +1,3 @@
-using Allalor2D.MGTK;
 using BelmeZa;
 using UnityEngine;
 

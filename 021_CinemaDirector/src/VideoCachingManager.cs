@@ -149,6 +149,7 @@ public class VideoCachingManager : MonoSingleton<VideoCachingManager>
 	{
         bool hasMisingVideo = false;
         string localVideoPath, localVideoTmpFilePath;
+        m_MissingVideoInCacheList.Clear();
 
         foreach (VideoCachingData cachingData in m_CachingDataList)
 		{

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using BelmeZa;
 using BelmeZa.EnumMapper;
-using BelmeZa.ScreenManager;
 using UnityEngine.UI;
 
 /// <summary>

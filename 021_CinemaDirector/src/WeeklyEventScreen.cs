@@ -1,4 +1,5 @@
 using BelmeZa;
+using BelmeZa.Extension.Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -424,7 +425,7 @@ public class WeeklyEventScreen : UIScreen
 
         if (aState == StateOpen)
         {
-            yield return UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ChestReward, "Title", LootManager.Instance.MemoryBitLootData.GetWeeklyEventChestMemoryCount(ProgressionManager.Instance.ArenaProgression.m_CurrentArenaMissionIndex), ERewardType.REWARD_MEMORY_BITS);
+            yield return UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ChestReward, new object[] { "Title", LootManager.Instance.MemoryBitLootData.GetWeeklyEventChestMemoryCount(ProgressionManager.Instance.ArenaProgression.m_CurrentArenaMissionIndex), ERewardType.REWARD_MEMORY_BITS });
             ChestRewardScreen rewardScreen = ScreenManager.Instance.GetScreen(EScreenMap.GetValue(EScreen.ChestReward).m_Screen) as ChestRewardScreen;
             if (rewardScreen != null)
             {

@@ -1,9 +1,6 @@
 using UnityEngine;
-using Frima.Game;
 using System.Collections;
 using BelmeZa;
-using UMapEvents;
-using DG.Tweening;
 using System.Collections.Generic;
 
 /// <summary>

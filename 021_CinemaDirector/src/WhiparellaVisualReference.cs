@@ -1,5 +1,4 @@
 using UnityEngine;
-using Frima.Game;
 
 /// <summary> This class holds the references on all the Whiparella gameobject and components. </summary>
 public class WhiparellaVisualReference : EnemyVisualReference

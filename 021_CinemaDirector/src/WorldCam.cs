@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BelmeZa;
-using BelmeZa.ScreenManager;
 using BelmeZa.EnumMapper;
 using System;
 

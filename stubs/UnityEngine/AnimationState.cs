@@ -5,8 +5,10 @@ namespace UnityEngine
 	{
 		readonly AnimationClip m_Clip;
 		internal AnimationState(AnimationClip clip) { m_Clip = clip; }
+		public string name { get { return m_Clip.name; } }
 		public float length { get { return m_Clip.length; } }
 		public float speed = 1f;
 		public float time;
+		public bool enabled;
 	}
 }

@@ -9,6 +9,13 @@ namespace UnityEngine
 		public PhysicMaterial material { get; set; }
 		public Bounds bounds { get { return new Bounds(Center, Extents * 2f); } }
 		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			float lDistance;
+			bool lHit = Cast(ray, 0f, maxDistance, out lDistance);
+			hitInfo = lHit ? Hit(ray, 0f, lDistance) : default(RaycastHit);
+			return lHit;
+		}
 
 		internal bool IsLive { get { return enabled && !m_Destroyed && gameObject.IsLive; } }
 		internal Rigidbody Body { get { return GetComponentInParent<Rigidbody>(); } }
@@ -43,6 +50,11 @@ namespace UnityEngine
 				distance = Mathf.Max(distance + d, lEnter);
 			}
 			return false;
+		}
+		internal RaycastHit Hit(Ray ray, float radius, float distance)
+		{
+			Vector3 lCentre = ray.GetPoint(distance), lNormal = Normal(lCentre);
+			return new RaycastHit { m_Point = lCentre - lNormal * radius, m_Normal = lNormal, m_Distance = distance, m_Collider = this };
 		}
 		static bool Slab(Ray ray, Vector3 min, Vector3 max, out float enter, out float exit)
 		{

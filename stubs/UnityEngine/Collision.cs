@@ -1,14 +1,14 @@
-// Engine stand-in: Collision, sent with OnCollisionEnter/Stay/Exit: the other collider and the contacts.
+// Engine stand-in: Collision, sent with OnCollisionEnter/Stay/Exit: the other collider's object and body, and the contacts.
 namespace UnityEngine
 {
 	public class Collision
 	{
-		internal Collision(Collider other, ContactPoint[] contacts) { collider = other; this.contacts = contacts; }
+		readonly Collider m_Collider;
 
-		public Collider collider { get; private set; }
+		internal Collision(Collider other, ContactPoint[] contacts) { m_Collider = other; this.contacts = contacts; }
+
 		public ContactPoint[] contacts { get; private set; }
-		public Rigidbody rigidbody { get { return collider.Body; } }
-		public Transform transform { get { return rigidbody != null ? rigidbody.transform : collider.transform; } }
-		public GameObject gameObject { get { return collider.gameObject; } }
+		public Rigidbody rigidbody { get { return m_Collider.Body; } }
+		public GameObject gameObject { get { return m_Collider.gameObject; } }
 	}
 }

@@ -1,10 +1,9 @@
-// Engine stand-in: Keyframe, a point of an AnimationCurve with its tangents.
+// Engine stand-in: Keyframe, a point of an AnimationCurve with its tangents (flat unless an asset gives them).
 namespace UnityEngine
 {
 	public struct Keyframe
 	{
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent) : this() { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+		public Keyframe(float time, float value) : this() { this.time = time; this.value = value; }
 
 		public float time { get; set; }
 		public float value { get; set; }

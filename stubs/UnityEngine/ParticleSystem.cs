@@ -1,6 +1,6 @@
 // Engine stand-in: ParticleSystem keeping its module settings (the modules are views that write through). It plays
-// from the start (play on awake); Play/Pause/Stop/Clear/Simulate set its state, with its children by default. A
-// playing or simulated system holds its steady count of particles (rate x lifetime, up to maxParticles) at the emitter.
+// from the start (play on awake) and holds its steady count of particles (rate x lifetime, up to maxParticles) at the
+// emitter; Play/Simulate bring them, Stop/Clear take them away, Pause keeps them, with the children by default.
 using System;
 
 namespace UnityEngine
@@ -10,26 +10,26 @@ namespace UnityEngine
 		internal MinMaxGradient m_StartColor = Color.white, m_ColorOverLifetime = Color.white;
 		internal MinMaxCurve m_StartSize = 1f, m_StartSpeed = 5f, m_StartLifetime = 5f, m_StartDelay, m_StartRotation, m_Rate = 10f, m_Size = 1f, m_VelocityX, m_VelocityY, m_VelocityZ;
 		internal int m_MaxParticles = 1000;
-		internal bool m_Emitting = true, m_SizeOverLifetime, m_Playing = true, m_Paused, m_HasParticles = true;
+		internal bool m_Emitting = true, m_SizeOverLifetime, m_Alive = true;
 
 		public uint randomSeed { get; set; }
-		public bool isPlaying { get { return m_Playing && !m_Paused; } }
+		public float time { get; set; }
 		public MainModule main { get { return new MainModule(this); } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 		public ColorOverLifetimeModule colorOverLifetime { get { return new ColorOverLifetimeModule(this); } }
 		public SizeOverLifetimeModule sizeOverLifetime { get { return new SizeOverLifetimeModule(this); } }
 		public VelocityOverLifetimeModule velocityOverLifetime { get { return new VelocityOverLifetimeModule(this); } }
 
-		public void Play(bool withChildren = true) { Each(withChildren, p => { p.m_Playing = p.m_HasParticles = true; p.m_Paused = false; }); }
-		public void Pause(bool withChildren = true) { Each(withChildren, p => p.m_Paused = p.m_Playing); }
-		public void Stop(bool withChildren = true) { Each(withChildren, p => p.m_Playing = p.m_Paused = p.m_HasParticles = false); }
-		public void Clear(bool withChildren = true) { Each(withChildren, p => p.m_HasParticles = false); }
-		/// Fast-forwards by t seconds and leaves the system paused.
-		public void Simulate(float t, bool withChildren = true, bool restart = true) { Each(withChildren, p => { p.m_Playing = p.m_Paused = true; p.m_HasParticles = t > 0f; }); }
+		public void Play(bool withChildren = true) { Each(withChildren, p => p.m_Alive = true); }
+		public void Pause(bool withChildren = true) { }
+		public void Stop(bool withChildren = true) { Each(withChildren, p => p.m_Alive = false); }
+		public void Clear(bool withChildren = true) { Each(withChildren, p => p.m_Alive = false); }
+		/// Fast-forwards by t seconds (paused there): particles exist once some time has run.
+		public void Simulate(float t, bool withChildren = true) { Each(withChildren, p => p.m_Alive = t > 0f); }
 
 		public int GetParticles(Particle[] particles)
 		{
-			int lCount = !m_HasParticles || !m_Emitting ? 0 : Math.Min(Math.Min(particles.Length, m_MaxParticles), (int)Math.Ceiling(m_Rate.constantMax * m_StartLifetime.constantMax));
+			int lCount = !m_Alive || !m_Emitting ? 0 : Math.Min(Math.Min(particles.Length, m_MaxParticles), (int)Math.Ceiling(m_Rate.constantMax * m_StartLifetime.constantMax));
 			for (int i = 0; i < lCount; i++) particles[i].position = Vector3.zero;
 			return lCount;
 		}

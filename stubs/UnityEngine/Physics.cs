@@ -82,9 +82,7 @@ namespace UnityEngine
 			foreach (Collider lCollider in Live(layerMask, triggers))
 			{
 				float lDistance;
-				if (!lCollider.Cast(ray, radius, maxDistance, out lDistance)) continue;
-				Vector3 lCentre = ray.GetPoint(lDistance), lNormal = lCollider.Normal(lCentre);
-				lHits.Add(new RaycastHit { m_Point = lCentre - lNormal * radius, m_Normal = lNormal, m_Distance = lDistance, m_Collider = lCollider });
+				if (lCollider.Cast(ray, radius, maxDistance, out lDistance)) lHits.Add(lCollider.Hit(ray, radius, lDistance));
 			}
 			return lHits.OrderBy(h => h.distance).ToList();
 		}
@@ -118,7 +116,8 @@ namespace UnityEngine
 					Rigidbody ra = lBodies[i], rb = lBodies[j];
 					if (ReferenceEquals(ra, rb) || !lBounds[i].Intersects(lBounds[j])) continue;
 					bool lTrigger = a.isTrigger || b.isTrigger, lMoving = (ra != null && !ra.isKinematic) || (rb != null && !rb.isKinematic);
-					if ((!lTrigger && !lMoving) || s_IgnoredPairs.Contains(Pair(a, b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
+					if ((!lTrigger && !lMoving) || s_IgnoredPairs.Contains(Pair(a, b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)
+						|| !a.IsLive || !b.IsLive) continue;
 					Vector3 lPoint;
 					if (!Touch(a, b, out lPoint)) continue;
 					KeyValuePair<Collider, Collider> lPair = Pair(a, b);

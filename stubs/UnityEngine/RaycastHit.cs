@@ -7,11 +7,10 @@ namespace UnityEngine
 		internal float m_Distance;
 		internal Collider m_Collider;
 
-		public Vector3 point { get { return m_Point; } }
+		public Vector3 point { get { return m_Point; } set { m_Point = value; } }
 		public Vector3 normal { get { return m_Normal; } }
 		public float distance { get { return m_Distance; } }
 		public Collider collider { get { return m_Collider; } }
-		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.Body : null; } }
-		public Transform transform { get { Rigidbody lBody = rigidbody; return lBody != null ? lBody.transform : m_Collider != null ? m_Collider.transform : null; } }
+		public Transform transform { get { Rigidbody lBody = m_Collider != null ? m_Collider.Body : null; return lBody != null ? lBody.transform : m_Collider != null ? m_Collider.transform : null; } }
 	}
 }

@@ -10,6 +10,11 @@ namespace UnityEngine
 			this.depth = depth;
 		}
 
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth)
+		{
+			this.format = format;
+		}
+
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
 		public int antiAliasing { get; set; } = 1;

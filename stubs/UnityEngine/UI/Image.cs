@@ -20,6 +20,7 @@ namespace UnityEngine.UI
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 		public int fillOrigin { get { return m_FillOrigin; } set { m_FillOrigin = value; } }
 		public virtual float flexibleHeight => -1f;
+		public virtual float flexibleWidth => -1f;
 
 		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : (Texture)Texture2D.whiteTexture;
 	}

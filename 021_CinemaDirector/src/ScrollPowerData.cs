@@ -1,0 +1,7 @@
+/// <summary>
+/// One power entry of a power column.
+/// </summary>
+public class ScrollPowerData
+{
+	public EPower m_PowerId;
+}

@@ -1,0 +1,61 @@
+using BelmeZa;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The first screen: shows the initial loading while the game boots, then enables its buttons
+/// (play, account) once the game is launched; the account state is checked from then on.
+/// </summary>
+public class SplashScreen : UIScreenWithLogin
+{
+    public Button[] m_Buttons = new Button[0];
+    public GameObject m_InitialLoading;
+
+    private bool m_IsLoginInitialized;
+
+    private void Start()
+    {
+        AnalyticsManager.ScreenAnalytics.StartLogSplashScreenEvent();
+    }
+
+    protected override EErrorCode GetTryConnectErrorCode()
+    {
+        return EErrorCode.SPLASHSCREEN_TRYCONNECT;
+    }
+
+    protected override string GetLoginSourceName()
+    {
+        return "SplashScreen";
+    }
+
+    public void ActivateButtons(bool aActive)
+    {
+        for (int i = 0; i < m_Buttons.Length; i++)
+        {
+            m_Buttons[i].interactable = aActive;
+        }
+        if (aActive && !m_IsLoginInitialized)
+        {
+            m_IsLoginInitialized = true;
+            InitLogin();
+        }
+    }
+
+    public void ActivateInitialLoading(bool aActive)
+    {
+        if (m_InitialLoading != null)
+        {
+            m_InitialLoading.SetActive(aActive);
+        }
+    }
+
+    /// <summary>
+    /// Play: leaves the splash for the world map.
+    /// </summary>
+    public void OnPlayClicked()
+    {
+        ActivateButtons(false);
+        AnalyticsManager.ScreenAnalytics.EndLogSplashScreenEvent();
+        UnityScreenManagerGame.Instance.ChangeLevel(EScene.WorldMap);
+    }
+}
