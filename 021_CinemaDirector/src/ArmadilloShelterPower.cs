@@ -27,7 +27,7 @@ public class ArmadilloShelterPower : Power
         base.UnleashPower();
 
         // Cleared when it finishes, so ManagePowerDone only fades a sound that is still playing.
-        m_LoopSFX = GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_LoopSFX, maxVol: 1f, fadeInDuration: 0);
+        m_LoopSFX = GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_LoopSFX, 1f, 0);
         if (m_LoopSFX != null)
         {
             m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) =>
@@ -36,7 +36,7 @@ public class ArmadilloShelterPower : Power
             });
         }
 
-        GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_AppearSFX, maxVol: 1f, fadeInDuration: 0);
+        GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_AppearSFX, 1f, 0);
 
         // A duration of -1 means no separate fade start is given for this effect.
         m_ActivateFX = PlayPowerFX(
@@ -125,7 +125,7 @@ public class ArmadilloShelterPower : Power
 
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.FadeOut(fadeDelay: FADE_OUT);
+            m_LoopSFX.FadeOut(FADE_OUT);
         }
     }
 }

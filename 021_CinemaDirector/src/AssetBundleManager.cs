@@ -369,7 +369,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
         }
     }
 
-    private IEnumerator ConnectToAssetBundleServer()
+    public IEnumerator ConnectToAssetBundleServer()
     {
         m_IsConnectedToAssetBundleServer = false;
         if (GetAssetBundleManagerMode == AssetBundleManagerMode.DebugNexUsingLocalPath)

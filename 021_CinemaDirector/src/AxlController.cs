@@ -74,7 +74,7 @@ public class AxlController : KnightController
                 AxlVisualRef.m_ChargeAttackImpactFX.SetActive(true);
 			}
 
-			HitEnemies(lHitEnemies);
+			HitEnemies(lHitEnemies, Vector3.zero);
 		}
 	}
 

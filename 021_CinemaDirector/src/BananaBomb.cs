@@ -13,6 +13,8 @@ public class BananaBomb : UnityBehaviour, IPoolableObject
     public Rigidbody m_Rigidbody;
 
     const string HEAL_SOUND_NAME = "BananaBomb_Heal";
+    const int WALKABLE_LAYER = 1 << LayerConstants.GROUND;
+    const int ENEMY_LAYER_MASK = GameConstants.ENEMY_LAYER_MASK;
     const string EXPLOSION_SOUND_NAME = "BananaBomb_Explosion";
 
     KnightController m_Owner;
@@ -36,7 +38,7 @@ public class BananaBomb : UnityBehaviour, IPoolableObject
         // The explosion is placed at ground height beneath the giant fruit.
         m_GiantExplosion = MonoSingleton<FXManager>.Instance.PlayFX(m_BananaData.m_GiantExplosion, new Vector3(m_GiantBananaObj.transform.position.x, 0, m_GiantBananaObj.transform.position.z), Vector3.forward);
 
-        var enemies = Physics.OverlapSphere(transform.position, m_BananaData.m_ExplosionRadius, EnemyUtil.ENEMY_LAYER_MASK);
+        var enemies = Physics.OverlapSphere(transform.position, m_BananaData.m_ExplosionRadius, ENEMY_LAYER_MASK);
 
         var hit = new HitData(m_BananaData.m_BananaBombFlatBaseDamage, m_Owner, m_BananaData.GenericData.m_PowerElement)
         {

@@ -67,6 +67,11 @@ public class BattlePlayStarterVideo : BattleTutorialSubStep
         Complete();
     }
 
+    private void OnVideoCompleted(string obj, int aStopPercent)
+    {
+        OnVideoCompleted(obj);
+    }
+
     private void OnVideoSeekPositionReached(int aPercentValue)
     {
         //Pause and show button

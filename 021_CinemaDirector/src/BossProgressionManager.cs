@@ -50,6 +50,15 @@ public class BossProgressionManager : ISavedGameDataApplicator
     public int[] m_NbTryOnCurrentGauntlet = new int[(int)EGauntletState.ALL_BOSSES_DONE];
     public int[] m_GauntletTimes = new int[(int)EGauntletState.ALL_BOSSES_DONE];
     public bool m_GauntletReplayedOnce;
+    /// <summary>
+    /// The weekly boss whose leaderboard is shown; its value is the board's mission id. NONE while
+    /// no weekly boss is known.
+    /// </summary>
+    public EEnemy m_CurrentWeeklyBoss = EEnemy.NONE;
+    /// <summary>
+    /// Set when the player heads for the weekly boss fight from a weekly boss screen.
+    /// </summary>
+    public static bool s_IsWeeklyRememberShown;
     private bool m_NewWeekGauntletIcon = true;
    
 

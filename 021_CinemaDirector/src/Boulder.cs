@@ -86,7 +86,7 @@ public class Boulder : DestructableGPI
             else
                 tTarget += transform.forward * 5f;
 
-            AudioManager.Instance.PlaySound(ESFX.ThrowBoulder_SFX, transform);
+            AudioManager.Instance.PlaySound("ThrowBoulder_SFX", transform);
             // If the target is still the boulder's own position, the ballistic formula would
             // divide by a zero distance, so the boulder is sent straight up instead.
             bool aMayFallImmediatlyLock = tTarget == transform.position;
@@ -106,7 +106,7 @@ public class Boulder : DestructableGPI
         {
             dir = -(transform.position - tFarthestChar.transform.position);
         }
-        AudioManager.Instance.PlaySound(ESFX.ThrowBoulder_SFX, transform);
+        AudioManager.Instance.PlaySound("ThrowBoulder_SFX", transform);
         KnockBack(m_Body, dir, m_PushForce);
         StartCoroutine(WaitUntilVelocityNull());
     }
@@ -340,7 +340,7 @@ public class Boulder : DestructableGPI
         transform.localRotation = Quaternion.identity;
         m_Animator.SetTrigger("Explode");
 
-        AudioManager.Instance.PlaySound(ESFX.BoulderDestroyed_SFX, transform);
+        AudioManager.Instance.PlaySound("BoulderDestroyed_SFX", transform);
 
         CombatManager.Instance.MediumCameraShake();
     }

@@ -11,11 +11,11 @@ public class CamShake
     [System.NonSerialized] public float m_CurTimeLeft;
     [System.NonSerialized] public float m_CurIntensity;
 
-    public CamShake(float aDuration, float aIntensity, float aDamping)
+    public CamShake(float duration, float intensity, float decreaseFactor)
     {
-        m_Duration = aDuration;
-        m_Intensity = aIntensity;
-        m_Damping = aDamping;
+        m_Duration = duration;
+        m_Intensity = intensity;
+        m_Damping = decreaseFactor;
     }
 
     public void Reset()

@@ -477,7 +477,7 @@ public class ChallengeManager : MonoSingleton<ChallengeManager>, ISavedGameDataA
 
 						//Effect
 
-						EFX l_EfxType = target is MechController ? EFX.PERSISTANT_SKULL_FIRE_MECH:EFX.PERSISTANT_SKULL_FIRE;
+						EFX l_EfxType = target is MechController ? EFX.CURSE_DAMAGE_MECH:EFX.CURSE_DAMAGE_KNIGHT;
 						PlayingFX l_FX = MonoSingleton<FXManager>.Instance.PlayFX(l_EfxType, 1f, "CombatSpecific");
 						l_FX.transform.parent = (target.VisualReference as KnightVisualReference).SpecialEffectBone;
 						l_FX.transform.localPosition = Vector3.zero;

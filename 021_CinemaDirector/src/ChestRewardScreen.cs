@@ -368,7 +368,7 @@ public class ChestRewardScreen : UIScreen, IBlueprintAnimReceiver
 
 		// At low quality the texture is loaded from the SD folder by swapping "/HD" for "/SD" in
 		// the path, with the same name and type.
-		if (MonoSingleton<BelmeZa.QualityManager>.Instance.CurrentQuality == BelmeZa.EQualityLevel.LOW)
+		if (MonoSingleton<BelmeZa.QualityManager>.Instance.CurrentQuality == (int)EQualitySettings.Fastest)
 		{
 			RData lowData = new RData (d.path.Replace("/HD", "/SD"), d.name, d.type);
 			m_StudImage.texture = lowData.target as Texture;

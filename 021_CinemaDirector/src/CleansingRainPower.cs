@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using BelmeZa;
-using log4net;
 
 /// <summary>
 /// Cleansing Rain power: spawns a dome that heals and protects the caster,

@@ -270,7 +270,8 @@ public class CobraBackstabPower : Power
 
     void RebootCam()
     {
-        MonoSingleton<CombatManager>.Instance.SetCameraPosFromData();
+        MissionData lMission = MonoSingleton<CombatManager>.Instance.MissionData;
+        MonoSingleton<CombatManager>.Instance.SetCameraPosFromData(MechUtil.IsMechMission(lMission) || MechUtil.IsArenaMechMission(lMission));
         CamFollowTarget lCameraCombatZone = MonoSingleton<CombatManager>.Instance.m_CameraCombatZone;
         lCameraCombatZone.m_Ori.m_Target = mCaster.VisualReference.m_CamTarget;
         lCameraCombatZone.m_Pos.m_Target = mCaster.VisualReference.m_CamTarget;

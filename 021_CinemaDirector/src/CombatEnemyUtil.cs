@@ -1,5 +1,4 @@
 using UnityEngine;
-using log4net;
 using System.Collections.Generic;
 using BelmeZa;
 using System.Linq;
@@ -848,8 +847,7 @@ public class CombatEnemyUtil
                 return;
             }
 
-            // The polygon test uses the character's Position. Whether height is counted depends on
-            // IsInsidePoly.
+            // The polygon test uses the character's Position on the ground plane.
             if (aCharacter.Position.IsInsidePoly(aPoints))
             {
                 characters.Add(aCharacter);

@@ -336,7 +336,7 @@ public class CombatLoader
         RData[] dataToPreload = ProgressionManager.Instance.m_ArenaDataFXToPreload;
         for (int i = 0; i < dataToPreload.Length; i++)
         {
-            FXManager.Instance.AddPowerPool(dataToPreload[i]);
+            FXManager.Instance.AddPowerPool(dataToPreload[i], 1);
         }
     }
 
@@ -639,7 +639,7 @@ public class CombatLoader
 			for (int j = 0; j < combatZone.m_EnemyWaveList.Count; j++)
 			{
 				EnemyWave enemyWave = combatZone.m_EnemyWaveList[j];
-				if (enemyWave.WaveType == EEnemyWaveType.SPECIFIC_ENEMIES)
+				if (enemyWave.WaveType == EWaveType.USE_SPAWN_POINTS)
 				{
 					for (int k = enemyWave.EnemyInfo.Count - 1; k >= 0; --k)
 					{
@@ -653,7 +653,7 @@ public class CombatLoader
 						}
 					}
 				}
-				else // EEnemyWaveType.SPECIFIC_ENEMIES_AROUND_PLAYER
+				else // EWaveType.SPAWN_AROUND_PLAYER
 				{
 					for (int k = enemyWave.EnemyToSpawnAroundPlayer.Count - 1; k >= 0; --k)
 					{

@@ -667,8 +667,8 @@ public class CombatManager : MonoSingleton<CombatManager>
             else
             {
                 MonoSingleton<ProgressionManager>.Instance.AddPlayerToParty(EKnightType.Clay);
-                // Second hero only once onboarding has reached the Bearzerk selection step.
-                if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.TutoWielder_Bearzerk_Selected)
+                // Second hero only once onboarding has reached the knights-unite cutscene.
+                if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.CutSceneKnightsUnite)
                 {
                     MonoSingleton<ProgressionManager>.Instance.AddPlayerToParty(EKnightType.Macy);
                 }

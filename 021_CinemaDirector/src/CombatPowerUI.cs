@@ -174,7 +174,7 @@ public class CombatPowerUI : UnityBehaviour
 
     public void OnPowerClick()
     {
-        if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep <= OnboardingManager.OnboardingStep.Test_FirstExplanation
+        if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep <= EOnboardingStep.ClickPower
             && mPowerData.PowerID == EPower.STRONGHOLD_OF_RESOLUTION)
         {
             MonoSingleton<OnboardingManager>.Instance.HideTutorialArrow();

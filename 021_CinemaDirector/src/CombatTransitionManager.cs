@@ -90,11 +90,11 @@ public class CombatTransitionManager : MonoSingleton<CombatTransitionManager> {
 			} else {
 				BeginScan(true);
 			}
-		} else if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.Playing && mCurrentCombat.m_KnightSpecificBattle==EKnightType.None) {
+		} else if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep >= EOnboardingStep.OnboadingFinished && mCurrentCombat.m_KnightSpecificBattle==EKnightType.None) {
 			MonoSingleton<UnityScreenManagerGame>.Instance.ChangeLevel(EScene.PowerSelectorBattle, true);
 		} else {
 			MonoSingleton<CombatManager>.Instance.AutoSelectKnight(MonoSingleton<CombatTransitionManager>.Instance.CurrentMissionData, false);
-			if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.UseOrbObstacle) {
+			if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.DialogAvaRealScan) {
 				// The selector opens only with at least 4 unlocked powers, 2 of them non-Merlok;
 				// otherwise powers are chosen automatically.
 				if (ProgressionManager.PowerProgressionManager.UnlockedPowerCount >= 4 && ProgressionManager.PowerProgressionManager.UnlockedNonMerlokPowerCount >= 2) {

@@ -45,11 +45,11 @@ public class ComingSoonGate : MonoBehaviour
         WorldMapManager.Instance.m_Fortrex.DisableControls(false);
 
         //Show Screen Popup
-        UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ComingSoon,
+        UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ComingSoon, new object[] {
                                                                      m_ShowVideoButton,
                                                                      m_TitleLocID,
                                                                      m_BodyLocID,
-                                                                     m_SpriteName);
+                                                                     m_SpriteName });
     }
 
 

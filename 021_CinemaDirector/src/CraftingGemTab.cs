@@ -95,7 +95,7 @@ public class CraftingGemTab : MonoBehaviour
 			if (lItem != null)
 			{
 				GemInfoPanel lGemReward = lItem.GetComponent<GemInfoPanel>();
-				lGemReward.SetGemRotation();
+				lGemReward.SetGemRotation(true);
 			}
 		}
 	}

@@ -41,7 +41,7 @@ public class CreditsScreen : UIScreen
         foreach (KeyValuePair<string, int> kv in m_TagsSizeDictionnary)
         {
             int size = kv.Value;
-            if (MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQuality.LOW)
+            if (MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQualitySettings.Fastest)
             {
                 // On LOW quality sizes are scaled by the hardware factor and truncated, e.g.
                 // factor 0.75 turns 68 into 51.

@@ -67,7 +67,7 @@ public class CutsceneManager : MonoSingleton<CutsceneManager>
 		StartCoroutine(PreloadCutsceneCoroutine(aECutscene, aOnLoadingDone));
 	}
 
-	public IEnumerator PreloadCutsceneCoroutine(ECutscene aECutscene, Action<CutscenePreloader> aOnLoadingDone)	{
+	public IEnumerator PreloadCutsceneCoroutine(ECutscene aECutscene, Action<CutscenePreloader> aOnLoadingDone = null)	{
         
         if(aECutscene == ECutscene.None)
 			yield break;

@@ -52,7 +52,7 @@ public class DamageTrail : MonoBehaviour, IPoolableObject
         CreateFirstDamageZone(m_Caster.transform.position + m_OffsetCollision);
     }
 
-    public void Init(float aHitFrequency, float aOffsetDuration, int aDamage, float aPercent, string aOnHitSoundName, GameObject aCaster, EPowerColor aPowerColor, List<EElement> aPowerElement, string aPoolName = "", Vector3 aOffsetCollision = new Vector3())
+    public void Init(float aHitFrequency, float aOffsetDuration, int aDamage, float aPercent, string aOnHitSoundName, GameObject aCaster, EPowerColor aPowerColor = EPowerColor.NONE, List<EElement> aPowerElement = null, string aPoolName = "", Vector3 aOffsetCollision = new Vector3())
     {
         gameObject.SetActive(true);
       

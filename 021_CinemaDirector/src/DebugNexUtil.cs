@@ -117,10 +117,10 @@ public class DebugNexUtil
 		}
 
 
-		string l_Line = "AttackPowerBonus: "+l_TotalEquipmentProgression.GetEquipmentAttackPowerBonus(aKnightType);
-		l_Line+= "\tCritChanceBonus: "+l_TotalEquipmentProgression.GetEquipmentCritChanceBonus(aKnightType);
-		l_Line+= "\tDefenseBonus: "+l_TotalEquipmentProgression.GetEquipmentDefenseBonus(aKnightType);
-		l_Line+= "\tHitPointBonus: "+l_TotalEquipmentProgression.GetEquipmentHitPointBonus(aKnightType);
+		string l_Line = "AttackPowerBonus: "+l_TotalEquipmentProgression.GetEquipmentBonus(aKnightType, ECharacterStatsType.Attack);
+		l_Line+= "\tCritChanceBonus: "+l_TotalEquipmentProgression.GetEquipmentBonus(aKnightType, ECharacterStatsType.CriticalChance);
+		l_Line+= "\tDefenseBonus: "+l_TotalEquipmentProgression.GetEquipmentBonus(aKnightType, ECharacterStatsType.Defense);
+		l_Line+= "\tHitPointBonus: "+l_TotalEquipmentProgression.GetEquipmentBonus(aKnightType, ECharacterStatsType.HitPoint);
 	}
 
 	[System.Diagnostics.Conditional("ENABLE_DEBUG_UTIL")]
@@ -158,7 +158,7 @@ public class DebugNexUtil
 		l_Section.AddLine("Game server: "+Where2GoManager.Instance.GameServerURL, -1f, EDebugNexDisplayColor.Default);
 		l_Section.AddLine("LegoId server: "+Where2GoManager.Instance.LegoIdServerURL, -1f, EDebugNexDisplayColor.Default);
 
-		l_Section.AddLine("QualitySetting Unity Quality: "+QualitySettings.GetQualityLevel(), -1f, EDebugNexDisplayColor.Default);
+		l_Section.AddLine("QualitySetting Unity Quality: "+UnityEngine.QualitySettings.GetQualityLevel(), -1f, EDebugNexDisplayColor.Default);
 		l_Section.AddLine("QualityManager Quality: "+QualityManagerNex.Instance.GetQuality(), -1f, EDebugNexDisplayColor.Default);
 	}
 

@@ -247,7 +247,7 @@ public class  DebugUtil
         aSection.AddLine("LegoId server: " + MonoSingleton<Where2GoManager>.Instance.LegoIdServerURL, -1.0f, EDebugDisplayColor.Default);
 
         // Quality settings
-        aSection.AddLine("QualitySetting Unity Quality: " + QualitySettings.GetQualityLevel(), -1.0f, EDebugDisplayColor.Default);
+        aSection.AddLine("QualitySetting Unity Quality: " + UnityEngine.QualitySettings.GetQualityLevel(), -1.0f, EDebugDisplayColor.Default);
         aSection.AddLine("QualityManager Quality: " + MonoSingleton<QualityManagerNex>.Instance.GetQuality(), -1.0f, EDebugDisplayColor.Default);
     }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using BelmeZa;
-using BelmeZa.QualityManager;
 
 [Serializable]
 public class Range

@@ -58,7 +58,7 @@ public class DeviousDemolitionPower : Power
 
         // next play the aura FX that symbolizes a power cast on the caster.
         this.PlayAuraFX(this.m_TypedPowerData.m_AuraFX, this.m_TypedPowerData.m_ForbiddenFXColors);
-        MonoSingleton<GameAudioManager>.Instance.Play2DSound(this.m_TypedPowerData.m_AppearSFX, audio_source_index: 0);
+        MonoSingleton<GameAudioManager>.Instance.Play2DSound(this.m_TypedPowerData.m_AppearSFX);
 
 
         // lastly call the exploding sequence, "ExplosionSequence"
@@ -89,7 +89,7 @@ public class DeviousDemolitionPower : Power
         yield return new WaitForSeconds(m_TypedPowerData.m_DelayBeforeExplosion);
 
         // spawn the small booms around
-        MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_FirstBoomSFX, audio_source_index: 0);
+        MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_FirstBoomSFX);
         // Each small blast adds its own shake, so four shakes are added in the same frame.
         Boom(m_SpawnPoint + Vector3.left * m_TypedPowerData.m_FirstBoomDistance);
         Boom(m_SpawnPoint + Vector3.right * m_TypedPowerData.m_FirstBoomDistance);
@@ -97,7 +97,7 @@ public class DeviousDemolitionPower : Power
         Boom(m_SpawnPoint + Vector3.back * m_TypedPowerData.m_FirstBoomDistance);
 
         yield return new WaitForSeconds(m_TypedPowerData.m_DelayBetweenSmallBooms);
-        MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_SecondBoomSFX, audio_source_index: 0);
+        MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_SecondBoomSFX);
         Boom(m_SpawnPoint + Vector3.left * m_TypedPowerData.m_SecondBoomDistance);
         Boom(m_SpawnPoint + Vector3.right * m_TypedPowerData.m_SecondBoomDistance);
         Boom(m_SpawnPoint + Vector3.forward * m_TypedPowerData.m_SecondBoomDistance);
@@ -105,7 +105,7 @@ public class DeviousDemolitionPower : Power
 
         // delay the big boom
         yield return new WaitForSeconds(m_TypedPowerData.m_DelayBeforeLargeBoom);
-        MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_ThirdBoomSFX, audio_source_index: 0);
+        MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_ThirdBoomSFX);
         // The effect's lifetime is the duration plus the fadeout, so 1.0 + 0.5 gives 1.5 seconds.
         PlayPowerFX(m_TypedPowerData.m_LargeBoomFX, m_SpawnPoint, Vector3.zero, m_TypedPowerData.m_LargeBoomDuration + m_TypedPowerData.m_LargeBoomFadeoutDuration, m_TypedPowerData.m_LargeBoomDuration);
 

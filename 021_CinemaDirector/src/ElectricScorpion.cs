@@ -23,7 +23,7 @@ public class ElectricScorpion : FireScorpion
         this.MeleeHit(collision, Damage);
         // The impact effect is tinted after playing and lasts 2 s.
         PlayingFX fx = FXManager.Instance.PlayFX(m_Nex17Data.m_AttackImpact, (VisualReference as FireScorpionVisualReference).Claws.transform.position,
-            Vector3.zero, pName:"CombatSpecific", pDuration:2);
+            Vector3.zero, aPoolGroupName: "CombatSpecific", aDuration: 2);
 
         fx.SetFxColor(m_Nex17Data.m_HitFXColors);
     }

@@ -311,7 +311,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 			
 			if(IsForbiddenBossBattle(aTileIndex))
 			{
-				yield return StartCoroutine(MonoSingleton<CombatManager>.Instance.ShowForbiddenIntroSequence());
+				yield return StartCoroutine(MonoSingleton<CombatManager>.Instance.ShowForbiddenIntroSequence(true));
 			}
 			else
 			{
@@ -434,7 +434,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
                     yield return new WaitForEndOfFrame();
                 }
 
-                if(nextWaveCondition == ENextWaveCondition.ON_ALL_ENEMY_DEAD && CombatEnemyUtil.GetEnemyCount() <= 0)
+                if(nextWaveCondition == ENextWaveCondition.KILL_ALL_ENEMIES && CombatEnemyUtil.GetEnemyCount() <= 0)
                 {
                     canSpawnNextWave = true;
                 }

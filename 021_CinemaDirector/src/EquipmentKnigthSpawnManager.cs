@@ -125,7 +125,7 @@ public class EquipmentKnigthSpawnManager : MonoSingleton<EquipmentKnigthSpawnMan
         // mode is not reused.
         if (!playerList.Contains(lastPlayedKnight))
         {
-            lastPlayedKnight = this.m_IsMechUpgrade ? EKnightType.CyberTech : EKnightType.ClayFinn;
+            lastPlayedKnight = this.m_IsMechUpgrade ? EKnightType.ClayMech : EKnightType.Clay;
             ProgressionManager.Instance.m_SelectedKnightType = EKnightType.None;
         }
 

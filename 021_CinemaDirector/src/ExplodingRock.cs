@@ -60,7 +60,7 @@ public class ExplodingRock : DestructableGPI
         bool tOriginalColor = true;
         float tTimer = 0.0f;
 
-        AudioManager.Instance.PlaySound(ESFX.ExplosiveRock_Tictoc, transform);
+        AudioManager.Instance.PlaySound("ExplosiveRock_Tictoc", transform);
         // Runs whole phases, so total time rounds up to a multiple of m_FuseTimePhase. Example:
         // 4.5 / 1.5 gives three phases.
         while (tTimer < m_FuseTimeTotal)
@@ -150,7 +150,7 @@ public class ExplodingRock : DestructableGPI
 
         StartCoroutine(GpiExplodeDelayed(gpis));
 
-        AudioManager.Instance.PlaySound(ESFX.ExplosiveRock_Explosion, transform);
+        AudioManager.Instance.PlaySound("ExplosiveRock_Explosion", transform);
 
         Destroy();
         CombatManager.Instance.BigCameraShake();

@@ -416,9 +416,9 @@ public class FXManager : MonoSingleton<FXManager>
 
 
 		bool isMechMission = MonoSingleton<CombatManager>.Instance.IsCurrentMissionMech();
-		// Outside mech missions this requests EFX.UNKNOWN. AddGenericCombatPool adds nothing when
+		// Outside mech missions this requests EFX.NONE. AddGenericCombatPool adds nothing when
 		// the mapped RData is null or empty.
-		AddGenericCombatPool((isMechMission) ? EFX.CUBE_CRAWLER_INPUT_BEAM : EFX.UNKNOWN, 1);
+		AddGenericCombatPool((isMechMission) ? EFX.CUBE_CRAWLER_INPUT_BEAM : EFX.NONE, 1);
 
 		AddGenericCombatPool(EFX.ENEMY_SPAWN_LIGHTNING, 3);
 		

@@ -28,13 +28,13 @@ public class FireBreathAttack : MonoBehaviour
             m_CurrentDelay += Time.deltaTime;
             if (m_CurrentDelay > m_DamageDelay)
             {
-                int tLayerMask = LayerMaskConstants.KNIGHT;
+                int tLayerMask = (int)LayerMaskConstants.KNIGHT;
 
                 // An ally thrower, or any thrower set through SetThrower, flips the target layer;
                 // with no thrower it stays on knights.
                 if (m_Thrower != null && m_Thrower.IsAlly())
                 {
-                    tLayerMask = LayerMaskConstants.ENEMY;
+                    tLayerMask = (int)LayerMaskConstants.ENEMY;
                 }
 
                 m_CurrentDelay = 0f;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using BelmeZa;
 
 /// <summary>
 /// Outcome phase of the fish combo: three fish follow the caster in a chain, and one dies at each

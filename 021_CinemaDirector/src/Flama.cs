@@ -661,7 +661,7 @@ public class Flama : BossController {
 			if(IsImmuneToStatusEffect) {
 				IsImmuneToStatusEffect = false;
 			}
-			gameObject.SetLayerOnChildrenExt(LayerConstants.ENEMY, true);
+			gameObject.SetLayerOnChildren(LayerConstants.ENEMY, true);
 		}
 		else {
 			m_IsTargetable = false;
@@ -672,7 +672,7 @@ public class Flama : BossController {
 			if(!IsImmuneToStatusEffect) {
 				IsImmuneToStatusEffect = true;
 			}
-			gameObject.SetLayerOnChildrenExt(LayerConstants.CROWD_CONTROLLED_CHARACTER, true);
+			gameObject.SetLayerOnChildren(LayerConstants.CROWD_CONTROLLED_CHARACTER, true);
 		}
 	}
 

@@ -93,7 +93,7 @@ public class ForbiddenBoss : EnemyController
         MonoSingleton<GameAudioManager>.Instance.PlayForbiddenPowerCalloutSoundASynch(m_ForbiddenPowerData.PowerID);
 
         ForbiddenBossPowerActivation forbiddenActivation = gameObject.AddComponent<ForbiddenBossPowerActivation>();
-        forbiddenActivation.Init(m_ForbiddenPowerData.PowerID, this);
+        forbiddenActivation.Init(m_ForbiddenPowerData.PowerID, this, null);
         forbiddenActivation.SetLayerRecursively(m_ForbiddenCastFX.gameObject, LayerConstants.COMBAT_FOCUS);
     }
 
@@ -147,7 +147,7 @@ public class ForbiddenBoss : EnemyController
         {
             // Waits m_ShieldAppearDelay first so the arc FX lines up with the shield appearing in
             // the animation.
-            m_FlourishFx = MonoSingleton<FXManager>.Instance.PlayFX(GetForbiddenBossData().m_ForbiddenArcFX, shieldReference.m_ShieldBone.transform.position, Vector3.forward, animDuration: 0, overrideSortingOrderName: "CombatSpecific");
+            m_FlourishFx = MonoSingleton<FXManager>.Instance.PlayFX(GetForbiddenBossData().m_ForbiddenArcFX, shieldReference.m_ShieldBone.transform.position, Vector3.forward, aDuration: 0, aPoolGroupName: "CombatSpecific");
             m_FlourishFx.transform.parent = shieldReference.m_ShieldBone.transform;
         }
     }
@@ -173,7 +173,7 @@ public class ForbiddenBoss : EnemyController
     {
         if (m_CastedPower != null)
         {
-            m_CastedPower.TerminatePower();
+            m_CastedPower.TerminatePower(true);
             m_CastedPower = null;
         }
     }

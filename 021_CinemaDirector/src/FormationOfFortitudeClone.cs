@@ -243,7 +243,7 @@ public class FormationOfFortitudeClone : MonoBehaviour, IPoolableObject, IArcher
 
 	private void ToggleCloneActive(bool aToggle)
 	{
-		Transform lVisualParent = this.transform.FindChildByNameExt ("VisualParent");
+		Transform lVisualParent = this.transform.FindChildByName ("VisualParent");
 		if (lVisualParent != null) 
 		{
 			lVisualParent.gameObject.SetActive (aToggle);

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using BelmeZa;
+using BelmeZa.Extension.Unity;
 
 /// <summary>
 /// Casts a formation of four clone FX that ride along with the caster, then forces the power done

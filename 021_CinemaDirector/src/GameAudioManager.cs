@@ -870,6 +870,19 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>, ExternalAudioIn
 	}
 	
 	/// <summary>
+	/// Names of the world map's sound effects.
+	/// </summary>
+	public static class eGameSFX
+	{
+		public const string Birds = "Birds";
+		public const string Boulder = "Boulder";
+		public const string Bending_House = "Bending_House";
+		public const string Shrinking_House = "Shrinking_House";
+		public const string Bending_Tree = "Bending_Tree";
+		public const string Releasing_Tree = "Releasing_Tree";
+	}
+
+	/// <summary>
 	/// This is the track to start once the current music finishes fading, together with how it
 	/// should be started.
 	/// </summary>

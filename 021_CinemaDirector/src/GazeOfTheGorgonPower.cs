@@ -136,7 +136,7 @@ public class GazeOfTheGorgonPower : Power
 
     private void InitHitzone()
     {
-        PlayingFX tPlayingFX = MonoSingleton<FXManager>.Instance.GetFromPool(this.m_TypedPowerData.m_Hitzone, "Power");
+        PlayingFX tPlayingFX = MonoSingleton<FXManager>.Instance.GetFromPool(this.m_TypedPowerData.m_Hitzone, "Power").GetComponent<PlayingFX>();
         this.m_Hitzone = tPlayingFX.gameObject.GetComponent<GazeOfTheGorgonHitzone>();
         // Passing false keeps local values, which are then reset to sit on the visual root.
         this.m_Hitzone.transform.SetParent(this.mCaster.KnightVisualRef.m_VisualParent, false);

@@ -251,7 +251,7 @@ public class GemInfoPanel : SnapingScrollListItem
 		m_GemObj.SetupGemWithParent(m_GemParent);
 		// The pooled gem may come from a world layer; moving it to the UI layer lets the UI camera
 		// render it.
-		m_GemParent.SetLayerOnChildrenExt(LayerConstants.UI, true);
+		m_GemParent.SetLayerOnChildren(LayerConstants.UI, true);
 		m_GemObj.Show(aDissolve ? m_DissolveInDuration : 0f, aDelay);
 		if (aWithSparkles && MonoSingleton<CraftingManager>.Instance.GetEquippedPowerGemBoost(gem) > 0)
 		{

@@ -1023,7 +1023,7 @@ public class GeneralGarg : ForbiddenBoss
 		m_ForbiddenPowerMeleeAttack = false;
 		m_BasicAttackCooldown = 0f;
 
-		FreezeRotationY();
+		FreezeRotationY(true);
 
 		SphereCollider lSphereCollider = m_VisualReference.m_MeleeHitDetection.GetComponent<SphereCollider>();
 		lSphereCollider.enabled = true;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BelmeZa;
 
 /// <summary>
 /// Drive-by spike; it is removed on any hit, but deals damage only to targetable characters on the

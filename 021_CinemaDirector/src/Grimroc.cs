@@ -401,7 +401,7 @@ public class Grimroc : ForbiddenBoss
         // Dead minions are pruned first, so the cap counts only living spawns.
         if (m_SpawnedEnemies.Count < m_Data.m_MaxSpawnedEnemies)
         {
-            m_SpawnedEnemies.Add(MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(m_Data.m_HurlMonster, aPosition, null, EPowerColor.NONE, false, true, isBossSpawned: true));
+            m_SpawnedEnemies.Add(MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(m_Data.m_HurlMonster, aPosition, null, EPowerColor.NONE, false, true));
         }
     }
 

@@ -133,7 +133,7 @@ public class HorribleHungerPower : Power
 		// power.
 		while (RemainingTime > m_PowerData.m_SnakeCD)
 		{
-			CharacterController target = CombatEnemyUtil.GetRandomCharacterInRange(m_AuraSpawnPos, m_PowerData.m_AuraRange, IsCasterKnight ? (int)ENeroScapeTag.ENEMY : (int)ENeroScapeTag.KNIGHT, null);
+			CharacterController target = CombatEnemyUtil.GetRandomCharacterInRange(m_AuraSpawnPos, m_PowerData.m_AuraRange, IsCasterKnight ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT, null);
 
 			PlayingFX snakeFX      = PlayPowerFX(m_PowerData.m_SnakeFX, m_AuraSpawnPos, Vector3.zero, SNAKE_FX_LIFETIME, -1, false);
 			HorribleHungerSnake snake = snakeFX.GetComponent<HorribleHungerSnake>();

@@ -267,7 +267,7 @@ public class HubItem : VirtualScrollItem
         {
             // At low quality the fallback URL is played even when it is empty; VideoUrl only
             // controls whether the button is shown.
-            url = MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQuality.Low ? m_VideoFallbackUrl : m_VideoUrl;
+            url = MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQualitySettings.Fastest ? m_VideoFallbackUrl : m_VideoUrl;
         }
 
         MonoSingleton<PopupManagerGame>.Instance.CloseLoadingPopup();

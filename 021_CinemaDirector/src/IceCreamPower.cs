@@ -45,7 +45,7 @@ using UnityEngine;
 
             // Weapon level 30 or higher uses the level-6 weapon part, which SwapWeapon hides in
             // place of the normal one.
-            m_IsUsingLv6Weapon = MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetKnightProgression(mCaster.GetKnightType()).ProgressionByEquipmentSlot[(int)EEquipmentSlots.WEAPON].Level >= 30;
+            m_IsUsingLv6Weapon = MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetKnightProgression(mCaster.GetKnightType()).ProgressionByEquipmentSlot[(int)EBlueprintEquipmentSlotType.Weapon].Level >= 30;
             // One WaitForSeconds is reused by every thaw timer, matching the freeze length.
             m_FreezeDelay = new WaitForSeconds(GetEffect(m_Data.m_FreezeDuration));
             m_FrozenEnemies = new List<CharacterController>();

@@ -198,6 +198,8 @@ public enum EScreen
   GameFaderWithoutBlocker = 147,
   ArenaLevelRequirementPopup = 148,
   NewUserWhatsNew = 149,
+  ComingSoon = 150,
+  EncyclopediaScreen = 151,
 };
 internal enum ESide
 {

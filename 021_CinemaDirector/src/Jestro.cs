@@ -41,7 +41,7 @@ public class ActionCondition
 /// </summary>
 public class JestroActionData
 {
-	public JESTRO_STATE State			= JESTRO_STATE.NONE;
+	public JESTRO_STATE State;
 	public float		Cooldown		= 0.0f;
 	public float		TimeLeft		= 0.0f;
 	public bool			ConditionsAreOR	= true;
@@ -705,7 +705,7 @@ public class Jestro : BossController
 			mCurrentPhase.Destroy();
 			mCurrentPhase = new JestroPhase2();
 			mCurrentPhase.Init(this);
-			ChangeState(ENEMY_STATE.PHASE_CHANGE);
+			ChangeState(JESTRO_STATE.CHANGE_PHASE);
 			SwitchPhase();
 			return true;
 		}
@@ -716,7 +716,7 @@ public class Jestro : BossController
 			mCurrentPhase.Destroy();
 			mCurrentPhase = new JestroPhase3();
 			mCurrentPhase.Init(this);
-			ChangeState(ENEMY_STATE.PHASE_CHANGE);
+			ChangeState(JESTRO_STATE.CHANGE_PHASE);
 			SwitchPhase();
 			return true;
 		}

@@ -247,8 +247,8 @@ public class KnightUpgradeSlot : UnityBehaviour
             }           
         }
 
-        // During mech onboarding up to UpgradeLvl02_CheckMeter, only the weapon slot can be used.
-        if(m_IsMechUpgrade && mSlotType != EBlueprintEquipmentSlotType.Weapon && OnboardingManager.Instance.CurrentOnboardingStep <= EOnboardingStep.UpgradeLvl02_CheckMeter)
+        // During mech onboarding up to UpgradeLvl02, only the weapon slot can be used.
+        if(m_IsMechUpgrade && mSlotType != EBlueprintEquipmentSlotType.Weapon && OnboardingManager.Instance.CurrentOnboardingStep <= EOnboardingStep.UpgradeLvl02)
         {
             UpgradeButton.interactable = false;
             m_UpgradeButton_MissBlueprints.interactable = false;

@@ -85,7 +85,7 @@ public class LanguagesScreen : UIScreen
 		MonoSingleton<FontConfigManager>.Instance.OnNewFontLoadingCompleted -= OnNewFontLoadingCompleted;
 
 		//Set language now, in case of wrong world text, will have updated its font at this moment
-		MonoSingleton<OptionsManager>.Instance.SetLanguageCode(this.m_NewLanguageCodeToSet);
+		LocalizationManager.CurrentLanguageCode = this.m_NewLanguageCodeToSet;
 		// Cleared after use and the loading flag dropped, which lets the next language click
 		// through.
 		this.m_NewLanguageCodeToSet = null;
@@ -105,12 +105,12 @@ public class LanguagesScreen : UIScreen
 		if (MonoSingleton<AssetBundleManager>.Instance.m_IsConnectedToAssetBundleServer)
 		{
 			// Check for asset bundle update!
-			yield return StartCoroutine(MonoSingleton<AssetBundleManager>.Instance.CheckAssetBundleUpdate(true));
+			MonoSingleton<AssetBundleManager>.Instance.CheckAssetBundleUpdate(LocalizationManager.CurrentLanguageCode);
 		}
 		else //if server not connected, display popup saying we can't load or something
 		{
 			//Restore previous language since we can't load assetbundle
-			MonoSingleton<OptionsManager>.Instance.SetLanguageCode(mInitialLanguageCode);
+			LocalizationManager.CurrentLanguageCode = mInitialLanguageCode;
 			refreshSelectedLanguage();
 
 			string popupTitle = I2.Loc.LocalizationManager.GetTermTranslation("Error/AssetBundleUpdate/Title");
@@ -142,13 +142,13 @@ public class LanguagesScreen : UIScreen
 		MonoSingleton<UnityScreenManagerGame>.Instance.ChangeScreen(EScreen.OptionsScreen, null, true);
 		
 		// save language settings
-		MonoSingleton<OptionsManager>.Instance.SaveSettings();
+		PlayerPrefs.Save();
 		
 		// Settings are saved first, then listeners told of a change only if the code differs from
 		// the one on opening.
 		if( mInitialLanguageCode != LocalizationManager.CurrentLanguageCode)
 		{
-			MonoSingleton<OptionsManager>.Instance.OnLanguageChanged();
+			MonoSingleton<OptionsManager>.Instance.OnLanguageChangedEvent?.Invoke();
 		}
 	}
 

@@ -8,7 +8,7 @@ public class LavaTrail : EffectZone, IPoolableObject
 {
     private LavaBeetleData m_Data;
 
-    public void Init(LavaBeetleData aData, int aDamage, string aPoolGroupName, CharacterController aTrailOwner, EPowerColor aPowerColor)
+    public void Init(LavaBeetleData aData, int aDamage, string aPoolGroupName, CharacterController aTrailOwner, EPowerColor aPowerColor = EPowerColor.NONE)
     {
         m_Data = aData;
 

@@ -1069,7 +1069,7 @@ public class LavariaUltimate : BossController
         {
             yield return null;
             Vector3 randomPosition = randomArenaPos[ballsCounts - 1];
-            PlayingFX ball = MonoSingleton<FXManager>.Instance.PlayFX(RDataAttack, randomPosition, Vector3.forward, poolName: poolName);
+            PlayingFX ball = MonoSingleton<FXManager>.Instance.PlayFX(RDataAttack, randomPosition, Vector3.forward, aPoolGroupName: poolName);
             TrajectoryPrediction trajectoryPrediction = ball.GetComponent<TrajectoryPrediction>();
             trajectoryPrediction.enabled = true;
 
@@ -1533,13 +1533,13 @@ public class LavariaUltimate : BossController
         {
             IsInvincible = false;
             IsImmuneToStatusEffect = false;
-            gameObject.SetLayerOnChildrenExt(LayerConstants.ENEMY, true);
+            gameObject.SetLayerOnChildren(LayerConstants.ENEMY, true);
         }
         else
         {
             IsInvincible = true;
             IsImmuneToStatusEffect = true;
-            gameObject.SetLayerOnChildrenExt(LayerConstants.CROWD_CONTROLLED_CHARACTER, true);
+            gameObject.SetLayerOnChildren(LayerConstants.CROWD_CONTROLLED_CHARACTER, true);
         }
     }
 

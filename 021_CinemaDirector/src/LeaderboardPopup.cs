@@ -148,8 +148,8 @@ public class LeaderboardPopup : UIScreen
 			}
 		});
 
-		if (MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.m_CurrentWeeklyBoss != EEnemy.None &&
-		    MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.IsWeeklyDataRetreived)
+		if (MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.m_CurrentWeeklyBoss != EEnemy.NONE &&
+		    MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.HasServerTime)
 		{
 			StartCoroutine(UpdateLeaderBoardTimeRemaining());
 		}
@@ -234,7 +234,7 @@ public class LeaderboardPopup : UIScreen
 		
 		while (true)
 		{
-			MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.ShowWeeklyBossTimeLeft(m_LeaderBoardTimerLabel);
+			MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.ShowGauntletTimeLeft(m_LeaderBoardTimerLabel);
 			yield return new WaitForSeconds(1f);
 		}
 	}

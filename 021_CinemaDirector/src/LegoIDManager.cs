@@ -425,6 +425,12 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
     [HideInInspector]
     public bool m_LegoIDPopupActivated = false;
 
+    /// <summary>
+    /// True while the configuration loads, until OnAppConfigurationReady or OnAppConfigurationError.
+    /// </summary>
+    [HideInInspector]
+    public bool m_IsInitializeConfiguration;
+
     public bool m_FakeUrl;
 
     public TextAsset m_OfflineConfig;
@@ -528,6 +534,7 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
     /// </summary>
     private IEnumerator InitCoroutine()
     {
+        m_IsInitializeConfiguration = true;
        
         if (AppDebugIniUtility.Instance.IsDebugEnabled)
         {
@@ -625,6 +632,7 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
 
     private void SendAppConfigurationReady()
     {
+        m_IsInitializeConfiguration = false;
         if (OnAppConfigurationReady != null)
         {
             OnAppConfigurationReady();
@@ -633,6 +641,7 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
 
     private void SendAppConfigurationError()
     {
+        m_IsInitializeConfiguration = false;
         if(OnAppConfigurationError != null)
         {
             OnAppConfigurationError();

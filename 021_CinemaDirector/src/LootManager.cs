@@ -126,10 +126,10 @@ public class LootManager : MonoSingleton<LootManager>
         for (int i = 0; i < EnemySpawnManager.Instance.CountOfChickenDropByCombat; i++)
         {
             GameObject chiken =
-                FXManager.Instance.PlayFX(EFX.POULET, transform.position, Vector3.forward, 0f, PoolGroupTag.COMBAT_GENERIC)
+                FXManager.Instance.PlayFX(EFX.POULET, transform.position, Vector3.forward, 0f, FXManager.COMBAT_GENERIC_POOL_GROUP_NAME)
                                   .gameObject;
 
-            chiken.GetComponent<Poulet>().Init(addedLife, PoolGroupTag.COMBAT_GENERIC, aPosition, true);
+            chiken.GetComponent<Poulet>().Init(addedLife, FXManager.COMBAT_GENERIC_POOL_GROUP_NAME, aPosition, true);
         }
     }
 
@@ -137,7 +137,7 @@ public class LootManager : MonoSingleton<LootManager>
 
     #region Memory Bit Loot
 
-    public void SpawnMemoryBit(int aAmount, Vector3 aPos, Action aOnMemoryBitSpawnDone, bool aExplode = false, bool aSpawnInTryPowerScene = false, bool aIsOptimized = false, string aPoolGroup = PoolGroupTag.COMBAT_GENERIC)
+    public void SpawnMemoryBit(int aAmount, Vector3 aPos, Action aOnMemoryBitSpawnDone, bool aExplode = false, bool aSpawnInTryPowerScene = false, bool aIsOptimized = false, string aPoolGroup = FXManager.COMBAT_GENERIC_POOL_GROUP_NAME)
     {
         // Skips spawning in the try-power scenes unless the caller opts in.
         if (UnityScreenManagerGame.Instance.CurrentLevel == EScene.TryPower ||
@@ -191,7 +191,7 @@ public class LootManager : MonoSingleton<LootManager>
         StartCoroutine(MemoryBitDelayedSpawn(l_AmountByColor, l_MemoryBitData, aPos, aOnMemoryBitSpawnDone, aExplode, aPoolGroup));
     }
 
-    public void SpawnMegaMemoryBit(Vector3 aPos, float aMemoryBitScale, MemoryBitData aMemoryBitData, Action aOnMemoryBitSpawnDone, bool aExplode = false, bool aSpawnInTryPowerScene = false, bool aIsOptimized = false, string aPoolGroup = PoolGroupTag.COMBAT_GENERIC)
+    public void SpawnMegaMemoryBit(Vector3 aPos, float aMemoryBitScale, MemoryBitData aMemoryBitData, Action aOnMemoryBitSpawnDone = null, bool aExplode = false, bool aSpawnInTryPowerScene = false, bool aIsOptimized = false, string aPoolGroup = FXManager.COMBAT_GENERIC_POOL_GROUP_NAME)
     {
         if (UnityScreenManagerGame.Instance.CurrentLevel == EScene.TryPower ||
             UnityScreenManagerGame.Instance.CurrentLevel == EScene.TryPowerMech)
@@ -228,7 +228,7 @@ public class LootManager : MonoSingleton<LootManager>
         StartCoroutine(MemoryBitDelayedSpawn(amountByColor, infinittBitData, aPos, aOnMemoryBitSpawnDone, aExplode, aPoolGroup));
     }
 
-    public IEnumerator MemoryBitDelayedSpawn(int[] aAmountByColor, MemoryBitData[] aMemoryBitData, Vector3 aPosition, Action aOnMemoryBitSpawnDone, bool aExplode, string aPoolGroup = PoolGroupTag.COMBAT_GENERIC)
+    public IEnumerator MemoryBitDelayedSpawn(int[] aAmountByColor, MemoryBitData[] aMemoryBitData, Vector3 aPosition, Action aOnMemoryBitSpawnDone, bool aExplode, string aPoolGroup = FXManager.COMBAT_GENERIC_POOL_GROUP_NAME)
     {
         int worldMapMemoryBitSpawnLimiter = 0;
 
@@ -354,7 +354,7 @@ public class LootManager : MonoSingleton<LootManager>
         lMemoryBit = Math.Min(lMemoryBit, aMemoryBitCap);
 
         //Spawn Memory Bits
-        LootManager.Instance.SpawnMemoryBit(lMemoryBit, aPos, aOnMemoryBitSpawnDone, true, false, false, PoolGroupTag.MAP);
+        LootManager.Instance.SpawnMemoryBit(lMemoryBit, aPos, aOnMemoryBitSpawnDone, true, false, false, FXManager.MAP_POOL_GROUP_NAME);
     }
 
     #endregion
@@ -773,16 +773,16 @@ public class LootManager : MonoSingleton<LootManager>
         PlayingFX Token;
         switch (aRarity) {
             case ERarity.BRONZE:
-                Token = FXManager.Instance.PlayFX(EFX.BLUEPRINT_TOKEN_BRONZE, 0.0f, PoolGroupTag.COMBAT_GENERIC);
+                Token = FXManager.Instance.PlayFX(EFX.BLUEPRINT_TOKEN_BRONZE, 0.0f, FXManager.COMBAT_GENERIC_POOL_GROUP_NAME);
                 break;
             case ERarity.SILVER:
-                Token = FXManager.Instance.PlayFX(EFX.BLUEPRINT_TOKEN_SILVER, 0.0f, PoolGroupTag.COMBAT_GENERIC);
+                Token = FXManager.Instance.PlayFX(EFX.BLUEPRINT_TOKEN_SILVER, 0.0f, FXManager.COMBAT_GENERIC_POOL_GROUP_NAME);
                 break;
             case ERarity.GOLD:
-                Token = FXManager.Instance.PlayFX(EFX.BLUEPRINT_TOKEN_GOLD, 0.0f, PoolGroupTag.COMBAT_GENERIC);
+                Token = FXManager.Instance.PlayFX(EFX.BLUEPRINT_TOKEN_GOLD, 0.0f, FXManager.COMBAT_GENERIC_POOL_GROUP_NAME);
                 break;
            default:
-                Token = FXManager.Instance.PlayFX(EFX.BLUEPRINT_TOKEN_BRONZE, 0.0f, PoolGroupTag.COMBAT_GENERIC);
+                Token = FXManager.Instance.PlayFX(EFX.BLUEPRINT_TOKEN_BRONZE, 0.0f, FXManager.COMBAT_GENERIC_POOL_GROUP_NAME);
                 break;
         }
 
@@ -964,7 +964,7 @@ public class LootManager : MonoSingleton<LootManager>
             return;
 
         //get the FX for the challenge bit using the rarity
-        PlayingFX lChallengeBit = FXManager.Instance.PlayFX(lEFX, 0.0f, PoolGroupTag.COMBAT_SPECIFIC);
+        PlayingFX lChallengeBit = FXManager.Instance.PlayFX(lEFX, 0.0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
 
         //Spawn challenge bit at the position the enemies died
         lChallengeBit.GetComponent<ChallengeBit>().Init(aChallengeBitData, aPos, aExplode);

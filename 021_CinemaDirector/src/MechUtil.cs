@@ -50,10 +50,10 @@ public class MechUtil
 
     public static bool IsMech(EKnightType aKnightType)
     {
-        // Depends on the enum order: every value declared after Macy and before CommanderBlackBot
-        // counts as a mech. Adding a member in that range changes the result.
+        // Depends on the enum order: every value declared after Macy and before Count counts as a
+        // mech (None included). Adding a member in that range changes the result.
         if (aKnightType > EKnightType.Macy
-            &&  aKnightType < EKnightType.CommanderBlackBot)
+            &&  aKnightType < EKnightType.Count)
         {
             return true; 
         }

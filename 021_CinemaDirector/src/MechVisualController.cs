@@ -14,9 +14,9 @@ public class MechVisualController : KnightVisualController
     /// combo powers.
     /// </summary>
     public bool m_OverrideComboPowerTextures = false;
-    public EPower m_Shield1OverriddenComboPower = EPower.None;
-    public EPower m_Shield2OverriddenComboPower = EPower.None;
-    public EPower m_Shield3OverriddenComboPower = EPower.None;
+    public EPower m_Shield1OverriddenComboPower = EPower.NONE;
+    public EPower m_Shield2OverriddenComboPower = EPower.NONE;
+    public EPower m_Shield3OverriddenComboPower = EPower.NONE;
 
     private MechVisualReference m_MechVisualReference = null;
 
@@ -54,7 +54,7 @@ public class MechVisualController : KnightVisualController
         {
             ChangeShieldTexture(PowerUtil.GetPowerShieldTexture(m_Shield1OverriddenComboPower), PowerUtil.GetPowerShieldTexture(m_Shield2OverriddenComboPower), PowerUtil.GetPowerShieldTexture(m_Shield3OverriddenComboPower));
         }
-        else if (ComboPowerManager.Instance.m_ScanPower1 != EPower.None)
+        else if (ComboPowerManager.Instance.m_ScanPower1 != EPower.NONE)
         {
             ChangeShieldTexture(PowerUtil.GetPowerShieldTexture(ComboPowerManager.Instance.m_ScanPower1), PowerUtil.GetPowerShieldTexture(ComboPowerManager.Instance.m_ScanPower2), PowerUtil.GetPowerShieldTexture(ComboPowerManager.Instance.m_ScanPower3));
         }

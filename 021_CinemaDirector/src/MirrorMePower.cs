@@ -52,7 +52,7 @@ public class MirrorMePower : Power
 			m_TrailScript = weaponTrail.GetComponent<MeleeWeaponTrail>();
 			ColorTrail();
 		}
-		mCaster.AddGlowEffect(false, GetDuration() + m_PowerData.m_WaitingTimeFadeParticules);
+		mCaster.AddGlowEffect(false, GetDuration() + m_PowerData.m_WaitingTimeFadeParticules, Color.white);
 		MonoSingleton<GameAudioManager>.Instance.Play2DSound("MirrorMe_Appear");
 		m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("MirrorMe_Loop", mCaster.transform);
 		if (m_LoopSFX != null)

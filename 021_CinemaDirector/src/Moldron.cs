@@ -779,10 +779,10 @@ public class Moldron : BossController {
 
     void SetInvulnerable(bool aInvulnerable) {
         if (aInvulnerable) {
-            gameObject.SetLayerOnChildrenExt(LayerConstants.CROWD_CONTROLLED_CHARACTER, true);
+            gameObject.SetLayerOnChildren(LayerConstants.CROWD_CONTROLLED_CHARACTER, true);
         }
         else {
-            gameObject.SetLayerOnChildrenExt(LayerConstants.ENEMY, true);
+            gameObject.SetLayerOnChildren(LayerConstants.ENEMY, true);
         }
     }
 

@@ -1145,11 +1145,11 @@ public class MoldronVehicle : BossController
     {
         if (aInvulnerable)
         {
-            this.gameObject.SetLayerOnChildrenExt(LayerConstants.CROWD_CONTROLLED_CHARACTER);
+            this.gameObject.SetLayerOnChildren(LayerConstants.CROWD_CONTROLLED_CHARACTER);
         }
         else
         {
-            this.gameObject.SetLayerOnChildrenExt(LayerConstants.ENEMY);
+            this.gameObject.SetLayerOnChildren(LayerConstants.ENEMY);
         }
     }
 

@@ -469,7 +469,7 @@ public class Monstrox : ForbiddenBoss
 		ShowMonstrox(aShow: true);
 		PlaySFX("Monstrox_Flourish_SFX");
 		PlayFlourishAnimation(aOut ? 6.3f : 0f, "FlourishIn");
-		SetPaused(aPaused: true);
+		SetPaused(true);
 		VisualTransform.LookAt(base.transform.position + aFacing);
 		yield return new WaitForSeconds(3f);
 		SetupElectricShieldLineFX();
@@ -659,7 +659,7 @@ public class Monstrox : ForbiddenBoss
 			m_ElectricRainfallSetupTime = 1.7f;
 			SetUntouchable(aUntouchable: true);
 			LookAtPosition(base.transform.position + Vector3.forward);
-			ChangeMoveSpeed(m_Data.m_ElectricRainfallSpeedAdditive, aRevert: false);
+			ChangeMoveSpeed(m_Data.m_ElectricRainfallSpeedAdditive);
 			PlayLoop("Monstrox_ElectricRainfall_AcidLoop_SFX");
 		}
 		else
@@ -682,7 +682,7 @@ public class Monstrox : ForbiddenBoss
 				m_ElectricRainfallLightningCooldown = Time.time + m_Data.m_ElectricRainfallLightningCooldown;
 				Vector3 aPosition = AnticipateTargetPosition();
 				aPosition.y = 0f;
-				m_FXLightningTarget = PlayEnemyFX(m_Data.m_FXElectricRainfallLightningImpact, aPosition, base.transform.forward, m_Data.m_ElectricRainfallDuration + 1.7f, -1f, "CombatSpecific", pIsFollowing: false);
+				m_FXLightningTarget = PlayEnemyFX(m_Data.m_FXElectricRainfallLightningImpact, aPosition, base.transform.forward, m_Data.m_ElectricRainfallDuration + 1.7f, -1f, "CombatSpecific");
 				m_FXLightningTarget.OnAddedToPool += OnLightningTargetPooled;
 			}
 		}
@@ -704,7 +704,7 @@ public class Monstrox : ForbiddenBoss
 				mAnimator.ResetTrigger("ElectricRainfallThrow");
 				// Subtracts the same additive applied on entry, so the speed returns to its
 				// original value.
-				ChangeMoveSpeed(0f - m_Data.m_ElectricRainfallSpeedAdditive, aRevert: false);
+				ChangeMoveSpeed(0f - m_Data.m_ElectricRainfallSpeedAdditive);
 				m_FXAcidRainfall = null;
 			}
 		}
@@ -937,14 +937,14 @@ public class Monstrox : ForbiddenBoss
 		{
 			PlayEnemyFX(m_Data.m_FXNinjaPuff, m_SpawnedClones[i].transform.position, base.transform.forward, 1.5f);
 			m_SpawnedClones[i].GetComponent<Monstrox_FogClone>().m_FogClonesTornado -= SpawnTornado;
-			m_SpawnedClones[i].ReturnToPool(aFx: true);
+			m_SpawnedClones[i].ReturnToPool();
 		}
 		m_SpawnedClones.Clear();
 	}
 
 	private bool UpdateMoveTo(Vector3 aDestination, bool aFaceDirection = true)
 	{
-		if (!MoveTowards(aDestination, aStopAtEdge: false, aFaceDirection))
+		if (!MoveTowards(aDestination, false, aFaceDirection))
 		{
 			return IsInRange(aDestination, 1.25f);
 		}
@@ -1183,7 +1183,7 @@ public class Monstrox : ForbiddenBoss
 		CharacterController component = m_Target.GetComponent<CharacterController>();
 		if ((bool)component)
 		{
-			component.SetPaused(aPaused: true);
+			component.SetPaused(true);
 			StartCoroutine(ScaleTarget(component, m_VisualReference.m_ProjectileHandle.position));
 		}
 	}
@@ -1225,7 +1225,7 @@ public class Monstrox : ForbiddenBoss
 			yield return null;
 		}
 		aTarget.VisualTransform.localScale = targetScale;
-		aTarget.SetPaused(aPaused: false);
+		aTarget.SetPaused(false);
 	}
 
 	private Vector3 GetClosestEdge()

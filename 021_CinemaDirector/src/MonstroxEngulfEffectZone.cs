@@ -1,4 +1,5 @@
 using UnityEngine;
+using BelmeZa;
 
 /// <summary>
 /// Pull zone for the Engulf attack. It drags knights toward the engulf point and also applies a

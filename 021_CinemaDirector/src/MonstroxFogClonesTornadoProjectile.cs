@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using BelmeZa;
 
 /// <summary>
 /// Clone tornado. It lives for one second, dissolves, and then returns to its pool.

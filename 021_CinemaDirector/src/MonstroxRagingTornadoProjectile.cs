@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using BelmeZa;
 
 /// <summary>
 /// Wandering tornado that picks a new random horizontal direction every 2 s until its lifetime

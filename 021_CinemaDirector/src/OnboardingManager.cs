@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using BelmeZa;
 
 #if ENABLE_ANALYTICS
-using AnalyticsManager;
 #endif
 
 public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISavedGameDataApplicator

@@ -130,7 +130,7 @@ public class OutOfSoapPower : Power
                 m_Duration = m_PowerData.m_FearDuration,
                 HitFrequency = m_PowerData.m_TickFrequency,
                 m_KnightEffectFX = m_PowerData.m_SmokeTrailFX,
-                m_EffectFXPoolName = EFX.Pools.POWER,
+                m_EffectFXPoolName = FXManager.POWER_POOL_GROUP_NAME,
                 m_PowerColor = powerColor,
                 m_PowerElement = m_PowerData.GenericData.m_PowerElement,
                 m_FadeTime = m_PowerData.m_WaitingTimeFadeParticules,
@@ -152,7 +152,7 @@ public class OutOfSoapPower : Power
         {
             m_Duration = m_PowerData.m_FearDuration,
             m_Icon = EFX.FEAR_ICON,
-            m_PoolName = EFX.Pools.POWER,
+            m_PoolName = FXManager.POWER_POOL_GROUP_NAME,
             m_CasterGO = mCaster.gameObject,
             m_FleeRange = m_PowerData.m_FearRadius,
             m_TrailFX = null,

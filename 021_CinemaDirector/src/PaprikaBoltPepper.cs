@@ -48,7 +48,7 @@ public class PaprikaBoltPepper : UnityBehaviour, IPoolableObject
 
                 if (lBurnDoT)
                 {
-                    MonoSingleton<FXManager>.Instance.PlayFX(mBoltData.m_ImpactFX, lController.VisualReference.OverheadTransform.position, Vector3.zero, IMPACT_DURATION, EFX.Pools.POWER);
+                    MonoSingleton<FXManager>.Instance.PlayFX(mBoltData.m_ImpactFX, lController.VisualReference.OverheadTransform.position, Vector3.zero, IMPACT_DURATION, FXManager.POWER_POOL_GROUP_NAME);
 
                     RData fireFX = null;
                     // Sizes outside these cases leave fireFX null, so the burn runs with no fire

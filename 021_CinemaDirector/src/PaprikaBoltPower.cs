@@ -44,8 +44,8 @@ public class PaprikaBoltPower : Power
 			m_PowerElement = mPowerData.m_PowerElement,
 			m_PowerColor = mPowerData.PowerColor,
 			m_Color = Color.red,
-			m_PoolName = EFX.Pools.POWER,
-			PoolName = EFX.Pools.POWER,
+			m_PoolName = FXManager.POWER_POOL_GROUP_NAME,
+			PoolName = FXManager.POWER_POOL_GROUP_NAME,
 			m_HitData = new HitData(mData.m_BurnDamage, mCaster, mPowerData.m_PowerElement)
 	        {
 		        AttackPowerPercent = mData.m_BurnAPPercent,

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using BelmeZa;
 
 #pragma warning disable 0649
 

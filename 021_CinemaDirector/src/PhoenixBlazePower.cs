@@ -127,12 +127,12 @@ public class PhoenixBlazePower : Power
     IEnumerator DespawnKnight()
     {
         Transform lKnightTransform = mCaster.gameObject.transform;
-        FXStartColor lStarter = MonoSingleton<FXManager>.Instance.PlayFX(mCaster.GetKnightData().m_SwitchKnightFX, mCaster.transform.position, Vector3.zero, 5.0f, EFX.Pools.COMBAT_SPECIFIC, SPAWN_FX_FADE_TIME, false, false).GetComponent<FXStartColor>();
+        FXStartColor lStarter = MonoSingleton<FXManager>.Instance.PlayFX(mCaster.GetKnightData().m_SwitchKnightFX, mCaster.transform.position, Vector3.zero, 5.0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME, SPAWN_FX_FADE_TIME, false, false).GetComponent<FXStartColor>();
         if (lStarter != null)
         {
             lStarter.SetColor(mTypedPowerData.m_InFxColorArray);
         }
-        lStarter = MonoSingleton<FXManager>.Instance.PlayFX(mCaster.GetKnightData().m_SwitchKnightImpactFX, mCaster.transform.position, Vector3.zero, 5.0f, EFX.Pools.COMBAT_SPECIFIC, SPAWN_FX_FADE_TIME, false, false).GetComponent<FXStartColor>();
+        lStarter = MonoSingleton<FXManager>.Instance.PlayFX(mCaster.GetKnightData().m_SwitchKnightImpactFX, mCaster.transform.position, Vector3.zero, 5.0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME, SPAWN_FX_FADE_TIME, false, false).GetComponent<FXStartColor>();
         if (lStarter != null)
         {
             lStarter.SetColor(mTypedPowerData.m_InImpactFxColorArray);
@@ -155,12 +155,12 @@ public class PhoenixBlazePower : Power
     IEnumerator RespawnKnight()
     {
         Transform lKnightTransform = mCaster.gameObject.transform;
-        FXStartColor lStarter = MonoSingleton<FXManager>.Instance.PlayFX(mCaster.GetKnightData().m_SwitchKnightFX, mCaster.transform.position, Vector3.zero, 5.0f, EFX.Pools.COMBAT_SPECIFIC, SPAWN_FX_FADE_TIME, false, false).GetComponent<FXStartColor>();
+        FXStartColor lStarter = MonoSingleton<FXManager>.Instance.PlayFX(mCaster.GetKnightData().m_SwitchKnightFX, mCaster.transform.position, Vector3.zero, 5.0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME, SPAWN_FX_FADE_TIME, false, false).GetComponent<FXStartColor>();
         if (lStarter != null)
         {
             lStarter.SetColor(mTypedPowerData.m_InFxColorArray);
         }
-        lStarter = MonoSingleton<FXManager>.Instance.PlayFX(mCaster.GetKnightData().m_SwitchKnightImpactFX, mCaster.transform.position, Vector3.zero, 5.0f, EFX.Pools.COMBAT_SPECIFIC, SPAWN_FX_FADE_TIME, false, false).GetComponent<FXStartColor>();
+        lStarter = MonoSingleton<FXManager>.Instance.PlayFX(mCaster.GetKnightData().m_SwitchKnightImpactFX, mCaster.transform.position, Vector3.zero, 5.0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME, SPAWN_FX_FADE_TIME, false, false).GetComponent<FXStartColor>();
         if (lStarter != null)
         {
             lStarter.SetColor(mTypedPowerData.m_InImpactFxColorArray);

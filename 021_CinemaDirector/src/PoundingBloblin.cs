@@ -67,7 +67,7 @@ public class PoundingBloblin : EnemyController
         StartCoroutine("MoveOverTarget");
         // Collisions are off for the whole flight and only come back in BounceBack or
         // GetCrowdControlled.
-        DisablePhysics(aCollisionWithBlobbee: true, aCollisionWithPlayer: true, aCollisionWithBus: true);
+        DisablePhysics(true, true, true);
     }
 
     IEnumerator MoveOverTarget()
@@ -195,7 +195,7 @@ public class PoundingBloblin : EnemyController
                 normalizedKnockBackDirection.y = Mathf.Abs(normalizedKnockBackDirection.y);
 
                 spawnedEnemy.KnockBack(normalizedKnockBackDirection, 10);
-                spawnedEnemy.GetCrowdControlled(new CrowdControlledInfo(ECrowdControlReason.SpawnedFromBloblin.ToString(), typeof(KnockedInAirNotTargetableBehavior), ECrowdControlPriority.KNOCKED_IN_AIR, EPowerColor.NONE));
+                spawnedEnemy.GetCrowdControlled(new CrowdControlledInfo("SpawnedFromBloblin", typeof(KnockedInAirNotTargetableBehavior), ECrowdControlPriority.KNOCKED_IN_AIR, EPowerColor.NONE));
             }
         }
 

@@ -195,7 +195,7 @@ public abstract class Power : UnityBehaviour
 	/// Targets the closest targetable enemy, otherwise a point aSpawnDistance ahead of the caster,
 	/// then clamps the result into the arena.
 	/// </summary>
-	protected Vector3 GetSpawnPositionForClosestEnemy(float aSpawnDistance, float aPadding = 0.0f, Collider aCollider = null, float aYOffSet = 0.0f)
+	protected Vector3 GetSpawnPositionForClosestEnemy(float aSpawnDistance = 0.0f, float aPadding = 0.0f, Collider aCollider = null, float aYOffSet = 0.0f)
 	{
 		Vector3 pos = mCaster.transform.position;
 		Vector3 spawnPos = pos + (mCaster.transform.forward * aSpawnDistance);
@@ -220,7 +220,7 @@ public abstract class Power : UnityBehaviour
 		return pos;
 	}
 
-	protected Vector3 GetRandomPositionAroundCenter(float aRadius, float aPadding = 0.0f, Collider aCollider = null, float aYOffset = 0.2f)
+	protected Vector3 GetRandomPositionAroundCenter(float aRadius = 0.0f, float aPadding = 0.0f, Collider aCollider = null, float aYOffset = 0.2f)
 	{
 		Vector3 pos = Vector3.zero;
 		CombatZone currentCombatZone = MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone();

@@ -33,7 +33,7 @@ public class PowerActivation : MonoBehaviour {
 		mPowerCanceled = false;
 		mFader = null;
 		mPower = aPower;
-		mPowerOutro = PowerUtil.GetPowerData(aPower).Outro;
+		mPowerOutro = PowerUtil.GetPowerData(aPower).SpecificData.Outro;
 		mPowerHitCallback = aPowerHitCallback;
 		mPowerActivatedCallback = aPowerActivatedCallback;
 		mAnimator = GetComponent<Animator>();
@@ -139,7 +139,7 @@ public class PowerActivation : MonoBehaviour {
 		mCaster.ShowPowerOnShield(mPower);
 		if (mPowerOutro == PowerOutro.GROUND_STRIKE) {
 			mAnimator.SetTrigger("PowerGroundPound");
-		} else if (mPowerOutro == PowerOutro.SWORD_STRIKE) {
+		} else if (mPowerOutro == PowerOutro.WEAPON_UPWARD) {
 			mAnimator.SetTrigger("PowerSwordRaise");
 		} else if (mPowerOutro == PowerOutro.SHIELD_SHOOT) {
 			mAnimator.SetTrigger("PowerShieldShoot");

@@ -91,7 +91,7 @@ public class PowerCollectionInfoIcon : MonoBehaviour
 	/// </summary>
 	private void UnloadIcon()
 	{
-		if(m_CurrentPower != EPower.INVALID_POWER)
+		if(m_CurrentPower != EPower.NONE)
 		{
 			MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.DeleteReference( MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.PowerIconPath (PowerUtil.GetPowerData (m_CurrentPower).PowerNameID));
 		}

@@ -1,4 +1,5 @@
 using BelmeZa;
+using BelmeZa.Extension.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -43,7 +43,7 @@ public class PowerGridTab : MonoBehaviour
     {
         get
         {
-            if (m_ParentGrid != null && m_ParentGrid.m_DisplayMerlockPowerTab && m_Color == EPowerColor.MERLOCK)
+            if (m_ParentGrid != null && m_ParentGrid.m_DisplayMerlockPowerTab && m_Color == EPowerColor.NONE)
             {
                 return m_PowerIdList.Count;
             }
@@ -57,14 +57,15 @@ public class PowerGridTab : MonoBehaviour
     }
 
     /// <summary>
-    /// For a MERLOCK tab, SetParentGrid must come first, and it is also needed whenever the tab
-    /// holds powers. The count text only includes powers added before this call.
+    /// For the Merlok tab (the NONE colour tab), SetParentGrid must come first, and it is also
+    /// needed whenever the tab holds powers. The count text only includes powers added before this
+    /// call.
     /// </summary>
     public void Init()
     {
         if (m_StarCountText != null)
         {
-            m_StarCountText.text = m_Color != EPowerColor.MERLOCK || !m_ParentGrid.m_DisplayMerlockPowerTab ? PowerUtil.GetMasteredPowerCountByColor(m_Color, false).ToString() : PowerUtil.GetMasteredMerlokPowerCount().ToString();
+            m_StarCountText.text = m_Color != EPowerColor.NONE || !m_ParentGrid.m_DisplayMerlockPowerTab ? PowerUtil.GetMasteredPowerCountByColor(m_Color, false).ToString() : PowerUtil.GetMasteredMerlokPowerCount().ToString();
         }
         if (m_PowerCountText != null)
         {
@@ -105,7 +106,7 @@ public class PowerGridTab : MonoBehaviour
     public void AddPowedId(EPower aPower)
     {
         m_PowerIdList.Add(aPower);
-        if (ProgressionManager.ProgressionManager.PowerProgressionManager.IsPowerUnlocked(aPower))
+        if (ProgressionManager.PowerProgressionManager.IsPowerUnlocked(aPower))
         {
             ++m_UnlockedPowerCount;
         }
@@ -139,7 +140,7 @@ public class PowerGridTab : MonoBehaviour
     private bool ContainsNotifIcon(List<EPower> aPowerList)
     {
         bool flag = false;
-        PowerProgressionManager powerProgressionManager = ProgressionManager.ProgressionManager.PowerProgressionManager;
+        PowerProgressionManager powerProgressionManager = ProgressionManager.PowerProgressionManager;
         for (int index = 0; index < aPowerList.Count; ++index)
         {
             PowerProgression progression = powerProgressionManager.GetProgression(aPowerList[index]);
@@ -162,7 +163,7 @@ public class PowerGridTab : MonoBehaviour
     public List<EPower> GetPowerListPerPageRange(int aPageStart, int aPageEnd)
     {
         List<EPower> epowerList = new List<EPower>();
-        if (m_ParentGrid != null && m_ParentGrid.m_DisplayMerlockPowerTab && m_Color == EPowerColor.MERLOCK)
+        if (m_ParentGrid != null && m_ParentGrid.m_DisplayMerlockPowerTab && m_Color == EPowerColor.NONE)
         {
             epowerList.AddRange(m_PowerIdList.GetRange(aPageStart, aPageEnd - aPageStart + 1));
         }

@@ -29,6 +29,7 @@ public class PowerIcon : GenericPowerIcon
     public EPowerIconState m_CurrentState;
 
     public SliderIgloo m_XpSlider;
+    public RectTransform rectTransform { get { return transform as RectTransform; } }
 
     [SerializeField]
     protected string m_FrameSelectedSprite;
@@ -103,7 +104,7 @@ public class PowerIcon : GenericPowerIcon
 
         if (clickFX != null)
         {
-            clickFX.m_FXToPlay = (PowerData.m_IsForbiddenPower ? EFX.UI_FORBIDDEN_POWER_CLICK : EFX.UI_POWER_CLICK);
+            clickFX.m_FXToPlay = (PowerData.m_IsForbiddenPower ? EFX.UI_FORBIDDEN_CLICK : EFX.UI_CLICK);
         }
 
         // Forbidden powers flip the XP bar 180 degrees and shift it by m_ForbiddenFrameXpOffset;
@@ -430,7 +431,7 @@ public class PowerIcon : GenericPowerIcon
         if (aCurrentFrame == m_FrameAvailableSelectedSprite)
         {
             m_XpSlider.gameObject.SetActive(true);
-            m_XpSlider.m_Slider.value = m_PowerProgression != null ? m_PowerProgression.PowerXP : 0;
+            m_XpSlider.value = m_PowerProgression != null ? m_PowerProgression.PowerXP : 0;
         }
         else
         {

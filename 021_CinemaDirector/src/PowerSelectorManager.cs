@@ -5,7 +5,7 @@ using BelmeZa;
 /// </summary>
 public class PowerSelectorManager : MonoSingleton<PowerSelectorManager>
 {
-	public static EPower PowerUnlocked = EPower.POWER_ROBO;
+	public static EPower PowerUnlocked = EPower.NONE;
 
 	public static bool PowerIsRescan;
 

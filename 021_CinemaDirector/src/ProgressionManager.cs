@@ -157,6 +157,33 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
         get { return m_HighestCompletedMissionOrder; }
         set { m_HighestCompletedMissionOrder = value; }
     }
+
+    /// <summary>
+    /// The story missions are the mission orders 0 to MissionManager.LAST_MISSION_IN_2017_ID.
+    /// </summary>
+    public int TotalStoryMissions
+    {
+        get { return MissionManager.LAST_MISSION_IN_2017_ID + 1; }
+    }
+
+    /// <summary>
+    /// Story missions completed at least once; repeats count once.
+    /// </summary>
+    public int TotalStoryMissionsCompleted
+    {
+        get
+        {
+            int count = 0;
+            for (int i = 0; i < TotalStoryMissions; i++)
+            {
+                if (mMissionCompleted.Contains(i))
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+    }
     public bool TVPowerRewardReceived
     {
         get { return m_TVPowerRewardReceived; }

@@ -125,7 +125,7 @@ public class Quest : SnapingScrollListItem
             m_ProcessOwnRewardQuest = false;
             // The check reads the current reward, but the power that is given is the one saved
             // when the claim was clicked.
-            if (m_PowerReward != EPower.NO_POWER)
+            if (m_PowerReward != EPower.NONE)
             {
                 ((LongTermQuestData)m_QuestData).GiveReward(m_LastPowerReward);
             }
@@ -330,7 +330,7 @@ public class Quest : SnapingScrollListItem
     private IEnumerator WaitingTimeRewardPopupPop(int aMemoryBitsValue, EPower aPowerReward)
     {
         yield return MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.RewardPopup, new object[] { null, aMemoryBitsValue, m_RewardType, string.Empty, aPowerReward, ERewardColor.Silver });
-        if (aPowerReward == EPower.NO_POWER)
+        if (aPowerReward == EPower.NONE)
         {
             // Only quests without a power reward turn on the quest switch flag here.
             MonoSingleton<QuestManager>.Instance.m_IsSwitchingQuest = true;

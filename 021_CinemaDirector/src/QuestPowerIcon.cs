@@ -32,7 +32,7 @@ public class QuestPowerIcon : GenericPowerIcon
        
         // Unlock state sets both the checkmark and the alpha; it must be known before
         // SetImageAlpha runs.
-        m_PowerUnlocked = PowerProgressionManager.IsPowerUnlocked(aPower);
+        m_PowerUnlocked = ProgressionManager.PowerProgressionManager.IsPowerUnlocked(aPower);
         m_CheckmarkCompletion.SetActive(m_PowerUnlocked);
 
         m_PowerPath = SpriteResourcesManager.InstanceOrCreate.PowerIconPath(PowerUtil.GetPowerData(aPower).PowerNameID);
@@ -101,7 +101,7 @@ public class QuestPowerIcon : GenericPowerIcon
         // rect, x 0.75 gives 0.75*800 - 400 = 200.
         Vector2 l_IconOffset = new Vector2(l_ScreenOffSet.x * l_ParentRect.sizeDelta.x - (l_ParentRect.sizeDelta.x * 0.5f), l_ScreenOffSet.y * l_ParentRect.sizeDelta.y - (l_ParentRect.sizeDelta.y * 0.5f));
         // Raised by the icon's own height so the tooltip sits above the icon.
-        l_IconOffset.y += rectTransform.sizeDelta.y;
+        l_IconOffset.y += ((RectTransform)transform).sizeDelta.y;
         return l_IconOffset;
     }
 

@@ -288,7 +288,7 @@ public class Reex : ForbiddenBoss
         ChangeMoveSpeed(m_Data.m_BamBamSpeed, false);
         mAnimator.SetTrigger(BAMBAMIN);
         // Aura lasts 3 seconds and is parented so it follows the charge.
-        PlayingFX bamBamAura = PlayEnemyFX(m_Data.m_FXBamBamAura, transform.position, transform.forward, 3f, layerName:"CombatSpecific");
+        PlayingFX bamBamAura = PlayEnemyFX(m_Data.m_FXBamBamAura, transform.position, transform.forward, 3f, aPool: "CombatSpecific");
         bamBamAura.transform.SetParent(transform);
         LookAtTarget();
     }
@@ -307,7 +307,7 @@ public class Reex : ForbiddenBoss
         // The first hit of each charge stuns and deals base damage; later hits use the multiplier.
         m_BamBamFirstHit = true;
 
-        PlayingFX bamBamWeaponGlow = PlayEnemyFX(m_Data.m_FXBamBamWeaponGlow, m_VisualReference.m_WeaponTransform.position, transform.forward, 3f, layerName: "CombatSpecific");
+        PlayingFX bamBamWeaponGlow = PlayEnemyFX(m_Data.m_FXBamBamWeaponGlow, m_VisualReference.m_WeaponTransform.position, transform.forward, 3f, aPool: "CombatSpecific");
         bamBamWeaponGlow.transform.SetParent(m_VisualReference.m_WeaponTransform);
     }
 
@@ -366,7 +366,7 @@ public class Reex : ForbiddenBoss
         // Impact effect is placed 2 units ahead and dropped to ground height.
         bamBamGroundImpactPos.y = 0f;
 
-        PlayEnemyFX(m_Data.m_FXBamBamGroundImpact, bamBamGroundImpactPos, transform.forward, 1f, layerName: "CombatSpecific");
+        PlayEnemyFX(m_Data.m_FXBamBamGroundImpact, bamBamGroundImpactPos, transform.forward, 1f, aPool: "CombatSpecific");
 
         MonoSingleton<GameAudioManager>.Instance.Play3DSound(BAMBAM_SFX, transform.position);
     }
@@ -420,8 +420,8 @@ public class Reex : ForbiddenBoss
         // Ends the roll after 3 seconds even if the ball never bounces back to the centre.
         Invoke("CancelBrotherFootball", 3f);
 
-        PlayEnemyFX(m_Data.m_FXFootballImpact, transform.position, transform.forward, 2f, layerName: "CombatSpecific");
-        m_FXFootballAura = PlayEnemyFX(m_Data.m_FXFootballAura, transform.position, transform.forward, 0f, layerName: "CombatSpecific");
+        PlayEnemyFX(m_Data.m_FXFootballImpact, transform.position, transform.forward, 2f, aPool: "CombatSpecific");
+        m_FXFootballAura = PlayEnemyFX(m_Data.m_FXFootballAura, transform.position, transform.forward, 0f, aPool: "CombatSpecific");
         m_FXFootballAura.transform.SetParent(transform);
 
         // Any previous roll loop is stopped first so two loops never overlap.
@@ -536,7 +536,7 @@ public class Reex : ForbiddenBoss
                     hit.FxPoolName = "CombatSpecific";
                     knight.ReceiveHit(hit);
 
-                    PlayEnemyFX(m_Data.m_FXFootballImpact, transform.position, transform.forward, 2f, layerName: "CombatSpecific");
+                    PlayEnemyFX(m_Data.m_FXFootballImpact, transform.position, transform.forward, 2f, aPool: "CombatSpecific");
                 }
 
                 knight.KnockBack((m_Target.transform.position - transform.position).normalized, m_Data.m_BrotherFootballKnockbackStrenght);
@@ -635,12 +635,12 @@ public class Reex : ForbiddenBoss
         PlayClotheslineFx(transform.position);
 
         m_ClotheslineRotation = true;
-        PlayingFX clotheslineTrail = PlayEnemyFX(m_Data.m_FXClotheslineTrail, transform.position, transform.forward, m_Data.m_BrotherClotheslineDuration, layerName: "CombatSpecific");
+        PlayingFX clotheslineTrail = PlayEnemyFX(m_Data.m_FXClotheslineTrail, transform.position, transform.forward, m_Data.m_BrotherClotheslineDuration, aPool: "CombatSpecific");
         clotheslineTrail.transform.SetParent(transform);
-        PlayingFX clotheslineAura = PlayEnemyFX(m_Data.m_FXClotheslineAura, transform.position, transform.forward, m_Data.m_BrotherClotheslineDuration, layerName: "CombatSpecific");
+        PlayingFX clotheslineAura = PlayEnemyFX(m_Data.m_FXClotheslineAura, transform.position, transform.forward, m_Data.m_BrotherClotheslineDuration, aPool: "CombatSpecific");
         clotheslineAura.transform.SetParent(transform);
         if (m_Roog) {
-            PlayEnemyFX(m_Data.m_FXClotheslineAura, m_Roog.transform.position, m_Roog.transform.forward, m_Data.m_BrotherClotheslineDuration, layerName: "CombatSpecific");
+            PlayEnemyFX(m_Data.m_FXClotheslineAura, m_Roog.transform.position, m_Roog.transform.forward, m_Data.m_BrotherClotheslineDuration, aPool: "CombatSpecific");
         }
     }
 

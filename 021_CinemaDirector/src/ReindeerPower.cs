@@ -245,7 +245,7 @@ public class ReindeerPower : Power
 			if(ratio >= m_TypedPowerData.m_ProjectileInterval[count])
 			{
 				Vector3 targetPos = m_Center;
-				targetPos += new Vector3(Mathf.Cos(m_TypedPowerData.m_ProjectileAngleArray[count] * MathUtil.DEG_TO_RAD) * UnityEngine.Random.Range(xMinDistance, xMaxDistance), 0.0f, Mathf.Sin(m_TypedPowerData.m_ProjectileAngleArray[count] * MathUtil.DEG_TO_RAD) * UnityEngine.Random.Range(zMinDistance, zMaxDistance));
+				targetPos += new Vector3(Mathf.Cos(m_TypedPowerData.m_ProjectileAngleArray[count] * Mathf.Deg2Rad) * UnityEngine.Random.Range(xMinDistance, xMaxDistance), 0.0f, Mathf.Sin(m_TypedPowerData.m_ProjectileAngleArray[count] * Mathf.Deg2Rad) * UnityEngine.Random.Range(zMinDistance, zMaxDistance));
 
 				CreateProjectile(targetPos);
 

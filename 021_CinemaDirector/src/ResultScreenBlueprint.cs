@@ -9,7 +9,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 #if ENABLE_ANALYTICS
-using AnalyticsManager;
 #endif
 
 public class ResultScreenBlueprint : UIScreen, IBlueprintAnimReceiver {

@@ -28,7 +28,7 @@ public class ResultScreenWeeklyBossLose : UIScreen
     m_Restart = false;
     BossProgressionManager pWeeklyBossManager = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager;
     
-    pWeeklyBossManager.ShowWeeklyBossTimeLeft(m_TimeLeftLabel);
+    pWeeklyBossManager.ShowGauntletTimeLeft(m_TimeLeftLabel);
 
     pWeeklyBossManager.ShowWeeklyBossImageAndName(m_BossImage, m_BossName);
 
@@ -86,11 +86,11 @@ public class ResultScreenWeeklyBossLose : UIScreen
     {
       // The current combat ends without a transition before the same mission is prepared again.
       MonoSingleton<CombatTransitionManager>.Instance.EndCombatWithoutTransition();
-      MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(mMissionData, false, true);
+      MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(mMissionData, true);
     }
     else
     {
-      MonoSingleton<ResultScreenManager>.Instance.OnResultScreenLoseDone(false);
+      MonoSingleton<ResultScreenManager>.Instance.OnResultScreenLoseDone();
       MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(this);
     }
   }

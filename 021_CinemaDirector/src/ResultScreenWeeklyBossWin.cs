@@ -51,7 +51,7 @@ using UnityEngine.UI;
 
             DebugNex.Log("ResultScreenWeeklyBossWin Score:" + playerScore.m_Score + " Rank : " +
                          playerScore.m_Rank + " Username : " + playerScore.m_Username);
-            m_WeeklyBossManager.ShowWeeklyBossTimeLeft(m_TimeLeftLabel);
+            m_WeeklyBossManager.ShowGauntletTimeLeft(m_TimeLeftLabel);
 
             // Was there a previous score?
             bool hasPreviousScore = (m_WeeklyBossManager.PreviousScore != null);

@@ -73,7 +73,7 @@ public class RockPillar : DestructableGPI
 
     protected virtual void PlayPillarBreakSFX()
     {
-        AudioManager.Instance.PlaySound(ESFX.WallDestroyed_SFX, transform);
+        AudioManager.Instance.PlaySound("WallDestroyed_SFX", transform);
     }
     protected virtual void PlayPillarBreakFX()
     {

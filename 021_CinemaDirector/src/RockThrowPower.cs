@@ -49,7 +49,7 @@ public class RockThrowPower : Power
 		// The random point sits beyond the blast diameter (diameter + 2, default 6), and is only
 		// used when no enemy lies within the diameter.
 		Vector3			wantedPosition = CombatEnemyUtil.GetRandomPositionAround(
-			mCaster.transform, mTypedPowerData.m_Diameter + 2f, margin:0.7f);
+			mCaster.transform, mTypedPowerData.m_Diameter + 2f, aYOffset:0.7f);
 		
 		CharacterController closestEnemy = CombatEnemyUtil.GetClosestEnemyInRange(mCaster.transform.position, mTypedPowerData.m_Diameter, null);
 	

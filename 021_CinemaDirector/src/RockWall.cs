@@ -25,7 +25,7 @@ public class RockWall : DestructableGPI
             m_Animator.SetTrigger("Crumble");
             // Layer 0 drops the wall out of its combat layer once broken.
             gameObject.layer = 0;
-            AudioManager.Instance.PlaySound(ESFX.WallDestroyed_SFX, transform);
+            AudioManager.Instance.PlaySound("WallDestroyed_SFX", transform);
         }
     }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using BelmeZa;
-using BelmeZa.EnumMapper;
 using TMPro;
 
 #region public class ScanEnergyFeedback : MonoBehaviour

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using BelmeZa;
-using BelmeZa.QualityManager;
 using BelmeZa.Logging;
 
 [RequireComponent(typeof(RawImage))]
@@ -21,7 +20,7 @@ public class ScreenShotImage : MonoBehaviour
 	{
         m_RawImage = GetComponent<RawImage>();
 
-        MonoSingleton<BelmeZa.QualityManager.QualityManagerNex>.Instance.OnResolutionChanged += OnResolutionChanged;
+        MonoSingleton<QualityManagerNex>.Instance.OnResolutionChanged += OnResolutionChanged;
 	}
 
 	void Start () 
@@ -90,7 +89,7 @@ public class ScreenShotImage : MonoBehaviour
 	{
         ClearScreenShot();
 
-        MonoSingleton<BelmeZa.QualityManager.QualityManagerNex>.Instance.OnResolutionChanged -= OnResolutionChanged;
+        MonoSingleton<QualityManagerNex>.Instance.OnResolutionChanged -= OnResolutionChanged;
 	}
 
     public void OnResolutionChanged()

@@ -66,7 +66,7 @@ public class SeaDragonWave : MonoBehaviour
 
     void OnTriggerEnter(Collider aCollider)
     {
-        if ((1 << aCollider.gameObject.layer & LayerMaskConstants.ENEMY) != 0)
+        if ((1 << aCollider.gameObject.layer & (int)LayerMaskConstants.ENEMY) != 0)
         {
             CharacterController l_Target = aCollider.GetComponent<CharacterController>();
             if (l_Target != null)

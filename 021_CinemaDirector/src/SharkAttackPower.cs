@@ -114,7 +114,7 @@ public class SharkAttackPower : Power
                 mTypedPowerData.m_DetectEnemyRange,
                 null
                 ,
-            (1 << (int)ESpriteLocation.FLYING)
+            (int)LayerMaskConstants.ENEMY
             );
 
             yield return 0;

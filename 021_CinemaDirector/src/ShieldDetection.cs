@@ -87,7 +87,7 @@ public class ShieldDetection
         AddShield(aShield);
         // The shield is added before this check so that validation and the flow controller both
         // see it.
-        if (m_ComboScanner.ScanType == ScannerType.ScannerType_Scan)
+        if (m_ComboScanner.ScanType == EScanType.ScanOnlyPower)
         {
             ValidateScanningShields();
             // The gizmo is turned back on after validation, so it shows even for a shield the
@@ -504,7 +504,7 @@ public class ShieldDetection
 
         // Lost shields are remembered only outside scan mode, where ValidateConfiguration may
         // still use them as fallbacks.
-        if (m_ComboScanner.ScanType != ScannerType.ScannerType_Scan)
+        if (m_ComboScanner.ScanType != EScanType.ScanOnlyPower)
         {
             if (m_ComboScanner.m_ComboScanFlowController != null)
                 m_ComboScanner.m_ComboScanFlowController.AddToRecentlyLostShields(aShieldLost);

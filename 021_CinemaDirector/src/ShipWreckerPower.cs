@@ -56,7 +56,7 @@ public class ShipWreckerPower : Power
         Ray ray = CombatManager.Instance.GetCamera.ScreenPointToRay(new Vector3(m_HudCamera.pixelWidth * a_Ratio.x, m_HudCamera.pixelHeight * a_Ratio.y, 0.0f));
 
         RaycastHit raycastHit;
-        Physics.Raycast(ray, out raycastHit, RAYCAST_DISTANCE, 1 << (int)ESpriteLocation.HUD);
+        Physics.Raycast(ray, out raycastHit, RAYCAST_DISTANCE, (int)LayerMaskConstants.POWERHUDCOL);
 
         // With no hit the default RaycastHit gives Vector3.zero.
         return raycastHit.point;

@@ -34,7 +34,7 @@ public class ShopLoader : MonoBehaviour
         EZone shopZone = m_Zone[aIndex];
         EZone fortrexZone = MonoSingleton<WorldMapManager>.Instance.m_FortrexZone;
 
-        if (!MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(shopZone) || fortrexZone != shopZone || MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep < OnboardingStep.ARCADIA_STORE)
+        if (!MonoSingleton<ProgressionManager>.Instance.ZoneProgression.IsZoneUnlocked(shopZone) || fortrexZone != shopZone || MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep < EOnboardingStep.PopupShop)
         {
             return;
         }

@@ -120,7 +120,7 @@ public class SilkSpiderPower : Power
         {
             m_PowerColor = mPowerData.PowerColor,
             HitFrequency = mTypedPowerData.m_PoisonAttackFrequence,
-            m_Duration = mTypedPowerData.m_PosionEffectDuration.GetDuration(mPowerData.PowerColor),
+            m_Duration = PowerUtil.GetDuration(mTypedPowerData.m_PosionEffectDuration, mPowerData.PowerColor),
             m_PowerElement = mPowerData.m_PowerElement,
             m_HitData = new HitData(mTypedPowerData.m_FlatBaseDamage, mCaster, mPowerData.m_PowerElement) { AttackPowerPercent = mTypedPowerData.m_PoisionAttackPercent, PowerColor = mPowerData.PowerColor }
         };

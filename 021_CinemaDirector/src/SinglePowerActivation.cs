@@ -8,7 +8,7 @@ using BelmeZa;
 /// </summary>
 public class SinglePowerActivation : GenericPowerActivation 
 {
-	protected PowerOutro mPowerOutro = null;
+	protected PowerOutro mPowerOutro;
 
     public override void Init(EPower aPower, CharacterController aCaster, System.Action aPowerHitCallback, System.Action aPowerActivatedCallback = null)
 	{
@@ -81,7 +81,7 @@ public class SinglePowerActivation : GenericPowerActivation
 		{
 			mAnimator.SetTrigger("PowerGroundPound");
 		}
-		else if (mPowerOutro == PowerOutro.SWORD_RAISE)
+		else if (mPowerOutro == PowerOutro.WEAPON_UPWARD)
 		{
 			mAnimator.SetTrigger("PowerSwordRaise");
 		}

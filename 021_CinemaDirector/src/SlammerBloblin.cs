@@ -1,4 +1,5 @@
 using UnityEngine;
+using BelmeZa;
 
 
 /// Script for bloblin that jumps around and pounds its target.

@@ -12,6 +12,8 @@ public class SmallBanana : UnityBehaviour, IPoolableObject
     public Rigidbody m_Rigidbody;
 
     const string HEAL_SOUND_NAME = "BananaBomb_Heal";
+    const int WALKABLE_LAYER = 1 << LayerConstants.GROUND;
+    const int ENEMY_LAYER_MASK = GameConstants.ENEMY_LAYER_MASK;
 
     BananaBombData m_PowerData;
     KnightController m_Caster;
@@ -52,7 +54,7 @@ public class SmallBanana : UnityBehaviour, IPoolableObject
 
         MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_SmallExplosion, transform.position, Vector3.zero, 5.0f);
 
-        var enemies = Physics.OverlapSphere(transform.position, m_PowerData.m_ExplosionRadius, EnemyUtil.ENEMY_LAYER_MASK);
+        var enemies = Physics.OverlapSphere(transform.position, m_PowerData.m_ExplosionRadius, ENEMY_LAYER_MASK);
 
         var hit = new HitData(m_PowerData.m_BananaBombFlatBaseDamage, m_Caster, m_PowerData.GenericData.m_PowerElement)
         {

@@ -88,7 +88,7 @@ public class SonarManager : MonoBehaviour
         }
 
         //If already entered the map after the Onboarding's problems have been resolved and the tuto has not been shown.
-        if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.NeedforceGainTip
+        if (MonoSingleton<OnboardingManager>.Instance.CurrentOnboardingStep > EOnboardingStep.ExplainSonar
             && !MonoSingleton<ProgressionManager>.Instance.m_SonarDailyTutoShown)
         {
             m_ShowTutorialSonarPopup = StartCoroutine(ShowTutorialSonarPopup());

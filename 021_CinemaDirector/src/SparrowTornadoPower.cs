@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using BelmeZa;
 
 /// <summary>
 /// Casts the sparrow tornado and keeps spawning spinning birds around it until the power ends.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using BelmeZa;
 
 /// <summary>
 /// Drops a rocket near the closest enemy, hits around the caster twice, then spawns loot and a

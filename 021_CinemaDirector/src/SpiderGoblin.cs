@@ -19,7 +19,7 @@ public class SpiderGoblin : AcidSpiderGoblin
     protected override void InitEnemyStats()
     {
         base.InitEnemyStats();
-        mPoolDamage = GetEnemyStat(ECharacterStats.Damage_Pool);
+        mPoolDamage = GetEnemyStat("Damage_Pool");
     }
     protected override void OnUpdateIdle()
     {

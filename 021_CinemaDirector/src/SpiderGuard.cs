@@ -166,7 +166,7 @@ public class SpiderGuard : EnemyController
         AcidSplash vAcidSplash = vPlayingFx.GetComponent<AcidSplash>();
         if(vAcidSplash != null)
         {
-            vAcidSplash.Init(this, mData, mPoolDamage, mData.AcidPuddleDuration, "SpiderGuard_AcidSplash");
+            vAcidSplash.Init(this, mData, mPoolDamage, mData.AcidPuddleDuration, "SpiderGuard_AcidSplash", EPowerColor.NONE);
         }
     }
 
@@ -174,7 +174,7 @@ public class SpiderGuard : EnemyController
     {
         base.InitEnemyStats();
 
-        mPoolDamage = GetEnemyStat(ECharacterStats.Damage_Pool);
+        mPoolDamage = GetEnemyStat("Damage_Pool");
     }
 
     /// <summary>

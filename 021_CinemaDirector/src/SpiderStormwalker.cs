@@ -1,4 +1,5 @@
 using UnityEngine;
+using BelmeZa;
 
 /// <summary>
 /// Flamewalker variant with the same aura and explosion as SpiderHunter, reading its data through

@@ -47,8 +47,8 @@ public class StarfallMeteor : MonoBehaviour, IPoolableObject
     {
         // Layer mask test: it triggers on the enemy physical layer or the player combat hitbox, so
         // a meteor can also hit the player.
-        if(((1 << aCol.gameObject.layer) & (1 << (int)eLayer.layer_enemy_physical)) != 0 ||
-            ((1 << aCol.gameObject.layer) & (1 << (int)eLayer.combat_hitbox_player)) != 0 )
+        if(((1 << aCol.gameObject.layer) & (1 << LayerConstants.ENEMY)) != 0 ||
+            ((1 << aCol.gameObject.layer) & (1 << LayerConstants.KNIGHT)) != 0 )
         {
             HitableObject target = aCol.GetComponent<HitableObject>();
 

@@ -118,7 +118,7 @@ public class StoneBurstPower : Power
         {
             // The diameter value is passed where a range is expected. An enemy inside the overlap
             // of two bursts is hit and stunned once for each burst.
-            var enemies = CombatEnemyUtil.GetEnemiesInRange(fx.transform.position, m_TypedPowerData.m_ExplosionDiameter, null, (int)ERelationFlag.ENEMY);
+            var enemies = CombatEnemyUtil.GetEnemiesInRange(fx.transform.position, m_TypedPowerData.m_ExplosionDiameter, null, (int)LayerMaskConstants.ENEMY);
 
             for (int i = 0; i < enemies.Count; i++)
             {

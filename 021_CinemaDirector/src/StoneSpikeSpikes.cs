@@ -58,7 +58,7 @@ public class StoneSpikeSpikes : MonoBehaviour, IPoolableObject
         m_Enemies = CombatEnemyUtil.GetEnemiesInRange(transform.position,
                                                       m_HitRadius,
                                                       null,
-                                                      (int)ERelationFlag.ENEMY);
+                                                      (int)LayerMaskConstants.ENEMY);
 
         for (int i = 0; i < m_Enemies.Count; i++)
         {

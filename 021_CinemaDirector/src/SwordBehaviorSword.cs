@@ -66,7 +66,7 @@ public class SwordBehaviorSword : MonoBehaviour, IPoolableObject
             m_PowerColor = m_PowerData.PowerColor,
             m_PowerElement = m_PowerData.m_PowerElement,
             m_StatusEffectFX = m_Data.m_HitFX,
-            m_PoolName = FXPools.Power,
+            m_PoolName = EPool.Power,
             m_StatusClass = typeof(DamageOverTimeEffect),
         };
 
@@ -79,7 +79,7 @@ public class SwordBehaviorSword : MonoBehaviour, IPoolableObject
 
         m_Body.AddForce(m_Direction * m_Data.m_SwordSpeed, ForceMode.Impulse);
         
-        m_SwirlFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_SwirlFX, this.transform.position, Vector3.zero, -1, FXPools.Power);
+        m_SwirlFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_SwirlFX, this.transform.position, Vector3.zero, -1, EPool.Power);
         m_SwirlFX.transform.SetParent(this.transform);
 
 		StartCoroutine("WaitAndComeBack");

@@ -34,7 +34,7 @@ public class SwordOutcome : ComboPowerOutcome
                 DamageMultiplier = this.m_TypedData.m_DamageMultiplier,
                 m_StatusEffectFX = this.m_TypedData.m_AuraFX,
                 m_FXColorList = this.m_TypedData.m_AuraColors,
-                m_PoolName = FXPools.Power,
+                m_PoolName = EPool.Power,
                 m_Caster = this.m_Caster,
                 m_FadeTime = 3f,
                 m_StatusClass = typeof(DamageDealtModifier),
@@ -56,7 +56,7 @@ public class SwordOutcome : ComboPowerOutcome
             );
 
         m_SwordHitData.HitFX = m_TypedData.m_HitFx;
-        m_SwordHitData.FxPoolName = FXPools.Power;
+        m_SwordHitData.FxPoolName = EPool.Power;
         m_SwordHitData.IsCrit = true;
 
         // Cleared here because the swirl is created only once the sword starts moving.
@@ -143,7 +143,7 @@ public class SwordOutcome : ComboPowerOutcome
                 Transform lWeaponBone = this.m_Caster.KnightVisualRef.WeaponBone;
 
                 m_WeaponFX = MonoSingleton<FXManager>.Instance.PlayFX(m_TypedData.m_WeaponsFX[i],
-                    lWeaponBone.position, Vector3.zero, m_TypedData.m_BuffDuration + 1f, FXPools.Power, m_TypedData.m_BuffDuration);
+                    lWeaponBone.position, Vector3.zero, m_TypedData.m_BuffDuration + 1f, EPool.Power, m_TypedData.m_BuffDuration);
 
                 FXStartColor lColors = m_WeaponFX.GetComponentInChildren<FXStartColor>();
                 lColors.SetColor(m_TypedData.m_WeaponColors);

@@ -356,7 +356,7 @@ public class TheSwordOfMerlokPower : MerlokPower
 
     private void StopSparrowTornado()
     {
-        m_SparrowTornadoFX.GetComponent<MerlokSparrowTornado>().PowerDone();
+        m_SparrowTornadoFX.GetComponent<MerlokSparrowTornado>().PowerDone(false);
         StopCoroutine(m_SpinningSparrowCoroutine);
         m_SpinningSparrowCoroutine = null;
     }

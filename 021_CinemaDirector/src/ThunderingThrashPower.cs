@@ -120,7 +120,7 @@ public class ThunderingThrashPower : Power
 if(m_PowerCaster.IsKnight()){
 			m_EnemiesList   = CombatEnemyUtil.GetEnemiesInRange( m_PowerCaster.Position, m_Data.m_ThrashRange, CombatEnemyUtil.GetStatusAffectedEnemies<DamageOverTimeEffect>());
 }else{
-			m_EnemiesList   = CombatEnemyUtil.GetEnemiesInRange( m_PowerCaster.Position, m_Data.m_ThrashRange, null, (int)ECharacterType.CHARACTER_TYPE_KNIGHT);
+			m_EnemiesList   = CombatEnemyUtil.GetEnemiesInRange( m_PowerCaster.Position, m_Data.m_ThrashRange, null, (int)LayerMaskConstants.KNIGHT);
 }
         // Every effect in range is ended and then re-added fresh, so each pass restarts the damage
         // over time on every target.

@@ -42,7 +42,7 @@ public class ThundershockEffect : StatusEffect
 
 				mKnight.m_PowerElement = mTypedData.m_PowerElement;
 
-				mKnight.AddWeaponHitPowerFX(FXToRDataMapper.Value[EFX.THUNDERSHOCK_WEAPON_HIT]);
+				mKnight.AddWeaponHitPowerFX(FXToRDataMapper.Value[EFX.THUNDERSHOCK_WEAPON_HIT], FXManager.COMBAT_GENERIC_POOL_GROUP_NAME);
 			}
 			
 			base.Init(aData);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using BelmeZa;
+using BelmeZa.Extension.Unity;
 using System.Collections.Generic;
 
 /// <summary>

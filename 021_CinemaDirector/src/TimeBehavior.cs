@@ -23,7 +23,7 @@ public class TimeBehavior : ComboPowerBehavior
             PowerColor = aPowerData.PowerColor,
             HitSoundName = m_TypedData.m_BehaviorHit_SFX,
             HitFX = this.m_TypedData.m_TickFX,
-            FxPoolName = FXPools.Power,
+            FxPoolName = EPool.Power,
             IsCrit = true
         };
     }

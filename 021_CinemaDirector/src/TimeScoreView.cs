@@ -49,8 +49,8 @@ public class TimeScoreView : VirtualScrollItem
                 PowerIcon icon = m_PowerIcons[i];
                 // Slots beyond the entry's powers fall back to None so that extra icons are hidden
                 // rather than indexed out of range.
-                EPower power = i < value.Length ? value[i] : EPower.None;
-                if (i < value.Length && power != EPower.None)
+                EPower power = i < value.Length ? value[i] : EPower.NONE;
+                if (i < value.Length && power != EPower.NONE)
                 {
                     icon.gameObject.SetActive(true);
                     icon.SetPower(power);

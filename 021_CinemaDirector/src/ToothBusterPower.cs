@@ -219,7 +219,7 @@ public class ToothBusterPower : Power
     private void OnBigToothPooled(PlayingFX aFX)
     {
         aFX.OnAddedToPool -= OnBigToothPooled;
-        UnityEngineObjectExtensions.Destroy(m_BigToothColorMod);
+        Destroy(m_BigToothColorMod);
     }
 
     private void HitEnemies(Vector3 aOrigin, bool aIsBig)

@@ -24,7 +24,7 @@ public class Trap : MonoBehaviour
     /// Fetched in the field initializer, so the power data must be registered before any trap is
     /// created.
     /// </summary>
-    private ZapZapData m_ZapZapData = PowerUtil.GetPowerData(EPower.ZAP_ZAP) as ZapZapData;
+    private ZapZapData m_ZapZapData = PowerUtil.GetPowerData(EPower.ZAP_ZAP).SpecificData as ZapZapData;
     #endregion
 
     #region Methods
@@ -56,7 +56,7 @@ public class Trap : MonoBehaviour
 
             HitableObject pHitObj = aCol.gameObject.GetComponent<HitableObject>();
             // Damage uses base 0 scaled by the blue attack percent.
-            HitData hitData = new HitData(PowerUtil.GetDamage(0, m_ZapZapData.m_ZapZap_AttackPowerPercent, EPowerColor.BLUE), null, EPowerColor.BLUE);
+            HitData hitData = new HitData(PowerUtil.GetDamage(0, m_ZapZapData.m_ZapZap_AttackPowerPercent, EPowerColor.BLUE)) { PowerColor = EPowerColor.BLUE };
 
             if (pHitObj != null)
             {
@@ -92,10 +92,10 @@ public class Trap : MonoBehaviour
     private void ApplyFreeze(CharacterController aEnemy)
     {
         // A null effect means none was added; the data is then built but never used.
-        ParalyzedEffect pParalyzed = aEnemy.AddStatusEffect<ParalyzedEffect>(false);
+        ParalyzedEffect pParalyzed = aEnemy.AddStatusEffect<ParalyzedEffect>(m_ZapZapData.GenericData.PowerColor, false);
 
         StatusEffectData pEffectData = new StatusEffectData();
-        pEffectData.m_Duration = PowerUtil.GetEffect(m_ZapZapData.m_ParalyzedDuration, m_ZapZapData.PowerColor);
+        pEffectData.m_Duration = PowerUtil.GetEffect(m_ZapZapData.m_ParalyzedDuration, m_ZapZapData.GenericData.PowerColor);
         pEffectData.m_StatusClass = typeof(ParalyzedEffect);
         pEffectData.m_Color = Color.white;
 
@@ -107,7 +107,7 @@ public class Trap : MonoBehaviour
 
     private void AddElectricGate(Collider aCol)
     {
-        FXMaster l_Gate  = MonoSingleton<FXManager>.Instance.PlayFX(m_ZapZapData.m_ZapZap_ElectricGate,
+        PlayingFX l_Gate  = MonoSingleton<FXManager>.Instance.PlayFX(m_ZapZapData.m_ZapZap_ElectricGate,
                                                                        m_ZapZapData.m_GateFXDuration, "Power", m_ZapZapData.m_GateFXFadeAt, false);
 
         l_Gate.gameObject.GetComponent<UltraArmorActivateGate>().Init(m_TrapSpawnHolder, aCol.gameObject);

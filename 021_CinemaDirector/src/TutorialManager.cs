@@ -361,7 +361,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 				{
 					if (combatCube.FightData != null)
 					{
-						MonoSingleton<ProgressionManager>.Instance.CompleteMission(combatCube.FightData.Id, combatCube.FightData.MissionOrder);
+						MonoSingleton<ProgressionManager>.Instance.CompleteMission(combatCube.FightData.MissionOrder);
 						if (combatCubeGameObject.transform.parent != null)
 						{
 							combatCubeGameObject.transform.parent.gameObject.SetActive(true);

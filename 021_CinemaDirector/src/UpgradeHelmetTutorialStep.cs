@@ -4,8 +4,6 @@ using UnityEngine.UI;
 
 public class UpgradeHelmetTutorialStep: ScreenTutorialStep
 {
-	private KnightEquipmentScreen mUpgradeScreen;
-
 	protected override bool DoSetupButtonTrigger () 
 	{
 		bool result = base.DoSetupButtonTrigger();
@@ -14,13 +12,13 @@ public class UpgradeHelmetTutorialStep: ScreenTutorialStep
 		// setup never listens.
 		if ( result )
 		{
-			MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.OnKnightEquipmentUpgradeReady += OnKnightEquipmentUpgradeComplete;
+			MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.OnKnightEquipmentUpgradeComplete += OnKnightEquipmentUpgradeComplete;
 		}
 
 		return result;
 	}
 
-	private void OnKnightEquipmentUpgradeComplete( EBlueprintEquipmentSlotType arg1, EKnightType arg2, KnightEquipmentProgressionData aProgressionData )
+	private void OnKnightEquipmentUpgradeComplete( EBlueprintEquipmentSlotType arg1, EKnightType arg2, KnightEquipmentProgressionData aProgressionData, bool aFullEquipmentUpgrade )
 	{
 		// Only reaching exactly level 5 completes the step; upgrades to other levels are ignored.
 		if ( aProgressionData.Level == 5 )
@@ -43,7 +41,7 @@ public class UpgradeHelmetTutorialStep: ScreenTutorialStep
 	public override void Complete ()
 	{
 		// Unsubscribe before completing so later upgrades cannot validate this step again.
-		MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.OnKnightEquipmentUpgradeReady -= OnKnightEquipmentUpgradeComplete;
+		MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.OnKnightEquipmentUpgradeComplete -= OnKnightEquipmentUpgradeComplete;
 		base.Complete();
 	}
 }

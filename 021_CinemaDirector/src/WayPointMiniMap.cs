@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using BelmeZa;
-using BelmeZa.EnumMapper;
 using UnityEngine.UI;
 
 /// <summary>

@@ -61,10 +61,10 @@ public class WeeklyBossPopupInfo : UIScreen
       MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.TimeUserSawWeeklyPopup = DateTime.Now;
     }
 
-    // The countdown runs only for a boss other than Enemy_Barrack_Boss, and only once the weekly
+    // The countdown runs only while a weekly boss is known, and only once the weekly
     // data has been retrieved.
-    if (MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.m_CurrentWeeklyBoss != EnemyDataRow.EEnemyName.Enemy_Barrack_Boss &&
-        MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.IsWeeklyDataRetreived)
+    if (MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.m_CurrentWeeklyBoss != EEnemy.NONE &&
+        MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.HasServerTime)
     {
       StartCoroutine(UpdateLeaderboardTimer());
     }
@@ -82,7 +82,7 @@ public class WeeklyBossPopupInfo : UIScreen
     // The label is refreshed once per second for as long as the popup lives.
     while (true)
     {
-      MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.ShowWeeklyBossTimeLeft(TimeLeftLabel);
+      MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.ShowGauntletTimeLeft(TimeLeftLabel);
       yield return new WaitForSeconds(1f);
     }
   }
@@ -122,7 +122,7 @@ public class WeeklyBossPopupInfo : UIScreen
     MonoSingleton<NavigationManager>.Instance.m_FortrexPos = MonoSingleton<CombatManager>.Instance.m_WeeklyBossNodePosition;
 
     MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(this);
-    MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(FightData, true, false);
+    MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(FightData, false);
   }
 
   public void CancelButtonClick()

@@ -292,7 +292,7 @@ public class WeeklyEventScreen : UIScreen
 		// the list end throws.
 		ArenaBossEnemySpecs _FeaturedEnemy = ProgressionManager.Instance.ArenaProgression.ArenaData.m_FeaturedEnemyRotation[aBossIndex - 1];
 
-        if (QualityManager.Instance.CurrentQuality == EQuality.QUALITY_SD)
+        if (QualityManager.Instance.CurrentQuality == (int)EQualitySettings.Fastest)
         {
             m_BossImageFG.texture = _FeaturedEnemy.m_ImageFG_SD.target as Texture;
             m_BossImageBG.texture = _FeaturedEnemy.m_ImageBG_SD.target as Texture;

@@ -133,7 +133,7 @@ public class Whiparella : BossController
     /// Casts the base moving state into this enum so that it can share m_PriorityState with the
     /// attack states.
     /// </summary>
-    protected void GoChase()  { m_PriorityState = (WHIPARELLA_STATE)CHARACTER_STATE.MOVING;   }
+    protected void GoChase()  { m_PriorityState = (WHIPARELLA_STATE)CHARACTER_STATE.MOVE;   }
     #endregion
 
     public override void SetupEnemy(EEnemy aEnemyToSpawn, bool aVortexSpawning)
@@ -263,7 +263,7 @@ public class Whiparella : BossController
     {
         base.OnUpdateMoving();
         // Any attack that became ready interrupts the chase straight away.
-        if ( m_PriorityState != (WHIPARELLA_STATE)CHARACTER_STATE.MOVING )
+        if ( m_PriorityState != (WHIPARELLA_STATE)CHARACTER_STATE.MOVE )
         {
             ChangeState( m_PriorityState );
         }
@@ -290,7 +290,7 @@ public class Whiparella : BossController
         // The speed is restored to 1 so the KO animation plays at normal rate even if something
         // else had changed it.
         mAnimator.speed = 1f;
-        mAnimator.SetTrigger(KO);
+        mAnimator.SetTrigger("KO");
 
         if ( m_isCreatedByPower )
             MonoSingleton<GameAudioManager>.Instance.Play2DSound("PowerTime_Finish_SFX", 1);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BelmeZa;
-using BelmeZa.EnumMapper;
 using System;
 
 public class WorldCam : MonoBehaviour {
@@ -220,7 +219,7 @@ public class WorldCam : MonoBehaviour {
 
 		if (aIsHidingHud)
 		{
-			WorldMapHUD lHUD = BelmeZa.ScreenManager.ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.WorldMapHUD].m_Screen) as WorldMapHUD;
+			WorldMapHUD lHUD = BelmeZa.ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.WorldMapHUD].m_Screen) as WorldMapHUD;
 			if(lHUD != null)
 			{
 				lHUD.HideHud();
@@ -264,7 +263,7 @@ public class WorldCam : MonoBehaviour {
 	{
 		OnShowMapLocationDone -= OnCamAnimReturnToFortrex;
 
-		WorldMapHUD lHUD = BelmeZa.ScreenManager.ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.WorldMapHUD].m_Screen) as WorldMapHUD;
+		WorldMapHUD lHUD = BelmeZa.ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.WorldMapHUD].m_Screen) as WorldMapHUD;
 		if (lHUD != null)
 		{
 			lHUD.ShowHud();
@@ -305,4 +304,23 @@ public class WorldCam : MonoBehaviour {
 	}
 
 	public Action OnShowMapLocationDone;
+
+	/// <summary>
+	/// Plays the camera animations; their clips raise OnCameraAnimationEvent through OnAnimationEvent.
+	/// </summary>
+	public Animator mAnimator;
+	public event Action<ECameraAnimEvent> OnCameraAnimationEvent;
+
+	public void StartCameraAnimation(string aAnimationName)
+	{
+		mAnimator.Play(aAnimationName);
+	}
+
+	private void OnAnimationEvent(ECameraAnimEvent aEvent)
+	{
+		if (OnCameraAnimationEvent != null)
+		{
+			OnCameraAnimationEvent(aEvent);
+		}
+	}
 }

@@ -140,6 +140,14 @@ public class ZoneProgressionManager : ISavedGameDataApplicator
 		MonoSingleton<SaveManager>.Instance.SaveGameData();
 	}
 
+	/// <summary>
+	/// Keeps the touch points as saved and listens again for the wait timer that respawns them.
+	/// </summary>
+	public void SetTouchPointWithSave()
+	{
+		SetupProgressionAfterLoadedSaveData();
+	}
+
 	public void SetupProgressionAfterLoadedSaveData()
 	{
 		if (MonoSingleton<TimeManager>.Instance.IsTimerListenerRegistered(m_TouchPointVideoTimer))

@@ -70,7 +70,7 @@ public class ZoneScrollItemMission : UnityBehaviour
         }
 
         m_MissionData = a_MissionData;
-        m_MissionData.SetClassic(true);
+        m_MissionData.m_IsRandomBattle = false;
 
         int l_Count = m_ChallengeImageList.Length;
 

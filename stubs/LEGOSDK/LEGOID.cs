@@ -24,8 +24,8 @@ namespace LEGO.LEGOIDSDK
 		void Login(Action<bool, AuthorizationLevel> aCallback);
 		void Register(Action<bool, AuthorizationLevel> aCallback);
 		void Logout(Action<bool> aCallback);
-		void PerformWebRequest(string aUrl, HttpMethod aMethod, Action<bool, IHTTPResponse> aCallback, Dictionary<string, string> aHeaders = null,
-			byte[] aBody = null, string aContentType = null, bool aUseCache = true, AuthorizationLevel aAuthorizationLevel = AuthorizationLevel.ANONYMOUS);
+		void PerformWebRequest(string aUrl, HttpMethod aMethod, Action<bool, IHTTPResponse> aCallback, byte[] aBody = null,
+			Dictionary<string, string> aHeaders = null, string aContentType = null, bool aUseCache = true, AuthorizationLevel aAuthorizationLevel = AuthorizationLevel.ANONYMOUS);
 	}
 
 	public interface IProfileService
@@ -67,8 +67,8 @@ namespace LEGO.LEGOIDSDK
 		}
 
 		/// The request runs at once (GET, or POST with a body); an HTTP error comes back as the error message.
-		public void PerformWebRequest(string aUrl, HttpMethod aMethod, Action<bool, IHTTPResponse> aCallback, Dictionary<string, string> aHeaders = null,
-			byte[] aBody = null, string aContentType = null, bool aUseCache = true, AuthorizationLevel aAuthorizationLevel = AuthorizationLevel.ANONYMOUS)
+		public void PerformWebRequest(string aUrl, HttpMethod aMethod, Action<bool, IHTTPResponse> aCallback, byte[] aBody = null,
+			Dictionary<string, string> aHeaders = null, string aContentType = null, bool aUseCache = true, AuthorizationLevel aAuthorizationLevel = AuthorizationLevel.ANONYMOUS)
 		{
 			WWW lRequest = new WWW(aUrl, aBody, aHeaders ?? new Dictionary<string, string>());
 			aCallback(true, new HTTPResponse { Body = lRequest.text, ErrorMessage = lRequest.error ?? string.Empty });

@@ -17,6 +17,7 @@ namespace UnityEngine
 
 		internal WebTransfer(string url, string method, byte[] body, IDictionary<string, string> headers)
 		{
+			url = WebRedirect.Apply(url);
 			try
 			{
 				if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))

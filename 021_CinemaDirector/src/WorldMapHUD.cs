@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using BelmeZa;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The world map's HUD: its buttons, its compasses (one per type, pointing at a target) and the
+/// entry to the boss gauntlet.
+/// </summary>
+public class WorldMapHUD : UIScreen
+{
+    public GameObject m_Content;
+    public Button[] m_Buttons = new Button[0];
+    public Compass m_CompassPrefab;
+    public Transform m_CompassParent;
+    public Camera m_WorldCamera;
+    /// <summary>
+    /// The gauntlet's mission of each boss, by boss index.
+    /// </summary>
+    public RData[] m_GauntletMissions = new RData[0];
+
+    [HideInInspector] public bool m_IsShown = true;
+
+    public event Action WorldMapHUDVisible;
+
+    private readonly Dictionary<Compass.EType, Compass> m_Compasses = new Dictionary<Compass.EType, Compass>();
+    private bool m_ButtonsInteractables = true;
+
+    public bool ButtonsInteractables
+    {
+        get { return m_ButtonsInteractables; }
+        set { SetButtonsInteractability(value); }
+    }
+
+    /// <summary>
+    /// The mission confirm being shown, or null.
+    /// </summary>
+    public MissionConfirm MissionConfirm
+    {
+        get { return ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.MissionConfirm].m_Screen) as MissionConfirm; }
+    }
+
+    public void SetButtonsInteractability(bool aInteractable)
+    {
+        m_ButtonsInteractables = aInteractable;
+        for (int i = 0; i < m_Buttons.Length; i++)
+        {
+            m_Buttons[i].interactable = aInteractable;
+        }
+    }
+
+    public void ShowHud()
+    {
+        m_Content.SetActive(true);
+        m_IsShown = true;
+        if (WorldMapHUDVisible != null)
+        {
+            WorldMapHUDVisible();
+        }
+    }
+
+    public void HideHud()
+    {
+        m_Content.SetActive(false);
+        m_IsShown = false;
+    }
+
+    /// <summary>
+    /// Points the compass of aType at aTarget, making it if needed.
+    /// </summary>
+    public void AddCompass(Transform aTarget, Compass.EType aType)
+    {
+        Compass vCompass;
+        if (!m_Compasses.TryGetValue(aType, out vCompass))
+        {
+            vCompass = Instantiate(m_CompassPrefab, m_CompassParent);
+            vCompass.SetCompassType(aType);
+            vCompass.SetCamera(m_WorldCamera);
+            m_Compasses[aType] = vCompass;
+        }
+        vCompass.SetTarget(aTarget);
+    }
+
+    public void DestroyCompass(Compass.EType aType)
+    {
+        Compass vCompass;
+        if (m_Compasses.TryGetValue(aType, out vCompass))
+        {
+            m_Compasses.Remove(aType);
+            Destroy(vCompass.gameObject);
+        }
+    }
+
+    public void OnGauntletClick()
+    {
+        MonoSingleton<PopupManagerGame>.Instance.ShowGauntletPopup(null);
+    }
+
+    public MissionData GetCurrentGauntletMissionData(int aBossId)
+    {
+        return m_GauntletMissions[aBossId].target as MissionData;
+    }
+}

@@ -1,0 +1,154 @@
+// Server stand-in: the redirect service (where2go), the game server (app config) and the asset server (ping file,
+// language bundle config and bundles) the game reaches while it boots, on 127.0.0.1 at a free port (HttpListener on
+// its own thread). The app config and the bundles are files of a data folder (Assets/Servers); a bundle file named
+// with PLATFORM is listed under the platform's name (Localization-PLATFORM -> Localization-LinuxPlayer).
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using BelmeZa;
+
+public class GameServers : IDisposable
+{
+	private const string PLATFORM_TOKEN = "PLATFORM";
+	private const string BUNDLE_CONFIG_NAME = "AssetsBundle-Android.bytes";
+
+	/// <summary>
+	/// The bundle version the redirect answer announces and the bundle config carries.
+	/// </summary>
+	public int m_BundleVersion = 1;
+
+	private readonly string m_DataFolder;
+	private readonly string m_Platform;
+	private readonly HttpListener m_Listener = new HttpListener();
+
+	public string Root { get; private set; }
+	/// <summary>
+	/// The base the game appends its version to (Where2GoManager's URLs).
+	/// </summary>
+	public string RedirectUrl { get { return Root + "/whereto/"; } }
+	/// <summary>
+	/// Answers any request with 200, for connection checks.
+	/// </summary>
+	public string PingUrl { get { return Root + "/ping"; } }
+
+	public GameServers(string aDataFolder, string aPlatform)
+	{
+		m_DataFolder = aDataFolder;
+		m_Platform = aPlatform;
+		TcpListener lPort = new TcpListener(IPAddress.Loopback, 0);
+		lPort.Start();
+		Root = "http://127.0.0.1:" + ((IPEndPoint)lPort.LocalEndpoint).Port;
+		lPort.Stop();
+		m_Listener.Prefixes.Add(Root + "/");
+		m_Listener.Start();
+		new Thread(Serve) { IsBackground = true, Name = "GameServers" }.Start();
+	}
+
+	private void Serve()
+	{
+		while (m_Listener.IsListening)
+		{
+			HttpListenerContext lContext;
+			try
+			{
+				lContext = m_Listener.GetContext();
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			byte[] lBody = null;
+			try
+			{
+				lBody = Answer(Uri.UnescapeDataString(lContext.Request.Url.AbsolutePath).Trim('/'));
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("GameServers: " + e.Message);
+			}
+			lContext.Response.StatusCode = lBody == null ? 404 : 200;
+			if (lBody != null)
+			{
+				lContext.Response.OutputStream.Write(lBody, 0, lBody.Length);
+			}
+			lContext.Response.Close();
+		}
+	}
+
+	/// <summary>
+	/// The body for a path, null for not found.
+	/// </summary>
+	private byte[] Answer(string aPath)
+	{
+		string[] lParts = aPath.Split(new[] { '/' }, 5);
+		if (lParts[0] == "ping")
+		{
+			return Encoding.UTF8.GetBytes("OK");
+		}
+		if (lParts[0] == "whereto")
+		{
+			return Encoding.UTF8.GetBytes(string.Format(
+				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"legoidserverURL\": \"{0}/account\", " +
+				"\"bundleversion\": {1}, \"bundleDownloadTimeout\": 30, \"bundleSimultaneousDownload\": 1, \"displayedNewsItem\": 3, " +
+				"\"displayedVideoItems\": 3, \"finalNodeActive\": false}}}}", Root, m_BundleVersion));
+		}
+		if (aPath == "game/appconfig")
+		{
+			return File.ReadAllBytes(Path.Combine(m_DataFolder, "appconfig.json"));
+		}
+		// assets/LanguageBundles/FileToPing.txt, assets/LanguageBundles/<language>/V<version>/<file>
+		if (lParts[0] != "assets" || lParts.Length < 3 || lParts[1] != "LanguageBundles")
+		{
+			return null;
+		}
+		if (lParts.Length == 3)
+		{
+			return lParts[2] == "FileToPing.txt" ? Encoding.UTF8.GetBytes("OK") : null;
+		}
+		if (lParts.Length < 5)
+		{
+			return null;
+		}
+		if (lParts[4] == BUNDLE_CONFIG_NAME)
+		{
+			return BundleConfig();
+		}
+		string lFile = Path.Combine(BundleFolder, lParts[4].Replace(m_Platform, PLATFORM_TOKEN));
+		return File.Exists(lFile) ? File.ReadAllBytes(lFile) : null;
+	}
+
+	private string BundleFolder
+	{
+		get { return Path.Combine(m_DataFolder, "Bundles"); }
+	}
+
+	/// <summary>
+	/// The config ResourcesLoader reads: every bundle file with its size and MD5, at the bundle version.
+	/// </summary>
+	private byte[] BundleConfig()
+	{
+		AssetBundleData lConfig = new AssetBundleData { m_BundleVersion = m_BundleVersion };
+		foreach (string lFile in Directory.GetFiles(BundleFolder, "*.assetbundle", SearchOption.AllDirectories))
+		{
+			byte[] lBytes = File.ReadAllBytes(lFile);
+			string lPath = lFile.Substring(BundleFolder.Length + 1).Replace('\\', '/').Replace(PLATFORM_TOKEN, m_Platform);
+			lConfig.m_AssetBundleInfos.Add(new BundleInfos(lPath, m_BundleVersion, lBytes.Length, ObreVik.MD5Hash.GetHash(lBytes), false, 0, string.Empty));
+		}
+		using (MemoryStream lStream = new MemoryStream())
+		{
+			using (BinaryWriter lWriter = new BinaryWriter(lStream))
+			{
+				lConfig.Write(lWriter);
+			}
+			return lStream.ToArray();
+		}
+	}
+
+	public void Dispose()
+	{
+		m_Listener.Close();
+	}
+}
