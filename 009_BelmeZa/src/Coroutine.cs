@@ -4,12 +4,19 @@ using UnityEngine;
 namespace BelmeZa
 {
    /// <summary>
-   /// A coroutine that keeps the last value of type T its routine yielded.
+   /// A coroutine that keeps the last value of type T its routine yielded; yielding it waits for the
+   /// routine to end.
    /// </summary>
-   public class Coroutine<T>
+   public class Coroutine<T> : CustomYieldInstruction
    {
       public Coroutine coroutine;
       public T Value;
+      private bool m_Done;
+
+      public override bool keepWaiting
+      {
+         get { return !m_Done; }
+      }
 
       internal IEnumerator Run(IEnumerator aRoutine)
       {
@@ -24,6 +31,7 @@ namespace BelmeZa
                yield return aRoutine.Current;
             }
          }
+         m_Done = true;
       }
    }
 

@@ -39,7 +39,7 @@ public class AIKnightController : MonoBehaviour
     /// </summary>
     public CharacterController GetUntargetedEnemy()
     {
-        List<CharacterController> enemyList = CombatManager.Instance.GetEnemyList();
+        IList<CharacterController> enemyList = CombatManager.Instance.GetEnemyList();
         foreach(CharacterController enemy in enemyList)
         {
             if(m_TargetedEnemyList.IndexOf(enemy) == -1)

@@ -34,6 +34,11 @@ public abstract class AbstractTutorialStep : ScriptableObject
         get { return mCurrentSubStep; }
     }
 
+    public RData CurrentSubStepData
+    {
+        get { return mCurrentSubStepData; }
+    }
+
     public bool HasBegun
     {
         get { return m_HasBegun; }

@@ -114,7 +114,7 @@ public class Bloblin : PoundingBloblin
         SpawnBlueprint();
 
         // Play sound
-        GameAudioManager.Instance.PlaySound(GetEnemyData().Name + "_Death_SFX", transform, 1, 0, 0);
+        AudioManager.Instance.PlaySound(GetEnemyData().Name + "_Death_SFX", transform, 1, 0, 0);
 
         // Elite blobs are pooled at once; others spawn goblins through a coroutine first.
         if (m_IsElite)
@@ -127,7 +127,7 @@ public class Bloblin : PoundingBloblin
             StartCoroutine(DestroyAndSpawnGoblin());
         }
 
-        GameAudioManager.Instance.PlaySound("Bloblin_Explode_SFX", transform, 1, 0, 0);
+        AudioManager.Instance.PlaySound("Bloblin_Explode_SFX", transform, 1, 0, 0);
     }
 
     //=================================================================

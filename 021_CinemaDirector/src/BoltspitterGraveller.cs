@@ -51,7 +51,7 @@ public class BoltspitterGraveller : FireSpitterGloblin
     {
         KillFireFX();
         GameAudioManager.Instance.StopSound("FieryGloblin_Fuse_SFX");
-        GameAudioManager.Instance.PlaySound("CorruptGloblin_Explode_SFX", 1);
+        AudioManager.Instance.PlaySound("CorruptGloblin_Explode_SFX", 1);
 
         HitData tDamageData = new HitData(m_SpitterExplosionDamage, this);
         tDamageData.HitStrength = EHitStrength.MEDIUM;

@@ -51,7 +51,7 @@ public class BonusStatDisplay : MonoBehaviour
             StatModifierType = ECharacterStatsType.XPModifier;
         }
 
-        MerlokPowerDefinition merlokPower = aLinkedMerlokPowers.LinkedPower;
+        EPower merlokPower = aLinkedMerlokPowers.LinkedPower;
         // Get unlock state of the merlok power from the progressionManager
         bool isUnlocked = ProgressionManager.PowerProgressionManager.IsPowerUnlocked(aLinkedMerlokPowers.LinkedPower);
 

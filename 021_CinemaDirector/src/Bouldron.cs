@@ -27,18 +27,18 @@ public class Bouldron : Bloblin
         // Nex is dead nothing happens on landing
         if (IsDead() || IsCrowdControlled())
         {
-            GameAudioManager.Instance.PlaySound("Bloblin_MissAttack_SFX", transform, 1, 0, 0);
+            AudioManager.Instance.PlaySound("Bloblin_MissAttack_SFX", transform, 1, 0, 0);
             return;
         }
 
         // Nex is alive poound !
         if (PoundAttack(transform.position, 1.5f, m_PoundAttackDamage, m_PoundDuration))
         {
-            GameAudioManager.Instance.PlaySound("Bloblin_HitAttack_SFX", transform, 1, 0, 0);
+            AudioManager.Instance.PlaySound("Bloblin_HitAttack_SFX", transform, 1, 0, 0);
         }
         else
         {
-            GameAudioManager.Instance.PlaySound("Bloblin_MissAttack_SFX", transform, 1, 0, 0);
+            AudioManager.Instance.PlaySound("Bloblin_MissAttack_SFX", transform, 1, 0, 0);
         }
     }
 }

@@ -62,7 +62,7 @@ public class CatapultProjectile : MonoBehaviour, IPoolableObject
                 collision.gameObject.GetComponentInChildren<KnightController>().ReceiveHit(new HitData(m_Damage, m_Caster));
             }
 
-            GameAudioManager.Instance.PlaySound("BeastMasterVehicle_Explode_SFX", 1);
+            AudioManager.Instance.PlaySound("BeastMasterVehicle_Explode_SFX", 1);
             FXManager.Instance.PlayFX(EFX.DYNAMITE_EXPLOSION, transform.position, Vector3.zero, 3, "CombatSpecific");
             GetComponent<RandomEnemySpawner>().SpawnEnemies();
 

@@ -256,7 +256,7 @@ public class CombatManager : MonoSingleton<CombatManager>
         m_Camera.backgroundColor = RenderSettings.fogColor;
 
         // Force the far clip plane in low quality
-        if (MonoSingleton<QualityManager>.Instance.CurrentQuality == EQualityDescription.Low)
+        if (MonoSingleton<QualityManager>.Instance.CurrentQuality == (int)EQualitySettings.Fastest)
         {
             m_Camera.farClipPlane = LOW_END_FAR_CLIP;
         }

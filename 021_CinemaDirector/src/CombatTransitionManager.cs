@@ -188,7 +188,7 @@ public class CombatTransitionManager : MonoSingleton<CombatTransitionManager> {
         m_IsInCombatLevel = false;
         
 		//analytics
-        AnalyticsManager.ProgressionAnalytics.MissionPlayed(CurrentMissionData.name, MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId);
+        AnalyticsManager.ProgressionAnalytics.MissionPlayed(CurrentMissionData.name, MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId, true);
 	}
 
 	void OnTransitionScreenDisplayed() {

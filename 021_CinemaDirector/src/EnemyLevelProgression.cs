@@ -44,6 +44,6 @@ public class EnemyLevelProgression
       }
     }
 
-    return stat != null ? stat.Value : 0;
+    return stat != null ? (int)stat.Value : 0;
   }
 }

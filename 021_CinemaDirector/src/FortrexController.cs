@@ -150,14 +150,14 @@ public class FortrexController : MonoBehaviour
         {
             case 0:
                 popupType = EPopUpType.DoubleXpPopUp;
-                MonoSingleton<PopupManagerGame>.Instance.ShowDoubleXPRewardPopup(aCallback, aCallback, LoginLegoIdPopup.ButtonConfig.GAUNTLET_INCENTIVE);
+                MonoSingleton<PopupManagerGame>.Instance.ShowDoubleXPRewardPopup(new object[] { aCallback, aCallback, LoginLegoIdPopup.ButtonConfig.GAUNTLET_INCENTIVE });
                 break;
             case 1:
                 popupType = EPopUpType.EnableRank;
-                MonoSingleton<PopupManagerGame>.Instance.ShowEnableRankPopup(aCallback, aCallback, LoginLegoIdPopup.ButtonConfig.GAUNTLET_INCENTIVE);
+                MonoSingleton<PopupManagerGame>.Instance.ShowEnableRankPopup(new object[] { aCallback, aCallback, LoginLegoIdPopup.ButtonConfig.GAUNTLET_INCENTIVE });
                 break;
             default:
-                MonoSingleton<PopupManagerGame>.Instance.ShowAxlRewardPopup(aCallback, aCallback, LoginLegoIdPopup.ButtonConfig.GAUNTLET_INCENTIVE);
+                MonoSingleton<PopupManagerGame>.Instance.ShowAxlRewardPopup(new object[] { aCallback, aCallback, LoginLegoIdPopup.ButtonConfig.GAUNTLET_INCENTIVE });
                 break;
         }
 

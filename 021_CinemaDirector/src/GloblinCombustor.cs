@@ -42,7 +42,7 @@ public class GloblinCombustor : FireSpitterGloblin
         auraData.m_StatusClass = typeof(DamageOverTimeEffect);
         auraData.m_HitData = new HitData(GetEnemyStat("AuraDamage"), this);
         auraData.m_KnightEffectFX = visualReference.m_FireAuraHitFX;
-        auraData.m_EffectFXPoolName = FXPoolConstants.COMBAT_SPECIFIC;
+        auraData.m_EffectFXPoolName = FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME;
         auraData.m_Caster = this;
 
         m_AuraEffectZone = m_AuraFX.GetComponent<EffectZone>();

@@ -14,7 +14,7 @@ public class Graveller : Goblin
         CollisionSampler collision = (VisualReference as GoblinVisualReference).CollisionSampler;
         // Assumes m_HitableObjectData is a GravellerData; any other type makes the cast null and
         // fails here.
-        MeleeHit(collision, Damage, m_isCreatedByPower, (m_HitableObjectData as GravellerData).m_MeleeAttackFX, FXPoolConstants.COMBAT_SPECIFIC, (m_HitableObjectData as GravellerData).m_HitFXColors);
+        MeleeHit(collision, Damage, m_isCreatedByPower, (m_HitableObjectData as GravellerData).m_MeleeAttackFX, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME, (m_HitableObjectData as GravellerData).m_HitFXColors);
     }
 }
 

@@ -143,7 +143,7 @@ public class JestroFB : ForbiddenBoss
 
         if (BelmeZa.MonoSingleton<CombatManager>.Instance != null)
         {
-            List<CharacterController> list = BelmeZa.MonoSingleton<CombatManager>.Instance.GetEnemyList();
+            IList<CharacterController> list = BelmeZa.MonoSingleton<CombatManager>.Instance.GetEnemyList();
             foreach(CharacterController go in list)
             {
                 if(go != this)

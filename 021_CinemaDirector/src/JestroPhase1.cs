@@ -96,7 +96,7 @@ public class JestroPhase1 : JestroPhase
             lCounter += lAnglePerSpawn;
 
             //Define enemy type
-            EEnemy lEnemyToSpawn = UnityEngine.Random.Range(0, 101) <= 80 ? EEnemy.GreenGoblin : EEnemy.WhiteGoblin;
+            EEnemy lEnemyToSpawn = UnityEngine.Random.Range(0, 101) <= 80 ? EEnemy.GOBLIN : EEnemy.FIERY_GOBLIN;
 
             //Spawn fireball from spawnpos to landpos
             PlayingFX lSpawningEnemy = MonoSingleton<FXManager>.Instance.PlayFX(m_SpawnEnemyProjectileFX, aSpawnPos, Vector3.up, 0f);

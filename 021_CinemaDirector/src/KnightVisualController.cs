@@ -113,7 +113,7 @@ public class KnightVisualController : MonoBehaviour
 		// inactive.
 		if (!aActive && m_FxHandler != null)
 		{
-			UpgradeFx[] upgradeFXs = m_FxHandler.m_UpgradeFXs;
+			List<UpgradeFx> upgradeFXs = m_FxHandler.m_UpgradeFXs;
 			foreach (UpgradeFx upgradeFx in upgradeFXs)
 			{
 				if (upgradeFx.enabled)
@@ -434,7 +434,7 @@ public class KnightVisualController : MonoBehaviour
 		m_FxHandler = aFxHandler;
 		m_FxHandler.transform.position = base.transform.position;
 		m_FxHandler.transform.rotation = base.transform.rotation;
-		UpgradeFx[] upgradeFXs = m_FxHandler.m_UpgradeFXs;
+		List<UpgradeFx> upgradeFXs = m_FxHandler.m_UpgradeFXs;
 		foreach (UpgradeFx fx in upgradeFXs)
 		{
 			Transform partTransform = GetChild(base.transform, fx.m_TargetAttachPointName);
@@ -444,7 +444,7 @@ public class KnightVisualController : MonoBehaviour
 			if (partTransform != null && volumeTransform != null)
 			{
 				fx.transform.parent = partTransform;
-				GameObject[] upgradeVolumes = fx.m_UpgradeVolumes;
+				List<GameObject> upgradeVolumes = fx.m_UpgradeVolumes;
 				foreach (GameObject volume in upgradeVolumes)
 				{
 					volume.transform.parent = volumeTransform;

@@ -1,11 +1,6 @@
 using UnityEngine;
 using BelmeZa;
 
-public enum ELoadingScreenSprite
-{
-    Wheel = 0,
-};
-
 [System.Serializable]
 public class LoadingScreenSpriteNameContainer
 {

@@ -348,7 +348,7 @@ public class LootManager : MonoSingleton<LootManager>
 
     #region Spawn Golden Sheep Memory Bits
 
-    public void SpawnGoldenSheepRewards(int aMemoryBitCap, Vector3 aPos, Action aOnMemoryBitSpawnDone)
+    public void SpawnGoldenSheepRewards(int aMemoryBitCap, Vector3 aPos, Action aOnMemoryBitSpawnDone = null)
     {
         int lMemoryBit = m_MemoryBitLootData.GetGoldenSheepMemoryCount();
         lMemoryBit = Math.Min(lMemoryBit, aMemoryBitCap);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using BelmeZa;
 
 public class MapHouse : MonoBehaviour
 {

@@ -361,7 +361,7 @@ public class MechController : KnightController
 
     protected override void PlayHurtSound()
     {
-        GameAudioManager.Instance.PlaySound("Mech_Hit_SFX", transform);
+        AudioManager.Instance.PlaySound("Mech_Hit_SFX", transform);
     }
 
     protected override void OnAttackDone()
@@ -609,7 +609,7 @@ public class MechController : KnightController
 
     private void PlayShockwaveActivateFX()
     {
-        GameAudioManager.Instance.PlaySound("Mech_Shockwave_SFX", transform);
+        AudioManager.Instance.PlaySound("Mech_Shockwave_SFX", transform);
 
         MechData data = GetKnightData() as MechData;
 
@@ -745,7 +745,7 @@ public class MechController : KnightController
 
         CombatManager.Instance.MechCombatHUD.m_Triangulator.OnRepair(repairTime);
 
-        AudioObject loopRepair = GameAudioManager.Instance.PlaySound("MechRepair_Loop_SFX", transform) as AudioObject;
+        AudioObject loopRepair = AudioManager.Instance.PlaySound("MechRepair_Loop_SFX", transform) as AudioObject;
 
         yield return new WaitForSeconds(1);
         CombatManager.Instance.GetControlledKnight().SetPowerChargeable(false);
@@ -763,7 +763,7 @@ public class MechController : KnightController
 
         ChangeCamera(true);
 
-        GameAudioManager.Instance.PlaySound("MechRepair_Complete_SFX", transform);
+        AudioManager.Instance.PlaySound("MechRepair_Complete_SFX", transform);
         StopRepairFX();
     }
 
@@ -973,7 +973,7 @@ public class MechController : KnightController
     {
         PlayExitSound();
 
-        GameAudioManager.Instance.PlaySound("Mech_Death_SFX", transform);
+        AudioManager.Instance.PlaySound("Mech_Death_SFX", transform);
 
         PlayingFX fx = FXManager.Instance.PlayFX(GetMechData().m_ExplosionFX, transform.position, Vector3.zero);
         ChangeFxColor(fx);
@@ -1038,7 +1038,7 @@ public class MechController : KnightController
 
     protected override AudioObject PlayChargingUpSound()
     {
-        return GameAudioManager.Instance.PlaySound("Mech_ChargingUp_SFX", transform, 0.1f) as AudioObject;
+        return AudioManager.Instance.PlaySound("Mech_ChargingUp_SFX", transform, 0.1f) as AudioObject;
     }
 
     protected override void StopChargingUpSound()

@@ -15,9 +15,9 @@ public class OptiPlane : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        BelmeZa.EQualitySettings currentQuality = MonoSingleton<QualityManager>.Instance.CurrentQuality;
-        // Every quality other than LOW uses the high-quality material.
-        if (currentQuality == EQualitySettings.LOW)
+        EQualitySettings currentQuality = (EQualitySettings)MonoSingleton<QualityManager>.Instance.CurrentQuality;
+        // Every quality other than Fastest uses the high-quality material.
+        if (currentQuality == EQualitySettings.Fastest)
         {
             base.gameObject.GetComponent<Renderer>().sharedMaterial = m_LowQualityMaterial.target as Material;
         }

@@ -197,7 +197,7 @@ public class Rogul : ForbiddenBoss
 
 	private void OnEnterRogulFlee()
 	{
-		m_FleeDirection = UnityEngine.Random.value > 0.5 ? EFleeDirection.LEFT : EFleeDirection.RIGHT;
+		m_FleeDirection = UnityEngine.Random.value > 0.5 ? EFleeDirection.CLOCKWISE : EFleeDirection.COUNTER_CLOCKWISE;
 		mFleeDirection = RandomVector3();
 		m_MovementTimer = m_Data.m_MovementDuration;
 		mAnimator.SetBool("IsRunning",true);

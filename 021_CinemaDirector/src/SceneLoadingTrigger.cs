@@ -1,4 +1,5 @@
 using UnityEngine;
+using BelmeZa;
 
 /// <summary>
 /// Asks WorldMapManager to load a zone when this object's CollisionSampler reports a collision

@@ -1,4 +1,3 @@
-using BelmeZa;
 using UnityEngine;
 using UnityEngine.UI;
 

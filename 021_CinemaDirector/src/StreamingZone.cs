@@ -1,4 +1,5 @@
 using UnityEngine;
+using BelmeZa;
 
 /// <summary>
 /// A streamed scene's root; registering clears the zone from ZoneMapManager's loading list.

@@ -15,6 +15,7 @@ public class WorldMapHUD : UIScreen
     public Compass m_CompassPrefab;
     public Transform m_CompassParent;
     public Camera m_WorldCamera;
+    public GameObject m_QuestNotifIcon;
     /// <summary>
     /// The gauntlet's mission of each boss, by boss index.
     /// </summary>
@@ -90,6 +91,22 @@ public class WorldMapHUD : UIScreen
             m_Compasses.Remove(aType);
             Destroy(vCompass.gameObject);
         }
+    }
+
+    /// <summary>
+    /// Shows the quest button's notification while a quest needs the player.
+    /// </summary>
+    public void RefreshIcon()
+    {
+        m_QuestNotifIcon.SetActive(MonoSingleton<QuestManager>.Instance.HasNotifIcon());
+    }
+
+    /// <summary>
+    /// Opens the world minimap, the teleport one with aIsTeleport.
+    /// </summary>
+    public void OnWorldMinimapClick(bool aIsTeleport)
+    {
+        UnityScreenManagerGame.Instance.ShowWidgetScreen(aIsTeleport ? EScreen.TeleportMinimap : EScreen.WorldMinimap);
     }
 
     public void OnGauntletClick()

@@ -10,6 +10,17 @@ using UnityEngine;
 /// </summary>
 public class WorldMapManager : MonoSingleton<WorldMapManager>
 {
+    /// <summary>
+    /// A zone's extent on the ground (world X and Z).
+    /// </summary>
+    [System.Serializable]
+    public class ZoneBoundary
+    {
+        public EZone m_Zone;
+        public Vector2 m_Min;
+        public Vector2 m_Max;
+    }
+
     public FortrexController m_Fortrex;
     public EZone m_FortrexZone = EZone.Knightonia;
     /// <summary>
@@ -19,6 +30,7 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
     public SonarManager m_SonarManager;
     public MonstroxWorldmap m_Monstrox;
     public GameObject[] m_Fogs = new GameObject[0];
+    public ZoneBoundary[] m_ZoneBoundaries = new ZoneBoundary[0];
 
     [HideInInspector] public bool m_ShowingConfirm;
     [HideInInspector] public bool m_IsLoadingZone;
@@ -248,6 +260,19 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
     public void InitMoveWorldMap(Transform aTarget)
     {
         WorldCam.ShowMapLocation(aTarget);
+    }
+
+    /// <summary>
+    /// Where aObject stands within aZone's extent (the whole world's for EZone.Count), as fractions
+    /// from 0 to 1 along X and Z.
+    /// </summary>
+    public Vector2 Get2DRelativePosBetweenBoundaries(GameObject aObject, EZone aZone)
+    {
+        ZoneBoundary[] vBoundaries = aZone == EZone.Count ? m_ZoneBoundaries : m_ZoneBoundaries.Where(b => b.m_Zone == aZone).ToArray();
+        Vector2 vMin = new Vector2(vBoundaries.Min(b => b.m_Min.x), vBoundaries.Min(b => b.m_Min.y));
+        Vector2 vMax = new Vector2(vBoundaries.Max(b => b.m_Max.x), vBoundaries.Max(b => b.m_Max.y));
+        Vector3 vPosition = aObject.transform.position;
+        return new Vector2((vPosition.x - vMin.x) / (vMax.x - vMin.x), (vPosition.z - vMin.y) / (vMax.y - vMin.y));
     }
 
     public CombatCube GetCombatCubeByIndex(EZone aZone, int aIndex)

@@ -1,0 +1,129 @@
+using System;
+using BelmeZa;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The screen after a scan or before a fight that weighs the combo against the enemy: its buttons
+/// go back, fight, rescan, save or try the combo, or open the gem and knight screens it is given.
+/// </summary>
+public class WeaknessEvaluationScreen : UIScreen
+{
+    public GraphicRaycaster m_Raycaster;
+    public GameObject m_Buttons;
+    /// <summary>
+    /// Rescan, save and try: only after a scan of a combo.
+    /// </summary>
+    public GameObject[] m_ScanButtons = new GameObject[0];
+
+    public event Action OnBackRequested;
+    public event Action OnFightRequested;
+    public event Action OnRescanRequested;
+    public event Action OnSaveCurrentCombo;
+    public event Action OnTryCurrentCombo;
+
+    private Scanner m_Scanner;
+    private EquipGemScreen m_GemScreen;
+    private KnightSelectorScreen m_KnightScreen;
+    private bool m_IsInitialized;
+
+    public bool IsInitialized
+    {
+        get { return m_IsInitialized; }
+    }
+
+    /// <summary>
+    /// aScanner is null before a fight.
+    /// </summary>
+    public void Init(Scanner aScanner)
+    {
+        m_Scanner = aScanner;
+        m_IsInitialized = true;
+    }
+
+    public void SetGemScreenCallback(EquipGemScreen aGemScreen)
+    {
+        m_GemScreen = aGemScreen;
+    }
+
+    public void SetKnightScreenCallback(KnightSelectorScreen aKnightScreen)
+    {
+        m_KnightScreen = aKnightScreen;
+    }
+
+    /// <summary>
+    /// Before a fight: the buttons wait for ShowButtons.
+    /// </summary>
+    public void ShowScreen()
+    {
+        ShowScreen(m_Scanner, false, true);
+    }
+
+    public void ShowScreen(Scanner aScanner, bool aCanRescan, bool aWaitForButtons)
+    {
+        m_Scanner = aScanner;
+        for (int i = 0; i < m_ScanButtons.Length; i++)
+        {
+            m_ScanButtons[i].SetActive(aCanRescan);
+        }
+        m_Buttons.SetActive(!aWaitForButtons);
+    }
+
+    public void ShowButtons()
+    {
+        m_Buttons.SetActive(true);
+    }
+
+    public void HideScreen()
+    {
+        m_Buttons.SetActive(false);
+    }
+
+    public void Reset()
+    {
+        m_Scanner = null;
+    }
+
+    public void OnBackClicked()
+    {
+        Raise(OnBackRequested);
+    }
+
+    public void OnFightClicked()
+    {
+        Raise(OnFightRequested);
+    }
+
+    public void OnRescanClicked()
+    {
+        Raise(OnRescanRequested);
+    }
+
+    public void OnSaveComboClicked()
+    {
+        Raise(OnSaveCurrentCombo);
+    }
+
+    public void OnTryComboClicked()
+    {
+        Raise(OnTryCurrentCombo);
+    }
+
+    public void OnGemClicked()
+    {
+        m_GemScreen.gameObject.SetActive(true);
+    }
+
+    public void OnKnightClicked()
+    {
+        m_KnightScreen.gameObject.SetActive(true);
+    }
+
+    private static void Raise(Action aEvent)
+    {
+        if (aEvent != null)
+        {
+            aEvent();
+        }
+    }
+}
