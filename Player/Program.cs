@@ -12,7 +12,11 @@ using Object = UnityEngine.Object;
 public static class Program
 {
 	private const string BOOT_SCENE = "Boot/BootScene";
-	private const string CONNECTION_CHECK_HOST = "https://google.com";
+	/// <summary>
+	/// The only https addresses left once the servers point at the stand-ins are fixed hosts the code names (the
+	/// connection check): they are sent to the stand-in's ping.
+	/// </summary>
+	private const string FIXED_HOSTS_PREFIX = "https://";
 	/// <summary>
 	/// Frames run once the splash buttons are enabled, so the checks started then can end.
 	/// </summary>
@@ -35,9 +39,10 @@ public static class Program
 
 		using (GameServers vServers = new GameServers(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"), "Servers"), Application.platform.ToString()))
 		{
+			vServers.m_LogRequests = true;
 			Where2GoManager.WHERE_2_GO_SSL_URL = vServers.RedirectUrl;
 			Where2GoManager.WHERE_2_GO_REGULAR_URL = vServers.RedirectUrl;
-			WebRedirect.Add(CONNECTION_CHECK_HOST, vServers.PingUrl);
+			WebRedirect.Add(FIXED_HOSTS_PREFIX, vServers.PingUrl + "/");
 			Console.WriteLine("Player: servers at " + vServers.Root + ", persistent data in " + Application.persistentDataPath);
 
 			BelmeZa.ConsolePlusAppender.Attach();

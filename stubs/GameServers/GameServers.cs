@@ -19,6 +19,10 @@ public class GameServers : IDisposable
 	/// The bundle version the redirect answer announces and the bundle config carries.
 	/// </summary>
 	public int m_BundleVersion = 1;
+	/// <summary>
+	/// Writes each request and its status to the console.
+	/// </summary>
+	public bool m_LogRequests;
 
 	private readonly string m_DataFolder;
 	private readonly string m_Platform;
@@ -30,7 +34,7 @@ public class GameServers : IDisposable
 	/// </summary>
 	public string RedirectUrl { get { return Root + "/whereto/"; } }
 	/// <summary>
-	/// Answers any request with 200, for connection checks.
+	/// Answers 200 to this URL and anything under it, for connection checks.
 	/// </summary>
 	public string PingUrl { get { return Root + "/ping"; } }
 
@@ -70,6 +74,10 @@ public class GameServers : IDisposable
 				Console.WriteLine("GameServers: " + e.Message);
 			}
 			lContext.Response.StatusCode = lBody == null ? 404 : 200;
+			if (m_LogRequests)
+			{
+				Console.WriteLine("GameServers: " + lContext.Request.HttpMethod + " " + lContext.Request.Url.PathAndQuery + " -> " + lContext.Response.StatusCode);
+			}
 			if (lBody != null)
 			{
 				lContext.Response.OutputStream.Write(lBody, 0, lBody.Length);
@@ -91,9 +99,9 @@ public class GameServers : IDisposable
 		if (lParts[0] == "whereto")
 		{
 			return Encoding.UTF8.GetBytes(string.Format(
-				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"legoidserverURL\": \"{0}/account\", " +
-				"\"bundleversion\": {1}, \"bundleDownloadTimeout\": 30, \"bundleSimultaneousDownload\": 1, \"displayedNewsItem\": 3, " +
-				"\"displayedVideoItems\": 3, \"finalNodeActive\": false}}}}", Root, m_BundleVersion));
+				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"bundleversion\": {1}, " +
+				"\"bundleDownloadTimeout\": 30, \"bundleSimultaneousDownload\": 1, \"displayedNewsItem\": 3, \"displayedVideoItems\": 3, " +
+				"\"finalNodeActive\": false}}}}", Root, m_BundleVersion));
 		}
 		if (aPath == "game/appconfig")
 		{
