@@ -33,7 +33,7 @@ namespace BelmeZa
       public static void SetLayerOnChildren(this Transform aTarget, LayerMask aLayerMask, bool aSetOnSelfToo = true)
       {
          // LayerMask.value is the bitmask; its bit index is the layer number.
-         SetLayerOnChildren(aTarget, (int)Mathf.Log(aLayerMask.value, 2), aSetOnSelfToo);
+         SetLayerOnChildren(aTarget, Mathf.RoundToInt(Mathf.Log(aLayerMask.value, 2)), aSetOnSelfToo);
       }
       public static void SetLayerOnChildren(this Transform aTarget, string aLayerName, bool aSetOnSelfToo = true)
       {

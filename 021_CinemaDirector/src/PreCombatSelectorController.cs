@@ -402,7 +402,7 @@ public class PreCombatSelectorController : MonoBehaviour
 	private void SpawnMinibossEnemy()
 	{
 		EEnemy minibossEnemyType = CombatTransitionManager.Instance.CurrentMissionData.MinibossEnemyType;
-		m_EnemyMiniBoss = MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(minibossEnemyType, m_EnemyOutPos, m_Knight.transform, EPowerColor.NONE, aKnockbackable: false, aCanSpawnPowerUp: false, aCanSpawnEquipableGem: false, aCanSpawnSoulGem: false);
+		m_EnemyMiniBoss = MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(minibossEnemyType, m_EnemyOutPos, m_Knight.transform, EPowerColor.NONE, aIsReadyToFight: false);
 		m_EnemyMiniBoss.IsElite = false;
 		m_EnemyMiniBoss.RemoveRedCircle();
 		if (m_EnemyMiniBoss.IsRockTexture)
@@ -428,7 +428,7 @@ public class PreCombatSelectorController : MonoBehaviour
 		m_EnemyMiniBoss.transform.position = m_EnemyInPos;
 		// The enemy is paused once it arrives. The weakness buttons appear only then, so the
 		// player cannot move on before the enemy has entered.
-		m_EnemyMiniBoss.SetPaused(aPaused: true);
+		m_EnemyMiniBoss.SetPaused(true);
 		m_WeaknessEvaluationScreen.ShowButtons();
 		m_EnemyMiniBoss.VisualTransform.LookAt(m_EnemyMiniBoss.transform.position + Vector3.back + Vector3.left);
 		m_EnemyPodium.SetActive(true);
@@ -543,7 +543,7 @@ public class PreCombatSelectorController : MonoBehaviour
 		mKnightSelector.OnSelectionFinished += OnKnightSelected;
 		mKnightSelector.OnBackRequested += OnBackClicked;
 		mKnightSelector.gameObject.SetActive(true);
-		mKnightSelector.InitKnightSelector();
+		mKnightSelector.InitKnightSelector(false);
 	}
 
 	private void OnKnightSelected()
@@ -682,7 +682,7 @@ public class PreCombatSelectorController : MonoBehaviour
 		m_EquipGemScreen.OnBackRequested += OnBackClicked;
 		m_EquipGemScreen.OnCraftingRequested += ShowCraftingScreen;
 		m_EquipGemScreen.gameObject.SetActive(true);
-		m_EquipGemScreen.InitFromPreCombatSelector();
+		m_EquipGemScreen.InitFromPreCombatSelector(null);
 	}
 
 	private void OnGemSelected()
@@ -824,7 +824,7 @@ public class PreCombatSelectorController : MonoBehaviour
 	{
 		if (m_ScreenStack.Count == 0)
 		{
-			MonoSingleton<UnityScreenManagerGame>.Instance.GoBack(aAnimate: false);
+			MonoSingleton<UnityScreenManagerGame>.Instance.GoBack();
 			return;
 		}
 		// ShowWeaknessScreen reloads the enemy and knight, because HideWeaknessEvaluation returned
