@@ -148,6 +148,21 @@ public class BossProgressionManager : ISavedGameDataApplicator
             aRankText.text = aRank.ToString();
     }
 
+    public void UpdateScoreEntryDisplay(ScoreEntry aScore, TextMeshProUGUI aTime, TextMeshProUGUI aRankText = null)
+    {
+        UpdateScoreEntryDisplay(aScore.m_Rank, new int[] { aScore.m_Score }, aTime, aRankText);
+    }
+
+    public void ShowWeeklyBossImageAndName(RawImage aImage, TextMeshProUGUI aName)
+    {
+        if (m_CurrentWeeklyBoss == EEnemy.NONE)
+            return;
+        EnemyData lData = EEnemyMap.GetValue(m_CurrentWeeklyBoss).target as EnemyData;
+        aName.text = lData.m_NameLocID.Text;
+        aImage.texture = Resources.Load<Texture>(BOSS_ICON_STRING.Replace("{R}", MonoSingleton<AssetBundleManager>.Instance.CurrentRetinaValue.ToUpper()).Replace("{0}", lData.BossIconName));
+        aImage.enabled = true;
+    }
+
     public void UpdateTimeDisplay(int aScore, TextMeshProUGUI aTime)
     {
         // Scores are in milliseconds and shown as minutes:seconds:hundredths. Example: 83450 ms
@@ -304,6 +319,9 @@ public class BossProgressionManager : ISavedGameDataApplicator
         // Valid ids are 0 to 7, one slot per boss. Any other id is ignored.
         if (aBossId < 0 || aBossId > (int)EGauntletState.BOSS8)
             return;
+
+        PreviousScore = m_GauntletTimes[aBossId] > 0 ? new ScoreEntry { m_Score = m_GauntletTimes[aBossId] } : null;
+        CurrentScore = new ScoreEntry { m_Score = aTime };
 
         // A stored 0 means no time yet, so the first clear is always kept. After that only a
         // faster time replaces it.
@@ -499,6 +517,12 @@ public class BossProgressionManager : ISavedGameDataApplicator
     }
 
     public int GauntletState { get { return (int)m_GauntletState; } }
+
+    /// <summary>
+    /// The last time saved for a boss and that boss's best time before it (null when it had none).
+    /// </summary>
+    public ScoreEntry PreviousScore { get; private set; }
+    public ScoreEntry CurrentScore { get; private set; }
 
     public bool BossGauntletPopupShown
     {

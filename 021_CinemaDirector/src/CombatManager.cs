@@ -2350,6 +2350,21 @@ public class CombatManager : MonoSingleton<CombatManager>
         // Double reward only in a boss gauntlet once the token is retrieved.
         get { return MissionData != null && MonoSingleton<CombatManager>.Instance.MissionData.BattleType == EBattleType.BOSS_GAUNTLET && MonoSingleton<LegoIdManager>.Instance.IsTokenRetrieved; }
     }
+
+    /// <summary>
+    /// The weekly boss fight is the gauntlet's current boss (the first once all are beaten).
+    /// </summary>
+    public MissionData WeeklyBossMissionData
+    {
+        get
+        {
+            int lState = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.GauntletState;
+            return MonoSingleton<WorldMapManager>.Instance.WorldMapHud != null ? MonoSingleton<WorldMapManager>.Instance.WorldMapHud.GetCurrentGauntletMissionData(lState < (int)BossProgressionManager.EGauntletState.ALL_BOSSES_DONE ? lState : 0) : null;
+        }
+    }
+
+    // The gauntlet is fought from where the Fortrex stands.
+    public Vector3 m_WeeklyBossNodePosition { get { return MonoSingleton<ProgressionManager>.Instance.m_FortrexPos; } }
     
     #endregion // BossRush
 

@@ -166,7 +166,7 @@ public class CombatResultScreenWin : UIScreen
 
     IEnumerator FadeOutToWorldMap()
 	{
-		AnalyticsManager.ScreenAnalytics.EndLogResultScreenEvent();
+		AnalyticsManager.ScreenAnalytics.EndLogResultScreenEvent(EScene.WorldMap.ToString());
 		FadeOutBlueprintScreen();
         // The bank is unloaded before the fade delay, so sounds played after this point are not
         // expected to have the bank loaded.
@@ -202,7 +202,7 @@ public class CombatResultScreenWin : UIScreen
 
     IEnumerator FadeOutToUpgarde(bool aIsKnightUpgradeClick)
     {
-		AnalyticsManager.ScreenAnalytics.EndLogResultScreenEvent();
+		AnalyticsManager.ScreenAnalytics.EndLogResultScreenEvent((aIsKnightUpgradeClick ? EScene.KnightUpgradeRoom : EScene.Garage).ToString());
 		FadeOutBlueprintScreen();
         MonoSingleton<AudioManager>.Instance.UnloadSoundBank(m_SoundBankInfo.m_RData);
         yield return new WaitForSeconds(m_BlueprintScreenFadeOutDelay);
@@ -362,24 +362,10 @@ public class CombatResultScreenWin : UIScreen
 		m_ExperienceGained.Init(BOOP_SFX);
 		m_MemoryBitsGained.Init(BOOP_SFX);
 		m_LootEarned = MonoSingleton<CombatManager>.Instance.EarnedMemoryBits;
-		// A positive mission EndBattleXP overrides the computed value. Otherwise the computed XP
-		// is scaled by the reward multiplier and truncated to int.
-		m_ExperienceToAdd = m_MissionData.EndBattleXP > 0 ? m_MissionData.EndBattleXP : (int)(CalculateEndBattleXP(m_MissionData.BattleType) * MonoSingleton<ProgressionManager>.Instance.GetRewardAdjustmentMultiplier());
+		// The mission's end battle XP, scaled by the XP modifier and truncated to int. The chest
+		// memory bits are collected in battle, so they are already in EarnedMemoryBits.
+		m_ExperienceToAdd = (int)(MonoSingleton<CharacterLevelManager>.Instance.GetEndBattleXP(m_MissionData.MissionDifficulty, m_MissionData.MissionOrder, true) * MonoSingleton<LootManager>.Instance.XPGainedModifier);
 
-        // Mission end loot and the chest reward are credited to the wallet right here. Only
-        // CombatManager.EarnedMemoryBits, the first part of m_LootEarned, waits for
-        // AddMemoryBitToInventory.
-        if (m_MissionData.EndBattleLoot > 0)
-        {
-            m_LootEarned += MonoSingleton<LootManager>.Instance.AddMemoryBitsToWalletAndSave(m_MissionData.EndBattleLoot, EEconomyEventLocation.EndBattleMissionData);
-        }
-        else
-        {
-            m_LootEarned += MonoSingleton<LootManager>.Instance.EndMissionChestReward(m_MissionData.BattleType);
-        }
-
-		// Read after the end-of-mission credit above, so the bank already includes that part when
-		// it starts counting up.
 		m_MemoryBitsBank.SetLoot(MonoSingleton<InventoryManager>.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
 		m_ExperienceGained.SetLoot(m_ExperienceToAdd);
 		m_MemoryBitsGained.SetLoot(m_LootEarned);
@@ -550,7 +536,7 @@ public class CombatResultScreenWin : UIScreen
 		m_MemoryBitsGained.RemoveLoot(m_LootEarned);
 		StartCoroutine(HideMemoryBitsOnReachZero());
 		m_MemoryBitsBank.AddLoot(m_LootEarned);
-        MonoSingleton<LootManager>.Instance.AddMemoryBitsToWalletAndSave(m_LootEarned, EEconomyEventLocation.LootInsideBattle);
+        MonoSingleton<LootManager>.Instance.AddMemoryBitsToWallet(m_LootEarned, EEconomyEventLocation.LootInsideBattle);
 	}
 
 	IEnumerator HideMemoryBitsOnReachZero()
@@ -604,43 +590,4 @@ public class CombatResultScreenWin : UIScreen
 		m_ExperienceIcon.SetActive(false);
 		m_ExperienceLabel.SetActive(false);
 	}
-
-    private int CalculateEndBattleXP(EBattleType aBattleType)
-    {
-        int t_EndBattleXP = 0;
-
-        // The XP reward is a fraction of the current level span. For example, caps 1000 and 1500
-        // with gain 0.2 give (500 × 0.2) = 100 XP.
-        int t_CurrentCharacterCapXP = MonoSingleton<CharacterLevelManager>.Instance.GetLevelXPRequired(MonoSingleton<CharacterLevelManager>.Instance.CharacterLevelIndex);
-        int t_NextCharacterCapXP = MonoSingleton<CharacterLevelManager>.Instance.GetLevelXPRequired(MonoSingleton<CharacterLevelManager>.Instance.CharacterLevelIndex + 1);
-
-        float t_XpGain = 0;
-		XPGainForMission t_XPGainForMission = MonoSingleton<CharacterLevelManager>.Instance.GetXPGainForMission(MonoSingleton<CharacterLevelManager>.Instance.CharacterLevelIndex);
-        // Battle types not listed here keep a gain of 0, so their computed XP is 0.
-        switch (aBattleType)
-        {
-            case EBattleType.BOSS:
-                t_XpGain = t_XPGainForMission.BossMissionXPGain;
-                break;
-            case EBattleType.DAILY:
-                t_XpGain = t_XPGainForMission.DailyMissionXPGain;
-                break;
-            case EBattleType.EASY:
-                t_XpGain = t_XPGainForMission.EasyMissionXPGain;
-                break;
-            case EBattleType.HARD:
-                t_XpGain = t_XPGainForMission.HardMissionXPGain;
-                break;
-            case EBattleType.REGULAR:
-                t_XpGain = t_XPGainForMission.RegularMissionXPGain;
-                break;
-            case EBattleType.WEEKLY_BOSS:
-                t_XpGain = t_XPGainForMission.WeeklyBossMissionXPGain;
-                break;
-        }
-
-        t_EndBattleXP = (int)((t_NextCharacterCapXP - t_CurrentCharacterCapXP) * t_XpGain);
-
-        return t_EndBattleXP;
-    }
 }

@@ -16,6 +16,8 @@ public class EquipmentKnigthSpawnManager : MonoSingleton<EquipmentKnigthSpawnMan
 
     public event Action<EKnightType> OnKnightChanged = null;
 
+    public event Action OnKnightMovedToIdlePosition = null;
+
     public Transform m_SpawnPoint;
     public Transform m_IdlePosition;
 
@@ -269,6 +271,11 @@ public class EquipmentKnigthSpawnManager : MonoSingleton<EquipmentKnigthSpawnMan
         // This resets any drag spin.
         this.m_CurrentKnight.transform.position = this.m_IdlePosition.position;
         this.m_CurrentKnight.transform.rotation = new Quaternion();
+
+        if (this.OnKnightMovedToIdlePosition != null)
+        {
+            this.OnKnightMovedToIdlePosition();
+        }
     }
 
     public void SelectNextKnight()

@@ -31,6 +31,11 @@ public class KnightEquipmentProgressionData
 	public float FirstStatMaxBonus;
 	public float SecondStatMaxBonus;
 	
+	/// <summary>
+	/// Every level is bought with blueprints, so each level is a tier of its own, running up to the next level.
+	/// </summary>
+	public int CurrentTierMinLevel { get { return Level; } }
+	public int CurrentTierMaxLevel { get { return Level + 1; } }
 	
 	public void ResetProgression()
 	{

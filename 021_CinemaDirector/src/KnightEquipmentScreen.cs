@@ -258,7 +258,7 @@ public class KnightEquipmentScreen : BelmeZa.UIScreen
 		{		
 			BelmeZa.MonoSingleton<EquipmentKnigthSpawnManager>.Instance.UnloadSoundBanks();
 			
-			BelmeZa.MonoSingleton<UnityScreenManagerGame>.Instance.ChangeLevel(EScene.ShieldScanner);	
+			BelmeZa.MonoSingleton<CombatTransitionManager>.Instance.BeginScan();	
 			AnalyticsManager.ScreenAnalytics.EndLogKnightUpgradeScreenEvent();
 			
 			// Save runs after ChangeLevel has been requested, and only when an upgrade completed
@@ -277,7 +277,7 @@ public class KnightEquipmentScreen : BelmeZa.UIScreen
 		// While the tutorial monitors this screen, hardware back only unsubscribes and does not
 		// navigate, so later presses are ignored.
 		if (BelmeZa.MonoSingleton<TutorialManager>.Instance.IsTutorialActive &&
-			BelmeZa.MonoSingleton<TutorialManager>.Instance.CurrentMonitoredScreen == EScreen.KnightEquipmentScreen &&
+			BelmeZa.MonoSingleton<TutorialManager>.Instance.CurrentMonitoredScreen == EScreen.KnightUpgradeScreen &&
 			!BelmeZa.MonoSingleton<VideoPlaybackManager>.Instance.IsPlaying) {
 			BelmeZa.MonoSingleton<InputManager>.Instance.OnBackButtonPressed -= OnClickBackButton;
 		}
@@ -287,7 +287,7 @@ public class KnightEquipmentScreen : BelmeZa.UIScreen
 			if (!BelmeZa.ScreenManager.Instance.ContainsScreen(EScreenMap.GetValue(EScreen.Loading).m_Screen) && !BelmeZa.MonoSingleton<VideoPlaybackManager>.Instance.IsPlaying)
 			{
 				BelmeZa.MonoSingleton<InputManager>.Instance.OnBackButtonPressed -= OnClickBackButton;
-				BelmeZa.MonoSingleton<UnityScreenManagerGame>.Instance.GoToPreviousScene(true);
+				BelmeZa.MonoSingleton<UnityScreenManagerGame>.Instance.GoBack();
 				AnalyticsManager.ScreenAnalytics.EndLogKnightUpgradeScreenEvent();
 				
 				if (m_UpdateSave)

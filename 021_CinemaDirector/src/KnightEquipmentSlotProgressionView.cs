@@ -13,8 +13,8 @@ public class KnightEquipmentSlotProgressionView : MonoBehaviour
 
     public void UpdateDisplay(KnightEquipmentProgressionData aProgressionData, bool aQuietImmediateUpdate)
     {
-        // Tiers are zero-based, while the label shows one-based levels: tier 0 shows "1".
-        string newLvl = (aProgressionData.UnlockedTier + 1).ToString();
+        // The label shows the level; each level is one tier of the slot.
+        string newLvl = aProgressionData.Level.ToString();
         if (ItemLevelUpgradeFX != null)
         {
             // The level-up FX plays only when the shown level changes and the update is not quiet;
@@ -29,7 +29,7 @@ public class KnightEquipmentSlotProgressionView : MonoBehaviour
             }
         }
 
-        ItemLevelLabel.text = (aProgressionData.UnlockedTier + 1).ToString();
+        ItemLevelLabel.text = aProgressionData.Level.ToString();
 
         CurrentTierProgression.UpdateProgressionDisplay(aProgressionData, aQuietImmediateUpdate);
     }

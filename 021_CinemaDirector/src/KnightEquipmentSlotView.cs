@@ -152,7 +152,7 @@ public class KnightEquipmentSlotView : UnityBehaviour
 		
 		Select();
     	StartEquipmentUpgrade();
-		AnalyticsManager.ScreenAnalytics.OnKnightUpgradeBought(mKnightType + mSlotType.ToString());
+		AnalyticsManager.ScreenAnalytics.OnKnightUpgradeBought((int)mKnightType);
 	}
 	
 	public void OnConfirmClick()
@@ -162,7 +162,7 @@ public class KnightEquipmentSlotView : UnityBehaviour
         // Pickup runs after the quiet upgrade so the slot refresh does not animate before the item
         // is collected.
         mProgressionManager.PickupUpgradedEquipment(mSlotType, mKnightType);    
-		AnalyticsManager.ScreenAnalytics.OnKnightUpgradeBought(mKnightType+ mSlotType.ToString());
+		AnalyticsManager.ScreenAnalytics.OnKnightUpgradeBought((int)mKnightType);
 	}
 	
 	public void OnSelectedClick()
@@ -282,7 +282,8 @@ public class KnightEquipmentSlotView : UnityBehaviour
 
     private void UpdateIconDisplay()
 	{
-		int equipmentTier = mProgressionManager.GetEquipmentTierByEquipmentLevel(mSlotProgression.Level);
+		// The icon index follows the level, as on KnightUpgradeSlot.
+		int equipmentTier = mSlotProgression.Level;
 
 		if (mSlotProgression.IsUpgradeReadyToCollect)
 		{
@@ -293,8 +294,8 @@ public class KnightEquipmentSlotView : UnityBehaviour
 		
 		int equipmentImageTier = equipmentTier;
 		
-		// First tier of ingrid is hidden
-		if(mKnightType == EKnightType.Ingrid && equipmentImageTier == 1)
+		// First tier of knight type 0 is hidden, as on KnightUpgradeSlot
+		if((int)mKnightType == 0 && equipmentImageTier == 1)
 		{
 			equipmentImageTier--;
 		}
@@ -331,21 +332,21 @@ public class KnightEquipmentSlotView : UnityBehaviour
 				{
                     int coins = mInventoryManager.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit);
 					
-					bool isAffordable = coins >= mSlotProgression.UpgradeCost;
+					bool isAffordable = coins >= mSlotProgression.NextLevelCurrencyCost;
 
 					if (mSlotProgression.IsUpgradeReadyToCollect)
 					{
 						ConfirmButton.gameObject.SetActive(true);
 					}
-					else if (mSlotProgression.NextLevelCurrencyType == EItemType.Currency || mSlotProgression.BlueprintCostPaidForNextTier)
+					else if (mSlotProgression.NextLevelBlueprintCost == 0 || mSlotProgression.BlueprintCostPaidForNextTier)
 					{
 						// Currency levels use the improve button; blueprint levels already paid
 						// use the upgrade button.
-						ButtonIgloo moneyButton = mSlotProgression.NextLevelCurrencyType == EItemType.Currency ? ImproveButton : UpgradeButton;
-						TextMeshProUGUI moneyCostLabel = mSlotProgression.NextLevelCurrencyType == EItemType.Currency ? this.ImproveCostLabel : UpgradeCostLabel;
+						ButtonIgloo moneyButton = mSlotProgression.NextLevelBlueprintCost == 0 ? ImproveButton : UpgradeButton;
+						TextMeshProUGUI moneyCostLabel = mSlotProgression.NextLevelBlueprintCost == 0 ? this.ImproveCostLabel : UpgradeCostLabel;
 
 						moneyButton.gameObject.SetActive(true);
-						moneyCostLabel.text = mSlotProgression.UpgradeCost.ToString();
+						moneyCostLabel.text = mSlotProgression.NextLevelCurrencyCost.ToString();
 						// Set true first so the following assignment always goes through a state
 						// change and refreshes the button's visuals.
 						moneyButton.interactable = true;
@@ -367,7 +368,7 @@ public class KnightEquipmentSlotView : UnityBehaviour
 					else
 					{
 						UpgradeButton.gameObject.SetActive(true);
-						UpgradeCostLabel.text = mSlotProgression.UpgradeCost.ToString();
+						UpgradeCostLabel.text = mSlotProgression.NextLevelCurrencyCost.ToString();
 						
 						// Both enough blueprints and enough MemoryBit are needed before the
 						// upgrade button becomes usable.

@@ -13,7 +13,7 @@ public class KnightEquipmentStatView : MonoBehaviour
     public ParticleSystem StatIconEffect = null;
 
     public EEquipmentStatModifierCategory StatModifierCategory;
-    public EStatModifierType StatModifierType;
+    public ECharacterStatsType StatModifierType;
     public int m_CustomDisplayMultiplier;
 
     private EKnightType mKnightType;
@@ -40,7 +40,7 @@ public class KnightEquipmentStatView : MonoBehaviour
 
         if(aSlotProgressionData != null)
         {
-            EStatModifierType statModifierType = aIsFirstStat ? aSlotProgressionData.FirstStatModifierType : aSlotProgressionData.SecondStatModifierType;
+            ECharacterStatsType statModifierType = aIsFirstStat ? aSlotProgressionData.FirstStatModifierType : aSlotProgressionData.SecondStatModifierType;
 
             // With a slot given, the stat type comes from the slot data, not from the
             // StatModifierType field.
@@ -88,25 +88,25 @@ public class KnightEquipmentStatView : MonoBehaviour
         return Mathf.RoundToInt(aStat).ToString();
     }
 
-    private float GetKnightStatsValueByStatModifierType(CharacterStats aKnightStats, EStatModifierType aStatModifierType)
+    private float GetKnightStatsValueByStatModifierType(CharacterStats aKnightStats, ECharacterStatsType aStatModifierType)
     {
         float result = 0;
 
         switch (aStatModifierType)
         {
-            case EStatModifierType.Attack:
+            case ECharacterStatsType.Attack:
                 result = aKnightStats.AttackPower;
                 break;
-            case EStatModifierType.CriticalChance:
+            case ECharacterStatsType.CriticalChance:
                 result = aKnightStats.CriticalChance;
                 break;
-            case EStatModifierType.Defense:
+            case ECharacterStatsType.Defense:
                 result = aKnightStats.Defense;
                 break;
-            case EStatModifierType.HitPoint:
+            case ECharacterStatsType.HitPoint:
                 result = aKnightStats.MaxHP;
                 break;
-            case EStatModifierType.Speed:
+            case ECharacterStatsType.Speed:
                 result = aKnightStats.Speed;
                 break;
             default:
@@ -116,7 +116,7 @@ public class KnightEquipmentStatView : MonoBehaviour
         return result;
     }
 
-    private float GetCurrentEquipmentStatBonus(EStatModifierType aStatType)
+    private float GetCurrentEquipmentStatBonus(ECharacterStatsType aStatType)
     {
         float statParamPoint = 0f;
 
@@ -125,17 +125,17 @@ public class KnightEquipmentStatView : MonoBehaviour
 
         switch (aStatType)
         {
-            case EStatModifierType.Attack:
-                statParamPoint = progressionManager.GetEquipmentAttackPowerBonus(mKnightType);
+            case ECharacterStatsType.Attack:
+                statParamPoint = progressionManager.GetEquipmentBonus(mKnightType, ECharacterStatsType.Attack);
                 break;
-            case EStatModifierType.CriticalChance:
-                statParamPoint = progressionManager.GetEquipmentCritChanceBonus(mKnightType);
+            case ECharacterStatsType.CriticalChance:
+                statParamPoint = progressionManager.GetEquipmentBonus(mKnightType, ECharacterStatsType.CriticalChance);
                 break;
-            case EStatModifierType.Defense:
-                statParamPoint = progressionManager.GetEquipmentDefenseBonus(mKnightType);
+            case ECharacterStatsType.Defense:
+                statParamPoint = progressionManager.GetEquipmentBonus(mKnightType, ECharacterStatsType.Defense);
                 break;
-            case EStatModifierType.HitPoint:
-                statParamPoint = progressionManager.GetEquipmentHitPointBonus(mKnightType);
+            case ECharacterStatsType.HitPoint:
+                statParamPoint = progressionManager.GetEquipmentBonus(mKnightType, ECharacterStatsType.HitPoint);
                 break;
         }
 

@@ -184,6 +184,11 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
             return count;
         }
     }
+
+    /// <summary>
+    /// The weekly boss is the gauntlet's; it counts as revealed once its new week is no longer flagged.
+    /// </summary>
+    public bool m_WeeklyBossNodeRevealed { get { return !BossProgressionManager.NewWeekGauntlet; } }
     public bool TVPowerRewardReceived
     {
         get { return m_TVPowerRewardReceived; }

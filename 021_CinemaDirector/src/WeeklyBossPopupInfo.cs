@@ -91,7 +91,7 @@ public class WeeklyBossPopupInfo : UIScreen
   {
     if(MonoSingleton<LegoIdManager>.Instance.IsLoggedIn)
     {
-      MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.LeaderboardPopup, null);
+      MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.GauntletPopup, null);
     }
     else
     {

@@ -60,11 +60,11 @@ public class WeeklyBossWorldMap : UnityBehaviour
         // Clicks do nothing until the challenge confirm tutorial step is complete.
         if (instance.IsSingleTutorialComplete(ETutorialStep.ToChallengeConfirmTutorial))
         {
-            // The challenge popup needs a logged-in account; otherwise the login prompt opens
+            // The gauntlet popup needs a logged-in account; otherwise the login prompt opens
             // instead.
             if (MonoSingleton<LegoIdManager>.Instance.IsLoggedIn)
             {
-                 ScreenManager.Instance.ShowScreen(EScreenMap.Value[EScreen.WeeklyBossPopup].m_Screen, m_CurrentEnemyData, null);
+                 ScreenManager.Instance.ShowScreen(EScreenMap.Value[EScreen.GauntletPopup].m_Screen);
             }
             else
             {
