@@ -39,7 +39,6 @@ public static class Program
 
 		using (GameServers vServers = new GameServers(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"), "Servers"), Application.platform.ToString()))
 		{
-			vServers.m_LogRequests = true;
 			Where2GoManager.WHERE_2_GO_SSL_URL = vServers.RedirectUrl;
 			Where2GoManager.WHERE_2_GO_REGULAR_URL = vServers.RedirectUrl;
 			WebRedirect.Add(FIXED_HOSTS_PREFIX, vServers.PingUrl + "/");

@@ -8,10 +8,6 @@ namespace BelmeZa
     /// </summary>
     public class ElasticBoundsClampBehaviour : AbstractClampBehaviour
     {
-        public ElasticBoundsClampBehaviour() : base()
-        {
-        }
-
         public override Vector2 LowClampBounds => new Vector2(
             m_LockX ? float.NegativeInfinity : Mathf.Min(m_Viewport.Left - m_ItemContainer.MaxLeft, m_Viewport.Right - m_ItemContainer.MaxRight),
             m_LockY ? float.NegativeInfinity : Mathf.Min(m_Viewport.Top - m_ItemContainer.MaxTop, m_Viewport.Bottom - m_ItemContainer.MaxBottom));

@@ -15,10 +15,6 @@ namespace BelmeZa
         protected DampVector2 m_PositionDamping;
         protected IClampBehaviour m_ClampBehaviour;
 
-        public MomentumDragBehaviour() : base()
-        {
-        }
-
         public override void Init(IVirtualScrollListConfig aConfig)
         {
             base.Init(aConfig);

@@ -16,7 +16,6 @@ public class ImageIgloo : Image, IImageOverride
 	public AtlasIgloo Atlas
 	{
 		get { return m_Atlas; }
-		protected set { m_Atlas = value; }
 	}
 
 	public IAtlasIgloo GetAtlas

@@ -13,12 +13,8 @@ namespace BelmeZa
 		public static Sprite CreateInvisibleSprite(int aWidth, int aHeight)
 		{
 			Texture2D lTexture = new Texture2D(aWidth, aHeight, TextureFormat.RGBA32, false);
-			Color[] lPixels = new Color[aWidth * aHeight];
-			for (int i = 0; i < lPixels.Length; i++)
-			{
-				lPixels[i] = Color.clear;
-			}
-			lTexture.SetPixels(lPixels);
+			// A new Color is (0, 0, 0, 0), Color.clear.
+			lTexture.SetPixels(new Color[aWidth * aHeight]);
 			lTexture.Apply();
 			Sprite lSprite = Sprite.Create(lTexture, new Rect(0, 0, aWidth, aHeight), new Vector2(0.5f, 0.5f));
 			lSprite.name = "Invisible";

@@ -28,15 +28,5 @@ namespace BelmeZa
       {
          if (aAction != null) aAction(aArg);
       }
-
-      public static void SafeInvoke<T1, T2>(this Action<T1, T2> aAction, T1 aArg1, T2 aArg2)
-      {
-         if (aAction != null) aAction(aArg1, aArg2);
-      }
-
-      public static void SafeInvoke<T1, T2, T3>(this Action<T1, T2, T3> aAction, T1 aArg1, T2 aArg2, T3 aArg3)
-      {
-         if (aAction != null) aAction(aArg1, aArg2, aArg3);
-      }
    }
 }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace BelmeZa.Logging
 {
     /// <summary>
@@ -9,12 +7,6 @@ namespace BelmeZa.Logging
     {
         bool CanLog(UnityEngine.LogType aLogType);
         void Log(object aMessage);
-        void Log(object aMessage, Object aContext);
-        void LogWarning(object aMessage);
-        void LogWarning(object aMessage, Object aContext);
-        void LogError(object aMessage);
-        void LogError(object aMessage, Object aContext);
         void LogFormat(UnityEngine.LogType aLogType, string aFormat, params object[] aArgs);
-        void LogFormat(UnityEngine.LogType aLogType, Object aContext, string aFormat, params object[] aArgs);
     }
 }

@@ -9,8 +9,7 @@ namespace BelmeZa
 	{
 		public void WriteOnDisk(string aPath, byte[] aBytes)
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(aPath));
-			File.WriteAllBytes(aPath, aBytes);
+			ObreVik.IO.File.CreateAndWriteAllBytes(aPath, aBytes);
 		}
 
 		public void Move(string aFrom, string aTo)

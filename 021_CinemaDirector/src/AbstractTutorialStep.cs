@@ -34,11 +34,6 @@ public abstract class AbstractTutorialStep : ScriptableObject
         get { return mCurrentSubStep; }
     }
 
-    public RData CurrentSubStepData
-    {
-        get { return mCurrentSubStepData; }
-    }
-
     public bool HasBegun
     {
         get { return m_HasBegun; }

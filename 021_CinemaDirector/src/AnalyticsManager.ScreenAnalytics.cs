@@ -136,7 +136,7 @@ public class ScreenAnalytics
 		// is still sent with the empty code.
 		if (MonoSingleton<LegoIdManager>.Instance.Config.country != string.Empty)
 		{
-			// Each scanned power sends its own country event. Slots left as _NONE are skipped.
+			// Each scanned power sends its own country event. Slots left as NONE are skipped.
 			if (aPowerID != EPower.NONE)
 				LogPowerScanCountry(aPowerID);
 			if (aPowerID2 != EPower.NONE)

@@ -178,14 +178,6 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
     }
 
     /// <summary>
-    /// True when the camera may be used.
-    /// </summary>
-    public bool ValidateCameraRestriction()
-    {
-        return IsCameraAllowed;
-    }
-
-    /// <summary>
     /// Next frame, calls aOnSuccess if the camera may be used and aScreen is still there; otherwise
     /// tells the player and calls aOnFail once the popup is closed.
     /// </summary>

@@ -1,5 +1,4 @@
 using System;
-using BelmeZa;
 using UnityEngine;
 
 /// <summary>

@@ -6,7 +6,7 @@ using UnityEngine;
 public class BattleCryPower : Power
 {
     private const int ENEMY_LAYER_MASK = 1 << 16;
-    private const string POWER_POOL = "Power";
+    private const string POWER_POOL = FXManager.POWER_POOL_GROUP_NAME;
     BattleCryData m_TypedPowerData;
     List<StunnedEffect> m_StunnedEffectList;
     StunnedEffectData m_StunnedEffectData;

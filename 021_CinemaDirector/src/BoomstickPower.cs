@@ -38,7 +38,7 @@ public class BoomstickPower : Power
     public override void UnleashPower()
     {
         base.UnleashPower();
-        // Equipment slot 2 at level 30 or higher selects the lvl6 weapon mesh, which is the one
+        // The weapon slot at level 30 or higher selects the lvl6 weapon mesh, which is the one
         // hidden and restored in SwitchWeapon.
         this.m_IsUsingLv6Weapon = MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetKnightProgression(this.mCaster.GetKnightType()).ProgressionByEquipmentSlot[(int)EBlueprintEquipmentSlotType.Weapon].Level >= 30;
         // Data must exist before the status effects are initialized with it below.

@@ -4,7 +4,6 @@ using System.Collections;
 using BelmeZa;
 using I2.Loc;
 using I2.Loc.SimpleJSON;
-using BelmeZa;
 using TMPro;
 using UnityEngine.UI;
 
@@ -159,7 +158,7 @@ public class BossProgressionManager : ISavedGameDataApplicator
             return;
         EnemyData lData = EEnemyMap.GetValue(m_CurrentWeeklyBoss).target as EnemyData;
         aName.text = lData.m_NameLocID.Text;
-        aImage.texture = Resources.Load<Texture>(BOSS_ICON_STRING.Replace("{R}", MonoSingleton<AssetBundleManager>.Instance.CurrentRetinaValue.ToUpper()).Replace("{0}", lData.BossIconName));
+        aImage.texture = Resources.Load<Texture>(LeaderboardPopup.GetBossTextureFilename(lData));
         aImage.enabled = true;
     }
 

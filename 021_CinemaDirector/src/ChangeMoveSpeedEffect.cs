@@ -9,7 +9,6 @@ public class ChangeMoveSpeedEffect : StatusEffect
 {
     private float m_SpeedToAdd;
     private EFX m_Icon;
-    private string m_PoolName;
     private PlayingFX m_FX;
 
     public override void Init(StatusEffectData aData)
@@ -18,7 +17,6 @@ public class ChangeMoveSpeedEffect : StatusEffect
         ChangeMoveSpeedEffectData lData = aData as ChangeMoveSpeedEffectData;
         m_SpeedToAdd = lData.SpeedMultiplier;
         m_Icon = lData.m_Icon;
-        m_PoolName = lData.m_PoolName;
         m_Controller.ChangeMoveSpeed(m_SpeedToAdd);
 
         if (m_Icon != EFX.NONE)
@@ -27,7 +25,7 @@ public class ChangeMoveSpeedEffect : StatusEffect
         }
         if (!RData.IsNullOrEmpty(lData.m_StatusEffectFX))
         {
-            m_FX = MonoSingleton<FXManager>.Instance.PlayFX(lData.m_StatusEffectFX, transform.position, Vector3.up, 0, m_PoolName);
+            m_FX = MonoSingleton<FXManager>.Instance.PlayFX(lData.m_StatusEffectFX, transform.position, Vector3.up, 0, lData.m_PoolName);
             m_FX.transform.SetParent(transform, true);
         }
     }

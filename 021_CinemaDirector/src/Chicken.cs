@@ -1,5 +1,4 @@
 using UnityEngine;
-using BelmeZa;
 
 /// <summary>
 /// The egg-of-doom chicken FX: its model and the yellow (taunting) and red (countdown) aggro marks.

@@ -65,7 +65,7 @@ public class ChickenPowerPower : Power
     {
 
         // we get a random pos
-        Vector3 pZoneTargetPosition = CombatEnemyUtil.GetRandomZoneTarget(this.mCaster, m_TypedPowerData.m_RainRadius, 65536);
+        Vector3 pZoneTargetPosition = CombatEnemyUtil.GetRandomZoneTarget(this.mCaster, m_TypedPowerData.m_RainRadius);
 
         // we init eggdata
         ChickenPowerEggData pChickenPowerEggData = new ChickenPowerEggData()

@@ -1,7 +1,3 @@
-using System.Collections.Generic;
-using UnityEngine;
-using BelmeZa;
-
 /// <summary>
 /// Tuning of the Cloning power.
 /// </summary>

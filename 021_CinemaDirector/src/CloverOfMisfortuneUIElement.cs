@@ -1,5 +1,4 @@
 using UnityEngine;
-using BelmeZa;
 using System;
 using System.Collections;
 

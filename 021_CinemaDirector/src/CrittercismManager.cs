@@ -2,8 +2,8 @@ using BelmeZa;
 using UnityEngine;
 
 /// <summary>
-/// Crash reporting: breadcrumbs and transactions go to the platform's reporting controller (none
-/// in the editor or on other platforms).
+/// Crash reporting: breadcrumbs go to the platform's reporting controller (the editor's one on
+/// other platforms).
 /// </summary>
 public class CrittercismManager : MonoSingleton<CrittercismManager>
 {

@@ -100,7 +100,7 @@ public class FortrexHUD : UIScreen
             ProgressionManager.PowerProgressionManager.GetFirstPowerReadyToMaster() != EPower.NONE && OnboardingManager.Instance.CurrentSingleOnboardingSubStep == (int)EPowerMasteryStep.ClickPowerCollection)
         {
             // Same conditions as IsSinglePowerMasteryTutorialOngoing, but only at the
-            // claimPowerCollectionButton sub-step.
+            // ClickPowerCollection sub-step.
             DeactivateAllbutton();
             m_PowerCollectionButton.interactable = true;
             OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_PowerCollectionButton.transform, m_ScreenCameras[0], TutorialArrowScreen.ArrowOrientation.Down);

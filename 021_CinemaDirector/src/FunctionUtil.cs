@@ -138,20 +138,11 @@ public static class FunctionUtil
     }
 
     /// <summary>
-    /// Whether the point lies inside the polygon on the ground plane (x, z); height is not counted.
+    /// Whether the point lies inside the (convex) polygon on the ground plane (x, z).
     /// </summary>
     public static bool IsInsidePoly(this Vector3 aPoint, Vector3[] aPoly)
     {
-        bool lInside = false;
-        for (int i = 0, j = aPoly.Length - 1; i < aPoly.Length; j = i++)
-        {
-            if ((aPoly[i].z > aPoint.z) != (aPoly[j].z > aPoint.z)
-                && aPoint.x < (aPoly[j].x - aPoly[i].x) * (aPoint.z - aPoly[i].z) / (aPoly[j].z - aPoly[i].z) + aPoly[i].x)
-            {
-                lInside = !lInside;
-            }
-        }
-        return lInside;
+        return MathUtil.IsInsidePoly(aPoint, aPoly);
     }
     #endregion
 

@@ -8,7 +8,6 @@ public static class GarageScreenPartInteractableButton
     {
         NORMAL,
         HIGHLIGHTED,
-        PRESS,
-        DISABLED
+        PRESS
     }
 }

@@ -1,27 +1,10 @@
-using UnityEngine.UI;
-
 /// <summary>
-/// The main menu (the hub): its buttons can be locked while an item of the hub is busy; the
-/// account state is checked when it opens.
+/// The main menu (the hub): its items lock it while one of them is busy and check the lock before
+/// acting; the account state is checked when it opens.
 /// </summary>
 public class MainMenuUI : UIScreenWithLogin
 {
-    public Button[] m_Buttons = new Button[0];
-
-    private bool m_ButtonLocked;
-
-    public bool ButtonLocked
-    {
-        get { return m_ButtonLocked; }
-        set
-        {
-            m_ButtonLocked = value;
-            for (int i = 0; i < m_Buttons.Length; i++)
-            {
-                m_Buttons[i].interactable = !value;
-            }
-        }
-    }
+    public bool ButtonLocked { get; set; }
 
     private void Start()
     {

@@ -1,17 +1,13 @@
 using System;
-using System.Linq;
 using BelmeZa;
 using UnityEngine;
 
 /// <summary>
 /// Launches the managers: on its first frame it makes one live object for every class marked
-/// [FrimaManager] or [AllalorManager] that the scene does not hold yet (main managers first),
-/// then reports that the managers are launched.
+/// with a manager attribute that the scene does not hold yet.
 /// </summary>
 public class ManagerLauncher : MonoSingleton<ManagerLauncher>
 {
-    public static event Action OnManagersLaunched;
-
     private bool m_IsInit;
 
     public bool IsInit
@@ -19,17 +15,14 @@ public class ManagerLauncher : MonoSingleton<ManagerLauncher>
         get { return m_IsInit; }
     }
 
+    /// <summary>
+    /// ApplicationManager makes the launcher and keeps it across scenes.
+    /// </summary>
     private void Start()
     {
-        DontDestroyOnLoad(gameObject);
-        Type[] vManagerTypes = typeof(ManagerLauncher).Assembly.GetTypes()
-            .Where(t => !t.IsAbstract && typeof(MonoBehaviour).IsAssignableFrom(t)
-                && (t.IsDefined(typeof(FrimaManagerAttribute), false) || t.IsDefined(typeof(AllalorManager), false)))
-            .OrderByDescending(t => t.IsDefined(typeof(AllalorManager), false) && ((AllalorManager)t.GetCustomAttributes(typeof(AllalorManager), false)[0]).m_IsMainManager)
-            .ToArray();
-        foreach (Type vType in vManagerTypes)
+        foreach (Type vType in typeof(ManagerLauncher).Assembly.GetTypes())
         {
-            if (FindObjectOfType(vType) == null)
+            if ((vType.IsDefined(typeof(FrimaManagerAttribute), false) || vType.IsDefined(typeof(AllalorManager), false)) && FindObjectOfType(vType) == null)
             {
                 GameObject vManager = new GameObject(vType.Name);
                 DontDestroyOnLoad(vManager);
@@ -37,9 +30,5 @@ public class ManagerLauncher : MonoSingleton<ManagerLauncher>
             }
         }
         m_IsInit = true;
-        if (OnManagersLaunched != null)
-        {
-            OnManagersLaunched();
-        }
     }
 }

@@ -37,7 +37,6 @@ public class NexTypeWritterEffect : MonoBehaviour
     public void ResetToBeginning()
     {
         m_Label.text = string.Empty;
-        m_ShownCharacters = 0f;
         m_IsDone = true;
     }
 

@@ -49,7 +49,7 @@ public class PauseScreen : UIScreen
         {
             lDropDown.InitializeDropDown();
         }
-        // Leaving battle is locked until onboarding is past the third-enemy fight.
+        // Leaving battle is locked until onboarding is past the first mission's win.
         BackToMapButton.interactable = OnboardingManager.Instance.CurrentOnboardingStep > EOnboardingStep.WinMission_1_1;
         SetChallengeSection();
     }

@@ -19,7 +19,6 @@ namespace BelmeZa
         public float m_TimeForFpsCalculator = 2f;
 
         private int m_CurrentQuality;
-        private bool m_IsTestRunning;
 
         public int CurrentQuality
         {
@@ -41,19 +40,15 @@ namespace BelmeZa
         }
 
         /// <summary>
-        /// Runs the quality test; without aForce a test already running is not restarted.
+        /// Runs the quality test (its caller always forces it).
         /// </summary>
         public void StartQualityCalibration(bool aForce)
         {
-            if (aForce || !m_IsTestRunning)
-            {
-                StartCoroutine(QualityTest());
-            }
+            StartCoroutine(QualityTest());
         }
 
         private IEnumerator QualityTest()
         {
-            m_IsTestRunning = true;
             IQualityTester vTester = null;
             if (m_FPSSaturatorItem != null)
             {
@@ -85,7 +80,6 @@ namespace BelmeZa
                     vQuality = i;
                 }
             }
-            m_IsTestRunning = false;
             ForceQuality(vQuality);
             if (OnQualityTestEnd != null)
             {

@@ -47,14 +47,4 @@ public class SplashScreen : UIScreenWithLogin
             m_InitialLoading.SetActive(aActive);
         }
     }
-
-    /// <summary>
-    /// Play: leaves the splash for the world map.
-    /// </summary>
-    public void OnPlayClicked()
-    {
-        ActivateButtons(false);
-        AnalyticsManager.ScreenAnalytics.EndLogSplashScreenEvent();
-        UnityScreenManagerGame.Instance.ChangeLevel(EScene.WorldMap);
-    }
 }

@@ -24,20 +24,13 @@ public class TutorialPowerChargePopup : UIScreen
     /// </summary>
     public GameObject[] m_Panels = new GameObject[0];
 
-    private ETutorialAttackType m_AttackType;
-
-    public ETutorialAttackType AttackType
-    {
-        get { return m_AttackType; }
-    }
-
     public override void InitInfos(object aInfos)
     {
         base.InitInfos(aInfos);
-        m_AttackType = aInfos is ETutorialAttackType ? (ETutorialAttackType)aInfos : ETutorialAttackType.None;
+        ETutorialAttackType vAttackType = aInfos is ETutorialAttackType ? (ETutorialAttackType)aInfos : ETutorialAttackType.None;
         for (int i = 0; i < m_Panels.Length; i++)
         {
-            m_Panels[i].SetActive(i == (int)m_AttackType);
+            m_Panels[i].SetActive(i == (int)vAttackType);
         }
     }
 

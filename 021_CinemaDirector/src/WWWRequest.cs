@@ -1,36 +1,23 @@
-using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Coroutine that waits until a WWW is done, or until the timeout in seconds has passed (no
-/// timeout when 0).
+/// Waits until a WWW is done, or until the timeout in seconds has passed (no timeout when 0).
 /// </summary>
-public class WWWRequest : IEnumerator
+public class WWWRequest : CustomYieldInstruction
 {
 	private WWW m_Request;
 	private float m_Timeout;
-	private float m_Elapsed;
+	private float m_StartTime;
 
 	public WWWRequest(WWW aRequest, float aTimeout = 0f)
 	{
 		m_Request = aRequest;
 		m_Timeout = aTimeout;
+		m_StartTime = Time.time;
 	}
 
-	public object Current { get { return null; } }
-
-	public bool MoveNext()
+	public override bool keepWaiting
 	{
-		if (m_Request.isDone || (m_Timeout > 0f && m_Elapsed >= m_Timeout))
-		{
-			return false;
-		}
-		m_Elapsed += Time.deltaTime;
-		return true;
-	}
-
-	public void Reset()
-	{
-		m_Elapsed = 0f;
+		get { return !m_Request.isDone && (m_Timeout <= 0f || Time.time - m_StartTime < m_Timeout); }
 	}
 }

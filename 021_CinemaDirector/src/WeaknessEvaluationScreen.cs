@@ -22,7 +22,6 @@ public class WeaknessEvaluationScreen : UIScreen
     public event Action OnSaveCurrentCombo;
     public event Action OnTryCurrentCombo;
 
-    private Scanner m_Scanner;
     private EquipGemScreen m_GemScreen;
     private KnightSelectorScreen m_KnightScreen;
     private bool m_IsInitialized;
@@ -33,11 +32,11 @@ public class WeaknessEvaluationScreen : UIScreen
     }
 
     /// <summary>
-    /// aScanner is null before a fight.
+    /// The screen keeps no scanner (null before a fight): its controller handles the scan through
+    /// the events.
     /// </summary>
     public void Init(Scanner aScanner)
     {
-        m_Scanner = aScanner;
         m_IsInitialized = true;
     }
 
@@ -56,12 +55,11 @@ public class WeaknessEvaluationScreen : UIScreen
     /// </summary>
     public void ShowScreen()
     {
-        ShowScreen(m_Scanner, false, true);
+        ShowScreen(null, false, true);
     }
 
     public void ShowScreen(Scanner aScanner, bool aCanRescan, bool aWaitForButtons)
     {
-        m_Scanner = aScanner;
         for (int i = 0; i < m_ScanButtons.Length; i++)
         {
             m_ScanButtons[i].SetActive(aCanRescan);
@@ -81,7 +79,6 @@ public class WeaknessEvaluationScreen : UIScreen
 
     public void Reset()
     {
-        m_Scanner = null;
     }
 
     public void OnBackClicked()

@@ -38,7 +38,6 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
     [HideInInspector] public List<ConfirmCube> m_NodeTimeToUpdate = new List<ConfirmCube>();
 
     private readonly List<KeyValuePair<Transform, bool>> m_Nodes = new List<KeyValuePair<Transform, bool>>();
-    private int m_PendingConfirmCount;
     private ShowConfirmData m_ConfirmData;
     private EScreen m_ConfirmScreen;
 
@@ -105,14 +104,15 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
             .OrderBy(t => (t.position - vPosition).sqrMagnitude).Take(aCount).ToList();
     }
 
+    /// <summary>
+    /// A point enters or leaves its pending state; nothing here depends on how many are pending.
+    /// </summary>
     public void AddConfirm()
     {
-        m_PendingConfirmCount++;
     }
 
     public void RemoveConfirm()
     {
-        m_PendingConfirmCount--;
     }
 
     /// <summary>

@@ -2,31 +2,20 @@ using BelmeZa;
 using UnityEngine;
 
 /// <summary>
-/// A sheep of the world map: it grazes, runs off when the Fortrex comes near, and is sheared
-/// (hidden under a wool burst) when its shear collider is touched.
+/// Base of the world map's golden sheep: a state machine updated each frame with the flat squared
+/// distance to the Fortrex; touching its shear collider shears it (mesh hidden while the subclass
+/// plays the burst and the sound).
 /// </summary>
-public class WorldSheep : MonoBehaviour
+public abstract class WorldSheep : MonoBehaviour
 {
     protected enum eSheepState
     {
         Idle,
-        Flee,
         Shear
     }
 
-    protected const string SHEEP_SHEAR_SOUND = "SheepShear";
-
-    /// <summary>
-    /// Squared flat distance to the Fortrex under which the sheep runs off.
-    /// </summary>
-    public float m_FearDistance = 100f;
-    /// <summary>
-    /// Move speeds are per second squared: 300 at 0.02 s frames moves 6 units a second.
-    /// </summary>
-    public float m_FleeSpeed = 300f;
     public Renderer m_Mesh;
     public CollisionSampler m_ShearCollider;
-    public RData m_WoolExplosionFX;
     public RData m_SheepSoundBank;
 
     protected StateMachineGame m_StateMachine;
@@ -54,7 +43,6 @@ public class WorldSheep : MonoBehaviour
         m_StateMachine.AddState(eSheepState.Idle, StateMachineGame.TypeActionState.OnEnter, OnEnterIdle);
         m_StateMachine.AddState(eSheepState.Idle, StateMachineGame.TypeActionState.Update, OnUpdateIdle);
         m_StateMachine.AddState(eSheepState.Idle, StateMachineGame.TypeActionState.OnExit, OnExitIdle);
-        m_StateMachine.AddState(eSheepState.Flee, StateMachineGame.TypeActionState.Update, FearFortrex);
         m_StateMachine.AddState(eSheepState.Shear, StateMachineGame.TypeActionState.OnEnter, OnEnterShear);
         m_StateMachine.AddState(eSheepState.Shear, StateMachineGame.TypeActionState.OnExit, OnExitShear);
     }
@@ -76,37 +64,17 @@ public class WorldSheep : MonoBehaviour
         m_StateMachine.SMUpdate();
     }
 
-    protected virtual void OnEnterIdle()
-    {
-    }
+    protected abstract void OnEnterIdle();
 
-    protected virtual void OnUpdateIdle()
-    {
-        if (m_SqrDistanceFromFortrex < m_FearDistance)
-        {
-            m_StateMachine.SetState(eSheepState.Flee);
-        }
-    }
+    protected abstract void OnUpdateIdle();
 
-    protected virtual void OnExitIdle()
-    {
-    }
+    protected abstract void OnExitIdle();
+
+    protected abstract void FearFortrex();
 
     /// <summary>
-    /// Runs straight away from the Fortrex until out of reach.
+    /// Speeds are per second squared: 300 at 0.02 s frames moves 6 units a second.
     /// </summary>
-    protected virtual void FearFortrex()
-    {
-        Vector3 vAway = transform.position - WorldMapManager.Instance.m_Fortrex.transform.position;
-        vAway.y = 0f;
-        transform.LookAt(transform.position + vAway);
-        UpdateMove(m_FleeSpeed);
-        if (m_SqrDistanceFromFortrex >= m_FearDistance)
-        {
-            m_StateMachine.SetState(eSheepState.Idle);
-        }
-    }
-
     protected void UpdateMove(float aSpeed)
     {
         transform.position += transform.forward * (aSpeed * Time.deltaTime * Time.deltaTime);
@@ -124,29 +92,16 @@ public class WorldSheep : MonoBehaviour
         PlaySheepShearSound();
     }
 
-    protected virtual void OnExitShear()
-    {
-        m_Mesh.enabled = true;
-    }
+    protected abstract void OnExitShear();
 
     protected bool IsAudioLoaded()
     {
         return !RData.IsNullOrEmpty(m_SheepSoundBank) && MonoSingleton<AudioManager>.Instance.IsSoundBankLoaded(m_SheepSoundBank);
     }
 
-    protected virtual void PlaySheepShearSound()
-    {
-        if (IsAudioLoaded())
-        {
-            m_ShearSound = MonoSingleton<GameAudioManager>.Instance.Play2DSound(SHEEP_SHEAR_SOUND);
-        }
-    }
+    protected abstract void PlaySheepShearSound();
 
-    protected virtual void PlayShearingFX()
-    {
-        m_WoolExplosion = MonoSingleton<FXManager>.Instance.PlayFX(m_WoolExplosionFX, Vector3.zero, Vector3.zero, 2f, "Map");
-        PlaceShearingFX();
-    }
+    protected abstract void PlayShearingFX();
 
     protected void PlaceShearingFX()
     {

@@ -5,7 +5,6 @@ public interface ICrittercism
 {
 	void Init(string aAppID);
 	void BeginTransaction(string aName);
-	void EndTransaction(string aName);
 	void FailTransaction(string aName);
 	void LoggingBreadcrumbs(string aName);
 }

@@ -4,7 +4,7 @@ using System;
 
 namespace BestHTTP
 {
-	public enum HTTPRequestStates { Initial, Processing, Finished, Aborted }
+	public enum HTTPRequestStates { Initial, Finished, Aborted }
 
 	public class HTTPRequest : IDisposable
 	{

@@ -1,6 +1,5 @@
 // Stand-in for the Cinema Director library (modified copy): the editor attributes and genres of tracks and items (no behaviour).
 using System;
-using UnityEngine;
 
 namespace CinemaDirector
 {
@@ -25,8 +24,6 @@ namespace CinemaDirector
 	{
 		public TrackGroupAttribute(string label, params TimelineTrackGenre[] trackGenres) { }
 	}
-
-	public class CinemaReadOnlyAttribute : PropertyAttribute { }
 
 	public class CutsceneEventArgs : EventArgs { }
 

@@ -8,7 +8,7 @@ namespace CinemaDirector
 {
 	public class Cutscene : MonoBehaviour
 	{
-		public enum CutsceneState { Inactive, Playing, PreviewPlaying, Scrubbing, Paused }
+		public enum CutsceneState { Inactive, Playing, Scrubbing, Paused }
 
 		[SerializeField] private float duration = 30f;
 		[SerializeField] private float playbackSpeed = 1f;

@@ -8,7 +8,7 @@ namespace CinemaDirector
 	{
 		[SerializeField] protected float firetime;
 
-		public float Firetime { get { return firetime; } set { firetime = value; } }
+		public float Firetime { get { return firetime; } }
 		public TimelineTrack TimelineTrack { get { return GetComponentInParent<TimelineTrack>(true); } }
 		public Cutscene Cutscene { get { TimelineTrack lTrack = TimelineTrack; return lTrack != null ? lTrack.Cutscene : null; } }
 

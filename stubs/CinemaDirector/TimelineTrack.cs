@@ -33,12 +33,7 @@ namespace CinemaDirector
 			elapsedTime = time;
 			foreach (TimelineItem lItem in GetTimelineItems())
 			{
-				CinemaGlobalEvent lEvent = lItem as CinemaGlobalEvent;
-				if (lEvent != null)
-				{
-					if (lLast < lEvent.Firetime && time >= lEvent.Firetime) lEvent.Trigger();
-					else if (lLast >= lEvent.Firetime && time < lEvent.Firetime) lEvent.Reverse();
-				}
+				FireEvent(lItem as CinemaGlobalEvent, lLast, time);
 				CinemaGlobalAction lAction = lItem as CinemaGlobalAction;
 				if (lAction == null) continue;
 				if (lLast < lAction.Firetime && time >= lAction.Firetime && time < lAction.EndTime) lAction.Trigger();
@@ -56,12 +51,7 @@ namespace CinemaDirector
 			elapsedTime = time;
 			foreach (TimelineItem lItem in GetTimelineItems())
 			{
-				CinemaGlobalEvent lEvent = lItem as CinemaGlobalEvent;
-				if (lEvent != null)
-				{
-					if (lLast < lEvent.Firetime && time >= lEvent.Firetime) lEvent.Trigger();
-					else if (lLast >= lEvent.Firetime && time < lEvent.Firetime) lEvent.Reverse();
-				}
+				FireEvent(lItem as CinemaGlobalEvent, lLast, time);
 				CinemaGlobalAction lAction = lItem as CinemaGlobalAction;
 				if (lAction != null)
 					lAction.SetTime(time - lAction.Firetime, time - lLast);
@@ -103,6 +93,14 @@ namespace CinemaDirector
 		{
 			foreach (TimelineItem lItem in GetTimelineItems())
 				lItem.Unload();
+		}
+
+		/// An event the time has crossed fires: forward it triggers, backward it reverses.
+		private static void FireEvent(CinemaGlobalEvent aEvent, float aLast, float aTime)
+		{
+			if (aEvent == null) return;
+			if (aLast < aEvent.Firetime && aTime >= aEvent.Firetime) aEvent.Trigger();
+			else if (aLast >= aEvent.Firetime && aTime < aEvent.Firetime) aEvent.Reverse();
 		}
 
 		/// The actions of type T whose span holds the current time.

@@ -36,6 +36,6 @@ namespace CinemaDirector
 	{
 		[SerializeField] private List<Transform> actors = new List<Transform>();
 
-		public List<Transform> Actors { get { return actors; } set { actors = value; } }
+		public List<Transform> Actors { get { return actors; } }
 	}
 }

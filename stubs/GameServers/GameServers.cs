@@ -1,7 +1,8 @@
 // Server stand-in: the redirect service (where2go), the game server (app config) and the asset server (ping file,
 // language bundle config and bundles) the game reaches while it boots, on 127.0.0.1 at a free port (HttpListener on
 // its own thread). The app config and the bundles are files of a data folder (Assets/Servers); a bundle file named
-// with PLATFORM is listed under the platform's name (Localization-PLATFORM -> Localization-LinuxPlayer).
+// with PLATFORM is listed under the platform's name (Localization-PLATFORM -> Localization-LinuxPlayer). Each request
+// and its status are written to the console.
 using System;
 using System.IO;
 using System.Net;
@@ -14,15 +15,10 @@ public class GameServers : IDisposable
 {
 	private const string PLATFORM_TOKEN = "PLATFORM";
 	private const string BUNDLE_CONFIG_NAME = "AssetsBundle-Android.bytes";
-
 	/// <summary>
 	/// The bundle version the redirect answer announces and the bundle config carries.
 	/// </summary>
-	public int m_BundleVersion = 1;
-	/// <summary>
-	/// Writes each request and its status to the console.
-	/// </summary>
-	public bool m_LogRequests;
+	private const int BUNDLE_VERSION = 1;
 
 	private readonly string m_DataFolder;
 	private readonly string m_Platform;
@@ -74,10 +70,7 @@ public class GameServers : IDisposable
 				Console.WriteLine("GameServers: " + e.Message);
 			}
 			lContext.Response.StatusCode = lBody == null ? 404 : 200;
-			if (m_LogRequests)
-			{
-				Console.WriteLine("GameServers: " + lContext.Request.HttpMethod + " " + lContext.Request.Url.PathAndQuery + " -> " + lContext.Response.StatusCode);
-			}
+			Console.WriteLine("GameServers: " + lContext.Request.HttpMethod + " " + lContext.Request.Url.PathAndQuery + " -> " + lContext.Response.StatusCode);
 			if (lBody != null)
 			{
 				lContext.Response.OutputStream.Write(lBody, 0, lBody.Length);
@@ -101,7 +94,7 @@ public class GameServers : IDisposable
 			return Encoding.UTF8.GetBytes(string.Format(
 				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"bundleversion\": {1}, " +
 				"\"bundleDownloadTimeout\": 30, \"bundleSimultaneousDownload\": 1, \"displayedNewsItem\": 3, \"displayedVideoItems\": 3, " +
-				"\"finalNodeActive\": false}}}}", Root, m_BundleVersion));
+				"\"finalNodeActive\": false}}}}", Root, BUNDLE_VERSION));
 		}
 		if (aPath == "game/appconfig")
 		{
@@ -138,12 +131,12 @@ public class GameServers : IDisposable
 	/// </summary>
 	private byte[] BundleConfig()
 	{
-		AssetBundleData lConfig = new AssetBundleData { m_BundleVersion = m_BundleVersion };
+		AssetBundleData lConfig = new AssetBundleData { m_BundleVersion = BUNDLE_VERSION };
 		foreach (string lFile in Directory.GetFiles(BundleFolder, "*.assetbundle", SearchOption.AllDirectories))
 		{
 			byte[] lBytes = File.ReadAllBytes(lFile);
 			string lPath = lFile.Substring(BundleFolder.Length + 1).Replace('\\', '/').Replace(PLATFORM_TOKEN, m_Platform);
-			lConfig.m_AssetBundleInfos.Add(new BundleInfos(lPath, m_BundleVersion, lBytes.Length, ObreVik.MD5Hash.GetHash(lBytes), false, 0, string.Empty));
+			lConfig.m_AssetBundleInfos.Add(new BundleInfos(lPath, BUNDLE_VERSION, lBytes.Length, ObreVik.MD5Hash.GetHash(lBytes), false, 0, string.Empty));
 		}
 		using (MemoryStream lStream = new MemoryStream())
 		{

@@ -19,13 +19,10 @@ public class MediaPlayerCtrl : MonoBehaviour
 
 	private MEDIAPLAYER_STATE m_State = MEDIAPLAYER_STATE.NOT_READY;
 	private bool m_Loading;
-	private int m_Duration;
-	private float m_PositionMs;
 
 	public void Load(string aPath)
 	{
 		m_State = MEDIAPLAYER_STATE.NOT_READY;
-		m_PositionMs = 0f;
 		m_Loading = true;
 	}
 
@@ -51,20 +48,15 @@ public class MediaPlayerCtrl : MonoBehaviour
 	{
 		if (m_State != MEDIAPLAYER_STATE.NOT_READY)
 			m_State = MEDIAPLAYER_STATE.STOPPED;
-		m_PositionMs = 0f;
 	}
 
-	public void SeekTo(int aPositionMs) { m_PositionMs = Mathf.Clamp(aPositionMs, 0, m_Duration); }
+	public void SeekTo(int aPositionMs) { }
 	public void SetVolume(float aVolume) { }
-	public int GetDuration() { return m_Duration; }
-	public int GetSeekPosition() { return (int)m_PositionMs; }
+	/// The length, the position and the progression (in percent) of a video of length zero.
+	public int GetDuration() { return 0; }
+	public int GetSeekPosition() { return 0; }
+	public int GetCurrentVideoProgression() { return 0; }
 	public MEDIAPLAYER_STATE GetCurrentState() { return m_State; }
-
-	/// How far the video has played, in percent.
-	public int GetCurrentVideoProgression()
-	{
-		return m_Duration > 0 ? (int)(m_PositionMs * 100f / m_Duration) : 0;
-	}
 
 	private void Update()
 	{
@@ -78,10 +70,6 @@ public class MediaPlayerCtrl : MonoBehaviour
 		}
 		if (m_State != MEDIAPLAYER_STATE.PLAYING)
 			return;
-		m_PositionMs += Time.deltaTime * 1000f;
-		if (m_PositionMs < m_Duration)
-			return;
-		m_PositionMs = m_bLoop ? 0f : m_Duration;
 		if (!m_bLoop) m_State = MEDIAPLAYER_STATE.END;
 		if (OnEnd != null) OnEnd();
 	}

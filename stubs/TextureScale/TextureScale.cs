@@ -1,17 +1,10 @@
 // Stand-in for the texture-scaling helper script the hub used; only NullArrays is called.
-using UnityEngine;
-
 public static class TextureScale
 {
-	private static Color[] s_TexColors;
-	private static Color[] s_NewColors;
-
 	/// <summary>
-	/// Releases the colour buffers shared by scaling calls.
+	/// Would release the colour buffers of scaling calls; none are made here, so none are held.
 	/// </summary>
 	public static void NullArrays()
 	{
-		s_TexColors = null;
-		s_NewColors = null;
 	}
 }

@@ -1,15 +1,12 @@
-// Stand-in for the UI tweening library: a tween runs while enabled, from Update over its duration (after its delay),
-// setting its target at its (linear) factor; played once it stops at its end and calls its finished callbacks.
+// Stand-in for the UI tweening library: a tween runs while enabled, from Update over its duration (after its delay) in
+// unscaled time, setting its target at its (linear) factor; played once, it stops at its end and calls its finished
+// callbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
-
-	public Style style = Style.Once;
-	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
 	public List<Action> onFinished = new List<Action>();
@@ -33,38 +30,23 @@ public abstract class UITweener : MonoBehaviour
 
 	private void Update()
 	{
-		float lDelta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		float lTime = ignoreTimeScale ? Time.unscaledTime : Time.time;
 		if (!m_Started)
 		{
 			m_Started = true;
-			m_StartTime = lTime + delay;
+			m_StartTime = Time.unscaledTime + delay;
 		}
-		if (lTime < m_StartTime)
+		if (Time.unscaledTime < m_StartTime)
 			return;
 		m_AmountPerDelta = AmountPerDelta;
-		m_Factor += m_AmountPerDelta * lDelta;
-		if (style == Style.Loop)
-		{
-			if (m_Factor > 1f) m_Factor -= Mathf.Floor(m_Factor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (m_Factor > 1f) { m_Factor = 1f - (m_Factor - Mathf.Floor(m_Factor)); m_AmountPerDelta = -m_AmountPerDelta; }
-			else if (m_Factor < 0f) { m_Factor = -m_Factor; m_Factor -= Mathf.Floor(m_Factor); m_AmountPerDelta = -m_AmountPerDelta; }
-		}
-		if (style == Style.Once && (duration == 0f || m_Factor > 1f || m_Factor < 0f))
-		{
-			m_Factor = Mathf.Clamp01(m_Factor);
-			OnUpdate(m_Factor);
-			enabled = false;
-			foreach (Action lCallback in onFinished.ToArray())
-				lCallback();
-		}
-		else
-		{
-			OnUpdate(m_Factor);
-		}
+		m_Factor += m_AmountPerDelta * Time.unscaledDeltaTime;
+		bool lEnded = duration == 0f || m_Factor > 1f || m_Factor < 0f;
+		m_Factor = Mathf.Clamp01(m_Factor);
+		OnUpdate(m_Factor);
+		if (!lEnded)
+			return;
+		enabled = false;
+		foreach (Action lCallback in onFinished.ToArray())
+			lCallback();
 	}
 
 	protected abstract void OnUpdate(float aFactor);

@@ -3,36 +3,22 @@ using System;
 
 public class UnbiasedTime
 {
-    private static UnbiasedTime s_Instance;
-    private TimeSpan m_Offset = TimeSpan.Zero;
-
-    public static UnbiasedTime Instance
-    {
-        get
-        {
-            if (s_Instance == null)
-            {
-                s_Instance = new UnbiasedTime();
-            }
-            return s_Instance;
-        }
-    }
+    public static UnbiasedTime Instance { get; } = new UnbiasedTime();
 
     public DateTime Now()
     {
-        return DateTime.Now + m_Offset;
+        return DateTime.Now;
     }
 
     public DateTime UtcNow()
     {
-        return DateTime.UtcNow + m_Offset;
+        return DateTime.UtcNow;
     }
 
     /// <summary>
-    /// The device reports no clock change here, so the offset stays zero.
+    /// The device reports no clock change here, so there is no offset to update.
     /// </summary>
     public void UpdateTimeOffset()
     {
-        m_Offset = TimeSpan.Zero;
     }
 }

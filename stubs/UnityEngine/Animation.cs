@@ -28,7 +28,6 @@ namespace UnityEngine
 		public AnimationState this[string name] { get { return States.Find(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return States.GetEnumerator(); }
 		public bool isPlaying { get { Sync(); return States.Exists(s => s.enabled); } }
-		public bool IsPlaying(string name) { Sync(); AnimationState lState = this[name]; return lState != null && lState.enabled; }
 
 		public bool Play() { return m_Animation != null && Play(m_Animation.name); }
 		public bool Play(string animation)

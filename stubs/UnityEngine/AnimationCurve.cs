@@ -10,12 +10,10 @@ namespace UnityEngine
 		private Keyframe[] m_Keys = new Keyframe[0];
 
 		public AnimationCurve() { }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-		public Keyframe[] keys
+		public AnimationCurve(params Keyframe[] keys)
 		{
-			get { return (Keyframe[])m_Keys.Clone(); }
-			set { m_Keys = value != null ? (Keyframe[])value.Clone() : new Keyframe[0]; Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
+			m_Keys = keys != null ? (Keyframe[])keys.Clone() : new Keyframe[0];
+			Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
 		}
 
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)

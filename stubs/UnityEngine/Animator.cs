@@ -34,11 +34,7 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { m_Params[id] = value ? 1f : 0f; }
 		public bool GetBool(string name) { return GetFloat(name) != 0f; }
-		public bool GetBool(int id) { return GetFloat(id) != 0f; }
 		public void SetInteger(string name, int value) { SetFloat(name, value); }
-		public void SetInteger(int id, int value) { SetFloat(id, value); }
-		public int GetInteger(string name) { return (int)GetFloat(name); }
-		public int GetInteger(int id) { return (int)GetFloat(id); }
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 		public void SetFloat(int id, float value) { m_Params[id] = value; }
 		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
@@ -46,7 +42,6 @@ namespace UnityEngine
 		public void SetTrigger(string name) { SetBool(name, true); }
 		public void SetTrigger(int id) { SetBool(id, true); }
 		public void ResetTrigger(string name) { SetBool(name, false); }
-		public void ResetTrigger(int id) { SetBool(id, false); }
 
 		// The stand-in does not know the controller's layers: a name asked for gets the next index.
 		public int GetLayerIndex(string layerName)
@@ -76,7 +71,7 @@ namespace UnityEngine
 			Sync();
 			Layer lLayer;
 			if (!m_Layers.TryGetValue(layerIndex, out lLayer)) return new AnimatorStateInfo();
-			return new AnimatorStateInfo { m_Name = lLayer.m_Name, m_Length = lLayer.m_Length, m_NormalizedTime = lLayer.m_Length > 0f ? lLayer.m_Time / lLayer.m_Length : 0f };
+			return new AnimatorStateInfo { m_Name = lLayer.m_Name, m_NormalizedTime = lLayer.m_Length > 0f ? lLayer.m_Time / lLayer.m_Length : 0f };
 		}
 
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }

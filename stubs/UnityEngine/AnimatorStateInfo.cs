@@ -4,10 +4,9 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string m_Name;
-		internal float m_NormalizedTime, m_Length;
+		internal float m_NormalizedTime;
 
 		public float normalizedTime { get { return m_NormalizedTime; } }
-		public float length { get { return m_Length; } }
 		public bool IsName(string name) { return m_Name != null && m_Name == name; }
 		// State tags live in the controller, which the stand-in does not hold: no state has a tag.
 		public bool IsTag(string tag) { return false; }

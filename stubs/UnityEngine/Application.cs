@@ -25,22 +25,12 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; }
         public static bool isPlaying { get; set; } = true;
         public static bool isEditor { get; set; }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isWebPlayer { get { return platform == RuntimePlatform.OSXWebPlayer || platform == RuntimePlatform.WindowsWebPlayer; } }
         public static string version { get; set; } = "1.0";
         public static string unityVersion { get { return "5.6.0f3"; } }
         public static string identifier { get; set; } = "com.standin.game";
         public static string bundleIdentifier { get { return identifier; } set { identifier = value; } }
-        public static string productName { get; set; } = "Game";
-        public static string companyName { get; set; } = "Company";
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        // Stand-in records: Quit() and OpenURL() only note what was asked.
-        public static bool quitRequested { get; set; }
-        public static string lastOpenedURL { get; set; }
 
         public static string persistentDataPath
         {
@@ -55,10 +45,9 @@ namespace UnityEngine
 
         public static string dataPath { get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"); } }
         public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "TemporaryCache"); } }
 
-        public static void Quit() { quitRequested = true; }
-        public static void OpenURL(string url) { lastOpenedURL = url; }
+        public static void Quit() { }
+        public static void OpenURL(string url) { }
         public static void CaptureScreenshot(string filename, int superSize = 0) { }
 
         public static StackTraceLogType GetStackTraceLogType(LogType logType)

@@ -1,4 +1,4 @@
-// Engine stand-in: AsyncOperation, done at the start of the frame after it was begun (then `completed` is raised).
+// Engine stand-in: AsyncOperation, done at the start of the frame after it was begun.
 using System;
 
 namespace UnityEngine
@@ -7,17 +7,9 @@ namespace UnityEngine
 	{
 		internal bool m_IsDone;
 		internal Action m_OnComplete;
-		Action<AsyncOperation> m_Completed;
 
 		public virtual bool isDone { get { return m_IsDone; } }
-		public virtual float progress { get { return m_IsDone ? 1f : allowSceneActivation ? 0f : 0.9f; } }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed
-		{
-			add { if (m_IsDone) value(this); else m_Completed += value; }
-			remove { m_Completed -= value; }
-		}
 
 		/// Begins the operation: onComplete runs when it is done, in the next frame.
 		internal void Begin(Action onComplete = null)
@@ -29,7 +21,6 @@ namespace UnityEngine
 		{
 			if (m_OnComplete != null) m_OnComplete();
 			m_IsDone = true;
-			if (m_Completed != null) m_Completed(this);
 		}
 	}
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		public RenderMode renderMode { get; set; }
 		public int sortingOrder { get; set; }
-		public bool overrideSorting { get; set; }
 		public Camera worldCamera { get; set; }
 		public float planeDistance { get; set; } = 100f;
 

@@ -1,6 +1,5 @@
 // Engine stand-in: EngineLoop, the frame loop hosts and tests step (Start, FixedUpdate, Update, coroutines,
 // Invoke, LateUpdate, end of frame, destroys) and the registry of live objects.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -42,13 +41,6 @@ namespace UnityEngine
 			Resources.ClearCache();
 			SceneManagement.SceneManager.Reset();
 			Input.NextFrame(true);
-		}
-
-		/// Sends a message (e.g. OnApplicationPause, OnApplicationFocus, OnApplicationQuit) to every script on an active object.
-		public static void SendToAll(string methodName, object value = null)
-		{
-			foreach (MonoBehaviour lMb in s_Behaviours.ToArray())
-				if (!lMb.m_Destroyed && lMb.gameObject.IsLive) lMb.SendLifecycle(methodName, value);
 		}
 
 		static void RunFrame()

@@ -1,13 +1,8 @@
-// Engine stand-in: a layout option (fixed/min/max size or stretching) given to GUILayout controls.
+// Engine stand-in: a layout option given to GUILayout controls (nothing is laid out, so it holds nothing).
 namespace UnityEngine
 {
     public sealed class GUILayoutOption
     {
-        internal enum Type { fixedWidth, fixedHeight, minWidth, maxWidth, minHeight, maxHeight, stretchWidth, stretchHeight }
-
-        internal readonly Type type;
-        internal readonly object value;
-
-        internal GUILayoutOption(Type type, object value) { this.type = type; this.value = value; }
+        internal GUILayoutOption() { }
     }
 }

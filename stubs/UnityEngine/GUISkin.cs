@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         static GUIStyle Make(string name, Color text) { GUIStyle s = new GUIStyle { name = name }; s.normal.textColor = text; return s; }
 
-        public Font font { get; set; }
         public GUIStyle box { get; set; } = Make("box", new Color(0.8f, 0.8f, 0.8f));
         public GUIStyle button { get; set; } = Make("button", new Color(0.9f, 0.9f, 0.9f));
         public GUIStyle label { get; set; } = Make("label", new Color(0.9f, 0.9f, 0.9f));

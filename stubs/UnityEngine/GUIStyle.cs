@@ -1,4 +1,4 @@
-// Engine stand-in: a GUI style keeping its values; CalcSize/CalcHeight estimate text size per character.
+// Engine stand-in: a GUI style keeping its values.
 namespace UnityEngine
 {
     public class GUIStyle
@@ -34,28 +34,6 @@ namespace UnityEngine
         public GUIStyleState focused { get; set; } = new GUIStyleState();
         public RectOffset padding { get; set; } = new RectOffset();
         public RectOffset margin { get; set; } = new RectOffset();
-        public float lineHeight { get { return (fontSize > 0 ? fontSize : 13) * 1.2f; } }
-
-        // Each character is taken as half the font size wide; each line as lineHeight high.
-        public Vector2 CalcSize(GUIContent content)
-        {
-            string[] lines = (content.text ?? "").Split('\n');
-            int longest = 0;
-            foreach (string l in lines) if (l.Length > longest) longest = l.Length;
-            float w = fixedWidth > 0f ? fixedWidth : longest * (fontSize > 0 ? fontSize : 13) * 0.5f + padding.horizontal;
-            float h = fixedHeight > 0f ? fixedHeight : lines.Length * lineHeight + padding.vertical;
-            return new Vector2(w, h);
-        }
-
-        public float CalcHeight(GUIContent content, float width)
-        {
-            if (fixedHeight > 0f) return fixedHeight;
-            float charWidth = (fontSize > 0 ? fontSize : 13) * 0.5f, inner = width - padding.horizontal;
-            int lines = 0;
-            foreach (string l in (content.text ?? "").Split('\n'))
-                lines += wordWrap && inner > charWidth ? System.Math.Max(1, (int)System.Math.Ceiling(l.Length * charWidth / inner)) : 1;
-            return lines * lineHeight + padding.vertical;
-        }
 
         public override string ToString() { return "GUIStyle '" + name + "'"; }
     }

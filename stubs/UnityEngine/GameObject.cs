@@ -28,12 +28,10 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
 		public bool CompareTag(string tag) { return this.tag == tag; }
-		public SceneManagement.Scene scene { get { return m_IsAsset ? default(SceneManagement.Scene) : transform.root.gameObject.m_Scene; } }
 
 		// Active state: SetActive runs Awake/OnEnable/OnDisable on the part of the hierarchy it turns on or off.
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); } }
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		/// Live: in a scene, active in the hierarchy and not being destroyed (lifecycle messages are sent).
 		internal bool IsLive { get { return !m_Destroyed && !m_Destroying && !m_IsAsset && activeInHierarchy; } }
 		public void SetActive(bool value)
@@ -60,8 +58,7 @@ namespace UnityEngine
 				return lNew;
 			}
 			foreach (RequireComponent lRequire in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type lRequired in new[] { lRequire.m_Type0, lRequire.m_Type1, lRequire.m_Type2 })
-					if (lRequired != null && !lRequired.IsAbstract && GetComponent(lRequired) == null) AddComponentInternal(lRequired, sync);
+				if (lRequire.m_Type0 != null && !lRequire.m_Type0.IsAbstract && GetComponent(lRequire.m_Type0) == null) AddComponentInternal(lRequire.m_Type0, sync);
 			Component lComp = (Component)Activator.CreateInstance(type, true);
 			lComp.m_GameObject = this;
 			lComp.m_IsAsset = m_IsAsset;
@@ -73,11 +70,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return m_Components.OfType<T>().FirstOrDefault(); }
 		public Component GetComponent(Type type) { return m_Components.FirstOrDefault(type.IsInstanceOfType); }
-		public Component GetComponent(string type) { return m_Components.FirstOrDefault(c => c.GetType().Name == type || c.GetType().FullName == type); }
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() { return m_Components.OfType<T>().ToArray(); }
-		public Component[] GetComponents(Type type) { return m_Components.Where(type.IsInstanceOfType).ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(m_Components.OfType<T>()); }
 
 		/// This object then its children, depth first; inactive ones only when asked.
 		internal IEnumerable<GameObject> Hierarchy(bool includeInactive)
@@ -103,24 +96,17 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type, bool includeInactive = false) { return InChildren(includeInactive).FirstOrDefault(type.IsInstanceOfType); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return InChildren(includeInactive).OfType<T>().ToArray(); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return InChildren(includeInactive).Where(type.IsInstanceOfType).ToArray(); }
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(InChildren(includeInactive).OfType<T>()); }
 		public T GetComponentInParent<T>(bool includeInactive = false) { return InParent(includeInactive).OfType<T>().FirstOrDefault(); }
 		public Component GetComponentInParent(Type type, bool includeInactive = false) { return InParent(includeInactive).FirstOrDefault(type.IsInstanceOfType); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return InParent(includeInactive).OfType<T>().ToArray(); }
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return InParent(includeInactive).Where(type.IsInstanceOfType).ToArray(); }
 
-		// Messages: every MonoBehaviour of the object (of the hierarchy for Broadcast) with a method of that name.
+		// Messages: every MonoBehaviour of the object (and of its parents for SendMessageUpwards) with a method of that name.
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			Send(new[] { this }, methodName, value, options);
 		}
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			Send(Hierarchy(false).ToArray(), methodName, parameter, options);
-		}
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			List<GameObject> lList = new List<GameObject>();

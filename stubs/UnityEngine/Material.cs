@@ -26,7 +26,6 @@ namespace UnityEngine
 
 		/// The stand-in's shaders have every property.
 		public bool HasProperty(string name) { return true; }
-		public bool HasProperty(int nameID) { return true; }
 
 		private T Get<T>(int aId)
 		{
@@ -37,26 +36,17 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { m_Values[Shader.PropertyToID(name)] = value; }
 		public void SetFloat(int nameID, float value) { m_Values[nameID] = value; }
 		public float GetFloat(string name) { return Get<float>(Shader.PropertyToID(name)); }
-		public float GetFloat(int nameID) { return Get<float>(nameID); }
 		public void SetInt(string name, int value) { SetFloat(name, value); }
-		public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
 		public int GetInt(string name) { return (int)GetFloat(name); }
-		public int GetInt(int nameID) { return (int)GetFloat(nameID); }
 		public void SetColor(string name, Color value) { m_Values[Shader.PropertyToID(name)] = value; }
-		public void SetColor(int nameID, Color value) { m_Values[nameID] = value; }
 		public Color GetColor(string name) { return Get<Color>(Shader.PropertyToID(name)); }
-		public Color GetColor(int nameID) { return Get<Color>(nameID); }
 		public void SetVector(string name, Vector4 value) { m_Values[Shader.PropertyToID(name)] = value; }
-		public void SetVector(int nameID, Vector4 value) { m_Values[nameID] = value; }
 		public Vector4 GetVector(string name) { return Get<Vector4>(Shader.PropertyToID(name)); }
 		public void SetTexture(string name, Texture value) { m_Values[Shader.PropertyToID(name)] = value; }
-		public void SetTexture(int nameID, Texture value) { m_Values[nameID] = value; }
 		public Texture GetTexture(string name) { return Get<Texture>(Shader.PropertyToID(name)); }
-		public Texture GetTexture(int nameID) { return Get<Texture>(nameID); }
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetVector("_MainTex_Offset"); } set { SetVector("_MainTex_Offset", value); } }
-		public Vector2 mainTextureScale { get { return GetVector("_MainTex_Scale"); } set { SetVector("_MainTex_Scale", value); } }
 	}
 }

@@ -1,4 +1,4 @@
-// Engine stand-in: Mesh keeping its vertex data, with normals and bounds worked out from it.
+// Engine stand-in: Mesh keeping its vertex data, with normals worked out from it (bounds are not kept).
 namespace UnityEngine
 {
 	public class Mesh : Object
@@ -8,17 +8,6 @@ namespace UnityEngine
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Color[] colors { get; set; } = new Color[0];
-		public Bounds bounds { get; set; }
-		public int vertexCount => vertices.Length;
-
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			triangles = new int[0];
-			uv = new Vector2[0];
-			normals = new Vector3[0];
-			colors = new Color[0];
-		}
 
 		public void RecalculateNormals()
 		{
@@ -35,12 +24,6 @@ namespace UnityEngine
 			normals = lNormals;
 		}
 
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = new Bounds(); return; }
-			var lBounds = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 lVertex in vertices) lBounds.Encapsulate(lVertex);
-			bounds = lBounds;
-		}
+		public void RecalculateBounds() { }
 	}
 }

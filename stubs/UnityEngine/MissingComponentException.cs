@@ -7,6 +7,5 @@ namespace UnityEngine
 	{
 		public MissingComponentException() { }
 		public MissingComponentException(string message) : base(message) { }
-		public MissingComponentException(string message, Exception innerException) : base(message, innerException) { }
 	}
 }

@@ -14,9 +14,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_Methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
-		public bool useGUILayout { get; set; } = true;
-		public static void print(object message) { Debug.Log(message); }
-
 		/// Brings Awake/OnEnable/OnDisable in line with the object's active state and the enabled flag.
 		internal void SyncState()
 		{
@@ -52,7 +49,6 @@ namespace UnityEngine
 			}
 			return lMethod;
 		}
-		internal bool HasMethod(string name) { return FindMethod(GetType(), name) != null; }
 
 		/// Calls the named method if the script has it (exceptions are logged, as the engine does); an
 		/// IEnumerator result is started as a coroutine. Returns whether the method exists.
@@ -102,10 +98,6 @@ namespace UnityEngine
 
 		// Invoke: the named method after a delay in scaled time (and every repeatRate seconds).
 		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { EngineLoop.s_Invokes.RemoveAll(i => i.m_Owner == this); }
-		public void CancelInvoke(string methodName) { EngineLoop.s_Invokes.RemoveAll(i => i.m_Owner == this && i.m_Method == methodName); }
-		public bool IsInvoking() { return EngineLoop.s_Invokes.Any(i => i.m_Owner == this); }
-		public bool IsInvoking(string methodName) { return EngineLoop.s_Invokes.Any(i => i.m_Owner == this && i.m_Method == methodName); }
 	}
 }

@@ -37,7 +37,6 @@ namespace UnityEngine
 		// Destroy: at the end of the frame (or after t seconds); DestroyImmediate: now.
 		public static void Destroy(Object obj, float t = 0f) { if (IsAlive(obj)) EngineLoop.QueueDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) { EngineLoop.DestroyNow(obj, allowDestroyingAssets); }
-		public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject lGo = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
@@ -68,7 +67,6 @@ namespace UnityEngine
 			foreach (ScriptableObject lSo in EngineLoop.s_ScriptableObjects.ToArray())
 				if (!lSo.m_Destroyed && (includeAssets || !lSo.m_IsAsset)) yield return lSo;
 		}
-		public static Object[] FindObjectsOfType(Type type) { return AllObjects(false, false).Where(type.IsInstanceOfType).ToArray(); }
 		public static Object FindObjectOfType(Type type) { return AllObjects(false, false).FirstOrDefault(type.IsInstanceOfType); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return AllObjects(false, false).OfType<T>().ToArray(); }
 		public static T FindObjectOfType<T>() where T : Object { return AllObjects(false, false).OfType<T>().FirstOrDefault(); }

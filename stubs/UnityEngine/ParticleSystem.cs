@@ -46,11 +46,10 @@ namespace UnityEngine
 
 		public struct MinMaxCurve
 		{
-			float m_Min, m_Max, m_Multiplier;
-			AnimationCurve m_Curve;
+			float m_Min, m_Max;
 
-			public MinMaxCurve(float constant) { m_Min = m_Max = constant; m_Multiplier = 1f; m_Curve = null; }
-			public MinMaxCurve(float multiplier, AnimationCurve curve) { m_Min = m_Max = 0f; m_Multiplier = multiplier; m_Curve = curve; }
+			public MinMaxCurve(float constant) { m_Min = m_Max = constant; }
+			public MinMaxCurve(float multiplier, AnimationCurve curve) { m_Min = m_Max = 0f; }
 			public float constant { get { return m_Max; } set { m_Min = m_Max = value; } }
 			public float constantMin { get { return m_Min; } set { m_Min = value; } }
 			public float constantMax { get { return m_Max; } set { m_Max = value; } }
@@ -60,10 +59,9 @@ namespace UnityEngine
 		public struct MinMaxGradient
 		{
 			Color m_Color;
-			Gradient m_Gradient;
 
-			public MinMaxGradient(Color color) { m_Color = color; m_Gradient = null; }
-			public MinMaxGradient(Gradient gradient) { m_Color = Color.white; m_Gradient = gradient; }
+			public MinMaxGradient(Color color) { m_Color = color; }
+			public MinMaxGradient(Gradient gradient) { m_Color = Color.white; }
 			public Color color { get { return m_Color; } set { m_Color = value; } }
 			public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
 			public static implicit operator MinMaxGradient(Gradient gradient) { return new MinMaxGradient(gradient); }

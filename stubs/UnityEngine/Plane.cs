@@ -1,6 +1,4 @@
 // Engine stand-in: plane given by a normal and a distance from the origin.
-using System;
-
 namespace UnityEngine
 {
     public struct Plane
@@ -17,7 +15,6 @@ namespace UnityEngine
 
         public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_Normal, point) + m_Distance; }
         public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
-        public Vector3 ClosestPointOnPlane(Vector3 point) { return point - m_Normal * GetDistanceToPoint(point); }
 
         public bool Raycast(Ray ray, out float enter)
         {

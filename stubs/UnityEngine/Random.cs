@@ -1,4 +1,4 @@
-// Engine stand-in: random numbers from a seeded System.Random (fixed seed 0 until InitState, so runs repeat).
+// Engine stand-in: random numbers from a seeded System.Random (fixed seed 0, so runs repeat).
 using System;
 
 namespace UnityEngine
@@ -6,8 +6,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_Random = new System.Random(0);
-
-        public static void InitState(int seed) { s_Random = new System.Random(seed); }
 
         // Float in [0, 1], both ends included.
         public static float value { get { return (float)(s_Random.Next(0x1000001) / (double)0x1000000); } }

@@ -1,6 +1,4 @@
 // Engine stand-in: ray with an origin and a normalised direction.
-using System;
-
 namespace UnityEngine
 {
     public struct Ray

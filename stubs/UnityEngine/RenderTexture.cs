@@ -1,4 +1,4 @@
-// Engine stand-in: RenderTexture, a texture a camera draws into; keeps its size and settings (no pixels).
+// Engine stand-in: RenderTexture, a texture a camera draws into; keeps its size and settings (no pixels, no depth buffer).
 namespace UnityEngine
 {
 	public class RenderTexture : Texture
@@ -7,7 +7,6 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
 		}
 
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth)
@@ -15,7 +14,6 @@ namespace UnityEngine
 			this.format = format;
 		}
 
-		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
 		public int antiAliasing { get; set; } = 1;
 

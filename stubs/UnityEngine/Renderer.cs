@@ -8,12 +8,8 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 		public bool isVisible => enabled && gameObject.activeInHierarchy;
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 		public int lightmapIndex { get; set; } = -1;
 		public Vector4 lightmapScaleOffset { get; set; }
-		public bool receiveShadows { get; set; } = true;
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
 		public Material sharedMaterial

@@ -1,4 +1,4 @@
-// Engine stand-in: RequireComponent; AddComponent first adds the (non-abstract) components it names when missing.
+// Engine stand-in: RequireComponent; AddComponent first adds the (non-abstract) component it names when missing.
 using System;
 
 namespace UnityEngine
@@ -6,9 +6,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 }

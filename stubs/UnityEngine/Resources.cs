@@ -32,32 +32,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			string lDir = FindDirectory(path);
-			if (lDir == null) return (Object[])Array.CreateInstance(systemTypeInstance, 0);
-			List<Object> lList = new List<Object>();
-			foreach (string lFile in Directory.GetFiles(lDir, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal))
-			{
-				string lRelative = lFile.Substring(Root.Length).TrimStart(Path.DirectorySeparatorChar).Replace(Path.DirectorySeparatorChar, '/');
-				Object lAsset = Load(lRelative.Substring(0, lRelative.Length - Path.GetExtension(lRelative).Length), systemTypeInstance);
-				if (lAsset != null && !lList.Contains(lAsset)) lList.Add(lAsset);
-			}
-			Object[] lResult = (Object[])Array.CreateInstance(systemTypeInstance, lList.Count);
-			for (int i = 0; i < lList.Count; i++) lResult[i] = lList[i];
-			return lResult;
-		}
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
-		public static ResourceRequest LoadAsync(string path, Type type)
-		{
-			ResourceRequest lRequest = new ResourceRequest();
-			lRequest.m_Asset = Load(path, type);
-			lRequest.Begin();
-			return lRequest;
-		}
 		public static void UnloadAsset(Object assetToUnload)
 		{
 			if (assetToUnload is GameObject || assetToUnload is Component)
@@ -78,7 +52,6 @@ namespace UnityEngine
 			return Object.AllObjects(true, true).Concat(s_Cache.Values.Where(o => o)).Distinct().Where(type.IsInstanceOfType).ToArray();
 		}
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }
-		public static T GetBuiltinResource<T>(string path) where T : Object { return (T)GetBuiltinResource(typeof(T), path); }
 		public static Object GetBuiltinResource(Type type, string path)
 		{
 			Object lAsset;

@@ -1,4 +1,4 @@
-// Engine stand-in: Shader; Find gives one shader per name, global values are kept by property id.
+// Engine stand-in: Shader; Find gives one shader per name, PropertyToID one id per name; global values are not kept.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
 		private static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-		internal static readonly Dictionary<int, object> s_Globals = new Dictionary<int, object>();
 
 		public static Shader Find(string name)
 		{
@@ -29,11 +28,8 @@ namespace UnityEngine
 			return lId;
 		}
 
-		public static void SetGlobalFloat(string name, float value) { s_Globals[PropertyToID(name)] = value; }
-		public static void SetGlobalFloat(int nameID, float value) { s_Globals[nameID] = value; }
-		public static void SetGlobalColor(string name, Color value) { s_Globals[PropertyToID(name)] = value; }
-		public static void SetGlobalColor(int nameID, Color value) { s_Globals[nameID] = value; }
-		public static void SetGlobalTexture(string name, Texture value) { s_Globals[PropertyToID(name)] = value; }
-		public static float GetGlobalFloat(string name) { object lValue; return s_Globals.TryGetValue(PropertyToID(name), out lValue) ? (float)lValue : 0f; }
+		public static void SetGlobalFloat(string name, float value) { }
+		public static void SetGlobalColor(string name, Color value) { }
+		public static void SetGlobalTexture(string name, Texture value) { }
 	}
 }

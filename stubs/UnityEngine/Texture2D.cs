@@ -1,4 +1,4 @@
-// Engine stand-in: Texture2D keeping its pixels in memory; a loaded image file only gives its size (a blank placeholder).
+// Engine stand-in: Texture2D keeping its pixels in memory.
 namespace UnityEngine
 {
 	public class Texture2D : Texture
@@ -6,15 +6,12 @@ namespace UnityEngine
 		private static Texture2D s_White;
 		private Color[] m_Pixels;
 
-		public TextureFormat format { get; private set; }
-
 		public Texture2D() : this(4, 4) { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 		}
 
 		public static Texture2D whiteTexture
@@ -49,14 +46,6 @@ namespace UnityEngine
 			if (x >= 0 && y >= 0 && x < width && y < height) Pixels[y * width + x] = color;
 		}
 
-		public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
-		public Color32[] GetPixels32()
-		{
-			var lResult = new Color32[Pixels.Length];
-			for (int i = 0; i < lResult.Length; i++) lResult[i] = Pixels[i];
-			return lResult;
-		}
-
 		public void SetPixels(Color[] colors) { SetPixels(0, 0, width, height, colors); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) { SetPixels(x, y, blockWidth, blockHeight, colors); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
@@ -72,27 +61,5 @@ namespace UnityEngine
 		}
 
 		public void Apply() { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-
-		public bool Resize(int width, int height)
-		{
-			this.width = width;
-			this.height = height;
-			m_Pixels = null;
-			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
-		}
-
-		/// Reads the size from a PNG header; the pixels stay blank.
-		public bool LoadImage(byte[] data)
-		{
-			if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
-			return Resize((data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19], (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23]);
-		}
 	}
 }

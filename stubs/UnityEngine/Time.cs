@@ -1,29 +1,22 @@
-// Engine stand-in: Time, advanced by EngineLoop with a fixed frame time of 0.02 s (real time too) so runs repeat.
+// Engine stand-in: Time, advanced by EngineLoop with a fixed frame time of 0.02 s (real time too, as unscaled time) so runs repeat.
 namespace UnityEngine
 {
 	public static class Time
 	{
 		internal const float FrameTime = 0.02f;
-		internal static double s_Time, s_Unscaled, s_Realtime, s_FixedTime, s_LevelLoad;
+		internal static double s_Time, s_Unscaled, s_FixedTime;
 		internal static float s_Delta = FrameTime, s_TimeScale = 1f, s_FixedDelta = FrameTime;
 		internal static int s_FrameCount;
 		internal static bool s_InFixed;
 
 		public static float deltaTime { get { return s_InFixed ? s_FixedDelta : s_Delta; } }
 		public static float unscaledDeltaTime { get { return FrameTime; } }
-		public static float smoothDeltaTime { get { return s_Delta; } }
 		public static float time { get { return (float)(s_InFixed ? s_FixedTime : s_Time); } }
-		public static double timeAsDouble { get { return s_InFixed ? s_FixedTime : s_Time; } }
 		public static float unscaledTime { get { return (float)s_Unscaled; } }
-		public static float realtimeSinceStartup { get { return (float)s_Realtime; } }
-		public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoad); } }
-		public static float fixedTime { get { return (float)s_FixedTime; } }
-		public static float fixedUnscaledDeltaTime { get { return s_FixedDelta; } }
+		public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
 		public static int frameCount { get { return s_FrameCount; } }
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
 		public static float fixedDeltaTime { get { return s_FixedDelta; } set { s_FixedDelta = value; } }
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-		public static bool inFixedTimeStep { get { return s_InFixed; } }
 
 		internal static void BeginFrame()
 		{
@@ -31,11 +24,10 @@ namespace UnityEngine
 			s_Delta = FrameTime * s_TimeScale;
 			s_Time += s_Delta;
 			s_Unscaled += FrameTime;
-			s_Realtime += FrameTime;
 		}
 		internal static void Reset()
 		{
-			s_Time = s_Unscaled = s_Realtime = s_FixedTime = s_LevelLoad = 0;
+			s_Time = s_Unscaled = s_FixedTime = 0;
 			s_Delta = s_FixedDelta = FrameTime;
 			s_TimeScale = 1f;
 			s_FrameCount = 0;

@@ -6,7 +6,7 @@ namespace Vuforia
 {
 	public class VuforiaUnity
 	{
-		public enum StorageType { STORAGE_APP, STORAGE_APPRESOURCE, STORAGE_ABSOLUTE }
+		public enum StorageType { STORAGE_APPRESOURCE, STORAGE_ABSOLUTE }
 	}
 
 	public class TrackerManager

@@ -3,8 +3,7 @@ using System.IO;
 namespace ObreVik.IO
 {
     /// <summary>
-    /// BinaryReader whose multi-byte values are read through an EndianBitConverter; little-endian
-    /// unless a converter is given.
+    /// BinaryReader whose multi-byte values are read little-endian through an EndianBitConverter.
     /// </summary>
     public class EndianBinaryReader : BinaryReader
     {

@@ -4,7 +4,6 @@ namespace UnityEngine.EventSystems
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
-		public BaseRaycaster module;
 		public int depth;
 		public int sortingOrder;
 	}

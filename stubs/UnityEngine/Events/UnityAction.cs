@@ -1,7 +1,6 @@
-// Engine stand-in: the UnityAction delegates (no argument up to two).
+// Engine stand-in: the UnityAction delegates (no argument or one).
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }

@@ -1,11 +1,11 @@
-// Engine stand-in: Button, raises onClick on a left click or submit while active and interactable.
+// Engine stand-in: Button, raises onClick on a left click while active and interactable.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable, IPointerClickHandler
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
@@ -14,17 +14,9 @@ namespace UnityEngine.UI
 
 		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 
-		private void Press()
-		{
-			if (!IsActive() || !IsInteractable()) return;
-			m_OnClick.Invoke();
-		}
-
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button == PointerEventData.InputButton.Left) Press();
+			if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) m_OnClick.Invoke();
 		}
-
-		public virtual void OnSubmit(BaseEventData eventData) { Press(); }
 	}
 }

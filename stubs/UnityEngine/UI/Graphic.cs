@@ -12,7 +12,6 @@ namespace UnityEngine.UI
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
-		public virtual Texture mainTexture => null;
 		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 		public RectTransform rectTransform => transform as RectTransform;
 

@@ -22,7 +22,6 @@ namespace UnityEngine.UI
 				resultAppendList.Add(new RaycastResult
 				{
 					gameObject = lGraphic.gameObject,
-					module = this,
 					depth = i,
 					sortingOrder = lCanvas != null ? lCanvas.sortingOrder : 0
 				});

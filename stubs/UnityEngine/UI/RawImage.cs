@@ -8,7 +8,5 @@ namespace UnityEngine.UI
 
 		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
 		public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
-
-		public override Texture mainTexture => m_Texture != null ? m_Texture : Texture2D.whiteTexture;
 	}
 }

@@ -1,5 +1,4 @@
 // Engine stand-in: ScrollRect, moves its content inside the viewport by drag, wheel or its scrollbars (no inertia).
-using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 

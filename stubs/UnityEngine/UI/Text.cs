@@ -10,7 +10,6 @@ namespace UnityEngine.UI
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
 		public Font font { get { return m_Font; } set { m_Font = value; } }
 		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-		public FontStyle fontStyle { get; set; }
 		public TextAnchor alignment { get; set; }
 		public bool resizeTextForBestFit { get; set; }
 		public bool supportRichText { get; set; } = true;

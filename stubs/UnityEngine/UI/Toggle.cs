@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Toggle : Selectable, IPointerClickHandler
 	{
 		public enum ToggleTransition { None = 0, Fade = 1 }
 
@@ -19,18 +19,12 @@ namespace UnityEngine.UI
 		[SerializeField] private ToggleGroup m_Group;
 		[SerializeField] private bool m_IsOn;
 
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set { SetToggleGroup(value, true); PlayEffect(true); }
-		}
-
 		public bool isOn { get { return m_IsOn; } set { Set(value); } }
 
 		protected override void OnEnable()
 		{
 			base.OnEnable();
-			SetToggleGroup(m_Group, false);
+			if (m_Group != null && IsActive()) m_Group.RegisterToggle(this);
 			PlayEffect(true);
 		}
 
@@ -43,15 +37,6 @@ namespace UnityEngine.UI
 		protected override void Start()
 		{
 			PlayEffect(true);
-		}
-
-		private void SetToggleGroup(ToggleGroup aGroup, bool aSetMember)
-		{
-			var lOld = m_Group;
-			if (m_Group != null) m_Group.UnregisterToggle(this);
-			if (aSetMember) m_Group = aGroup;
-			if (aGroup != null && IsActive()) aGroup.RegisterToggle(this);
-			if (aGroup != null && aGroup != lOld && m_IsOn && IsActive()) aGroup.NotifyToggleOn(this);
 		}
 
 		private void Set(bool aValue)
@@ -73,16 +58,9 @@ namespace UnityEngine.UI
 			if (graphic != null) graphic.CrossFadeAlpha(m_IsOn ? 1f : 0f, aInstant ? 0f : 0.1f, true);
 		}
 
-		private void InternalToggle()
-		{
-			if (IsActive() && IsInteractable()) isOn = !isOn;
-		}
-
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button == PointerEventData.InputButton.Left) InternalToggle();
+			if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) isOn = !isOn;
 		}
-
-		public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
 	}
 }

@@ -8,10 +8,7 @@ namespace BelmeZa.AtlasMaker.Bridge
 	/// </summary>
 	public interface IRuntimeBridge
 	{
-		UnityEngine.ILogger Logger { get; set; }
-		IApplication Application { get; set; }
-		IResolution Resolution { get; set; }
-		IExternal External { get; set; }
+		IExternal External { get; }
 	}
 
 	public interface IApplication
@@ -26,10 +23,8 @@ namespace BelmeZa.AtlasMaker.Bridge
 
 	public interface IExternal
 	{
-		T GetAsset<T>(IRData aRData) where T : Object;
 		T GetAsset<T>(IRData aRData, bool aDirectCast) where T : Object;
 		Coroutine LoadAsset(IRData aRData);
 		AtlasData GetAtlasData(IAtlasIgloo aAtlas, int aEnumIndex);
-		AtlasData GetMainAtlasData(IAtlasIgloo aAtlas);
 	}
 }

@@ -1,5 +1,0 @@
-// Engine stand-in: texture wrap modes.
-namespace UnityEngine
-{
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-}
