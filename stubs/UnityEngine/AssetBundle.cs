@@ -51,8 +51,7 @@ namespace UnityEngine
 				if (lAsset != null) lAsset.m_IsAsset = true;
 				m_Loaded[lEntry.Name] = lAsset;
 			}
-			if (lAsset is GameObject && typeof(Component).IsAssignableFrom(type)) lAsset = ((GameObject)lAsset).GetComponent(type);
-			return lAsset != null && type.IsInstanceOfType(lAsset) ? lAsset : null;
+			return Resources.AsType(lAsset, type);
 		}
 
 		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
@@ -21,9 +20,7 @@ namespace UnityEngine
 		/// fields are read, so references back to it resolve.
 		internal static Object Load(string file, string cacheKey)
 		{
-			JObject lRoot = JObject.Parse(File.ReadAllText(file));
-			string lName = Path.GetFileNameWithoutExtension(file);
-			return lRoot["objects"] != null ? LoadPrefab(lRoot, lName, cacheKey) : LoadScriptableObject(lRoot, lName, cacheKey);
+			return Load(JObject.Parse(File.ReadAllText(file)), Path.GetFileNameWithoutExtension(file), cacheKey);
 		}
 
 		/// The same for an asset already parsed (an asset of a bundle).
@@ -55,7 +52,7 @@ namespace UnityEngine
 			lSo.name = name;
 			if (cacheKey != null) Resources.Cache(cacheKey, lSo);
 			if (root["fields"] is JObject) Fill(lSo, (JObject)root["fields"], null);
-			if (lSo is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)lSo).OnAfterDeserialize();
+			ObjectCloner.AfterDeserialize(lSo);
 			if (lSo is ScriptableObject) ((ScriptableObject)lSo).Wake();
 			return lSo;
 		}
@@ -97,8 +94,7 @@ namespace UnityEngine
 				}
 			foreach (KeyValuePair<Component, JObject> lComp in lComponents)
 				if (lComp.Value != null) Fill(lComp.Key, lComp.Value, lObjects);
-			foreach (KeyValuePair<Component, JObject> lComp in lComponents)
-				if (lComp.Key is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)lComp.Key).OnAfterDeserialize();
+			foreach (KeyValuePair<Component, JObject> lComp in lComponents) ObjectCloner.AfterDeserialize(lComp.Key);
 			return lRoot;
 		}
 
@@ -154,11 +150,9 @@ namespace UnityEngine
 			}
 			if (token is JObject && !type.IsPrimitive)
 			{
-				object lValue;
-				try { lValue = Activator.CreateInstance(type, true); }
-				catch (MissingMethodException) { lValue = FormatterServices.GetUninitializedObject(type); }
+				object lValue = ObjectCloner.New(type);
 				Fill(lValue, (JObject)token, objects);
-				if (lValue is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)lValue).OnAfterDeserialize();
+				ObjectCloner.AfterDeserialize(lValue);
 				return lValue;
 			}
 			return token.ToObject(type);

@@ -47,7 +47,7 @@ namespace UnityEngine
 		public static Camera current => allCameras.FirstOrDefault();
 
 		/// Half the view height at the given distance.
-		private float HalfHeight(float aDistance) { return orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * aDistance; }
+		internal float HalfHeight(float aDistance) { return orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * aDistance; }
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{

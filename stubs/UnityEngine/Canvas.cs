@@ -27,12 +27,7 @@ namespace UnityEngine
 			bool lRoot = transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 			if (lRect == null || !lRoot || renderMode == RenderMode.WorldSpace) return;
 			Camera lCamera = renderMode == RenderMode.ScreenSpaceCamera ? worldCamera : null;
-			float lScale = 1f;
-			if (lCamera != null)
-			{
-				float lHalf = lCamera.orthographic ? lCamera.orthographicSize : Mathf.Tan(lCamera.fieldOfView * 0.5f * Mathf.Deg2Rad) * planeDistance;
-				lScale = 2f * lHalf / Screen.height;
-			}
+			float lScale = lCamera != null ? 2f * lCamera.HalfHeight(planeDistance) / Screen.height : 1f;
 			lRect.anchorMin = lRect.anchorMax = lRect.pivot = new Vector2(0.5f, 0.5f);
 			lRect.sizeDelta = new Vector2(Screen.width, Screen.height);
 			lRect.localScale = Vector3.one * lScale;

@@ -155,8 +155,7 @@ namespace UnityEngine
 		{
 			List<GameObject> lAll = go.Hierarchy(true).ToList();
 			foreach (GameObject lGo in lAll) lGo.m_Destroying = true;
-			foreach (GameObject lGo in lAll)
-				foreach (MonoBehaviour lMb in lGo.m_Components.OfType<MonoBehaviour>().ToList()) lMb.SyncState();
+			Sync(go);
 			foreach (GameObject lGo in lAll)
 				foreach (MonoBehaviour lMb in lGo.m_Components.OfType<MonoBehaviour>().ToList())
 					if (lMb.m_Awoken && !lMb.m_Destroyed) lMb.SendLifecycle("OnDestroy");

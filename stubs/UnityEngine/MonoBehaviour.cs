@@ -32,6 +32,8 @@ namespace UnityEngine
 			if (!lLive) StopAllCoroutines();
 		}
 
+		/// A message method (no parameter or one) declared on the script's type chain below MonoBehaviour (or
+		/// ScriptableObject), private ones too; cached by type and name.
 		internal static MethodInfo FindMethod(Type type, string name)
 		{
 			Dictionary<string, MethodInfo> lMap;
@@ -41,7 +43,7 @@ namespace UnityEngine
 			lock (lMap)
 			{
 				if (lMap.TryGetValue(name, out lMethod)) return lMethod;
-				for (Type t = type; lMethod == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				for (Type t = type; lMethod == null && t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
 					lMethod = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 						.Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition)
 						.OrderBy(m => m.GetParameters().Length).FirstOrDefault();

@@ -1,4 +1,4 @@
-// Engine stand-in: Object, the base of every engine object (Unity-style null, Destroy, Instantiate, Find).
+// Engine stand-in: Object, the base of every engine object (engine-style null, Destroy, Instantiate, Find).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -67,12 +67,12 @@ namespace UnityEngine
 			return lGo;
 		}
 
-		static object New(Type type)
+		internal static object New(Type type)
 		{
 			try { return Activator.CreateInstance(type, true); }
 			catch (MissingMethodException) { return FormatterServices.GetUninitializedObject(type); }
 		}
-		static void AfterDeserialize(object obj) { if (obj is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)obj).OnAfterDeserialize(); }
+		internal static void AfterDeserialize(object obj) { if (obj is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)obj).OnAfterDeserialize(); }
 
 		static bool IsCore(Type t)
 		{

@@ -61,6 +61,6 @@ namespace UnityEngine
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 
-        public static void Save() { File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonConvert.SerializeObject(Values)); }
+        public static void Save() { string lJson = JsonConvert.SerializeObject(Values); File.WriteAllText(s_Path, lJson); }
     }
 }

@@ -26,11 +26,16 @@ namespace UnityEngine
 		{
 			foreach (string lFile in FindFiles(path))
 			{
-				Object lAsset = LoadFile(lFile, systemTypeInstance);
-				if (lAsset is GameObject && typeof(Component).IsAssignableFrom(systemTypeInstance)) lAsset = ((GameObject)lAsset).GetComponent(systemTypeInstance);
-				if (lAsset != null && systemTypeInstance.IsInstanceOfType(lAsset)) return lAsset;
+				Object lAsset = AsType(LoadFile(lFile, systemTypeInstance), systemTypeInstance);
+				if (lAsset != null) return lAsset;
 			}
 			return null;
+		}
+		/// The asset as the asked type (a prefab gives its component of that type), else null.
+		internal static Object AsType(Object asset, Type type)
+		{
+			if (asset is GameObject && typeof(Component).IsAssignableFrom(type)) asset = ((GameObject)asset).GetComponent(type);
+			return asset != null && type.IsInstanceOfType(asset) ? asset : null;
 		}
 		public static void UnloadAsset(Object assetToUnload)
 		{

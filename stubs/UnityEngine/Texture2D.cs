@@ -20,7 +20,7 @@ namespace UnityEngine
 			{
 				if (s_White == null)
 				{
-					s_White = new Texture2D(4, 4) { name = "UnityWhite" };
+					s_White = new Texture2D(4, 4) { name = "White" };
 					s_White.SetPixels(Fill(16, Color.white));
 				}
 				return s_White;

@@ -1,13 +1,11 @@
-// Engine stand-in: WWWForm, the fields of a url-encoded form and its headers.
+// Engine stand-in: WWWForm, a url-encoded form giving its headers (its fields are not sent, so not kept).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class WWWForm
 	{
-		readonly Dictionary<string, string> m_Fields = new Dictionary<string, string>();
-
-		public void AddField(string fieldName, string value) { m_Fields[fieldName] = value; }
+		public void AddField(string fieldName, string value) { }
 
 		public Dictionary<string, string> headers
 		{

@@ -1,8 +1,9 @@
-// Engine stand-in: FormerlySerializedAs, an inspector/serialization annotation with no behaviour here.
+// Engine stand-in: UnityEngine.Serialization; files import the namespace but use nothing in it.
 using System;
 
 namespace UnityEngine.Serialization
 {
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
-	public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; } public string oldName { get; } }
+	public class FormerlySerializedAsAttribute : Attribute
+	{
+	}
 }
