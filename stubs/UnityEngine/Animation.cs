@@ -1,4 +1,6 @@
-// Engine stand-in: Animation (legacy), one state per clip (the default clip and the listed ones), found by clip name; a played state runs with game time x its speed and stops at its end (nothing is animated).
+// Engine stand-in: Animation (legacy), one state per clip (the default clip and the listed ones), found by clip name; the
+// animation update runs a played state with game time x its speed, fires the events its clip meets on the scripts of its
+// GameObject, and stops and rewinds it past its end (or its start when reversed) unless its clip loops (nothing is animated).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -9,7 +11,8 @@ namespace UnityEngine
 		[SerializeField] AnimationClip m_Animation;
 		[SerializeField] AnimationClip[] m_Animations = new AnimationClip[0];
 		List<AnimationState> m_States;
-		double m_LastTime = -1;
+
+		public Animation() { AnimationUpdate.Add(this); }
 
 		List<AnimationState> States
 		{
@@ -27,34 +30,39 @@ namespace UnityEngine
 
 		public AnimationState this[string name] { get { return States.Find(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return States.GetEnumerator(); }
-		public bool isPlaying { get { Sync(); return States.Exists(s => s.enabled); } }
+		public bool isPlaying { get { return States.Exists(s => s.enabled); } }
 
 		public bool Play() { return m_Animation != null && Play(m_Animation.name); }
 		public bool Play(string animation)
 		{
-			Sync();
 			AnimationState lState = this[animation];
 			if (lState == null) return false;
-			foreach (AnimationState s in States) s.enabled = false;
+			foreach (AnimationState s in States) if (s != lState) s.enabled = false;
+			if (!lState.enabled) lState.m_Entered = true;
 			lState.enabled = true;
 			return true;
 		}
 
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public void Stop() { Sync(); foreach (AnimationState s in States) { s.enabled = false; s.time = 0f; } }
-		public void Rewind() { Sync(); foreach (AnimationState s in States) s.time = 0f; }
+		public void Stop() { foreach (AnimationState s in States) { s.enabled = false; s.time = 0f; } }
+		public void Rewind() { foreach (AnimationState s in States) s.time = 0f; }
 
-		// Brings the playing states up to the game clock; a state stops and rewinds when it runs past its end (or its start when reversed).
-		void Sync()
+		/// The animation update's step, once a frame while the object is live and the component enabled.
+		internal void Tick()
 		{
-			if (m_LastTime >= 0 && isActiveAndEnabled)
-				foreach (AnimationState s in States)
+			foreach (AnimationState s in States.ToArray())
+			{
+				if (!s.enabled) continue;
+				float lPrev = s.time;
+				s.time += Time.deltaTime * s.speed;
+				foreach (AnimationEvent lEvent in s.m_Clip.EventsBetween(lPrev, s.m_Clip.loop ? s.time : Mathf.Clamp(s.time, 0f, s.length), s.m_Entered))
 				{
-					if (!s.enabled) continue;
-					s.time += (float)(Time.s_Time - m_LastTime) * s.speed;
-					if (s.speed >= 0f ? s.time >= s.length : s.time <= 0f) { s.enabled = false; s.time = 0f; }
+					lEvent.Send(gameObject, s.m_Clip, new AnimatorClipInfo());
+					if (!s.enabled || !isActiveAndEnabled) return;
 				}
-			m_LastTime = Time.s_Time;
+				s.m_Entered = false;
+				if (!s.m_Clip.loop && (s.speed >= 0f ? s.time >= s.length : s.time <= 0f)) { s.enabled = false; s.time = 0f; }
+			}
 		}
 	}
 }

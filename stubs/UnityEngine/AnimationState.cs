@@ -3,7 +3,9 @@ namespace UnityEngine
 {
 	public class AnimationState
 	{
-		readonly AnimationClip m_Clip;
+		internal readonly AnimationClip m_Clip;
+		/// The events at the start time are still to fire.
+		internal bool m_Entered;
 		internal AnimationState(AnimationClip clip) { m_Clip = clip; }
 		public string name { get { return m_Clip.name; } }
 		public float length { get { return m_Clip.length; } }

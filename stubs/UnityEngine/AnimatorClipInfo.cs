@@ -1,4 +1,4 @@
-// Engine stand-in: AnimatorClipInfo, the blend weight of a clip an Animator plays.
+// Engine stand-in: AnimatorClipInfo, the blend weight of a clip an Animator plays (1: transitions are instant).
 namespace UnityEngine
 {
 	public struct AnimatorClipInfo
