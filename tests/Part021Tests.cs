@@ -26,4 +26,32 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.IsInstantiated);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
     }
+
+    // G14: the scan camera's way down from the first scan (Scanner): the clip's first event tells the scanner the camera
+    // is down and stops the animator; once the impact shake is under way the scanner lets it go on to its second event.
+    [Fact]
+    public void ScanCameraGoesDownFromTheScanInTwoPartsAroundTheImpactShake()
+    {
+        GameObject lGo = new GameObject("WorldCamera");
+        Animator lAnimator = lGo.AddComponent<Animator>();
+        lAnimator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Scan/ShieldScanningCamera");
+        ShieldScanningCamera lCamera = lGo.AddComponent<ShieldScanningCamera>();
+        int lCompleted = 0;
+        lCamera.OnAnimationCompleted += () => lCompleted++;
+
+        lCamera.PlayGoDownScanOnly();
+        EngineLoop.Step(25);
+        Assert.Equal(0, lCompleted);
+        EngineLoop.Step(10);
+        Assert.Equal(1, lCompleted);
+        Assert.False(lAnimator.enabled);
+        EngineLoop.Step(100);
+        Assert.Equal(1, lCompleted);
+
+        lCamera.PlayImpactShakingAnimation(1f);
+        lCamera.CompleteEndingAnimAfterShake();
+        EngineLoop.Step(50);
+        Assert.Equal(2, lCompleted);
+        Assert.False(lAnimator.enabled);
+    }
 }

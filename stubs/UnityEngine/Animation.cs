@@ -47,9 +47,10 @@ namespace UnityEngine
 		public void Stop() { foreach (AnimationState s in States) { s.enabled = false; s.time = 0f; } }
 		public void Rewind() { foreach (AnimationState s in States) s.time = 0f; }
 
-		/// The animation update's step, once a frame while the object is live and the component enabled.
+		/// The animation update's step, once a frame while the object is live; the states stand still while it is disabled.
 		internal void Tick()
 		{
+			if (!m_Enabled) return;
 			foreach (AnimationState s in States.ToArray())
 			{
 				if (!s.enabled) continue;

@@ -1,5 +1,5 @@
 // Engine stand-in: the engine's animation update, once a frame after the scripts' Update and the coroutines they resume:
-// steps every Animator and legacy Animation that is enabled on a live object. It runs as a routine of the frame loop.
+// steps every Animator and legacy Animation of a live object. It runs as a routine of the frame loop.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -29,7 +29,7 @@ namespace UnityEngine
 				foreach (Behaviour lPlayer in s_Players.ToArray())
 				{
 					if (lPlayer.m_Destroyed) { s_Players.Remove(lPlayer); continue; }
-					if (!lPlayer.m_Enabled || !lPlayer.gameObject.IsLive) continue;
+					if (!lPlayer.gameObject.IsLive) continue;
 					if (lPlayer is Animator) ((Animator)lPlayer).Tick();
 					else ((Animation)lPlayer).Tick();
 				}

@@ -1,8 +1,8 @@
 // Engine stand-in: Animator; plays the states of its controller asset on each layer, from the default state on through the
 // transitions whose conditions hold (instant) or as Play says; the animation update steps them once a frame with game time x
 // speed x the state's speed while enabled and fires the events of each state's clip on the scripts of its GameObject (nothing
-// is posed). Off for a frame or more, it starts again from the defaults, as the engine does. Without a controller state of the
-// name, Play plays a bare state of that name (the same-named clip of the controller, else 1 s long).
+// is posed). Its object off for a frame or more, it starts again from the defaults, as the engine does. Without a controller
+// state of the name, Play plays a bare state of that name (the same-named clip of the controller, else 1 s long).
 using System;
 using System.Collections.Generic;
 using Asset = UnityEngine.RuntimeAnimatorController;
@@ -136,17 +136,17 @@ namespace UnityEngine
 
 		public void Rebind() { Build(); }
 
-		/// The animation update's step, once a frame while the object is live and the animator enabled: game time (or
-		/// unscaled time, as updateMode says), except in playback mode.
+		/// The animation update's step, once a frame while the object is live: game time (or unscaled time, as updateMode
+		/// says) while enabled and not in playback mode.
 		internal void Tick()
 		{
 			Ensure();
 			m_SteppedFrame = Time.frameCount;
-			if (!m_Playback) Advance(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+			if (m_Enabled && !m_Playback) Advance(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
 		}
 
-		/// Built from the controller on first use, when the controller was changed, or when a step was missed (the object or
-		/// the animator was off).
+		/// Built from the controller on first use, when the controller was changed, or when a step was missed (the object was
+		/// off; a disabled animator keeps its state).
 		void Ensure()
 		{
 			if (!m_Ready || m_Built != runtimeAnimatorController || m_SteppedFrame < Time.frameCount - 1) Build();
