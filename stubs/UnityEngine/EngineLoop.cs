@@ -1,5 +1,5 @@
 // Engine stand-in: EngineLoop, the frame loop hosts and tests step (Start, FixedUpdate, Update, coroutines,
-// Invoke, LateUpdate, end of frame, destroys) and the registry of live objects.
+// Invoke, animation, LateUpdate, end of frame, destroys) and the registry of live objects.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -34,7 +34,7 @@ namespace UnityEngine
 			}
 			foreach (GameObject lGo in s_GameObjects) lGo.m_Destroyed = true;
 			s_GameObjects.Clear(); s_Behaviours.Clear(); s_ScriptableObjects.Clear(); s_Coroutines.Clear();
-			s_Invokes.Clear(); s_Destroys.Clear(); s_Operations.Clear();
+			s_Invokes.Clear(); s_Destroys.Clear(); s_Operations.Clear(); AnimationUpdate.s_Players.Clear();
 			s_FixedSteps = 0;
 			Time.Reset();
 			Physics.Reset();
@@ -71,6 +71,7 @@ namespace UnityEngine
 			Call("Update");
 			RunInvokes();
 			Tick(Coroutine.PhaseUpdate);
+			AnimationUpdate.Step();
 			Call("LateUpdate");
 			Tick(Coroutine.PhaseEndOfFrame);
 			for (int lPass = 0; lPass < 100; lPass++)
