@@ -2,7 +2,8 @@
 // "Boot/BootScene": each child is one root object of the scene, in the scene's order), starts the server stand-ins
 // the boot talks to and points the game at them, runs the engine's frames and prints the log (the engine stand-in
 // writes it to the console).
-// Options: --frames N (most frames to run, default 6000), --fresh (start from empty persistent data).
+// Options: --frames N (most frames to run, default 6000), --fresh (start from empty persistent data), --save FILE (a
+// save put in persistent data before the boot), --input FILE (steps run once the splash screen is ready, InputScript).
 using System;
 using System.IO;
 using System.Linq;
@@ -25,6 +26,8 @@ public static class Program
 	public static int Main(string[] aArgs)
 	{
 		int vMaxFrames = 6000;
+		string vInput = null;
+		string vSave = null;
 		for (int i = 0; i < aArgs.Length; i++)
 		{
 			if (aArgs[i] == "--frames" && i + 1 < aArgs.Length)
@@ -35,6 +38,22 @@ public static class Program
 			{
 				Directory.Delete(Application.persistentDataPath, true);
 			}
+			else if (aArgs[i] == "--input" && i + 1 < aArgs.Length)
+			{
+				vInput = aArgs[++i];
+			}
+			else if (aArgs[i] == "--save" && i + 1 < aArgs.Length)
+			{
+				vSave = aArgs[++i];
+			}
+		}
+		if (vSave == null && vInput != null)
+		{
+			vSave = InputScript.GetSave(vInput);
+		}
+		if (vSave != null)
+		{
+			PutSave(vSave);
 		}
 
 		using (GameServers vServers = new GameServers(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"), "Servers"), Application.platform.ToString()))
@@ -63,8 +82,24 @@ public static class Program
 			Console.WriteLine(vReadyFrame < 0
 				? string.Format("Player: the boot did not reach the splash screen in {0} frames.", vFrame)
 				: string.Format("Player: the splash screen's buttons were enabled at frame {0} ({1:0.00} s); {2} frames run.", vReadyFrame, vReadyFrame * Time.fixedDeltaTime, vFrame));
-			return vReadyFrame < 0 ? 1 : 0;
+			if (vReadyFrame < 0 || vInput == null)
+			{
+				return vReadyFrame < 0 ? 1 : 0;
+			}
+			string vError = InputScript.Run(vInput);
+			Console.WriteLine(vError == null ? "Player: the input script is done." : "Player: the input script failed at " + vError);
+			return vError == null ? 0 : 1;
 		}
+	}
+
+	/// <summary>
+	/// The save is the guest's, the player of a first launch, where the game keeps it (LocalStorage).
+	/// </summary>
+	private static void PutSave(string aSave)
+	{
+		string vPath = Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes");
+		Directory.CreateDirectory(Path.GetDirectoryName(vPath));
+		File.Copy(aSave, vPath, true);
 	}
 
 	/// <summary>

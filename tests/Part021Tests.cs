@@ -26,4 +26,28 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.IsInstantiated);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
     }
+
+    [Fact]
+    public void TappingTheSplashAccountButtonLogsInThroughItsPersistentCall()
+    {
+        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-account.txt");
+        File.WriteAllLines(vScript, new[] { "tap AccountButton", "frames 50" });
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000", "--input", vScript }));
+            Assert.True(LEGO.LEGOIDSDK.ModulesLEGOID.LEGOID(LEGO.LEGOSDK.Modules).LoggedIn);
+        }
+        finally
+        {
+            LEGO.LEGOIDSDK.ModulesLEGOID.LEGOID(LEGO.LEGOSDK.Modules).Logout(s => { });
+        }
+    }
+
+    [Fact]
+    public void AnInputScriptWhoseWaitFailsExitsWithOne()
+    {
+        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-wait.txt");
+        File.WriteAllLines(vScript, new[] { "wait NoSuchScreen 5" });
+        Assert.Equal(1, Program.Main(new[] { "--fresh", "--frames", "1000", "--input", vScript }));
+    }
 }

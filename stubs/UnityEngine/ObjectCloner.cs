@@ -96,7 +96,8 @@ namespace UnityEngine
 				foreach (FieldInfo lField in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!lEngine && (lField.IsInitOnly || !(lField.IsPublic || lField.IsDefined(typeof(SerializeField), false)))) continue;
-					if (lField.IsDefined(typeof(NonSerializedAttribute), false) || !IsSerializable(lField.FieldType)) continue;
+					bool lOptional = lEngine && Nullable.GetUnderlyingType(lField.FieldType) != null; // the stand-in's optional values (a call's argument)
+					if (lField.IsDefined(typeof(NonSerializedAttribute), false) || !(lOptional || IsSerializable(lField.FieldType))) continue;
 					lField.SetValue(target, CopyValue(lField.GetValue(source), map, depth));
 				}
 			}

@@ -1,4 +1,5 @@
-// Engine stand-in: EventSystem, the current selection and raycasts over every active raycaster (no input module).
+// Engine stand-in: EventSystem, the current selection, raycasts over every active raycaster, and each frame its input
+// module (a BaseInputModule on the same object) turning input into events.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -11,9 +12,17 @@ namespace UnityEngine.EventSystems
 
 		public GameObject currentSelectedGameObject { get; private set; }
 
+		public int pixelDragThreshold { get; set; } = 10;
+
 		protected override void OnEnable() { current = this; }
 
 		protected override void OnDisable() { if (current == this) current = null; }
+
+		protected virtual void Update()
+		{
+			var lModule = GetComponent<BaseInputModule>();
+			if (current == this && lModule != null && lModule.IsActive()) lModule.Process();
+		}
 
 		public void SetSelectedGameObject(GameObject selected)
 		{
