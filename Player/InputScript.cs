@@ -94,7 +94,7 @@ public static class InputScript
 				EngineLoop.Step();
 				return null;
 			case "wait":
-				int vFrames = WAIT_FRAMES;
+				int vFrames = 0;
 				bool vCounted = vCount > 2 && int.TryParse(aWords[vCount - 1], out vFrames);
 				if (!vCounted)
 				{
