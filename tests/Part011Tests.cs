@@ -87,5 +87,18 @@ public class Part011Tests : IDisposable
             return go.GetComponents<IDelayedAction>();
         });
         Assert.False(errorLoader.MoveNext());
+
+        // Objects complete on creation are all made in one call when forced delay is off.
+        var quick = new List<object> { failing[0], failing[0], failing[0] };
+        int made = 0;
+        var quickLoader = new DelayedLoader(quick, prefab =>
+        {
+            var go = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)prefab);
+            go.GetComponent<SlowAction>().m_Frames = 0;
+            made++;
+            return go.GetComponents<IDelayedAction>();
+        });
+        Assert.False(quickLoader.MoveNext());
+        Assert.Equal(3, made);
     }
 }

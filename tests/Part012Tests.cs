@@ -47,7 +47,7 @@ public class Part012Tests : IDisposable
     }
 
     [Fact]
-    public void HandlerBasePrefixesPictogramsAndEscapesPlainArguments()
+    public void HandlerBasePrefixesPictogramsAndPassesPlainArgumentsAsGiven()
     {
         var seen = new List<string>();
         var handler = new LogHandlerBase(new Sink(seen));
@@ -55,7 +55,7 @@ public class Part012Tests : IDisposable
         logger.LogError("net", "{down}");
         handler.LogFormat(UnityLogType.Log, null, "{0}", "a{b}");
         Assert.Equal(LogType.Error.PictogramRtf + " net: {down}", seen[0]);
-        Assert.Equal("a{{b}}", seen[1]);
+        Assert.Equal("a{b}", seen[1]);
     }
 
     class Sink : UnityEngine.ILogHandler

@@ -182,6 +182,11 @@ public class Part016Tests : IDisposable
         Update(loader, PublishConfig(4, Publish("en", 4, "Texts", "hello again"), Publish("en", 3, "More", "more")));
         Assert.Equal(new[] { "en/V4/" + ConfigName, "en/V4/" + ConfigName, "en/V4/Bundled/Texts.assetbundle" }, m_Server.m_Requests);
         Assert.Equal("hello again", TextOf("Texts"));
+
+        // A second update in the same session.
+        Update(loader, PublishConfig(5, Publish("en", 4, "Texts", "hello again"), Publish("en", 5, "More", "more again")));
+        Assert.Equal(5, loader.AssetBundleVersion);
+        Assert.Equal("more again", TextOf("More"));
         Assert.Empty(m_Errors);
     }
 

@@ -45,6 +45,7 @@ public class Part017Tests : IDisposable
 		Assert.Same(lA, m_Manager.GetTopScreenOnLayer("Main"));
 		Assert.True(Depth(lB) < Depth(lA) && Depth(lA) < Depth(lWidget));
 		Assert.True(HasInput(lA) && HasInput(lWidget));
+		Assert.False(HasInput(lB));
 
 		m_Manager.ShowScreen(Popup, Layer("Popup"));
 		EngineLoop.Step(30);

@@ -80,9 +80,9 @@ namespace BelmeZa
             // the next entry.
             m_CurDelayedObject = null;
 
-            // Skips null entries and objects that returned no components without spending a frame
+            // Skips null entries and objects already complete on creation without spending a frame
             // on them, unless m_ForceDelayed is set.
-            while (m_CurDelayedObject == null || m_CurDelayedObject.Length == 0)
+            while (Completed(m_CurDelayedObject))
             {
                 ++m_CurIndex;
 

@@ -30,8 +30,6 @@ namespace BelmeZa.Logging
             }
             else
             {
-                // Can we get away with this?
-                EscapeString(aArgs);
                 newFormat = aFormat;
             }
 

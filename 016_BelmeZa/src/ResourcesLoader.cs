@@ -453,19 +453,7 @@ else if (aVersion == SERIALIZE_VERSION)
 			m_ResourcesInfos = new Dictionary<RData, string>();
 			OptimizedSerialization.OptzSerializerClassKey<Dictionary<RData, string>, RData, string>.Read(aInStrm, out m_ResourcesInfos);
 			
-			m_ExistingResourcesLookup = new Dictionary<string, List<RData>>();
-			// Builds a map from bundle key to its RData list. UpdateResourcesInfos uses it to find
-			// resources a bundle no longer holds.
-			foreach(KeyValuePair<RData, string> currentPair in m_ResourcesInfos)
-			{
-				List<RData> datas;
-				if(!m_ExistingResourcesLookup.TryGetValue(currentPair.Value, out datas))
-				{
-					datas = new List<RData>();
-					m_ExistingResourcesLookup[currentPair.Value] = datas;
-				}
-				datas.Add(currentPair.Key);
-			}
+			BuildExistingResourcesLookup();
 			yield return null;
 			
 			HashSet<string> unresolvedTypes = null;
@@ -1085,8 +1073,34 @@ else
 		}
 
 		private Dictionary<string, List<RData>> m_ExistingResourcesLookup;
+
+		/// <summary>
+		/// Builds a map from bundle key to its RData list. UpdateResourcesInfos uses it to find
+		/// resources a bundle no longer holds.
+		/// </summary>
+		private void BuildExistingResourcesLookup()
+		{
+			m_ExistingResourcesLookup = new Dictionary<string, List<RData>>();
+			foreach(KeyValuePair<RData, string> currentPair in m_ResourcesInfos)
+			{
+				List<RData> datas;
+				if(!m_ExistingResourcesLookup.TryGetValue(currentPair.Value, out datas))
+				{
+					datas = new List<RData>();
+					m_ExistingResourcesLookup[currentPair.Value] = datas;
+				}
+				datas.Add(currentPair.Key);
+			}
+		}
+
 		private void UpdateResourcesInfos(string aBundleKey, BundleInfos aBundleInfo)
 		{
+			// FinalizeUpdate drops the lookup, so the next update rebuilds it from the current map.
+			if (m_ExistingResourcesLookup == null)
+			{
+				BuildExistingResourcesLookup();
+			}
+
 			List<RData> existingResources;
 			// When the bundle has no lookup entry, the list is empty and nothing gets unmapped at
 			// the end.

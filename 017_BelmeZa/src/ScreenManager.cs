@@ -1742,7 +1742,7 @@ namespace BelmeZa
 
                 if ( aScreen.m_UIScreen )
                 {
-                    ChangeScreenInput ( aScreen, true );
+                    ChangeScreenInput ( aScreen, !m_Layer[layerIndex].m_InputOnTopOnly || m_CurrentScreens[aLayer.m_LayerID].Count - 1 == aInsertPosition );
                 }
             }
             else
