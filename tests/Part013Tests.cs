@@ -58,6 +58,24 @@ public class Part013Tests : IDisposable
 		return lInfo;
 	}
 
+	// A sprite that only shows the frames the test's controller gives it: disabled, it loads and plays nothing itself.
+	static MultiSprite Sprite()
+	{
+		var lSprite = new GameObject("Sprite").AddComponent<MultiSprite>();
+		lSprite.enabled = false;
+		return lSprite;
+	}
+
+	// A sprite of the Hero assets (MultiSprite/Hero/<tier>).
+	static MultiSprite Hero(string aName)
+	{
+		var lSprite = new GameObject(aName).AddComponent<MultiSprite>();
+		lSprite.m_AtlasRData = new RData("MultiSprite/Hero", "HeroAtlas", typeof(TextAsset));
+		lSprite.m_TextureRData = new RData("MultiSprite/Hero", "HeroTexture", typeof(Texture2D));
+		lSprite.m_AnimRData = new RData("MultiSprite/Hero", "HeroAnim", typeof(TextAsset));
+		return lSprite;
+	}
+
 	// Runs frames, feeding the controller each one; returns the frames the sprite showed.
 	static List<int> Run(AnimationController aController, MultiSprite aSprite, int aFrames)
 	{
@@ -95,7 +113,7 @@ public class Part013Tests : IDisposable
 		Assert.Equal(0, lInfo.GetAttachPointIndex("hand"));
 		Assert.Equal(new Vector2(5f, -6f), lInfo.m_AttachPointOffset[0]);
 
-		var lSprite = new GameObject("Sprite").AddComponent<MultiSprite>();
+		MultiSprite lSprite = Sprite();
 		var lController = new AnimationController(lSprite, lInfo, 1f);
 		int lFirst = 0, lLast = 0;
 		lController.OnFirstFrameTriggered = () => lFirst++;
@@ -120,9 +138,48 @@ public class Part013Tests : IDisposable
 	}
 
 	[Fact]
+	public void MultiSpritesShareTheirAtlasAndDrawTheirFramesWithTheirAttachables()
+	{
+		// The stand-in's 1080-pixel screen picks the SD tier; HD is the main one (index 0).
+		MultiSprite.GetConfig().m_UseMultiSpriteResolution = true;
+		try
+		{
+			MultiSprite lHero = Hero("Hero"), lOther = Hero("Other");
+			Transform lSword = new GameObject("Sword").transform;
+			lSword.SetParent(lHero.transform);
+			lHero.AttachMultiSprite("hand", new AttachGameObject(lSword));
+			lOther.AttachMultiSprite("hand", new AttachSprite(UnityEngine.Sprite.Create(new Texture2D(), new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f)), new Material(MultiSprite.GetDefaultShader())));
+			EngineLoop.Step();
+
+			// The cell at its exported size (the texture is at half size) and offset, through the frame's matrix.
+			Vector3[] lVertices = lHero.GetComponent<MeshFilter>().mesh.vertices;
+			Assert.Equal(4, lVertices.Length);
+			Assert.True(lVertices[0] == new Vector3(-0.04f, -0.515f, 0f) && lVertices[3] == new Vector3(1.24f, -0.675f, 0f));
+			// The sword follows the attach point, scaled from the main tier to SD.
+			Assert.True(lSword.localPosition == new Vector3(0f, -0.5f, 0.25f));
+			Assert.True(lSword.localScale == new Vector3(1f, -0.25f, 0.5f));
+			// The sprite is a quad of its own material at the attach point's offset; the atlas is shared.
+			lVertices = lOther.GetComponent<MeshFilter>().mesh.vertices;
+			Material[] lMaterials = lOther.GetComponent<MeshRenderer>().sharedMaterials;
+			Assert.Equal(8, lVertices.Length);
+			Assert.True(lVertices[4] == new Vector3(0.06f, -0.46f, 0f));
+			Assert.Equal(2, lMaterials.Length);
+			Assert.Same(lHero.GetComponent<MeshRenderer>().sharedMaterial, lMaterials[0]);
+
+			EngineLoop.Step(6);
+			Assert.Equal(1, lHero.m_CurrentFrame);
+			Assert.Equal(1f, lSword.localPosition.x, 5);
+		}
+		finally
+		{
+			MultiSprite.GetConfig().m_UseMultiSpriteResolution = false;
+		}
+	}
+
+	[Fact]
 	public void PlayingAgainMidAnimationRestartsFromTheFirstFrame()
 	{
-		var lSprite = new GameObject("Sprite").AddComponent<MultiSprite>();
+		MultiSprite lSprite = Sprite();
 		var lController = new AnimationController(lSprite, LoadAnim(), 1f);
 		lController.Play(PlayMode.PLAYMODE_LOOP);
 		Run(lController, lSprite, 13);

@@ -32,7 +32,7 @@ namespace BelmeZa {
 			m_Transform = aTransform;
 			m_ZOffset = aZOffset;
 			if (MultiSprite.UseMultiSpriteResolution()) {
-					float exportedResolution = ResolutionIglooConfig.ResolutionData[0].m_ReferenceHeight;
+					float exportedResolution = ResolutionManager.MainResolutionReference.m_ReferenceHeight;
 					float nowResolution = ResolutionManager.BestResolution.m_ReferenceHeight;
 					if (exportedResolution != nowResolution && exportedResolution != 0 && nowResolution != 0) {
 					float scale = nowResolution / exportedResolution;
