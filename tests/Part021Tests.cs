@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class Part021Tests : IDisposable
 {
@@ -25,5 +26,22 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
         Assert.True(ProgressionManager.IsInstantiated);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
+    }
+
+    [Fact]
+    public void PlayOnAFirstLaunchPlaysTheIntroVideoForItsLengthThenHandsOverToTheFirstMission()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        Object.FindObjectOfType<SplashScreen>().OnPlayClick();
+
+        // The cached intro video is 40 s long: 2000 frames of 0.02 s.
+        EngineLoop.Step(1900);
+        Assert.True(VideoPlaybackManager.Instance.IsPlaying);
+        Assert.Equal(EOnboardingStep.PlayIntroVideo, OnboardingManager.Instance.CurrentOnboardingStep);
+
+        EngineLoop.Step(150);
+        Assert.False(VideoPlaybackManager.Instance.IsPlaying);
+        Assert.Equal(EOnboardingStep.ClickPower, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(0, CombatTransitionManager.Instance.CurrentMissionData.MissionOrder);
     }
 }

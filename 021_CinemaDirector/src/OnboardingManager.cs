@@ -39,6 +39,10 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 	[SerializeField]
 	private EOnboardingStepSelector m_CurrentOnboardingStepEditor;
 	#endregion
+
+	// The mission the onboarding plays after its intro video
+	[SerializeField]
+	private RData m_FirstMissionData;
 	
 	private bool m_ShowOnboardingLogs;
 
@@ -479,6 +483,54 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 		UnityScreenManagerGame.Instance.ChangeLevel(EScene.PowerCollection, true, lDataScreenInfo);
 	}
 
+	public void PlayIntroVideo()
+	{
+		VideoPlaybackManager lVideoManager = BelmeZa.MonoSingleton<VideoPlaybackManager>.Instance;
+
+		// add listener for the video
+		lVideoManager.OnVideoPlaybackCompleted += OnIntroVideoCompleted;
+		lVideoManager.OnVideoPlaybackError += OnIntroVideoError;
+		lVideoManager.OnVideoPlaybackStop += OnIntroVideoStopped;
+
+		// play the video the caching manager downloaded
+		lVideoManager.PlayVideoFromDeviceCache(INTRO_VIDEO_PATH);
+	}
+
+	private void OnIntroVideoCompleted(string aVideoPath)
+	{
+		ClearIntroListeners();
+		StartCoroutine(StartFirstMission());
+	}
+
+	// A video that can't be played doesn't hold the onboarding back
+	private void OnIntroVideoError(string aVideoPath, int aStopPercent)
+	{
+		OnIntroVideoCompleted(aVideoPath);
+	}
+
+	private void OnIntroVideoStopped(int aStopPercent)
+	{
+		OnIntroVideoCompleted(INTRO_VIDEO_PATH);
+	}
+
+	private void ClearIntroListeners()
+	{
+		VideoPlaybackManager lVideoManager = BelmeZa.MonoSingleton<VideoPlaybackManager>.Instance;
+		lVideoManager.OnVideoPlaybackCompleted -= OnIntroVideoCompleted;
+		lVideoManager.OnVideoPlaybackError -= OnIntroVideoError;
+		lVideoManager.OnVideoPlaybackStop -= OnIntroVideoStopped;
+	}
+
+	private IEnumerator StartFirstMission()
+	{
+		CompleteCurrentStep();
+
+		yield return m_FirstMissionData.Load();
+		MissionData lMissionData = m_FirstMissionData.target as MissionData;
+		Debug.Log("[ONBOARDING] Intro video done, step " + m_CurrentOnboardingStep + ": first mission " + lMissionData.name);
+		BelmeZa.MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(lMissionData);
+	}
+
 	#region Tutorial Arrow
 
 	public void LoadTutorialArrowScreen()
@@ -807,6 +859,7 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 	private TutorialArrowScreen m_TutorialArrow;
 
 	private const string FAKE_SCAN_VIDEO_PATH = "Touchpoint_3";
+	private const string INTRO_VIDEO_PATH = "NexoKnights_2018";
 	
 	private const string VIDEO_ERROR_TITLE = ("Error/VideoPlayBack/Title");
 	private const string VIDEO_ERROR_DESC = ("Error/VideoPlayBack/Desc");

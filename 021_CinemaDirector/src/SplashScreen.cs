@@ -40,6 +40,23 @@ public class SplashScreen : UIScreenWithLogin
         }
     }
 
+    /// <summary>
+    /// Play: a first launch starts the onboarding with its intro video, a returning player goes to the world map.
+    /// </summary>
+    public void OnPlayClick()
+    {
+        ActivateButtons(false);
+        AnalyticsManager.ScreenAnalytics.EndLogSplashScreenEvent();
+        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PlayIntroVideo)
+        {
+            OnboardingManager.Instance.PlayIntroVideo();
+        }
+        else
+        {
+            UnityScreenManagerGame.Instance.ChangeLevel(EScene.WorldMap);
+        }
+    }
+
     public void ActivateInitialLoading(bool aActive)
     {
         if (m_InitialLoading != null)

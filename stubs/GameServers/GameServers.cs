@@ -15,6 +15,7 @@ public class GameServers : IDisposable
 {
 	private const string PLATFORM_TOKEN = "PLATFORM";
 	private const string BUNDLE_CONFIG_NAME = "AssetsBundle-Android.bytes";
+	private const string VIDEO_FOLDER = "Videos";
 	/// <summary>
 	/// The bundle version the redirect answer announces and the bundle config carries.
 	/// </summary>
@@ -99,6 +100,12 @@ public class GameServers : IDisposable
 		if (aPath == "game/appconfig")
 		{
 			return File.ReadAllBytes(Path.Combine(m_DataFolder, "appconfig.json"));
+		}
+		// assets/Videos/<file>: the videos the game caches
+		if (lParts[0] == "assets" && lParts.Length == 3 && lParts[1] == VIDEO_FOLDER)
+		{
+			string lVideo = Path.Combine(Path.Combine(m_DataFolder, VIDEO_FOLDER), lParts[2]);
+			return File.Exists(lVideo) ? File.ReadAllBytes(lVideo) : null;
 		}
 		// assets/LanguageBundles/FileToPing.txt, assets/LanguageBundles/<language>/V<version>/<file>
 		if (lParts[0] != "assets" || lParts.Length < 3 || lParts[1] != "LanguageBundles")
