@@ -44,4 +44,16 @@ public class Part021Tests : IDisposable
         Assert.Equal(EOnboardingStep.ClickPower, OnboardingManager.Instance.CurrentOnboardingStep);
         Assert.Equal(0, CombatTransitionManager.Instance.CurrentMissionData.MissionOrder);
     }
+
+    [Fact]
+    public void PlayWithTheOnboardingDoneGoesToTheWorldMapWithoutTheIntroVideo()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        OnboardingManager.Instance.CompleteOnboarding();
+        Object.FindObjectOfType<SplashScreen>().OnPlayClick();
+        EngineLoop.Step(10);
+
+        Assert.False(VideoPlaybackManager.Instance.IsPlaying);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+    }
 }
