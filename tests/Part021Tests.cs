@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class Part021Tests : IDisposable
 {
@@ -53,6 +54,8 @@ public class Part021Tests : IDisposable
         EngineLoop.Step(50);
         Assert.Equal(2, lCompleted);
         Assert.False(lAnimator.enabled);
+    }
+
     [Fact]
     public void TappingTheSplashAccountButtonLogsInThroughItsPersistentCall()
     {
@@ -75,5 +78,34 @@ public class Part021Tests : IDisposable
         string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-wait.txt");
         File.WriteAllLines(vScript, new[] { "wait NoSuchScreen 5" });
         Assert.Equal(1, Program.Main(new[] { "--fresh", "--frames", "1000", "--input", vScript }));
+    }
+
+    [Fact]
+    public void PlayOnAFirstLaunchPlaysTheIntroVideoForItsLengthThenHandsOverToTheFirstMission()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        Object.FindObjectOfType<SplashScreen>().OnPlayClick();
+
+        // The cached intro video is 40 s long: 2000 frames of 0.02 s.
+        EngineLoop.Step(1900);
+        Assert.True(VideoPlaybackManager.Instance.IsPlaying);
+        Assert.Equal(EOnboardingStep.PlayIntroVideo, OnboardingManager.Instance.CurrentOnboardingStep);
+
+        EngineLoop.Step(150);
+        Assert.False(VideoPlaybackManager.Instance.IsPlaying);
+        Assert.Equal(EOnboardingStep.ClickPower, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(0, CombatTransitionManager.Instance.CurrentMissionData.MissionOrder);
+    }
+
+    [Fact]
+    public void PlayWithTheOnboardingDoneGoesToTheWorldMapWithoutTheIntroVideo()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        OnboardingManager.Instance.CompleteOnboarding();
+        Object.FindObjectOfType<SplashScreen>().OnPlayClick();
+        EngineLoop.Step(10);
+
+        Assert.False(VideoPlaybackManager.Instance.IsPlaying);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 }
