@@ -1,8 +1,8 @@
 // Server stand-in: the redirect service (where2go), the game server (app config) and the asset server (ping file,
 // language bundle config and bundles) the game reaches while it boots, on 127.0.0.1 at a free port (HttpListener on
-// its own thread). The app config and the bundles are files of a data folder (Assets/Servers); a bundle file named
-// with PLATFORM is listed under the platform's name (Localization-PLATFORM -> Localization-LinuxPlayer). Each request
-// and its status are written to the console.
+// its own thread). The app config and the bundles are files of a data folder (Assets/Servers), the bundles of a
+// language in its folder (Bundles/<language>); a bundle file named with PLATFORM is listed under the platform's name
+// (Localization-PLATFORM -> Localization-LinuxPlayer). Each request and its status are written to the console.
 using System;
 using System.IO;
 using System.Net;
@@ -113,29 +113,31 @@ public class GameServers : IDisposable
 		{
 			return null;
 		}
+		string lFolder = BundleFolder(lParts[2]);
 		if (lParts[4] == BUNDLE_CONFIG_NAME)
 		{
-			return BundleConfig();
+			return BundleConfig(lFolder);
 		}
-		string lFile = Path.Combine(BundleFolder, lParts[4].Replace(m_Platform, PLATFORM_TOKEN));
+		string lFile = Path.Combine(lFolder, lParts[4].Replace(m_Platform, PLATFORM_TOKEN));
 		return File.Exists(lFile) ? File.ReadAllBytes(lFile) : null;
 	}
 
-	private string BundleFolder
+	private string BundleFolder(string aLanguage)
 	{
-		get { return Path.Combine(m_DataFolder, "Bundles"); }
+		return Path.Combine(Path.Combine(m_DataFolder, "Bundles"), aLanguage);
 	}
 
 	/// <summary>
-	/// The config ResourcesLoader reads: every bundle file with its size and MD5, at the bundle version.
+	/// The config ResourcesLoader reads: every bundle file of a language's folder with its size and MD5, at the bundle
+	/// version.
 	/// </summary>
-	private byte[] BundleConfig()
+	private byte[] BundleConfig(string aFolder)
 	{
 		AssetBundleData lConfig = new AssetBundleData { m_BundleVersion = BUNDLE_VERSION };
-		foreach (string lFile in Directory.GetFiles(BundleFolder, "*.assetbundle", SearchOption.AllDirectories))
+		foreach (string lFile in Directory.GetFiles(aFolder, "*.assetbundle", SearchOption.AllDirectories))
 		{
 			byte[] lBytes = File.ReadAllBytes(lFile);
-			string lPath = lFile.Substring(BundleFolder.Length + 1).Replace('\\', '/').Replace(PLATFORM_TOKEN, m_Platform);
+			string lPath = lFile.Substring(aFolder.Length + 1).Replace('\\', '/').Replace(PLATFORM_TOKEN, m_Platform);
 			lConfig.m_AssetBundleInfos.Add(new BundleInfos(lPath, BUNDLE_VERSION, lBytes.Length, ObreVik.MD5Hash.GetHash(lBytes), false, 0, string.Empty));
 		}
 		using (MemoryStream lStream = new MemoryStream())

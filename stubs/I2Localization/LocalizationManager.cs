@@ -123,9 +123,10 @@ namespace I2.Loc
 				RegisterExternalSource(lSource);
 		}
 
+		/// Sources whose objects were destroyed are dropped and the sources found again.
 		private static List<LanguageSource> Sources()
 		{
-			if (!s_SourcesLoaded)
+			if (!s_SourcesLoaded || s_Sources.RemoveAll(s => s == null) > 0)
 				UpdateSources();
 			return s_Sources;
 		}
