@@ -81,4 +81,25 @@ public class Part021Tests : IDisposable
             Assert.False(OptionsManager.Instance.m_IsChangingLanguage);
         }
     }
+
+    [Fact]
+    public void ClosingTheLanguagePopupKeepsTheTextLanguageAndItsCheckMark()
+    {
+        using (BootToSplash("TextLanguageCanceled"))
+        {
+            UnityScreenManagerGame.Instance.ChangeScreen(EScreen.OptionsScreen);
+            EngineLoop.Step(30);
+            LanguageDropDown vText = UnityEngine.Object.FindObjectsOfType<LanguageDropDown>().Single(d => !d.m_IsVODropDown);
+            vText.OnDropDownPressed();
+            vText.OnLanguagePressed(2);
+            EngineLoop.Step(10);
+            // The language popup's close button.
+            typeof(OptionsManager).GetMethod("OnCancelLanguageClickVO", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(OptionsManager.Instance, null);
+            EngineLoop.Step(10);
+
+            Assert.Equal("en-US", LocalizationManager.CurrentLanguageCode);
+            Assert.Equal(new[] { true, false, false }, vText.m_LanguageDataUI.Select(l => l.m_DropDownListChoicesCheckBox.transform.GetChild(0).gameObject.activeSelf));
+            Assert.False(OptionsManager.Instance.m_IsChangingLanguage);
+        }
+    }
 }
