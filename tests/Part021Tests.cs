@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BelmeZa;
 using UnityEngine;
 using Xunit;
 
@@ -25,5 +26,53 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
         Assert.True(ProgressionManager.IsInstantiated);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
+    }
+
+    [Fact]
+    public void ChangeLevelFromTheBootReachesTheWorldMapWithTheBootManagersKept()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        ScreenManager vScreenManager = ScreenManager.Instance;
+        ProgressionManager vProgression = ProgressionManager.Instance;
+
+        UnityScreenManagerGame.Instance.ChangeLevel(EScene.WorldMap);
+        Assert.True(UnityScreenManagerGame.Instance.IsTransitioning);
+        for (int i = 0; i < 600 && UnityScreenManagerGame.Instance.IsTransitioning; i++)
+        {
+            EngineLoop.Step();
+        }
+        EngineLoop.Step(60);
+
+        Assert.False(UnityScreenManagerGame.Instance.IsTransitioning);
+        Assert.Equal("WorldMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.True(UnityScreenManagerGame.Instance.IsInWorldMap);
+        Assert.Same(vScreenManager, ScreenManager.Instance);
+        Assert.Same(vProgression, ProgressionManager.Instance);
+        Assert.NotNull(WorldMapManager.Instance.WorldMapHud);
+
+        // A second change works once the first is over; the level left can be gone back to.
+        UnityScreenManagerGame.Instance.ChangeLevel(EScene.MainMenu, true, null, true);
+        RunUntilLevelLoaded();
+        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(UnityScreenManagerGame.Instance.IsInWorldMap);
+        Assert.False(WorldMapManager.IsInstantiated);
+
+        UnityScreenManagerGame.Instance.GoBack();
+        RunUntilLevelLoaded();
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal("WorldMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.NotNull(WorldMapManager.Instance.WorldMapHud);
+        Assert.Same(vScreenManager, ScreenManager.Instance);
+    }
+
+    static void RunUntilLevelLoaded()
+    {
+        EngineLoop.Step();
+        for (int i = 0; i < 600 && UnityScreenManagerGame.Instance.IsTransitioning; i++)
+        {
+            EngineLoop.Step();
+        }
+        EngineLoop.Step(60);
+        Assert.False(UnityScreenManagerGame.Instance.IsTransitioning);
     }
 }

@@ -4,7 +4,8 @@ namespace BelmeZa
 {
    /// <summary>
    /// One instance of T: Awake registers it (T may be abstract, so the concrete subclass registers
-   /// itself) and runs Init once; Instance finds or creates it on first use.
+   /// itself) and runs Init once; Instance finds or creates it on first use. One made on first use
+   /// belongs to no scene and is kept across level loads.
    /// </summary>
    public abstract class MonoSingleton<T> : UnityBehaviour where T : MonoBehaviour
    {
@@ -24,7 +25,9 @@ namespace BelmeZa
                s_Instance = FindObjectOfType<T>();
                if (s_Instance == null && !typeof(T).IsAbstract)
                {
-                  s_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                  GameObject vGameObject = new GameObject(typeof(T).Name);
+                  DontDestroyOnLoad(vGameObject);
+                  s_Instance = vGameObject.AddComponent<T>();
                }
             }
             return s_Instance;

@@ -42,6 +42,11 @@ public class WorldMapHUD : UIScreen
         get { return ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.MissionConfirm].m_Screen) as MissionConfirm; }
     }
 
+    private void Start()
+    {
+        MonoSingleton<UnityScreenManagerGame>.Instance.HideTransition();
+    }
+
     public void SetButtonsInteractability(bool aInteractable)
     {
         m_ButtonsInteractables = aInteractable;

@@ -280,6 +280,14 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
         return FindObjectsOfType<CombatCube>().FirstOrDefault(c => c.FightData != null && c.FightData.m_MissionZone == aZone && c.FightData.m_IndexInZone == aIndex);
     }
 
+    /// <summary>
+    /// The map opens its HUD once the level is there.
+    /// </summary>
+    private void Start()
+    {
+        UnityScreenManagerGame.Instance.ChangeScreen(EScreen.WorldMapHUD);
+    }
+
     private void Update()
     {
         float vDeltaTime = Time.deltaTime;

@@ -1,5 +1,6 @@
-// Engine stand-in: SceneManager. Scenes hold no written content: loading a single scene destroys the objects
-// not kept by DontDestroyOnLoad; loads finish in the next frame.
+// Engine stand-in: SceneManager. Loading a single scene destroys the objects not kept by DontDestroyOnLoad; a scene
+// holds the objects of Resources "Scenes/<name>" (each child of its root one root object, made in order) when that
+// file exists; loads finish in the next frame.
 using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
@@ -7,6 +8,7 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		internal const string BootSceneName = "Boot";
+		const string SCENES_FOLDER = "Scenes/";
 		internal static readonly Dictionary<int, string> s_SceneNames = new Dictionary<int, string>();
 		static readonly List<int> s_Loaded = new List<int>();
 		static readonly List<string> s_BuildNames = new List<string> { BootSceneName };
@@ -50,7 +52,19 @@ namespace UnityEngine.SceneManagement
 				foreach (int lHandle in s_Loaded.ToArray()) Unload(new Scene(lHandle));
 			Scene lNew = NewScene(sceneName);
 			s_Loaded.Add(lNew.m_Handle);
-			if (mode == LoadSceneMode.Single) s_Active = lNew.m_Handle;
+			int lActive = s_Active;
+			s_Active = lNew.m_Handle;
+			GameObject lContent = Resources.Load<GameObject>(SCENES_FOLDER + sceneName);
+			if (lContent != null)
+			{
+				Transform lScene = lContent.transform;
+				for (int i = 0; i < lScene.childCount; i++)
+				{
+					GameObject lRoot = lScene.GetChild(i).gameObject;
+					Object.Instantiate(lRoot).name = lRoot.name;
+				}
+			}
+			if (mode == LoadSceneMode.Additive) s_Active = lActive;
 		}
 
 		static void Unload(Scene scene)
