@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using BelmeZa;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class Part021Tests : IDisposable
@@ -37,32 +38,34 @@ public class Part021Tests : IDisposable
 
         UnityScreenManagerGame.Instance.ChangeLevel(EScene.WorldMap);
         Assert.True(UnityScreenManagerGame.Instance.IsTransitioning);
-        for (int i = 0; i < 600 && UnityScreenManagerGame.Instance.IsTransitioning; i++)
-        {
-            EngineLoop.Step();
-        }
-        EngineLoop.Step(60);
+        RunUntilLevelLoaded();
 
-        Assert.False(UnityScreenManagerGame.Instance.IsTransitioning);
-        Assert.Equal("WorldMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
         Assert.True(UnityScreenManagerGame.Instance.IsInWorldMap);
         Assert.Same(vScreenManager, ScreenManager.Instance);
         Assert.Same(vProgression, ProgressionManager.Instance);
         Assert.NotNull(WorldMapManager.Instance.WorldMapHud);
+        Assert.False(ScreenManager.Instance.ContainsScreen(ScreenManager.Instance.m_DefaultTransitionScreen));
+    }
 
-        // A second change works once the first is over; the level left can be gone back to.
+    [Fact]
+    public void ASecondLevelChangeRunsAndGoBackReturnsToTheLevelLeft()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        UnityScreenManagerGame.Instance.ChangeLevel(EScene.WorldMap);
+        RunUntilLevelLoaded();
+
         UnityScreenManagerGame.Instance.ChangeLevel(EScene.MainMenu, true, null, true);
         RunUntilLevelLoaded();
-        Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.False(UnityScreenManagerGame.Instance.IsInWorldMap);
         Assert.False(WorldMapManager.IsInstantiated);
 
         UnityScreenManagerGame.Instance.GoBack();
         RunUntilLevelLoaded();
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
-        Assert.Equal("WorldMap", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
         Assert.NotNull(WorldMapManager.Instance.WorldMapHud);
-        Assert.Same(vScreenManager, ScreenManager.Instance);
     }
 
     static void RunUntilLevelLoaded()
