@@ -68,6 +68,26 @@ public class Part021Tests : IDisposable
         Assert.NotNull(WorldMapManager.Instance.WorldMapHud);
     }
 
+    [Fact]
+    public void TheLoadingTransitionShowsATipUntilItIsHidden()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        RData vFadeTransition = EScreenMap.Value[EScreen.FadeTransition].m_Screen;
+
+        LoadingTransitionManager.Instance.ShowTransitionWithLoadingTips();
+        EngineLoop.Step(10);
+        LoadingTransitionScreen vScreen = ScreenManager.Instance.GetScreen(vFadeTransition) as LoadingTransitionScreen;
+        Assert.NotNull(vScreen);
+        Assert.True(vScreen.TipsContainer.activeSelf);
+        Assert.Equal("Please keep the app open while loading.", vScreen.TipsLabel.text);
+
+        LoadingTransitionManager.Instance.HideTransition();
+        EngineLoop.Step(10);
+        Assert.False(ScreenManager.Instance.ContainsScreen(vFadeTransition));
+        Assert.False(LoadingTransitionManager.Instance.IsTransitionVisible);
+        Assert.False(LoadingTransitionManager.Instance.ShowLoadingTips);
+    }
+
     static void RunUntilLevelLoaded()
     {
         EngineLoop.Step();

@@ -1,4 +1,4 @@
-// Engine stand-in: Scene, a handle to a loaded (or once loaded) scene; scenes hold no written content.
+// Engine stand-in: Scene, a handle to a loaded (or once loaded) scene and its root objects.
 using System.Linq;
 
 namespace UnityEngine.SceneManagement

@@ -8,7 +8,7 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		internal const string BootSceneName = "Boot";
-		const string SCENES_FOLDER = "Scenes/";
+		const string ScenesFolder = "Scenes/";
 		internal static readonly Dictionary<int, string> s_SceneNames = new Dictionary<int, string>();
 		static readonly List<int> s_Loaded = new List<int>();
 		static readonly List<string> s_BuildNames = new List<string> { BootSceneName };
@@ -54,7 +54,7 @@ namespace UnityEngine.SceneManagement
 			s_Loaded.Add(lNew.m_Handle);
 			int lActive = s_Active;
 			s_Active = lNew.m_Handle;
-			GameObject lContent = Resources.Load<GameObject>(SCENES_FOLDER + sceneName);
+			GameObject lContent = Resources.Load<GameObject>(ScenesFolder + sceneName);
 			if (lContent != null)
 			{
 				Transform lScene = lContent.transform;
