@@ -35,6 +35,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
         ScreenManager vScreenManager = ScreenManager.Instance;
         ProgressionManager vProgression = ProgressionManager.Instance;
+        InventoryManager vInventory = InventoryManager.Instance;
 
         UnityScreenManagerGame.Instance.ChangeLevel(EScene.WorldMap);
         Assert.True(UnityScreenManagerGame.Instance.IsTransitioning);
@@ -44,6 +45,7 @@ public class Part021Tests : IDisposable
         Assert.True(UnityScreenManagerGame.Instance.IsInWorldMap);
         Assert.Same(vScreenManager, ScreenManager.Instance);
         Assert.Same(vProgression, ProgressionManager.Instance);
+        Assert.Same(vInventory, InventoryManager.Instance);
         Assert.NotNull(WorldMapManager.Instance.WorldMapHud);
         Assert.False(ScreenManager.Instance.ContainsScreen(ScreenManager.Instance.m_DefaultTransitionScreen));
     }
