@@ -187,6 +187,70 @@ public class Part021Tests : IDisposable
         }
     }
 
+    static readonly string[] s_DesignBundles = { "DesignBalancing/DesignData", "DesignBalancing/Element", "DesignBalancing/Item",
+        "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/RandomBattle",
+        "DesignBalancing/Zone", "DesignBalancing/Shop", "ComboCategory/Design/Data", "Power/Design/Data" };
+
+    // G09: the boot's check and update downloads the design bundles with the language's, and the design data the boot
+    // reads comes from the bundles it opens, not from Resources.
+    [Fact]
+    public void TheBootDownloadsTheDesignBundlesAndReadsTheDesignDataFromThem()
+    {
+        TextWriter vOut = Console.Out;
+        StringWriter vLog = new StringWriter();
+        Console.SetOut(vLog);
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        }
+        finally
+        {
+            Console.SetOut(vOut);
+        }
+
+        foreach (string vBundle in s_DesignBundles)
+        {
+            Assert.Contains("/en-US/V1/" + vBundle + ".assetbundle -> 200", vLog.ToString());
+        }
+        Assert.True(ResourcesLoader.Instance.IsBundleAvailable(s_DesignBundles));
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "SavedAssets/Power_Design_Data.assetbundle")));
+        GenericPowerData vLongGong = PowerUtil.GetPowerData(EPower.LONG_GONG);
+        Assert.Equal("LongGong", vLongGong.PowerNameID);
+        Assert.NotSame(Resources.Load<GenericPowerData>("DesignData/Powers/LongGong"), vLongGong);
+        Assert.DoesNotContain("without having the assetbundle opened", vLog.ToString());
+    }
+
+    // G09/G11: a voice language change downloads the new language's bundle config and finds the design bundles it needs,
+    // so it completes instead of offering a retry.
+    [Fact]
+    public void TheOptionsVoiceLanguageChoiceChecksTheBundlesAndSwitchesTheVoice()
+    {
+        using (BootToSplash("VoiceLanguage"))
+        {
+            UnityScreenManagerGame.Instance.ChangeScreen(EScreen.OptionsScreen);
+            EngineLoop.Step(30);
+            Assert.Equal("en-US", LocalizationManager.CurrentLanguageCodeVO);
+            LanguageDropDown vVoice = UnityEngine.Object.FindObjectsOfType<LanguageDropDown>().Single(d => d.m_IsVODropDown);
+
+            // The drop-down's button, then its French choice; the language popup's confirm button calls back
+            // OptionsManager.
+            vVoice.OnDropDownPressed();
+            vVoice.OnLanguagePressed(1);
+            EngineLoop.Step(10);
+            typeof(OptionsManager).GetMethod("OnConfirmLanguageClickVO", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(OptionsManager.Instance, null);
+            for (int i = 0; i < 600 && OptionsManager.Instance.m_IsChangingLanguage; i++)
+            {
+                EngineLoop.Step();
+            }
+
+            Assert.False(OptionsManager.Instance.m_IsChangingLanguage);
+            Assert.Equal("fr-FR", LocalizationManager.CurrentLanguageCodeVO);
+            Assert.Equal(1, PlayerPrefs.GetInt("Bundle_fr-FR", 0));
+            Assert.Equal("false", PlayerPrefs.GetString("DownloadingBundles", string.Empty));
+            Assert.True(ResourcesLoader.Instance.IsBundleAvailable(s_DesignBundles));
+        }
+    }
+
     [Fact]
     public void ChangeLevelFromTheBootReachesTheWorldMapWithTheBootManagersKept()
     {

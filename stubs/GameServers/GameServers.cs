@@ -2,7 +2,8 @@
 // language bundle config and bundles) the game reaches while it boots, on 127.0.0.1 at a free port (HttpListener on
 // its own thread). The app config and the bundles are files of a data folder (Assets/Servers), the bundles of a
 // language in its folder (Bundles/<language>); a bundle file named with PLATFORM is listed under the platform's name
-// (Localization-PLATFORM -> Localization-LinuxPlayer). Each request and its status are written to the console.
+// (Localization-PLATFORM -> Localization-LinuxPlayer); a bundle's "guids" ({"path/Name": guid}) name the assets the config
+// lists it holding. Each request and its status are written to the console.
 using System;
 using System.IO;
 using System.Net;
@@ -10,6 +11,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using BelmeZa;
+using Newtonsoft.Json.Linq;
 
 public class GameServers : IDisposable
 {
@@ -145,7 +147,13 @@ public class GameServers : IDisposable
 		{
 			byte[] lBytes = File.ReadAllBytes(lFile);
 			string lPath = lFile.Substring(aFolder.Length + 1).Replace('\\', '/').Replace(PLATFORM_TOKEN, m_Platform);
-			lConfig.m_AssetBundleInfos.Add(new BundleInfos(lPath, BUNDLE_VERSION, lBytes.Length, ObreVik.MD5Hash.GetHash(lBytes), false, 0, string.Empty));
+			BundleInfos lInfos = new BundleInfos(lPath, BUNDLE_VERSION, lBytes.Length, ObreVik.MD5Hash.GetHash(lBytes), false, 0, string.Empty);
+			JObject lBundle = JObject.Parse(Encoding.UTF8.GetString(lBytes));
+			foreach (JProperty lGuid in (lBundle["guids"] as JObject ?? new JObject()).Properties())
+			{
+				lInfos.m_BundleData.Add(new BundleData { m_RData = AssetRData((string)lGuid.Value, lGuid.Name, lBundle["assets"][lGuid.Name]) });
+			}
+			lConfig.m_AssetBundleInfos.Add(lInfos);
 		}
 		using (MemoryStream lStream = new MemoryStream())
 		{
@@ -154,6 +162,29 @@ public class GameServers : IDisposable
 				lConfig.Write(lWriter);
 			}
 			return lStream.ToArray();
+		}
+	}
+
+	/// <summary>
+	/// The RData of a bundle's asset: its GUID, path and name, and its type (a ScriptableObject's type, a prefab's GameObject,
+	/// a string's TextAsset).
+	/// </summary>
+	private static RData AssetRData(string aGuid, string aAssetPath, JToken aAsset)
+	{
+		int lSlash = aAssetPath.LastIndexOf('/');
+		string lType = aAsset.Type == JTokenType.String ? "UnityEngine.TextAsset" : aAsset["objects"] != null ? "UnityEngine.GameObject" : (string)aAsset["type"];
+		using (MemoryStream lStream = new MemoryStream())
+		{
+			BinaryWriter lWriter = new BinaryWriter(lStream);
+			foreach (string lField in new[] { aGuid, lSlash < 0 ? string.Empty : aAssetPath.Substring(0, lSlash), aAssetPath.Substring(lSlash + 1), lType })
+			{
+				OptimizedSerialization.OptzSerializer<string>.Write(lWriter, lField);
+			}
+			lWriter.Flush();
+			lStream.Position = 0;
+			RData lData = new RData(string.Empty);
+			lData.Read(new BinaryReader(lStream));
+			return lData;
 		}
 	}
 
