@@ -11,7 +11,7 @@ using System.Text;
 using System.Threading;
 using BelmeZa;
 
-public class GameServers : IDisposable
+public partial class GameServers : IDisposable
 {
 	private const string PLATFORM_TOKEN = "PLATFORM";
 	private const string BUNDLE_CONFIG_NAME = "AssetsBundle-Android.bytes";
@@ -63,7 +63,7 @@ public class GameServers : IDisposable
 			byte[] lBody = null;
 			try
 			{
-				lBody = Answer(Uri.UnescapeDataString(lContext.Request.Url.AbsolutePath).Trim('/'));
+				lBody = Answer(Uri.UnescapeDataString(lContext.Request.Url.AbsolutePath).Trim('/'), lContext.Request);
 			}
 			catch (Exception e)
 			{
@@ -82,8 +82,13 @@ public class GameServers : IDisposable
 	/// <summary>
 	/// The body for a path, null for not found.
 	/// </summary>
-	private byte[] Answer(string aPath)
+	private byte[] Answer(string aPath, HttpListenerRequest aRequest)
 	{
+		byte[] lCloud = AnswerCloud(aPath, aRequest);
+		if (lCloud != null)
+		{
+			return lCloud;
+		}
 		string[] lParts = aPath.Split(new[] { '/' }, 5);
 		if (lParts[0] == "ping")
 		{
