@@ -315,6 +315,49 @@ public class ScreenAnalytics
 	}
 
 	[System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
+	public void StartLogMissionBriefScreenEvent()
+	{
+		m_Manager.BeginLogEvent(AnalyticsEvent.MissionBriefScreen);
+	}
+
+	[System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
+	public void EndLogMissionBriefScreenEvent(string aExitCondition)
+	{
+		int _duration = MonoSingleton<AnalyticsManager>.Instance.GetEventDuration(AnalyticsEvent.MissionBriefScreen) / 60;
+
+		string[] _parameterPairArray;
+		m_Manager.CreateParameterArray(3, out _parameterPairArray);
+
+		m_Manager.SetupParameter("Duration", TimeGrouping(_duration).ToString(), 2, ref _parameterPairArray);
+		m_Manager.SetupParameter("Exit Condition", aExitCondition, 3, ref _parameterPairArray);
+
+		m_Manager.EndLogEventWithParameters(AnalyticsEvent.MissionBriefScreen, _parameterPairArray);
+
+		m_LastScreenAnalytics = AnalyticsEvent.MissionBriefScreen;
+	}
+
+	[System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
+	public void StartLeaderboardScreenEvent()
+	{
+		m_Manager.BeginLogEvent(AnalyticsEvent.LeaderboardScreen);
+	}
+
+	[System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
+	public void EndLeaderboardScreenEvent()
+	{
+		int _duration = MonoSingleton<AnalyticsManager>.Instance.GetEventDuration(AnalyticsEvent.LeaderboardScreen) / 60;
+
+		string[] _parameterPairArray;
+		m_Manager.CreateParameterArray(3, out _parameterPairArray);
+
+		m_Manager.SetupParameter("Duration", TimeGrouping(_duration).ToString(), 2, ref _parameterPairArray);
+		m_Manager.SetupParameter("Previous Screen", m_LastScreenAnalytics.ToString(), 3, ref _parameterPairArray);
+		m_Manager.EndLogEventWithParameters(AnalyticsEvent.LeaderboardScreen, _parameterPairArray);
+
+		m_LastScreenAnalytics = AnalyticsEvent.LeaderboardScreen;
+	}
+
+	[System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
 	public void StartLogIPHUBScreenEvent()
 	{
 		m_Manager.BeginLogEvent(AnalyticsEvent.IPHUBScreenAccess);

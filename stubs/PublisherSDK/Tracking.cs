@@ -1,5 +1,8 @@
-// Stand-in for the tracking SDK: the tracker takes states, events and timed actions and sends nothing anywhere.
+// Stand-in for the tracking SDK: the tracker takes states, events and timed actions, writes each to the console and
+// sends nothing anywhere.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using LEGO.Tracking.Interfaces;
 
 namespace LEGO.Tracking
@@ -21,10 +24,15 @@ namespace LEGO.Tracking
 		public INavigationTracker Navigation { get { return this; } }
 		public ITimedActionTracker TimedAction { get { return this; } }
 
-		public void TrackState(string aState) { }
-		public void TrackCustom(Dictionary<string, object> aData) { }
-		public void Start(string aAction, Dictionary<string, object> aData) { }
-		public void End(string aAction) { }
+		public void TrackState(string aState) { Console.WriteLine("Tracking: state " + aState); }
+		public void TrackCustom(Dictionary<string, object> aData) { Console.WriteLine("Tracking: custom " + Describe(aData)); }
+		public void Start(string aAction, Dictionary<string, object> aData) { Console.WriteLine("Tracking: start " + aAction + " " + Describe(aData)); }
+		public void End(string aAction) { Console.WriteLine("Tracking: end " + aAction); }
+
+		private static string Describe(Dictionary<string, object> aData)
+		{
+			return aData == null ? "{}" : "{" + string.Join(", ", aData.Select(p => p.Key + ": " + p.Value).ToArray()) + "}";
+		}
 	}
 }
 
