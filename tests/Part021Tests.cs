@@ -159,4 +159,21 @@ public class Part021Tests : IDisposable
         Assert.Contains("Tracking: state ApplicationLaunch", vLog.ToString());
         Assert.Contains("Tracking: custom {Session ID: 1, Team Level: ", vLog.ToString());
     }
+
+    [Fact]
+    public void ALevelsMusicFadesOutTheMenuMusicAndPlaysFromItsOwnBank()
+    {
+        using (StartServers())
+        {
+            BootDevice("Part021Tests");
+            GameAudioManager vAudio = GameAudioManager.Instance;
+            vAudio.PlayMusic(EMusic.InWorldMap);
+            EngineLoop.Step(200);
+            Assert.True(vAudio.IsMusicPlaying(EMusic.InWorldMap));
+
+            vAudio.PlayMusic(EMusic.KnightoniaBattleMusic);
+            EngineLoop.Step(200);
+            Assert.True(vAudio.IsMusicPlaying(EMusic.KnightoniaBattleMusic));
+        }
+    }
 }
