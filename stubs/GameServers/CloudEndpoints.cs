@@ -52,7 +52,7 @@ public partial class GameServers
 				int lWeek = (int)((DateTime.UtcNow - WeekStart).TotalDays / WeekDays);
 				return Json("{{\"nextReset\": {0}, \"bossId\": {1}}}", Milliseconds(NextReset()), lBosses[lWeek % lBosses.Count].AsInt);
 			case "leaderboard/board":
-				return Json("{{\"scores\": [{0}]}}", string.Join(", ", Board(lMission).Select(e => e.ToString()).ToArray()));
+				return Json("{{\"scores\": [{0}]}}", string.Join(", ", Board(lMission).Select(e => e.Value.ToString()).ToArray()));
 			case "leaderboard":
 				if (!IsAccount(lAccount))
 				{
@@ -63,7 +63,7 @@ public partial class GameServers
 					File.WriteAllText(AccountFile(lAccount, TIMES_FILE), ReadBody(aRequest));
 					return Json("{\"statusCode\": 0}");
 				}
-				return lMission == null ? Rank(lAccount) : Entry(Board(lMission).FirstOrDefault(e => e["account"].Value == lAccount));
+				return lMission == null ? Rank(lAccount) : Entry(Board(lMission).FirstOrDefault(e => e.Key == lAccount).Value);
 			case "save/v2":
 			case "save/debug":
 				if (!IsAccount(lAccount))
@@ -155,13 +155,14 @@ public partial class GameServers
 	}
 
 	/// <summary>
-	/// The board of one mission: the stored entries and every account that posted times (its score the sum of its
-	/// times), fastest first, each with its rank.
+	/// The board of one mission, each entry with its account (none for the stored ones): the stored entries and every
+	/// account that posted times (its score the sum of its times), fastest first, each with its rank.
 	/// </summary>
-	private List<JSONNode> Board(string aMission)
+	private List<KeyValuePair<string, JSONNode>> Board(string aMission)
 	{
 		JSONNode lStored = JSON.Parse(File.ReadAllText(Path.Combine(m_DataFolder, "Cloud/leaderboard.json")))[aMission ?? string.Empty];
-		List<JSONNode> lEntries = lStored.AsArray == null ? new List<JSONNode>() : lStored.AsArray.Cast<JSONNode>().ToList();
+		List<KeyValuePair<string, JSONNode>> lEntries = lStored.AsArray == null ? new List<KeyValuePair<string, JSONNode>>()
+			: lStored.AsArray.Cast<JSONNode>().Select(e => new KeyValuePair<string, JSONNode>(null, e)).ToList();
 		if (Directory.Exists(m_SaveFolder))
 		{
 			foreach (string lFolder in Directory.GetDirectories(m_SaveFolder))
@@ -171,18 +172,17 @@ public partial class GameServers
 				if (lTimes.Count > 0)
 				{
 					JSONClass lEntry = new JSONClass();
-					lEntry["account"] = lAccount;
 					lEntry["username"] = lAccount;
 					lEntry["score"] = lTimes.Sum().ToString(CultureInfo.InvariantCulture);
 					lEntry["powers"] = new JSONArray();
-					lEntries.Add(lEntry);
+					lEntries.Add(new KeyValuePair<string, JSONNode>(lAccount, lEntry));
 				}
 			}
 		}
-		lEntries = lEntries.OrderBy(e => e["score"].AsInt).ToList();
+		lEntries = lEntries.OrderBy(e => e.Value["score"].AsInt).ToList();
 		for (int i = 0; i < lEntries.Count; i++)
 		{
-			lEntries[i]["rank"] = (i + 1).ToString(CultureInfo.InvariantCulture);
+			lEntries[i].Value["rank"] = (i + 1).ToString(CultureInfo.InvariantCulture);
 		}
 		return lEntries;
 	}
