@@ -49,8 +49,7 @@ public partial class GameServers
 				return Json("{{\"nextReset\": {0}}}", Milliseconds(NextReset()));
 			case "monstrox":
 				JSONArray lBosses = Events["bosses"].AsArray;
-				int lWeek = (int)((DateTime.UtcNow - WeekStart).TotalDays / WeekDays);
-				return Json("{{\"nextReset\": {0}, \"bossId\": {1}}}", Milliseconds(NextReset()), lBosses[lWeek % lBosses.Count].AsInt);
+				return Json("{{\"nextReset\": {0}, \"bossId\": {1}}}", Milliseconds(NextReset()), lBosses[Week % lBosses.Count].AsInt);
 			case "leaderboard/board":
 				return Json("{{\"scores\": [{0}]}}", string.Join(", ", Board(lMission).Select(e => e.Value.ToString()).ToArray()));
 			case "leaderboard":
@@ -60,6 +59,7 @@ public partial class GameServers
 				}
 				if (lPost)
 				{
+					Directory.CreateDirectory(Path.Combine(m_SaveFolder, lAccount));
 					File.WriteAllText(AccountFile(lAccount, TIMES_FILE), ReadBody(aRequest));
 					return Json("{\"statusCode\": 0}");
 				}
@@ -72,6 +72,7 @@ public partial class GameServers
 				}
 				if (lPost)
 				{
+					Directory.CreateDirectory(Path.Combine(m_SaveFolder, lAccount));
 					File.WriteAllText(AccountFile(lAccount, SAVE_FILE), ReadBody(aRequest));
 					return Json("{\"statusCode\": 0}");
 				}
@@ -96,9 +97,7 @@ public partial class GameServers
 
 	private string AccountFile(string aAccount, string aFile)
 	{
-		string lFolder = Path.Combine(m_SaveFolder, aAccount);
-		Directory.CreateDirectory(lFolder);
-		return Path.Combine(lFolder, aFile);
+		return Path.Combine(Path.Combine(m_SaveFolder, aAccount), aFile);
 	}
 
 	private static string ReadBody(HttpListenerRequest aRequest)
@@ -135,12 +134,19 @@ public partial class GameServers
 	}
 
 	/// <summary>
+	/// The number of the current week of the events' calendar, from 0.
+	/// </summary>
+	private int Week
+	{
+		get { return (int)((DateTime.UtcNow - WeekStart).TotalDays / WeekDays); }
+	}
+
+	/// <summary>
 	/// The end of the current week of the events' calendar.
 	/// </summary>
 	private DateTime NextReset()
 	{
-		int lWeek = (int)((DateTime.UtcNow - WeekStart).TotalDays / WeekDays);
-		return WeekStart.AddDays((lWeek + 1) * WeekDays);
+		return WeekStart.AddDays((Week + 1) * WeekDays);
 	}
 
 	/// <summary>
@@ -148,7 +154,7 @@ public partial class GameServers
 	/// </summary>
 	private List<int> Times(string aAccount)
 	{
-		string lFile = Path.Combine(Path.Combine(m_SaveFolder, aAccount), TIMES_FILE);
+		string lFile = AccountFile(aAccount, TIMES_FILE);
 		JSONNode lPosted = File.Exists(lFile) ? JSON.Parse(File.ReadAllText(lFile)) : null;
 		JSONArray lTimes = lPosted != null ? lPosted["times"].AsArray : null;
 		return lTimes == null ? new List<int>() : lTimes.Cast<JSONNode>().Select(t => t.AsInt).ToList();
