@@ -176,4 +176,22 @@ public class Part021Tests : IDisposable
             Assert.True(vAudio.IsMusicPlaying(EMusic.KnightoniaBattleMusic));
         }
     }
+
+    [Fact]
+    public void OnAndroid6AndLaterTheBootPassesTheStoragePermissionBranch()
+    {
+        Environment.SetEnvironmentVariable("UNITY_ANDROID_SDK_INT", "23");
+        try
+        {
+            using (StartServers())
+            {
+                BootDevice("Part021Tests");
+                Assert.True(AndroidPermissionGranter.Instance.IsAndroidVersionAtLeast6);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_ANDROID_SDK_INT", null);
+        }
+    }
 }
