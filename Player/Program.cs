@@ -3,7 +3,8 @@
 // the boot talks to and points the game at them, runs the engine's frames and prints the log (the engine stand-in
 // writes it to the console).
 // Options: --frames N (most frames to run, default 6000), --fresh (start from empty persistent data), --save FILE (a
-// save put in persistent data before the boot), --input FILE (steps run once the splash screen is ready, InputScript).
+// save put in persistent data before the boot), --input FILE (steps run once the splash screen is ready, InputScript),
+// --ini FILE (the debug ini put in persistent data before the boot).
 using System;
 using System.IO;
 using System.Linq;
@@ -28,6 +29,7 @@ public static class Program
 		int vMaxFrames = 6000;
 		string vInput = null;
 		string vSave = null;
+		string vIni = null;
 		for (int i = 0; i < aArgs.Length; i++)
 		{
 			if (aArgs[i] == "--frames" && i + 1 < aArgs.Length)
@@ -46,6 +48,10 @@ public static class Program
 			{
 				vSave = aArgs[++i];
 			}
+			else if (aArgs[i] == "--ini" && i + 1 < aArgs.Length)
+			{
+				vIni = aArgs[++i];
+			}
 		}
 		if (vSave == null && vInput != null)
 		{
@@ -54,6 +60,10 @@ public static class Program
 		if (vSave != null)
 		{
 			PutSave(vSave);
+		}
+		if (vIni != null)
+		{
+			PutIni(vIni);
 		}
 
 		using (GameServers vServers = new GameServers(Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets"), "Servers"), Application.platform.ToString()))
@@ -100,6 +110,16 @@ public static class Program
 		string vPath = Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes");
 		Directory.CreateDirectory(Path.GetDirectoryName(vPath));
 		File.Copy(aSave, vPath, true);
+	}
+
+	/// <summary>
+	/// The debug ini is read once, when ApplicationManager wakes (AppDebugIniUtility).
+	/// </summary>
+	private static void PutIni(string aIni)
+	{
+		string vPath = Path.Combine(Application.persistentDataPath, "Resources/AppDebug.ini");
+		Directory.CreateDirectory(Path.GetDirectoryName(vPath));
+		File.Copy(aIni, vPath, true);
 	}
 
 	/// <summary>

@@ -30,6 +30,23 @@ public class CheatManagerNex : AbstractCheatManager, ISavedGameDataApplicator
     }
 
     /// <summary>
+    /// The cheat screen is the game's screen (EScreen.CheatScreen) with its section panels, shown and hidden through the
+    /// screen manager like the other widget screens.
+    /// </summary>
+    protected override void ShowCheatsScreen()
+    {
+        if (UnityScreenManagerGame.Instance.GetScreen(EScreen.CheatScreen) == null)
+        {
+            UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.CheatScreen);
+        }
+    }
+
+    public override void HideCheats()
+    {
+        UnityScreenManagerGame.Instance.HideWidgetScreen(EScreen.CheatScreen);
+    }
+
+    /// <summary>
     /// NONE clears the immunities.
     /// </summary>
     public void AddColorImmunity(EPowerColor aColor)
