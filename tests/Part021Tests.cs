@@ -21,6 +21,7 @@ public class Part021Tests : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
+        DropDebugIni();
         WebRedirect.Clear();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_OldPath);
     }
@@ -246,6 +247,71 @@ public class Part021Tests : IDisposable
         Assert.False(ScreenManager.Instance.ContainsScreen(vFadeTransition));
         Assert.False(LoadingTransitionManager.Instance.IsTransitionVisible);
         Assert.False(LoadingTransitionManager.Instance.ShowLoadingTips);
+    }
+
+    // G16: with the debug ini, a drag across the screen opens the cheat screen; its progression panel's cheat unlocks
+    // every zone and its system panel opens the debug console on the system section.
+    [Fact]
+    public void ADragAcrossTheScreenOpensTheCheatScreenWhoseButtonsRunTheCheats()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("CheatScreen.txt")));
+
+        for (int i = 0; i < (int)EZone.Count; i++)
+        {
+            Assert.True(ProgressionManager.Instance.ZoneProgression.IsZoneUnlocked((EZone)i));
+        }
+        Assert.Contains("Persistent data path: " + Application.persistentDataPath, Object.FindObjectOfType<DebugNexConsole>().m_ConsoleLabel.text);
+    }
+
+    // G07: the debug ini's DisplayFps shows the FPS counter overlay at the launch, refreshed each second.
+    [Fact]
+    public void TheDebugIniShowsTheFpsCounterOverlay()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("FpsOverlay.txt")));
+
+        Assert.True(AppDebugIniUtility.Instance.IsDebugEnabled);
+        Assert.Equal("\n\n\nFPS:50", Object.FindObjectOfType<FrameCounterOverlay>().m_FpsText.text);
+    }
+
+    [Fact]
+    public void ADebugIniWithoutThePasswordTurnsNothingOn()
+    {
+        string vIni = Path.Combine(Path.GetTempPath(), "Part021Tests-AppDebug.ini");
+        File.WriteAllText(vIni, "InitData=bm90IGl0\nDisplayFps=true\n");
+
+        Assert.Equal(0, RunWithDebugIni(vIni, "--frames", "1000"));
+
+        Assert.False(AppDebugIniUtility.Instance.IsDebugEnabled);
+        Assert.False(CheatManagerNex.IsCheatActive);
+        Assert.Null(Object.FindObjectOfType<FrameCounterOverlay>());
+    }
+
+    /// <summary>
+    /// The debug ini is read once a run (AppDebugIniUtility.CreateInstance): the one an earlier boot read is dropped
+    /// first (and after each test, in Dispose).
+    /// </summary>
+    static int RunWithDebugIni(string aIni, params string[] aArgs)
+    {
+        DropDebugIni();
+        return Program.Main(new[] { "--fresh", "--ini", aIni }.Concat(aArgs).ToArray());
+    }
+
+    static void DropDebugIni()
+    {
+        typeof(AppDebugIniUtility).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    static string Example(string aName)
+    {
+        for (DirectoryInfo vDir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); vDir != null; vDir = vDir.Parent)
+        {
+            string vPath = Path.Combine(vDir.FullName, "Player", "Examples", aName);
+            if (File.Exists(vPath))
+            {
+                return vPath;
+            }
+        }
+        return aName;
     }
 
     static void RunUntilLevelLoaded()
