@@ -263,6 +263,18 @@ public class Part021Tests : IDisposable
         Assert.Contains("Persistent data path: " + Application.persistentDataPath, Object.FindObjectOfType<DebugNexConsole>().m_ConsoleLabel.text);
     }
 
+    [Fact]
+    public void ADragAcrossOneAxisOnlyLeavesTheCheatScreenClosed()
+    {
+        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-drag.txt");
+        File.WriteAllLines(vScript, new[] { "drag AccountButton -1600 -100", "frames 20" });
+
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", vScript));
+
+        Assert.True(CheatManagerNex.IsCheatActive);
+        Assert.Null(Object.FindObjectOfType<CheatScreen>());
+    }
+
     // G07: the debug ini's DisplayFps shows the FPS counter overlay at the launch, refreshed each second.
     [Fact]
     public void TheDebugIniShowsTheFpsCounterOverlay()
