@@ -965,12 +965,16 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
 
     private void OnAuthenticationDone(bool success)
     {
-        // A failed or cancelled login leaves state unchanged. Only a success with the SDK
-        // reporting logged in continues.
+        // A failed or cancelled login leaves state unchanged and is told to the cancel listeners.
+        // Only a success with the SDK reporting logged in continues.
         if (success && ModulesLEGOID.LEGOID(LEGOSDK.Modules).LoggedIn)
         {
             UserName = ModulesLEGOID.LEGOID(LEGOSDK.Modules).ProfileService.UserProfile.Username;
             OnCurrentUserSet();
+        }
+        else
+        {
+            LoginFailed(string.Empty);
         }
     }
 

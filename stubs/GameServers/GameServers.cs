@@ -1,9 +1,12 @@
-// Server stand-in: the redirect service (where2go), the game server (app config) and the asset server (ping file,
-// language bundle config and bundles) the game reaches while it boots, on 127.0.0.1 at a free port (HttpListener on
-// its own thread). The app config and the bundles are files of a data folder (Assets/Servers); a bundle file named
-// with PLATFORM is listed under the platform's name (Localization-PLATFORM -> Localization-LinuxPlayer). Each request
-// and its status are written to the console.
+// Server stand-in: the redirect service (where2go), the game server (app config), the asset server (ping file,
+// language bundle config and bundles) and the account server (tokens) the game reaches, on 127.0.0.1 at a free port
+// (HttpListener on its own thread). The app config and the bundles are files of a data folder (Assets/Servers); a
+// bundle file named with PLATFORM is listed under the platform's name (Localization-PLATFORM -> Localization-LinuxPlayer).
+// The account server gives the account a request bears a token an experience, made at its first request and kept while
+// the server runs. Fixed hosts the code names come as ping/<host>/<path>: a path served here is answered, anything else
+// is a connection check. Each request and its status are written to the console.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -19,10 +22,15 @@ public class GameServers : IDisposable
 	/// The bundle version the redirect answer announces and the bundle config carries.
 	/// </summary>
 	private const int BUNDLE_VERSION = 1;
+	private const string BEARER = "Bearer ";
 
 	private readonly string m_DataFolder;
 	private readonly string m_Platform;
 	private readonly HttpListener m_Listener = new HttpListener();
+	/// <summary>
+	/// Token by account id and experience.
+	/// </summary>
+	private readonly Dictionary<string, string> m_Tokens = new Dictionary<string, string>();
 
 	public string Root { get; private set; }
 	/// <summary>
@@ -63,7 +71,7 @@ public class GameServers : IDisposable
 			byte[] lBody = null;
 			try
 			{
-				lBody = Answer(Uri.UnescapeDataString(lContext.Request.Url.AbsolutePath).Trim('/'));
+				lBody = Answer(Uri.UnescapeDataString(lContext.Request.Url.AbsolutePath).Trim('/'), lContext.Request.Headers["Authorization"]);
 			}
 			catch (Exception e)
 			{
@@ -80,19 +88,24 @@ public class GameServers : IDisposable
 	}
 
 	/// <summary>
-	/// The body for a path, null for not found.
+	/// The body for a path (and the request's Authorization header), null for not found.
 	/// </summary>
-	private byte[] Answer(string aPath)
+	private byte[] Answer(string aPath, string aAuthorization)
 	{
 		string[] lParts = aPath.Split(new[] { '/' }, 5);
 		if (lParts[0] == "ping")
 		{
-			return Encoding.UTF8.GetBytes("OK");
+			return (lParts.Length > 2 ? Answer(aPath.Split(new[] { '/' }, 3)[2], aAuthorization) : null) ?? Encoding.UTF8.GetBytes("OK");
+		}
+		// legoid/token/<experience>.json
+		if (lParts[0] == "legoid" && lParts.Length == 3 && lParts[1] == "token")
+		{
+			return Token(lParts[2], aAuthorization);
 		}
 		if (lParts[0] == "whereto")
 		{
 			return Encoding.UTF8.GetBytes(string.Format(
-				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"bundleversion\": {1}, " +
+				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"legoidserverURL\": \"{0}/legoid\", \"bundleversion\": {1}, " +
 				"\"bundleDownloadTimeout\": 30, \"bundleSimultaneousDownload\": 1, \"displayedNewsItem\": 3, \"displayedVideoItems\": 3, " +
 				"\"finalNodeActive\": false}}}}", Root, BUNDLE_VERSION));
 		}
@@ -119,6 +132,27 @@ public class GameServers : IDisposable
 		}
 		string lFile = Path.Combine(BundleFolder, lParts[4].Replace(m_Platform, PLATFORM_TOKEN));
 		return File.Exists(lFile) ? File.ReadAllBytes(lFile) : null;
+	}
+
+	/// <summary>
+	/// The token of the account the bearer names for an experience; none without an account.
+	/// </summary>
+	private byte[] Token(string aExperience, string aAuthorization)
+	{
+		if (aAuthorization == null || !aAuthorization.StartsWith(BEARER))
+		{
+			return null;
+		}
+		string lKey = aAuthorization.Substring(BEARER.Length) + "/" + aExperience;
+		string lToken;
+		lock (m_Tokens)
+		{
+			if (!m_Tokens.TryGetValue(lKey, out lToken))
+			{
+				m_Tokens[lKey] = lToken = Guid.NewGuid().ToString("N");
+			}
+		}
+		return Encoding.UTF8.GetBytes("{\"Token\": \"" + lToken + "\"}");
 	}
 
 	private string BundleFolder

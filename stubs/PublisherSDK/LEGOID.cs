@@ -1,7 +1,12 @@
-// Stand-in for the account (sign-in) SDK: the account is signed out until Login or Register signs it in (no account service is
-// reached); web requests are plain HTTP requests.
+// Stand-in for the account (sign-in) SDK: a sign-in service over an account store (a plain file in persistent data, one
+// account a line: name, tab, id) and a session file naming the signed-in account; signed out until a call signs in. Register
+// makes an account and signs it in, Login signs in the last account made (refused without one), each answering from its page on
+// the next frame as the service's page closes; no account service is reached;
+// web requests are plain HTTP requests, carrying the signed-in account as a bearer Authorization header.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using LEGO.LEGOIDSDK.NetworkLayer;
 using UnityEngine;
 
@@ -44,25 +49,54 @@ namespace LEGO.LEGOIDSDK
 
 	internal class LEGOIDStandIn : ILEGOID, IProfileService
 	{
-		private UserProfile m_Profile = new UserProfile();
+		private const string ACCOUNT_NAME_PREFIX = "Player";
 
-		public bool LoggedIn { get { return m_Profile.Authenticated; } }
+		private static string Folder { get { return Path.Combine(Application.persistentDataPath, "PublisherSDK"); } }
+		private static string AccountsFile { get { return Path.Combine(Folder, "Accounts.txt"); } }
+		private static string SessionFile { get { return Path.Combine(Folder, "Session.txt"); } }
+
+		public bool LoggedIn { get { return SignedInAccount != null; } }
 		public IProfileService ProfileService { get { return this; } }
-		public UserProfile UserProfile { get { return m_Profile; } }
+
+		public UserProfile UserProfile
+		{
+			get
+			{
+				string[] lAccount = SignedInAccount;
+				return lAccount == null ? new UserProfile() : new UserProfile { Username = lAccount[0], Authenticated = true };
+			}
+		}
 
 		public void CheckValidCachedSession(Action<bool, AuthorizationLevel> aCallback) { aCallback(LoggedIn, Level); }
 
 		public void Login(Action<bool, AuthorizationLevel> aCallback)
 		{
-			m_Profile = new UserProfile { Username = "Player", Authenticated = true };
-			aCallback(true, Level);
+			SignInPage.Show(() =>
+			{
+				string[] lAccount = Accounts.LastOrDefault();
+				if (lAccount != null)
+				{
+					File.WriteAllText(SessionFile, lAccount[1]);
+				}
+				aCallback(lAccount != null, Level);
+			});
 		}
 
-		public void Register(Action<bool, AuthorizationLevel> aCallback) { Login(aCallback); }
+		public void Register(Action<bool, AuthorizationLevel> aCallback)
+		{
+			SignInPage.Show(() =>
+			{
+				string lId = Guid.NewGuid().ToString("N");
+				Directory.CreateDirectory(Folder);
+				File.AppendAllText(AccountsFile, ACCOUNT_NAME_PREFIX + (Accounts.Count() + 1) + "\t" + lId + "\n");
+				File.WriteAllText(SessionFile, lId);
+				aCallback(true, Level);
+			});
+		}
 
 		public void Logout(Action<bool> aCallback)
 		{
-			m_Profile = new UserProfile();
+			File.Delete(SessionFile);
 			aCallback(true);
 		}
 
@@ -70,11 +104,51 @@ namespace LEGO.LEGOIDSDK
 		public void PerformWebRequest(string aUrl, HttpMethod aMethod, Action<bool, IHTTPResponse> aCallback, byte[] aBody = null,
 			Dictionary<string, string> aHeaders = null, string aContentType = null, bool aUseCache = true, AuthorizationLevel aAuthorizationLevel = AuthorizationLevel.ANONYMOUS)
 		{
-			WWW lRequest = new WWW(aUrl, aBody, aHeaders ?? new Dictionary<string, string>());
+			Dictionary<string, string> lHeaders = new Dictionary<string, string>(aHeaders ?? new Dictionary<string, string>());
+			string[] lAccount = SignedInAccount;
+			if (lAccount != null)
+			{
+				lHeaders["Authorization"] = "Bearer " + lAccount[1];
+			}
+			WWW lRequest = new WWW(aUrl, aBody, lHeaders);
 			aCallback(true, new HTTPResponse { Body = lRequest.text, ErrorMessage = lRequest.error ?? string.Empty });
 		}
 
 		private AuthorizationLevel Level { get { return LoggedIn ? AuthorizationLevel.AUTHENTICATED : AuthorizationLevel.ANONYMOUS; } }
+
+		/// <summary>
+		/// The service's sign-in page: it gives its answer and closes on the frame after it is shown.
+		/// </summary>
+		private class SignInPage : MonoBehaviour
+		{
+			private Action m_Answer;
+
+			internal static void Show(Action aAnswer)
+			{
+				new GameObject("SignInPage").AddComponent<SignInPage>().m_Answer = aAnswer;
+			}
+
+			private void Update()
+			{
+				Destroy(gameObject);
+				m_Answer();
+			}
+		}
+
+		/// Name and id of each stored account, oldest first.
+		private static IEnumerable<string[]> Accounts
+		{
+			get { return File.Exists(AccountsFile) ? File.ReadAllLines(AccountsFile).Select(l => l.Split('\t')) : Enumerable.Empty<string[]>(); }
+		}
+
+		private static string[] SignedInAccount
+		{
+			get
+			{
+				string lId = File.Exists(SessionFile) ? File.ReadAllText(SessionFile) : null;
+				return Accounts.FirstOrDefault(a => a[1] == lId);
+			}
+		}
 	}
 }
 
