@@ -44,6 +44,8 @@ public class Part021Tests : IDisposable
         Where2GoManager.WHERE_2_GO_REGULAR_URL = vServers.RedirectUrl;
         WebRedirect.Add("https://", vServers.PingUrl + "/");
         Program.LoadBootScene();
+        // As the Player does: the game turns its log off at the boot.
+        Debug.unityLogger.logEnabled = true;
         RunUntil(() => Splash != null && ApplicationManager.Instance.m_GameLaunched && Splash.m_Buttons.All(b => b.interactable), 1000);
         EngineLoop.Step(30);
         return vServers;
@@ -161,7 +163,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void G05_ALoginWithNoAccountIsRefused_AndClosesTheLoadingPopup()
+    public void G05_ALoginWithNoAccountIsRefused_ClosesTheLoadingPopup_AndLeavesTheSplashReadyToRegister()
     {
         using (BootToSplash())
         {
@@ -170,6 +172,10 @@ public class Part021Tests : IDisposable
             Assert.False(LegoIdManager.Instance.IsLoggedIn);
             Assert.False(LegoIdManager.Instance.IsTokenRetrieved);
             Assert.Null(Shown<LoadingPopup>());
+            Assert.True(Splash.m_LogInRegister.activeSelf);
+
+            Splash.OnLegoIDRegister();
+            RunUntil(() => LegoIdManager.Instance.IsTokenRetrieved, 60);
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the account (sign-in) SDK: a sign-in service over an account store (a plain file in persistent data, one
 // account a line: name, tab, id) and a session file naming the signed-in account; signed out until a call signs in. Register
 // makes an account and signs it in, Login signs in the last account made (refused without one), each answering from its page on
-// the next frame as the service's page closes; no account service is reached;
+// the next frame (the app loses focus while the page is up, as on a device); no account service is reached;
 // web requests are plain HTTP requests, carrying the signed-in account as a bearer Authorization header.
 using System;
 using System.Collections.Generic;
@@ -78,6 +78,7 @@ namespace LEGO.LEGOIDSDK
 				{
 					File.WriteAllText(SessionFile, lAccount[1]);
 				}
+				Debug.Log(lAccount != null ? "LEGOID: signed in as " + lAccount[0] : "LEGOID: sign-in refused, no account");
 				aCallback(lAccount != null, Level);
 			});
 		}
@@ -87,9 +88,11 @@ namespace LEGO.LEGOIDSDK
 			SignInPage.Show(() =>
 			{
 				string lId = Guid.NewGuid().ToString("N");
+				string lName = ACCOUNT_NAME_PREFIX + (Accounts.Count() + 1);
 				Directory.CreateDirectory(Folder);
-				File.AppendAllText(AccountsFile, ACCOUNT_NAME_PREFIX + (Accounts.Count() + 1) + "\t" + lId + "\n");
+				File.AppendAllText(AccountsFile, lName + "\t" + lId + "\n");
 				File.WriteAllText(SessionFile, lId);
+				Debug.Log("LEGOID: registered and signed in as " + lName);
 				aCallback(true, Level);
 			});
 		}
@@ -97,6 +100,7 @@ namespace LEGO.LEGOIDSDK
 		public void Logout(Action<bool> aCallback)
 		{
 			File.Delete(SessionFile);
+			Debug.Log("LEGOID: signed out");
 			aCallback(true);
 		}
 
@@ -117,7 +121,8 @@ namespace LEGO.LEGOIDSDK
 		private AuthorizationLevel Level { get { return LoggedIn ? AuthorizationLevel.AUTHENTICATED : AuthorizationLevel.ANONYMOUS; } }
 
 		/// <summary>
-		/// The service's sign-in page: it gives its answer and closes on the frame after it is shown.
+		/// The service's sign-in page: it closes on the frame after it is shown and gives its answer. The app loses focus
+		/// while it is up and gets it back when it closes.
 		/// </summary>
 		private class SignInPage : MonoBehaviour
 		{
@@ -125,13 +130,23 @@ namespace LEGO.LEGOIDSDK
 
 			internal static void Show(Action aAnswer)
 			{
+				SetFocus(false);
 				new GameObject("SignInPage").AddComponent<SignInPage>().m_Answer = aAnswer;
 			}
 
 			private void Update()
 			{
 				Destroy(gameObject);
+				SetFocus(true);
 				m_Answer();
+			}
+
+			private static void SetFocus(bool aFocus)
+			{
+				foreach (GameObject lObject in FindObjectsOfType<GameObject>())
+				{
+					lObject.SendMessage("OnApplicationFocus", aFocus, SendMessageOptions.DontRequireReceiver);
+				}
 			}
 		}
 
