@@ -1,12 +1,9 @@
-// Server stand-in: the redirect service (where2go), the game server (app config), the asset server (ping file,
-// language bundle config and bundles) and the account server (tokens) the game reaches, on 127.0.0.1 at a free port
-// (HttpListener on its own thread). The app config and the bundles are files of a data folder (Assets/Servers); a
-// bundle file named with PLATFORM is listed under the platform's name (Localization-PLATFORM -> Localization-LinuxPlayer).
-// The account server gives the account a request bears a token an experience, made at its first request and kept while
-// the server runs. Fixed hosts the code names come as ping/<host>/<path>: a path served here is answered, anything else
-// is a connection check. Each request and its status are written to the console.
+// Server stand-in: the redirect service (where2go), the game server (app config) and the asset server (ping file,
+// language bundle config and bundles) the game reaches while it boots, on 127.0.0.1 at a free port (HttpListener on
+// its own thread). The app config and the bundles are files of a data folder (Assets/Servers); a bundle file named
+// with PLATFORM is listed under the platform's name (Localization-PLATFORM -> Localization-LinuxPlayer). Each request
+// and its status are written to the console.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -14,6 +11,11 @@ using System.Text;
 using System.Threading;
 using BelmeZa;
 
+/// <summary>
+/// Also the account server: it gives the account a request bears a token an experience, made at its first request and
+/// kept while the server runs. The fixed hosts the code names come as ping/HOST/PATH: a path served here is
+/// answered, anything else is a connection check.
+/// </summary>
 public class GameServers : IDisposable
 {
 	private const string PLATFORM_TOKEN = "PLATFORM";
@@ -30,7 +32,7 @@ public class GameServers : IDisposable
 	/// <summary>
 	/// Token by account id and experience.
 	/// </summary>
-	private readonly Dictionary<string, string> m_Tokens = new Dictionary<string, string>();
+	private readonly System.Collections.Generic.Dictionary<string, string> m_Tokens = new System.Collections.Generic.Dictionary<string, string>();
 
 	public string Root { get; private set; }
 	/// <summary>
@@ -134,27 +136,6 @@ public class GameServers : IDisposable
 		return File.Exists(lFile) ? File.ReadAllBytes(lFile) : null;
 	}
 
-	/// <summary>
-	/// The token of the account the bearer names for an experience; none without an account.
-	/// </summary>
-	private byte[] Token(string aExperience, string aAuthorization)
-	{
-		if (aAuthorization == null || !aAuthorization.StartsWith(BEARER))
-		{
-			return null;
-		}
-		string lKey = aAuthorization.Substring(BEARER.Length) + "/" + aExperience;
-		string lToken;
-		lock (m_Tokens)
-		{
-			if (!m_Tokens.TryGetValue(lKey, out lToken))
-			{
-				m_Tokens[lKey] = lToken = Guid.NewGuid().ToString("N");
-			}
-		}
-		return Encoding.UTF8.GetBytes("{\"Token\": \"" + lToken + "\"}");
-	}
-
 	private string BundleFolder
 	{
 		get { return Path.Combine(m_DataFolder, "Bundles"); }
@@ -180,6 +161,27 @@ public class GameServers : IDisposable
 			}
 			return lStream.ToArray();
 		}
+	}
+
+	/// <summary>
+	/// The token of the account the bearer names for an experience; none without an account.
+	/// </summary>
+	private byte[] Token(string aExperience, string aAuthorization)
+	{
+		if (aAuthorization == null || !aAuthorization.StartsWith(BEARER))
+		{
+			return null;
+		}
+		string lKey = aAuthorization.Substring(BEARER.Length) + "/" + aExperience;
+		string lToken;
+		lock (m_Tokens)
+		{
+			if (!m_Tokens.TryGetValue(lKey, out lToken))
+			{
+				m_Tokens[lKey] = lToken = Guid.NewGuid().ToString("N");
+			}
+		}
+		return Encoding.UTF8.GetBytes("{\"Token\": \"" + lToken + "\"}");
 	}
 
 	public void Dispose()
