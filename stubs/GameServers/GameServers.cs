@@ -11,12 +11,7 @@ using System.Text;
 using System.Threading;
 using BelmeZa;
 
-/// <summary>
-/// Also the account server: it gives the account a request bears a token an experience, made at its first request and
-/// kept while the server runs. The fixed hosts the code names come as ping/HOST/PATH: a path served here is
-/// answered, anything else is a connection check.
-/// </summary>
-public class GameServers : IDisposable
+public partial class GameServers : IDisposable
 {
 	private const string PLATFORM_TOKEN = "PLATFORM";
 	private const string BUNDLE_CONFIG_NAME = "AssetsBundle-Android.bytes";
@@ -24,15 +19,10 @@ public class GameServers : IDisposable
 	/// The bundle version the redirect answer announces and the bundle config carries.
 	/// </summary>
 	private const int BUNDLE_VERSION = 1;
-	private const string BEARER = "Bearer ";
 
 	private readonly string m_DataFolder;
 	private readonly string m_Platform;
 	private readonly HttpListener m_Listener = new HttpListener();
-	/// <summary>
-	/// Token by account id and experience.
-	/// </summary>
-	private readonly System.Collections.Generic.Dictionary<string, string> m_Tokens = new System.Collections.Generic.Dictionary<string, string>();
 
 	public string Root { get; private set; }
 	/// <summary>
@@ -73,7 +63,7 @@ public class GameServers : IDisposable
 			byte[] lBody = null;
 			try
 			{
-				lBody = Answer(Uri.UnescapeDataString(lContext.Request.Url.AbsolutePath).Trim('/'), lContext.Request.Headers["Authorization"]);
+				lBody = Answer(Uri.UnescapeDataString(lContext.Request.Url.AbsolutePath).Trim('/'), lContext.Request);
 			}
 			catch (Exception e)
 			{
@@ -90,19 +80,20 @@ public class GameServers : IDisposable
 	}
 
 	/// <summary>
-	/// The body for a path (and the request's Authorization header), null for not found.
+	/// The body for a path, null for not found.
 	/// </summary>
-	private byte[] Answer(string aPath, string aAuthorization)
+	private byte[] Answer(string aPath, HttpListenerRequest aRequest)
 	{
 		string[] lParts = aPath.Split(new[] { '/' }, 5);
+		// A fixed host the code names comes as ping/<host>/<path>: a path served here is answered, anything else is a
+		// connection check.
 		if (lParts[0] == "ping")
 		{
-			return (lParts.Length > 2 ? Answer(aPath.Split(new[] { '/' }, 3)[2], aAuthorization) : null) ?? Encoding.UTF8.GetBytes("OK");
+			return (lParts.Length > 2 ? Answer(aPath.Split(new[] { '/' }, 3)[2], aRequest) : null) ?? Encoding.UTF8.GetBytes("OK");
 		}
-		// legoid/token/<experience>.json
-		if (lParts[0] == "legoid" && lParts.Length == 3 && lParts[1] == "token")
+		if (lParts[0] == "legoid")
 		{
-			return Token(lParts[2], aAuthorization);
+			return AnswerAccount(aPath, aRequest);
 		}
 		if (lParts[0] == "whereto")
 		{
@@ -161,27 +152,6 @@ public class GameServers : IDisposable
 			}
 			return lStream.ToArray();
 		}
-	}
-
-	/// <summary>
-	/// The token of the account the bearer names for an experience; none without an account.
-	/// </summary>
-	private byte[] Token(string aExperience, string aAuthorization)
-	{
-		if (aAuthorization == null || !aAuthorization.StartsWith(BEARER))
-		{
-			return null;
-		}
-		string lKey = aAuthorization.Substring(BEARER.Length) + "/" + aExperience;
-		string lToken;
-		lock (m_Tokens)
-		{
-			if (!m_Tokens.TryGetValue(lKey, out lToken))
-			{
-				m_Tokens[lKey] = lToken = Guid.NewGuid().ToString("N");
-			}
-		}
-		return Encoding.UTF8.GetBytes("{\"Token\": \"" + lToken + "\"}");
 	}
 
 	public void Dispose()
