@@ -1,8 +1,9 @@
-// Stand-in for the account (sign-in) SDK: a sign-in service over an account store (a plain file in persistent data, one
-// account a line: name, tab, id) and a session file naming the signed-in account; signed out until a call signs in. Register
-// makes an account and signs it in, Login signs in the last account made (refused without one), each answering from its page on
-// the next frame (the app loses focus while the page is up, as on a device); no account service is reached;
-// web requests are plain HTTP requests, carrying the signed-in account as a bearer Authorization header.
+// Stand-in for the account (sign-in) SDK: a sign-in service over an account store (a plain file in persistent data,
+// one account a line: name, tab, id) and a session file naming the signed-in account; signed out until a call signs
+// in. Register makes an account and signs it in, Login signs in the last account made (refused without one), each
+// answering from its page on the next frame (the app loses focus while the page is up, as on a device); no account
+// service is reached. Web requests are plain HTTP requests, bearing the signed-in account unless the caller gives an
+// Authorization header.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -110,7 +111,7 @@ namespace LEGO.LEGOIDSDK
 		{
 			Dictionary<string, string> lHeaders = new Dictionary<string, string>(aHeaders ?? new Dictionary<string, string>());
 			string[] lAccount = SignedInAccount;
-			if (lAccount != null)
+			if (lAccount != null && !lHeaders.ContainsKey("Authorization"))
 			{
 				lHeaders["Authorization"] = "Bearer " + lAccount[1];
 			}
