@@ -106,6 +106,24 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
+    public void G17_AForbiddenBackShowsItsNoticeForTwoSeconds_AndAnotherPressMeanwhileRestartsThem()
+    {
+        using (BootToSplash())
+        {
+            Func<bool> vShown = () => UnityScreenManagerGame.Instance.ContainsActiveScreen(EScreenMap.Value[EScreen.BackForbidden].m_Screen);
+            PopupManagerGame.Instance.ShowForbiddenBackButton();
+            EngineLoop.Step(60);
+            Assert.True(vShown());
+
+            PopupManagerGame.Instance.ShowForbiddenBackButton();
+            EngineLoop.Step(70);
+            Assert.True(vShown());
+            EngineLoop.Step(50);
+            Assert.False(vShown());
+        }
+    }
+
+    [Fact]
     public void G17_ALoginWithoutConnectionShowsTheConnectionLostPopup_AndARetryThatConnectsClosesIt()
     {
         using (GameServers vServers = BootToSplash())
