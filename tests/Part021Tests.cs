@@ -229,20 +229,14 @@ public class Part021Tests : IDisposable
         Assert.False(lAnimator.enabled);
     }
 
+    // G05: from the splash's account buttons: a login with no account is refused, register, log out through the
+    // confirmation popup, and log in again with the token from the account server stand-in.
     [Fact]
-    public void TappingTheSplashAccountButtonLogsInThroughItsPersistentCall()
+    public void TheSplashAccountButtonsRegisterLogOutAndLogInWithTheServersToken()
     {
-        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-account.txt");
-        File.WriteAllLines(vScript, new[] { "tap AccountButton", "frames 50" });
-        try
-        {
-            Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000", "--input", vScript }));
-            Assert.True(LEGO.LEGOIDSDK.ModulesLEGOID.LEGOID(LEGO.LEGOSDK.Modules).LoggedIn);
-        }
-        finally
-        {
-            LEGO.LEGOIDSDK.ModulesLEGOID.LEGOID(LEGO.LEGOSDK.Modules).Logout(s => { });
-        }
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("SplashAccount.txt") }));
+        Assert.True(LEGO.LEGOIDSDK.ModulesLEGOID.LEGOID(LEGO.LEGOSDK.Modules).LoggedIn);
+        Assert.NotEmpty(LegoIdManager.Instance.Token);
     }
 
     [Fact]
@@ -288,6 +282,7 @@ public class Part021Tests : IDisposable
     /// </summary>
     static GameServers BootToSplash(string aFolder)
     {
+        ResetGame();
         string vData = Path.Combine(Path.GetTempPath(), "Part021Tests", aFolder);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", vData);
         if (Directory.Exists(vData))
@@ -498,7 +493,7 @@ public class Part021Tests : IDisposable
     public void ADragAcrossOneAxisOnlyLeavesTheCheatScreenClosed()
     {
         string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-drag.txt");
-        File.WriteAllLines(vScript, new[] { "drag AccountButton -1600 -100", "frames 20" });
+        File.WriteAllLines(vScript, new[] { "wait InfoPopup", "frames 5", "tap ResumeButton", "frames 10", "drag AccountButton -1600 -100", "frames 20" });
 
         Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", vScript));
 
@@ -566,5 +561,162 @@ public class Part021Tests : IDisposable
         }
         EngineLoop.Step(60);
         Assert.False(UnityScreenManagerGame.Instance.IsTransitioning);
+    }
+
+    /// <summary>
+    /// Starts the server stand-ins and points the game at them as Program.Main does, boots from empty persistent data
+    /// and runs frames until the splash screen's buttons are enabled.
+    /// </summary>
+    static GameServers BootToSplash()
+    {
+        GameServers vServers = BootToSplash("Account");
+        EngineLoop.Step(30);
+        return vServers;
+    }
+
+    static SplashScreen Splash { get { return Object.FindObjectOfType<SplashScreen>(); } }
+
+    static void RunUntil(Func<bool> aCondition, int aMaxFrames)
+    {
+        for (int i = 0; i < aMaxFrames && !aCondition(); i++)
+        {
+            EngineLoop.Step();
+        }
+        Assert.True(aCondition());
+    }
+
+    static T Shown<T>() where T : Component
+    {
+        return Object.FindObjectsOfType<T>().SingleOrDefault(c => c.gameObject.activeInHierarchy);
+    }
+
+    [Fact]
+    public void G17_InfoPopupShowsItsTextsAndButtons_AndItsButtonRunsTheCallbackAndClosesIt()
+    {
+        using (BootToSplash())
+        {
+            bool vCalled = false;
+            PopupManagerGame.Instance.ShowInfoPopup("Title", "Description", () => vCalled = true);
+            RunUntil(() => Shown<GenericPopupInfo>() != null, 30);
+            GenericPopupInfo vPopup = Shown<GenericPopupInfo>();
+            Assert.Equal("Description", vPopup.Description.text);
+            Assert.Equal(new[] { GenericPopupInfo.EButtonId.RESUME }, vPopup.m_ButtonList.Where(b => b.gameObject.activeSelf).Select(b => b.m_Id).ToArray());
+            Assert.True(PopupManagerGame.Instance.IsPopupActive());
+
+            vPopup.OKButtonClick();
+            EngineLoop.Step(10);
+            Assert.True(vCalled);
+            Assert.Null(Shown<GenericPopupInfo>());
+            Assert.False(PopupManagerGame.Instance.IsPopupActive());
+        }
+    }
+
+    [Fact]
+    public void G17_AnAnnouncementWaitsWhileOneOfTheSamePriorityIsShown()
+    {
+        using (BootToSplash())
+        {
+            PopupManagerGame.Instance.ShowLegoIdPopup();
+            PopupManagerGame.Instance.ShowDoubleXPRewardPopup(new object[] { null, null, LoginLegoIdPopup.ButtonConfig.GAUNTLET_INCENTIVE });
+            EngineLoop.Step(10);
+            LoginLegoIdPopup vFirst = Shown<LoginLegoIdPopup>();
+            Assert.True(vFirst.m_SkipButton.gameObject.activeSelf);
+
+            vFirst.OnCloseScreen();
+            RunUntil(() => Shown<LoginLegoIdPopup>() != null && Shown<LoginLegoIdPopup>() != vFirst, 30);
+            Assert.True(Shown<LoginLegoIdPopup>().m_CloseButton.gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void G17_AForbiddenBackShowsItsNoticeForTwoSeconds_AndAnotherPressMeanwhileRestartsThem()
+    {
+        using (BootToSplash())
+        {
+            Func<bool> vShown = () => UnityScreenManagerGame.Instance.ContainsActiveScreen(EScreenMap.Value[EScreen.BackForbidden].m_Screen);
+            PopupManagerGame.Instance.ShowForbiddenBackButton();
+            EngineLoop.Step(60);
+            Assert.True(vShown());
+
+            PopupManagerGame.Instance.ShowForbiddenBackButton();
+            EngineLoop.Step(70);
+            Assert.True(vShown());
+            EngineLoop.Step(50);
+            Assert.False(vShown());
+        }
+    }
+
+    [Fact]
+    public void G17_ALoginWithoutConnectionShowsTheConnectionLostPopup_AndARetryThatConnectsClosesIt()
+    {
+        using (GameServers vServers = BootToSplash())
+        {
+            WebRedirect.Clear();
+            WebRedirect.Add("https://", "http://127.0.0.1:1/");
+            Splash.OnLegoIDLogIn();
+            RunUntil(() => Shown<ConnectionLostUi>() != null, 60);
+            Assert.True(Splash.m_Offline.activeSelf);
+            Assert.Null(Shown<LoadingPopup>());
+
+            WebRedirect.Clear();
+            WebRedirect.Add("https://", vServers.PingUrl + "/");
+            Shown<ConnectionLostUi>().OnRetryClick();
+            RunUntil(() => Shown<ConnectionLostUi>() == null, 60);
+        }
+    }
+
+    [Fact]
+    public void G18_AToastIsShownOnTheToastScreenInItsKindsPanel()
+    {
+        using (BootToSplash())
+        {
+            UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ToastScreen);
+            EngineLoop.Step(10);
+            ToastManager.Instance.AddShopToast();
+            EngineLoop.Step(2);
+            GeneralToast vToast = Shown<GeneralToast>();
+            Assert.Same(Shown<ToastScreen>().m_ParentToast, vToast.transform.parent);
+            Assert.Equal(new[] { "Shop" }, vToast.m_PanelUsed.Where(p => p.activeSelf).Select(p => p.name));
+        }
+    }
+
+    [Fact]
+    public void G05_RegisterLogOutAndLogInFromTheSplash_TheServerGivesTheAccountItsToken()
+    {
+        using (BootToSplash())
+        {
+            Splash.OnLegoIDRegister();
+            RunUntil(() => LegoIdManager.Instance.IsTokenRetrieved, 60);
+            string vToken = LegoIdManager.Instance.Token;
+            Assert.Equal("Player1", LegoIdManager.Instance.UserName);
+            RunUntil(() => Splash.m_LoggedIn.activeSelf && Shown<LoadingPopup>() == null, 30);
+
+            Splash.OnLegoIDLogOut();
+            RunUntil(() => Shown<GenericPopupInfo>() != null, 60);
+            Shown<GenericPopupInfo>().OKButtonClick();
+            RunUntil(() => !LegoIdManager.Instance.IsTokenRetrieved && !LegoIdManager.Instance.IsLoggedIn, 30);
+            Assert.False(Splash.m_LoggedIn.activeSelf);
+
+            Splash.OnLegoIDLogIn();
+            RunUntil(() => LegoIdManager.Instance.IsTokenRetrieved, 60);
+            Assert.Equal(vToken, LegoIdManager.Instance.Token);
+        }
+    }
+
+    [Fact]
+    public void G05_ALoginWithNoAccountIsRefused_ClosesTheLoadingPopup_AndLeavesTheSplashReadyToRegister()
+    {
+        using (BootToSplash())
+        {
+            Splash.OnLegoIDLogIn();
+            EngineLoop.Step(30);
+            Assert.False(LegoIdManager.Instance.IsLoggedIn);
+            Assert.False(LegoIdManager.Instance.IsTokenRetrieved);
+            Assert.Null(Shown<LoadingPopup>());
+            Assert.True(Splash.m_LogInRegister.activeSelf);
+
+            Splash.OnLegoIDRegister();
+            RunUntil(() => LegoIdManager.Instance.IsTokenRetrieved, 60);
+        }
     }
 }

@@ -93,14 +93,20 @@ public partial class GameServers : IDisposable
 			return lCloud;
 		}
 		string[] lParts = aPath.Split(new[] { '/' }, 5);
+		// A fixed host the code names comes as ping/<host>/<path>: a path served here is answered, anything else is a
+		// connection check.
 		if (lParts[0] == "ping")
 		{
-			return Encoding.UTF8.GetBytes("OK");
+			return (lParts.Length > 2 ? Answer(aPath.Split(new[] { '/' }, 3)[2], aRequest) : null) ?? Encoding.UTF8.GetBytes("OK");
+		}
+		if (lParts[0] == "legoid")
+		{
+			return AnswerAccount(aPath, aRequest);
 		}
 		if (lParts[0] == "whereto")
 		{
 			return Encoding.UTF8.GetBytes(string.Format(
-				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"bundleversion\": {1}, " +
+				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"legoidserverURL\": \"{0}/legoid\", \"bundleversion\": {1}, " +
 				"\"bundleDownloadTimeout\": 30, \"bundleSimultaneousDownload\": 1, \"displayedNewsItem\": 3, \"displayedVideoItems\": 3, " +
 				"\"finalNodeActive\": false}}}}", Root, BUNDLE_VERSION));
 		}

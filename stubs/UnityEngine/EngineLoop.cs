@@ -39,6 +39,7 @@ namespace UnityEngine
 			Time.Reset();
 			Physics.Reset();
 			Resources.ClearCache();
+			PlayerPrefs.Reset();
 			SceneManagement.SceneManager.Reset();
 			Input.NextFrame(true);
 		}

@@ -26,6 +26,9 @@ namespace UnityEngine
             }
         }
 
+        /// Read again from the file on next use (a new launch).
+        internal static void Reset() { s_Path = null; }
+
         static void Set(string key, string value) { Values[key] = value; Save(); }
 
         static bool TryGet(string key, string prefix, out string value)
