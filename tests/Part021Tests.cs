@@ -248,6 +248,42 @@ public class Part021Tests : IDisposable
         Assert.False(LoadingTransitionManager.Instance.ShowLoadingTips);
     }
 
+    // G43: a dialog of the map shows its lines in the popup with the speaker's name, a tap finishing a line's typing and
+    // a later tap (after the popup's delay) going on; past the last line the popup hides and the caller is told.
+    [Fact]
+    public void ADialogShowsItsLinesWithTheSpeakerAndTapsGoOnToItsEnd()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        bool vDone = false;
+        DialogManager.Instance.ShowDialog(EDialog.DialogMerlokPowerIntro, () => vDone = true);
+        DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
+        DialogPanel vPanel = vPopup.DialogPanelList[0];
+        Assert.True(vPanel.gameObject.activeInHierarchy);
+        Assert.Equal("Merlok 2.0", vPanel.m_NameLabel.text);
+
+        Tap();
+        Assert.Equal("These are your NEXO Powers. Each shield you scan adds one to the collection.", vPanel.m_MessageLabel.text);
+        Tap();
+        Assert.StartsWith("These", vPanel.m_MessageLabel.text);
+        EngineLoop.Step(100);
+        Tap();
+        EngineLoop.Step(100);
+        Assert.Equal("Tap a power to see what it does.", vPanel.m_MessageLabel.text);
+        Assert.False(vDone);
+        Tap();
+        Assert.True(vDone);
+        Assert.False(vPopup.gameObject.activeSelf);
+        Assert.False(DialogManager.Instance.IsVisible);
+    }
+
+    static void Tap()
+    {
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Step();
+    }
+
     static void RunUntilLevelLoaded()
     {
         EngineLoop.Step();
