@@ -276,6 +276,37 @@ public class Part021Tests : IDisposable
         Assert.False(DialogManager.Instance.IsVisible);
     }
 
+    // G42: the end-game scene's launcher preloads its cutscene from the mapper and plays it: its actor, VFX and sound
+    // are loaded, its dialog line waits for taps, and once it ends the launcher goes back to the world map.
+    [Fact]
+    public void TheEndGameCutscenePlaysItsTracksWaitsOnItsDialogThenGoesToTheWorldMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        UnityScreenManagerGame.Instance.ChangeLevel(EScene.EndGameVideoScene);
+        RunUntilLevelLoaded();
+        CutsceneLoader vLoader = CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017);
+        Assert.NotNull(vLoader);
+        Assert.True(vLoader.m_Loaded);
+        Assert.NotNull(vLoader.m_ActorInstantiators[0].m_VisualGO);
+        EngineLoop.Step(60);
+        DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
+        Assert.True(vPopup.gameObject.activeSelf);
+        Assert.Equal(CinemaDirector.Cutscene.CutsceneState.Playing, vLoader.m_Cutscene.State);
+        float vTime = vLoader.m_Cutscene.RunningTime;
+        EngineLoop.Step(30);
+        Assert.Equal(vTime, vLoader.m_Cutscene.RunningTime);
+        Tap();
+        Tap();
+        Assert.False(vPopup.gameObject.activeSelf);
+        for (int i = 0; i < 600 && UnityScreenManagerGame.Instance.CurrentLevel != EScene.WorldMap; i++)
+        {
+            EngineLoop.Step();
+        }
+        RunUntilLevelLoaded();
+        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+        Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017));
+    }
+
     static void Tap()
     {
         Input.SetMouseButton(0, true);

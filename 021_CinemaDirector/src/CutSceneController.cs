@@ -31,6 +31,7 @@ public class CutSceneController : MonoBehaviour
 
     private void OnBackButton()
     {
+        MonoSingleton<PopupManagerGame>.Instance.ShowForbiddenBackButton();
     }
 
     public void UnregisterAndroidCallback()
