@@ -307,6 +307,37 @@ public class Part021Tests : IDisposable
         Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017));
     }
 
+    // G42: a cutscene seen before, in a mission already won, can be skipped: a double tap brings the skip button, whose
+    // tap ends the cutscene at once (the callers are told it finished) and hides the button.
+    [Fact]
+    public void ADoubleTapOnAnInGameCutsceneSeenBeforeShowsTheSkipButtonThatEndsIt()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        MissionData vMission = ScriptableObject.CreateInstance<MissionData>();
+        vMission.MissionOrder = 3;
+        CombatManager.Instance.SetMissionData(vMission);
+        ProgressionManager.Instance.CompleteMission(3);
+        CutscenePreloader vPreloader = null;
+        CutsceneManager.Instance.PreloadCutscene(ECutscene.Clay_Fortrex_Intro, p => vPreloader = p);
+        EngineLoop.Step(5);
+        bool vFinished = false;
+        vPreloader.PlayCutscene(Vector3.zero, l => vFinished = true, false);
+        EngineLoop.Step(10);
+
+        Tap();
+        Tap();
+        EngineLoop.Step(10);
+        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests", "Skip.txt");
+        File.WriteAllText(vScript, "tap SkipButton\n");
+        Assert.Null(InputScript.Run(vScript));
+
+        Assert.True(vFinished);
+        Assert.Equal(CinemaDirector.Cutscene.CutsceneState.Inactive, vPreloader.m_CutsceneLoader.m_Cutscene.State);
+        Assert.True(vPreloader.m_CutsceneLoader.m_Cutscene.RunningTime < 1f);
+        EngineLoop.Step(10);
+        Assert.Null(GameObject.Find("SkipButton"));
+    }
+
     static void Tap()
     {
         Input.SetMouseButton(0, true);
