@@ -338,6 +338,82 @@ public class Part021Tests : IDisposable
         Assert.Null(GameObject.Find("SkipButton"));
     }
 
+    // G15: the sharer's QR code of a power, seen by the camera (the stand-in reading the image file its setting names),
+    // gives the pixels the code reader decodes, and the sharer reads back the shared power and level; an image without a
+    // code gives the reader nothing.
+    [Fact]
+    public void APowerSharedByQRCodeIsReadBackFromTheCameraImage()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        EPower vPower = EPower.STRONGHOLD_OF_RESOLUTION;
+        ProgressionManager.PowerProgressionManager.ScanPower(vPower, 60, null, true);
+        PowerColorData vColors = EPowerColorMap.GetPowerColorData(EPowerColor.BLUE);
+        Texture2D vCode = null;
+        PowerSharer.GenerateQRCode(vPower, vColors.m_QRCodeBGColor, vColors.m_QRCodeFGColor, 4f, t => vCode = t);
+        Assert.NotNull(vCode);
+
+        string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests", "Camera.pgm");
+        string vOldImage = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
+        Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vImage);
+        try
+        {
+            WriteCameraImage(vImage, vCode);
+            string vText = ReadCodeFromCamera();
+            GenericPowerData vShared = null;
+            int vLevel = -1;
+            PowerSharer.DecodeQRCode(vText, (d, l) => { vShared = d; vLevel = l; }, e => Assert.True(false, e.ToString()));
+            Assert.Equal(vPower, vShared.PowerID);
+            Assert.Equal(3, vLevel);
+
+            WriteCameraImage(vImage, new Texture2D(64, 64));
+            Assert.Null(ReadCodeFromCamera());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vOldImage);
+            QRCodeHandler.StopCodeReader();
+            Vuforia.CameraDevice.Instance.Stop();
+        }
+    }
+
+    /// <summary>
+    /// What the camera sees of a texture: a grayscale PGM file, rows from the top.
+    /// </summary>
+    static void WriteCameraImage(string aPath, Texture2D aTexture)
+    {
+        using (var vFile = new BinaryWriter(File.Create(aPath)))
+        {
+            vFile.Write(System.Text.Encoding.ASCII.GetBytes(string.Format("P5\n{0} {1}\n255\n", aTexture.width, aTexture.height)));
+            for (int y = aTexture.height - 1; y >= 0; y--)
+            {
+                for (int x = 0; x < aTexture.width; x++)
+                {
+                    Color vColor = aTexture.GetPixel(x, y);
+                    vFile.Write((byte)((0.299f * vColor.r + 0.587f * vColor.g + 0.114f * vColor.b) * 255f));
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// As the single scan flow does: the camera's frames go to the code reader until it reads a code (or a few seconds).
+    /// </summary>
+    static string ReadCodeFromCamera()
+    {
+        string vText = null;
+        QRCodeHandler.StopCodeReader();
+        System.Threading.Thread.Sleep(600);
+        QRCodeHandler.StartCodeReader(t => vText = t);
+        Vuforia.CameraDevice.Instance.Start();
+        Vuforia.Image vFrame = Vuforia.CameraDevice.Instance.GetCameraImage(Scanner.CAM_PIXEL_FORMAT);
+        QRCodeHandler.UpdateCodeReaderSource(vFrame.Pixels, vFrame.Width, vFrame.Height);
+        for (int i = 0; i < 40 && vText == null; i++)
+        {
+            System.Threading.Thread.Sleep(100);
+        }
+        return vText;
+    }
+
     static void Tap()
     {
         Input.SetMouseButton(0, true);

@@ -1,4 +1,9 @@
-// Stand-in for the Vuforia library: the device camera; it starts and stops, takes any mode and delivers no frames.
+// Stand-in for the Vuforia library: the device camera; it starts and stops and takes any mode; while it runs, its frame is
+// the image file (binary PGM, grayscale) that the setting VUFORIA_CAMERA_IMAGE names, none without one.
+using System;
+using System.IO;
+using System.Text;
+
 namespace Vuforia
 {
 	public class CameraDevice
@@ -17,7 +22,30 @@ namespace Vuforia
 		public bool SetFocusMode(FocusMode aMode) { return true; }
 		public bool SetFlashTorchMode(bool aOn) { return true; }
 		public bool SetFrameFormat(Image.PIXEL_FORMAT aFormat, bool aEnabled) { return true; }
-		/// No camera frame: null.
-		public Image GetCameraImage(Image.PIXEL_FORMAT aFormat) { return null; }
+
+		/// The named image's pixels, rows from the top; null while stopped or without an image.
+		public Image GetCameraImage(Image.PIXEL_FORMAT aFormat)
+		{
+			string lPath = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
+			if (!m_Active || string.IsNullOrEmpty(lPath) || !File.Exists(lPath))
+				return null;
+			byte[] lFile = File.ReadAllBytes(lPath);
+			// Header: "P5", width, height, max value, each after white space, then one white space and the pixels.
+			int lPos = 0;
+			string[] lHeader = new string[4];
+			for (int i = 0; i < 4; i++)
+			{
+				while (char.IsWhiteSpace((char)lFile[lPos])) lPos++;
+				int lStart = lPos;
+				while (!char.IsWhiteSpace((char)lFile[lPos])) lPos++;
+				lHeader[i] = Encoding.ASCII.GetString(lFile, lStart, lPos - lStart);
+			}
+			if (lHeader[0] != "P5")
+				return null;
+			Image lImage = new Image { Width = int.Parse(lHeader[1]), Height = int.Parse(lHeader[2]) };
+			lImage.Pixels = new byte[lImage.Width * lImage.Height];
+			Array.Copy(lFile, lPos + 1, lImage.Pixels, 0, lImage.Pixels.Length);
+			return lImage;
+		}
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Vuforia library: the tracker manager with its object tracker and data sets (a data set loads when its
-// file exists; nothing is tracked).
+// file exists); a tracker runs between Start and Stop.
 using System.IO;
 
 namespace Vuforia
@@ -21,8 +21,9 @@ namespace Vuforia
 
 	public abstract class Tracker
 	{
-		public bool Start() { return true; }
-		public void Stop() { }
+		public bool IsActive { get; private set; }
+		public bool Start() { IsActive = true; return true; }
+		public void Stop() { IsActive = false; }
 	}
 
 	public class ObjectTracker : Tracker
