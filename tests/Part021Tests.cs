@@ -253,27 +253,29 @@ public class Part021Tests : IDisposable
     [Fact]
     public void ADialogShowsItsLinesWithTheSpeakerAndTapsGoOnToItsEnd()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
-        bool vDone = false;
-        DialogManager.Instance.ShowDialog(EDialog.DialogMerlokPowerIntro, () => vDone = true);
-        DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
-        DialogPanel vPanel = vPopup.DialogPanelList[0];
-        Assert.True(vPanel.gameObject.activeInHierarchy);
-        Assert.Equal("Merlok 2.0", vPanel.m_NameLabel.text);
+        using (BootToSplash("Dialog"))
+        {
+            bool vDone = false;
+            DialogManager.Instance.ShowDialog(EDialog.DialogMerlokPowerIntro, () => vDone = true);
+            DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
+            DialogPanel vPanel = vPopup.DialogPanelList[0];
+            Assert.True(vPanel.gameObject.activeInHierarchy);
+            Assert.Equal("Merlok 2.0", vPanel.m_NameLabel.text);
 
-        Tap();
-        Assert.Equal("These are your NEXO Powers. Each shield you scan adds one to the collection.", vPanel.m_MessageLabel.text);
-        Tap();
-        Assert.StartsWith("These", vPanel.m_MessageLabel.text);
-        EngineLoop.Step(100);
-        Tap();
-        EngineLoop.Step(100);
-        Assert.Equal("Tap a power to see what it does.", vPanel.m_MessageLabel.text);
-        Assert.False(vDone);
-        Tap();
-        Assert.True(vDone);
-        Assert.False(vPopup.gameObject.activeSelf);
-        Assert.False(DialogManager.Instance.IsVisible);
+            Tap();
+            Assert.Equal("These are your NEXO Powers. Each shield you scan adds one to the collection.", vPanel.m_MessageLabel.text);
+            Tap();
+            Assert.StartsWith("These", vPanel.m_MessageLabel.text);
+            EngineLoop.Step(100);
+            Tap();
+            EngineLoop.Step(100);
+            Assert.Equal("Tap a power to see what it does.", vPanel.m_MessageLabel.text);
+            Assert.False(vDone);
+            Tap();
+            Assert.True(vDone);
+            Assert.False(vPopup.gameObject.activeSelf);
+            Assert.False(DialogManager.Instance.IsVisible);
+        }
     }
 
     // G42: the end-game scene's launcher preloads its cutscene from the mapper and plays it: its actor, VFX and sound
@@ -281,30 +283,35 @@ public class Part021Tests : IDisposable
     [Fact]
     public void TheEndGameCutscenePlaysItsTracksWaitsOnItsDialogThenGoesToTheWorldMap()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
-        UnityScreenManagerGame.Instance.ChangeLevel(EScene.EndGameVideoScene);
-        RunUntilLevelLoaded();
-        CutsceneLoader vLoader = CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017);
-        Assert.NotNull(vLoader);
-        Assert.True(vLoader.m_Loaded);
-        Assert.NotNull(vLoader.m_ActorInstantiators[0].m_VisualGO);
-        EngineLoop.Step(60);
-        DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
-        Assert.True(vPopup.gameObject.activeSelf);
-        Assert.Equal(CinemaDirector.Cutscene.CutsceneState.Playing, vLoader.m_Cutscene.State);
-        float vTime = vLoader.m_Cutscene.RunningTime;
-        EngineLoop.Step(30);
-        Assert.Equal(vTime, vLoader.m_Cutscene.RunningTime);
-        Tap();
-        Tap();
-        Assert.False(vPopup.gameObject.activeSelf);
-        for (int i = 0; i < 600 && UnityScreenManagerGame.Instance.CurrentLevel != EScene.WorldMap; i++)
+        using (BootToSplash("Cutscene"))
         {
+            UnityScreenManagerGame.Instance.ChangeLevel(EScene.EndGameVideoScene);
+            RunUntilLevelLoaded();
+            CutsceneLoader vLoader = CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017);
+            Assert.NotNull(vLoader);
+            Assert.True(vLoader.m_Loaded);
+            Assert.NotNull(vLoader.m_ActorInstantiators[0].m_VisualGO);
+            EngineLoop.Step(60);
+            DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
+            Assert.True(vPopup.gameObject.activeSelf);
+            Assert.Equal("Merlok 2.0", vPopup.DialogPanelList[0].m_NameLabel.text);
+            Assert.Equal(CinemaDirector.Cutscene.CutsceneState.Playing, vLoader.m_Cutscene.State);
+            float vTime = vLoader.m_Cutscene.RunningTime;
+            EngineLoop.Step(30);
+            Assert.Equal(vTime, vLoader.m_Cutscene.RunningTime);
+            Assert.Equal("The Monstrox is beaten and Knighton is safe again. Well done, knights!", vPopup.DialogPanelList[0].m_MessageLabel.text);
+            Tap();
+            Assert.False(vPopup.gameObject.activeSelf);
             EngineLoop.Step();
+            Assert.True(vLoader.m_Cutscene.RunningTime > vTime);
+            for (int i = 0; i < 600 && UnityScreenManagerGame.Instance.CurrentLevel != EScene.WorldMap; i++)
+            {
+                EngineLoop.Step();
+            }
+            RunUntilLevelLoaded();
+            Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+            Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017));
         }
-        RunUntilLevelLoaded();
-        Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
-        Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017));
     }
 
     // G42: a cutscene seen before, in a mission already won, can be skipped: a double tap brings the skip button, whose
