@@ -383,6 +383,40 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // G15: a code the sharer did not make is not supported, one whose hour has passed (beyond the quarter of an hour
+    // allowed) has expired, and one that starts later than the device's time is told apart.
+    [Fact]
+    public void ASharedPowerCodeIsRefusedWhenNotTheGamesExpiredOrNotStartedYet()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests", "Camera.pgm");
+        string vOldImage = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
+        Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vImage);
+        var vErrors = new System.Collections.Generic.List<EPowerSharerError>();
+        try
+        {
+            QRCodeHandler.GenerateCode("https://example.org/not-a-power", Color.white, Color.black, t => WriteCameraImage(vImage, t));
+            PowerSharer.DecodeQRCode(ReadCodeFromCamera(), (d, l) => Assert.True(false), vErrors.Add);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vOldImage);
+            QRCodeHandler.StopCodeReader();
+            Vuforia.CameraDevice.Instance.Stop();
+        }
+
+        long vZone = TimeZone.CurrentTimeZone.GetUtcOffset(new DateTime()).Ticks;
+        Func<double, double, string> vCode = (aStart, aEnd) => string.Join("/", "SHDPWR", "SB034", "2",
+            DateTime.Now.AddMinutes(aStart).Ticks, DateTime.Now.AddMinutes(aEnd).Ticks, vZone);
+        PowerSharer.DecodeQRCode(vCode(-120, -20), (d, l) => Assert.True(false), vErrors.Add);
+        PowerSharer.DecodeQRCode(vCode(20, 120), (d, l) => Assert.True(false), vErrors.Add);
+        int vLevel = 0;
+        PowerSharer.DecodeQRCode(vCode(-120, -10), (d, l) => vLevel = l, vErrors.Add);
+
+        Assert.Equal(new[] { EPowerSharerError.CodeNotSupported, EPowerSharerError.CodeExpired, EPowerSharerError.TimeDifference }, vErrors.ToArray());
+        Assert.Equal(2, vLevel);
+    }
+
     /// <summary>
     /// What the camera sees of a texture: a grayscale PGM file, rows from the top.
     /// </summary>
