@@ -719,4 +719,219 @@ public class Part021Tests : IDisposable
             RunUntil(() => LegoIdManager.Instance.IsTokenRetrieved, 60);
         }
     }
+
+    // G43: a dialog of the map shows its lines in the popup with the speaker's name, a tap finishing a line's typing and
+    // a later tap (after the popup's delay) going on; past the last line the popup hides and the caller is told.
+    [Fact]
+    public void ADialogShowsItsLinesWithTheSpeakerAndTapsGoOnToItsEnd()
+    {
+        using (BootToSplash("Dialog"))
+        {
+            bool vDone = false;
+            DialogManager.Instance.ShowDialog(EDialog.DialogMerlokPowerIntro, () => vDone = true);
+            DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
+            DialogPanel vPanel = vPopup.DialogPanelList[0];
+            Assert.True(vPanel.gameObject.activeInHierarchy);
+            Assert.Equal("Merlok 2.0", vPanel.m_NameLabel.text);
+
+            Tap();
+            Assert.Equal("These are your NEXO Powers. Each shield you scan adds one to the collection.", vPanel.m_MessageLabel.text);
+            Tap();
+            Assert.StartsWith("These", vPanel.m_MessageLabel.text);
+            EngineLoop.Step(100);
+            Tap();
+            EngineLoop.Step(100);
+            Assert.Equal("Tap a power to see what it does.", vPanel.m_MessageLabel.text);
+            Assert.False(vDone);
+            Tap();
+            Assert.True(vDone);
+            Assert.False(vPopup.gameObject.activeSelf);
+            Assert.False(DialogManager.Instance.IsVisible);
+        }
+    }
+
+    // G42: the end-game scene's launcher preloads its cutscene from the mapper and plays it: its actor, VFX and sound
+    // are loaded, its dialog line waits for taps, and once it ends the launcher goes back to the world map.
+    [Fact]
+    public void TheEndGameCutscenePlaysItsTracksWaitsOnItsDialogThenGoesToTheWorldMap()
+    {
+        using (BootToSplash("Cutscene"))
+        {
+            UnityScreenManagerGame.Instance.ChangeLevel(EScene.EndGameVideoScene);
+            RunUntilLevelLoaded();
+            CutsceneLoader vLoader = CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017);
+            Assert.NotNull(vLoader);
+            Assert.True(vLoader.m_Loaded);
+            Assert.NotNull(vLoader.m_ActorInstantiators[0].m_VisualGO);
+            EngineLoop.Step(60);
+            DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
+            Assert.True(vPopup.gameObject.activeSelf);
+            Assert.Equal("Merlok 2.0", vPopup.DialogPanelList[0].m_NameLabel.text);
+            Assert.Equal(CinemaDirector.Cutscene.CutsceneState.Playing, vLoader.m_Cutscene.State);
+            float vTime = vLoader.m_Cutscene.RunningTime;
+            EngineLoop.Step(30);
+            Assert.Equal(vTime, vLoader.m_Cutscene.RunningTime);
+            Assert.Equal("The Monstrox is beaten and Knighton is safe again. Well done, knights!", vPopup.DialogPanelList[0].m_MessageLabel.text);
+            Tap();
+            Assert.False(vPopup.gameObject.activeSelf);
+            EngineLoop.Step();
+            Assert.True(vLoader.m_Cutscene.RunningTime > vTime);
+            for (int i = 0; i < 600 && UnityScreenManagerGame.Instance.CurrentLevel != EScene.WorldMap; i++)
+            {
+                EngineLoop.Step();
+            }
+            RunUntilLevelLoaded();
+            Assert.Equal("WorldMap", SceneManager.GetActiveScene().name);
+            Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.FINAL_BATTLE_OUTRO_2017));
+        }
+    }
+
+    // G42: a cutscene seen before, in a mission already won, can be skipped: a double tap brings the skip button, whose
+    // tap ends the cutscene at once (the callers are told it finished) and hides the button.
+    [Fact]
+    public void ADoubleTapOnAnInGameCutsceneSeenBeforeShowsTheSkipButtonThatEndsIt()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        MissionData vMission = ScriptableObject.CreateInstance<MissionData>();
+        vMission.MissionOrder = 3;
+        CombatManager.Instance.SetMissionData(vMission);
+        ProgressionManager.Instance.CompleteMission(3);
+        CutscenePreloader vPreloader = null;
+        CutsceneManager.Instance.PreloadCutscene(ECutscene.Clay_Fortrex_Intro, p => vPreloader = p);
+        EngineLoop.Step(5);
+        bool vFinished = false;
+        vPreloader.PlayCutscene(Vector3.zero, l => vFinished = true, false);
+        EngineLoop.Step(10);
+
+        Tap();
+        Tap();
+        EngineLoop.Step(10);
+        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests", "Skip.txt");
+        File.WriteAllText(vScript, "tap SkipButton\n");
+        Assert.Null(InputScript.Run(vScript));
+
+        Assert.True(vFinished);
+        Assert.Equal(CinemaDirector.Cutscene.CutsceneState.Inactive, vPreloader.m_CutsceneLoader.m_Cutscene.State);
+        Assert.True(vPreloader.m_CutsceneLoader.m_Cutscene.RunningTime < 1f);
+        EngineLoop.Step(10);
+        Assert.Null(GameObject.Find("SkipButton"));
+    }
+
+    // G15: the sharer's QR code of a power, seen by the camera (the stand-in reading the image file its setting names),
+    // gives the pixels the code reader decodes, and the sharer reads back the shared power and level; an image without a
+    // code gives the reader nothing.
+    [Fact]
+    public void APowerSharedByQRCodeIsReadBackFromTheCameraImage()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        EPower vPower = EPower.STRONGHOLD_OF_RESOLUTION;
+        ProgressionManager.PowerProgressionManager.ScanPower(vPower, 60, null, true);
+        PowerColorData vColors = EPowerColorMap.GetPowerColorData(EPowerColor.BLUE);
+        Texture2D vCode = null;
+        PowerSharer.GenerateQRCode(vPower, vColors.m_QRCodeBGColor, vColors.m_QRCodeFGColor, 4f, t => vCode = t);
+        Assert.NotNull(vCode);
+
+        string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests", "Camera.pgm");
+        string vOldImage = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
+        Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vImage);
+        try
+        {
+            WriteCameraImage(vImage, vCode);
+            string vText = ReadCodeFromCamera();
+            GenericPowerData vShared = null;
+            int vLevel = -1;
+            PowerSharer.DecodeQRCode(vText, (d, l) => { vShared = d; vLevel = l; }, e => Assert.True(false, e.ToString()));
+            Assert.Equal(vPower, vShared.PowerID);
+            Assert.Equal(3, vLevel);
+
+            WriteCameraImage(vImage, new Texture2D(64, 64));
+            Assert.Null(ReadCodeFromCamera());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vOldImage);
+            QRCodeHandler.StopCodeReader();
+            Vuforia.CameraDevice.Instance.Stop();
+        }
+    }
+
+    // G15: a code the sharer did not make is not supported, one whose hour has passed (beyond the quarter of an hour
+    // allowed) has expired, and one that starts later than the device's time is told apart.
+    [Fact]
+    public void ASharedPowerCodeIsRefusedWhenNotTheGamesExpiredOrNotStartedYet()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests", "Camera.pgm");
+        string vOldImage = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
+        Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vImage);
+        var vErrors = new System.Collections.Generic.List<EPowerSharerError>();
+        try
+        {
+            QRCodeHandler.GenerateCode("https://example.org/not-a-power", Color.white, Color.black, t => WriteCameraImage(vImage, t));
+            PowerSharer.DecodeQRCode(ReadCodeFromCamera(), (d, l) => Assert.True(false), vErrors.Add);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vOldImage);
+            QRCodeHandler.StopCodeReader();
+            Vuforia.CameraDevice.Instance.Stop();
+        }
+
+        long vZone = TimeZone.CurrentTimeZone.GetUtcOffset(new DateTime()).Ticks;
+        Func<double, double, string> vCode = (aStart, aEnd) => string.Join("/", "SHDPWR", "SB034", "2",
+            DateTime.Now.AddMinutes(aStart).Ticks, DateTime.Now.AddMinutes(aEnd).Ticks, vZone);
+        PowerSharer.DecodeQRCode(vCode(-120, -20), (d, l) => Assert.True(false), vErrors.Add);
+        PowerSharer.DecodeQRCode(vCode(20, 120), (d, l) => Assert.True(false), vErrors.Add);
+        int vLevel = 0;
+        PowerSharer.DecodeQRCode(vCode(-120, -10), (d, l) => vLevel = l, vErrors.Add);
+
+        Assert.Equal(new[] { EPowerSharerError.CodeNotSupported, EPowerSharerError.CodeExpired, EPowerSharerError.TimeDifference }, vErrors.ToArray());
+        Assert.Equal(2, vLevel);
+    }
+
+    /// <summary>
+    /// What the camera sees of a texture: a grayscale PGM file, rows from the top.
+    /// </summary>
+    static void WriteCameraImage(string aPath, Texture2D aTexture)
+    {
+        using (var vFile = new BinaryWriter(File.Create(aPath)))
+        {
+            vFile.Write(System.Text.Encoding.ASCII.GetBytes(string.Format("P5\n{0} {1}\n255\n", aTexture.width, aTexture.height)));
+            for (int y = aTexture.height - 1; y >= 0; y--)
+            {
+                for (int x = 0; x < aTexture.width; x++)
+                {
+                    Color vColor = aTexture.GetPixel(x, y);
+                    vFile.Write((byte)((0.299f * vColor.r + 0.587f * vColor.g + 0.114f * vColor.b) * 255f));
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// As the single scan flow does: the camera's frames go to the code reader until it reads a code (or a few seconds).
+    /// </summary>
+    static string ReadCodeFromCamera()
+    {
+        string vText = null;
+        QRCodeHandler.StopCodeReader();
+        System.Threading.Thread.Sleep(600);
+        QRCodeHandler.StartCodeReader(t => vText = t);
+        Vuforia.CameraDevice.Instance.Start();
+        Vuforia.Image vFrame = Vuforia.CameraDevice.Instance.GetCameraImage(Scanner.CAM_PIXEL_FORMAT);
+        QRCodeHandler.UpdateCodeReaderSource(vFrame.Pixels, vFrame.Width, vFrame.Height);
+        for (int i = 0; i < 40 && vText == null; i++)
+        {
+            System.Threading.Thread.Sleep(100);
+        }
+        return vText;
+    }
+
+    static void Tap()
+    {
+        Input.SetMouseButton(0, true);
+        EngineLoop.Step();
+        Input.SetMouseButton(0, false);
+        EngineLoop.Step();
+    }
 }
