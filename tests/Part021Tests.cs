@@ -247,14 +247,15 @@ public class Part021Tests : IDisposable
         Assert.Equal(1, Program.Main(new[] { "--fresh", "--frames", "1000", "--input", vScript }));
     }
 
+    // G13, G21: on a first launch the splash's Play plays the intro video for its length, then the onboarding goes on to
+    // its next step and hands over to its first mission.
     [Fact]
     public void PlayOnAFirstLaunchPlaysTheIntroVideoForItsLengthThenHandsOverToTheFirstMission()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
-        Object.FindObjectOfType<SplashScreen>().OnPlayClick();
-
+        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-play.txt");
         // The cached intro video is 40 s long: 2000 frames of 0.02 s.
-        EngineLoop.Step(1900);
+        File.WriteAllLines(vScript, new[] { "tap PlayButton", "frames 1900" });
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", vScript }));
         Assert.True(VideoPlaybackManager.Instance.IsPlaying);
         Assert.Equal(EOnboardingStep.PlayIntroVideo, OnboardingManager.Instance.CurrentOnboardingStep);
 
@@ -264,13 +265,11 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, CombatTransitionManager.Instance.CurrentMissionData.MissionOrder);
     }
 
+    // G19: from a save with the onboarding done, Play goes to the world map without the video.
     [Fact]
     public void PlayWithTheOnboardingDoneGoesToTheWorldMapWithoutTheIntroVideo()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
-        OnboardingManager.Instance.CompleteOnboarding();
-        Object.FindObjectOfType<SplashScreen>().OnPlayClick();
-        EngineLoop.Step(10);
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WorldMap.txt") }));
 
         Assert.False(VideoPlaybackManager.Instance.IsPlaying);
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
