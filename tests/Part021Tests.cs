@@ -248,6 +248,33 @@ public class Part021Tests : IDisposable
         Assert.False(LoadingTransitionManager.Instance.ShowLoadingTips);
     }
 
+    // G51: every power of the enum is mapped (EPowerMap) to its data, which names the Power class the combat HUD adds to
+    // the knight and the specific data it reads, with the FX it preloads into the power pool.
+    [Fact]
+    public void EveryPowerLoadsItsPowerClassAndSpecificDataAtTheBoot()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        foreach (EPower vPower in Enum.GetValues(typeof(EPower)))
+        {
+            if (vPower == EPower.NONE || vPower == EPower.EPOWER_COUNT)
+            {
+                continue;
+            }
+            GenericPowerData vData = PowerUtil.GetPowerData(vPower);
+            Assert.True(vData != null, vPower + " has no power data");
+            Assert.Equal(vPower, vData.PowerID);
+            Assert.True(vData.m_PowerScriptClass != null && vData.m_PowerScriptClass.IsSubclassOf(typeof(Power)) && !vData.m_PowerScriptClass.IsAbstract, vPower + " names no power class");
+            System.Collections.IEnumerator vLoad = vData.LoadSpecificPowerData();
+            while (vLoad.MoveNext()) { }
+            Assert.True(vData.SpecificData != null && vData.SpecificData.RechargeRate > 0, vPower + " has no specific data");
+            Assert.Same(vData, vData.SpecificData.GenericData);
+            foreach (PreloadingData vFX in vData.SpecificData.ToPreload)
+            {
+                Assert.True(vFX.Object.target is GameObject, vPower + " preloads a missing " + vFX.Object.name);
+            }
+        }
+    }
+
     static void RunUntilLevelLoaded()
     {
         EngineLoop.Step();

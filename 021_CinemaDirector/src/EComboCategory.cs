@@ -1,7 +1,48 @@
 /// <summary>
-/// Combo category of a power; the categories themselves come from the EComboCategoryMap asset.
+/// Combo category of a power; each category's data (its conjuration, behavior and outcome phases) comes from the EComboCategoryMap asset.
 /// </summary>
 public enum EComboCategory
 {
-    None
+    None,
+    Animal,
+    Bird,
+    Bull,
+    Chicken,
+    Dragon,
+    Earth,
+    Electricity,
+    Explosion,
+    Feather,
+    Fire,
+    Fish,
+    Fist,
+    Food,
+    Frog,
+    Healing,
+    Ice,
+    Insect,
+    Knight,
+    Light,
+    Lion,
+    Luck,
+    Magic,
+    MeleeWeapon,
+    Merlok,
+    Monster,
+    Plant,
+    Protection,
+    RangedWeapon,
+    Snake,
+    Sound,
+    Space,
+    Speed,
+    Spirit,
+    Squirebot,
+    Sword,
+    Time,
+    Tool,
+    Toxic,
+    Vehicle,
+    Water,
+    Wind
 }
