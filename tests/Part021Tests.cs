@@ -275,6 +275,35 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // G55: each power's combo category (EComboCategoryMap) gives the three phase data a combo is assembled from, each
+    // naming the effect prefab that carries the category's Conjuration, Behavior or Outcome.
+    [Fact]
+    public void EveryPowerHasAComboCategoryWhosePhasesCarryTheirEffects()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        System.Collections.Generic.HashSet<EComboCategory> vUsed = new System.Collections.Generic.HashSet<EComboCategory>();
+        foreach (GenericPowerData vPower in PowerUtil.GetAllPower())
+        {
+            ComboCategoryData vCategory = PowerUtil.GetComboCategoryData(vPower.PowerID);
+            Assert.True(vCategory != null, vPower.PowerID + " has no combo category");
+            Assert.Equal(vPower.m_Category, vCategory.m_Category);
+            vUsed.Add(vCategory.m_Category);
+        }
+        foreach (EComboCategory vCategory in Enum.GetValues(typeof(EComboCategory)))
+        {
+            if (vCategory == EComboCategory.None)
+            {
+                continue;
+            }
+            ComboCategoryData vData = EComboCategoryMap.GetComboCategoryData(vCategory);
+            Assert.True(vData != null, vCategory + " has no data");
+            Assert.NotNull(((GameObject)(vData.m_ConjuringPhase.target as ConjurationPhaseData).m_PhaseFX.target).GetComponent<ComboPowerConjuration>());
+            Assert.NotNull(((GameObject)(vData.m_BehaviorPhase.target as BehaviorPhaseData).m_PhaseFX.target).GetComponent<ComboPowerBehavior>());
+            Assert.NotNull(((GameObject)(vData.m_OutcomePhase.target as OutcomePhaseData).m_PhaseFX.target).GetComponent<ComboPowerOutcome>());
+        }
+        Assert.Equal(Enum.GetValues(typeof(EComboCategory)).Length - 1, vUsed.Count);
+    }
+
     static void RunUntilLevelLoaded()
     {
         EngineLoop.Step();

@@ -10,6 +10,8 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; }
 
+		private Material() { } // a material asset file
+
 		public Material(Shader shader)
 		{
 			this.shader = shader;
