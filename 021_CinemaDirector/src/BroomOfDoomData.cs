@@ -4,7 +4,7 @@ using BelmeZa;
 /// <summary>
 /// Tuning of the Broom Of Doom power.
 /// </summary>
-public class BroomOfDoomData : PowerData
+public class BroomOfDoomData : AbstractWeaponData
 {
     public float m_ActivationFXDuration;
     public float m_ActivationFXFadeTime;
