@@ -206,7 +206,7 @@ public class ComboPowerManager : MonoSingleton<ComboPowerManager>
     private void StartConjuringPhase()
     {
         // Load FX prefab
-        GameObject comboConjureFx = MonoSingleton<FXManager>.Instance.PlayFX(ConjuringData.m_PhaseFX).gameObject;
+        GameObject comboConjureFx = MonoSingleton<FXManager>.Instance.PlayFX(ConjuringData.m_PhaseFX, 0f, FXManager.POWER_POOL_GROUP_NAME).gameObject;
 
         // Set position and activate
         comboConjureFx.transform.position = transform.position;
@@ -270,7 +270,7 @@ public class ComboPowerManager : MonoSingleton<ComboPowerManager>
 
     private void InstantiateBehaviorPhase(Transform aImpactPointList)
     {
-        GameObject golemBehaviorFx = MonoSingleton<FXManager>.Instance.PlayFX(BehaviorData.m_PhaseFX, aImpactPointList.position).gameObject;
+        GameObject golemBehaviorFx = MonoSingleton<FXManager>.Instance.PlayFX(BehaviorData.m_PhaseFX, aImpactPointList.position, Vector3.zero, 0f, FXManager.POWER_POOL_GROUP_NAME).gameObject;
 
         m_BehaviorPhase = golemBehaviorFx.GetComponent<ComboPowerBehavior>();
         m_BehaviorPhase.InitialisePhase(BehaviorData, m_BehaviorPhasePower);
@@ -306,7 +306,7 @@ public class ComboPowerManager : MonoSingleton<ComboPowerManager>
 
     private void InstantiateOutcomePhase(Transform aImpactPointList)
     {
-        GameObject golemOutcomeFx = MonoSingleton<FXManager>.Instance.PlayFX(OutcomeData.m_PhaseFX, aImpactPointList.position).gameObject;
+        GameObject golemOutcomeFx = MonoSingleton<FXManager>.Instance.PlayFX(OutcomeData.m_PhaseFX, aImpactPointList.position, Vector3.zero, 0f, FXManager.POWER_POOL_GROUP_NAME).gameObject;
         golemOutcomeFx.SetActive(true);
 
         m_OutcomePhase = golemOutcomeFx.GetComponent<ComboPowerOutcome>();
