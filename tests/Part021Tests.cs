@@ -249,7 +249,8 @@ public class Part021Tests : IDisposable
     }
 
     // G51: every power of the enum is mapped (EPowerMap) to its data, which names the Power class the combat HUD adds to
-    // the knight and the specific data it reads, with the FX it preloads into the power pool.
+    // the knight and the specific data it reads, with the FX it preloads into the power pool; a forbidden boss's power
+    // (EForbiddenPowerMap) is one of them.
     [Fact]
     public void EveryPowerLoadsItsPowerClassAndSpecificDataAtTheBoot()
     {
@@ -271,6 +272,14 @@ public class Part021Tests : IDisposable
             foreach (PreloadingData vFX in vData.SpecificData.ToPreload)
             {
                 Assert.True(vFX.Object.target is GameObject, vPower + " preloads a missing " + vFX.Object.name);
+            }
+        }
+        foreach (EForbiddenPower vPower in Enum.GetValues(typeof(EForbiddenPower)))
+        {
+            if (vPower != EForbiddenPower.EPOWER_COUNT)
+            {
+                GenericPowerData vData = EForbiddenPowerMap.GetForbiddenPowerData(vPower);
+                Assert.True(vData != null && vData.m_IsForbiddenPower && vData.PowerID.ToString() == vPower.ToString(), vPower + " is no forbidden power");
             }
         }
     }
