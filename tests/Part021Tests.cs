@@ -273,6 +273,10 @@ public class Part021Tests : IDisposable
             {
                 Assert.True(vFX.Object.target is GameObject, vPower + " preloads a missing " + vFX.Object.name);
             }
+            foreach (RData vBank in vData.SpecificData.SoundBankToLoad)
+            {
+                Assert.True(vBank.target is GameObject, vPower + " loads a missing sound bank " + vBank.name);
+            }
         }
         foreach (EForbiddenPower vPower in Enum.GetValues(typeof(EForbiddenPower)))
         {
