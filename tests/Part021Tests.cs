@@ -933,4 +933,73 @@ public class Part021Tests : IDisposable
         Input.SetMouseButton(0, false);
         EngineLoop.Step();
     }
+
+    // G51: every power of the enum is mapped (EPowerMap) to its data, which names the Power class the combat HUD adds to
+    // the knight and the specific data it reads, with the FX it preloads into the power pool; a forbidden boss's power
+    // (EForbiddenPowerMap) is one of them.
+    [Fact]
+    public void EveryPowerLoadsItsPowerClassAndSpecificDataAtTheBoot()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        foreach (EPower vPower in Enum.GetValues(typeof(EPower)))
+        {
+            if (vPower == EPower.NONE || vPower == EPower.EPOWER_COUNT)
+            {
+                continue;
+            }
+            GenericPowerData vData = PowerUtil.GetPowerData(vPower);
+            Assert.True(vData != null, vPower + " has no power data");
+            Assert.Equal(vPower, vData.PowerID);
+            Assert.True(vData.m_PowerScriptClass != null && vData.m_PowerScriptClass.IsSubclassOf(typeof(Power)) && !vData.m_PowerScriptClass.IsAbstract, vPower + " names no power class");
+            System.Collections.IEnumerator vLoad = vData.LoadSpecificPowerData();
+            while (vLoad.MoveNext()) { }
+            Assert.True(vData.SpecificData != null && vData.SpecificData.RechargeRate > 0, vPower + " has no specific data");
+            Assert.Same(vData, vData.SpecificData.GenericData);
+            foreach (PreloadingData vFX in vData.SpecificData.ToPreload)
+            {
+                Assert.True(vFX.Object.target is GameObject, vPower + " preloads a missing " + vFX.Object.name);
+            }
+            foreach (RData vBank in vData.SpecificData.SoundBankToLoad)
+            {
+                Assert.True(vBank.target is GameObject, vPower + " loads a missing sound bank " + vBank.name);
+            }
+        }
+        foreach (EForbiddenPower vPower in Enum.GetValues(typeof(EForbiddenPower)))
+        {
+            if (vPower != EForbiddenPower.EPOWER_COUNT)
+            {
+                GenericPowerData vData = EForbiddenPowerMap.GetForbiddenPowerData(vPower);
+                Assert.True(vData != null && vData.m_IsForbiddenPower && vData.PowerID.ToString() == vPower.ToString(), vPower + " is no forbidden power");
+            }
+        }
+    }
+
+    // G55: each power's combo category (EComboCategoryMap) gives the three phase data a combo is assembled from, each
+    // naming the effect prefab that carries the category's Conjuration, Behavior or Outcome.
+    [Fact]
+    public void EveryPowerHasAComboCategoryWhosePhasesCarryTheirEffects()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        System.Collections.Generic.HashSet<EComboCategory> vUsed = new System.Collections.Generic.HashSet<EComboCategory>();
+        foreach (GenericPowerData vPower in PowerUtil.GetAllPower())
+        {
+            ComboCategoryData vCategory = PowerUtil.GetComboCategoryData(vPower.PowerID);
+            Assert.True(vCategory != null, vPower.PowerID + " has no combo category");
+            Assert.Equal(vPower.m_Category, vCategory.m_Category);
+            vUsed.Add(vCategory.m_Category);
+        }
+        foreach (EComboCategory vCategory in Enum.GetValues(typeof(EComboCategory)))
+        {
+            if (vCategory == EComboCategory.None)
+            {
+                continue;
+            }
+            ComboCategoryData vData = EComboCategoryMap.GetComboCategoryData(vCategory);
+            Assert.True(vData != null, vCategory + " has no data");
+            Assert.NotNull(((GameObject)(vData.m_ConjuringPhase.target as ConjurationPhaseData).m_PhaseFX.target).GetComponent<ComboPowerConjuration>());
+            Assert.NotNull(((GameObject)(vData.m_BehaviorPhase.target as BehaviorPhaseData).m_PhaseFX.target).GetComponent<ComboPowerBehavior>());
+            Assert.NotNull(((GameObject)(vData.m_OutcomePhase.target as OutcomePhaseData).m_PhaseFX.target).GetComponent<ComboPowerOutcome>());
+        }
+        Assert.Equal(Enum.GetValues(typeof(EComboCategory)).Length - 1, vUsed.Count);
+    }
 }
