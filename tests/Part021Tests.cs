@@ -258,4 +258,27 @@ public class Part021Tests : IDisposable
         EngineLoop.Step(60);
         Assert.False(UnityScreenManagerGame.Instance.IsTransitioning);
     }
+
+    /// <summary>
+    /// An example input script of Player/Examples, found from the test's folder up.
+    /// </summary>
+    static string MetaExample(string aName)
+    {
+        DirectoryInfo vDir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        while (!File.Exists(Path.Combine(vDir.FullName, "Player", "Examples", aName)))
+        {
+            vDir = vDir.Parent;
+        }
+        return Path.Combine(vDir.FullName, "Player", "Examples", aName);
+    }
+
+    [Fact]
+    public void FromTheWorldMapTheMainMenuOpensAndItsOptionsButtonShowsTheOptions()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("MainMenuOptions.txt") }));
+
+        Assert.Equal(EScene.MainMenu, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.OptionsScreen));
+        Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.MainMenu));
+    }
 }

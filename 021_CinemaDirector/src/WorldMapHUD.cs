@@ -114,6 +114,26 @@ public class WorldMapHUD : UIScreen
         UnityScreenManagerGame.Instance.ShowWidgetScreen(aIsTeleport ? EScreen.TeleportMinimap : EScreen.WorldMinimap);
     }
 
+    /// <summary>
+    /// Opens the Fortrex menu; the Fortrex stands still until the menu is closed.
+    /// </summary>
+    public void OnFortrexMenuClick()
+    {
+        MonoSingleton<WorldMapManager>.Instance.m_Fortrex.DisableControls(false);
+        UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.FortrexMenu);
+    }
+
+    public void OnMainMenuClick()
+    {
+        MonoSingleton<WorldMapManager>.Instance.m_Fortrex.Stop();
+        UnityScreenManagerGame.Instance.ChangeLevel(EScene.MainMenu, true, new ScreenInfo(EScreen.MainMenu));
+    }
+
+    public void OnQuestClick()
+    {
+        MonoSingleton<PopupManagerGame>.Instance.ShowQuestMenuPopup();
+    }
+
     public void OnGauntletClick()
     {
         MonoSingleton<PopupManagerGame>.Instance.ShowGauntletPopup(null);
