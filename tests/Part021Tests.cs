@@ -281,4 +281,22 @@ public class Part021Tests : IDisposable
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.OptionsScreen));
         Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.MainMenu));
     }
+
+    [Fact]
+    public void TheDailyBonusChestAndTimerGoIntoTheSaveAndComeBackFromIt()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        ProgressionManager.Instance.m_DailyBonusChoosedChest = 2;
+        ProgressionManager.Instance.m_DailyBonusTimer.Start(TimeSpan.FromHours(20));
+        SaveGameData vSave = new SaveGameData();
+        ProgressionManager.Instance.ApplyToSaveGameData(vSave);
+        ProgressionManager.Instance.m_DailyBonusChoosedChest = -1;
+        ProgressionManager.Instance.m_DailyBonusTimer = new PersistentTimer("DailyBonusTimer");
+
+        ProgressionManager.Instance.ApplyFromSaveGameData(vSave);
+
+        Assert.Equal(2, ProgressionManager.Instance.m_DailyBonusChoosedChest);
+        Assert.True(ProgressionManager.Instance.m_DailyBonusTimer.Ongoing);
+        Assert.Equal(TimeSpan.FromHours(20), ProgressionManager.Instance.m_DailyBonusTimer.Duration);
+    }
 }

@@ -685,6 +685,9 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
         }
 
         m_LastDayPlayed = aProgressionSaveData.m_LastDayPlayed;
+        m_DailyBonusChoosedChest = aProgressionSaveData.m_DailyBonusChoosedChest;
+        m_DailyBonusTimer = aProgressionSaveData.m_DailyBonusTimer;
+        m_DailyBonusTutorialDone = aProgressionSaveData.m_DailyBonusTutorialDone;
         
         MonoSingleton<LootManager>.Instance.m_CurrentChestRarityIndex = aProgressionSaveData.m_CurrentChestFromRarityCycle;
     }
@@ -728,6 +731,9 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
         // up in this save object too.
         progressionSaveData.m_CutsceneWatched = this.m_CutsceneWatched;
         progressionSaveData.m_LastDayPlayed = this.m_LastDayPlayed;
+        progressionSaveData.m_DailyBonusChoosedChest = m_DailyBonusChoosedChest;
+        progressionSaveData.m_DailyBonusTimer = m_DailyBonusTimer;
+        progressionSaveData.m_DailyBonusTutorialDone = m_DailyBonusTutorialDone;
         progressionSaveData.m_CurrentChestFromRarityCycle = MonoSingleton<LootManager>.Instance.m_CurrentChestRarityIndex;
     }
 
@@ -769,6 +775,9 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
         
         mergedProgression.m_CutsceneWatched = localProgression.m_CutsceneWatched;
         mergedProgression.m_LastDayPlayed = localProgression.m_LastDayPlayed;
+        mergedProgression.m_DailyBonusChoosedChest = localProgression.m_DailyBonusChoosedChest;
+        mergedProgression.m_DailyBonusTimer = localProgression.m_DailyBonusTimer;
+        mergedProgression.m_DailyBonusTutorialDone = localProgression.m_DailyBonusTutorialDone;
     }
 
     void MergePartyData(ProgressionSaveData aLocalProgression, ProgressionSaveData aCloudProgression, ProgressionSaveData aMergedProgression, bool aIsLocalDataNewest)

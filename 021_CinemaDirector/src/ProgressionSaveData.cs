@@ -23,6 +23,9 @@ public class ProgressionSaveData
     public int m_CurrentChestFromRarityCycle;
     public List<List<int>> m_ChallengeSaveList = new List<List<int>>();
     public List<bool> m_ChallengeRewardCompletionSaveList = new List<bool>();
+    public int m_DailyBonusChoosedChest = -1;
+    public PersistentTimer m_DailyBonusTimer = new PersistentTimer("DailyBonusTimer");
+    public bool m_DailyBonusTutorialDone;
 
     public PowerProgressionSaveData m_PowerProgression = new PowerProgressionSaveData();
     public EquipmentProgressionSaveData m_EquipmentProgression = new EquipmentProgressionSaveData();
