@@ -107,6 +107,10 @@ public static class Program
 	/// </summary>
 	public static void LoadBootScene()
 	{
+		// The project's own layers (its tag manager): LayerConstants' ground and Fortrex, and the world map's obstacles.
+		LayerMask.layerNames[LayerConstants.GROUND] = "Ground";
+		LayerMask.layerNames[LayerConstants.FORTREX] = "Fortrex";
+		LayerMask.layerNames[12] = "WorldMapObstacle";
 		Transform vScene = Resources.Load<GameObject>(BOOT_SCENE).transform;
 		for (int i = 0; i < vScene.childCount; i++)
 		{

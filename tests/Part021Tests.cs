@@ -299,4 +299,15 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.Instance.m_DailyBonusTimer.Ongoing);
         Assert.Equal(TimeSpan.FromHours(20), ProgressionManager.Instance.m_DailyBonusTimer.Duration);
     }
+
+    [Fact]
+    public void TheWorldMapLaysOutTheZoneAndTheMissionUnderTheFortrexShowsItsConfirm()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("WorldMapMission.txt") }));
+
+        MissionConfirm vConfirm = (MissionConfirm)UnityScreenManagerGame.Instance.GetScreen(EScreen.MissionConfirm);
+        Assert.Equal(16, vConfirm.GetMissionData().MissionOrder);
+        Assert.Equal("2-7", vConfirm.m_MissionIdText.text);
+        Assert.True(WorldMapManager.Instance.ShowingMissionConfirm);
+    }
 }

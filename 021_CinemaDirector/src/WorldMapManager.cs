@@ -281,10 +281,15 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
     }
 
     /// <summary>
-    /// The map opens its HUD once the level is there.
+    /// The map puts the Fortrex back where it was saved, lays out the zone's missions and shops,
+    /// starts the Fortrex and opens its HUD once the level is there.
     /// </summary>
     private void Start()
     {
+        m_Fortrex.transform.position = MonoSingleton<ProgressionManager>.Instance.m_FortrexPos;
+        MonoSingleton<MissionManager>.Instance.InitMissionManager();
+        MonoSingleton<MissionManager>.Instance.InitZoneElements(m_FortrexZone);
+        m_Fortrex.InitFortrex();
         UnityScreenManagerGame.Instance.ChangeScreen(EScreen.WorldMapHUD);
     }
 

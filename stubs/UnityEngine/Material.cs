@@ -16,6 +16,9 @@ namespace UnityEngine
 			name = shader != null ? shader.name : string.Empty;
 		}
 
+		// A material asset file is made without a shader.
+		private Material() : this((Shader)null) { }
+
 		public Material(Material source)
 		{
 			shader = source.shader;
