@@ -310,4 +310,26 @@ public class Part021Tests : IDisposable
         Assert.Equal("2-7", vConfirm.m_MissionIdText.text);
         Assert.True(WorldMapManager.Instance.ShowingMissionConfirm);
     }
+
+    [Fact]
+    public void AtTheShopTheFirstItemIsBoughtWithMemoryBitsAndGoesToTheInventory()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ShopBuy.txt") }));
+
+        ShopItem vItem = ShopManager.Instance.GetShopWithType(EShopType.StudShop).GetShopItemWithIndex(0);
+        Assert.True(vItem.m_Owned);
+        Assert.Equal(5000 - vItem.GetPrice(), InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+        Assert.Equal(1, InventoryManager.Challenge.GetStudsQuantity((StudsShopItemData)vItem.m_ShopItemData));
+    }
+
+    [Fact]
+    public void AtTheShopWithoutMemoryBitsTheBuyIsRefused()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ShopRefused.txt") }));
+
+        ShopItem vItem = ShopManager.Instance.GetShopWithType(EShopType.StudShop).GetShopItemWithIndex(0);
+        Assert.False(vItem.m_Owned);
+        Assert.Equal(0, InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+        Assert.Equal(0, InventoryManager.Challenge.GetStudsQuantity((StudsShopItemData)vItem.m_ShopItemData));
+    }
 }

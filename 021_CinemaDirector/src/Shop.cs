@@ -223,9 +223,9 @@ public class Shop
 
       // Ending on the last rarity, or running past all of them, falls back to an index taken from
       // the valid list.
-      if (_IndexValue == _DistributionValue)
+      if (_IndexValue >= _DistributionValue)
       {
-        _IndexValue = aValidIndex[Random.Range(_DistributionValue, aValidIndex.Count)]; //get a valid random item out of the loop
+        _IndexValue = aValidIndex[Random.Range(0, aValidIndex.Count)]; //get a valid random item out of the loop
       }
 
       return _IndexValue;
