@@ -332,4 +332,13 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
         Assert.Equal(0, InventoryManager.Challenge.GetStudsQuantity((StudsShopItemData)vItem.m_ShopItemData));
     }
+
+    [Fact]
+    public void TheWorldMapFortrexButtonOpensTheFortrexMenuAndStopsTheFortrex()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("FortrexMenu.txt") }));
+
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.FortrexMenu) as FortrexHUD);
+        Assert.False(WorldMapManager.Instance.IsFortrexEnabled());
+    }
 }
