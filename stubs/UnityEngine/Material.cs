@@ -16,7 +16,7 @@ namespace UnityEngine
 			name = shader != null ? shader.name : string.Empty;
 		}
 
-		// A material asset file is made without a shader.
+		// A material asset loaded from its file.
 		private Material() : this((Shader)null) { }
 
 		public Material(Material source)
