@@ -10,14 +10,14 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; }
 
+		// A material asset loaded from its file.
+		private Material() : this((Shader)null) { }
+
 		public Material(Shader shader)
 		{
 			this.shader = shader;
 			name = shader != null ? shader.name : string.Empty;
 		}
-
-		// A material asset loaded from its file.
-		private Material() : this((Shader)null) { }
 
 		public Material(Material source)
 		{
