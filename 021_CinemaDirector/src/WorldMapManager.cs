@@ -281,12 +281,13 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
     }
 
     /// <summary>
-    /// The map puts the Fortrex back where it was saved, lays out the zone's missions and shops,
+    /// The map puts the Fortrex back where and in the zone it was saved, lays out the zone's missions and shops,
     /// starts the Fortrex and opens its HUD once the level is there.
     /// </summary>
     private void Start()
     {
         m_Fortrex.transform.position = MonoSingleton<ProgressionManager>.Instance.m_FortrexPos;
+        m_FortrexZone = MonoSingleton<ProgressionManager>.Instance.m_FortrexZone;
         MonoSingleton<MissionManager>.Instance.InitMissionManager();
         MonoSingleton<MissionManager>.Instance.InitZoneElements(m_FortrexZone);
         m_Fortrex.InitFortrex();
