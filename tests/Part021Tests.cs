@@ -301,14 +301,16 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void TheWorldMapLaysOutTheZoneAndTheMissionUnderTheFortrexShowsItsConfirm()
+    public void OnTheWorldMapATapOnTheNextMissionDrivesTheFortrexThereAndShowsItsConfirm()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("WorldMapMission.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ChooseMission.txt") }));
 
         MissionConfirm vConfirm = (MissionConfirm)UnityScreenManagerGame.Instance.GetScreen(EScreen.MissionConfirm);
         Assert.Equal(16, vConfirm.GetMissionData().MissionOrder);
         Assert.Equal("2-7", vConfirm.m_MissionIdText.text);
         Assert.True(WorldMapManager.Instance.ShowingMissionConfirm);
+        Vector3 vFortrex = WorldMapManager.Instance.m_Fortrex.transform.position;
+        Assert.True(vFortrex.x * vFortrex.x + vFortrex.z * vFortrex.z < WorldMapManager.Instance.m_CombatCubeDetectionDistance);
     }
 
     [Fact]
