@@ -1002,4 +1002,89 @@ public class Part021Tests : IDisposable
         }
         Assert.Equal(Enum.GetValues(typeof(EComboCategory)).Length - 1, vUsed.Count);
     }
+
+    /// <summary>
+    /// An example input script of Player/Examples, found from the test's folder up.
+    /// </summary>
+    static string MetaExample(string aName)
+    {
+        DirectoryInfo vDir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+        while (!File.Exists(Path.Combine(vDir.FullName, "Player", "Examples", aName)))
+        {
+            vDir = vDir.Parent;
+        }
+        return Path.Combine(vDir.FullName, "Player", "Examples", aName);
+    }
+
+    [Fact]
+    public void FromTheWorldMapTheMainMenuOpensAndItsOptionsButtonShowsTheOptions()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("MainMenuOptions.txt") }));
+
+        Assert.Equal(EScene.MainMenu, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.OptionsScreen));
+        Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.MainMenu));
+    }
+
+    [Fact]
+    public void TheDailyBonusChestAndTimerGoIntoTheSaveAndComeBackFromIt()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        ProgressionManager.Instance.m_DailyBonusChoosedChest = 2;
+        ProgressionManager.Instance.m_DailyBonusTimer.Start(TimeSpan.FromHours(20));
+        SaveGameData vSave = new SaveGameData();
+        ProgressionManager.Instance.ApplyToSaveGameData(vSave);
+        ProgressionManager.Instance.m_DailyBonusChoosedChest = -1;
+        ProgressionManager.Instance.m_DailyBonusTimer = new PersistentTimer("DailyBonusTimer");
+
+        ProgressionManager.Instance.ApplyFromSaveGameData(vSave);
+
+        Assert.Equal(2, ProgressionManager.Instance.m_DailyBonusChoosedChest);
+        Assert.True(ProgressionManager.Instance.m_DailyBonusTimer.Ongoing);
+        Assert.Equal(TimeSpan.FromHours(20), ProgressionManager.Instance.m_DailyBonusTimer.Duration);
+    }
+
+    [Fact]
+    public void OnTheWorldMapATapOnTheNextMissionDrivesTheFortrexThereAndShowsItsConfirm()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ChooseMission.txt") }));
+
+        MissionConfirm vConfirm = (MissionConfirm)UnityScreenManagerGame.Instance.GetScreen(EScreen.MissionConfirm);
+        Assert.Equal(16, vConfirm.GetMissionData().MissionOrder);
+        Assert.Equal("2-7", vConfirm.m_MissionIdText.text);
+        Assert.True(WorldMapManager.Instance.ShowingMissionConfirm);
+        Vector3 vFortrex = WorldMapManager.Instance.m_Fortrex.transform.position;
+        Assert.True(vFortrex.x * vFortrex.x + vFortrex.z * vFortrex.z < WorldMapManager.Instance.m_CombatCubeDetectionDistance);
+    }
+
+    [Fact]
+    public void AtTheShopTheFirstItemIsBoughtWithMemoryBitsAndGoesToTheInventory()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ShopBuy.txt") }));
+
+        ShopItem vItem = ShopManager.Instance.GetShopWithType(EShopType.StudShop).GetShopItemWithIndex(0);
+        Assert.True(vItem.m_Owned);
+        Assert.Equal(5000 - vItem.GetPrice(), InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+        Assert.Equal(1, InventoryManager.Challenge.GetStudsQuantity((StudsShopItemData)vItem.m_ShopItemData));
+    }
+
+    [Fact]
+    public void AtTheShopWithoutMemoryBitsTheBuyIsRefused()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ShopRefused.txt") }));
+
+        ShopItem vItem = ShopManager.Instance.GetShopWithType(EShopType.StudShop).GetShopItemWithIndex(0);
+        Assert.False(vItem.m_Owned);
+        Assert.Equal(0, InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+        Assert.Equal(0, InventoryManager.Challenge.GetStudsQuantity((StudsShopItemData)vItem.m_ShopItemData));
+    }
+
+    [Fact]
+    public void TheWorldMapFortrexButtonOpensTheFortrexMenuAndStopsTheFortrex()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("FortrexMenu.txt") }));
+
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.FortrexMenu) as FortrexHUD);
+        Assert.False(WorldMapManager.Instance.IsFortrexEnabled());
+    }
 }
