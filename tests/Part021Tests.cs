@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using BelmeZa;
 using UnityEngine;
 using Xunit;
 
@@ -53,5 +55,54 @@ public class Part021Tests : IDisposable
         EngineLoop.Step(50);
         Assert.Equal(2, lCompleted);
         Assert.False(lAnimator.enabled);
+    }
+
+    // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach, shows
+    // its damage number, and the goblin, out of life, dies back to its pool.
+    [Fact]
+    public void ClaysMeleeHitsAGoblinThroughTheClipEventUntilItDiesBackToThePool()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        MissionData lMission = Resources.Load<MissionData>("Missions/KnightMission1");
+        UnityEngine.Object.Instantiate(lMission.m_SceneLevelDesign.target);
+        UnityEngine.Object.Destroy(Camera.main.gameObject);
+        UnityEngine.Object.Instantiate(Resources.Load("Combat/CombatCamera"));
+        CombatTransitionManager.Instance.CurrentMissionData = lMission;
+        EnemySpawnManager.Instance.PrepareForScene();
+        CombatManager.Instance.PrepareForScene();
+        CombatManager.Instance.SetMissionData(lMission);
+        EnemySpawnManager.Instance.SetMissionData(lMission);
+        EnemyData lGoblinData = EEnemyMap.GetEnemyData(EEnemy.GOBLIN);
+        lGoblinData.ProgressionTable = lGoblinData.m_ProgressionTableData.target as EnemyProgressionTable;
+        RData lGoblinVisual = lGoblinData.VisualReference;
+        FXManager.Instance.AddCombatSpecificPool(lGoblinVisual, 1);
+        FXManager.Instance.AddCombatSpecificPool(EKnightMap.GetKnightData(EKnightType.Clay).m_VisualReference, 1, true);
+        foreach (PreloadingData lData in EKnightMap.GetKnightData(EKnightType.Clay).ToPreload.Concat(lGoblinData.ToPreload))
+        {
+            FXManager.Instance.AddCombatSpecificPool(lData.Object, lData.Quantity);
+        }
+        FXManager.Instance.LoadGenericCombatPool();
+        FXManager.Instance.LoadCombatSpecificPool();
+        EngineLoop.Step(5);
+        CombatManager.Instance.SetupSelectedKnight(EKnightType.Clay);
+        CombatManager.Instance.SpawnKnight(EKnightType.Clay, Vector3.zero);
+        KnightController lKnight = CombatManager.Instance.GetControlledKnight();
+        EnemyController lGoblin = EnemySpawnManager.Instance.CreateEnemy(EEnemy.GOBLIN, new Vector3(-1.5f, 0f, 0f));
+        EngineLoop.Step(30);
+        Assert.IsType<ClayController>(lKnight);
+        Assert.IsType<Goblin>(lGoblin);
+        int lLife = lGoblin.HP;
+
+        for (int i = 0; i < 20 && !lGoblin.IsDead(); i++)
+        {
+            lKnight.AttackTarget(lGoblin);
+            EngineLoop.Step(30);
+        }
+        Assert.True(lGoblin.IsDead());
+        Assert.True(lLife > 0);
+        Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<FloatingText>());
+        EngineLoop.Step(300);
+        Assert.False(lGoblin.gameObject.activeInHierarchy);
+        Assert.Same(lGoblin.gameObject, FXManager.Instance.GetFromPool(lGoblinVisual, "CombatSpecific"));
     }
 }
