@@ -105,4 +105,38 @@ public class Part021Tests : IDisposable
         Assert.False(lGoblin.gameObject.activeInHierarchy);
         Assert.Same(lGoblin.gameObject, FXManager.Instance.GetFromPool(lGoblinVisual, "CombatSpecific"));
     }
+
+    // G45-G46: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
+    // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
+    // fight ends with the zone's chest.
+    [Fact]
+    public void TheCombatLoaderBuildsAFightWhoseWavesDieUntilTheChestComes()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        MissionData lMission = CombatManager.Instance.m_TryItNowMissionData.target as MissionData;
+        UnityEngine.Object.Destroy(Camera.main.gameObject);
+        CombatTransitionManager.Instance.CurrentMissionData = lMission;
+        CombatManager.Instance.AutoSelectKnight(lMission);
+        new CombatLoader().Load(CombatTransitionManager.Instance, lMission);
+        for (int i = 0; i < 60 && CombatManager.Instance.GetControlledKnight() == null; i++)
+        {
+            EngineLoop.Step(10);
+        }
+        KnightController lKnight = CombatManager.Instance.GetControlledKnight();
+        Assert.IsType<ClayController>(lKnight);
+        EngineLoop.Step(120);
+        Assert.True(EnemySpawnManager.Instance.IsFightOngoing);
+        for (int i = 0; i < 200 && EnemySpawnManager.Instance.IsFightOngoing; i++)
+        {
+            CharacterController lEnemy = CombatManager.Instance.GetEnemyList().FirstOrDefault(e => !e.IsDead());
+            if (lEnemy != null)
+            {
+                lKnight.AttackTarget(lEnemy);
+            }
+            EngineLoop.Step(20);
+        }
+        Assert.False(EnemySpawnManager.Instance.IsFightOngoing);
+        LootChest lChest = UnityEngine.Object.FindObjectOfType<LootChest>();
+        Assert.NotNull(lChest);
+    }
 }
