@@ -106,17 +106,18 @@ public class Part021Tests : IDisposable
         Assert.Same(lGoblin.gameObject, FXManager.Instance.GetFromPool(lGoblinVisual, "CombatSpecific"));
     }
 
-    // G45-G46: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
+    // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
     // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
-    // fight ends with the zone's chest.
+    // fight ends with the zone's chest; then the HUD's switch brings Macy in for Clay.
     [Fact]
-    public void TheCombatLoaderBuildsAFightWhoseWavesDieUntilTheChestComes()
+    public void TheCombatLoaderBuildsAFightWhoseWavesDieUntilTheChestComesThenMacySwitchesIn()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
         MissionData lMission = CombatManager.Instance.m_TryItNowMissionData.target as MissionData;
         UnityEngine.Object.Destroy(Camera.main.gameObject);
         CombatTransitionManager.Instance.CurrentMissionData = lMission;
         CombatManager.Instance.AutoSelectKnight(lMission);
+        ProgressionManager.Instance.AddPlayerToParty(EKnightType.Macy);
         new CombatLoader().Load(CombatTransitionManager.Instance, lMission);
         for (int i = 0; i < 60 && CombatManager.Instance.GetControlledKnight() == null; i++)
         {
@@ -136,7 +137,11 @@ public class Part021Tests : IDisposable
             EngineLoop.Step(20);
         }
         Assert.False(EnemySpawnManager.Instance.IsFightOngoing);
-        LootChest lChest = UnityEngine.Object.FindObjectOfType<LootChest>();
-        Assert.NotNull(lChest);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LootChest>());
+
+        CombatManager.Instance.CombatHUD.SwitchKnights();
+        EngineLoop.Step(300);
+        Assert.IsType<MacyController>(CombatManager.Instance.GetControlledKnight());
+        Assert.False(lKnight.gameObject.activeInHierarchy);
     }
 }
