@@ -57,10 +57,10 @@ public class Part021Tests : IDisposable
         Assert.False(lAnimator.enabled);
     }
 
-    // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach, shows
-    // its damage number, and the goblin, out of life, dies back to its pool.
+    // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
+    // its damage number; the combo's next hits kill it, and the goblin dies back to its pool.
     [Fact]
-    public void ClaysMeleeHitsAGoblinThroughTheClipEventUntilItDiesBackToThePool()
+    public void ClaysMeleeHitsKillAGoblinBackToThePool()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
         MissionData lMission = Resources.Load<MissionData>("Missions/KnightMission1");
@@ -93,14 +93,17 @@ public class Part021Tests : IDisposable
         Assert.IsType<Goblin>(lGoblin);
         int lLife = lGoblin.HP;
 
+        lKnight.AttackTarget(lGoblin);
+        EngineLoop.Step(30);
+        Assert.InRange(lGoblin.HP, 1, lLife - 1);
+        Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<FloatingText>());
+
         for (int i = 0; i < 20 && !lGoblin.IsDead(); i++)
         {
             lKnight.AttackTarget(lGoblin);
             EngineLoop.Step(30);
         }
         Assert.True(lGoblin.IsDead());
-        Assert.True(lLife > 0);
-        Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<FloatingText>());
         EngineLoop.Step(300);
         Assert.False(lGoblin.gameObject.activeInHierarchy);
         Assert.Same(lGoblin.gameObject, FXManager.Instance.GetFromPool(lGoblinVisual, "CombatSpecific"));
