@@ -229,16 +229,6 @@ public class Part021Tests : IDisposable
         Assert.False(lAnimator.enabled);
     }
 
-    // G05: from the splash's account buttons: a login with no account is refused, register, log out through the
-    // confirmation popup, and log in again with the token from the account server stand-in.
-    [Fact]
-    public void TheSplashAccountButtonsRegisterLogOutAndLogInWithTheServersToken()
-    {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("SplashAccount.txt") }));
-        Assert.True(LEGO.LEGOIDSDK.ModulesLEGOID.LEGOID(LEGO.LEGOSDK.Modules).LoggedIn);
-        Assert.NotEmpty(LegoIdManager.Instance.Token);
-    }
-
     [Fact]
     public void AnInputScriptWhoseWaitFailsExitsWithOne()
     {
@@ -303,29 +293,20 @@ public class Part021Tests : IDisposable
         return vServers;
     }
 
+    // G05, G17, G19, G11: a returning player, from the splash: a login with no account is refused, register, log out
+    // through the confirmation popup, log in again with the server's token; Play to the world map, the main menu, its
+    // Options screen, and the text language changed to French through the language popup.
     [Fact]
-    public void TheOptionsTextLanguageChoiceSwitchesTheLanguageAndItsTerms()
+    public void AReturningPlayerLogsInAndOutThenChangesTheTextLanguageFromTheMainMenusOptions()
     {
-        using (BootToSplash("TextLanguage"))
-        {
-            UnityScreenManagerGame.Instance.ChangeScreen(EScreen.OptionsScreen);
-            EngineLoop.Step(30);
-            Assert.Equal("en-US", LocalizationManager.CurrentLanguageCode);
-            Assert.Equal("Graphic quality", UnityEngine.Object.FindObjectOfType<QualityDropDown>().m_TitleText.text);
-            LanguageDropDown vText = UnityEngine.Object.FindObjectsOfType<LanguageDropDown>().Single(d => !d.m_IsVODropDown);
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ReturningPlayer.txt") }));
 
-            // The drop-down's button, then its French choice; the language popup's confirm button calls back
-            // OptionsManager.
-            vText.OnDropDownPressed();
-            vText.OnLanguagePressed(1);
-            EngineLoop.Step(10);
-            typeof(OptionsManager).GetMethod("OnConfirmLanguageClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(OptionsManager.Instance, null);
-            EngineLoop.Step(60);
-
-            Assert.Equal("fr-FR", LocalizationManager.CurrentLanguageCode);
-            Assert.Equal("Qualité graphique", UnityEngine.Object.FindObjectOfType<QualityDropDown>().m_TitleText.text);
-            Assert.False(OptionsManager.Instance.m_IsChangingLanguage);
-        }
+        Assert.True(LEGO.LEGOIDSDK.ModulesLEGOID.LEGOID(LEGO.LEGOSDK.Modules).LoggedIn);
+        Assert.NotEmpty(LegoIdManager.Instance.Token);
+        Assert.Equal(EScene.MainMenu, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal("fr-FR", LocalizationManager.CurrentLanguageCode);
+        Assert.Equal("Qualité graphique", UnityEngine.Object.FindObjectOfType<QualityDropDown>().m_TitleText.text);
+        Assert.False(OptionsManager.Instance.m_IsChangingLanguage);
     }
 
     [Fact]

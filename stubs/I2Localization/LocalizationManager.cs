@@ -1,5 +1,5 @@
 // Stand-in for the I2 Localization library (modified copy with a voice-over language): terms are looked up in the
-// registered language sources for the current language; the chosen languages are kept in PlayerPrefs.
+// registered language sources for the current language; the chosen languages are kept in PlayerPrefs (a change is logged).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -150,6 +150,7 @@ namespace I2.Loc
 				return;
 			PlayerPrefs.SetString(LANGUAGE_KEY, aLanguage.Name);
 			PlayerPrefs.SetString(LANGUAGE_CODE_KEY, aLanguage.Code);
+			Debug.Log("I2 Localization: language " + aLanguage.Code);
 		}
 	}
 }

@@ -52,6 +52,7 @@ namespace UnityEngine
 			lSo.name = name;
 			if (cacheKey != null) Resources.Cache(cacheKey, lSo);
 			if (root["fields"] is JObject) Fill(lSo, (JObject)root["fields"], null);
+			CreateMissing(lSo, 0);
 			ObjectCloner.AfterDeserialize(lSo);
 			if (lSo is ScriptableObject) ((ScriptableObject)lSo).Wake();
 			return lSo;
@@ -93,9 +94,33 @@ namespace UnityEngine
 					lComponents.Add(new KeyValuePair<Component, JObject>(lComponent, lComp["fields"] as JObject));
 				}
 			foreach (KeyValuePair<Component, JObject> lComp in lComponents)
+			{
 				if (lComp.Value != null) Fill(lComp.Key, lComp.Value, lObjects);
+				CreateMissing(lComp.Key, 0);
+			}
 			foreach (KeyValuePair<Component, JObject> lComp in lComponents) ObjectCloner.AfterDeserialize(lComp.Key);
 			return lRoot;
+		}
+
+		/// As the engine's serializer does, a serialized field of a serializable class, array or list that the file leaves
+		/// out holds an empty one rather than null (7 levels deep).
+		static void CreateMissing(object target, int depth)
+		{
+			if (depth > 7) return;
+			for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				foreach (FieldInfo lField in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type lType = lField.FieldType;
+					if (lField.IsInitOnly || !(lField.IsPublic || lField.IsDefined(typeof(SerializeField), false)) || lField.IsDefined(typeof(NonSerializedAttribute), false)
+						|| !ObjectCloner.IsSerializable(lType) || typeof(Object).IsAssignableFrom(lType) || lType.IsPrimitive || lType.IsEnum) continue;
+					object lValue = lField.GetValue(target);
+					if (lValue == null)
+					{
+						lValue = lType == typeof(string) ? "" : lType.IsArray ? Array.CreateInstance(lType.GetElementType(), 0) : ObjectCloner.New(lType);
+						lField.SetValue(target, lValue);
+					}
+					if (!lType.IsValueType && !lType.IsArray && !(lValue is IList) && lType != typeof(string)) CreateMissing(lValue, depth + 1);
+				}
 		}
 
 		/// Sets fields (any visibility, through the class chain) or settable properties by name.
