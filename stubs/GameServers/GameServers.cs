@@ -1,6 +1,6 @@
 // Server stand-in: the redirect service (where2go), the game server (app config) and the asset server (ping file,
 // language bundle config and bundles) the game reaches while it boots, on 127.0.0.1 at a free port (HttpListener on
-// its own thread). The app config and the bundles are files of a data folder (Assets/Servers), the bundles of a
+// its own thread). The app config, the account service's application configuration and the bundles are files of a data folder (Assets/Servers), the bundles of a
 // language in its folder (Bundles/<language>); a bundle file named with PLATFORM is listed under the platform's name
 // (Localization-PLATFORM -> Localization-LinuxPlayer); a bundle's "guids" ({"path/Name": guid}) name the assets the config
 // lists it holding. Each request and its status are written to the console.
@@ -102,6 +102,12 @@ public partial class GameServers : IDisposable
 		if (lParts[0] == "legoid")
 		{
 			return AnswerAccount(aPath, aRequest);
+		}
+		// go/<app>/<platform>/<version>: the account service's application configuration, its text in "configuration"
+		if (lParts[0] == "go")
+		{
+			string lConfiguration = File.ReadAllText(Path.Combine(m_DataFolder, "AccountConfiguration.json"));
+			return Encoding.UTF8.GetBytes("{\"configuration\": " + Newtonsoft.Json.JsonConvert.ToString(lConfiguration) + "}");
 		}
 		if (lParts[0] == "whereto")
 		{

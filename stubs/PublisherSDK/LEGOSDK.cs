@@ -1,5 +1,5 @@
-// Stand-in for the publisher SDK core: no service is reached, so the app configuration it would download is empty and the
-// policy pages close as soon as shown.
+// Stand-in for the publisher SDK core: Initialize downloads the application configuration from the URL it is given (its
+// raw JSON stays "{}" when that fails); the policy pages close as soon as shown.
 using System;
 using LEGO.CoreSDK;
 using UnityEngine;
@@ -12,7 +12,10 @@ namespace LEGO
 
 		public static void Initialize(Action<CoreConfiguration> aConfigure)
 		{
-			aConfigure(new CoreConfiguration());
+			CoreConfiguration lConfig = new CoreConfiguration();
+			aConfigure(lConfig);
+			WWW lRequest = new WWW(lConfig.ApplicationConfigurationURL);
+			if (string.IsNullOrEmpty(lRequest.error)) ApplicationConfigurationService.ApplicationConfiguration.RawJson = lRequest.text;
 		}
 
 		public static class Log
