@@ -1088,6 +1088,26 @@ public class Part021Tests : IDisposable
         Assert.False(WorldMapManager.Instance.IsFortrexEnabled());
     }
 
+    [Fact]
+    public void TheKnightUpgradeRoomUpgradesClaysWeaponWithBlueprintsAndMemoryBits()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("KnightUpgrade.txt") }));
+
+        Assert.Equal(2, ProgressionManager.Instance.EquipmentProgression.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay).Level);
+        Assert.True(InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon) < 10);
+        Assert.True(InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) < 5000);
+    }
+
+    [Fact]
+    public void TheMechUpgradeRoomUpgradesTheClayMechWeapon()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("MechUpgrade.txt") }));
+
+        Assert.Equal(2, ProgressionManager.Instance.EquipmentProgression.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.ClayMech).Level);
+        Assert.Equal(1, ProgressionManager.Instance.EquipmentProgression.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay).Level);
+        Assert.True(InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.ClayMech, EBlueprintEquipmentSlotType.Weapon) < 10);
+    }
+
     // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
     // its damage number; the combo's next hits kill it, and the goblin dies back to its pool.
     [Fact]

@@ -145,7 +145,7 @@ public class KnightUpgradeSlot : UnityBehaviour
 
             if (currencyReq)
             {
-                FXManager.Instance.PlayFX(EFX.UI_CLICK, UpgradeButton.transform.position);
+                FXManager.Instance.PlayFX(EFX.UI_CLICK, UpgradeButton.transform.position, Vector3.zero, 0f, FXManager.GENERIC_POOL_GROUP_NAME);
                 BelmeZa.AudioManager.Instance.PlaySound("GemCrafting_SFX");
                 m_Animator.SetBool("State", true);
                 m_UpgradeButtonPixelsFX.SetActive(true);
