@@ -1108,6 +1108,19 @@ public class Part021Tests : IDisposable
         Assert.True(InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.ClayMech, EBlueprintEquipmentSlotType.Weapon) < 10);
     }
 
+    [Fact]
+    public void TheCraftingScreenCraftsTheBestCraftableRedGemWithStuds()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("CraftGem.txt") }));
+
+        Gem vGem = CraftingManager.Instance.m_Gem[4];
+        Assert.True(vGem.m_Owned);
+        Assert.Equal(CraftingManager.Instance.GetGemTier(EGemTier.Tier5).m_Durability, vGem.m_Durability);
+        Assert.Equal(10 - vGem.m_StudColorRequirement.Count, InventoryManager.Challenge.GetStudsQuantity(EPowerColor.RED));
+        Assert.Equal(EGemTier.Tier5, vGem.m_Tier);
+        Assert.False(CraftingManager.Instance.m_Gem[3].m_Owned);
+    }
+
     // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
     // its damage number; the combo's next hits kill it, and the goblin dies back to its pool.
     [Fact]
