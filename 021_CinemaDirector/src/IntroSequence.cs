@@ -126,7 +126,7 @@ public class IntroSequence : AbstractIntroSequence
 
 		// Player and AI control stay off until WaitAndEndCutScene, so only the cutscene drives the
 		// knight.
-		m_Knight.gameObject.GetComponent<KnightController>().enabled = false;
+		m_Knight.gameObject.GetComponent<PlayerKnightController>().enabled = false;
 		AIKnightController ai = m_Knight.gameObject.GetComponent<AIKnightController>();
 		if (ai != null)
 		{
@@ -160,7 +160,7 @@ public class IntroSequence : AbstractIntroSequence
 		
 		m_Knight.OnDestinationReached -= OnKnightMoveDone;
 		Destroy(m_Knight.GetComponent<CutSceneController>());
-		m_Knight.gameObject.GetComponent<KnightController>().enabled = true;
+		m_Knight.gameObject.GetComponent<PlayerKnightController>().enabled = true;
 
 		AIKnightController ai = m_Knight.gameObject.GetComponent<AIKnightController>();
 		if (ai != null)

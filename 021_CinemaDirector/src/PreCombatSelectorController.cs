@@ -385,7 +385,7 @@ public class PreCombatSelectorController : MonoBehaviour
 		}
 		// The pooled knight's blob shadow object is destroyed, so this instance does not show it
 		// on the podium.
-		UnityEngine.Object.Destroy(m_KnightGO.GetComponentInChildren<BlobShadowTracking>().gameObject);
+		UnityEngine.Object.Destroy(m_KnightGO.GetComponentInChildren<BlobShadowTracking>(true).gameObject);
 		m_KnightGO.SetActive(true);
 		m_Knight.MoveDestination = m_KnightInPos;
 		m_Knight.OnDestinationReached += KnightDestReached;
