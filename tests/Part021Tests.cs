@@ -1121,6 +1121,19 @@ public class Part021Tests : IDisposable
         Assert.False(CraftingManager.Instance.m_Gem[3].m_Owned);
     }
 
+    [Fact]
+    public void TheWorldMapGauntletButtonShowsTheGauntletAndTheTimeToTheServersWeeklyReset()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("Gauntlet.txt") }));
+
+        BossGauntletPopup vPopup = ScreenManager.Instance.GetScreen(EScreenMap.GetValue(EScreen.GauntletPopup).m_Screen) as BossGauntletPopup;
+        Assert.True(ProgressionManager.Instance.BossProgressionManager.HasServerTime);
+        Assert.Equal("until the reset", vPopup.m_TimeResetLabel.text);
+        Assert.NotEqual(string.Empty, vPopup.m_TimeRemainingLabel.text);
+        Assert.False(vPopup.m_BossTimeLabels[0].transform.parent.gameObject.activeSelf);
+        Assert.True(vPopup.m_LoginButtonPanel.activeSelf);
+    }
+
     // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
     // its damage number; the combo's next hits kill it, and the goblin dies back to its pool.
     [Fact]
