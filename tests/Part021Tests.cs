@@ -1122,7 +1122,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void TheWorldMapGauntletButtonShowsTheGauntletAndTheTimeToTheServersWeeklyReset()
+    public void TheWorldMapGauntletButtonShowsTheGauntletWithTheServersResetTimeAndTheSignedInPlayersRank()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("Gauntlet.txt") }));
 
@@ -1130,8 +1130,10 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.Instance.BossProgressionManager.HasServerTime);
         Assert.Equal("until the reset", vPopup.m_TimeResetLabel.text);
         Assert.NotEqual(string.Empty, vPopup.m_TimeRemainingLabel.text);
-        Assert.False(vPopup.m_BossTimeLabels[0].transform.parent.gameObject.activeSelf);
-        Assert.True(vPopup.m_LoginButtonPanel.activeSelf);
+        Assert.False(vPopup.m_LoginButtonPanel.activeSelf);
+        Assert.True(vPopup.m_RankPanel.activeSelf);
+        Assert.Equal(LegoIdManager.Instance.UserName, vPopup.m_NicknameLabel.text);
+        Assert.Equal("0", vPopup.m_RankLabel.text);
     }
 
     // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
