@@ -1178,4 +1178,19 @@ public class Part021Tests : IDisposable
         Assert.IsType<MacyController>(CombatManager.Instance.GetControlledKnight());
         Assert.False(lKnight.gameObject.activeInHierarchy);
     }
+
+    // G45-G49, G56, G57: from the world map (onboarding done) mission 16 is picked, two knights are chosen, the intro brings
+    // Clay in, taps on the goblins kill the waves, the game is paused and resumed, Macy switches in, the chest opens and the
+    // win's result screen gives XP; its skip goes back to the world map with the mission completed.
+    [Fact]
+    public void AMissionPickedOnTheWorldMapIsFoughtToItsChestAndWonBackToTheWorldMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("FightMission.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(16, ProgressionManager.Instance.HighestCompletedMissionOrder);
+        Assert.True(ProgressionManager.Instance.EarnedXP > 0);
+        Assert.True(InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) > 0);
+        Assert.False(CombatManager.Instance.IsGamePaused());
+    }
 }
