@@ -1180,8 +1180,9 @@ public class Part021Tests : IDisposable
     }
 
     // G45-G49, G56, G57: from the world map (onboarding done) mission 16 is picked, two knights are chosen, the intro brings
-    // Clay in and Macy switches in, taps on the goblins kill the waves, the game is paused and resumed, the chest opens and
-    // the win's result screen gives XP; its skip goes back to the world map with the mission completed.
+    // Clay in and Macy switches in, taps on the goblins kill the waves, the game is paused and resumed, a hold charges an
+    // attack, the chest opens and the win's result screen gives XP; its skip goes back to the world map with the mission
+    // completed.
     [Fact]
     public void AMissionPickedOnTheWorldMapIsFoughtToItsChestAndWonBackToTheWorldMap()
     {
