@@ -877,7 +877,7 @@ public class Part021Tests : IDisposable
         }
 
         long vZone = TimeZone.CurrentTimeZone.GetUtcOffset(new DateTime()).Ticks;
-        Func<double, double, string> vCode = (aStart, aEnd) => string.Join("/", "SHDPWR", "SB034", "2",
+        Func<double, double, string> vCode = (aStart, aEnd) => string.Join("/", "SHDPWR", "34", "2",
             DateTime.Now.AddMinutes(aStart).Ticks, DateTime.Now.AddMinutes(aEnd).Ticks, vZone);
         PowerSharer.DecodeQRCode(vCode(-120, -20), (d, l) => Assert.True(false), vErrors.Add);
         PowerSharer.DecodeQRCode(vCode(20, 120), (d, l) => Assert.True(false), vErrors.Add);
@@ -1177,5 +1177,30 @@ public class Part021Tests : IDisposable
         EngineLoop.Step(300);
         Assert.IsType<MacyController>(CombatManager.Instance.GetControlledKnight());
         Assert.False(lKnight.gameObject.activeInHierarchy);
+    }
+
+    // G14: from the world map the scan level starts; the tracker stand-in reports the marker the setting names, the scanner
+    // finds it in its target frame, maps it to the power whose shield border it is and unlocks that power.
+    [Fact]
+    public void G14_TheScannedShieldsMarkerUnlocksItsPower()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WorldMap.txt") }));
+        Assert.False(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG));
+        string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
+        Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", EPowerMap.GetPowerData(EPower.LONG_GONG).ShieldBorderID);
+        try
+        {
+            CombatTransitionManager.Instance.BeginScan();
+            for (int i = 0; i < 1500 && !ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG); i++)
+            {
+                EngineLoop.Step();
+            }
+            Assert.Equal(EScene.TryPowerMech, UnityScreenManagerGame.Instance.CurrentLevel);
+            Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", vOldMarker);
+        }
     }
 }

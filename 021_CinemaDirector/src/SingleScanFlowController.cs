@@ -130,9 +130,9 @@ public class SingleScanFlowController : ScanFlowController
 
         m_KnightGO.GetComponent<CapsuleCollider>().enabled = false;
 
-        // Assumes the pooled prefab always has a BlobShadowTracking child; without one
-        // GetComponentInChildren returns null and this line throws.
-        Destroy(m_KnightGO.GetComponentInChildren<BlobShadowTracking>().gameObject);
+        // Assumes the pooled prefab always has a BlobShadowTracking child; the knight was made
+        // inactive above, so the search takes inactive children.
+        Destroy(m_KnightGO.GetComponentInChildren<BlobShadowTracking>(true).gameObject);
 
         m_KnightGO.GetComponent<Rigidbody>().useGravity = false;
 

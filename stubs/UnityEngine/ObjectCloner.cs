@@ -28,18 +28,38 @@ namespace UnityEngine
 			}
 			GameObject lRoot = CloneTree(lSource, lMap);
 			lRoot.name = lSource.name + "(Clone)";
-			foreach (KeyValuePair<Object, Object> lPair in lMap)
-			{
-				if (lPair.Key is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)lPair.Key).OnBeforeSerialize();
-				if (lPair.Key is Component) CopyFields(lPair.Key, lPair.Value, lMap, 0);
-			}
-			foreach (Object lCopy in lMap.Values) AfterDeserialize(lCopy);
+			CopyAllFields(lMap);
 			Transform lTransform = lRoot.transform;
 			if (parent != null) lTransform.SetParentInternal(parent, false, false);
 			if (position.HasValue) { lTransform.position = position.Value; lTransform.rotation = rotation.Value; }
 			else if (parent == null || worldSpace) { lTransform.position = lSource.transform.position; lTransform.rotation = lSource.transform.rotation; }
 			EngineLoop.Sync(lRoot);
 			return lMap[original];
+		}
+
+		// Copies several root objects together (a scene's roots), so references from one to another point at the copies.
+		internal static GameObject[] CloneRoots(IList<GameObject> sources)
+		{
+			Dictionary<Object, Object> lMap = new Dictionary<Object, Object>();
+			GameObject[] lRoots = new GameObject[sources.Count];
+			for (int i = 0; i < sources.Count; i++) lRoots[i] = CloneTree(sources[i], lMap);
+			CopyAllFields(lMap);
+			for (int i = 0; i < sources.Count; i++)
+			{
+				lRoots[i].transform.position = sources[i].transform.position; lRoots[i].transform.rotation = sources[i].transform.rotation;
+				EngineLoop.Sync(lRoots[i]);
+			}
+			return lRoots;
+		}
+
+		static void CopyAllFields(Dictionary<Object, Object> map)
+		{
+			foreach (KeyValuePair<Object, Object> lPair in map)
+			{
+				if (lPair.Key is ISerializationCallbackReceiver) ((ISerializationCallbackReceiver)lPair.Key).OnBeforeSerialize();
+				if (lPair.Key is Component) CopyFields(lPair.Key, lPair.Value, map, 0);
+			}
+			foreach (Object lCopy in map.Values) AfterDeserialize(lCopy);
 		}
 
 		static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)

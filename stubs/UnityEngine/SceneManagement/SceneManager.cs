@@ -1,5 +1,5 @@
 // Engine stand-in: SceneManager. Loading a single scene destroys the objects not kept by DontDestroyOnLoad; a scene
-// holds the objects of Resources "Scenes/<name>" (each child of its root one root object, made in order) when that
+// holds the objects of Resources "Scenes/<name>" (each child of its root one root object, made in order, references between them kept) when that
 // file exists; loads finish in the next frame.
 using System.Collections.Generic;
 
@@ -58,11 +58,9 @@ namespace UnityEngine.SceneManagement
 			if (lContent != null)
 			{
 				Transform lScene = lContent.transform;
-				for (int i = 0; i < lScene.childCount; i++)
-				{
-					GameObject lRoot = lScene.GetChild(i).gameObject;
-					Object.Instantiate(lRoot).name = lRoot.name;
-				}
+				List<GameObject> lRoots = new List<GameObject>();
+				for (int i = 0; i < lScene.childCount; i++) lRoots.Add(lScene.GetChild(i).gameObject);
+				ObjectCloner.CloneRoots(lRoots);
 			}
 			if (mode == LoadSceneMode.Additive) s_Active = lActive;
 		}
