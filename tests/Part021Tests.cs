@@ -1179,23 +1179,18 @@ public class Part021Tests : IDisposable
         Assert.False(lKnight.gameObject.activeInHierarchy);
     }
 
-    // G14: from the world map the scan level starts; the tracker stand-in reports the marker the setting names, the scanner
-    // finds it in its target frame, maps it to the power whose shield border it is and unlocks that power.
+    // G14: the Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
+    // the marker the setting names, the scanner finds it in its target frame and unlocks the power whose shield border it is.
     [Fact]
-    public void G14_TheScannedShieldsMarkerUnlocksItsPower()
+    public void G14_FromThePowerCollectionTheScannedShieldsMarkerUnlocksItsPower()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WorldMap.txt") }));
-        Assert.False(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG));
         string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
-        Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", EPowerMap.GetPowerData(EPower.LONG_GONG).ShieldBorderID);
+        Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", "184");
         try
         {
-            CombatTransitionManager.Instance.BeginScan();
-            for (int i = 0; i < 1500 && !ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG); i++)
-            {
-                EngineLoop.Step();
-            }
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ShieldScan.txt") }));
             Assert.Equal(EScene.TryPowerMech, UnityScreenManagerGame.Instance.CurrentLevel);
+            Assert.Equal("184", EPowerMap.GetPowerData(EPower.LONG_GONG).ShieldBorderID);
             Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG));
         }
         finally
