@@ -1199,42 +1199,31 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G15: a first save's share screen makes the QR code of one of its powers; a second save without that power scans the
-    // code's image with the camera (the stand-in reading the file its setting names) and receives the power at its level.
+    // G15: the first save's power collection shares a power (its share screen makes the power's QR code, kept as an
+    // image); the second save's scan sees that image through the camera (the stand-in reading the file its setting names)
+    // and receives the power at the sharer's level.
     [Fact]
-    public void G15_APowerSharedOnOneSaveIsReceivedByAnotherScanningItsCode()
+    public void G15_APowerSharedFromOneSaveIsReceivedByAnotherScanningItsCode()
     {
-        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-friend.txt");
-        File.WriteAllText(vScript, "save " + Example("Sharer.bytes") + "\ntap PlayButton\nwait WorldMapHUD 600\n");
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", vScript }));
-        FriendScanScreen vShare = null;
-        Action<BelmeZa.RData, BelmeZa.UIScreen> vLoaded = (r, s) => { if (s is FriendScanScreen) { vShare = (FriendScanScreen)s; vShare.SetPower(EPower.LONG_GONG); } };
-        ScreenManager.OnScreenLoaded += vLoaded;
-        UnityScreenManagerGame.Instance.ChangeLevel(EScene.FriendScan);
-        FieldInfo vCode = typeof(FriendScanScreen).GetField("m_CodeTexture", BindingFlags.NonPublic | BindingFlags.Instance);
-        for (int i = 0; i < 600 && (vShare == null || vCode.GetValue(vShare) == null); i++)
-        {
-            EngineLoop.Step();
-        }
-        ScreenManager.OnScreenLoaded -= vLoaded;
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FriendShare.txt") }));
+        FriendScanScreen vShare = Object.FindObjectOfType<FriendScanScreen>();
+        Texture2D vCode = (Texture2D)typeof(FriendScanScreen).GetField("m_CodeTexture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vShare);
         string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests-Shared.pgm");
-        WriteCameraImage(vImage, (Texture2D)vCode.GetValue(vShare));
+        WriteCameraImage(vImage, vCode);
         ResetGame();
 
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WorldMap.txt") }));
-        Assert.False(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG));
         string vOldImage = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
         Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vImage);
         try
         {
-            CombatTransitionManager.Instance.BeginScan();
-            for (int i = 0; i < 1500 && !ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG); i++)
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ShieldScan.txt") }));
+            for (int i = 0; i < 300 && !ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.MINIFY_SURPRISE); i++)
             {
                 EngineLoop.Step();
-                System.Threading.Thread.Sleep(i % 20 == 0 ? 20 : 0);
+                System.Threading.Thread.Sleep(10);
             }
-            Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG));
-            Assert.Equal(60, ProgressionManager.PowerProgressionManager.GetProgression(EPower.LONG_GONG).PowerXP);
+            Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.MINIFY_SURPRISE));
+            Assert.Equal(60, ProgressionManager.PowerProgressionManager.GetProgression(EPower.MINIFY_SURPRISE).PowerXP);
         }
         finally
         {

@@ -295,7 +295,7 @@ public class PowerIcon : GenericPowerIcon
         // Only one selected FX per icon; DisableSelectedFX must null it before another can spawn.
         if (m_SelectedFX == null)
         {
-            m_SelectedFX = MonoSingleton<FXManager>.Instance.PlayFX(EFX.UI_POWER_ACTIVE, Vector3.zero, Vector3.zero);
+            m_SelectedFX = MonoSingleton<FXManager>.Instance.PlayFX(EFX.UI_POWER_ACTIVE, Vector3.zero, Vector3.zero, 0f, FXManager.UI_SPECIFIC_POOL_GROUP_NAME);
 
             // Remembers the pooled FX's layer so DisableSelectedFX can put it back before
             // returning it to the pool.
