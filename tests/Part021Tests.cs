@@ -858,7 +858,7 @@ public class Part021Tests : IDisposable
         }
 
         long vZone = TimeZone.CurrentTimeZone.GetUtcOffset(new DateTime()).Ticks;
-        Func<double, double, string> vCode = (aStart, aEnd) => string.Join("/", "SHDPWR", "SB034", "2",
+        Func<double, double, string> vCode = (aStart, aEnd) => string.Join("/", "SHDPWR", "34", "2",
             DateTime.Now.AddMinutes(aStart).Ticks, DateTime.Now.AddMinutes(aEnd).Ticks, vZone);
         PowerSharer.DecodeQRCode(vCode(-120, -20), (d, l) => Assert.True(false), vErrors.Add);
         PowerSharer.DecodeQRCode(vCode(20, 120), (d, l) => Assert.True(false), vErrors.Add);
@@ -1222,5 +1222,59 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.Instance.EarnedXP > 0);
         Assert.True(InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) > 0);
         Assert.False(CombatManager.Instance.IsGamePaused());
+    }
+
+    // G14: the Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
+    // the marker the setting names, the scanner finds it in its target frame and unlocks the power whose shield border it is.
+    [Fact]
+    public void G14_FromThePowerCollectionTheScannedShieldsMarkerUnlocksItsPower()
+    {
+        string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
+        Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", "184");
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ShieldScan.txt") }));
+            Assert.Equal(EScene.TryPowerMech, UnityScreenManagerGame.Instance.CurrentLevel);
+            Assert.Equal("184", EPowerMap.GetPowerData(EPower.LONG_GONG).ShieldBorderID);
+            Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.LONG_GONG));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", vOldMarker);
+        }
+    }
+
+    // G15: the first save's power collection shares a power (its share screen makes the power's QR code, kept as an
+    // image); the second save's scan sees that image through the camera (the stand-in reading the file its setting names)
+    // and receives the power at the sharer's level.
+    [Fact]
+    public void G15_APowerSharedFromOneSaveIsReceivedByAnotherScanningItsCode()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FriendShare.txt") }));
+        FriendScanScreen vShare = Object.FindObjectOfType<FriendScanScreen>();
+        Texture2D vCode = (Texture2D)typeof(FriendScanScreen).GetField("m_CodeTexture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vShare);
+        string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests-Shared.pgm");
+        WriteCameraImage(vImage, vCode);
+        ResetGame();
+
+        string vOldImage = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
+        Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vImage);
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ShieldScan.txt") }));
+            for (int i = 0; i < 300 && !ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.MINIFY_SURPRISE); i++)
+            {
+                EngineLoop.Step();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.MINIFY_SURPRISE));
+            Assert.Equal(60, ProgressionManager.PowerProgressionManager.GetProgression(EPower.MINIFY_SURPRISE).PowerXP);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vOldImage);
+            QRCodeHandler.StopCodeReader();
+            Vuforia.CameraDevice.Instance.Stop();
+        }
     }
 }

@@ -40,6 +40,7 @@ namespace UnityEngine
 			Physics.Reset();
 			Resources.ClearCache();
 			PlayerPrefs.Reset();
+			Random.Reset();
 			SceneManagement.SceneManager.Reset();
 			Input.NextFrame(true);
 		}

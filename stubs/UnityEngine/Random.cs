@@ -7,6 +7,9 @@ namespace UnityEngine
     {
         static System.Random s_Random = new System.Random(0);
 
+        // A new launch (EngineLoop.Reset) starts the same sequence again.
+        internal static void Reset() { s_Random = new System.Random(0); }
+
         // Float in [0, 1], both ends included.
         public static float value { get { return (float)(s_Random.Next(0x1000001) / (double)0x1000000); } }
 
