@@ -987,20 +987,10 @@ public class Part021Tests : IDisposable
     /// <summary>
     /// An example input script of Player/Examples, found from the test's folder up.
     /// </summary>
-    static string MetaExample(string aName)
-    {
-        DirectoryInfo vDir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-        while (!File.Exists(Path.Combine(vDir.FullName, "Player", "Examples", aName)))
-        {
-            vDir = vDir.Parent;
-        }
-        return Path.Combine(vDir.FullName, "Player", "Examples", aName);
-    }
-
     [Fact]
     public void FromTheWorldMapTheMainMenuOpensAndItsOptionsButtonShowsTheOptions()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("MainMenuOptions.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("MainMenuOptions.txt") }));
 
         Assert.Equal(EScene.MainMenu, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.OptionsScreen));
@@ -1028,7 +1018,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void OnTheWorldMapATapOnTheNextMissionDrivesTheFortrexThereAndShowsItsConfirm()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ChooseMission.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChooseMission.txt") }));
 
         MissionConfirm vConfirm = (MissionConfirm)UnityScreenManagerGame.Instance.GetScreen(EScreen.MissionConfirm);
         Assert.Equal(16, vConfirm.GetMissionData().MissionOrder);
@@ -1041,7 +1031,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void AtTheShopTheFirstItemIsBoughtWithMemoryBitsAndGoesToTheInventory()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ShopBuy.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ShopBuy.txt") }));
 
         ShopItem vItem = ShopManager.Instance.GetShopWithType(EShopType.StudShop).GetShopItemWithIndex(0);
         Assert.True(vItem.m_Owned);
@@ -1052,7 +1042,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void AtTheShopWithoutMemoryBitsTheBuyIsRefused()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("ShopRefused.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ShopRefused.txt") }));
 
         ShopItem vItem = ShopManager.Instance.GetShopWithType(EShopType.StudShop).GetShopItemWithIndex(0);
         Assert.False(vItem.m_Owned);
@@ -1063,7 +1053,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void TheWorldMapFortrexButtonOpensTheFortrexMenuAndStopsTheFortrex()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("FortrexMenu.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FortrexMenu.txt") }));
 
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.FortrexMenu) as FortrexHUD);
         Assert.False(WorldMapManager.Instance.IsFortrexEnabled());
@@ -1072,7 +1062,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void TheKnightUpgradeRoomUpgradesClaysWeaponWithBlueprintsAndMemoryBits()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("KnightUpgrade.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("KnightUpgrade.txt") }));
 
         Assert.Equal(2, ProgressionManager.Instance.EquipmentProgression.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay).Level);
         Assert.True(InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon) < 10);
@@ -1082,7 +1072,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void TheMechUpgradeRoomUpgradesTheClayMechWeapon()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("MechUpgrade.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("MechUpgrade.txt") }));
 
         Assert.Equal(2, ProgressionManager.Instance.EquipmentProgression.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.ClayMech).Level);
         Assert.Equal(1, ProgressionManager.Instance.EquipmentProgression.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay).Level);
@@ -1092,7 +1082,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void TheCraftingScreenCraftsTheBestCraftableRedGemWithStuds()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("CraftGem.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("CraftGem.txt") }));
 
         Gem vGem = CraftingManager.Instance.m_Gem[4];
         Assert.True(vGem.m_Owned);
@@ -1105,7 +1095,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void TheWorldMapGauntletButtonShowsTheGauntletWithTheServersResetTimeAndTheSignedInPlayersRank()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("Gauntlet.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("Gauntlet.txt") }));
 
         BossGauntletPopup vPopup = ScreenManager.Instance.GetScreen(EScreenMap.GetValue(EScreen.GauntletPopup).m_Screen) as BossGauntletPopup;
         Assert.True(ProgressionManager.Instance.BossProgressionManager.HasServerTime);
@@ -1215,7 +1205,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void AMissionPickedOnTheWorldMapIsFoughtToItsChestAndWonBackToTheWorldMap()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", MetaExample("FightMission.txt") }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightMission.txt") }));
 
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.Equal(16, ProgressionManager.Instance.HighestCompletedMissionOrder);
