@@ -14,5 +14,11 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
         }
+
+        /// The device's own resolution again, as a new run of the engine has it.
+        internal static void Reset()
+        {
+            SetResolution(1920, 1080, true);
+        }
     }
 }
