@@ -1267,4 +1267,20 @@ public class Part021Tests : IDisposable
             Vuforia.CameraDevice.Instance.Stop();
         }
     }
+
+    [Fact]
+    public void TheGarageBuildsClaysVehicleFromThePartsDraggedOntoIt()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("Garage.txt") }));
+
+        Type vSerializer = typeof(LegoIdManager).Assembly.GetType("SaveGameSerializer");
+        using (BinaryReader vReader = new BinaryReader(File.OpenRead(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes"))))
+        {
+            SaveGameData vSave = (SaveGameData)vSerializer.GetMethod("ReadSaveData").Invoke(Activator.CreateInstance(vSerializer, true), new object[] { vReader, null });
+            VehicleProgressionSaveData vClay = vSave.m_ProgressionData.m_GarageProgression.m_VehicleProgression.First(v => v.m_Knight == EKnightType.Clay);
+            Assert.All(vClay.m_VehiclePartProgression, p => Assert.True(p.m_Level == 1 && p.m_IsPlacedOnVehicle));
+            Assert.Equal(3, vSave.m_InventoryData.m_SpentBlueprintList.Count);
+        }
+        Assert.Equal(0, InventoryManager.Instance.GetBlueprintCountForVehiculeSlot(EKnightType.Clay, EBlueprintVehiclePartType.VehiclePart3));
+    }
 }

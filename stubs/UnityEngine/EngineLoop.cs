@@ -70,6 +70,7 @@ namespace UnityEngine
 				}
 				finally { Time.s_InFixed = false; }
 			}
+			SendMouseEvents.DoSendMouseEvents();
 			Call("Update");
 			RunInvokes();
 			Tick(Coroutine.PhaseUpdate);
