@@ -1271,8 +1271,6 @@ public class Part021Tests : IDisposable
     [Fact]
     public void TheGarageBuildsClaysVehicleFromThePartsDraggedOntoIt()
     {
-        // The script's drags are in pixels of the Player's screen (other tests leave theirs).
-        Screen.SetResolution(1920, 1080, true);
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("Garage.txt") }));
 
         Type vSerializer = typeof(LegoIdManager).Assembly.GetType("SaveGameSerializer");
