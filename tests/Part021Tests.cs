@@ -1267,4 +1267,23 @@ public class Part021Tests : IDisposable
             Vuforia.CameraDevice.Instance.Stop();
         }
     }
+
+    // G34: the world map's quest button opens the quest menu, whose cards come from the QUEST pool of the map; the share
+    // quest the save completed is claimed, its memory bits paid, and the save keeps it owned with its counter cleared.
+    [Fact]
+    public void TheQuestMenuClaimsTheCompletedShareQuestsMemoryBitsAndSavesItOwned()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("QuestReward.txt") }));
+
+        Assert.True(QuestManager.Instance.m_ShareQuestData[0].m_IsOwned);
+        Assert.Equal(QuestManager.Instance.m_ShareRewardByCount[0].m_MemoryBitsReward, InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+        Assert.Equal(0, QuestManager.Instance.m_SharedQuestProgression[0]);
+        using (BinaryReader vReader = new BinaryReader(File.OpenRead(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes"))))
+        {
+            vReader.ReadInt32();
+            string vSave = vReader.ReadString();
+            Assert.Contains("\"m_OwnedQuestShareData\":[{\"m_Index\":0,\"m_IsOwned\":true", vSave);
+            Assert.Contains("\"m_ShareQuestProgression\":[0,0,0,0,0]", vSave);
+        }
+    }
 }

@@ -104,6 +104,10 @@ public class FXManager : MonoSingleton<FXManager>
 		mMapPoolGroup.AddPool(FXToRDataMapper.Value[EFX.CHALLENGE_COMPLETION], 1, mMapPoolOption);
 		mMapPoolGroup.AddPool(FXToRDataMapper.Value[EFX.TOAST], 2, mMapPoolOption);
 
+		// The quest menu's four cards come from the UI specific group while the map is shown.
+		AddUISpecificPool(FXToRDataMapper.Value[EFX.QUEST], 4);
+		LoadUISPecificPools();
+
 		mMapPoolGroup.Load(new Action<PoolGroup>(OnMapFXLoaded));
 		// Polls each frame until the load callback sets the flag, so a caller that yields on this
 		// coroutine resumes only after every map pool has loaded. If the group never calls back,
@@ -123,6 +127,7 @@ public class FXManager : MonoSingleton<FXManager>
 		// load instead of returning at once.
 		m_OnMapPoolLoaded = false;
 		mMapPoolGroup.RemoveAllPools();
+		RemoveUISpecificPools();
 	}
 
 

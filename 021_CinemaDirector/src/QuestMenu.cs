@@ -49,6 +49,12 @@ public class QuestMenu : UIScreen
         InitializeQuestMenu();
     }
 
+    public override Coroutine StartIntro()
+    {
+        Show();
+        return base.StartIntro();
+    }
+
     public void Show()
     {
         this.gameObject.SetActive(true);
