@@ -1286,4 +1286,16 @@ public class Part021Tests : IDisposable
             Assert.Contains("\"m_ShareQuestProgression\":[0,0,0,0,0]", vSave);
         }
     }
+
+    // G33: with crafting unlocked, the mission's pre-combat goes from the weakness screen to the gem equip screen; the owned
+    // red gem is picked from the left slot's list, and the fight starts using one of its energies.
+    [Fact]
+    public void BeforeAMissionsFightTheOwnedGemIsEquippedInTheLeftSlotAndUsedByTheFight()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("EquipGem.txt") }));
+
+        Gem vGem = CraftingManager.Instance.m_Gem[0];
+        Assert.Equal(EGemEquipSlot.LEFT, vGem.m_EquippedSlot);
+        Assert.Equal(2, vGem.m_Durability);
+    }
 }
