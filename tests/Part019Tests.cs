@@ -9,8 +9,11 @@ using Xunit;
 
 public class Part019Tests : IDisposable
 {
+	readonly int m_Width = Screen.width, m_Height = Screen.height;
+
 	public void Dispose()
 	{
+		Screen.SetResolution(m_Width, m_Height, true);
 		EngineLoop.Reset();
 	}
 

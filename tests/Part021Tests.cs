@@ -1298,4 +1298,15 @@ public class Part021Tests : IDisposable
         Assert.Equal(EGemEquipSlot.LEFT, vGem.m_EquippedSlot);
         Assert.Equal(2, vGem.m_Durability);
     }
+
+    // G20 level up: the won fight's experience takes the team up from level 1 on the experience result screen, which shows
+    // the new level (the program's level up after a fight; LevelUpScreen has no caller).
+    [Fact]
+    public void AWonFightsExperienceLevelsTheTeamUpOnTheResultScreen()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("LevelUp.txt") }));
+
+        Assert.True(CharacterLevelManager.Instance.CharacterLevel > 1);
+        Assert.Equal(CharacterLevelManager.Instance.CharacterLevel.ToString(), Object.FindObjectOfType<ResultScreenExperience>().m_LevelNumberLabel.text);
+    }
 }

@@ -279,6 +279,7 @@ public class QuestMenu : UIScreen
         MonoSingleton<SaveManager>.Instance.SaveGameData();
 
         this.gameObject.SetActive(false);
+        MonoSingleton<PopupManagerGame>.Instance.HidePopup(EScreen.QuestMenu, this);
     }
 
     public void Hide()
