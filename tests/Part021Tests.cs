@@ -1283,4 +1283,46 @@ public class Part021Tests : IDisposable
         }
         Assert.Equal(0, InventoryManager.Instance.GetBlueprintCountForVehiculeSlot(EKnightType.Clay, EBlueprintVehiclePartType.VehiclePart3));
     }
+
+    // G34: the world map's quest button opens the quest menu, whose cards come from the QUEST pool of the map; the share
+    // quest the save completed is claimed, its memory bits paid, and the save keeps it owned with its counter cleared.
+    [Fact]
+    public void TheQuestMenuClaimsTheCompletedShareQuestsMemoryBitsAndSavesItOwned()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("QuestReward.txt") }));
+
+        Assert.True(QuestManager.Instance.m_ShareQuestData[0].m_IsOwned);
+        Assert.Equal(QuestManager.Instance.m_ShareRewardByCount[0].m_MemoryBitsReward, InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit));
+        Assert.Equal(0, QuestManager.Instance.m_SharedQuestProgression[0]);
+        using (BinaryReader vReader = new BinaryReader(File.OpenRead(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes"))))
+        {
+            vReader.ReadInt32();
+            string vSave = vReader.ReadString();
+            Assert.Contains("\"m_OwnedQuestShareData\":[{\"m_Index\":0,\"m_IsOwned\":true", vSave);
+            Assert.Contains("\"m_ShareQuestProgression\":[0,0,0,0,0]", vSave);
+        }
+    }
+
+    // G33: with crafting unlocked, the mission's pre-combat goes from the weakness screen to the gem equip screen; the owned
+    // red gem is picked from the left slot's list, and the fight starts using one of its energies.
+    [Fact]
+    public void BeforeAMissionsFightTheOwnedGemIsEquippedInTheLeftSlotAndUsedByTheFight()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("EquipGem.txt") }));
+
+        Gem vGem = CraftingManager.Instance.m_Gem[0];
+        Assert.Equal(EGemEquipSlot.LEFT, vGem.m_EquippedSlot);
+        Assert.Equal(2, vGem.m_Durability);
+    }
+
+    // G20 level up: the won fight's experience takes the team up from level 1 on the experience result screen, which shows
+    // the new level (the program's level up after a fight; LevelUpScreen has no caller).
+    [Fact]
+    public void AWonFightsExperienceLevelsTheTeamUpOnTheResultScreen()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("LevelUp.txt") }));
+
+        Assert.True(CharacterLevelManager.Instance.CharacterLevel > 1);
+        Assert.Equal(CharacterLevelManager.Instance.CharacterLevel.ToString(), Object.FindObjectOfType<ResultScreenExperience>().m_LevelNumberLabel.text);
+    }
 }

@@ -49,6 +49,12 @@ public class QuestMenu : UIScreen
         InitializeQuestMenu();
     }
 
+    public override Coroutine StartIntro()
+    {
+        Show();
+        return base.StartIntro();
+    }
+
     public void Show()
     {
         this.gameObject.SetActive(true);
@@ -273,6 +279,7 @@ public class QuestMenu : UIScreen
         MonoSingleton<SaveManager>.Instance.SaveGameData();
 
         this.gameObject.SetActive(false);
+        MonoSingleton<PopupManagerGame>.Instance.HidePopup(EScreen.QuestMenu, this);
     }
 
     public void Hide()
