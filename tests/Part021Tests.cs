@@ -1267,4 +1267,24 @@ public class Part021Tests : IDisposable
             Vuforia.CameraDevice.Instance.Stop();
         }
     }
+
+    // G14, G36: after the unlock the scanner brings the shield down onto the knight, shows the power's name (its term) and
+    // goes back to the power collection, which plays the new power's unlock effect.
+    [Fact]
+    public void G14_AfterTheUnlockTheScanShowsThePowersNameAndGoesBackToTheCollection()
+    {
+        string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
+        Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", "184");
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ScanToCollection.txt") }));
+            Assert.Equal(EScene.PowerCollection, UnityScreenManagerGame.Instance.CurrentLevel);
+            Assert.Equal(EPower.LONG_GONG, PowerSelectorManager.PowerUnlocked);
+            Assert.Equal("Long Gong", EPowerMap.GetPowerData(EPower.LONG_GONG).m_PowerNameLocID.Text);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", vOldMarker);
+        }
+    }
 }
