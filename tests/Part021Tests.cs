@@ -1287,4 +1287,15 @@ public class Part021Tests : IDisposable
             Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", vOldMarker);
         }
     }
+
+    // G42, G43: the fight button of the mission of order 5 plays the battle suit cutscene (its scene's launcher): Merlok's
+    // line waits for taps, back is refused with the notice the code shows, Clay answers, and the cutscene ends on the map.
+    [Fact]
+    public void G42_TheMissionOfOrderFivePlaysTheBattleSuitCutsceneWithItsDialogThenTheMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("BattleSuitCutscene.txt") }));
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.True(OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.CutSceneMechIntro));
+        Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.BATTLE_SUIT));
+    }
 }
