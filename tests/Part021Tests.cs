@@ -1298,4 +1298,16 @@ public class Part021Tests : IDisposable
         Assert.True(OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.CutSceneMechIntro));
         Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.BATTLE_SUIT));
     }
+
+    // G21, G43: from a fresh start the onboarding's first mission is fought: once the knight walks into its zone, its first
+    // wave stops the battle and Merlok's dialog waits for a tap, the knight's power charged for the tutorial.
+    [Fact]
+    public void G21_TheOnboardingsFirstBattleStopsOnMerloksDialogAtItsFirstWave()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("Onboarding.txt") }));
+        Assert.Equal(0, CombatManager.Instance.MissionData.MissionOrder);
+        Assert.Equal(EOnboardingStep.ClickPower, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.True(CombatManager.Instance.IsBattlePaused());
+        Assert.Equal("More of Jestro's monsters are coming. Keep your shield up, Clay!", DialogManager.Instance.GetDialogPopup().DialogPanelList[0].m_MessageLabel.text);
+    }
 }
