@@ -1325,4 +1325,47 @@ public class Part021Tests : IDisposable
         Assert.True(CharacterLevelManager.Instance.CharacterLevel > 1);
         Assert.Equal(CharacterLevelManager.Instance.CharacterLevel.ToString(), Object.FindObjectOfType<ResultScreenExperience>().m_LevelNumberLabel.text);
     }
+
+    // G14, G36: after the unlock the scanner brings the shield down onto the knight, shows the power's name (its term) and
+    // goes back to the power collection, which plays the new power's unlock effect.
+    [Fact]
+    public void G14_AfterTheUnlockTheScanShowsThePowersNameAndGoesBackToTheCollection()
+    {
+        string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
+        Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", "184");
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ScanToCollection.txt") }));
+            Assert.Equal(EScene.PowerCollection, UnityScreenManagerGame.Instance.CurrentLevel);
+            Assert.Equal(EPower.LONG_GONG, PowerSelectorManager.PowerUnlocked);
+            Assert.Equal("Long Gong", EPowerMap.GetPowerData(EPower.LONG_GONG).m_PowerNameLocID.Text);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", vOldMarker);
+        }
+    }
+
+    // G42, G43: the fight button of the mission of order 5 plays the battle suit cutscene (its scene's launcher): Merlok's
+    // line waits for taps, back is refused with the notice the code shows, Clay answers, and the cutscene ends on the map.
+    [Fact]
+    public void G42_TheMissionOfOrderFivePlaysTheBattleSuitCutsceneWithItsDialogThenTheMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("BattleSuitCutscene.txt") }));
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.True(OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.CutSceneMechIntro));
+        Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.BATTLE_SUIT));
+    }
+
+    // G21, G43: from a fresh start the onboarding's first mission is fought: once the knight walks into its zone, its first
+    // wave stops the battle and Merlok's dialog waits for a tap, the knight's power charged for the tutorial.
+    [Fact]
+    public void G21_TheOnboardingsFirstBattleStopsOnMerloksDialogAtItsFirstWave()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("Onboarding.txt") }));
+        Assert.Equal(0, CombatManager.Instance.MissionData.MissionOrder);
+        Assert.Equal(EOnboardingStep.ClickPower, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.True(CombatManager.Instance.IsBattlePaused());
+        Assert.Equal("More of Jestro's monsters are coming. Keep your shield up, Clay!", DialogManager.Instance.GetDialogPopup().DialogPanelList[0].m_MessageLabel.text);
+    }
 }
