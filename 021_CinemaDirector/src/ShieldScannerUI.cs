@@ -362,6 +362,8 @@ public class ShieldScannerUI : UIScreen
 	public void ShowScreen(bool aIsComboScan)
 	{
 		gameObject.SetActive(true);
+		// Inputs allowed while the screen was hidden reach its raycasters only once it is active again.
+		RestoreScreenCamerasInputs();
 
 		if (!aIsComboScan)
 		{
