@@ -1267,4 +1267,28 @@ public class Part021Tests : IDisposable
             Vuforia.CameraDevice.Instance.Stop();
         }
     }
+
+    // G55/G58: a mech mission picked on the world map goes through the scan level's mech intro; with no camera frame a
+    // saved combo is chosen on the saved combos screen, the mech fights (hits, shockwave, dash) until its combo is charged
+    // and the HUD's combo button casts it: conjuration, behaviour and outcome of the combo's three categories run.
+    [Fact]
+    public void G58_AMechMissionsSavedComboIsChargedByTheMechsHitsAndCastFromItsHud()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("MechMission.txt") }));
+
+        Assert.Equal(EScene._1_F_KnightoniaPlain_Fire, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EKnightType.ClayMech, CombatManager.Instance.GetControlledMech().GetKnightType());
+        Assert.Equal(EPower.RUSHING_STRIKE, ComboPowerManager.Instance.m_ScanPower2);
+        Assert.True(ComboPowerManager.Instance.IsComboPowerActive);
+        Assert.Equal(new[] { "Sound", "Protection", "Speed" }, new[] { ComboPowerManager.Instance.Category1.m_CategoryName,
+            ComboPowerManager.Instance.Category2.m_CategoryName, ComboPowerManager.Instance.Category3.m_CategoryName });
+        Assert.IsType<SoundConjuration>(ComboPhase("m_ConjuringPhase"));
+        Assert.IsType<ProtectionBehavior>(ComboPhase("m_BehaviorPhase"));
+        Assert.IsType<SpeedOutcome>(ComboPhase("m_OutcomePhase"));
+    }
+
+    static object ComboPhase(string aField)
+    {
+        return typeof(ComboPowerManager).GetField(aField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ComboPowerManager.Instance);
+    }
 }

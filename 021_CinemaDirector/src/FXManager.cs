@@ -424,6 +424,7 @@ public class FXManager : MonoSingleton<FXManager>
 		
 		if(isMechMission)
 		{
+			AddGenericCombatPool(EFX.COMBO_ACTIVATE_BEAM, 1);
 			AddGenericCombatPool(EFX.COMBO_ACTIVATE_STEAM, 1);
 			AddGenericCombatPool(EFX.FX_STONE_ARMOR, 1);
 			AddGenericCombatPool(EFX.FX_STONE_ARMOR_ELECTRIC_ARC, 1);

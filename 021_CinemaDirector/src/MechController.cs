@@ -581,7 +581,7 @@ public class MechController : KnightController
 
         MechData data = GetKnightData() as MechData;
 
-        m_ShockwaveChargeFX = FXManager.Instance.PlayFX(data.m_ShockwaveChargeFX, transform.position, Vector3.zero);
+        m_ShockwaveChargeFX = FXManager.Instance.PlayFX(data.m_ShockwaveChargeFX, transform.position, Vector3.zero, 0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
         m_ShockwaveChargeFX.transform.parent = transform;
     }
 
@@ -592,7 +592,7 @@ public class MechController : KnightController
             // The effect is detached before it goes back to the pool, so it is not left parented
             // to this mech.
             m_ShockwaveChargeFX.transform.parent = null;
-            FXManager.Instance.AddToPool(m_ShockwaveChargeFX.gameObject);
+            FXManager.Instance.AddToPool(m_ShockwaveChargeFX.gameObject, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
             m_ShockwaveChargeFX = null;
         }
     }
@@ -603,7 +603,7 @@ public class MechController : KnightController
 
         MechData data = GetKnightData() as MechData;
 
-        m_ShockwaveChargeFX = FXManager.Instance.PlayFX(data.m_ShockwaveChargeFullFX, transform.position, Vector3.zero);
+        m_ShockwaveChargeFX = FXManager.Instance.PlayFX(data.m_ShockwaveChargeFullFX, transform.position, Vector3.zero, 0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
         m_ShockwaveChargeFX.transform.parent = transform;
     }
 
@@ -613,7 +613,7 @@ public class MechController : KnightController
 
         MechData data = GetKnightData() as MechData;
 
-        FXManager.Instance.PlayFX(data.m_ShockwaveActivateFX, transform.position, Vector3.zero, 2.0f);
+        FXManager.Instance.PlayFX(data.m_ShockwaveActivateFX, transform.position, Vector3.zero, 2.0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
     }
 
     protected void OnDestroy()
@@ -975,7 +975,7 @@ public class MechController : KnightController
 
         AudioManager.Instance.PlaySound("Mech_Death_SFX", transform);
 
-        PlayingFX fx = FXManager.Instance.PlayFX(GetMechData().m_ExplosionFX, transform.position, Vector3.zero);
+        PlayingFX fx = FXManager.Instance.PlayFX(GetMechData().m_ExplosionFX, transform.position, Vector3.zero, 0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
         ChangeFxColor(fx);
 
         StartCoroutine(StartRepairFX());
@@ -989,7 +989,7 @@ public class MechController : KnightController
 
     private void PlayRepairFX()
     {
-        m_RepairFX = FXManager.Instance.PlayFX(GetMechData().m_RepairFX, transform.position, Vector3.zero);
+        m_RepairFX = FXManager.Instance.PlayFX(GetMechData().m_RepairFX, transform.position, Vector3.zero, 0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
         m_RepairFX.transform.parent = transform;
         ChangeFxColor(m_RepairFX);
     }
@@ -999,7 +999,7 @@ public class MechController : KnightController
         if (m_RepairFX != null)
         {
             m_RepairFX.transform.parent = null;
-            FXManager.Instance.AddToPool(m_RepairFX.gameObject);
+            FXManager.Instance.AddToPool(m_RepairFX.gameObject, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
             m_RepairFX = null;
         }
     }

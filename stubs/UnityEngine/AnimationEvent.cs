@@ -42,7 +42,12 @@ namespace UnityEngine
 					}
 					lArgs = new[] { lValue };
 				}
-				try { lMethod.Invoke(lMb, lArgs); }
+				try
+				{
+					// A method returning IEnumerator is started as a coroutine, as the engine does.
+					var lRoutine = lMethod.Invoke(lMb, lArgs) as System.Collections.IEnumerator;
+					if (lRoutine != null) lMb.StartCoroutine(lRoutine);
+				}
 				catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			}
 			if (!lFound && messageOptions == SendMessageOptions.RequireReceiver)
