@@ -1267,4 +1267,29 @@ public class Part021Tests : IDisposable
             Vuforia.CameraDevice.Instance.Stop();
         }
     }
+
+    // G12: a tap on a power of the collection plays its name callout from the power's voice bank; the music and the other
+    // sounds are ducked while it plays and come back when it ends.
+    [Fact]
+    public void APowerCalloutFromTheCollectionDucksTheMusicWhileItPlays()
+    {
+        TextWriter vOut = Console.Out;
+        StringWriter vLog = new StringWriter();
+        Console.SetOut(TextWriter.Synchronized(vLog));
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("VoiceLine.txt") }));
+        }
+        finally
+        {
+            Console.SetOut(vOut);
+        }
+
+        string vText = vLog.ToString();
+        int vCallout = vText.IndexOf("Audio: play MINIFY_SURPRISE_NAME_VO");
+        Assert.True(vCallout > 0);
+        int vDucked = vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 0.5", vCallout);
+        Assert.True(vDucked > 0);
+        Assert.True(vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 1", vDucked) > 0);
+    }
 }

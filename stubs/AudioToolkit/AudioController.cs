@@ -1,5 +1,6 @@
 // Audio toolkit stand-in: AudioController, a sound bank (categories of named items) with a volume applied to every
-// sound it plays; the banks in the scene together answer play requests by item name.
+// sound it plays; the banks in the scene together answer play requests by item name. Nothing is heard: a change of
+// a bank's volume and each sound started are written to the console.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,7 +10,20 @@ public class AudioController : MonoBehaviour
 	private static readonly List<AudioController> s_Banks = new List<AudioController>();
 
 	public AudioCategory[] AudioCategories = new AudioCategory[0];
-	public float Volume = 1f;
+	private float m_Volume = 1f;
+
+	public float Volume
+	{
+		get { return m_Volume; }
+		set
+		{
+			if (value != m_Volume)
+			{
+				Console.WriteLine("Audio: bank " + name + " volume " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			}
+			m_Volume = value;
+		}
+	}
 
 	private void Awake()
 	{

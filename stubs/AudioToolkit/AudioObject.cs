@@ -35,6 +35,7 @@ public class AudioObject : MonoBehaviour, IAudioObject
 		lObject.m_Source = lSource;
 		lObject.volume = aVolume;
 		aStart(lSource);
+		Console.WriteLine("Audio: play " + aItem.Name + " (bank " + aBank.name + ")");
 		return lObject;
 	}
 

@@ -1,8 +1,10 @@
-// Engine stand-in: AudioClip, a sound asset; sounds are not shipped, so a clip is blank and has no length.
+// Engine stand-in: AudioClip, a sound asset; sounds are not shipped, so a clip is blank, with the length its asset file
+// gives (none by default).
 namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		public float length { get { return 0f; } }
+		[SerializeField] float m_Length;
+		public float length { get { return m_Length; } }
 	}
 }
