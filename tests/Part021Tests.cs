@@ -1292,4 +1292,19 @@ public class Part021Tests : IDisposable
         Assert.True(vDucked > 0);
         Assert.True(vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 1", vDucked) > 0);
     }
+
+    // G10: on the main menu's Options screen the quality drop-down opens its list and a choice sets the quality, which the
+    // player's prefs keep for the next launch; the chosen one shows its check mark.
+    [Fact]
+    public void TheOptionsQualityDropDownChangesTheQualityAndKeepsItInThePrefs()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("QualityChange.txt") }));
+
+        Assert.Equal(EQualitySettings.Mid, QualityManagerNex.Instance.GetQuality());
+        Assert.Equal((int)EQualitySettings.Mid, PlayerPrefs.GetInt("NexQualitySetting"));
+        Assert.Equal(1920, Screen.width);
+        QualityDropDown vDropDown = Object.FindObjectOfType<QualityDropDown>();
+        Assert.True(vDropDown.m_DropDownListChoicesCheckmark[1].activeSelf);
+        Assert.False(vDropDown.m_DropDownListButtonChoices[1].gameObject.activeSelf);
+    }
 }
