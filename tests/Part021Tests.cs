@@ -1307,4 +1307,33 @@ public class Part021Tests : IDisposable
         Assert.True(vDropDown.m_DropDownListChoicesCheckmark[1].activeSelf);
         Assert.False(vDropDown.m_DropDownListButtonChoices[1].gameObject.activeSelf);
     }
+
+    // G09: at the launch after the server's bundle version went up, the boot's check downloads the new version's bundles
+    // and opens them; the design data is read from them.
+    [Fact]
+    public void AfterTheServersBundleVersionGoesUpTheNextBootUpdatesTheBundlesAndOpensThem()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        Assert.Equal(1, PlayerPrefs.GetInt("Bundle_en-US"));
+        ResetGame();
+
+        TextWriter vOut = Console.Out;
+        StringWriter vLog = new StringWriter();
+        Console.SetOut(TextWriter.Synchronized(vLog));
+        Environment.SetEnvironmentVariable("GAME_SERVERS_BUNDLE_VERSION", "2");
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--frames", "1000" }));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVERS_BUNDLE_VERSION", null);
+            Console.SetOut(vOut);
+        }
+
+        Assert.Contains("GET /assets/LanguageBundles/en-US/V2/DesignBalancing/DesignData.assetbundle -> 200", vLog.ToString());
+        Assert.Equal(2, PlayerPrefs.GetInt("Bundle_en-US"));
+        Assert.True(ResourcesLoader.Instance.IsBundleAvailable(s_DesignBundles));
+        Assert.NotSame(Resources.Load<GenericPowerData>("DesignData/Powers/LongGong"), PowerUtil.GetPowerData(EPower.LONG_GONG));
+    }
 }

@@ -3,7 +3,8 @@
 // its own thread). The app config, the account service's application configuration and the bundles are files of a data folder (Assets/Servers), the bundles of a
 // language in its folder (Bundles/<language>); a bundle file named with PLATFORM is listed under the platform's name
 // (Localization-PLATFORM -> Localization-LinuxPlayer); a bundle's "guids" ({"path/Name": guid}) name the assets the config
-// lists it holding. Each request and its status are written to the console.
+// lists it holding. The bundle version is 1, or the setting GAME_SERVERS_BUNDLE_VERSION (a newer version makes the game
+// update its bundles). Each request and its status are written to the console.
 using System;
 using System.IO;
 using System.Net;
@@ -21,7 +22,14 @@ public partial class GameServers : IDisposable
 	/// <summary>
 	/// The bundle version the redirect answer announces and the bundle config carries.
 	/// </summary>
-	private const int BUNDLE_VERSION = 1;
+	private static int BundleVersion
+	{
+		get
+		{
+			int lVersion;
+			return int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVERS_BUNDLE_VERSION"), out lVersion) ? lVersion : 1;
+		}
+	}
 
 	private readonly string m_DataFolder;
 	private readonly string m_Platform;
@@ -114,7 +122,7 @@ public partial class GameServers : IDisposable
 			return Encoding.UTF8.GetBytes(string.Format(
 				"{{\"assetsEndPointUrl\": \"{0}/assets\", \"config\": {{\"gameserverURL\": \"{0}/game\", \"legoidserverURL\": \"{0}/legoid\", \"bundleversion\": {1}, " +
 				"\"bundleDownloadTimeout\": 30, \"bundleSimultaneousDownload\": 1, \"displayedNewsItem\": 3, \"displayedVideoItems\": 3, " +
-				"\"finalNodeActive\": false}}}}", Root, BUNDLE_VERSION));
+				"\"finalNodeActive\": false}}}}", Root, BundleVersion));
 		}
 		if (aPath == "game/appconfig")
 		{
@@ -159,12 +167,12 @@ public partial class GameServers : IDisposable
 	/// </summary>
 	private byte[] BundleConfig(string aFolder)
 	{
-		AssetBundleData lConfig = new AssetBundleData { m_BundleVersion = BUNDLE_VERSION };
+		AssetBundleData lConfig = new AssetBundleData { m_BundleVersion = BundleVersion };
 		foreach (string lFile in Directory.GetFiles(aFolder, "*.assetbundle", SearchOption.AllDirectories))
 		{
 			byte[] lBytes = File.ReadAllBytes(lFile);
 			string lPath = lFile.Substring(aFolder.Length + 1).Replace('\\', '/').Replace(PLATFORM_TOKEN, m_Platform);
-			BundleInfos lInfos = new BundleInfos(lPath, BUNDLE_VERSION, lBytes.Length, ObreVik.MD5Hash.GetHash(lBytes), false, 0, string.Empty);
+			BundleInfos lInfos = new BundleInfos(lPath, BundleVersion, lBytes.Length, ObreVik.MD5Hash.GetHash(lBytes), false, 0, string.Empty);
 			JObject lBundle = JObject.Parse(Encoding.UTF8.GetString(lBytes));
 			foreach (JProperty lGuid in (lBundle["guids"] as JObject ?? new JObject()).Properties())
 			{
