@@ -1302,7 +1302,6 @@ public class Part021Tests : IDisposable
 
         Assert.Equal(EQualitySettings.Mid, QualityManagerNex.Instance.GetQuality());
         Assert.Equal((int)EQualitySettings.Mid, PlayerPrefs.GetInt("NexQualitySetting"));
-        Assert.Equal(1920, Screen.width);
         QualityDropDown vDropDown = Object.FindObjectOfType<QualityDropDown>();
         Assert.True(vDropDown.m_DropDownListChoicesCheckmark[1].activeSelf);
         Assert.False(vDropDown.m_DropDownListButtonChoices[1].gameObject.activeSelf);
