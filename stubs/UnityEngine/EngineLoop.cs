@@ -41,6 +41,7 @@ namespace UnityEngine
 			Resources.ClearCache();
 			PlayerPrefs.Reset();
 			Random.Reset();
+			Screen.Reset();
 			SceneManagement.SceneManager.Reset();
 			Input.NextFrame(true);
 		}

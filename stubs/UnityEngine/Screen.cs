@@ -14,5 +14,15 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
         }
+
+        /// Back to the defaults (EngineLoop.Reset), so a size set by one run does not carry into the next.
+        internal static void Reset()
+        {
+            width = 1920;
+            height = 1080;
+            dpi = 160f;
+            orientation = ScreenOrientation.LandscapeLeft;
+            sleepTimeout = SleepTimeout.SystemSetting;
+        }
     }
 }
