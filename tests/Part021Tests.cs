@@ -1392,4 +1392,72 @@ public class Part021Tests : IDisposable
     {
         return typeof(ComboPowerManager).GetField(aField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ComboPowerManager.Instance);
     }
+
+    // G12: a tap on a power of the collection plays its name callout from the power's voice bank; the music and the other
+    // sounds are ducked while it plays and come back when it ends.
+    [Fact]
+    public void APowerCalloutFromTheCollectionDucksTheMusicWhileItPlays()
+    {
+        TextWriter vOut = Console.Out;
+        StringWriter vLog = new StringWriter();
+        Console.SetOut(TextWriter.Synchronized(vLog));
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("VoiceLine.txt") }));
+        }
+        finally
+        {
+            Console.SetOut(vOut);
+        }
+
+        string vText = vLog.ToString();
+        int vCallout = vText.IndexOf("Audio: play MINIFY_SURPRISE_NAME_VO");
+        Assert.True(vCallout > 0);
+        int vDucked = vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 0.5", vCallout);
+        Assert.True(vDucked > 0);
+        Assert.True(vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 1", vDucked) > 0);
+    }
+
+    // G10: on the main menu's Options screen the quality drop-down opens its list and a choice sets the quality, which the
+    // player's prefs keep for the next launch; the chosen one shows its check mark.
+    [Fact]
+    public void TheOptionsQualityDropDownChangesTheQualityAndKeepsItInThePrefs()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("QualityChange.txt") }));
+
+        Assert.Equal(EQualitySettings.Mid, QualityManagerNex.Instance.GetQuality());
+        Assert.Equal((int)EQualitySettings.Mid, PlayerPrefs.GetInt("NexQualitySetting"));
+        QualityDropDown vDropDown = Object.FindObjectOfType<QualityDropDown>();
+        Assert.True(vDropDown.m_DropDownListChoicesCheckmark[1].activeSelf);
+        Assert.False(vDropDown.m_DropDownListButtonChoices[1].gameObject.activeSelf);
+    }
+
+    // G09: at the launch after the server's bundle version went up, the boot's check downloads the new version's bundles
+    // and opens them; the design data is read from them.
+    [Fact]
+    public void AfterTheServersBundleVersionGoesUpTheNextBootUpdatesTheBundlesAndOpensThem()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        Assert.Equal(1, PlayerPrefs.GetInt("Bundle_en-US"));
+        ResetGame();
+
+        TextWriter vOut = Console.Out;
+        StringWriter vLog = new StringWriter();
+        Console.SetOut(TextWriter.Synchronized(vLog));
+        Environment.SetEnvironmentVariable("GAME_SERVERS_BUNDLE_VERSION", "2");
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--frames", "1000" }));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVERS_BUNDLE_VERSION", null);
+            Console.SetOut(vOut);
+        }
+
+        Assert.Contains("GET /assets/LanguageBundles/en-US/V2/DesignBalancing/DesignData.assetbundle -> 200", vLog.ToString());
+        Assert.Equal(2, PlayerPrefs.GetInt("Bundle_en-US"));
+        Assert.True(ResourcesLoader.Instance.IsBundleAvailable(s_DesignBundles));
+        Assert.NotSame(Resources.Load<GenericPowerData>("DesignData/Powers/LongGong"), PowerUtil.GetPowerData(EPower.LONG_GONG));
+    }
 }
