@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using BelmeZa;
 using UnityEngine;
 
 /// <summary>
@@ -10,6 +12,21 @@ public class CombatPowerHUD : MonoBehaviour
 
     [HideInInspector]
     public bool m_PowerButtonsLocked;
+
+    /// <summary>
+    /// Gives each button the power equipped in its slot (loaded by CombatLoader before the HUD).
+    /// </summary>
+    private void Start()
+    {
+        ReadOnlyCollection<EPower> lEquippedPowers = MonoSingleton<InventoryManager>.Instance.GetEquippedPowers();
+        for (int i = 0; i < PowerUI.Count && i < lEquippedPowers.Count; ++i)
+        {
+            if (lEquippedPowers[i] != EPower.NONE)
+            {
+                PowerUI[i].SetPower(PowerUtil.GetPowerData(lEquippedPowers[i]));
+            }
+        }
+    }
 
     /// <summary>
     /// Locks or unlocks the button at aIndex, or every button when aIndex is -1.
