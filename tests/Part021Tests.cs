@@ -1267,4 +1267,18 @@ public class Part021Tests : IDisposable
             Vuforia.CameraDevice.Instance.Stop();
         }
     }
+
+    // G51, G52, G54: in mission 16 a hit on a goblin fills the equipped powers' meters on the combat HUD; Poison Burst is cast
+    // from its button (its slow on the goblins) and expires, Stronghold of Resolution's aura kills the last goblins (the
+    // script waits for their chest without another tap) and is cancelled when the fight is won; back to the world map.
+    [Fact]
+    public void G51_PowersCastFromTheCombatHudAfterHitsChargeThem()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerFight.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(16, ProgressionManager.Instance.HighestCompletedMissionOrder);
+        Assert.Equal(new[] { EPower.STRONGHOLD_OF_RESOLUTION, EPower.RUSHING_STRIKE, EPower.POISON_BURST }, InventoryManager.Instance.GetEquippedPowers().ToArray());
+        Assert.False(PowerActivationManager.Instance.PowerIsCurrentlyActive);
+    }
 }
