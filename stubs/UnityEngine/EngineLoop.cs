@@ -24,7 +24,7 @@ namespace UnityEngine
 			for (int i = 0; i < frames; i++) RunFrame();
 		}
 
-		/// Destroys every object and resets time, scenes and loaded assets (between tests).
+		/// Destroys every object and resets time, scenes, loaded assets and the screen (between tests).
 		public static void Reset()
 		{
 			for (int lPass = 0; lPass < 5 && (s_GameObjects.Count > 0 || s_ScriptableObjects.Count > 0); lPass++)
@@ -42,6 +42,7 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			Random.Reset();
 			SceneManagement.SceneManager.Reset();
+			Screen.Reset();
 			Input.NextFrame(true);
 		}
 

@@ -14,5 +14,13 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
         }
+
+        internal static void Reset()
+        {
+            width = 1920;
+            height = 1080;
+            dpi = 160f;
+            orientation = ScreenOrientation.LandscapeLeft;
+        }
     }
 }
