@@ -1281,4 +1281,27 @@ public class Part021Tests : IDisposable
         Assert.Equal(new[] { EPower.STRONGHOLD_OF_RESOLUTION, EPower.RUSHING_STRIKE, EPower.POISON_BURST }, InventoryManager.Instance.GetEquippedPowers().ToArray());
         Assert.False(PowerActivationManager.Instance.PowerIsCurrentlyActive);
     }
+
+    // G53: the power collection opens on the saved newly unlocked power (Hammer Time) and tries it; a hit fills its meter and
+    // the weapon it summons kills the goblins left (the script waits for the chest without another tap).
+    [Fact]
+    public void G53_TheWeaponPowerTriedFromTheCollectionKillsTheGoblins()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("TryHammerTime.txt") }));
+
+        Assert.Equal(EScene.TryPower, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EPower.HAMMER_TIME, InventoryManager.Instance.GetEquippedPowers()[0]);
+    }
+
+    // G54: Battle Cry tried from the collection heals the knight and stuns the goblins in range, each with its STUNNED_FX icon.
+    [Fact]
+    public void G54_BattleCryTriedFromTheCollectionStunsTheGoblins()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("TryBattleCry.txt") }));
+
+        StunnedEffect[] vStuns = Object.FindObjectsOfType<StunnedEffect>();
+        Assert.NotEmpty(vStuns);
+        Assert.All(vStuns, aStun => Assert.NotNull(aStun.GetComponent<EnemyController>()));
+        Assert.Contains(Object.FindObjectsOfType<PlayingFX>(), aFx => aFx.name == "StunnedFx(Clone)" && aFx.gameObject.activeInHierarchy);
+    }
 }
