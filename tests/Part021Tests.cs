@@ -1214,6 +1214,19 @@ public class Part021Tests : IDisposable
         Assert.False(CombatManager.Instance.IsGamePaused());
     }
 
+    // G45-G49: a VERY_HARD mission (after missions 16 and 17 are won) is fought without a tap on the enemies: they KO Clay,
+    // Macy takes over and is KO'd, the fight is lost, and the lose screen's world map button goes back to the map.
+    [Fact]
+    public void AFightWhoseKnightsAreKnockedOutIsLostBackToTheWorldMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightLost.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.False(CombatManager.Instance.CombatWon);
+        Assert.Equal(17, ProgressionManager.Instance.HighestCompletedMissionOrder);
+        Assert.False(ProgressionManager.Instance.IsMissionCompleted(18));
+    }
+
     // G14: the Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
     // the marker the setting names, the scanner finds it in its target frame and unlocks the power whose shield border it is.
     [Fact]
