@@ -112,6 +112,7 @@ public class PauseScreen : UIScreen
         {
             InputManager.Instance.RegisterBackButton(UnpauseGame);
             gameObject.SetActive(true);
+            RestoreScreenCamerasInputs();
             // Save the current scale before zeroing so Resume can restore it.
             m_LastTimeScale = Time.timeScale;
             Time.timeScale = 0.0f;
