@@ -1227,6 +1227,18 @@ public class Part021Tests : IDisposable
         Assert.False(ProgressionManager.Instance.IsMissionCompleted(18));
     }
 
+    // G45-G50: the boss mission 19 (after 16 to 18 are won): Jestro's phases change as taps bring his life under 80% then
+    // 50% (he teleports to the field's centre), he dies back to his pool, the chest comes and the win goes back to the map.
+    [Fact]
+    public void ABossFoughtThroughItsPhasesIsWonBackToTheWorldMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightBoss.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(2, CombatManager.Instance.CurrentBossPhase);
+        Assert.Equal(19, ProgressionManager.Instance.HighestCompletedMissionOrder);
+    }
+
     // G14: the Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
     // the marker the setting names, the scanner finds it in its target frame and unlocks the power whose shield border it is.
     [Fact]
