@@ -1239,6 +1239,18 @@ public class Part021Tests : IDisposable
         Assert.Equal(19, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
+    // G45-G50: the forbidden boss mission 20 (Ravaging Rot's shield on Grimroc, after 16 to 19 are won): Grimroc smashes
+    // the knight through his three phases until taps kill him, and the win goes back to the map.
+    [Fact]
+    public void AForbiddenBossMissionIsWonBackToTheWorldMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightForbiddenBoss.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EForbiddenPower.RAVAGING_ROT, CombatTransitionManager.Instance.CurrentMissionData.m_ForbiddenPower);
+        Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
+    }
+
     // G14: the Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
     // the marker the setting names, the scanner finds it in its target frame and unlocks the power whose shield border it is.
     [Fact]
