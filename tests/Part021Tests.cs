@@ -1159,6 +1159,47 @@ public class Part021Tests : IDisposable
         Assert.Same(lGoblin.gameObject, FXManager.Instance.GetFromPool(lGoblinVisual, "CombatSpecific"));
     }
 
+    // G48-G49: a kamikaze goblin spawned by Clay runs at him and blows up: its explosion comes from the effects its data
+    // preloads, it hurts Clay, and the goblin goes back to its pool.
+    [Fact]
+    public void AKamikazeGoblinExplodesOnTheKnightBackToItsPool()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        MissionData lMission = Resources.Load<MissionData>("Missions/KnightMission1");
+        UnityEngine.Object.Instantiate(lMission.m_SceneLevelDesign.target);
+        UnityEngine.Object.Destroy(Camera.main.gameObject);
+        UnityEngine.Object.Instantiate(Resources.Load("Combat/CombatCamera"));
+        CombatTransitionManager.Instance.CurrentMissionData = lMission;
+        EnemySpawnManager.Instance.PrepareForScene();
+        CombatManager.Instance.PrepareForScene();
+        CombatManager.Instance.SetMissionData(lMission);
+        EnemySpawnManager.Instance.SetMissionData(lMission);
+        EnemyData lData = EEnemyMap.GetEnemyData(EEnemy.KAMIKAZE_GOBLIN);
+        lData.ProgressionTable = lData.m_ProgressionTableData.target as EnemyProgressionTable;
+        FXManager.Instance.AddCombatSpecificPool(lData.VisualReference, 1);
+        FXManager.Instance.AddCombatSpecificPool(EKnightMap.GetKnightData(EKnightType.Clay).m_VisualReference, 1, true);
+        foreach (PreloadingData lPreload in EKnightMap.GetKnightData(EKnightType.Clay).ToPreload.Concat(lData.ToPreload))
+        {
+            FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
+        }
+        FXManager.Instance.LoadGenericCombatPool();
+        FXManager.Instance.LoadCombatSpecificPool();
+        EngineLoop.Step(5);
+        CombatManager.Instance.SetupSelectedKnight(EKnightType.Clay);
+        CombatManager.Instance.SpawnKnight(EKnightType.Clay, Vector3.zero);
+        KnightController lKnight = CombatManager.Instance.GetControlledKnight();
+        EngineLoop.Step(200);
+        EnemyController lGoblin = EnemySpawnManager.Instance.CreateEnemy(EEnemy.KAMIKAZE_GOBLIN, new Vector3(-4f, 0f, 0f));
+        Assert.IsType<KamikazeGoblin>(lGoblin);
+
+        for (int i = 0; i < 60 && lGoblin.gameObject.activeInHierarchy; i++)
+        {
+            EngineLoop.Step(10);
+        }
+        Assert.False(lGoblin.gameObject.activeInHierarchy);
+        Assert.True(lKnight.HP < lKnight.MaxHP);
+    }
+
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
     // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
     // fight ends with the zone's chest; then the HUD's switch brings Macy in for Clay.

@@ -128,7 +128,7 @@ public class ExplodingGloblin : EnemyController
             }
 		}
 
-        MonoSingleton<FXManager>.Instance.PlayFX(EFX.EXPLOSION_2, transform.position, Vector3.zero, 2.0f);
+        MonoSingleton<FXManager>.Instance.PlayFX(EFX.EXPLOSION_2, transform.position, Vector3.zero, 2.0f, "CombatSpecific");
 
         if (m_InstancedSelfDestructMat != null)
         {
