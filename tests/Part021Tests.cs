@@ -1255,8 +1255,9 @@ public class Part021Tests : IDisposable
         Assert.False(CombatManager.Instance.IsGamePaused());
     }
 
-    // G45-G49: a VERY_HARD mission (after missions 16 and 17 are won) is fought without a tap on the enemies: they KO Clay,
-    // Macy takes over and is KO'd, the fight is lost, and the lose screen's world map button goes back to the map.
+    // G45-G49: a VERY_HARD mission (after missions 16 and 17 are won) is fought without a tap: a kamikaze goblin blows up on
+    // Clay, then a melee goblin and a rock-throwing pebbler KO Clay, Macy takes over and is KO'd, the fight is lost, and the
+    // lose screen's world map button goes back to the map.
     [Fact]
     public void AFightWhoseKnightsAreKnockedOutIsLostBackToTheWorldMap()
     {
