@@ -1159,6 +1159,47 @@ public class Part021Tests : IDisposable
         Assert.Same(lGoblin.gameObject, FXManager.Instance.GetFromPool(lGoblinVisual, "CombatSpecific"));
     }
 
+    // G48-G49: a kamikaze goblin spawned by Clay runs at him and blows up: its explosion comes from the effects its data
+    // preloads, it hurts Clay, and the goblin goes back to its pool.
+    [Fact]
+    public void AKamikazeGoblinExplodesOnTheKnightBackToItsPool()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        MissionData lMission = Resources.Load<MissionData>("Missions/KnightMission1");
+        UnityEngine.Object.Instantiate(lMission.m_SceneLevelDesign.target);
+        UnityEngine.Object.Destroy(Camera.main.gameObject);
+        UnityEngine.Object.Instantiate(Resources.Load("Combat/CombatCamera"));
+        CombatTransitionManager.Instance.CurrentMissionData = lMission;
+        EnemySpawnManager.Instance.PrepareForScene();
+        CombatManager.Instance.PrepareForScene();
+        CombatManager.Instance.SetMissionData(lMission);
+        EnemySpawnManager.Instance.SetMissionData(lMission);
+        EnemyData lData = EEnemyMap.GetEnemyData(EEnemy.KAMIKAZE_GOBLIN);
+        lData.ProgressionTable = lData.m_ProgressionTableData.target as EnemyProgressionTable;
+        FXManager.Instance.AddCombatSpecificPool(lData.VisualReference, 1);
+        FXManager.Instance.AddCombatSpecificPool(EKnightMap.GetKnightData(EKnightType.Clay).m_VisualReference, 1, true);
+        foreach (PreloadingData lPreload in EKnightMap.GetKnightData(EKnightType.Clay).ToPreload.Concat(lData.ToPreload))
+        {
+            FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
+        }
+        FXManager.Instance.LoadGenericCombatPool();
+        FXManager.Instance.LoadCombatSpecificPool();
+        EngineLoop.Step(5);
+        CombatManager.Instance.SetupSelectedKnight(EKnightType.Clay);
+        CombatManager.Instance.SpawnKnight(EKnightType.Clay, Vector3.zero);
+        KnightController lKnight = CombatManager.Instance.GetControlledKnight();
+        EngineLoop.Step(200);
+        EnemyController lGoblin = EnemySpawnManager.Instance.CreateEnemy(EEnemy.KAMIKAZE_GOBLIN, new Vector3(-4f, 0f, 0f));
+        Assert.IsType<KamikazeGoblin>(lGoblin);
+
+        for (int i = 0; i < 60 && lGoblin.gameObject.activeInHierarchy; i++)
+        {
+            EngineLoop.Step(10);
+        }
+        Assert.False(lGoblin.gameObject.activeInHierarchy);
+        Assert.True(lKnight.HP < lKnight.MaxHP);
+    }
+
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
     // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
     // fight ends with the zone's chest; then the HUD's switch brings Macy in for Clay.
@@ -1212,6 +1253,44 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.Instance.EarnedXP > 0);
         Assert.True(InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) > 0);
         Assert.False(CombatManager.Instance.IsGamePaused());
+    }
+
+    // G45-G49: a VERY_HARD mission (after missions 16 and 17 are won) is fought without a tap: a kamikaze goblin blows up on
+    // Clay, then a melee goblin and a rock-throwing pebbler KO Clay, Macy takes over and is KO'd, the fight is lost, and the
+    // lose screen's world map button goes back to the map.
+    [Fact]
+    public void AFightWhoseKnightsAreKnockedOutIsLostBackToTheWorldMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightLost.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.False(CombatManager.Instance.CombatWon);
+        Assert.Equal(17, ProgressionManager.Instance.HighestCompletedMissionOrder);
+        Assert.False(ProgressionManager.Instance.IsMissionCompleted(18));
+    }
+
+    // G45-G50: the boss mission 19 (after 16 to 18 are won): Jestro's phases change as taps bring his life under 80% then
+    // 50% (he teleports to the field's centre), he dies back to his pool, the chest comes and the win goes back to the map.
+    [Fact]
+    public void ABossFoughtThroughItsPhasesIsWonBackToTheWorldMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightBoss.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(2, CombatManager.Instance.CurrentBossPhase);
+        Assert.Equal(19, ProgressionManager.Instance.HighestCompletedMissionOrder);
+    }
+
+    // G45-G50: the forbidden boss mission 20 (Ravaging Rot's shield on Grimroc, after 16 to 19 are won): Grimroc smashes
+    // the knight through his three phases until taps kill him, and the win goes back to the map.
+    [Fact]
+    public void AForbiddenBossMissionIsWonBackToTheWorldMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightForbiddenBoss.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EForbiddenPower.RAVAGING_ROT, CombatTransitionManager.Instance.CurrentMissionData.m_ForbiddenPower);
+        Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
     // G14: the Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
