@@ -1388,6 +1388,21 @@ public class Part021Tests : IDisposable
         Assert.IsType<SpeedOutcome>(ComboPhase("m_OutcomePhase"));
     }
 
+    // G58 challenge: a completed mission's cube opens its confirm again, which offers its challenges; the second one (enemies
+    // with more health) is picked and won: it is saved done, pays its red stud, and the confirm then offers the next one.
+    [Fact]
+    public void G58_AChallengePickedInACompletedMissionsConfirmIsDoneOnAWin()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChallengeMission.txt") }));
+
+        MissionData vMission = ChallengeManager.Instance.GetCurrentMission();
+        Assert.Equal(16, vMission.Id);
+        Assert.True(ChallengeManager.Instance.IsChallengeDoneForMission(vMission, 1));
+        Assert.False(ChallengeManager.Instance.IsChallengeDoneForMission(vMission, 0));
+        Assert.Equal(1, InventoryManager.Challenge.GetStudsQuantity(EPowerColor.RED));
+        Assert.Equal(EChallenge.KNIGHT_IS_SLOWER, ChallengeManager.Instance.CurrentChallengeId);
+    }
+
     static object ComboPhase(string aField)
     {
         return typeof(ComboPowerManager).GetField(aField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ComboPowerManager.Instance);

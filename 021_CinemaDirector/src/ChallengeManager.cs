@@ -405,7 +405,7 @@ public class ChallengeManager : MonoSingleton<ChallengeManager>, ISavedGameDataA
 		}
 		else
 		{
-			Coroutine<UIScreen> challengeReminderNotification = UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ChallengeReminderNotification, aHasFailedChallenge);
+			Coroutine<UIScreen> challengeReminderNotification = UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ChallengeReminderNotification, new object[] { aHasFailedChallenge });
 			yield return challengeReminderNotification.coroutine;
 
 			GameObject challengeReminderNotificationGO = challengeReminderNotification.Value.gameObject;

@@ -3,8 +3,9 @@ using BelmeZa;
 
 /// <summary>
 /// A mission on the world map. Its state shows one visual: inactive (a later mission; Lavaland
-/// ones use their own inactive look), active (the mission to play, which opens the mission
-/// confirm when the fortrex comes close) or completed.
+/// ones use their own inactive look), active (the mission to play) or completed (a mission to
+/// replay, with its challenges); active and completed ones open the mission confirm when the
+/// fortrex comes close.
 /// </summary>
 public class CombatCube : ConfirmCube
 {
@@ -60,7 +61,7 @@ public class CombatCube : ConfirmCube
     public void SetCompletedCombatCube()
     {
         ShowVisual(m_CompletedVisual);
-        m_IsActive = false;
+        m_IsActive = true;
     }
 
     public void SpawnBossFX()
