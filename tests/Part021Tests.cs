@@ -1357,16 +1357,16 @@ public class Part021Tests : IDisposable
         Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.BATTLE_SUIT));
     }
 
-    // G21, G43: from a fresh start the onboarding's first mission is fought: once the knight walks into its zone, its first
-    // wave stops the battle and Merlok's dialog waits for a tap, the knight's power charged for the tutorial.
+    // G21, G43: from a fresh start the onboarding's first mission is fought to the world map: Merlok's dialog at the first
+    // wave, the tutorial arrow on the power button, the power cast resuming the battle, Jestro's intro event at the last
+    // wave, the arrow on the chest, Merlok's Fortrex event, the result screen to the main menu, then its world map button.
     [Fact]
-    public void G21_TheOnboardingsFirstBattleStopsOnMerloksDialogAtItsFirstWave()
+    public void G21_TheOnboardingsFirstBattleIsFoughtThroughItsDialogsArrowsAndEventsToTheWorldMap()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("Onboarding.txt") }));
-        Assert.Equal(0, CombatManager.Instance.MissionData.MissionOrder);
-        Assert.Equal(EOnboardingStep.ClickPower, OnboardingManager.Instance.CurrentOnboardingStep);
-        Assert.True(CombatManager.Instance.IsBattlePaused());
-        Assert.Equal("More of Jestro's monsters are coming. Keep your shield up, Clay!", DialogManager.Instance.GetDialogPopup().DialogPanelList[0].m_MessageLabel.text);
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding.txt")));
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EOnboardingStep.LoadMainMenu, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted((int)EAdventureMission.MechMonsters));
     }
 
     // G55/G58: a mech mission picked on the world map goes through the scan level's mech intro; with no camera frame a
