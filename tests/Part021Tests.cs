@@ -517,6 +517,7 @@ public class Part021Tests : IDisposable
     static void DropDebugIni()
     {
         typeof(AppDebugIniUtility).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(DebugDisplayManager).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     static string Example(string aName)
