@@ -1108,10 +1108,10 @@ public class Part021Tests : IDisposable
         Assert.Equal("0", vPopup.m_RankLabel.text);
     }
 
-    // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
-    // its damage number; the combo's next hits kill it, and the goblin dies back to its pool.
-    [Fact]
-    public void ClaysMeleeHitsKillAGoblinBackToThePool()
+    /// <summary>
+    /// Mission 1's level with Clay spawned in it, his pools and the enemy's loaded as the combat loader loads them.
+    /// </summary>
+    static KnightController SpawnClayAgainst(EEnemy aEnemy)
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
         MissionData lMission = Resources.Load<MissionData>("Missions/KnightMission1");
@@ -1123,21 +1123,29 @@ public class Part021Tests : IDisposable
         CombatManager.Instance.PrepareForScene();
         CombatManager.Instance.SetMissionData(lMission);
         EnemySpawnManager.Instance.SetMissionData(lMission);
-        EnemyData lGoblinData = EEnemyMap.GetEnemyData(EEnemy.GOBLIN);
-        lGoblinData.ProgressionTable = lGoblinData.m_ProgressionTableData.target as EnemyProgressionTable;
-        RData lGoblinVisual = lGoblinData.VisualReference;
-        FXManager.Instance.AddCombatSpecificPool(lGoblinVisual, 1);
+        EnemyData lData = EEnemyMap.GetEnemyData(aEnemy);
+        lData.ProgressionTable = lData.m_ProgressionTableData.target as EnemyProgressionTable;
+        FXManager.Instance.AddCombatSpecificPool(lData.VisualReference, 1);
         FXManager.Instance.AddCombatSpecificPool(EKnightMap.GetKnightData(EKnightType.Clay).m_VisualReference, 1, true);
-        foreach (PreloadingData lData in EKnightMap.GetKnightData(EKnightType.Clay).ToPreload.Concat(lGoblinData.ToPreload))
+        foreach (PreloadingData lPreload in EKnightMap.GetKnightData(EKnightType.Clay).ToPreload.Concat(lData.ToPreload))
         {
-            FXManager.Instance.AddCombatSpecificPool(lData.Object, lData.Quantity);
+            FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
         }
         FXManager.Instance.LoadGenericCombatPool();
         FXManager.Instance.LoadCombatSpecificPool();
         EngineLoop.Step(5);
         CombatManager.Instance.SetupSelectedKnight(EKnightType.Clay);
         CombatManager.Instance.SpawnKnight(EKnightType.Clay, Vector3.zero);
-        KnightController lKnight = CombatManager.Instance.GetControlledKnight();
+        return CombatManager.Instance.GetControlledKnight();
+    }
+
+    // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
+    // its damage number; the combo's next hits kill it, and the goblin dies back to its pool.
+    [Fact]
+    public void ClaysMeleeHitsKillAGoblinBackToThePool()
+    {
+        KnightController lKnight = SpawnClayAgainst(EEnemy.GOBLIN);
+        RData lGoblinVisual = EEnemyMap.GetEnemyData(EEnemy.GOBLIN).VisualReference;
         EnemyController lGoblin = EnemySpawnManager.Instance.CreateEnemy(EEnemy.GOBLIN, new Vector3(-1.5f, 0f, 0f));
         EngineLoop.Step(30);
         Assert.IsType<ClayController>(lKnight);
@@ -1165,30 +1173,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void AKamikazeGoblinExplodesOnTheKnightBackToItsPool()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
-        MissionData lMission = Resources.Load<MissionData>("Missions/KnightMission1");
-        UnityEngine.Object.Instantiate(lMission.m_SceneLevelDesign.target);
-        UnityEngine.Object.Destroy(Camera.main.gameObject);
-        UnityEngine.Object.Instantiate(Resources.Load("Combat/CombatCamera"));
-        CombatTransitionManager.Instance.CurrentMissionData = lMission;
-        EnemySpawnManager.Instance.PrepareForScene();
-        CombatManager.Instance.PrepareForScene();
-        CombatManager.Instance.SetMissionData(lMission);
-        EnemySpawnManager.Instance.SetMissionData(lMission);
-        EnemyData lData = EEnemyMap.GetEnemyData(EEnemy.KAMIKAZE_GOBLIN);
-        lData.ProgressionTable = lData.m_ProgressionTableData.target as EnemyProgressionTable;
-        FXManager.Instance.AddCombatSpecificPool(lData.VisualReference, 1);
-        FXManager.Instance.AddCombatSpecificPool(EKnightMap.GetKnightData(EKnightType.Clay).m_VisualReference, 1, true);
-        foreach (PreloadingData lPreload in EKnightMap.GetKnightData(EKnightType.Clay).ToPreload.Concat(lData.ToPreload))
-        {
-            FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
-        }
-        FXManager.Instance.LoadGenericCombatPool();
-        FXManager.Instance.LoadCombatSpecificPool();
-        EngineLoop.Step(5);
-        CombatManager.Instance.SetupSelectedKnight(EKnightType.Clay);
-        CombatManager.Instance.SpawnKnight(EKnightType.Clay, Vector3.zero);
-        KnightController lKnight = CombatManager.Instance.GetControlledKnight();
+        KnightController lKnight = SpawnClayAgainst(EEnemy.KAMIKAZE_GOBLIN);
         EngineLoop.Step(200);
         EnemyController lGoblin = EnemySpawnManager.Instance.CreateEnemy(EEnemy.KAMIKAZE_GOBLIN, new Vector3(-4f, 0f, 0f));
         Assert.IsType<KamikazeGoblin>(lGoblin);
