@@ -1592,4 +1592,19 @@ public class Part021Tests : IDisposable
         Assert.All(vStuns, aStun => Assert.NotNull(aStun.GetComponent<EnemyController>()));
         Assert.Contains(Object.FindObjectsOfType<PlayingFX>(), aFx => aFx.name == "StunnedFx(Clone)" && aFx.gameObject.activeInHierarchy);
     }
+
+    // Issue 14, arena: mission 22's combat zone is an arena: its two waves are fought as rounds, each ending on the
+    // ArenaRoundResult screen, then the battle's result; the win goes to the weekly arena (next day), not to the missions.
+    [Fact]
+    public void AnArenaFightsRoundsEndOnTheirResultsAndTheWinMovesTheArenaOn()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ArenaFight.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        ArenaManager vArena = ProgressionManager.Instance.ArenaProgression;
+        Assert.Equal(ArenaManager.EBattleState.AfterBattle, vArena.m_BattleState);
+        Assert.True(vArena.m_LastBattleWon);
+        Assert.Equal(2, vArena.m_CurrentArenaMissionIndex);
+        Assert.Equal(21, ProgressionManager.Instance.HighestCompletedMissionOrder);
+    }
 }

@@ -31,6 +31,13 @@ public class ArenaCombatController : MonoSingleton<ArenaCombatController>
         {
             yield break;
         }
+        // The round result screen is loaded with the fight only for the ARENA battle type (CombatLoader).
+        if (ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ArenaRoundResult].m_Screen) == null)
+        {
+            Coroutine<UIScreen> lRoundResultLoad = UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ArenaRoundResult);
+            yield return lRoundResultLoad.coroutine;
+            lRoundResultLoad.Value.gameObject.SetActive(false);
+        }
         m_CurrentRound = 0;
         foreach (EnemyWave lWave in lWaves)
         {

@@ -30,7 +30,7 @@ namespace UnityEngine
 		readonly HashSet<int> m_Triggers = new HashSet<int>();
 		readonly List<Layer> m_Layers = new List<Layer>();
 		[NonSerialized] RuntimeAnimatorController m_Built;
-		[NonSerialized] bool m_Ready, m_Playback;
+		[NonSerialized] internal bool m_Ready, m_Playback;
 		[NonSerialized] int m_SteppedFrame;
 		float m_Speed = 1f;
 
