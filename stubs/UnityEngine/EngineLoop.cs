@@ -119,7 +119,11 @@ namespace UnityEngine
 		internal static void Sync(GameObject go)
 		{
 			foreach (GameObject lGo in go.Hierarchy(true).ToList())
+			{
 				foreach (MonoBehaviour lMb in lGo.m_Components.OfType<MonoBehaviour>().ToList()) lMb.SyncState();
+				// An animator turned off loses its state (Unity's default): it starts again from its default state when back on.
+				if (!lGo.activeInHierarchy) foreach (Animator lAnimator in lGo.m_Components.OfType<Animator>()) lAnimator.m_Ready = false;
+			}
 		}
 
 		internal static void QueueDestroy(Object obj, float delay)

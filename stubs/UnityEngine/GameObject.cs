@@ -38,8 +38,6 @@ namespace UnityEngine
 		{
 			if (m_ActiveSelf == value) return;
 			m_ActiveSelf = value;
-			// An animator turned off loses its state (Unity's default): it starts again from its default state when back on.
-			if (!value) foreach (Animator lAnimator in GetComponentsInChildren<Animator>(true)) lAnimator.m_Ready = false;
 			EngineLoop.Sync(this);
 		}
 

@@ -3,8 +3,10 @@ namespace UnityEngine
 {
     public sealed class Screen
     {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        const int DEVICE_WIDTH = 1920, DEVICE_HEIGHT = 1080;
+
+        public static int width { get; set; } = DEVICE_WIDTH;
+        public static int height { get; set; } = DEVICE_HEIGHT;
         public static float dpi { get; set; } = 160f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
@@ -18,7 +20,7 @@ namespace UnityEngine
         /// The device's own resolution again, as a new run of the engine has it.
         internal static void Reset()
         {
-            SetResolution(1920, 1080, true);
+            SetResolution(DEVICE_WIDTH, DEVICE_HEIGHT, true);
         }
     }
 }
