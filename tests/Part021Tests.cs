@@ -1422,15 +1422,16 @@ public class Part021Tests : IDisposable
         Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.BATTLE_SUIT));
     }
 
-    // G21, G43: from a fresh start the onboarding's first mission is fought to the world map: Merlok's dialog at the first
+    // G21, G43: from a fresh start the onboarding's first mission is fought to the main menu: Merlok's dialog at the first
     // wave, the tutorial arrow on the power button, the power cast resuming the battle, Jestro's intro event at the last
-    // wave, the arrow on the chest, Merlok's Fortrex event, the result screen to the main menu, then its world map button.
+    // wave, the arrow on the chest, Merlok's Fortrex event, the result screen to the main menu; there Merlok's Fortrex menu
+    // dialog, the arrow on the Fortrex menu button, the menu's power collection button to Merlok's power intro.
     [Fact]
-    public void G21_TheOnboardingsFirstBattleIsFoughtThroughItsDialogsArrowsAndEventsToTheWorldMap()
+    public void G21_TheOnboardingsFirstBattleIsFoughtThroughItsDialogsArrowsAndEventsToTheFortrexMenuTutorial()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding.txt")));
-        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
-        Assert.Equal(EOnboardingStep.LoadMainMenu, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.PowerCollection, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EOnboardingStep.ShowArrowOnPower, OnboardingManager.Instance.CurrentOnboardingStep);
         Assert.True(ProgressionManager.Instance.IsMissionCompleted((int)EAdventureMission.MechMonsters));
     }
 
