@@ -1228,17 +1228,36 @@ public class Part021Tests : IDisposable
     // G45-G49, G56, G57: from the world map (onboarding done) mission 16 is picked, two knights are chosen, the intro brings
     // Clay in and Macy switches in, taps on the goblins kill the waves, the game is paused and resumed, a hold charges an
     // attack, the chest opens and the win's result screen gives XP; its skip goes back to the world map with the mission
-    // completed.
+    // completed. The win is reported to analytics as won, and with no blueprint won its XP and memory bits are saved.
     [Fact]
     public void AMissionPickedOnTheWorldMapIsFoughtToItsChestAndWonBackToTheWorldMap()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightMission.txt") }));
+        TextWriter vConsole = Console.Out;
+        StringWriter vLog = new StringWriter();
+        Console.SetOut(TextWriter.Synchronized(vLog));
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightMission.txt") }));
+        }
+        finally
+        {
+            Console.SetOut(vConsole);
+        }
 
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.Equal(16, ProgressionManager.Instance.HighestCompletedMissionOrder);
         Assert.True(ProgressionManager.Instance.EarnedXP > 0);
         Assert.True(InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) > 0);
         Assert.False(CombatManager.Instance.IsGamePaused());
+        Assert.Contains("End Condition: Win", vLog.ToString());
+        Assert.DoesNotContain("End Condition: Lose", vLog.ToString());
+        using (BinaryReader vReader = new BinaryReader(File.OpenRead(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes"))))
+        {
+            vReader.ReadInt32();
+            string vSave = vReader.ReadString();
+            Assert.Contains("\"m_EarnedXP\":" + ProgressionManager.Instance.EarnedXP + ",", vSave);
+            Assert.Contains("\"m_EarnedMemoryBits\":" + InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) + ",", vSave);
+        }
     }
 
     // G45-G49: a VERY_HARD mission (after missions 16 and 17 are won) is fought without a tap: a kamikaze goblin blows up on

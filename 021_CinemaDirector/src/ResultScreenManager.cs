@@ -39,7 +39,7 @@ public class ResultScreenManager : MonoSingleton<ResultScreenManager>
         } else {
             // Analytics records the mission here only for non-challenge runs; challenge runs go to
             // the challenge screen first.
-            AnalyticsManager.ProgressionAnalytics.MissionPlayed(m_MissionData.name, EChallenge.NONE, false, false);
+            AnalyticsManager.ProgressionAnalytics.MissionPlayed(m_MissionData.name, EChallenge.NONE, m_CombatWon, false);
             ShowResultScreenExperience();
         }
         MonoSingleton<UnityScreenManagerGame>.Instance.HideTransition();
@@ -96,6 +96,7 @@ public class ResultScreenManager : MonoSingleton<ResultScreenManager>
                 memoryBitGained *= 2;
             }
 			MonoSingleton<LootManager>.Instance.AddMemoryBitsToWallet(memoryBitGained, EEconomyEventLocation.LootInsideBattle);
+			MonoSingleton<SaveManager>.Instance.SaveGameData();
             OnResultScreenBlueprintDone(EScene.WorldMap);
         }
     }
