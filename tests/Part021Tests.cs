@@ -1279,6 +1279,63 @@ public class Part021Tests : IDisposable
         Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
+    // G50: the bosses mended from their data (Rogul, Ruina, and Reex with his brother Roog, whose entrance spawns him) fight
+    // Clay in mission 1's level set up as the combat loader does: their attacks hurt him, a hit takes them to their second
+    // phase (Reex's clothesline with Roog), and they attack again.
+    [Fact]
+    public void MendedBossesHurtClayAndGoThroughTheirPhases()
+    {
+        FieldInfo lPhase = typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance);
+        foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG })
+        {
+            KnightController lKnight = SpawnClayAgainst(lEnemy);
+            EngineLoop.Step(100);
+            EnemyData lData = EEnemyMap.GetEnemyData(lEnemy);
+            foreach (EnemyPreloadingData lSub in lData.EnemiesToPreload)
+            {
+                EnemyData lSubData = EEnemyMap.GetEnemyData(lSub.Enemy);
+                lSubData.ProgressionTable = lSubData.m_ProgressionTableData.target as EnemyProgressionTable;
+                FXManager.Instance.AddCombatSpecificPool(lSubData.VisualReference, lSub.Quantity);
+                foreach (PreloadingData lPreload in lSubData.ToPreload)
+                {
+                    FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
+                }
+            }
+            FXManager.Instance.LoadCombatSpecificPool();
+            CombatTransitionManager.Instance.StartCoroutine(CombatTransitionManager.Instance.LoadSoundBank(lData.SoundBankToLoad, "SFX"));
+            CombatZone lZone = Object.FindObjectOfType<CombatZone>();
+            lZone.m_Center.position = new Vector3(3f, 0f, 3f);
+            typeof(EnemySpawnManager).GetField("mCurrentCombatZone", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EnemySpawnManager.Instance, lZone);
+            lKnight.transform.position = new Vector3(3f, 0f, 0f);
+            EngineLoop.Step(200);
+            ForbiddenBoss lBoss = (ForbiddenBoss)EnemySpawnManager.Instance.CreateEnemy(lEnemy, new Vector3(-14f, 0f, 0f));
+            if (lBoss.IsEnemyEntranceSpecific())
+            {
+                // As the forbidden intro plays it: the boss paused through its entrance.
+                lBoss.SetPaused(true);
+                lBoss.StartCoroutine(lBoss.ForbiddenFlourishEntrance(lBoss.transform.position, Vector3.forward, true));
+                EngineLoop.Step(450);
+                lBoss.SetPaused(false);
+            }
+            lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
+
+            for (int i = 0; i < 40 && lKnight.HP == lKnight.MaxHP; i++)
+            {
+                EngineLoop.Step(30);
+            }
+            Assert.True(lKnight.HP < lKnight.MaxHP, lEnemy + " hurts Clay");
+            lBoss.ReceiveHit(new HitData(lBoss.MaxHP / 2, lKnight));
+            int lHP = lKnight.HP;
+            for (int i = 0; i < 60 && lKnight.HP == lHP; i++)
+            {
+                EngineLoop.Step(30);
+            }
+            Assert.Equal(ForbiddenBoss.FORBIDDEN_BOSS_PHASE.PHASE_TWO, lPhase.GetValue(lBoss));
+            Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
+            ResetGame();
+        }
+    }
+
     // G14: the Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
     // the marker the setting names, the scanner finds it in its target frame and unlocks the power whose shield border it is.
     [Fact]
