@@ -1279,14 +1279,13 @@ public class Part021Tests : IDisposable
         Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
-    // G50: the bosses mended from their data (Rogul, Ruina, and Reex with his brother Roog, whose entrance spawns him) fight
-    // Clay in mission 1's level set up as the combat loader does: their attacks hurt him, a hit takes them to their second
-    // phase (Reex's clothesline with Roog), and they attack again.
+    // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, and Lavaria)
+    // fight Clay in mission 1's level set up as the combat loader does: their attacks hurt him, a hit takes them to their
+    // second phase (Reex's clothesline with Roog, Lavaria's triple fire breath), and they attack again.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
-        FieldInfo lPhase = typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance);
-        foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG })
+        foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             EngineLoop.Step(100);
@@ -1308,12 +1307,13 @@ public class Part021Tests : IDisposable
             typeof(EnemySpawnManager).GetField("mCurrentCombatZone", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EnemySpawnManager.Instance, lZone);
             lKnight.transform.position = new Vector3(3f, 0f, 0f);
             EngineLoop.Step(200);
-            ForbiddenBoss lBoss = (ForbiddenBoss)EnemySpawnManager.Instance.CreateEnemy(lEnemy, new Vector3(-14f, 0f, 0f));
-            if (lBoss.IsEnemyEntranceSpecific())
+            EnemyController lBoss = EnemySpawnManager.Instance.CreateEnemy(lEnemy, new Vector3(-14f, 0f, 0f));
+            ForbiddenBoss lForbidden = lBoss as ForbiddenBoss;
+            if (lForbidden != null && lForbidden.IsEnemyEntranceSpecific())
             {
                 // As the forbidden intro plays it: the boss paused through its entrance.
                 lBoss.SetPaused(true);
-                lBoss.StartCoroutine(lBoss.ForbiddenFlourishEntrance(lBoss.transform.position, Vector3.forward, true));
+                lBoss.StartCoroutine(lForbidden.ForbiddenFlourishEntrance(lBoss.transform.position, Vector3.forward, true));
                 EngineLoop.Step(450);
                 lBoss.SetPaused(false);
             }
@@ -1330,7 +1330,9 @@ public class Part021Tests : IDisposable
             {
                 EngineLoop.Step(30);
             }
-            Assert.Equal(ForbiddenBoss.FORBIDDEN_BOSS_PHASE.PHASE_TWO, lPhase.GetValue(lBoss));
+            FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
+                : typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal(1, Convert.ToInt32(lPhase.GetValue(lBoss)));
             Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
             ResetGame();
         }
