@@ -1592,4 +1592,16 @@ public class Part021Tests : IDisposable
         Assert.Equal(2, vArena.m_CurrentArenaMissionIndex);
         Assert.Equal(21, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
+
+    // Issue 14, G51: with four powers unlocked the pre-combat goes through the power selector; its third slot takes
+    // Poison Burst (the green tab's power) in place of Battle Cry and the fight casts it from the HUD's third power button.
+    [Fact]
+    public void G51_FourUnlockedPowersAreChosenOnThePowerSelectorAndTheChosenOneIsCast()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerSelector.txt") }));
+
+        Assert.Equal(new[] { EPower.STRONGHOLD_OF_RESOLUTION, EPower.RUSHING_STRIKE, EPower.POISON_BURST }, InventoryManager.Instance.GetEquippedPowers().ToArray());
+        Assert.NotEmpty(Object.FindObjectsOfType<PoisonBurstPower>());
+        Assert.True(PowerActivationManager.Instance.PowerIsCurrentlyActive);
+    }
 }
