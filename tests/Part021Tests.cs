@@ -1604,4 +1604,15 @@ public class Part021Tests : IDisposable
         Assert.NotEmpty(Object.FindObjectsOfType<PoisonBurstPower>());
         Assert.True(PowerActivationManager.Instance.PowerIsCurrentlyActive);
     }
+
+    // Issue 14, G51: a shield power tried from the collection (Battle Cry's script with Reflective Shield's save) is cast: its
+    // shield effect (the ReflectiveShield that bounces projectiles) is raised and follows the knight.
+    [Fact]
+    public void G51_TheReflectiveShieldTriedFromTheCollectionShieldsTheKnight()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("TryReflectiveShield.bytes"), "--input", Example("TryBattleCry.txt") }));
+
+        ReflectiveShield vShield = Object.FindObjectsOfType<ReflectiveShield>().Single(aShield => aShield.gameObject.activeInHierarchy);
+        Assert.True(Vector3.Distance(CombatManager.Instance.GetControlledKnight().transform.position, vShield.transform.position) < 0.1f);
+    }
 }
