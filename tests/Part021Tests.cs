@@ -1615,4 +1615,17 @@ public class Part021Tests : IDisposable
         ReflectiveShield vShield = Object.FindObjectsOfType<ReflectiveShield>().Single(aShield => aShield.gameObject.activeInHierarchy);
         Assert.True(Vector3.Distance(CombatManager.Instance.GetControlledKnight().transform.position, vShield.transform.position) < 0.1f);
     }
+
+    // Issue 14, G51: Rushing Strike cast in mission 16 dashes at the nearest goblin: its trigger knocks the goblin out on the
+    // way, and the dash ends at the arena's wall.
+    [Fact]
+    public void G51_RushingStrikeDashesThroughItsTargetUpToTheWall()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("RushingStrike.txt") }));
+        Func<int> vAlive = () => Object.FindObjectsOfType<EnemyController>().Count(aEnemy => aEnemy.gameObject.activeInHierarchy && !aEnemy.IsDead());
+        int vBefore = vAlive();
+
+        RunUntil(() => vAlive() < vBefore && !PowerActivationManager.Instance.PowerIsCurrentlyActive, 300);
+        Assert.Equal(-7f, CombatManager.Instance.GetControlledKnight().transform.position.z, 1);
+    }
 }
