@@ -1628,4 +1628,18 @@ public class Part021Tests : IDisposable
         RunUntil(() => vAlive() < vBefore && !PowerActivationManager.Instance.PowerIsCurrentlyActive, 300);
         Assert.Equal(-7f, CombatManager.Instance.GetControlledKnight().transform.position.z, 1);
     }
+
+    // Issue 14, G55: combo phases take the parts of their effects through the effect's FXReference child: MechMission's script
+    // with a saved Luck, Fish and Squirebot combo casts Fish's conjuration, Squirebot's behaviour (its fat squirebot read from the
+    // effect's child) and Luck's outcome (its casting effect's colours set on the child).
+    [Fact]
+    public void G55_ComboPhasesFindTheChildrenOfTheirEffects()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("MixedCombo.bytes"), "--input", Example("MechMission.txt") }));
+
+        Assert.IsType<FishConjuration>(ComboPhase("m_ConjuringPhase"));
+        SquirebotBehavior vBehavior = Assert.IsType<SquirebotBehavior>(ComboPhase("m_BehaviorPhase"));
+        Assert.IsType<LuckOutcome>(ComboPhase("m_OutcomePhase"));
+        Assert.NotNull(typeof(SquirebotBehavior).GetField("m_FatSquire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBehavior));
+    }
 }
