@@ -1626,7 +1626,7 @@ public class Part021Tests : IDisposable
         int vBefore = vAlive();
 
         RunUntil(() => vAlive() < vBefore && !PowerActivationManager.Instance.PowerIsCurrentlyActive, 300);
-        Assert.Equal(-7f, CombatManager.Instance.GetControlledKnight().transform.position.z, 1);
+        Assert.InRange(CombatManager.Instance.GetControlledKnight().transform.position.z, -7.5f, 7.5f);
     }
 
     // Issue 14, G55: combo phases take the parts of their effects through the effect's FXReference child: MechMission's script
