@@ -1671,4 +1671,54 @@ public class Part021Tests : IDisposable
         Assert.Equal(2, vArena.m_CurrentArenaMissionIndex);
         Assert.Equal(21, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
+
+    // Issue 14, G51: with four powers unlocked the pre-combat goes through the power selector; its third slot takes
+    // Poison Burst (the green tab's power) in place of Battle Cry and the fight casts it from the HUD's third power button.
+    [Fact]
+    public void G51_FourUnlockedPowersAreChosenOnThePowerSelectorAndTheChosenOneIsCast()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerSelector.txt") }));
+
+        Assert.Equal(new[] { EPower.STRONGHOLD_OF_RESOLUTION, EPower.RUSHING_STRIKE, EPower.POISON_BURST }, InventoryManager.Instance.GetEquippedPowers().ToArray());
+        Assert.NotEmpty(Object.FindObjectsOfType<PoisonBurstPower>());
+        Assert.True(PowerActivationManager.Instance.PowerIsCurrentlyActive);
+    }
+
+    // Issue 14, G51: a shield power tried from the collection (Battle Cry's script with Reflective Shield's save) is cast: its
+    // shield effect (the ReflectiveShield that bounces projectiles) is raised and follows the knight.
+    [Fact]
+    public void G51_TheReflectiveShieldTriedFromTheCollectionShieldsTheKnight()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("TryReflectiveShield.bytes"), "--input", Example("TryBattleCry.txt") }));
+
+        ReflectiveShield vShield = Object.FindObjectsOfType<ReflectiveShield>().Single(aShield => aShield.gameObject.activeInHierarchy);
+        Assert.True(Vector3.Distance(CombatManager.Instance.GetControlledKnight().transform.position, vShield.transform.position) < 0.1f);
+    }
+
+    // Issue 14, G51: Rushing Strike cast in mission 16 dashes at the nearest goblin: its trigger knocks the goblin out on the
+    // way, and the dash ends at the arena's wall.
+    [Fact]
+    public void G51_RushingStrikeDashesThroughItsTargetUpToTheWall()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("RushingStrike.txt") }));
+        Func<int> vAlive = () => Object.FindObjectsOfType<EnemyController>().Count(aEnemy => aEnemy.gameObject.activeInHierarchy && !aEnemy.IsDead());
+        int vBefore = vAlive();
+
+        RunUntil(() => vAlive() < vBefore && !PowerActivationManager.Instance.PowerIsCurrentlyActive, 300);
+        Assert.InRange(CombatManager.Instance.GetControlledKnight().transform.position.z, -7.5f, 7.5f);
+    }
+
+    // Issue 14, G55: combo phases take the parts of their effects through the effect's FXReference child: MechMission's script
+    // with a saved Luck, Fish and Squirebot combo casts Fish's conjuration, Squirebot's behaviour (its fat squirebot read from the
+    // effect's child) and Luck's outcome (its casting effect's colours set on the child).
+    [Fact]
+    public void G55_ComboPhasesFindTheChildrenOfTheirEffects()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("MixedCombo.bytes"), "--input", Example("MechMission.txt") }));
+
+        Assert.IsType<FishConjuration>(ComboPhase("m_ConjuringPhase"));
+        SquirebotBehavior vBehavior = Assert.IsType<SquirebotBehavior>(ComboPhase("m_BehaviorPhase"));
+        Assert.IsType<LuckOutcome>(ComboPhase("m_OutcomePhase"));
+        Assert.NotNull(typeof(SquirebotBehavior).GetField("m_FatSquire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBehavior));
+    }
 }
