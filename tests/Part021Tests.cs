@@ -1133,7 +1133,10 @@ public class Part021Tests : IDisposable
         }
         FXManager.Instance.LoadGenericCombatPool();
         FXManager.Instance.LoadCombatSpecificPool();
-        EngineLoop.Step(5);
+        for (int i = 0; i < 100 && !FXManager.Instance.IsGenericPoolLoaded; i++)
+        {
+            EngineLoop.Step(5);
+        }
         CombatManager.Instance.SetupSelectedKnight(EKnightType.Clay);
         CombatManager.Instance.SpawnKnight(EKnightType.Clay, Vector3.zero);
         return CombatManager.Instance.GetControlledKnight();
@@ -1184,6 +1187,75 @@ public class Part021Tests : IDisposable
         }
         Assert.False(lGoblin.gameObject.activeInHierarchy);
         Assert.True(lKnight.HP < lKnight.MaxHP);
+    }
+
+    // G48-G50: each regular enemy class mapped in EEnemyMap, spawned near Clay with its pools loaded as the combat loader loads
+    // them, is of its mapped class, acts (hurts Clay, leaves its spawn point or turns to him), and Clay's attacks kill it (and
+    // what it spawns) back to its pool.
+    [Fact]
+    public void EachRegularEnemyActsAgainstClayAndDiesBackToItsPool()
+    {
+        EEnemy[] lEnemies = { EEnemy.GOBLIN, EEnemy.DYNAMITE_SCURRIER, EEnemy.BLOBLIN, EEnemy.FIERY_GOBLIN, EEnemy.FIRE_SCORPION,
+            EEnemy.KAMIKAZE_GOBLIN, EEnemy.FIRE_WRAITH, EEnemy.SKULL_WARRIOR, EEnemy.STONE_SORCERER, EEnemy.GRAVELLER,
+            EEnemy.SPIDER_GRAVELLER, EEnemy.PEBBLER_ROCKTHROWER, EEnemy.BOULDRON, EEnemy.STOMPER_WARRIOR, EEnemy.PEBBLER_FIGHTER,
+            EEnemy.SPARKED_GRAVELLER, EEnemy.HOMING_GRAVELLER, EEnemy.DATAHACK_GRAVELLER, EEnemy.PEBBLER_LANCER,
+            EEnemy.PEBBLER_FIREWALL, EEnemy.SPARKING_BOULDRON, EEnemy.VIRUSDISPENSER_BOULDRON, EEnemy.THUNDER_BOULDRON,
+            EEnemy.SPIDER_TECHWARDEN, EEnemy.SPIDER_MUDSPITTER, EEnemy.SPIDER_STORMWALKER, EEnemy.SPIDER_ELECTRICSHIFTER,
+            EEnemy.SPIDER_HUNTER };
+        KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
+        EngineLoop.Step(200);
+        foreach (EnemyData lData in lEnemies.Skip(1).Select(e => EEnemyMap.GetEnemyData(e)))
+        {
+            lData.ProgressionTable = lData.m_ProgressionTableData.target as EnemyProgressionTable;
+            foreach (EnemyPreloadingData lSpawned in lData.EnemiesToPreload)
+            {
+                FXManager.Instance.AddCombatSpecificPool(EEnemyMap.GetEnemyData(lSpawned.Enemy).VisualReference, lSpawned.Quantity);
+            }
+            FXManager.Instance.AddCombatSpecificPool(lData.VisualReference, 1);
+            foreach (PreloadingData lPreload in lData.ToPreload)
+            {
+                FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
+            }
+        }
+        FXManager.Instance.LoadCombatSpecificPool();
+        EngineLoop.Step(100);
+
+        foreach (EEnemy lType in lEnemies)
+        {
+            lKnight.HP = lKnight.MaxHP;
+            lKnight.transform.position = Vector3.zero;
+            Vector3 lSpawn = new Vector3(0f, 0f, -7f);
+            EnemyController lEnemy = EnemySpawnManager.Instance.CreateEnemy(lType, lSpawn);
+            Vector3 lFacing = lEnemy.VisualTransform.forward;
+            Assert.Equal(EEnemyMap.GetEnemyData(lType).CharacterScriptClass, lEnemy.GetType());
+            bool lActed = false;
+            for (int i = 0; i < 40 && !lActed; i++)
+            {
+                EngineLoop.Step(10);
+                lActed = lKnight.HP < lKnight.MaxHP || Vector3.Distance(lEnemy.transform.position, lSpawn) > 0.2f || Vector3.Angle(lFacing, lEnemy.VisualTransform.forward) > 5f;
+            }
+            Assert.True(lActed, lType + " does not act");
+
+            for (int i = 0; i < 30 && !lEnemy.IsDead(); i++)
+            {
+                lKnight.AttackTarget(lEnemy);
+                EngineLoop.Step(20);
+            }
+            Assert.True(lEnemy.IsDead(), lType + " is not killed");
+            for (int i = 0; i < 60 && (lEnemy.gameObject.activeInHierarchy || CombatManager.Instance.GetEnemyList().Any(e => !e.IsDead())); i++)
+            {
+                CharacterController lSpawned = CombatManager.Instance.GetEnemyList().FirstOrDefault(e => !e.IsDead());
+                if (lSpawned != null)
+                {
+                    lKnight.AttackTarget(lSpawned);
+                }
+                EngineLoop.Step(20);
+            }
+            Assert.False(lEnemy.gameObject.activeInHierarchy, lType + " stays in the fight");
+            GameObject lPooled = FXManager.Instance.GetFromPool(EEnemyMap.GetEnemyData(lType).VisualReference, "CombatSpecific");
+            Assert.Same(lEnemy.gameObject, lPooled);
+            FXManager.Instance.AddToPool(lPooled, "CombatSpecific");
+        }
     }
 
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its

@@ -448,6 +448,20 @@ public class FXManager : MonoSingleton<FXManager>
 		//FX that play when all parts of an Enemy are destroyed
 		AddGenericCombatPool(EFX.ENEMY_DEATH, 5);
 
+		//FX the enemies play by name from this pool
+		AddGenericCombatPool(EFX.GOBLIN_DUST, 3);
+		AddGenericCombatPool(EFX.SMOKE_POOF, 3);
+		AddGenericCombatPool(EFX.BLOBLIN_MELEE_ATTACK, 3);
+		AddGenericCombatPool(EFX.ACID_SHOOT, 3);
+		AddGenericCombatPool(EFX.ACID_BALL, 3);
+		AddGenericCombatPool(EFX.ACID_PUDDLE, 3);
+		AddGenericCombatPool(EFX.ACID_SPIDER_SPLASH, 3);
+		AddGenericCombatPool(EFX.FIRE_SPIT, 3);
+		AddGenericCombatPool(EFX.GENERIC_GLOBLIN_FIRE, 3);
+		AddGenericCombatPool(EFX.GENERIC_BLOBLIN_FIRE_LARGE, 3);
+		AddGenericCombatPool(EFX.LAVA_SOLDIER_NORMAL_IMPACT, 3);
+		AddGenericCombatPool(EFX.LAVA_SOLDIER_CHARGE_IMPACT, 3);
+
 		return mCombatGenericPoolGroup.Load(new Action<PoolGroup>(OnGenericPoolLoaded));
 	}
 

@@ -13,7 +13,7 @@ public class KnockedInAirBehavior : CrowdControledBehaviour
     public override void OnEnter(object[] aParams)
     {
         base.OnEnter(aParams);
-        if (aParams != null)
+        if (aParams != null && aParams.Length > 0)
         {
             // When parameters are given, all three slots are required in this order: FX data, FX
             // duration, sound name.
