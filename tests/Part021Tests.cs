@@ -1201,7 +1201,8 @@ public class Part021Tests : IDisposable
             EEnemy.SPARKED_GRAVELLER, EEnemy.HOMING_GRAVELLER, EEnemy.DATAHACK_GRAVELLER, EEnemy.PEBBLER_LANCER,
             EEnemy.PEBBLER_FIREWALL, EEnemy.SPARKING_BOULDRON, EEnemy.VIRUSDISPENSER_BOULDRON, EEnemy.THUNDER_BOULDRON,
             EEnemy.SPIDER_TECHWARDEN, EEnemy.SPIDER_MUDSPITTER, EEnemy.SPIDER_STORMWALKER, EEnemy.SPIDER_ELECTRICSHIFTER,
-            EEnemy.SPIDER_HUNTER };
+            EEnemy.SPIDER_HUNTER, EEnemy.TECHNO_SCORPION, EEnemy.GLITCH_WARRIOR, EEnemy.TAINTED_BARBARIAN, EEnemy.STOMPER_PROTECTOR,
+            EEnemy.STOMPER_RAGER, EEnemy.CROWD_PEBBLER_FIGHTER, EEnemy.STOMPER_SWORDMASTER };
         KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
         EngineLoop.Step(200);
         foreach (EnemyData lData in lEnemies.Skip(1).Select(e => EEnemyMap.GetEnemyData(e)))
