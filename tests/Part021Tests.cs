@@ -339,28 +339,18 @@ public class Part021Tests : IDisposable
     [Fact]
     public void TheBootDownloadsTheDesignBundlesAndReadsTheDesignDataFromThem()
     {
-        TextWriter vOut = Console.Out;
-        StringWriter vLog = new StringWriter();
-        Console.SetOut(vLog);
-        try
-        {
-            Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
-        }
-        finally
-        {
-            Console.SetOut(vOut);
-        }
+        string vLog = PlayerLog("--fresh", "--frames", "1000");
 
         foreach (string vBundle in s_DesignBundles)
         {
-            Assert.Contains("/en-US/V1/" + vBundle + ".assetbundle -> 200", vLog.ToString());
+            Assert.Contains("/en-US/V1/" + vBundle + ".assetbundle -> 200", vLog);
         }
         Assert.True(ResourcesLoader.Instance.IsBundleAvailable(s_DesignBundles));
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "SavedAssets/Power_Design_Data.assetbundle")));
         GenericPowerData vLongGong = PowerUtil.GetPowerData(EPower.LONG_GONG);
         Assert.Equal("LongGong", vLongGong.PowerNameID);
         Assert.NotSame(Resources.Load<GenericPowerData>("DesignData/Powers/LongGong"), vLongGong);
-        Assert.DoesNotContain("without having the assetbundle opened", vLog.ToString());
+        Assert.DoesNotContain("without having the assetbundle opened", vLog);
     }
 
     // G09/G11: a voice language change downloads the new language's bundle config and finds the design bundles it needs,
@@ -531,6 +521,25 @@ public class Part021Tests : IDisposable
             }
         }
         return aName;
+    }
+
+    /// <summary>
+    /// Runs the Player with these arguments to its exit 0 and gives back what it wrote to the console.
+    /// </summary>
+    static string PlayerLog(params string[] aArgs)
+    {
+        TextWriter vConsole = Console.Out;
+        StringWriter vLog = new StringWriter();
+        Console.SetOut(TextWriter.Synchronized(vLog));
+        try
+        {
+            Assert.Equal(0, Program.Main(aArgs));
+        }
+        finally
+        {
+            Console.SetOut(vConsole);
+        }
+        return vLog.ToString();
     }
 
     static void RunUntilLevelLoaded()
@@ -1305,25 +1314,15 @@ public class Part021Tests : IDisposable
     [Fact]
     public void AMissionPickedOnTheWorldMapIsFoughtToItsChestAndWonBackToTheWorldMap()
     {
-        TextWriter vConsole = Console.Out;
-        StringWriter vLog = new StringWriter();
-        Console.SetOut(TextWriter.Synchronized(vLog));
-        try
-        {
-            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightMission.txt") }));
-        }
-        finally
-        {
-            Console.SetOut(vConsole);
-        }
+        string vLog = PlayerLog("--fresh", "--input", Example("FightMission.txt"));
 
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.Equal(16, ProgressionManager.Instance.HighestCompletedMissionOrder);
         Assert.True(ProgressionManager.Instance.EarnedXP > 0);
         Assert.True(InventoryManager.Instance.Wallet.GetStoredCurrencyByType(ECurrencyType.MemoryBit) > 0);
         Assert.False(CombatManager.Instance.IsGamePaused());
-        Assert.Contains("End Condition: Win", vLog.ToString());
-        Assert.DoesNotContain("End Condition: Lose", vLog.ToString());
+        Assert.Contains("End Condition: Win", vLog);
+        Assert.DoesNotContain("End Condition: Lose", vLog);
         using (BinaryReader vReader = new BinaryReader(File.OpenRead(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes"))))
         {
             vReader.ReadInt32();
@@ -1630,19 +1629,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void APowerCalloutFromTheCollectionDucksTheMusicWhileItPlays()
     {
-        TextWriter vOut = Console.Out;
-        StringWriter vLog = new StringWriter();
-        Console.SetOut(TextWriter.Synchronized(vLog));
-        try
-        {
-            Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("VoiceLine.txt") }));
-        }
-        finally
-        {
-            Console.SetOut(vOut);
-        }
-
-        string vText = vLog.ToString();
+        string vText = PlayerLog("--fresh", "--input", Example("VoiceLine.txt"));
         int vCallout = vText.IndexOf("Audio: play MINIFY_SURPRISE_NAME_VO");
         Assert.True(vCallout > 0);
         int vDucked = vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 0.5", vCallout);
