@@ -1,7 +1,7 @@
 // The Player's input script (--input FILE), one step a line, given to the engine's input as a player would give it:
 // tap PATH, hold PATH SECONDS, drag PATH DX DY, key KEYCODE, wait NAME [FRAMES], frames N. PATH matches the end of an
-// active object's hierarchy path; a UI object is pressed at the centre of its rect, a 3D object where Camera.main
-// shows it. A first line `save FILE` names the save the script starts from (relative to the script).
+// active object's hierarchy path (PATH#N: the one that is its parent's child N); a UI object is pressed at the centre
+// of its rect, a 3D object where Camera.main shows it. A first line `save FILE` names the save the script starts from (relative to the script).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -118,7 +118,13 @@ public static class InputScript
 	/// </summary>
 	private static string Press(string aPath, int aFrames, Vector2 aMove)
 	{
-		GameObject vTarget = Object.FindObjectsOfType<GameObject>().LastOrDefault(g => g.name == aPath || GetPath(g).EndsWith("/" + aPath));
+		// PATH#N: of several objects at that path, the one that is its parent's child N (from 0).
+		int vHash = aPath.LastIndexOf('#'), vChild = -1;
+		if (vHash > 0 && int.TryParse(aPath.Substring(vHash + 1), out vChild))
+		{
+			aPath = aPath.Substring(0, vHash);
+		}
+		GameObject vTarget = Object.FindObjectsOfType<GameObject>().LastOrDefault(g => (g.name == aPath || GetPath(g).EndsWith("/" + aPath)) && (vChild < 0 || g.transform.parent != null && g.transform.parent.childCount > vChild && g.transform.parent.GetChild(vChild) == g.transform));
 		if (vTarget == null)
 		{
 			return "no active object at that path";

@@ -1444,13 +1444,14 @@ public class Part021Tests : IDisposable
     // G21, G43: from a fresh start the onboarding's first mission is fought to the main menu: Merlok's dialog at the first
     // wave, the tutorial arrow on the power button, the power cast resuming the battle, Jestro's intro event at the last
     // wave, the arrow on the chest, Merlok's Fortrex event, the result screen to the main menu; there Merlok's Fortrex menu
-    // dialog, the arrow on the Fortrex menu button, the menu's power collection button to Merlok's power intro.
+    // dialog, the arrow on the Fortrex menu button, the menu's power collection button to Merlok's power intro, the arrowed
+    // Stronghold icon, Merlok's dialog and arrow on the back button to the world map.
     [Fact]
     public void G21_TheOnboardingsFirstBattleIsFoughtThroughItsDialogsArrowsAndEventsToTheFortrexMenuTutorial()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding.txt")));
-        Assert.Equal(EScene.PowerCollection, UnityScreenManagerGame.Instance.CurrentLevel);
-        Assert.Equal(EOnboardingStep.ShowArrowOnPower, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EOnboardingStep.ShowArrowOnMission_1_2, OnboardingManager.Instance.CurrentOnboardingStep);
         Assert.True(ProgressionManager.Instance.IsMissionCompleted((int)EAdventureMission.MechMonsters));
     }
 
