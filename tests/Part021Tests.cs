@@ -1445,15 +1445,15 @@ public class Part021Tests : IDisposable
     // wave, the tutorial arrow on the power button, the power cast resuming the battle, Jestro's intro event at the last
     // wave, the arrow on the chest, Merlok's Fortrex event, the result screen to the main menu; there Merlok's Fortrex menu
     // dialog, the arrow on the Fortrex menu button, the menu's power collection button to Merlok's power intro, the arrowed
-    // Stronghold icon, Merlok's dialog and arrow on the back button to the world map, the second mission's fight and its
-    // charge attack tutorial.
+    // Stronghold icon, Merlok's dialog and arrow on the back button to the world map, the second mission's fight with its
+    // charge attack tutorial, the arrow going right from the first zone's chest to the second zone, its fight to the result.
     [Fact]
     public void G21_TheOnboardingsFirstBattleIsFoughtThroughItsDialogsArrowsAndEventsToTheFortrexMenuTutorial()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding.txt")));
-        Assert.Equal(EScene._1_K_KnightoniaPlain_C, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.Equal((int)EAdventureMission.MechMonsters2, CombatTransitionManager.Instance.CurrentMissionData.Id);
-        Assert.Equal(EOnboardingStep.ShowArrowGoRight, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted((int)EAdventureMission.MechMonsters2));
+        Assert.Equal(EOnboardingStep.LoadPowerCollection, OnboardingManager.Instance.CurrentOnboardingStep);
         Assert.True(ProgressionManager.Instance.IsMissionCompleted((int)EAdventureMission.MechMonsters));
     }
 
