@@ -1,7 +1,8 @@
 // The Player's input script (--input FILE), one step a line, given to the engine's input as a player would give it:
 // tap PATH, hold PATH SECONDS, drag PATH DX DY, key KEYCODE, wait NAME [FRAMES], frames N. PATH matches the end of an
 // active object's hierarchy path (PATH#N: the one that is its parent's child N); a UI object is pressed at the centre
-// of its rect, a 3D object where Camera.main shows it. A first line `save FILE` names the save the script starts from (relative to the script).
+// of its rect, a 3D object where Camera.main shows it. A first line `save FILE` names the save the script starts from
+// (relative to the script).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
