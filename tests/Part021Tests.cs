@@ -1132,11 +1132,9 @@ public class Part021Tests : IDisposable
         CombatManager.Instance.PrepareForScene();
         CombatManager.Instance.SetMissionData(lMission);
         EnemySpawnManager.Instance.SetMissionData(lMission);
-        EnemyData lData = EEnemyMap.GetEnemyData(aEnemy);
-        lData.ProgressionTable = lData.m_ProgressionTableData.target as EnemyProgressionTable;
-        FXManager.Instance.AddCombatSpecificPool(lData.VisualReference, 1);
+        AddEnemyPools(EEnemyMap.GetEnemyData(aEnemy), 1);
         FXManager.Instance.AddCombatSpecificPool(EKnightMap.GetKnightData(EKnightType.Clay).m_VisualReference, 1, true);
-        foreach (PreloadingData lPreload in EKnightMap.GetKnightData(EKnightType.Clay).ToPreload.Concat(lData.ToPreload))
+        foreach (PreloadingData lPreload in EKnightMap.GetKnightData(EKnightType.Clay).ToPreload)
         {
             FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
         }
@@ -1149,6 +1147,20 @@ public class Part021Tests : IDisposable
         CombatManager.Instance.SetupSelectedKnight(EKnightType.Clay);
         CombatManager.Instance.SpawnKnight(EKnightType.Clay, Vector3.zero);
         return CombatManager.Instance.GetControlledKnight();
+    }
+
+    /// <summary>
+    /// An enemy's progression table, its visual and the effects it preloads put in the combat-specific pools, as the
+    /// combat loader does.
+    /// </summary>
+    static void AddEnemyPools(EnemyData aData, int aQuantity)
+    {
+        aData.ProgressionTable = aData.m_ProgressionTableData.target as EnemyProgressionTable;
+        FXManager.Instance.AddCombatSpecificPool(aData.VisualReference, aQuantity);
+        foreach (PreloadingData lPreload in aData.ToPreload)
+        {
+            FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
+        }
     }
 
     // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
@@ -1216,16 +1228,11 @@ public class Part021Tests : IDisposable
         EngineLoop.Step(200);
         foreach (EnemyData lData in lEnemies.Skip(1).Select(e => EEnemyMap.GetEnemyData(e)))
         {
-            lData.ProgressionTable = lData.m_ProgressionTableData.target as EnemyProgressionTable;
             foreach (EnemyPreloadingData lSpawned in lData.EnemiesToPreload)
             {
-                FXManager.Instance.AddCombatSpecificPool(EEnemyMap.GetEnemyData(lSpawned.Enemy).VisualReference, lSpawned.Quantity);
+                AddEnemyPools(EEnemyMap.GetEnemyData(lSpawned.Enemy), lSpawned.Quantity);
             }
-            FXManager.Instance.AddCombatSpecificPool(lData.VisualReference, 1);
-            foreach (PreloadingData lPreload in lData.ToPreload)
-            {
-                FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
-            }
+            AddEnemyPools(lData, 1);
         }
         FXManager.Instance.LoadCombatSpecificPool();
         EngineLoop.Step(100);
@@ -1383,13 +1390,7 @@ public class Part021Tests : IDisposable
             EnemyData lData = EEnemyMap.GetEnemyData(lEnemy);
             foreach (EnemyPreloadingData lSub in lData.EnemiesToPreload)
             {
-                EnemyData lSubData = EEnemyMap.GetEnemyData(lSub.Enemy);
-                lSubData.ProgressionTable = lSubData.m_ProgressionTableData.target as EnemyProgressionTable;
-                FXManager.Instance.AddCombatSpecificPool(lSubData.VisualReference, lSub.Quantity);
-                foreach (PreloadingData lPreload in lSubData.ToPreload)
-                {
-                    FXManager.Instance.AddCombatSpecificPool(lPreload.Object, lPreload.Quantity);
-                }
+                AddEnemyPools(EEnemyMap.GetEnemyData(lSub.Enemy), lSub.Quantity);
             }
             FXManager.Instance.LoadCombatSpecificPool();
             CombatTransitionManager.Instance.StartCoroutine(CombatTransitionManager.Instance.LoadSoundBank(lData.SoundBankToLoad, "SFX"));
