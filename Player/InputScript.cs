@@ -120,10 +120,14 @@ public static class InputScript
 	private static string Press(string aPath, int aFrames, Vector2 aMove)
 	{
 		// PATH#N: of several objects at that path, the one that is its parent's child N (from 0).
-		int vHash = aPath.LastIndexOf('#'), vChild = -1;
+		int vHash = aPath.LastIndexOf('#'), vChild;
 		if (vHash > 0 && int.TryParse(aPath.Substring(vHash + 1), out vChild))
 		{
 			aPath = aPath.Substring(0, vHash);
+		}
+		else
+		{
+			vChild = -1;
 		}
 		GameObject vTarget = Object.FindObjectsOfType<GameObject>().LastOrDefault(g => (g.name == aPath || GetPath(g).EndsWith("/" + aPath)) && (vChild < 0 || g.transform.parent != null && g.transform.parent.childCount > vChild && g.transform.parent.GetChild(vChild) == g.transform));
 		if (vTarget == null)
