@@ -11,11 +11,15 @@ using UnityEngine.SceneManagement;
 
 public class Part021Tests : IDisposable
 {
+    /// <summary>
+    /// This run's own folder for persistent data, saves and scripts, so runs on one machine don't share them.
+    /// </summary>
+    static readonly string TEMP = Path.Combine(Path.GetTempPath(), "Part021Tests-" + Guid.NewGuid().ToString("N"));
     readonly string m_OldPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
 
     public Part021Tests()
     {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "Part021Tests"));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TEMP, "Part021Tests"));
     }
 
     public void Dispose()
@@ -53,7 +57,7 @@ public class Part021Tests : IDisposable
     /// </summary>
     static GameServers StartServers()
     {
-        string vSaves = Path.Combine(Path.GetTempPath(), "Part021Saves");
+        string vSaves = Path.Combine(TEMP, "Part021Saves");
         if (Directory.Exists(vSaves))
         {
             Directory.Delete(vSaves, true);
@@ -71,7 +75,7 @@ public class Part021Tests : IDisposable
     static void BootDevice(string aDevice)
     {
         ResetGame();
-        string vPath = Path.Combine(Path.GetTempPath(), aDevice);
+        string vPath = Path.Combine(TEMP, aDevice);
         if (Directory.Exists(vPath))
         {
             Directory.Delete(vPath, true);
@@ -232,7 +236,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void AnInputScriptWhoseWaitFailsExitsWithOne()
     {
-        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-wait.txt");
+        string vScript = Path.Combine(TEMP, "Part021Tests-wait.txt");
         File.WriteAllLines(vScript, new[] { "wait NoSuchScreen 5" });
         Assert.Equal(1, Program.Main(new[] { "--fresh", "--frames", "1000", "--input", vScript }));
     }
@@ -242,7 +246,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void PlayOnAFirstLaunchPlaysTheIntroVideoForItsLengthThenHandsOverToTheFirstMission()
     {
-        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-play.txt");
+        string vScript = Path.Combine(TEMP, "Part021Tests-play.txt");
         // The cached intro video is 40 s long: 2000 frames of 0.02 s.
         File.WriteAllLines(vScript, new[] { "tap PlayButton", "frames 1900" });
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", vScript }));
@@ -272,7 +276,7 @@ public class Part021Tests : IDisposable
     static GameServers BootToSplash(string aFolder)
     {
         ResetGame();
-        string vData = Path.Combine(Path.GetTempPath(), "Part021Tests", aFolder);
+        string vData = Path.Combine(TEMP, "Part021Tests", aFolder);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", vData);
         if (Directory.Exists(vData))
         {
@@ -462,7 +466,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void ADragAcrossOneAxisOnlyLeavesTheCheatScreenClosed()
     {
-        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests-drag.txt");
+        string vScript = Path.Combine(TEMP, "Part021Tests-drag.txt");
         File.WriteAllLines(vScript, new[] { "wait InfoPopup", "frames 5", "tap ResumeButton", "frames 10", "drag AccountButton -1600 -100", "frames 20" });
 
         Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", vScript));
@@ -484,7 +488,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void ADebugIniWithoutThePasswordTurnsNothingOn()
     {
-        string vIni = Path.Combine(Path.GetTempPath(), "Part021Tests-AppDebug.ini");
+        string vIni = Path.Combine(TEMP, "Part021Tests-AppDebug.ini");
         File.WriteAllText(vIni, "InitData=bm90IGl0\nDisplayFps=true\n");
 
         Assert.Equal(0, RunWithDebugIni(vIni, "--frames", "1000"));
@@ -796,7 +800,7 @@ public class Part021Tests : IDisposable
         Tap();
         Tap();
         EngineLoop.Step(10);
-        string vScript = Path.Combine(Path.GetTempPath(), "Part021Tests", "Skip.txt");
+        string vScript = Path.Combine(TEMP, "Part021Tests", "Skip.txt");
         File.WriteAllText(vScript, "tap SkipButton\n");
         Assert.Null(InputScript.Run(vScript));
 
@@ -821,7 +825,7 @@ public class Part021Tests : IDisposable
         PowerSharer.GenerateQRCode(vPower, vColors.m_QRCodeBGColor, vColors.m_QRCodeFGColor, 4f, t => vCode = t);
         Assert.NotNull(vCode);
 
-        string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests", "Camera.pgm");
+        string vImage = Path.Combine(TEMP, "Part021Tests", "Camera.pgm");
         string vOldImage = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
         Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vImage);
         try
@@ -851,7 +855,7 @@ public class Part021Tests : IDisposable
     public void ASharedPowerCodeIsRefusedWhenNotTheGamesExpiredOrNotStartedYet()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
-        string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests", "Camera.pgm");
+        string vImage = Path.Combine(TEMP, "Part021Tests", "Camera.pgm");
         string vOldImage = Environment.GetEnvironmentVariable("VUFORIA_CAMERA_IMAGE");
         Environment.SetEnvironmentVariable("VUFORIA_CAMERA_IMAGE", vImage);
         var vErrors = new System.Collections.Generic.List<EPowerSharerError>();
@@ -1459,7 +1463,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FriendShare.txt") }));
         FriendScanScreen vShare = Object.FindObjectOfType<FriendScanScreen>();
         Texture2D vCode = (Texture2D)typeof(FriendScanScreen).GetField("m_CodeTexture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vShare);
-        string vImage = Path.Combine(Path.GetTempPath(), "Part021Tests-Shared.pgm");
+        string vImage = Path.Combine(TEMP, "Part021Tests-Shared.pgm");
         WriteCameraImage(vImage, vCode);
         ResetGame();
 

@@ -5,7 +5,7 @@ using Xunit;
 
 public class Part022Tests : IDisposable
 {
-	readonly string m_Folder = Path.Combine(Path.GetTempPath(), "Part022Obb");
+	readonly string m_Folder = Path.Combine(Path.GetTempPath(), "Part022Obb-" + Guid.NewGuid().ToString("N"));
 
 	public Part022Tests()
 	{

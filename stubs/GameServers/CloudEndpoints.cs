@@ -18,7 +18,7 @@ public partial class GameServers
 	private const string TIMES_FILE = "times.json";
 	private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-	private string m_SaveFolder = Path.Combine(Path.GetTempPath(), "GameServersSaves");
+	private string m_SaveFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves");
 
 	/// <summary>
 	/// aSaveFolder keeps what the accounts post (saves, gauntlet times).

@@ -37,7 +37,7 @@ namespace UnityEngine
             get
             {
                 string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-                if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "PersistentData");
+                if (string.IsNullOrEmpty(path)) path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PersistentData");
                 Directory.CreateDirectory(path);
                 return path;
             }
