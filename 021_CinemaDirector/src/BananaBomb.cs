@@ -36,7 +36,7 @@ public class BananaBomb : UnityBehaviour, IPoolableObject
         StartCoroutine(PlayBananaExplosionSound());
 
         // The explosion is placed at ground height beneath the giant fruit.
-        m_GiantExplosion = MonoSingleton<FXManager>.Instance.PlayFX(m_BananaData.m_GiantExplosion, new Vector3(m_GiantBananaObj.transform.position.x, 0, m_GiantBananaObj.transform.position.z), Vector3.forward);
+        m_GiantExplosion = MonoSingleton<FXManager>.Instance.PlayFX(m_BananaData.m_GiantExplosion, new Vector3(m_GiantBananaObj.transform.position.x, 0, m_GiantBananaObj.transform.position.z), Vector3.forward, 0f, "Power");
 
         var enemies = Physics.OverlapSphere(transform.position, m_BananaData.m_ExplosionRadius, ENEMY_LAYER_MASK);
 
@@ -68,7 +68,7 @@ public class BananaBomb : UnityBehaviour, IPoolableObject
         {
             // Spawned 5 units above the explosion; each fruit's Init gives it its own launch
             // velocity.
-            var banana = MonoSingleton<FXManager>.Instance.PlayFX(m_BananaData.m_BananaObj, m_GiantExplosion.transform.position + Vector3.up * 5, Vector3.up, 2f);
+            var banana = MonoSingleton<FXManager>.Instance.PlayFX(m_BananaData.m_BananaObj, m_GiantExplosion.transform.position + Vector3.up * 5, Vector3.up, 2f, "Power");
 
             var relativVelocity = new Vector3(5, 5, 0);
             // Angles are in steps of 360/6 = 60 degrees for i from 0 to 4, so 0, 60, 120, 180 and

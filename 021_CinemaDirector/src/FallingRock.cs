@@ -65,7 +65,7 @@ public class FallingRock : MonoBehaviour, IPoolableObject
 
     private void PlayEnegyEffect()
     {
-        FXManager.Instance.PlayFX(m_Data.m_Impact, transform.position, Vector3.forward, 1f);
+        FXManager.Instance.PlayFX(m_Data.m_Impact, transform.position, Vector3.forward, 1f, "Power");
         StartCoroutine(Explode());
     }
 
@@ -74,7 +74,7 @@ public class FallingRock : MonoBehaviour, IPoolableObject
         // The explosion is delayed 0.1 seconds after the impact effect.
         yield return new WaitForSeconds(0.1f);
 
-        PlayingFX explode = FXManager.Instance.PlayFX(m_Data.m_BoulderExplode, transform.position, Vector3.forward, 2f);
+        PlayingFX explode = FXManager.Instance.PlayFX(m_Data.m_BoulderExplode, transform.position, Vector3.forward, 2f, "Power");
         MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_Data.m_ExplosionSFX, explode.transform, 1f);
 
         // The rock goes back to the pool before ApplyEffect runs, so that method must only read

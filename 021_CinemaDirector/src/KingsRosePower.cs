@@ -146,7 +146,7 @@ public class KingsRosePower : Power {
 	}
 
 	private void FadePetal(PlayingFX aFX, bool aIsPowerEnd) {
-		MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_PetalFadeFX, aFX.transform.position, Vector3.zero, PETAL_FADE_DURATION);
+		MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_PetalFadeFX, aFX.transform.position, Vector3.zero, PETAL_FADE_DURATION, "Power");
 		// At power end the FX fades over 1 second; a collected petal goes back to the pool at
 		// once.
 		if (aIsPowerEnd) {

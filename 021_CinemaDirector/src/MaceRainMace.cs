@@ -68,7 +68,7 @@ public class MaceRainMace : MonoBehaviour, BelmeZa.IPoolableObject
 
             BelmeZa.MonoSingleton<CombatManager>.Instance.AddCameraShake(new CamShake(0.25f, 60.0f, 0.75f));
 
-            BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_impactFX, transform.position, Vector3.zero, 2.0f);
+            BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_impactFX, transform.position, Vector3.zero, 2.0f, "Power");
 
             BelmeZa.MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound("MaceRainHit_SFX");
 

@@ -79,11 +79,11 @@ public class PieGuardGuard : MonoBehaviour
 
         while (m_IsPowerActive)
         {
-            PlayingFX shootFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ShootFX, m_PieSpawn.position, Vector3.zero, SHOOT_FX_LIFETIME);
+            PlayingFX shootFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ShootFX, m_PieSpawn.position, Vector3.zero, SHOOT_FX_LIFETIME, "Power");
             // Throws if the shoot FX has no FXStartColor in its children.
             shootFX.GetComponentInChildren<FXStartColor>().SetColor(m_Data.m_ShootingColors);
 
-            PlayingFX pie = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_PieFX, this.m_PieSpawn.transform.position, Vector3.zero, this.m_Data.m_PieDuration);
+            PlayingFX pie = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_PieFX, this.m_PieSpawn.transform.position, Vector3.zero, this.m_Data.m_PieDuration, "Power");
             m_Pies.Add(pie);
             MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(SHOOT_SFX, m_PieSpawn);
                 

@@ -59,7 +59,7 @@ public class PieGuardPie : DirectProjectile
             if (aOther.gameObject.layer == LayerConstants.ENEMY)
             {
                 MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(HIT_SFX, aOther.transform);
-                MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_HitFX, controller.transform.position, Vector3.zero, HIT_FX_LIFETIME);
+                MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_HitFX, controller.transform.position, Vector3.zero, HIT_FX_LIFETIME, "Power");
                 controller.ReceiveHit(m_HitData);
             }
             else if (aOther.gameObject.layer == LayerConstants.KNIGHT)

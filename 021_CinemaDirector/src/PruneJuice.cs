@@ -59,7 +59,7 @@ public class PruneJuice : MonoBehaviour
         {
             var position = gameObject.transform.position;
             m_PruneJuiceIdleFX = MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_PruneJuiceIdleFX,
-                new Vector3(position.x, 0f, position.z), Vector3.zero, 0f);
+                new Vector3(position.x, 0f, position.z), Vector3.zero, 0f, "Power");
 
             position.y = JUICE_OFFSET;
             gameObject.transform.position = position;
@@ -73,7 +73,7 @@ public class PruneJuice : MonoBehaviour
                 var position = gameObject.transform.position;
                 position.y = 0f;
                 var explosion = MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_PruneJuiceExplosionFX, position,
-                    Vector3.zero, EXPLOSION_DELAY);
+                    Vector3.zero, EXPLOSION_DELAY, "Power");
 
                 MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_PowerData.m_ExplosionSFX, explosion.transform);
 
@@ -99,7 +99,7 @@ public class PruneJuice : MonoBehaviour
         {
             if ((enemies[i].IsTargetable()) && (!m_GazedEnemies.ContainsKey(enemies[i])))
             {
-                MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_PruneJuiceConfuseFX, enemies[i].transform.position, Vector3.zero, EXPLOSION_DELAY);
+                MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_PruneJuiceConfuseFX, enemies[i].transform.position, Vector3.zero, EXPLOSION_DELAY, "Power");
                 enemies[i].DeathReached += OnEnemyDeathReached;
                 ApplyEffects(enemies[i]);
             }

@@ -52,7 +52,7 @@ public class SmallBanana : UnityBehaviour, IPoolableObject
         // Snapped to ground height so the blast and heal particle start on the floor.
         transform.position = new Vector3(transform.position.x, 0, transform.position.z);
 
-        MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_SmallExplosion, transform.position, Vector3.zero, 5.0f);
+        MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_SmallExplosion, transform.position, Vector3.zero, 5.0f, "Power");
 
         var enemies = Physics.OverlapSphere(transform.position, m_PowerData.m_ExplosionRadius, ENEMY_LAYER_MASK);
 
@@ -78,7 +78,7 @@ public class SmallBanana : UnityBehaviour, IPoolableObject
         healEffectData.m_WantSFX = true;
         healEffectData.m_SFX = HEAL_SOUND_NAME;
         var healParam = new FollowParticle.Param { m_StartingPoint = transform.position, m_TargetToHeal = m_Caster, m_Target = m_Caster.VisualTransform, m_HealData = healEffectData };
-        var fx = MonoSingleton<FXManager>.Instance.PlayFX(EFX.GOLD_PIXEL, transform.position, Vector3.forward);
+        var fx = MonoSingleton<FXManager>.Instance.PlayFX(EFX.GOLD_PIXEL, transform.position, Vector3.forward, 0f, "Power");
         fx.gameObject.GetComponent<FollowParticle>().Init(healParam, fx);
         m_HealParticle.Add(fx.gameObject);
 

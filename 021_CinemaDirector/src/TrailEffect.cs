@@ -142,7 +142,7 @@ using BelmeZa;
             Vector3 trailPos = new Vector3(m_Caster.transform.position.x, m_Caster.transform.position.y + 0.1f, m_Caster.transform.position.z);
             if (trailEffectData.m_TrailRData != null)
             {
-                mTrailFX = MonoSingleton<FXManager>.Instance.PlayFX(trailEffectData.m_TrailRData, trailPos, Vector3.zero);
+                mTrailFX = MonoSingleton<FXManager>.Instance.PlayFX(trailEffectData.m_TrailRData, trailPos, Vector3.zero, 0f, "Power");
                 mTrailFX.transform.parent = m_Caster.transform;
             }
 
@@ -196,7 +196,7 @@ using BelmeZa;
         {
             // The collider is played with m_DestroyColliderFrequency as its lifetime, so it
             // returns to the pool on its own.
-            PlayingFX colliderFX = MonoSingleton<FXManager>.Instance.PlayFX(m_ColliderRData, m_DestroyColliderFrequency);
+            PlayingFX colliderFX = MonoSingleton<FXManager>.Instance.PlayFX(m_ColliderRData, m_DestroyColliderFrequency, "Power");
             colliderFX.OnAddedToPool += OnColliderPooled;
 
             return colliderFX;
