@@ -84,7 +84,7 @@ public class ZoneRequirementSpawn : MonoBehaviour
 		{
 			if (MonoSingleton<FXManager>.IsInstantiated)
 			{
-				PlayingFX fx = MonoSingleton<FXManager>.Instance.PlayFX(EFX.ZONE_GATE_ENERGYWAVE, base.gameObject.transform.position, Vector3.up,5f);
+				PlayingFX fx = MonoSingleton<FXManager>.Instance.PlayFX(EFX.ZONE_GATE_ENERGYWAVE, base.gameObject.transform.position, Vector3.up,5f, FXManager.MAP_POOL_GROUP_NAME);
 				fx.gameObject.transform.SetParent(base.gameObject.transform);
 				fx.gameObject.transform.rotation = Quaternion.identity;
 				fx.gameObject.transform.localRotation = Quaternion.identity;
