@@ -1785,4 +1785,43 @@ public class Part021Tests : IDisposable
         Assert.IsType<LuckOutcome>(ComboPhase("m_OutcomePhase"));
         Assert.NotNull(typeof(SquirebotBehavior).GetField("m_FatSquire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBehavior));
     }
+
+    // zones
+    // Issue 25, G39: a zone gate whose requirements the save meets (Aurumville's: team level 2, Clay, mission 22 won) unlocks its
+    // zone, adds the unlock toast and opens, and the Fortrex drives through it to the zone's first mission; Knightonia's Clay
+    // vehicle gate, its vehicle built, unlocks its vehicle zone and the Fortrex entering the zone turns into Clay's vehicle.
+    [Fact]
+    public void G39_AGateWhoseRequirementsAreMetUnlocksItsZoneAndTheFortrexDrivesIn()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("AurumvilleGate.txt") }));
+
+        Assert.True(ProgressionManager.Instance.ZoneProgression.IsZoneUnlocked(EZone.Aurumville));
+        object vToasts = typeof(ToastManager).GetField("m_Toasts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ToastManager.Instance);
+        Assert.Contains(((System.Collections.Generic.IEnumerable<GeneralToastData>)vToasts), t => t.m_UiIndexPointer == GeneralToastData.EUiIndexPointer.Zone);
+        Assert.False(GameObject.Find("AurumvilleGate").GetComponent<BoxCollider>().enabled);
+        Assert.True(WorldMapManager.Instance.m_Fortrex.transform.position.z > GameObject.Find("AurumvilleGate").transform.position.z);
+        Assert.Equal(23, ((MissionConfirm)UnityScreenManagerGame.Instance.GetScreen(EScreen.MissionConfirm)).GetMissionData().MissionOrder);
+        ResetGame();
+
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("VehicleGateOpen.txt") }));
+
+        Assert.True(ProgressionManager.Instance.ZoneProgression.IsZoneUnlocked(EZone.VehicleClay));
+        Assert.True(GameObject.Find("ClayVehicle").activeInHierarchy);
+        Assert.False(WorldMapManager.Instance.m_Fortrex.m_FortrexVehicle.gameObject.activeSelf);
+    }
+
+    // Issue 25, G39: Knightonia's Clay vehicle gate, Clay's vehicle not built, stops the Fortrex that reaches it and shows the
+    // vehicle requirement screen, locked: its garage button rather than its unlock button.
+    [Fact]
+    public void G39_ALockedVehicleGateShowsItsRequirementScreen()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("VehicleGateLocked.txt") }));
+
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.ZoneRequirementVehicle) as ZoneRequirementVehicleScreen);
+        Assert.True(GameObject.Find("ZoneGarageButton").activeInHierarchy);
+        Assert.Null(GameObject.Find("ZoneUnlockButton"));
+        Assert.False(ProgressionManager.Instance.ZoneProgression.IsZoneUnlocked(EZone.VehicleClay));
+        Assert.False(WorldMapManager.Instance.IsFortrexEnabled());
+        Assert.True(WorldMapManager.Instance.m_Fortrex.transform.position.z < GameObject.Find("ClayVehicleZone").transform.position.z - 20f);
+    }
 }
