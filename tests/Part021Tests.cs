@@ -1785,4 +1785,38 @@ public class Part021Tests : IDisposable
         Assert.IsType<LuckOutcome>(ComboPhase("m_OutcomePhase"));
         Assert.NotNull(typeof(SquirebotBehavior).GetField("m_FatSquire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBehavior));
     }
+
+    // gauntlet
+    // Issue 24, G37: a registered player opens the gauntlet from the world map; its confirm fights the current boss (Grimroc,
+    // boss 0); won, the popup shows his time and the next boss, and the leaderboard stand-in holds the posted time. The next
+    // launch beats the other bosses by cheat, so any boss may be picked: Grimroc is picked and fought again, and his better
+    // time is kept.
+    [Fact]
+    public void G37_TheGauntletsCurrentBossIsFoughtFromItsPopupAndItsBestTimeKeptAndPosted()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("GauntletFight.txt") }));
+        BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
+        int vTime = vGauntlet.m_GauntletTimes[0];
+        Assert.Equal(1, vGauntlet.GauntletState);
+        Assert.True(vTime > 0);
+        BossGauntletPopup vPopup = ScreenManager.Instance.GetScreen(EScreenMap.GetValue(EScreen.GauntletPopup).m_Screen) as BossGauntletPopup;
+        Assert.True(vPopup.m_BossTimeLabels[0].transform.parent.gameObject.activeSelf);
+        Assert.Equal(TimeSpan.FromMilliseconds(vTime).ToString("mm\\:ss"), vPopup.m_BossTimeLabels[0].text.Substring(0, 5));
+        Assert.True(vPopup.m_BossAnimators[0].GetCurrentAnimatorStateInfo(0).IsName("CompletedIdle"));
+        Assert.True(vPopup.m_BossAnimators[1].GetCurrentAnimatorStateInfo(0).IsName("NextBoss"));
+        Assert.True(vPopup.m_ArrowsAnimator.GetCurrentAnimatorStateInfo(0).IsName("Boss#2"));
+        Assert.Equal("{\"times\":[\"" + vTime + "\"]}", File.ReadAllText(Path.Combine(Path.GetTempPath(), "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+        ResetGame();
+
+        DropDebugIni();
+        Assert.Equal(0, Program.Main(new[] { "--ini", Example("AppDebug.ini"), "--input", Example("GauntletReplay.txt") }));
+        vGauntlet = ProgressionManager.Instance.BossProgressionManager;
+        vPopup = ScreenManager.Instance.GetScreen(EScreenMap.GetValue(EScreen.GauntletPopup).m_Screen) as BossGauntletPopup;
+        Assert.Equal(8, vGauntlet.GauntletState);
+        // The second fight (sixteen blows, the team a level up) is the slower: the first time is kept, and posted again.
+        Assert.Equal(vTime, vGauntlet.m_GauntletTimes[0]);
+        Assert.True(vPopup.m_BossAnimators[0].GetCurrentAnimatorStateInfo(0).IsName("NextBoss"));
+        Assert.True(vPopup.m_ArrowsAnimator.GetCurrentAnimatorStateInfo(0).IsName("AlBossesAreCompleted"));
+        Assert.StartsWith("{\"times\":[\"" + vTime + "\", \"123000\"", File.ReadAllText(Path.Combine(Path.GetTempPath(), "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+    }
 }
