@@ -1809,7 +1809,7 @@ public class Part021Tests : IDisposable
         Assert.True(vPopup.m_BossAnimators[0].GetCurrentAnimatorStateInfo(0).IsName("CompletedIdle"));
         Assert.True(vPopup.m_BossAnimators[1].GetCurrentAnimatorStateInfo(0).IsName("NextBoss"));
         Assert.True(vPopup.m_ArrowsAnimator.GetCurrentAnimatorStateInfo(0).IsName("Boss#2"));
-        Assert.Equal("{\"times\":[\"" + vTime + "\"]}", File.ReadAllText(Path.Combine(Path.GetTempPath(), "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+        Assert.Equal("{\"times\":[\"" + vTime + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
         ResetGame();
 
         DropDebugIni();
@@ -1821,6 +1821,6 @@ public class Part021Tests : IDisposable
         Assert.Equal(vTime, vGauntlet.m_GauntletTimes[0]);
         Assert.True(vPopup.m_BossAnimators[0].GetCurrentAnimatorStateInfo(0).IsName("NextBoss"));
         Assert.True(vPopup.m_ArrowsAnimator.GetCurrentAnimatorStateInfo(0).IsName("AlBossesAreCompleted"));
-        Assert.StartsWith("{\"times\":[\"" + vTime + "\", \"123000\"", File.ReadAllText(Path.Combine(Path.GetTempPath(), "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+        Assert.StartsWith("{\"times\":[\"" + vTime + "\", \"123000\"", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
     }
 }
