@@ -144,7 +144,7 @@ public class FirechaserGloblin : EnemyController
 
 		// The trail damage comes from InitEnemyStats, so stats must be set up before SetupEnemy
 		// runs.
-		m_Fire = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FireRdata, transform.position, Vector3.zero, 0f);
+		m_Fire = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FireRdata, transform.position, Vector3.zero, 0f, "CombatSpecific");
 		m_Fire.transform.parent = VisualTransform;
 		m_Fire.transform.localPosition = new Vector3(0, 0.1f, 0);
 		m_Fire.GetComponent<DamageTrail>().Init(m_Data.m_FireTrailHitFrequency, 0, m_FireTrailDamage, 1f, null, gameObject);

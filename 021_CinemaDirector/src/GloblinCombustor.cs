@@ -32,7 +32,7 @@ public class GloblinCombustor : FireSpitterGloblin
 
         // The aura FX is created once per setup and parented to the visual, so it follows the
         // enemy.
-        m_AuraFX = MonoSingleton<FXManager>.Instance.PlayFX(combustorData.m_AuraFX, Vector3.zero, Vector3.zero, 0).gameObject;
+        m_AuraFX = MonoSingleton<FXManager>.Instance.PlayFX(combustorData.m_AuraFX, Vector3.zero, Vector3.zero, 0, "CombatSpecific").gameObject;
         m_AuraFX.transform.SetParent(visualReference.m_VisualParent);
         m_AuraFX.transform.localPosition = new Vector3(0, 0.05f, 0);
         m_AuraFX.transform.localRotation = Quaternion.identity;

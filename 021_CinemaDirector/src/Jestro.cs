@@ -588,7 +588,7 @@ public class Jestro : BossController
 	{
 		Transform spawnTransform	= m_VisualReference.ProjectileTransform;
 		Vector3 projectileSpawnPos	= spawnTransform.position;
-		PlayingFX project			= MonoSingleton<FXManager>.Instance.PlayFX(aData, projectileSpawnPos, Vector3.zero);
+		PlayingFX project			= MonoSingleton<FXManager>.Instance.PlayFX(aData, projectileSpawnPos, Vector3.zero, 0f, "CombatSpecific");
 		// The projectile is parented to the hand so it follows the cast animation until
 		// OnThrowProjectile unparents it.
 		project.transform.parent	= m_VisualReference.ProjectileTransform;

@@ -99,7 +99,7 @@ public class JestroPhase1 : JestroPhase
             EEnemy lEnemyToSpawn = UnityEngine.Random.Range(0, 101) <= 80 ? EEnemy.GOBLIN : EEnemy.FIERY_GOBLIN;
 
             //Spawn fireball from spawnpos to landpos
-            PlayingFX lSpawningEnemy = MonoSingleton<FXManager>.Instance.PlayFX(m_SpawnEnemyProjectileFX, aSpawnPos, Vector3.up, 0f);
+            PlayingFX lSpawningEnemy = MonoSingleton<FXManager>.Instance.PlayFX(m_SpawnEnemyProjectileFX, aSpawnPos, Vector3.up, 0f, "CombatSpecific");
 
             //Check if position is valid
             lLandPosition = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(lSpawningEnemy.GetComponent<Collider>(), lLandPosition, 0f);

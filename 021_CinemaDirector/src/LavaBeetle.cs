@@ -194,7 +194,7 @@ public class LavaBeetle : RotatingEnemy
     protected override void OnEnterKO()
     {
         // Needs a target here; the effect faces the target's position.
-        mDeathFXGO = MonoSingleton<FXManager>.Instance.PlayFX(mData.m_Death, this.transform.position, m_Target.transform.position, 14).gameObject;
+        mDeathFXGO = MonoSingleton<FXManager>.Instance.PlayFX(mData.m_Death, this.transform.position, m_Target.transform.position, 14, "CombatSpecific").gameObject;
         mDeathFXGO.GetComponent<Collider>().enabled = false;
         mLavaTrail = mDeathFXGO.GetComponent<LavaTrail>();
 

@@ -119,7 +119,7 @@ public class ScurrierCommander : EnemyController
     /// </summary>
     private void SpawnAura()
     {
-        m_AuraFX = BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_GenericAuraFX, Vector3.zero, Vector3.zero).GetComponent<PlayingFX>();
+        m_AuraFX = BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_GenericAuraFX, Vector3.zero, Vector3.zero, 0f, "CombatSpecific").GetComponent<PlayingFX>();
         m_AuraFX.transform.SetParent(m_VisualData.m_Aura);
         m_AuraFX.transform.localPosition = Vector3.zero;
         m_AuraFX.transform.localRotation = Quaternion.identity;

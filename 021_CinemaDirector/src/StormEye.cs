@@ -153,7 +153,7 @@ public class StormEye : EnemyController
 		// Turns the eye burst to face the eye's yaw plus 90 degrees.
 		m_EyeExplosionFX.transform.Rotate(90, m_Ref.m_EyeTransform.rotation.eulerAngles.y + 90, 90);
 
-		m_LaserFX = FXManager.Instance.PlayFX(m_Data.m_FireProjectileFX, m_Ref.m_EyeTransform.position, Vector3.zero, 0);
+		m_LaserFX = FXManager.Instance.PlayFX(m_Data.m_FireProjectileFX, m_Ref.m_EyeTransform.position, Vector3.zero, 0, "CombatSpecific");
 		Vector3 direction = (m_Target.transform.position - m_Ref.m_EyeTransform.position).normalized;
 		StormEyeFireball firebaall = m_LaserFX.GetComponent<StormEyeFireball>();
 		firebaall.Init(m_LaserDamage, m_Data.m_LaserRadius, this, m_Data.m_EyeBeamExplodeFX, m_Data);
@@ -205,7 +205,7 @@ public class StormEye : EnemyController
 			mAnimator.SetBool("FireCycloneLoop", true);
 			AudioManager.Instance.PlaySound("CycloneLoopSFX", transform, 1f, 0, 0);
 
-			m_CycloneFX = FXManager.Instance.PlayFX(m_Data.m_FireCycloneFX, transform.position, Vector3.zero, 0);
+			m_CycloneFX = FXManager.Instance.PlayFX(m_Data.m_FireCycloneFX, transform.position, Vector3.zero, 0, "CombatSpecific");
 
 			m_CycloneFX.transform.parent = this.transform;
 
