@@ -461,6 +461,8 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.GENERIC_BLOBLIN_FIRE_LARGE, 3);
 		AddGenericCombatPool(EFX.LAVA_SOLDIER_NORMAL_IMPACT, 3);
 		AddGenericCombatPool(EFX.LAVA_SOLDIER_CHARGE_IMPACT, 3);
+		AddGenericCombatPool(EFX.FIREBALL_IMPACT, 3);
+		AddGenericCombatPool(EFX.DARK_PROJECTILE_IMPACT, 3);
 
 		return mCombatGenericPoolGroup.Load(new Action<PoolGroup>(OnGenericPoolLoaded));
 	}
