@@ -1223,7 +1223,9 @@ public class Part021Tests : IDisposable
             EEnemy.PEBBLER_FIREWALL, EEnemy.SPARKING_BOULDRON, EEnemy.VIRUSDISPENSER_BOULDRON, EEnemy.THUNDER_BOULDRON,
             EEnemy.SPIDER_TECHWARDEN, EEnemy.SPIDER_MUDSPITTER, EEnemy.SPIDER_STORMWALKER, EEnemy.SPIDER_ELECTRICSHIFTER,
             EEnemy.SPIDER_HUNTER, EEnemy.TECHNO_SCORPION, EEnemy.GLITCH_WARRIOR, EEnemy.TAINTED_BARBARIAN, EEnemy.STOMPER_PROTECTOR,
-            EEnemy.STOMPER_RAGER, EEnemy.CROWD_PEBBLER_FIGHTER, EEnemy.STOMPER_SWORDMASTER };
+            EEnemy.STOMPER_RAGER, EEnemy.CROWD_PEBBLER_FIGHTER, EEnemy.STOMPER_SWORDMASTER, EEnemy.ELECTRICALTRAIL_GRAVELLER,
+            EEnemy.STORM_GRAVELLER, EEnemy.BOULDRON_POUNDER, EEnemy.PEBBLER_LEADER, EEnemy.LAVA_BEETLE, EEnemy.BUG_SCARAB,
+            EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON };
         KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
         EngineLoop.Step(200);
         foreach (EnemyData lData in lEnemies.Skip(1).Select(e => EEnemyMap.GetEnemyData(e)))
@@ -1377,13 +1379,15 @@ public class Part021Tests : IDisposable
         Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
-    // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, and Lavaria)
-    // fight Clay in mission 1's level set up as the combat loader does: their attacks hurt him, a hit takes them to their
-    // second phase (Reex's clothesline with Roog, Lavaria's triple fire breath), and they attack again.
+    // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro
+    // and Grimroc with the arena's Grimroc) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt
+    // him (Jestro's phase 1 fireball), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple
+    // fire breath), and they attack again (Grimroc's next smash).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
-        foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA })
+        foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
+            EEnemy.ARENA_GRIMROC })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             EngineLoop.Step(100);
@@ -1400,6 +1404,9 @@ public class Part021Tests : IDisposable
             lKnight.transform.position = new Vector3(3f, 0f, 0f);
             EngineLoop.Step(200);
             EnemyController lBoss = EnemySpawnManager.Instance.CreateEnemy(lEnemy, new Vector3(-14f, 0f, 0f));
+            // As the spawn manager does when a combat zone's fight starts (Jestro starts his phase 1 on it).
+            EngineLoop.Step(2);
+            ((Delegate)typeof(EnemySpawnManager).GetField("ReachNewBattleZone", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EnemySpawnManager.Instance))?.DynamicInvoke(0);
             ForbiddenBoss lForbidden = lBoss as ForbiddenBoss;
             if (lForbidden != null && lForbidden.IsEnemyEntranceSpecific())
             {
@@ -1424,7 +1431,7 @@ public class Part021Tests : IDisposable
             }
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.Equal(1, Convert.ToInt32(lPhase.GetValue(lBoss)));
+            Assert.Equal(1, lBoss is Jestro ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss)));
             Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
             ResetGame();
         }
