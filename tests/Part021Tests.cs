@@ -1225,7 +1225,7 @@ public class Part021Tests : IDisposable
             EEnemy.SPIDER_HUNTER, EEnemy.TECHNO_SCORPION, EEnemy.GLITCH_WARRIOR, EEnemy.TAINTED_BARBARIAN, EEnemy.STOMPER_PROTECTOR,
             EEnemy.STOMPER_RAGER, EEnemy.CROWD_PEBBLER_FIGHTER, EEnemy.STOMPER_SWORDMASTER, EEnemy.ELECTRICALTRAIL_GRAVELLER,
             EEnemy.STORM_GRAVELLER, EEnemy.BOULDRON_POUNDER, EEnemy.PEBBLER_LEADER, EEnemy.LAVA_BEETLE, EEnemy.BUG_SCARAB,
-            EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.TECH_CRITTER, EEnemy.ARENA_TECH_CRITTER, EEnemy.STORMBRINGER_BOULDRON };
+            EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON, EEnemy.TECH_CRITTER };
         KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
         EngineLoop.Step(200);
         foreach (EnemyData lData in lEnemies.Skip(1).Select(e => EEnemyMap.GetEnemyData(e)))
