@@ -62,7 +62,7 @@ public class BlazingBurnProjectile : Projectile {
     public override void Kill() {
         MonoSingleton<GameAudioManager>.Instance.Play3DSound(EXPLOSION_SFX, transform.position);
         if (m_Data) {
-            MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ExplosionFX, transform.position, Vector3.zero, EXPLOSION_LIFETIME).SetFxColor(m_Data.m_ExplosionColors);
+            MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ExplosionFX, transform.position, Vector3.zero, EXPLOSION_LIFETIME, "Power").SetFxColor(m_Data.m_ExplosionColors);
         }
         HitEnemies();
         PlayingFX lFx = GetComponent<PlayingFX>();
