@@ -135,7 +135,7 @@ public class LoadMasterBot : Projectile
 
 	private void SquishEnemiesInRange()
 	{
-		BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ImpactFX, base.transform.position, Vector3.zero, 2f);
+		BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ImpactFX, base.transform.position, Vector3.zero, 2f, "Power");
 		if ((bool)m_Cam)
 		{
 			m_Cam.AddCameraShake(m_Data.m_ImpactCamShake);
