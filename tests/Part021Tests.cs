@@ -1785,4 +1785,16 @@ public class Part021Tests : IDisposable
         Assert.IsType<LuckOutcome>(ComboPhase("m_OutcomePhase"));
         Assert.NotNull(typeof(SquirebotBehavior).GetField("m_FatSquire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBehavior));
     }
+
+    // screens
+    // Issue 26, G20: the Options screen's back button leaves it for the main menu it was opened from.
+    [Fact]
+    public void TheOptionsScreensBackButtonGoesBackToTheMainMenu()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("OptionsBack.txt") }));
+
+        Assert.Equal(EScene.MainMenu, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.MainMenu));
+        Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.OptionsScreen));
+    }
 }
