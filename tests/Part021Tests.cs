@@ -1797,4 +1797,17 @@ public class Part021Tests : IDisposable
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.MainMenu));
         Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.OptionsScreen));
     }
+
+    // Issue 26, G36: a power at its top XP is mastered in the power collection: the mastery intro popup, then the power and its
+    // mastery button; the star flies to its colour tab and the mastery tutorial is done.
+    [Fact]
+    public void APowerAtItsTopXpIsMasteredFromThePowerCollection()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerMastery.txt") }));
+
+        Assert.True(ProgressionManager.PowerProgressionManager.GetProgression(EPower.STRONGHOLD_OF_RESOLUTION).IsPowerMastered);
+        Assert.True(OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery));
+        EPowerColor vColor = PowerUtil.GetPowerData(EPower.STRONGHOLD_OF_RESOLUTION).PowerColor;
+        Assert.Equal("1", Object.FindObjectsOfType<PowerGridTab>().Single(aTab => aTab.m_Color == vColor).m_StarCountText.text);
+    }
 }

@@ -519,7 +519,7 @@ public class PowerIcon : GenericPowerIcon
         // m_WaitingTimeRescanStarFX it is pooled and the progression refresh shows the new star
         // state.
         AudioManager.Instance.PlaySound("Rescan_Star_SFX");
-        PlayingFX readyFX = MonoSingleton<FXManager>.Instance.PlayFX(EFX.RESCAN_STAR, Vector3.zero, Vector3.zero);
+        PlayingFX readyFX = MonoSingleton<FXManager>.Instance.PlayFX(EFX.RESCAN_STAR, Vector3.zero, Vector3.zero, 0f, "UISpecific");
         (readyFX.gameObject.GetComponentInChildren(typeof(RescanStarEffect)) as RescanStarEffect).Activate_OnIcon();
         readyFX.transform.parent = m_Star.transform;
         readyFX.transform.localPosition = Vector3.zero;
