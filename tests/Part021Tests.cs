@@ -1810,4 +1810,18 @@ public class Part021Tests : IDisposable
         EPowerColor vColor = PowerUtil.GetPowerData(EPower.STRONGHOLD_OF_RESOLUTION).PowerColor;
         Assert.Equal("1", Object.FindObjectsOfType<PowerGridTab>().Single(aTab => aTab.m_Color == vColor).m_StarCountText.text);
     }
+
+    // Issue 26, G33: the crafting screen's green tab shows the green gems; its best craftable one is crafted with green studs.
+    [Fact]
+    public void TheCraftingScreensGreenTabCraftsAGreenGem()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("CraftGreenGem.txt") }));
+
+        Gem vGem = CraftingManager.Instance.m_Gem[9];
+        Assert.Equal(EPowerColor.GREEN, vGem.m_Color);
+        Assert.Equal(EGemTier.Tier5, vGem.m_Tier);
+        Assert.True(vGem.m_Owned);
+        Assert.Equal(10 - vGem.m_StudColorRequirement.Count, InventoryManager.Challenge.GetStudsQuantity(EPowerColor.GREEN));
+        Assert.False(CraftingManager.Instance.m_Gem[4].m_Owned);
+    }
 }
