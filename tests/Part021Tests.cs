@@ -1824,4 +1824,17 @@ public class Part021Tests : IDisposable
         Assert.Equal(10 - vGem.m_StudColorRequirement.Count, InventoryManager.Challenge.GetStudsQuantity(EPowerColor.GREEN));
         Assert.False(CraftingManager.Instance.m_Gem[4].m_Owned);
     }
+
+    // Issue 26, G20: with four saved combos, the mech mission's saved combos screen saves the last scanned combo in place of
+    // the third (its save is cancelled once first); the other slots keep theirs.
+    [Fact]
+    public void TheLastScannedComboReplacesASavedOneWhenTheFourSlotsAreFull()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ReplaceCombo.txt") }));
+
+        EPower[,] vCombos = InventoryManager.Instance.GetSavedComboPowers();
+        Assert.Equal(new[] { EPower.LONG_GONG, EPower.STRONGHOLD_OF_RESOLUTION, EPower.RUSHING_STRIKE }, new[] { vCombos[3, 0], vCombos[3, 1], vCombos[3, 2] });
+        Assert.Equal(new[] { EPower.RUSHING_STRIKE, EPower.LONG_GONG, EPower.STRONGHOLD_OF_RESOLUTION }, new[] { vCombos[4, 0], vCombos[4, 1], vCombos[4, 2] });
+        Assert.False(InventoryManager.Instance.IsComboPowerNeedToBeSaved());
+    }
 }
