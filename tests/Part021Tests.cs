@@ -1837,4 +1837,17 @@ public class Part021Tests : IDisposable
         Assert.Equal(new[] { EPower.RUSHING_STRIKE, EPower.LONG_GONG, EPower.STRONGHOLD_OF_RESOLUTION }, new[] { vCombos[4, 0], vCombos[4, 1], vCombos[4, 2] });
         Assert.False(InventoryManager.Instance.IsComboPowerNeedToBeSaved());
     }
+
+    // Issue 26, G29: in the knight upgrade room the helmet's upgrade with its blueprints missing shows the missing blueprint
+    // popup (the shop is unlocked), whose close goes back to the room with nothing upgraded.
+    [Fact]
+    public void AnUpgradeWithItsBlueprintsMissingShowsTheMissingBlueprintPopup()
+    {
+        string vLog = PlayerLog("--fresh", "--input", Example("BlueprintMissing.txt"));
+
+        Assert.Contains("Instantiate : BlueprintMissingPopup", vLog);
+        Assert.Contains("Screen destroyed : RData( UI/Screens/BlueprintMissingPopup", vLog);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.KnightUpgradeScreen));
+        Assert.Equal(10, InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon));
+    }
 }
