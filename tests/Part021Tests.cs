@@ -1850,4 +1850,17 @@ public class Part021Tests : IDisposable
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.KnightUpgradeScreen));
         Assert.Equal(10, InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon));
     }
+
+    // Issue 26, G20: on the world map, driving to mission 17 (team level 3 required, the team is at 1) shows its requirement in
+    // place of its confirm; driving on to Knightonia's touch point shows its confirm, whose video button plays a touch point
+    // video and, the video over, puts the touch point away.
+    [Fact]
+    public void TheMapShowsAMissionsLevelRequirementAndATouchPointsConfirm()
+    {
+        string vLog = PlayerLog("--fresh", "--input", Example("MapConfirms.txt"));
+
+        Assert.Contains("Instantiate : MissionRequirement", vLog);
+        Assert.Contains("Instantiate : TouchpointConfirm", vLog);
+        Assert.DoesNotContain(true, ProgressionManager.Instance.ZoneProgression.m_ActiveTouchPointZone);
+    }
 }
