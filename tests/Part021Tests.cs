@@ -1863,4 +1863,16 @@ public class Part021Tests : IDisposable
         Assert.Contains("Instantiate : TouchpointConfirm", vLog);
         Assert.DoesNotContain(true, ProgressionManager.Instance.ZoneProgression.m_ActiveTouchPointZone);
     }
+
+    // Issue 26, G20: the result screens' tap anywhere: on the experience result of mission 16 a first tap skips its experience
+    // flow to its end, a second one leaves for the world map.
+    [Fact]
+    public void ATapOnTheExperienceResultSkipsItsFlowThenLeavesForTheMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ResultTapToSkip.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(16, ProgressionManager.Instance.HighestCompletedMissionOrder);
+        Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.ResultScreenExperience));
+    }
 }
