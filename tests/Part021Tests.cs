@@ -1875,4 +1875,55 @@ public class Part021Tests : IDisposable
         Assert.Equal(16, ProgressionManager.Instance.HighestCompletedMissionOrder);
         Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.ResultScreenExperience));
     }
+
+    // Issue 26, G33: on the gem equip screen, with the red gem picked for the left slot, the info button opens the gem stats
+    // popup over it.
+    [Fact]
+    public void TheGemEquipScreensInfoButtonOpensTheGemStatsPopup()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("GemStats.txt") }));
+
+        Assert.NotNull(Shown<GemStatsPopup>());
+        Assert.NotNull(Shown<EquipGemScreen>());
+    }
+
+    // Issue 26, G17: the popups the program shows by an EScreen value open from their openers without a throw, each closed by
+    // its own button: the crafting screen's studs popup, the TV power reward, the max power level, the shield scan help and
+    // the sonar tutorial.
+    [Fact]
+    public void ThePopupsOpenAndCloseWithoutAThrow()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WorldMap.txt") }));
+        bool vClosed = false;
+        Action vClose = () => vClosed = true;
+
+        Action[] vOpeners =
+        {
+            () => PopupManagerGame.Instance.ShowRobinNeedsPopup(),
+            () => PopupManagerGame.Instance.ShowTVPowerRewardPopup(vClose),
+            () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PowerMaxLevelPopup, new object[] { vClose }),
+            () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ShieldScanHelpPopup),
+            () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.TutorialSonarPopup),
+        };
+        EScreen[] vScreens = { EScreen.RobinNeedsGemsPopup, EScreen.TVPowerRewardPopup, EScreen.PowerMaxLevelPopup, EScreen.ShieldScanHelpPopup, EScreen.TutorialSonarPopup };
+        for (int i = 0; i < vOpeners.Length; i++)
+        {
+            vOpeners[i]();
+            EngineLoop.Step(10);
+            UIScreen vScreen = UnityScreenManagerGame.Instance.GetScreen(vScreens[i]);
+            Assert.NotNull(vScreen);
+            ButtonIgloo vButton = vScreen.GetComponentInChildren<ButtonIgloo>();
+            if (vButton != null)
+            {
+                vButton.onClick.Invoke();
+            }
+            else
+            {
+                UnityScreenManagerGame.Instance.HideWidgetScreen(vScreens[i]);
+            }
+            EngineLoop.Step(10);
+            Assert.Null(UnityScreenManagerGame.Instance.GetScreen(vScreens[i]));
+        }
+        Assert.True(vClosed);
+    }
 }
