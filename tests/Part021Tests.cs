@@ -1926,4 +1926,16 @@ public class Part021Tests : IDisposable
         }
         Assert.True(vClosed);
     }
+
+    // Issue 26, G32: the Fortrex menu's challenge button lists the zones' missions with challenges; mission 16's compass marks it
+    // as the mission to head for, and the list's confirm goes back to the world map.
+    [Fact]
+    public void TheFortrexMenusChallengeListMarksAMissionsCompass()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChallengeList.txt") }));
+
+        Assert.Equal(16, ChallengeManager.Instance.ScrollListMissionData.MissionOrder);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.WorldMapHUD));
+    }
 }
