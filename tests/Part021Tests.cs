@@ -1938,4 +1938,14 @@ public class Part021Tests : IDisposable
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.WorldMapHUD));
     }
+
+    // Issue 26, G30: the garage's scan button goes to the shield scan (the scan level and its scanner screen).
+    [Fact]
+    public void TheGaragesScanButtonOpensTheShieldScan()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("GarageScan.txt") }));
+
+        Assert.Equal(EScene.TryPowerMech, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.ShieldScanUI));
+    }
 }
