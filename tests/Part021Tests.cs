@@ -1888,8 +1888,8 @@ public class Part021Tests : IDisposable
     }
 
     // Issue 26, G17: the popups the program shows by an EScreen value open from their openers without a throw, each closed by
-    // its own button: the crafting screen's studs popup, the TV power reward, the max power level, the shield scan help and
-    // the sonar tutorial.
+    // its own button: the crafting screen's studs popup, the TV power reward, the max power level, the shield scan help,
+    // the sonar tutorial and the time combo's feedback.
     [Fact]
     public void ThePopupsOpenAndCloseWithoutAThrow()
     {
@@ -1904,8 +1904,9 @@ public class Part021Tests : IDisposable
             () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PowerMaxLevelPopup, new object[] { vClose }),
             () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ShieldScanHelpPopup),
             () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.TutorialSonarPopup),
+            () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PowerComboTimeOutcomeFeedback),
         };
-        EScreen[] vScreens = { EScreen.RobinNeedsGemsPopup, EScreen.TVPowerRewardPopup, EScreen.PowerMaxLevelPopup, EScreen.ShieldScanHelpPopup, EScreen.TutorialSonarPopup };
+        EScreen[] vScreens = { EScreen.RobinNeedsGemsPopup, EScreen.TVPowerRewardPopup, EScreen.PowerMaxLevelPopup, EScreen.ShieldScanHelpPopup, EScreen.TutorialSonarPopup, EScreen.PowerComboTimeOutcomeFeedback };
         for (int i = 0; i < vOpeners.Length; i++)
         {
             vOpeners[i]();
