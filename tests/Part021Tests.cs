@@ -1869,4 +1869,168 @@ public class Part021Tests : IDisposable
         Assert.True(vPopup.m_ArrowsAnimator.GetCurrentAnimatorStateInfo(0).IsName("AlBossesAreCompleted"));
         Assert.StartsWith("{\"times\":[\"" + vTime + "\", \"123000\"", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
     }
+
+    // screens
+    // Issue 26, G20: the Options screen's back button leaves it for the main menu it was opened from.
+    [Fact]
+    public void TheOptionsScreensBackButtonGoesBackToTheMainMenu()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("OptionsBack.txt") }));
+
+        Assert.Equal(EScene.MainMenu, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.MainMenu));
+        Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.OptionsScreen));
+    }
+
+    // Issue 26, G36: a power at its top XP is mastered in the power collection: the mastery intro popup, then the power and its
+    // mastery button; the star flies to its colour tab and the mastery tutorial is done.
+    [Fact]
+    public void APowerAtItsTopXpIsMasteredFromThePowerCollection()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerMastery.txt") }));
+
+        Assert.True(ProgressionManager.PowerProgressionManager.GetProgression(EPower.STRONGHOLD_OF_RESOLUTION).IsPowerMastered);
+        Assert.True(OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerMastery));
+        EPowerColor vColor = PowerUtil.GetPowerData(EPower.STRONGHOLD_OF_RESOLUTION).PowerColor;
+        Assert.Equal("1", Object.FindObjectsOfType<PowerGridTab>().Single(aTab => aTab.m_Color == vColor).m_StarCountText.text);
+    }
+
+    // Issue 26, G33: the crafting screen's green tab shows the green gems; its best craftable one is crafted with green studs.
+    [Fact]
+    public void TheCraftingScreensGreenTabCraftsAGreenGem()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("CraftGreenGem.txt") }));
+
+        Gem vGem = CraftingManager.Instance.m_Gem[9];
+        Assert.Equal(EPowerColor.GREEN, vGem.m_Color);
+        Assert.Equal(EGemTier.Tier5, vGem.m_Tier);
+        Assert.True(vGem.m_Owned);
+        Assert.Equal(10 - vGem.m_StudColorRequirement.Count, InventoryManager.Challenge.GetStudsQuantity(EPowerColor.GREEN));
+        Assert.False(CraftingManager.Instance.m_Gem[4].m_Owned);
+    }
+
+    // Issue 26, G20: with four saved combos, the mech mission's saved combos screen saves the last scanned combo in place of
+    // the third (its save is cancelled once first); the other slots keep theirs.
+    [Fact]
+    public void TheLastScannedComboReplacesASavedOneWhenTheFourSlotsAreFull()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ReplaceCombo.txt") }));
+
+        EPower[,] vCombos = InventoryManager.Instance.GetSavedComboPowers();
+        Assert.Equal(new[] { EPower.LONG_GONG, EPower.STRONGHOLD_OF_RESOLUTION, EPower.RUSHING_STRIKE }, new[] { vCombos[3, 0], vCombos[3, 1], vCombos[3, 2] });
+        Assert.Equal(new[] { EPower.RUSHING_STRIKE, EPower.LONG_GONG, EPower.STRONGHOLD_OF_RESOLUTION }, new[] { vCombos[4, 0], vCombos[4, 1], vCombos[4, 2] });
+        Assert.False(InventoryManager.Instance.IsComboPowerNeedToBeSaved());
+    }
+
+    // Issue 26, G29: in the knight upgrade room the helmet's upgrade with its blueprints missing shows the missing blueprint
+    // popup (the shop is unlocked), whose close goes back to the room with nothing upgraded.
+    [Fact]
+    public void AnUpgradeWithItsBlueprintsMissingShowsTheMissingBlueprintPopup()
+    {
+        string vLog = PlayerLog("--fresh", "--input", Example("BlueprintMissing.txt"));
+
+        Assert.Contains("Instantiate : BlueprintMissingPopup", vLog);
+        Assert.Contains("Screen destroyed : RData( UI/Screens/BlueprintMissingPopup", vLog);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.KnightUpgradeScreen));
+        Assert.Equal(10, InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon));
+    }
+
+    // Issue 26, G20: on the world map, driving to mission 17 (team level 3 required, the team is at 1) shows its requirement in
+    // place of its confirm; driving on to Knightonia's touch point shows its confirm, whose video button plays a touch point
+    // video and, the video over, puts the touch point away.
+    [Fact]
+    public void TheMapShowsAMissionsLevelRequirementAndATouchPointsConfirm()
+    {
+        string vLog = PlayerLog("--fresh", "--input", Example("MapConfirms.txt"));
+
+        Assert.Contains("Instantiate : MissionRequirement", vLog);
+        Assert.Contains("Instantiate : TouchpointConfirm", vLog);
+        Assert.DoesNotContain(true, ProgressionManager.Instance.ZoneProgression.m_ActiveTouchPointZone);
+    }
+
+    // Issue 26, G20: the result screens' tap anywhere: on the experience result of mission 16 a first tap skips its experience
+    // flow to its end, a second one leaves for the world map.
+    [Fact]
+    public void ATapOnTheExperienceResultSkipsItsFlowThenLeavesForTheMap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ResultTapToSkip.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(16, ProgressionManager.Instance.HighestCompletedMissionOrder);
+        Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.ResultScreenExperience));
+    }
+
+    // Issue 26, G33: on the gem equip screen, with the red gem picked for the left slot, the info button opens the gem stats
+    // popup over it.
+    [Fact]
+    public void TheGemEquipScreensInfoButtonOpensTheGemStatsPopup()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("GemStats.txt") }));
+
+        Assert.NotNull(Shown<GemStatsPopup>());
+        Assert.NotNull(Shown<EquipGemScreen>());
+    }
+
+    // Issue 26, G17: the popups the program shows by an EScreen value open from their openers without a throw, each closed by
+    // its own button: the crafting screen's studs popup, the TV power reward, the max power level, the shield scan help,
+    // the sonar tutorial and the time combo's feedback.
+    [Fact]
+    public void ThePopupsOpenAndCloseWithoutAThrow()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WorldMap.txt") }));
+        bool vClosed = false;
+        Action vClose = () => vClosed = true;
+
+        Action[] vOpeners =
+        {
+            () => PopupManagerGame.Instance.ShowRobinNeedsPopup(),
+            () => PopupManagerGame.Instance.ShowTVPowerRewardPopup(vClose),
+            () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PowerMaxLevelPopup, new object[] { vClose }),
+            () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.ShieldScanHelpPopup),
+            () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.TutorialSonarPopup),
+            () => UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PowerComboTimeOutcomeFeedback),
+        };
+        EScreen[] vScreens = { EScreen.RobinNeedsGemsPopup, EScreen.TVPowerRewardPopup, EScreen.PowerMaxLevelPopup, EScreen.ShieldScanHelpPopup, EScreen.TutorialSonarPopup, EScreen.PowerComboTimeOutcomeFeedback };
+        for (int i = 0; i < vOpeners.Length; i++)
+        {
+            vOpeners[i]();
+            EngineLoop.Step(10);
+            UIScreen vScreen = UnityScreenManagerGame.Instance.GetScreen(vScreens[i]);
+            Assert.NotNull(vScreen);
+            ButtonIgloo vButton = vScreen.GetComponentInChildren<ButtonIgloo>();
+            if (vButton != null)
+            {
+                vButton.onClick.Invoke();
+            }
+            else
+            {
+                UnityScreenManagerGame.Instance.HideWidgetScreen(vScreens[i]);
+            }
+            EngineLoop.Step(10);
+            Assert.Null(UnityScreenManagerGame.Instance.GetScreen(vScreens[i]));
+        }
+        Assert.True(vClosed);
+    }
+
+    // Issue 26, G32: the Fortrex menu's challenge button lists the zones' missions with challenges; mission 16's compass marks it
+    // as the mission to head for, and the list's confirm goes back to the world map.
+    [Fact]
+    public void TheFortrexMenusChallengeListMarksAMissionsCompass()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChallengeList.txt") }));
+
+        Assert.Equal(16, ChallengeManager.Instance.ScrollListMissionData.MissionOrder);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.WorldMapHUD));
+    }
+
+    // Issue 26, G30: the garage's scan button goes to the shield scan (the scan level and its scanner screen).
+    [Fact]
+    public void TheGaragesScanButtonOpensTheShieldScan()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("GarageScan.txt") }));
+
+        Assert.Equal(EScene.TryPowerMech, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.ShieldScanUI));
+    }
 }
