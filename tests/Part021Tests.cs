@@ -1863,7 +1863,7 @@ public class Part021Tests : IDisposable
         vGauntlet = ProgressionManager.Instance.BossProgressionManager;
         vPopup = ScreenManager.Instance.GetScreen(EScreenMap.GetValue(EScreen.GauntletPopup).m_Screen) as BossGauntletPopup;
         Assert.Equal(8, vGauntlet.GauntletState);
-        // The second fight (sixteen blows, the team a level up) is the slower: the first time is kept, and posted again.
+        // The second fight (twelve blows, the team a level up) is the slower: the first time is kept, and posted again.
         Assert.Equal(vTime, vGauntlet.m_GauntletTimes[0]);
         Assert.True(vPopup.m_BossAnimators[0].GetCurrentAnimatorStateInfo(0).IsName("NextBoss"));
         Assert.True(vPopup.m_ArrowsAnimator.GetCurrentAnimatorStateInfo(0).IsName("AlBossesAreCompleted"));
