@@ -9,6 +9,7 @@ public class ChangeGlobalSpeedEffect : StatusEffect
 {
     private float m_SpeedToAdd;
     private EFX m_Icon;
+    private string m_IconPoolName;
     private PlayingFX m_SlowFX;
 
     public override void Init(StatusEffectData aData)
@@ -17,11 +18,12 @@ public class ChangeGlobalSpeedEffect : StatusEffect
         ChangeGlobalSpeedEffectData lData = aData as ChangeGlobalSpeedEffectData;
         m_SpeedToAdd = lData.m_SpeedMultiplier;
         m_Icon = lData.m_Icon;
+        m_IconPoolName = lData.m_PoolName;
         m_Controller.ChangeGlobalSpeed(m_SpeedToAdd);
 
         if (m_Icon != EFX.NONE)
         {
-            m_Controller.AddIcon(m_Icon);
+            m_Controller.AddIcon(m_Icon, m_IconPoolName);
         }
         if (!RData.IsNullOrEmpty(lData.m_SlowFX))
         {
@@ -41,7 +43,7 @@ public class ChangeGlobalSpeedEffect : StatusEffect
         }
         if (m_Icon != EFX.NONE)
         {
-            m_Controller.RemoveIcon(m_Icon);
+            m_Controller.RemoveIcon(m_Icon, m_IconPoolName);
         }
         m_Controller.ChangeGlobalSpeed(-m_SpeedToAdd);
         base.EffectDone();

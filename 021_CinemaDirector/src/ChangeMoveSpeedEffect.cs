@@ -9,6 +9,7 @@ public class ChangeMoveSpeedEffect : StatusEffect
 {
     private float m_SpeedToAdd;
     private EFX m_Icon;
+    private string m_IconPoolName;
     private PlayingFX m_FX;
 
     public override void Init(StatusEffectData aData)
@@ -17,11 +18,12 @@ public class ChangeMoveSpeedEffect : StatusEffect
         ChangeMoveSpeedEffectData lData = aData as ChangeMoveSpeedEffectData;
         m_SpeedToAdd = lData.SpeedMultiplier;
         m_Icon = lData.m_Icon;
+        m_IconPoolName = lData.m_PoolName;
         m_Controller.ChangeMoveSpeed(m_SpeedToAdd);
 
         if (m_Icon != EFX.NONE)
         {
-            m_Controller.AddIcon(m_Icon);
+            m_Controller.AddIcon(m_Icon, m_IconPoolName);
         }
         if (!RData.IsNullOrEmpty(lData.m_StatusEffectFX))
         {
@@ -39,7 +41,7 @@ public class ChangeMoveSpeedEffect : StatusEffect
         }
         if (m_Icon != EFX.NONE)
         {
-            m_Controller.RemoveIcon(m_Icon);
+            m_Controller.RemoveIcon(m_Icon, m_IconPoolName);
         }
         m_Controller.ChangeMoveSpeed(-m_SpeedToAdd);
         base.EffectDone();

@@ -39,9 +39,9 @@ public class TechTreeLightning : UnityBehaviour, IPoolableObject
     /// </summary>
     private void ResetTransforms()
 	{
-		// Clears the endpoint references when the bolt goes back to the pool.
-		m_Start = null;		
-		m_End = null;		
+		// Puts the endpoints back on the bolt when it goes back to the pool.
+		m_Start.localPosition = Vector3.zero;
+		m_End.localPosition = Vector3.zero;
 	}
 
     #region EventHandling
