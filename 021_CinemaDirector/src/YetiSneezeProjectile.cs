@@ -38,7 +38,7 @@ public class YetiSneezeProjectile : DirectProjectile
 	{
 		PlayingFX target = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_TargetFX, transform.position, Vector3.zero, TARGET_LIFETIME + m_Data.m_WaitingTimeFadeParticules, "Power", TARGET_LIFETIME) ;
 
-		PlayingFX splashFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_SplashFX, transform.position, Vector3.zero, 2) ;
+		PlayingFX splashFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_SplashFX, transform.position, Vector3.zero, 2, "Power") ;
 		splashFX.SetFxColor(m_Data.m_FXColors)  ;
 
 		List<CharacterController> cc = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_Data.AOERange, null, ENEMY_LAYER_MASK) ;
