@@ -43,7 +43,7 @@ public class StrikingBacklashCollider : MonoBehaviour, IPoolableObject
                 GameAudioManager.Instance.Play3DSoundWithParent(HIT_SFX, lEnemy.transform);
 
                 PlayingFX fx = FXManager.Instance.PlayFX(m_Data.m_HitFX, lEnemy.VisualReference.HitFXParent.position
-                                                                       , Vector3.zero, HIT_FX_DURATION);
+                                                                       , Vector3.zero, HIT_FX_DURATION, "Power");
                 fx.GetComponentInChildren<FXStartColor>().SetColor(m_Data.m_HitColors);
 
                 lEnemy.KnockBack(Vector3.up, m_Data.m_KnockUpForce);
