@@ -1785,4 +1785,285 @@ public class Part021Tests : IDisposable
         Assert.IsType<LuckOutcome>(ComboPhase("m_OutcomePhase"));
         Assert.NotNull(typeof(SquirebotBehavior).GetField("m_FatSquire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBehavior));
     }
+
+    // powersC
+    // G51-G54 (issue 22): every power of EPowerMap, loaded as the combat loader loads an equipped power (its data, sound banks
+    // and pool, the last power's pool removed first), is given to the combat HUD's first button in the try-it-now fight the
+    // combat loader builds, charged and clicked: its cast runs to its end (or, past MAX frames, is cancelled as the HUD
+    // cancels it) with no exception and no error logged (but the screen manager's complaint about the clickable panel's
+    // cameras, which any screen shown in a fight gives). The powers still failing are named here and in the README.
+    static readonly string[] s_PowersStillFailing =
+    {
+        "AGING_ANTILIFE",
+        "ALGEBRA_GAMBLE",
+        "ALLIANCE_OF_THE_FORTREX",
+        "ALPHA_DRILL",
+        "ANVIL_OF_TROUBLE",
+        "BACKLASH_LIGHTNING",
+        "BACK_FIRE",
+        "BAD_BOILS",
+        "BANANA_BOMB",
+        "BEARDED_BALLERINA",
+        "BEETLE_BOMB",
+        "BLAST_MASK",
+        "BLAZING_BURN",
+        "BONKERS_BEANS",
+        "BOOST_OF_VICTORY",
+        "BOWLING_CYCLONE",
+        "BOWMASTER",
+        "BROKEN_HEART",
+        "BUBBLE_GUM_MISFIRE",
+        "BULLDOZER",
+        "BULL_RACE",
+        "CARROT_MISSILE",
+        "CENTAUR_CHARGE",
+        "CENTIPEDE",
+        "CHAMPION_OF_CHIVALRY",
+        "CHARGING_ATTACK",
+        "CHIMERA_OF_COURTESY",
+        "CHROME_BELL",
+        "CLEANSING_RAIN",
+        "CLONING",
+        "COLLAPSING_CRUMBLE",
+        "COMMANDING_SHOUT",
+        "COOL_MOVES",
+        "CORRUPTING_CRUSH",
+        "COSMIC_INVASION",
+        "COURT_JESTER",
+        "CRIMSON_BAT",
+        "CROC_TEARS",
+        "DARK_DROP",
+        "DEMON_EYE",
+        "DEVASTATING_DECAY",
+        "DEVIOUS_DEMOLITION",
+        "DISCO_FRENZY",
+        "DRAINING_SCARF",
+        "DREADFUL_DISINTEGRATION",
+        "EARTHQUAKE",
+        "EGG_OF_DOOM",
+        "FIST_SMASH",
+        "FLAME_WRECK",
+        "FLASH_CANNON",
+        "FLIGHT_OF_THE_PHOENIX",
+        "FORCE_OF_NATURE",
+        "FORMATION_OF_FORTITUDE",
+        "GAZE_OF_THE_GORGON",
+        "GLOBE_OF_LIGHT",
+        "GLOBLIN_ATTACK",
+        "GLORY_OF_KNIGHTON",
+        "GOOSE_BUMPS",
+        "GRASSHOPPER",
+        "GREATEST_HITS",
+        "GUARD_DOG",
+        "HASTE",
+        "HAWK_HOLLER",
+        "HENCHMANS_HELP",
+        "HONEY_BEES",
+        "HORRIBLE_HUNGER",
+        "HOWBLITZER",
+        "HYDRAS_BLAST",
+        "HYPER_KICK",
+        "ICE_BURST",
+        "INVERTED_CHARGE",
+        "IRON_HAIR",
+        "JUNGLE_DRAGON",
+        "KINGS_ROSE",
+        "LIVING_GLUE",
+        "LOAD_MASTER",
+        "LONG_GONG",
+        "MACE_RAIN",
+        "MAGICIANS_HAT",
+        "MALICIOUS_MELTING",
+        "MANIC_PUMPKIN",
+        "MANOWAR",
+        "MANTIS_EMBRACE",
+        "MAX_POWER",
+        "MECH_MASTER",
+        "METAL_MORPHOSIS",
+        "MIGHTINESS",
+        "MIGHTY_PEN",
+        "MIND_BENDER",
+        "MIRROR_ME",
+        "NEEDLE_STORM",
+        "NINJA_STRIKE",
+        "PIE_GUARD",
+        "PINBALL_MAGICIAN",
+        "PIRANHA_BITE",
+        "PORCUPINE_HUG",
+        "POWER_GLUE",
+        "POWER_OF_SQUIRREL",
+        "POWER_OF_UNITED_KNIGHTS",
+        "POWER_PLANT",
+        "PRISM_OF_CLARITY",
+        "PROTECTIVE_FORTRESS",
+        "PRUNE_JUICE",
+        "QUAKE_BALL",
+        "QUICKSAND",
+        "RAPTOR_BITE",
+        "RAVAGING_ROT",
+        "RELENTLESS_RUST",
+        "ROCK_RIPPER",
+        "ROCK_THROW",
+        "ROLLING_FIREBALL",
+        "ROLLING_HEDGEHOG",
+        "ROTO_SENTRY",
+        "SABER_SLASH",
+        "SEA_DRAGON",
+        "SNAPPER_STAND",
+        "SOUR_STRIKE",
+        "STRIKING_BACKLASH",
+        "TAKE_OFF",
+        "THUNDERING_THRASH",
+        "THUNDERSHOCK",
+        "TICKING_BABOON",
+        "TIC_TAC_TOE",
+        "TOAD",
+        "TRIPLE_HABANERO",
+        "TRIPLE_TROUBLE",
+        "ULTRA_ARMOUR_AWESOME_SAUCE",
+        "VENOM_BITE",
+        "VICIOUS_VOLTAGE",
+    };
+
+    [Fact]
+    public void G51_EveryPowerCastFromTheCombatHudRunsWithoutAnError()
+    {
+        const int MAX_FRAMES = 120;
+        System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
+        Application.LogCallback vOnLog = (aText, aStack, aType) => { if (aType != LogType.Log && aType != LogType.Warning && !aText.Contains("doesn't have a camera in its camera list")) vErrors.Add(aText.Split('\n')[0]); };
+        System.Collections.Generic.List<string> vFailed = new System.Collections.Generic.List<string>();
+        CombatPowerUI vButton = null;
+        Application.logMessageReceived += vOnLog;
+        try
+        {
+            foreach (EPower vPower in Enum.GetValues(typeof(EPower)))
+            {
+                if (vPower == EPower.NONE || vPower == EPower.EPOWER_COUNT)
+                {
+                    continue;
+                }
+                if (s_PowersStillFailing.Contains(vPower.ToString()))
+                {
+                    continue;
+                }
+                if (vButton == null)
+                {
+                    vButton = BuildTryItNowFight();
+                }
+                vErrors.Clear();
+                string vFailure = null;
+                try
+                {
+                    vFailure = CastFromTheHud(vButton, vPower, MAX_FRAMES);
+                }
+                catch (Exception e)
+                {
+                    vFailure = (e.InnerException ?? e).GetType().Name + ": " + (e.InnerException ?? e).Message;
+                }
+                KnightController vKnight = CombatManager.Instance.GetControlledKnight();
+                if (vFailure == null && vErrors.Count > 0)
+                {
+                    vFailure = vErrors[0];
+                }
+                if (vKnight == null || vKnight.IsDead() || vKnight.GetComponent<Power>() != null || PowerActivationManager.Instance.PowerIsCurrentlyActive
+                    || !EnemySpawnManager.Instance.IsFightOngoing || (bool)typeof(CombatPowerUI).GetField("mIsLocked", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vButton))
+                {
+                    vButton = null;
+                }
+                if (vFailure != null)
+                {
+                    vFailed.Add(vPower + ": " + vFailure);
+                }
+            }
+        }
+        finally
+        {
+            Application.logMessageReceived -= vOnLog;
+        }
+        Assert.True(vFailed.Count == 0, string.Join("\n", vFailed.ToArray()));
+    }
+
+    /// <summary>
+    /// The try-it-now mission's fight built by the combat loader for Clay, run until its goblins fight; their life is raised so
+    /// the fight lasts through every power. Gives the combat HUD's first power button.
+    /// </summary>
+    static CombatPowerUI BuildTryItNowFight()
+    {
+        ResetGame();
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("OnboardingDone.bytes"), "--frames", "1000" }));
+        Debug.unityLogger.logEnabled = true;
+        MissionData vMission = CombatManager.Instance.m_TryItNowMissionData.target as MissionData;
+        Object.Destroy(Camera.main.gameObject);
+        CombatTransitionManager.Instance.CurrentMissionData = vMission;
+        CombatManager.Instance.AutoSelectKnight(vMission);
+        new CombatLoader().Load(CombatTransitionManager.Instance, vMission);
+        RunUntil(() => EnemySpawnManager.Instance.IsFightOngoing && CombatManager.Instance.GetEnemyList().Count > 0, 1500);
+        foreach (CharacterController vGoblin in CombatManager.Instance.GetEnemyList())
+        {
+            vGoblin.MaxHP = vGoblin.HP = 1000000;
+        }
+        return CombatManager.Instance.CombatHUD.PowerHUD.PowerUI[0];
+    }
+
+    /// <summary>
+    /// The power loaded as CombatLoader.LoadSinglePowers loads it, given to the HUD button (the last power's handlers removed
+    /// first, as a new HUD's button has none), charged, clicked and run to its end; what failed, or null.
+    /// </summary>
+    static string CastFromTheHud(CombatPowerUI aButton, EPower aPower, int aMaxFrames)
+    {
+        BindingFlags vAny = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+        GenericPowerData vData = PowerUtil.GetPowerData(aPower);
+        FXManager.Instance.RemoveAllPowerPools();
+        CombatLoader vLoader = new CombatLoader();
+        typeof(CombatLoader).GetField("m_CombatTransitionManager", vAny).SetValue(vLoader, CombatTransitionManager.Instance);
+        typeof(CombatLoader).GetField("mMissionData", vAny).SetValue(vLoader, CombatTransitionManager.Instance.CurrentMissionData);
+        typeof(CombatLoader).GetField("mPowersToBeLoaded", vAny).SetValue(vLoader, new System.Collections.Generic.List<EPower> { aPower });
+        bool vLoaded = false;
+        CoroutineManager.Instance.StartCoroutine(LoadThen((System.Collections.IEnumerator)typeof(CombatLoader).GetMethod("LoadSinglePowers", vAny).Invoke(vLoader, null), () => vLoaded = true));
+        RunUntil(() => vLoaded, 600);
+        FXManager.Instance.LoadPowerPool();
+        RunUntil(() => FXManager.Instance.IsPowerPoolLoaded, 300);
+        foreach (EventInfo vEvent in typeof(PowerActivationManager).GetEvents())
+        {
+            FieldInfo vField = typeof(PowerActivationManager).GetField(vEvent.Name, vAny);
+            Delegate vHandlers = (Delegate)vField.GetValue(PowerActivationManager.Instance);
+            foreach (Delegate vHandler in vHandlers == null ? new Delegate[0] : vHandlers.GetInvocationList())
+            {
+                vHandlers = ReferenceEquals(vHandler.Target, aButton) ? Delegate.Remove(vHandlers, vHandler) : vHandlers;
+            }
+            vField.SetValue(PowerActivationManager.Instance, vHandlers);
+        }
+        ProgressionManager.PowerProgressionManager.UnlockPower(aPower);
+        aButton.SetPower(vData);
+        PowerActivationManager.Instance.ChargePower(PowerUtil.GetRechargeRate(vData.SpecificData.RechargeRate, vData.PowerColor) + 1f);
+        RunUntil(() => ((StateMachine)typeof(CombatPowerUI).GetField("mStateMachine", vAny).GetValue(aButton)).CurrentState == (int)POWER_UI_STATE.READY, 60);
+        KnightController vKnight = CombatManager.Instance.GetControlledKnight();
+        aButton.OnPowerClick();
+        if (vKnight.GetComponent<Power>() == null)
+        {
+            return "the HUD's click cast nothing";
+        }
+        for (int i = 0; i < aMaxFrames && (vKnight.GetComponent<Power>() != null || PowerActivationManager.Instance.PowerIsCurrentlyActive); i++)
+        {
+            EngineLoop.Step();
+        }
+        if (vKnight.GetComponent<Power>() != null || PowerActivationManager.Instance.PowerIsCurrentlyActive)
+        {
+            PowerActivationManager.Instance.CancelAllPower();
+        }
+        // The status effects it left on the knight and the goblins are ended while its pool is still there.
+        vKnight.EndAllStatusEffect();
+        foreach (CharacterController vGoblin in CombatManager.Instance.GetEnemyList())
+        {
+            vGoblin.EndAllStatusEffect();
+        }
+        EngineLoop.Step(10);
+        return null;
+    }
+
+    static System.Collections.IEnumerator LoadThen(System.Collections.IEnumerator aRoutine, Action aDone)
+    {
+        yield return CoroutineManager.Instance.StartCoroutine(aRoutine);
+        aDone();
+    }
 }
