@@ -1905,6 +1905,7 @@ public class Part021Tests : IDisposable
         "ROCK_RIPPER",
         "ROCK_THROW",
         "ROLLING_FIREBALL",
+        "ROCK_N_RUMBLE",
         "ROLLING_HEDGEHOG",
         "ROTO_SENTRY",
         "SABER_SLASH",
@@ -1928,11 +1929,12 @@ public class Part021Tests : IDisposable
     [Fact]
     public void G51_EveryPowerCastFromTheCombatHudRunsWithoutAnError()
     {
-        const int MAX_FRAMES = 120;
+        const int MAX_FRAMES = 120, POWERS_PER_FIGHT = 40;
         System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
         Application.LogCallback vOnLog = (aText, aStack, aType) => { if (aType != LogType.Log && aType != LogType.Warning && !aText.Contains("doesn't have a camera in its camera list")) vErrors.Add(aText.Split('\n')[0]); };
         System.Collections.Generic.List<string> vFailed = new System.Collections.Generic.List<string>();
         CombatPowerUI vButton = null;
+        int vCastInFight = 0;
         Application.logMessageReceived += vOnLog;
         try
         {
@@ -1946,10 +1948,13 @@ public class Part021Tests : IDisposable
                 {
                     continue;
                 }
-                if (vButton == null)
+                if (vButton == null || vCastInFight == POWERS_PER_FIGHT)
                 {
+                    // A new fight every few powers: what the casts leave in the pools and the banks slows the frames down.
                     vButton = BuildTryItNowFight();
+                    vCastInFight = 0;
                 }
+                vCastInFight++;
                 vErrors.Clear();
                 string vFailure = null;
                 try
@@ -2051,13 +2056,15 @@ public class Part021Tests : IDisposable
         {
             PowerActivationManager.Instance.CancelAllPower();
         }
-        // The status effects it left on the knight and the goblins are ended while its pool is still there.
+        // The status effects it left on the knight and the goblins are ended while its pool is still there; its sound banks are
+        // unloaded as the fight's end unloads them.
         vKnight.EndAllStatusEffect();
         foreach (CharacterController vGoblin in CombatManager.Instance.GetEnemyList())
         {
             vGoblin.EndAllStatusEffect();
         }
         EngineLoop.Step(10);
+        CombatTransitionManager.Instance.UnloadSoundBank(vData.SpecificData.SoundBankToLoad);
         return null;
     }
 
