@@ -1788,8 +1788,8 @@ public class Part021Tests : IDisposable
 
     // powersC
     // G51-G54 (issue 22): every power of EPowerMap, loaded as the combat loader loads an equipped power (its data, sound banks
-    // and pool, the last power's pool removed first), is given to the combat HUD's first button in the try-it-now fight the
-    // combat loader builds, charged and clicked: its cast runs to its end (or, past MAX frames, is cancelled as the HUD
+    // and pool, the last power's pool removed first), is given to the combat HUD's first button in a try-it-now fight the
+    // combat loader builds, charged and clicked: its cast runs to its end (or, past MAX_FRAMES, is cancelled as the HUD
     // cancels it) with no exception and no error logged (but the screen manager's complaint about the clickable panel's
     // cameras, which any screen shown in a fight gives). The powers still failing are named here and in the README.
     static readonly string[] s_PowersStillFailing =
