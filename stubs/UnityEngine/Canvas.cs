@@ -1,6 +1,7 @@
 // Engine stand-in: Canvas, the root of a UI. A root screen-space canvas covers the screen each frame: overlay in
 // pixels (world = screen point), camera mode at planeDistance before worldCamera filling its view. It is a
 // MonoBehaviour here so the frame loop can refit it (nothing is drawn).
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -11,6 +12,26 @@ namespace UnityEngine
 		public int sortingOrder { get; set; }
 		public Camera worldCamera { get; set; }
 		public float planeDistance { get; set; } = 100f;
+
+		/// The order the canvas is drawn in: the hierarchy's order, roots in the order they were made.
+		public int renderOrder
+		{
+			get
+			{
+				int lOrder = 0;
+				foreach (GameObject lRoot in EngineLoop.s_GameObjects.Where(g => !g.m_Destroyed && !g.m_IsAsset && g.transform.parent == null).ToArray())
+					if (CountTo(lRoot.transform, ref lOrder)) break;
+				return lOrder;
+			}
+		}
+
+		private bool CountTo(Transform aTransform, ref int aOrder)
+		{
+			if (aTransform == transform) return true;
+			aOrder++;
+			foreach (Transform lChild in aTransform.m_Children) if (CountTo(lChild, ref aOrder)) return true;
+			return false;
+		}
 
 		public static void ForceUpdateCanvases()
 		{

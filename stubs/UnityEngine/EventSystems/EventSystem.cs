@@ -41,7 +41,24 @@ namespace UnityEngine.EventSystems
 			raycastResults.Clear();
 			foreach (var lRaycaster in FindObjectsOfType<BaseRaycaster>())
 				if (lRaycaster.IsActive()) lRaycaster.Raycast(eventData, raycastResults);
-			raycastResults.Sort((a, b) => b.sortingOrder != a.sortingOrder ? b.sortingOrder.CompareTo(a.sortingOrder) : b.depth.CompareTo(a.depth));
+			raycastResults.Sort(RaycastComparer);
+		}
+
+		/// As the engine orders them: between raycasters, the deeper camera first when both see through one, then the
+		/// overlay's sorting order and the canvas drawn last; then the hit's sorting order and its depth in the hierarchy.
+		private static int RaycastComparer(RaycastResult lhs, RaycastResult rhs)
+		{
+			if (lhs.module != rhs.module && lhs.module != null && rhs.module != null)
+			{
+				Camera lLeftCamera = lhs.module.eventCamera, lRightCamera = rhs.module.eventCamera;
+				if (lLeftCamera != null && lRightCamera != null && lLeftCamera.depth != lRightCamera.depth)
+					return lRightCamera.depth.CompareTo(lLeftCamera.depth);
+				if (lhs.module.sortOrderPriority != rhs.module.sortOrderPriority)
+					return rhs.module.sortOrderPriority.CompareTo(lhs.module.sortOrderPriority);
+				if (lhs.module.renderOrderPriority != rhs.module.renderOrderPriority)
+					return rhs.module.renderOrderPriority.CompareTo(lhs.module.renderOrderPriority);
+			}
+			return lhs.sortingOrder != rhs.sortingOrder ? rhs.sortingOrder.CompareTo(lhs.sortingOrder) : rhs.depth.CompareTo(lhs.depth);
 		}
 	}
 }

@@ -4,6 +4,7 @@ namespace UnityEngine.EventSystems
 	public struct RaycastResult
 	{
 		public GameObject gameObject;
+		public BaseRaycaster module;
 		public int depth;
 		public int sortingOrder;
 	}
