@@ -1578,15 +1578,18 @@ public class Part021Tests : IDisposable
     // wave, the arrow on the chest, Merlok's Fortrex event, the result screen to the main menu; there Merlok's Fortrex menu
     // dialog, the arrow on the Fortrex menu button, the menu's power collection button to Merlok's power intro, the arrowed
     // Stronghold icon, Merlok's dialog and arrow on the back button to the world map, the second mission's fight with its
-    // charge attack tutorial, the arrow going right from the first zone's chest to the second zone, its fight to the result.
+    // charge attack tutorial (its popup closed over the gameplay panel), the arrow going right from the first zone's chest to
+    // the second zone, its fight to the result; then the power collection: Ava's real scan dialog, the fake scan video giving
+    // Rushing Strike, its arrowed icon, Ava's scan video dialog, the real scan button to the scan and its back to the map.
     [Fact]
     public void G21_TheOnboardingsFirstBattleIsFoughtThroughItsDialogsArrowsAndEventsToTheFortrexMenuTutorial()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding.txt")));
-        Assert.Equal((int)EAdventureMission.MechMonsters2, CombatTransitionManager.Instance.CurrentMissionData.Id);
         Assert.True(ProgressionManager.Instance.IsMissionCompleted((int)EAdventureMission.MechMonsters2));
-        Assert.Equal(EOnboardingStep.LoadPowerCollection, OnboardingManager.Instance.CurrentOnboardingStep);
         Assert.True(ProgressionManager.Instance.IsMissionCompleted((int)EAdventureMission.MechMonsters));
+        Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.RUSHING_STRIKE));
+        Assert.Equal(EOnboardingStep.ShowArrowOnMission_1_3, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 
     // G55/G58: a mech mission picked on the world map goes through the scan level's mech intro; with no camera frame a

@@ -172,6 +172,8 @@ public class PowerCollectionScreen : PowerCollection
         else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOnRealScanButton)
         {
             m_BackButton.interactable = false;
+            // The second power's unlock sequence locked the scan button the arrow points at.
+            ScanButton.interactable = true;
             OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(ScanButton.transform, m_ScreenCameras[0],
                                                                     TutorialArrowScreen.ArrowOrientation.Up);
         }
