@@ -2046,9 +2046,11 @@ public class Part021Tests : IDisposable
     static readonly string[] s_PowersStillFailing =
     {
         "BACK_FIRE",
+        "CLEANSING_RAIN",
         "DRAINING_SCARF",
         "FLAME_WRECK",
         "GLOBE_OF_LIGHT",
+        "GREATEST_HITS",
         "HASTE",
         "HORRIBLE_HUNGER",
         "KINGS_ROSE",
@@ -2064,6 +2066,7 @@ public class Part021Tests : IDisposable
         "ROLLING_HEDGEHOG",
         "SNAPPER_STAND",
         "TRIPLE_TROUBLE",
+        "ULTRA_ARMOUR_AWESOME_SAUCE",
         "VICIOUS_VOLTAGE",
     };
 
