@@ -36,7 +36,8 @@ public class WaterBehavior : ComboPowerBehavior
             m_StatusClass = typeof(ChangeMoveSpeedEffect),
             m_PowerColor = m_PowerData.PowerColor,
             SpeedMultiplier = PowerUtil.GetEffect(mData.m_SlowRatio, m_PowerData.PowerColor),
-            m_StatusEffectFX = mData.m_SlowFX
+            m_StatusEffectFX = mData.m_SlowFX,
+            m_PoolName = "Power"
         };
 
         return data;
