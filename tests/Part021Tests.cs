@@ -1785,4 +1785,79 @@ public class Part021Tests : IDisposable
         Assert.IsType<LuckOutcome>(ComboPhase("m_OutcomePhase"));
         Assert.NotNull(typeof(SquirebotBehavior).GetField("m_FatSquire", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBehavior));
     }
+
+    // combo
+    // Issue 23, G55: every combo category's conjuration, behaviour and outcome run from the mech HUD: MechMission's script up to
+    // its fight, then for each category the game's combo cheat loads a combo of its three phases (the last combo stopped, its
+    // banks and pools removed), a full charge and the HUD's combo button cast it; each outcome runs a while before the next load
+    // stops it, the last to its end. No phase throws or logs an error.
+    [Fact]
+    public void G55_EveryComboCategorysPhasesRunFromTheMechHud()
+    {
+        string vScript = Path.Combine(Path.GetTempPath(), "G55MechFight.txt");
+        File.WriteAllLines(vScript, File.ReadLines(Example("MechMission.txt")).Skip(1).TakeWhile(aLine => !aLine.StartsWith("hold ")));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("MechReady.bytes"), "--input", vScript }));
+        MechCombatHUD vHud = Shown<MechCombatHUD>();
+        ComboPowerManager vManager = ComboPowerManager.Instance;
+        ComboCheatCategorySelector vCheat = new GameObject("ComboCheat").AddComponent<ComboCheatCategorySelector>();
+        vCheat.m_ComboCheats = new GameObject("ComboCheats");
+        System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
+        Application.LogCallback vOnLog = (aText, aStack, aType) =>
+        {
+            // A screen shown over the HUD logs that the clickable panel has no camera, as the measurement takes as noise.
+            if ((aType == LogType.Exception || aType == LogType.Error || aType == LogType.Assert) && !aText.Contains("doesn't have a camera in its camera list"))
+            {
+                vErrors.Add(aText + " " + aStack.Split('\n').FirstOrDefault());
+            }
+        };
+        // Frames until aDone, at most aFrames; then aDone is true and nothing was logged as an error.
+        Action<Func<bool>, int, string> vStep = (aDone, aFrames, aWhat) =>
+        {
+            for (int i = 0; i < aFrames && !aDone(); i++)
+            {
+                EngineLoop.Step();
+            }
+            Assert.True(aDone() && vErrors.Count == 0, aWhat + ": " + string.Join(" | ", vErrors.ToArray()));
+        };
+        Application.logMessageReceived += vOnLog;
+        try
+        {
+            foreach (EComboCategory vCategory in Enum.GetValues(typeof(EComboCategory)).Cast<EComboCategory>().Where(aCategory => aCategory != EComboCategory.None))
+            {
+                vCheat.gameObject.SetActive(true);
+                for (int i = 0; i < 3; i++)
+                {
+                    vCheat.UpdateCategories(vCategory, i);
+                }
+                vCheat.OnApplyClicked();
+                vStep(() => !vCheat.gameObject.activeSelf, 600, vCategory + " loaded");
+                foreach (CharacterController vEnemy in CombatManager.Instance.GetEnemyList().Where(aEnemy => aEnemy != null && !aEnemy.IsDead()))
+                {
+                    vEnemy.MaxHP = vEnemy.HP = 1000000;
+                }
+                CombatManager.Instance.GetControlledKnight().HP = CombatManager.Instance.GetControlledKnight().MaxHP;
+                PowerActivationManager.Instance.ChargePower(vManager.RechargeRateSum + 1f);
+                vStep(() => vHud.m_Triangulator.m_IglooButton.interactable, 60, vCategory + " charged");
+                vHud.ComboPowerButtonPressed();
+                vStep(() => ComboPhase("m_OutcomePhase") != null, 600, vCategory + " outcome");
+                vStep(() => vManager.BehaviorRemainingTime <= 0f, 300, vCategory + " behaviour ended");
+                int vOutcomeEnd = Time.frameCount + 50;
+                vStep(() => Time.frameCount >= vOutcomeEnd, 50, vCategory + " outcome run");
+                // Stopped as the next load stops it; the effects it left on the characters are ended (as a knight's KO ends
+                // them), its crowd control and the heal pickups it dropped left to run out (at most 600 frames), before the
+                // load removes the power pools they play from.
+                vManager.StopComboPower(true);
+                foreach (CharacterController vCharacter in Object.FindObjectsOfType<CharacterController>())
+                {
+                    vCharacter.EndAllStatusEffect();
+                }
+                int vStopEnd = Time.frameCount + 600;
+                vStep(() => Time.frameCount >= vStopEnd || !Object.FindObjectsOfType<Poulet>().Any(aPickup => aPickup.gameObject.activeInHierarchy) && !Object.FindObjectsOfType<CharacterController>().Any(aCharacter => aCharacter.IsCrowdControlled()), 600, vCategory + " stopped");
+            }
+        }
+        finally
+        {
+            Application.logMessageReceived -= vOnLog;
+        }
+    }
 }
