@@ -1789,8 +1789,8 @@ public class Part021Tests : IDisposable
     // combo
     // Issue 23, G55: every combo category's conjuration, behaviour and outcome run from the mech HUD: MechMission's script up to
     // its fight, then for each category the game's combo cheat loads a combo of its three phases (the last combo stopped, its
-    // banks and pools removed), a full charge and the HUD's combo button cast it; each outcome runs a while before the next load
-    // stops it, the last to its end. No phase throws or logs an error.
+    // banks and pools removed), a full charge and the HUD's combo button cast it (the goblins' life raised so the fight lasts);
+    // the conjuration and behaviour run to their end, the outcome 50 frames more. No phase throws or logs an error.
     [Fact]
     public void G55_EveryComboCategorysPhasesRunFromTheMechHud()
     {
