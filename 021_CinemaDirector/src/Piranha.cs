@@ -35,7 +35,7 @@ public class Piranha : MonoBehaviour, IPoolableObject
 
 	public void OnExitPool()
 	{
-		MonoSingleton<FXManager>.Instance.PlayFX(EFX.PIRANHA_SPLASH, transform.position - transform.forward, Vector3.forward);
+		MonoSingleton<FXManager>.Instance.PlayFX(EFX.PIRANHA_SPLASH, transform.position - transform.forward, Vector3.forward, 0f, "Power");
 	}
 
 	public void OnBite()
@@ -58,6 +58,6 @@ public class Piranha : MonoBehaviour, IPoolableObject
 	public void SplashIn()
 	{
 		// Minus a negated forward places this splash in front, mirroring the one behind at spawn.
-		MonoSingleton<FXManager>.Instance.PlayFX(EFX.PIRANHA_SPLASH, transform.position - (-transform.forward),Vector3.forward);
+		MonoSingleton<FXManager>.Instance.PlayFX(EFX.PIRANHA_SPLASH, transform.position - (-transform.forward),Vector3.forward, 0f, "Power");
 	}
 }

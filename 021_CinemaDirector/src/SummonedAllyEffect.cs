@@ -28,7 +28,7 @@ public class SummonedAllyEffect : StatusEffect
 				gameObject.layer = m_Data.m_Caster.gameObject.layer;
 			}
 			
-			m_GlowEffect = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_GlowEffect, transform.position, Vector3.zero);
+			m_GlowEffect = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_GlowEffect, transform.position, Vector3.zero, 0f, "Power");
 			// The glow is attached to the hit-effect parent so it follows the enemy's body.
 			m_GlowEffect.transform.SetParent(transform.GetComponent<EnemyVisualReference>().HitFXParent);
 			m_GlowEffect.transform.localPosition = Vector3.zero;
@@ -60,7 +60,7 @@ public class SummonedAllyEffect : StatusEffect
 			// play when it dies.
 			if (m_EnemyController.m_EnemyDeathFX == null)
 			{
-				PlayingFX temp = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_DeathFX, m_EnemyController.VisualReference.HitFXParent.position, Vector3.zero, 3.0f);
+				PlayingFX temp = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_DeathFX, m_EnemyController.VisualReference.HitFXParent.position, Vector3.zero, 3.0f, "Power");
                 temp.gameObject.SetActive(false);
 				m_EnemyController.m_EnemyDeathFX = temp;
 			}

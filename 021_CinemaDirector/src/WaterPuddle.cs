@@ -118,7 +118,7 @@ public class WaterPuddle : MonoBehaviour, IPoolableObject
             }
             
             Vector3 spawnPos = m_Puddle.transform.position;
-            GameObject piranhaGO = MonoSingleton<FXManager>.Instance.PlayFX(EFX.PIRANHA, spawnPos, Vector3.forward).gameObject;
+            GameObject piranhaGO = MonoSingleton<FXManager>.Instance.PlayFX(EFX.PIRANHA, spawnPos, Vector3.forward, 0f, "Power").gameObject;
             piranhaGO.transform.rotation = Quaternion.Euler(new Vector3(0,Random.Range(0f,360f),0));
             piranhaGO.GetComponent<Piranha>().Init(enemyList, m_Caster);
             pirhanaCount--;
