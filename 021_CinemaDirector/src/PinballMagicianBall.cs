@@ -93,7 +93,7 @@ public class PinballMagicianBall : UnityBehaviour, IPoolableObject
 			return;
 		}
 		
-		m_HitFX = MonoSingleton<FXManager>.Instance.PlayFX(m_TypedPowerData.m_CrackFx, transform.position);
+		m_HitFX = MonoSingleton<FXManager>.Instance.PlayFX(m_TypedPowerData.m_CrackFx, transform.position, Vector3.zero, 0f, "Power");
 		MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_CrackAppearSfxLinkage);
 	}
 	
@@ -109,7 +109,7 @@ public class PinballMagicianBall : UnityBehaviour, IPoolableObject
 				return;
 			}
 			
-			m_SmokeFX = MonoSingleton<FXManager>.Instance.PlayFX(m_TypedPowerData.m_SmokeFx, transform.position);
+			m_SmokeFX = MonoSingleton<FXManager>.Instance.PlayFX(m_TypedPowerData.m_SmokeFx, transform.position, Vector3.zero, 0f, "Power");
 			transform.position = new Vector3(transform.position.x,DEFAULT_Y, transform.position.z);
 		}
 	}
