@@ -20,6 +20,7 @@ public class Part021Tests : IDisposable
     public Part021Tests()
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TEMP, "Part021Tests"));
+        Directory.CreateDirectory(TEMP);
     }
 
     public void Dispose()
@@ -2223,7 +2224,7 @@ public class Part021Tests : IDisposable
     [Fact]
     public void G55_EveryComboCategorysPhasesRunFromTheMechHud()
     {
-        string vScript = Path.Combine(Path.GetTempPath(), "G55MechFight.txt");
+        string vScript = Path.Combine(TEMP, "G55MechFight.txt");
         File.WriteAllLines(vScript, File.ReadLines(Example("MechMission.txt")).Skip(1).TakeWhile(aLine => !aLine.StartsWith("hold ")));
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("MechReady.bytes"), "--input", vScript }));
         MechCombatHUD vHud = Shown<MechCombatHUD>();
