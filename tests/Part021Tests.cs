@@ -2063,6 +2063,7 @@ public class Part021Tests : IDisposable
         "QUAKE_BALL",
         "RELENTLESS_RUST",
         "SNAPPER_STAND",
+        "THUNDERSHOCK",
         "TRIPLE_TROUBLE",
         "ULTRA_ARMOUR_AWESOME_SAUCE",
         "VICIOUS_VOLTAGE",
