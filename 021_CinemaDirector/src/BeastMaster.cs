@@ -122,7 +122,7 @@ public class BeastMaster : BossController, IArcher
             // The phase-change effect is skipped when the hit leaves 1 HP or less.
             if (mHP > 1)
             {
-                PlayingFX l_Fx = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_DeathFX, transform.position, Vector3.zero, 3.0f);
+                PlayingFX l_Fx = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_DeathFX, transform.position, Vector3.zero, 3.0f, "CombatSpecific");
                 l_Fx.transform.parent = transform;
             }
             // Advancing one phase per hit means a single big hit that crosses two thresholds moves
@@ -381,8 +381,8 @@ public class BeastMaster : BossController, IArcher
             // Flattened so arrows fly level, away from the boss through each guide.
             l_Direction.y = 0.0f;
 
-            MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_ArrowShoot, l_ShotPosition, Vector3.zero);
-            PlayingFX l_ArrowFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_Arrow, l_ShotPosition, Vector3.zero);
+            MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_ArrowShoot, l_ShotPosition, Vector3.zero, 0f, "CombatSpecific");
+            PlayingFX l_ArrowFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_Arrow, l_ShotPosition, Vector3.zero, 0f, "CombatSpecific");
             l_ArrowFX.OnAddedToPool += OnArrowReturnedToPool;
             m_ArrowShotFX.Add(l_ArrowFX);
             Arrow l_Arrow = l_ArrowFX.GetComponent<Arrow>();
@@ -421,7 +421,7 @@ public class BeastMaster : BossController, IArcher
                 Attack(l_Hitable, l_HitData);
             }
             // One impact effect per hit object, all at the arrow position.
-            PlayingFX l_HitFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_ArrowImpact);
+            PlayingFX l_HitFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_ArrowImpact, 0f, "CombatSpecific");
             l_HitFX.transform.position = l_ArrowPosition;
         }
     }
@@ -437,7 +437,7 @@ public class BeastMaster : BossController, IArcher
 
         mAnimator.SetTrigger("Summon");
 
-        m_GoblinFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_GloblinCasting, 5.0f);
+        m_GoblinFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_GloblinCasting, 5.0f, "CombatSpecific");
         m_GoblinFX.transform.position = transform.position;
     }
 
@@ -448,7 +448,7 @@ public class BeastMaster : BossController, IArcher
     {
         m_LauncherSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSound("BeastMaster_LauncherSpin_SFX", transform.position, 0.0f);
 
-        m_PillarFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_GloblinAttack, 10.0f);
+        m_PillarFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_GloblinAttack, 10.0f, "CombatSpecific");
         // The pillar's spawner takes the current phase's weighted enemy list before its own Start
         // runs its delayed spawn.
         m_PillarFX.GetComponent<RandomEnemySpawner>().m_SpawnSetup = m_Phases[m_CurrentPhase].m_PillarSpawnSetup;
@@ -477,7 +477,7 @@ public class BeastMaster : BossController, IArcher
     {
         BeastMasterData.BeastMasterPhase l_Phase = m_Phases[m_CurrentPhase];
 
-        m_VortexFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_SpiritVortex, l_Phase.m_VortexDuration);
+        m_VortexFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BeastMasterData.m_SpiritVortex, l_Phase.m_VortexDuration, "CombatSpecific");
         m_VortexFX.transform.position = transform.position;
         m_VortexFX.GetComponent<SpiritVortexAttack>().Init(m_Target.transform, m_SpiritVortexDamage, l_Phase.m_VortexSpeed, this);
 
@@ -495,7 +495,7 @@ public class BeastMaster : BossController, IArcher
         // damage.
         for (int l_Index = 0; l_Index < l_Phase.m_BigDynamiteCount; l_Index++)
         {
-            PlayingFX l_DynamiteFX = MonoSingleton<FXManager>.Instance.PlayFX(EFX.DYNAMITE, transform.position, Vector3.zero);
+            PlayingFX l_DynamiteFX = MonoSingleton<FXManager>.Instance.PlayFX(EFX.DYNAMITE, transform.position, Vector3.zero, 0f, "CombatSpecific");
             l_DynamiteFX.OnAddedToPool += OnDynamiteReturnedToPool;
             Dynamite l_Dynamite = l_DynamiteFX.GetComponent<Dynamite>();
             l_Dynamite.m_IsSplittingInSubDynamites = true;
