@@ -54,13 +54,13 @@ public class FearStorm : MonoBehaviour
         m_OrbDamage = aOrbDamage;
 
         // A duration of 0 is passed; the gathering FX is returned to the pool by Kill.
-        m_GatheringFX = MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormData.m_GatheringFX, gameObject.transform.position, Quaternion.identity.eulerAngles, 0);
+        m_GatheringFX = MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormData.m_GatheringFX, gameObject.transform.position, Quaternion.identity.eulerAngles, 0, "CombatSpecific");
     }
 
     public void ShootArrow()
     {
         // Only the latest arrow is kept, so Kill cleans up just the most recent one.
-        m_ArrowFX = MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormData.m_Arrow, gameObject.transform.position, Quaternion.identity.eulerAngles, 0);
+        m_ArrowFX = MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormData.m_Arrow, gameObject.transform.position, Quaternion.identity.eulerAngles, 0, "CombatSpecific");
         // Aims one unit above the target position, matching the arrow's own direction in
         // FearStormArrow.Init.
         m_ArrowFX.transform.LookAt(m_Target.transform.position + Vector3.up);
@@ -69,12 +69,12 @@ public class FearStorm : MonoBehaviour
 
     public void ShootOrbs(bool aIsSpiral = false, bool aIsInverted = false)
     {
-        MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormData.m_BlastWaveFX, gameObject.transform.position, Quaternion.identity.eulerAngles, m_FearStormData.m_BlastWaveFXDuration);
+        MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormData.m_BlastWaveFX, gameObject.transform.position, Quaternion.identity.eulerAngles, m_FearStormData.m_BlastWaveFXDuration, "CombatSpecific");
 
         for (int lIndex = 0; lIndex < m_FearStormData.m_OrbCount; lIndex++)
         {
             // Orbs spawn 2 units below the storm.
-            PlayingFX lFearStormOrb = MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormData.m_Orb, gameObject.transform.position + Vector3.down * 2, Quaternion.identity.eulerAngles, 0);
+            PlayingFX lFearStormOrb = MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormData.m_Orb, gameObject.transform.position + Vector3.down * 2, Quaternion.identity.eulerAngles, 0, "CombatSpecific");
             // Orbs leave m_OrbFX by themselves when pooled, so Kill only reaches live ones.
             lFearStormOrb.OnAddedToPool += OnOrbAddedToPool;
             lFearStormOrb.transform.position = PlaceInCircle(lIndex, m_FearStormData.m_OrbCount, m_FearStormData.m_OrbRadius, gameObject.transform.position + Vector3.down * 2);

@@ -68,7 +68,7 @@ public class FearStormArrow : DirectProjectile
         }
 
         MonoSingleton<AudioManager>.Instance.PlaySound(FEAR_STORM_ARROW_HIT_SFX, transform);
-        MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormArrowData.m_HitFX, gameObject.transform.position, Quaternion.identity.eulerAngles, m_FearStormArrowData.m_HitFXDuration);
+        MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormArrowData.m_HitFX, gameObject.transform.position, Quaternion.identity.eulerAngles, m_FearStormArrowData.m_HitFXDuration, "CombatSpecific");
         Kill();
     }
 }

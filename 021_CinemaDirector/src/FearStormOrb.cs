@@ -86,7 +86,7 @@ public class FearStormOrb : DirectProjectile
         {
             MonoSingleton<AudioManager>.Instance.PlaySound(FEAR_STORM_WAVE_HIT_SFX, transform);
             PushBack(m_FearStormOrbData.m_OrbPushbackForceMultiplier, other.GetComponent<Rigidbody>(), gameObject.transform.forward, false);
-            MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormOrbData.m_HitFX, gameObject.transform.position, Quaternion.identity.eulerAngles, m_FearStormOrbData.m_HitFXDuration);
+            MonoSingleton<FXManager>.Instance.PlayFX(m_FearStormOrbData.m_HitFX, gameObject.transform.position, Quaternion.identity.eulerAngles, m_FearStormOrbData.m_HitFXDuration, "CombatSpecific");
             other.gameObject.GetComponent<CharacterController>().ReceiveHit(m_FearStormOrbDamage);
             Kill();
         }

@@ -84,7 +84,7 @@ public class WallOfFear : Projectile
 		// Spawns the bolt 7 units above the target; it hangs there until DropBolt restores
 		// gravity.
 		base.transform.position = m_Target.transform.position + Vector3.up * 7f;
-		m_BoltFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Bolt, base.transform.position, Quaternion.identity.eulerAngles);
+		m_BoltFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Bolt, base.transform.position, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 		m_BoltFX.transform.SetParent(base.transform);
 		StartCoroutine(DelayGravity());
 	}
@@ -113,9 +113,9 @@ public class WallOfFear : Projectile
 			particleSystem.Clear();
 			particleSystem.Stop();
 		}
-		m_BoltImpactFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BoltImpact, aWallOfFearPosition, Quaternion.identity.eulerAngles);
+		m_BoltImpactFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BoltImpact, aWallOfFearPosition, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 		m_BoltImpactFX.transform.SetParent(base.transform);
-		m_WallFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Wall, aWallOfFearPosition, Quaternion.identity.eulerAngles);
+		m_WallFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Wall, aWallOfFearPosition, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 		m_WallFX.transform.SetParent(base.transform);
 		MonoSingleton<GameAudioManager>.Instance.Play3DSound("Whiparella_WallOfFear_Cracks_SFX", base.transform.position);
 		StartCoroutine(Walls());
@@ -197,7 +197,7 @@ public class WallOfFear : Projectile
 	{
 		if (!(m_WallImpact == null))
 		{
-			m_WallImpactFX = MonoSingleton<FXManager>.Instance.PlayFX(m_WallImpact, m_Target.transform.position + Vector3.up, Quaternion.identity.eulerAngles);
+			m_WallImpactFX = MonoSingleton<FXManager>.Instance.PlayFX(m_WallImpact, m_Target.transform.position + Vector3.up, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 			m_WallImpactFX.transform.SetParent(m_Target.transform);
 		}
 	}

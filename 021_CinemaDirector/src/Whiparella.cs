@@ -284,7 +284,7 @@ public class Whiparella : BossController
     {
         if (m_ShowDeathFX)
         {
-            m_DeathFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_DeathFX , transform.position , Quaternion.identity.eulerAngles , m_Data.m_DeathFXDuration );
+            m_DeathFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_DeathFX , transform.position , Quaternion.identity.eulerAngles , m_Data.m_DeathFXDuration, "CombatSpecific" );
         }
         
         // The speed is restored to 1 so the KO animation plays at normal rate even if something
@@ -336,7 +336,7 @@ public class Whiparella : BossController
         SetUnStaggerable();
         // The FX is parented to the tail joint so it follows the swing, and OnTailSlashDone
         // releases it.
-        m_TailSlashFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_TailSlash , m_VisualReference.m_TailJoint.position , Quaternion.identity.eulerAngles );
+        m_TailSlashFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_TailSlash , m_VisualReference.m_TailJoint.position , Quaternion.identity.eulerAngles, 0f, "CombatSpecific" );
         StartCoroutine( TailSlashSound() );
         m_TailSlashFX.transform.SetParent( m_VisualReference.m_TailJoint );
         mAnimator.SetTrigger(TAIL_SLASH);
@@ -354,7 +354,7 @@ public class Whiparella : BossController
         if ( m_VisualReference.m_TailSlashCollisionSampler.IsCollidingWith(m_Target.gameObject) )
         {
             m_Target.ReceiveHit( new HitData(m_TailSlashDamage, this) );
-            m_TailImpactFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_TailSlashImpact , m_Target.transform.position + Vector3.up , Quaternion.identity.eulerAngles , m_Data.m_TailSlashImpactFXDuration );
+            m_TailImpactFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_TailSlashImpact , m_Target.transform.position + Vector3.up , Quaternion.identity.eulerAngles , m_Data.m_TailSlashImpactFXDuration, "CombatSpecific" );
         }
     }
 
@@ -376,7 +376,7 @@ public class Whiparella : BossController
     protected IEnumerator CreateToxicPerfume()
     {
         yield return new WaitForSeconds( m_Data.m_ToxicPerfumeStartDelay );
-        m_ToxicPerfumeFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_ToxicPerfume , transform.position , Quaternion.identity.eulerAngles );
+        m_ToxicPerfumeFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_ToxicPerfume , transform.position , Quaternion.identity.eulerAngles, 0f, "CombatSpecific" );
         m_ToxicPerfumeFX.transform.SetParent( m_VisualReference.m_ToxicPerfumePosition );
         // Passing -1 here is the value used for an unbounded trail lifetime, and the boss object
         // is passed as the owner.
@@ -434,7 +434,7 @@ public class Whiparella : BossController
             {
                 // All the orbs spawn at the same overhead point; OrbOfFear.Init decides how they
                 // move after that.
-                m_OrbsOfFearFX[i] = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_OrbOfFear , m_VisualReference.OverheadTransform.position , Quaternion.identity.eulerAngles );
+                m_OrbsOfFearFX[i] = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_OrbOfFear , m_VisualReference.OverheadTransform.position , Quaternion.identity.eulerAngles, 0f, "CombatSpecific" );
                 m_OrbsOfFearFX[i].gameObject.GetComponent<OrbOfFear>().Init( m_Target , m_Data.m_OrbOfFearData , new HitData(m_OrbsOfFearDamage, this) );
             }
         }
@@ -481,7 +481,7 @@ public class Whiparella : BossController
         {
             // The wall is created when the charge animation event fires, and a later release event
             // drops its bolt.
-            m_WallOfFearFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_WallOfFear , m_VisualReference.OverheadTransform.position , Quaternion.identity.eulerAngles );
+            m_WallOfFearFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_WallOfFear , m_VisualReference.OverheadTransform.position , Quaternion.identity.eulerAngles, 0f, "CombatSpecific" );
             m_WallOfFearFX.gameObject.GetComponent<WallOfFear>().Init( m_Target , m_Data.m_WallOfFearData , new HitData(m_WallsOfFear_OrbDamage, this) , new HitData(m_WallOfFearDamage, this) );
         }
     }
@@ -517,7 +517,7 @@ public class Whiparella : BossController
         LookAtTarget();
         mAnimator.SetTrigger(FEAR_STORM);
         ApplyAttackGlow();
-        PlayingFX tFearStormFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_FearStorm , m_VisualReference.OverheadTransform.position , Quaternion.identity.eulerAngles );
+        PlayingFX tFearStormFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_FearStorm , m_VisualReference.OverheadTransform.position , Quaternion.identity.eulerAngles, 0f, "CombatSpecific" );
         // Only the FearStorm component is kept, so the storm is torn down with Kill rather than by
         // pooling.
         m_FearStormFX = tFearStormFX.gameObject.GetComponent<FearStorm>();
@@ -683,7 +683,7 @@ public class Whiparella : BossController
 
     protected void ApplyAttackGlow()
     {
-        m_AttackGlowFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_AttackGlow , transform.position , Quaternion.identity.eulerAngles , m_Data.m_AttackGlowFXDuration );
+        m_AttackGlowFX = MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_AttackGlow , transform.position , Quaternion.identity.eulerAngles , m_Data.m_AttackGlowFXDuration, "CombatSpecific" );
         m_AttackGlowFX.transform.SetParent( transform );
     }
     #endregion
