@@ -1384,17 +1384,25 @@ public class Part021Tests : IDisposable
         Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
-    // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro
-    // and Grimroc with the arena's Grimroc) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt
-    // him (Jestro's phase 1 fireball), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple
-    // fire breath), and they attack again (Grimroc's next smash).
+    // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
+    // Grimroc with the arena's Grimroc, the Beastmaster and Whiparella) fight Clay in mission 1's level set up as the combat loader
+    // does: their attacks hurt him (Jestro's phase 1 fireball, the Beastmaster's arrows, Whiparella's tail slash), a hit takes them
+    // to their second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's spirit vortex beside
+    // his arrows, Whiparella's wall of fear beside her tail slash), and they attack again (Grimroc's next smash).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
-            EEnemy.ARENA_GRIMROC })
+            EEnemy.ARENA_GRIMROC, EEnemy.LAVALAND_BEASTMASTER, EEnemy.LAVALAND_WHIPARELLA })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
+            // The combat HUD, handed to the combat manager as its intro does (Whiparella's orbs of fear lock its power buttons).
+            var lHud = UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.CombatHUD);
+            for (int i = 0; i < 300 && lHud.keepWaiting; i++)
+            {
+                EngineLoop.Step();
+            }
+            typeof(CombatManager).GetField("mCombatHUD", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, lHud.Value);
             EngineLoop.Step(100);
             EnemyData lData = EEnemyMap.GetEnemyData(lEnemy);
             foreach (EnemyPreloadingData lSub in lData.EnemiesToPreload)
@@ -1435,7 +1443,8 @@ public class Part021Tests : IDisposable
                 EngineLoop.Step(30);
             }
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
-                : typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance);
+                : lBoss is Lavaria ? typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance)
+                : typeof(EnemyController).GetField("m_CurrentPhase", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.Equal(1, lBoss is Jestro ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss)));
             Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
             ResetGame();
