@@ -1385,14 +1385,14 @@ public class Part021Tests : IDisposable
     }
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro
-    // and Grimroc with the arena's Grimroc) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt
-    // him (Jestro's phase 1 fireball), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple
-    // fire breath), and they attack again (Grimroc's next smash).
+    // and Grimroc with the arena's Grimroc, Flama) fight Clay in mission 1's level set up as the combat loader does: their attacks
+    // hurt him (Jestro's phase 1 fireball, Flama's fireballs), a hit takes them to their second phase (Reex's clothesline with Roog,
+    // Lavaria's triple fire breath, Flama's meteor storm once he tires), and they attack again (Grimroc's next smash).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
-            EEnemy.ARENA_GRIMROC })
+            EEnemy.ARENA_GRIMROC, EEnemy.LAVALAND_FLAMA })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             EngineLoop.Step(100);
@@ -1428,6 +1428,11 @@ public class Part021Tests : IDisposable
                 EngineLoop.Step(30);
             }
             Assert.True(lKnight.HP < lKnight.MaxHP, lEnemy + " hurts Clay");
+            // Flama's shield keeps hits off him until he tires.
+            for (int i = 0; i < 40 && lBoss.IsInvincible; i++)
+            {
+                EngineLoop.Step(30);
+            }
             lBoss.ReceiveHit(new HitData(lBoss.MaxHP / 2, lKnight));
             int lHP = lKnight.HP;
             for (int i = 0; i < 60 && lKnight.HP == lHP; i++)
@@ -1435,6 +1440,7 @@ public class Part021Tests : IDisposable
                 EngineLoop.Step(30);
             }
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
+                : lBoss is Flama ? typeof(Flama).GetField("m_FlamaPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.Equal(1, lBoss is Jestro ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss)));
             Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");

@@ -582,7 +582,8 @@ public class Flama : BossController {
 	}
 
 	private void HideInfernoWarning() {
-		ScreenManager.Instance.HideScreen(m_WarningScreen);
+		// Nothing shows the warning screen yet, and every disable (pooling included) comes here.
+		if(m_WarningScreen != null) ScreenManager.Instance.HideScreen(m_WarningScreen);
 	}
 
 	#endregion
