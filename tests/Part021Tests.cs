@@ -1385,14 +1385,15 @@ public class Part021Tests : IDisposable
     }
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro
-    // and Grimroc with the arena's Grimroc, Flama) fight Clay in mission 1's level set up as the combat loader does: their attacks
-    // hurt him (Jestro's phase 1 fireball, Flama's fireballs), a hit takes them to their second phase (Reex's clothesline with Roog,
-    // Lavaria's triple fire breath, Flama's meteor storm once he tires), and they attack again (Grimroc's next smash).
+    // and Grimroc with the arena's Grimroc, Flama, Moldron) fight Clay in mission 1's level set up as the combat loader does: their
+    // attacks hurt him (Jestro's phase 1 fireball, Flama's fireballs, Moldron's boulder), a hit takes them to their second phase
+    // (Reex's clothesline with Roog, Lavaria's triple fire breath, Flama's meteor storm once he tires, Moldron's at the end of his
+    // attack), and they attack again (Grimroc's next smash, Moldron's stone burst).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
-            EEnemy.ARENA_GRIMROC, EEnemy.LAVALAND_FLAMA })
+            EEnemy.ARENA_GRIMROC, EEnemy.LAVALAND_FLAMA, EEnemy.LAVALAND_MOLDRON })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             EngineLoop.Step(100);
@@ -1434,15 +1435,29 @@ public class Part021Tests : IDisposable
                 EngineLoop.Step(30);
             }
             lBoss.ReceiveHit(new HitData(lBoss.MaxHP / 2, lKnight));
-            int lHP = lKnight.HP;
-            for (int i = 0; i < 60 && lKnight.HP == lHP; i++)
-            {
-                EngineLoop.Step(30);
-            }
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : lBoss is Flama ? typeof(Flama).GetField("m_FlamaPhase", BindingFlags.NonPublic | BindingFlags.Instance)
+                : lBoss is Moldron ? typeof(EnemyController).GetField("m_CurrentPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.Equal(1, lBoss is Jestro ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss)));
+            Func<int> lPhaseNow = () => lBoss is Jestro ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss));
+            int lHP = lKnight.HP;
+            // Moldron takes his next phase when his attack ends: hurts before it are not the second phase's.
+            for (int i = 0; i < 60 && (lKnight.HP == lHP || lPhaseNow() != 1); i++)
+            {
+                if (lPhaseNow() != 1)
+                {
+                    lHP = lKnight.HP;
+                }
+                if (Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
+                {
+                    // Moldron's boulder knocks Clay towards the zone's centre, and mission 1's level has no arena walls to stop
+                    // him: he comes back to the boss, as the player would.
+                    lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
+                    lKnight.MasterRigidBody.velocity = Vector3.zero;
+                }
+                EngineLoop.Step(30);
+            }
+            Assert.Equal(1, lPhaseNow());
             Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
             ResetGame();
         }

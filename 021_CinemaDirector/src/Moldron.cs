@@ -114,7 +114,7 @@ public class Moldron : BossController {
 
         // The trail effect is created once per setup and parented to the boss, then toggled on and
         // off for each charge rather than played again.
-        m_DeptTrailFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ChargeData.m_DeptTrailRData, transform.position, Quaternion.identity.eulerAngles);
+        m_DeptTrailFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ChargeData.m_DeptTrailRData, transform.position, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
         m_DeptTrailFX.transform.parent = transform;
         m_DeptTrailFX.transform.localPosition = Vector3.zero;
         m_DeptTrailFX.GetComponent<DamageTrail>().Init(
@@ -281,7 +281,7 @@ public class Moldron : BossController {
         // burrowed boss. This is a global physics setting, which is why charging exit, cutscene
         // cancel and OnDisable all switch it back on.
         Physics.IgnoreLayerCollision(LayerConstants.KNIGHT, LayerConstants.ENEMY, true);
-        m_TargetFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_TargetRData, m_Target.transform.position, Quaternion.identity.eulerAngles);
+        m_TargetFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_TargetRData, m_Target.transform.position, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
         m_AimingTimer = m_Data.m_ChargeData.m_AimingDuration;
         MonoSingleton<AudioManager>.Instance.PlaySound("Moldron_Dig_SFX", transform);
     }
@@ -351,7 +351,7 @@ public class Moldron : BossController {
     }
 
     void OnEnterUppercut() {
-        m_UpperCutAttackFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_AttackRData, transform.position, Quaternion.identity.eulerAngles, 2f);
+        m_UpperCutAttackFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_AttackRData, transform.position, Quaternion.identity.eulerAngles, 2f, "CombatSpecific");
         CreateExplosion(transform.position, m_UppercutDamage, m_Data.m_ChargeData.m_UppercutRange, m_Data.m_ChargeData.m_UppercutKnockback);
         SmallCamShake();
         MonoSingleton<AudioManager>.Instance.PlaySound("Moldron_Uppercut_SFX", transform);
@@ -389,7 +389,7 @@ public class Moldron : BossController {
         //gets boulder from ground
         MonoSingleton<AudioManager>.Instance.PlaySound("Moldron_RockThrow_SFX", transform);
         m_VisualReference.m_Boulder.SetActive(true); //dirty
-        m_CrackFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_CrackRData, transform.position + VisualTransform.transform.forward * 3f, Quaternion.identity.eulerAngles, 5f);
+        m_CrackFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_CrackRData, transform.position + VisualTransform.transform.forward * 3f, Quaternion.identity.eulerAngles, 5f, "CombatSpecific");
     }
 
     void OnRockOutEvent() {
@@ -410,12 +410,12 @@ public class Moldron : BossController {
 
         //throws
         Vector3 targetPosition = GetRockSpawnPos();
-        m_TargetFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_TargetRData, targetPosition, Quaternion.identity.eulerAngles);
+        m_TargetFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_TargetRData, targetPosition, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 
         MoldronBoulder moldronBoulder = MonoSingleton<FXManager>.Instance.PlayFX(
             m_Data.m_RockThrowData.m_BoulderRData,
             targetPosition + Vector3.up * 20f,
-            Quaternion.identity.eulerAngles).gameObject.GetComponent<MoldronBoulder>();
+            Quaternion.identity.eulerAngles, 0f, "CombatSpecific").gameObject.GetComponent<MoldronBoulder>();
 
         moldronBoulder.Init(this, m_Data.m_RockShatter);
         moldronBoulder.SetData(m_Data.m_RockThrowData.m_ImpactRData, m_RockThrowDamage, m_TargetFX.gameObject);
@@ -509,7 +509,7 @@ public class Moldron : BossController {
         GameObject spikeTemp = MonoSingleton<FXManager>.Instance.PlayFX(
             m_Data.m_StoneBurstData.m_SpikesRData,
             aPosition,
-            Quaternion.identity.eulerAngles).gameObject;
+            Quaternion.identity.eulerAngles, 0f, "CombatSpecific").gameObject;
 
         spikeTemp.GetComponent<StoneBurstSpike>().Init(this, m_Data.m_RockShatter);
 
@@ -681,7 +681,7 @@ public class Moldron : BossController {
         // Only phases 2 and 3 have their own effect; any phase other than 2 plays the phase 3
         // effect.
         RData fxToPlay = m_CurrentPhase == 2? m_Data.m_PhaseChange2FX : m_Data.m_PhaseChange3FX;
-        m_PhaseChangeFX = MonoSingleton<FXManager>.Instance.PlayFX(fxToPlay, transform.position, Vector3.zero, 3f);
+        m_PhaseChangeFX = MonoSingleton<FXManager>.Instance.PlayFX(fxToPlay, transform.position, Vector3.zero, 3f, "CombatSpecific");
         m_PhaseChangeFX.transform.parent = transform;
         m_PhaseChangeFX.transform.localRotation = Quaternion.identity;
 
@@ -757,7 +757,7 @@ public class Moldron : BossController {
 
     void PlayImpactFX(Vector3 aPosition) {
         CreateExplosion(aPosition, Damage, m_Data.m_BasicDamageRadius, m_Data.m_BasicDamageKnockback);
-        m_ImpactAttackFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_AttackRData, aPosition, Quaternion.identity.eulerAngles, 2f);
+        m_ImpactAttackFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_AttackRData, aPosition, Quaternion.identity.eulerAngles, 2f, "CombatSpecific");
     }
 
     void CreateExplosion(Vector3 aPosition, int aDamage, float aRadius, float aKnockback) {
@@ -799,7 +799,7 @@ public class Moldron : BossController {
 
     void PowerActivationEvent() {
         MonoSingleton<AudioManager>.Instance.PlaySound("Moldron_MagicBeam_SFX", transform);
-        m_ShieldAbsorptionFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ShieldAbsorption, m_VisualReference.m_ShieldBone.position, Vector3.zero, 4f);
+        m_ShieldAbsorptionFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_ShieldAbsorption, m_VisualReference.m_ShieldBone.position, Vector3.zero, 4f, "CombatSpecific");
         m_ShieldAbsorptionFX.GetComponent<EnemyPowerCastFX>().Activate();
     }
 

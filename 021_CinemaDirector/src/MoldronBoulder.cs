@@ -67,7 +67,7 @@ public class MoldronBoulder : Projectile, IBreakableRock
 				// touched twice quickly.
 				StopCoroutine("WaitAndStopFall");
 				StartCoroutine("WaitAndStopFall");
-				FXManager.Instance.PlayFX(m_ImpactRData, transform.position, Quaternion.identity.eulerAngles);
+				FXManager.Instance.PlayFX(m_ImpactRData, transform.position, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 			}
 		}
 		else if(aOther.gameObject.layer == LayerConstants.ENEMY)
@@ -131,7 +131,7 @@ public class MoldronBoulder : Projectile, IBreakableRock
 			m_Caster.RockKilled(gameObject);
 		}
 		m_RockGlow.SetActive(false);
-		FXManager.Instance.PlayFX(m_ShatterRData, transform.position, Quaternion.identity.eulerAngles);
+		FXManager.Instance.PlayFX(m_ShatterRData, transform.position, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 		var playingFX = GetComponent<PlayingFX>();
 		if(playingFX != null)
 		{

@@ -87,7 +87,7 @@ public class StoneBurstSpike : MonoBehaviour, IPoolableObject, IBreakableRock
 		}
 		AudioManager.Instance.PlaySound("Moldron_Shatter_SFX");
 		m_RockGlow.SetActive(false);
-		FXManager.Instance.PlayFX(m_ExplosionRData, transform.position, Quaternion.identity.eulerAngles);
+		FXManager.Instance.PlayFX(m_ExplosionRData, transform.position, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 		var playingFX = GetComponent<PlayingFX>();
 		if(playingFX != null)
 		{
