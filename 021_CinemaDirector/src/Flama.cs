@@ -582,7 +582,8 @@ public class Flama : BossController {
 	}
 
 	private void HideInfernoWarning() {
-		ScreenManager.Instance.HideScreen(m_WarningScreen);
+		// The warning screen is there only once an inferno has shown it, and every disable (pooling included) comes here.
+		if(m_WarningScreen != null) ScreenManager.Instance.HideScreen(m_WarningScreen);
 	}
 
 	#endregion
