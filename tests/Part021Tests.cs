@@ -1385,14 +1385,15 @@ public class Part021Tests : IDisposable
     }
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro
-    // and Grimroc with the arena's Grimroc) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt
-    // him (Jestro's phase 1 fireball), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple
-    // fire breath), and they attack again (Grimroc's next smash).
+    // and Grimroc with the arena's Grimroc, Jestro's final battle) fight Clay in mission 1's level set up as the combat loader does:
+    // their attacks hurt him (Jestro's phase 1 fireball, the final battle's colossus crush), a hit takes them to their second phase
+    // (Reex's clothesline with Roog, Lavaria's triple fire breath, the final battle's cosmic ray), and they attack again (Grimroc's
+    // next smash).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
-            EEnemy.ARENA_GRIMROC })
+            EEnemy.ARENA_GRIMROC, EEnemy.JESTRO_FINAL_BATTLE })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             EngineLoop.Step(100);

@@ -902,7 +902,7 @@ public class JestroFB : ForbiddenBoss
                     speedData.m_Duration = m_Data.m_SlowDuration;
                     speedData.m_Caster = this;
                     speedData.m_Icon = EFX.SLOW_ICON;
-                    speedData.m_PoolName = "Power";
+                    speedData.m_PoolName = "CombatSpecific";
                     speedData.m_StatusClass = typeof(ChangeGlobalSpeedEffect);
                     slow.Init(speedData);
                 }
