@@ -1385,15 +1385,15 @@ public class Part021Tests : IDisposable
     }
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro
-    // and Grimroc with the arena's Grimroc, Jestro's final battle) fight Clay in mission 1's level set up as the combat loader does:
-    // their attacks hurt him (Jestro's phase 1 fireball, the final battle's colossus crush), a hit takes them to their second phase
-    // (Reex's clothesline with Roog, Lavaria's triple fire breath, the final battle's cosmic ray), and they attack again (Grimroc's
-    // next smash).
+    // and Grimroc with the arena's Grimroc, Jestro's final battle, Monstrox) fight Clay in mission 1's level set up as the combat
+    // loader does: their attacks hurt him (Jestro's phase 1 fireball, the final battle's colossus crush, Monstrox's lightning ball),
+    // a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the final battle's cosmic
+    // ray, Monstrox's cast of the forbidden power), and they attack again (Grimroc's next smash).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
-            EEnemy.ARENA_GRIMROC, EEnemy.JESTRO_FINAL_BATTLE })
+            EEnemy.ARENA_GRIMROC, EEnemy.JESTRO_FINAL_BATTLE, EEnemy.MONSTROX })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             EngineLoop.Step(100);
@@ -1404,6 +1404,19 @@ public class Part021Tests : IDisposable
             }
             FXManager.Instance.LoadCombatSpecificPool();
             CombatTransitionManager.Instance.StartCoroutine(CombatTransitionManager.Instance.LoadSoundBank(lData.SoundBankToLoad, "SFX"));
+            if (lData is MonstroxData)
+            {
+                // Monstrox casts the mission's forbidden power at each phase change: loaded as the combat loader loads a
+                // forbidden mission's power (its data and the effects it preloads in the power pool).
+                GenericPowerData lPower = EForbiddenPowerMap.GetForbiddenPowerData(CombatTransitionManager.Instance.CurrentMissionData.m_ForbiddenPower);
+                CombatTransitionManager.Instance.StartCoroutine(lPower.LoadSpecificPowerData());
+                EngineLoop.Step(5);
+                foreach (PreloadingData lPreload in lPower.SpecificData.ToPreload)
+                {
+                    FXManager.Instance.AddPowerPool(lPreload.Object, lPreload.Quantity);
+                }
+                FXManager.Instance.LoadPowerPool();
+            }
             CombatZone lZone = Object.FindObjectOfType<CombatZone>();
             lZone.m_Center.position = new Vector3(3f, 0f, 3f);
             typeof(EnemySpawnManager).GetField("mCurrentCombatZone", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EnemySpawnManager.Instance, lZone);

@@ -450,8 +450,12 @@ public class Monstrox : ForbiddenBoss
 				yield return null;
 			}
 		}
-		m_ElectricLineFX.AddToPool();
-		m_ElectricLineFX = null;
+		// The KO's CancelAttackForCutscene may have pooled the line already.
+		if ((bool)m_ElectricLineFX)
+		{
+			m_ElectricLineFX.AddToPool();
+			m_ElectricLineFX = null;
+		}
 	}
 
 	public override bool IsEnemyEntranceSpecific()
@@ -475,7 +479,7 @@ public class Monstrox : ForbiddenBoss
 		SetupElectricShieldLineFX();
 		if (aOut)
 		{
-			Invoke("FlourishOut", 6.3f);
+			Invoke("StopFlourishAnimation", 6.3f);
 		}
 	}
 
