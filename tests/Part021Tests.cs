@@ -1385,16 +1385,19 @@ public class Part021Tests : IDisposable
     }
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
-    // Grimroc with the arena's Grimroc, the Beastmaster, Whiparella, Flama, Moldron) fight Clay in mission 1's level set up as the
-    // combat loader does: their attacks hurt him (Jestro's phase 1 fireball, the Beastmaster's arrows, Whiparella's tail slash,
-    // Flama's fireballs, Moldron's boulder), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple
-    // fire breath, the Beastmaster's spirit vortex beside his arrows, Whiparella's wall of fear beside her tail slash, Flama's meteor
-    // storm once he tires, Moldron's at the end of his attack), and they attack again (Grimroc's next smash, Moldron's stone burst).
+    // Grimroc with the arena's Grimroc, the Beastmaster, Whiparella, Flama, Moldron, Jestro's final battle, Monstrox) fight Clay in
+    // mission 1's level set up as the combat loader does: their attacks hurt him (Jestro's phase 1 fireball, the Beastmaster's
+    // arrows, Whiparella's tail slash, Flama's fireballs, Moldron's boulder, the final battle's colossus crush, Monstrox's lightning
+    // ball), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's
+    // spirit vortex beside his arrows, Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's
+    // at the end of his attack, the final battle's cosmic ray, Monstrox's cast of the forbidden power), and they attack again
+    // (Grimroc's next smash, Moldron's stone burst).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
-            EEnemy.ARENA_GRIMROC, EEnemy.LAVALAND_BEASTMASTER, EEnemy.LAVALAND_WHIPARELLA, EEnemy.LAVALAND_FLAMA, EEnemy.LAVALAND_MOLDRON })
+            EEnemy.ARENA_GRIMROC, EEnemy.LAVALAND_BEASTMASTER, EEnemy.LAVALAND_WHIPARELLA, EEnemy.LAVALAND_FLAMA, EEnemy.LAVALAND_MOLDRON,
+            EEnemy.JESTRO_FINAL_BATTLE, EEnemy.MONSTROX })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             // The combat HUD, handed to the combat manager as its intro does (Whiparella's orbs of fear lock its power buttons).
@@ -1412,6 +1415,19 @@ public class Part021Tests : IDisposable
             }
             FXManager.Instance.LoadCombatSpecificPool();
             CombatTransitionManager.Instance.StartCoroutine(CombatTransitionManager.Instance.LoadSoundBank(lData.SoundBankToLoad, "SFX"));
+            if (lData is MonstroxData)
+            {
+                // Monstrox casts the mission's forbidden power at each phase change: loaded as the combat loader loads a
+                // forbidden mission's power (its data and the effects it preloads in the power pool).
+                GenericPowerData lPower = EForbiddenPowerMap.GetForbiddenPowerData(CombatTransitionManager.Instance.CurrentMissionData.m_ForbiddenPower);
+                CombatTransitionManager.Instance.StartCoroutine(lPower.LoadSpecificPowerData());
+                EngineLoop.Step(5);
+                foreach (PreloadingData lPreload in lPower.SpecificData.ToPreload)
+                {
+                    FXManager.Instance.AddPowerPool(lPreload.Object, lPreload.Quantity);
+                }
+                FXManager.Instance.LoadPowerPool();
+            }
             CombatZone lZone = Object.FindObjectOfType<CombatZone>();
             lZone.m_Center.position = new Vector3(3f, 0f, 3f);
             typeof(EnemySpawnManager).GetField("mCurrentCombatZone", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EnemySpawnManager.Instance, lZone);
