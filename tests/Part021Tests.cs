@@ -1472,7 +1472,7 @@ public class Part021Tests : IDisposable
                 {
                     lHP = lKnight.HP;
                 }
-                if (Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
+                if (lBoss is Moldron && Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
                 {
                     // Moldron's boulder knocks Clay towards the zone's centre, and mission 1's level has no arena walls to stop
                     // him: he comes back to the boss, as the player would.
