@@ -588,6 +588,7 @@ public abstract class EnemyController : CharacterController
         Shake(0.2f, 1f, 8f);
 
         base.ReceiveHit(aHitData);
+        CheckNextPhase();
     }
 
     public override int CalculateDamageToReceive(HitData aHitData)
