@@ -1385,14 +1385,15 @@ public class Part021Tests : IDisposable
     }
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro
-    // and Grimroc with the arena's Grimroc) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt
-    // him (Jestro's phase 1 fireball), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple
-    // fire breath), and they attack again (Grimroc's next smash).
+    // and Grimroc with the arena's Grimroc, General Magmar) fight Clay in mission 1's level set up as the combat loader does: their
+    // attacks hurt him (Jestro's phase 1 fireball, General Magmar's mighty blow), a hit takes them to their second phase (Reex's
+    // clothesline with Roog, Lavaria's triple fire breath, General Magmar's enrage and rock ripper), and they attack again
+    // (Grimroc's next smash).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
-            EEnemy.ARENA_GRIMROC })
+            EEnemy.ARENA_GRIMROC, EEnemy.GENERAL_MAGMAR })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             EngineLoop.Step(100);
@@ -1436,7 +1437,7 @@ public class Part021Tests : IDisposable
             }
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.Equal(1, lBoss is Jestro ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss)));
+            Assert.Equal(1, lBoss is Jestro || lBoss is GeneralMagmar ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss)));
             Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
             ResetGame();
         }
