@@ -1,6 +1,6 @@
 // Engine stand-in: Physics. Ray, sphere-cast and overlap queries are answered from the live colliders (layer masks and
 // trigger choice respected). The fixed step (EngineLoop) moves rigidbodies, pushes non-trigger bodies out of what they
-// hit (with the default material's friction) and sends OnTrigger/OnCollision Enter/Stay/Exit to pairs with a rigidbody, minding the ignore settings.
+// hit and sends OnTrigger/OnCollision Enter/Stay/Exit to pairs with a rigidbody, minding the ignore settings.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -150,14 +150,7 @@ namespace UnityEngine
 			if (lDepth <= 0f || lNormal == Vector3.zero) return;
 			lBody.transform.position += lNormal * lDepth;
 			float lInto = Vector3.Dot(lBody.velocity, lNormal);
-			if (lInto < 0f)
-			{
-				lBody.velocity -= lNormal * lInto;
-				// Friction (the default material's 0.6): the slide along the surface loses up to 0.6 of the speed taken away.
-				Vector3 lSlide = lBody.velocity - lNormal * Vector3.Dot(lBody.velocity, lNormal);
-				float lSlideSpeed = lSlide.magnitude;
-				if (lSlideSpeed > 0f) lBody.velocity -= lSlide * (Mathf.Min(lSlideSpeed, -lInto * 0.6f) / lSlideSpeed);
-			}
+			if (lInto < 0f) lBody.velocity -= lNormal * lInto;
 		}
 		static void Send(KeyValuePair<Collider, Collider> pair, bool trigger, string phase, Vector3 point)
 		{
