@@ -1385,18 +1385,20 @@ public class Part021Tests : IDisposable
     }
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro
-    // and Grimroc with the arena's Grimroc, General Magmar) fight Clay in mission 1's level set up as the combat loader does: their
-    // attacks hurt him (Jestro's phase 1 fireball, General Magmar's mighty blow), a hit takes them to their second phase (Reex's
-    // clothesline with Roog, Lavaria's triple fire breath, General Magmar's enrage and rock ripper), and they attack again
-    // (Grimroc's next smash).
+    // and Grimroc with the arena's Grimroc, General Magmar, General Magmar's vehicle) fight Clay in mission 1's level set up as the
+    // combat loader does: their attacks hurt him (Jestro's phase 1 fireball, General Magmar's mighty blow, the vehicle's drive-by
+    // spikes), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, General Magmar's
+    // enrage and rock ripper, the vehicle's once it drives back in), and they attack again (Grimroc's next smash).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
-            EEnemy.ARENA_GRIMROC, EEnemy.GENERAL_MAGMAR })
+            EEnemy.ARENA_GRIMROC, EEnemy.GENERAL_MAGMAR, EEnemy.GENERAL_MAGMAR_VEHICLE })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             EngineLoop.Step(100);
+            // The combat camera CombatManager.LoadingCompleted keeps (the vehicle ignores its side colliders).
+            typeof(CombatManager).GetField("m_CombatCamera", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, Object.FindObjectOfType<CombatCamera>());
             EnemyData lData = EEnemyMap.GetEnemyData(lEnemy);
             foreach (EnemyPreloadingData lSub in lData.EnemiesToPreload)
             {
@@ -1422,7 +1424,9 @@ public class Part021Tests : IDisposable
                 EngineLoop.Step(450);
                 lBoss.SetPaused(false);
             }
-            lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
+            // Clay faces the vehicle's wheels, off its drive row: a contact's knockback (30) would slide him off the level, as
+            // nothing in the engine stand-in stops a knocked-back body.
+            lKnight.transform.position = lBoss.transform.position + (lBoss is GeneralMagmarVehicle ? new Vector3(0f, 0f, 5f) : new Vector3(6f, 0f, 0f));
 
             for (int i = 0; i < 40 && lKnight.HP == lKnight.MaxHP; i++)
             {
@@ -1430,6 +1434,11 @@ public class Part021Tests : IDisposable
             }
             Assert.True(lKnight.HP < lKnight.MaxHP, lEnemy + " hurts Clay");
             lBoss.ReceiveHit(new HitData(lBoss.MaxHP / 2, lKnight));
+            // The vehicle takes its next phase once back idle on the screen (GeneralMagmarVehicle.checkPhase).
+            for (int i = 0; i < 60 && lBoss is GeneralMagmarVehicle && CombatManager.Instance.CurrentBossPhase == 0; i++)
+            {
+                EngineLoop.Step(30);
+            }
             int lHP = lKnight.HP;
             for (int i = 0; i < 60 && lKnight.HP == lHP; i++)
             {
@@ -1437,7 +1446,7 @@ public class Part021Tests : IDisposable
             }
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.Equal(1, lBoss is Jestro || lBoss is GeneralMagmar ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss)));
+            Assert.Equal(1, lBoss is Jestro || lBoss is GeneralMagmar || lBoss is GeneralMagmarVehicle ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss)));
             Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
             ResetGame();
         }

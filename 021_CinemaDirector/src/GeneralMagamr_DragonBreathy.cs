@@ -100,6 +100,7 @@ public class GeneralMagmarVehicle_DragonBreath : MonoBehaviour
 		if(m_PlayingFx != null)
 		{
 			m_PlayingFx.AddToPool();
+			m_PlayingFx = null;
 		}		
 		// Signals the owner that it may now call CreateFireBreath; CycloneAttack is left true.
 		m_FireBreathingAttack = true;
@@ -121,6 +122,7 @@ public class GeneralMagmarVehicle_DragonBreath : MonoBehaviour
 		if(m_DragonBreathFx != null)
 		{
 			m_DragonBreathFx.AddToPool();
+			m_DragonBreathFx = null;
 		}
 		
 		m_IsAttackActive = false;
