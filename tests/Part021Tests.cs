@@ -1385,19 +1385,20 @@ public class Part021Tests : IDisposable
     }
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
-    // Grimroc with the arena's Grimroc, the Beastmaster, Whiparella, Flama, Moldron, Jestro's final battle, Monstrox) fight Clay in
-    // mission 1's level set up as the combat loader does: their attacks hurt him (Jestro's phase 1 fireball, the Beastmaster's
-    // arrows, Whiparella's tail slash, Flama's fireballs, Moldron's boulder, the final battle's colossus crush, Monstrox's lightning
-    // ball), a hit takes them to their second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's
-    // spirit vortex beside his arrows, Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's
-    // at the end of his attack, the final battle's cosmic ray, Monstrox's cast of the forbidden power), and they attack again
-    // (Grimroc's next smash, Moldron's stone burst).
+    // Grimroc with the arena's Grimroc, the Beastmaster, Whiparella, Flama, Moldron, Jestro's final battle, Monstrox, General Magmar
+    // and his vehicle) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt him (Jestro's phase 1
+    // fireball, the Beastmaster's arrows, Whiparella's tail slash, Flama's fireballs, Moldron's boulder, the final battle's colossus
+    // crush, Monstrox's lightning ball, General Magmar's mighty blow, the vehicle's drive-by spikes), a hit takes them to their
+    // second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's spirit vortex beside his arrows,
+    // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack, the
+    // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
+    // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst).
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
             EEnemy.ARENA_GRIMROC, EEnemy.LAVALAND_BEASTMASTER, EEnemy.LAVALAND_WHIPARELLA, EEnemy.LAVALAND_FLAMA, EEnemy.LAVALAND_MOLDRON,
-            EEnemy.JESTRO_FINAL_BATTLE, EEnemy.MONSTROX })
+            EEnemy.JESTRO_FINAL_BATTLE, EEnemy.MONSTROX, EEnemy.GENERAL_MAGMAR, EEnemy.GENERAL_MAGMAR_VEHICLE })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
             // The combat HUD, handed to the combat manager as its intro does (Whiparella's orbs of fear lock its power buttons).
@@ -1408,6 +1409,8 @@ public class Part021Tests : IDisposable
             }
             typeof(CombatManager).GetField("mCombatHUD", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, lHud.Value);
             EngineLoop.Step(100);
+            // The combat camera CombatManager.LoadingCompleted keeps (the vehicle ignores its side colliders).
+            typeof(CombatManager).GetField("m_CombatCamera", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, Object.FindObjectOfType<CombatCamera>());
             EnemyData lData = EEnemyMap.GetEnemyData(lEnemy);
             foreach (EnemyPreloadingData lSub in lData.EnemiesToPreload)
             {
@@ -1446,7 +1449,9 @@ public class Part021Tests : IDisposable
                 EngineLoop.Step(450);
                 lBoss.SetPaused(false);
             }
-            lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
+            // Clay faces the vehicle's wheels, off its drive row: a contact's knockback (30) would slide him off the level, as
+            // nothing in the engine stand-in stops a knocked-back body.
+            lKnight.transform.position = lBoss.transform.position + (lBoss is GeneralMagmarVehicle ? new Vector3(0f, 0f, 5f) : new Vector3(6f, 0f, 0f));
 
             for (int i = 0; i < 40 && lKnight.HP == lKnight.MaxHP; i++)
             {
@@ -1463,9 +1468,10 @@ public class Part021Tests : IDisposable
                 : lBoss is Flama ? typeof(Flama).GetField("m_FlamaPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : lBoss is Lavaria ? typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : typeof(EnemyController).GetField("m_CurrentPhase", BindingFlags.NonPublic | BindingFlags.Instance);
-            Func<int> lPhaseNow = () => lBoss is Jestro ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss));
+            Func<int> lPhaseNow = () => lBoss is Jestro || lBoss is GeneralMagmar || lBoss is GeneralMagmarVehicle ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss));
             int lHP = lKnight.HP;
-            // Moldron takes his next phase when his attack ends: hurts before it are not the second phase's.
+            // Moldron takes his next phase when his attack ends, the vehicle once back idle on the screen
+            // (GeneralMagmarVehicle.checkPhase): hurts before it are not the second phase's.
             for (int i = 0; i < 60 && (lKnight.HP == lHP || lPhaseNow() != 1); i++)
             {
                 if (lPhaseNow() != 1)
