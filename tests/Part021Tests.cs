@@ -2294,12 +2294,13 @@ public class Part021Tests : IDisposable
 
     // s6-onboard
     // G21: from the save the Onboarding example ends in (ShowArrowOnMission_1_3), mission 1_3 (the mission of order 2, three
-    // combat zones) is driven to from the map and its fight button starts it; its first zone's fight finds Aaron.
+    // combat zones) is driven to from the map and fought: its zones' fights find Aaron, Axl and Lance, to the result screen.
     [Fact]
-    public void G21_TheOnboardingsMissionOneThreeFindsAaronInItsFirstZone()
+    public void G21_TheOnboardingsMissionOneThreeFindsAaronAxlAndLanceInItsThreeZones()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding1_3.txt")));
         Assert.Equal(2, CombatManager.Instance.MissionData.MissionOrder);
-        Assert.Equal(EOnboardingStep.MissionEventFindAxl, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(2));
+        Assert.Equal(EOnboardingStep.DialogMerlokThirdPower, OnboardingManager.Instance.CurrentOnboardingStep);
     }
 }
