@@ -2294,13 +2294,14 @@ public class Part021Tests : IDisposable
 
     // s6-onboard
     // G21: from the save the Onboarding example ends in (ShowArrowOnMission_1_3), mission 1_3 (the mission of order 2, three
-    // combat zones) is driven to from the map and fought: its zones' fights find Aaron, Axl and Lance, to the result screen.
+    // combat zones) is driven to from the map and fought: its zones' fights find Aaron, Axl and Lance, to the result screen; back
+    // on the map Merlok's third power dialog, the arrowed Fortrex menu button and its arrowed power collection button.
     [Fact]
-    public void G21_TheOnboardingsMissionOneThreeFindsAaronAxlAndLanceInItsThreeZones()
+    public void G21_TheOnboardingsMissionOneThreeFindsAaronAxlAndLanceThenMerlokSendsToThePowerCollection()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding1_3.txt")));
-        Assert.Equal(2, CombatManager.Instance.MissionData.MissionOrder);
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(2));
-        Assert.Equal(EOnboardingStep.DialogMerlokThirdPower, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.PowerCollection, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EOnboardingStep.GiveThirdPower, OnboardingManager.Instance.CurrentOnboardingStep);
     }
 }

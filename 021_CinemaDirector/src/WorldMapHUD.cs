@@ -16,6 +16,7 @@ public class WorldMapHUD : UIScreen
     public Transform m_CompassParent;
     public Camera m_WorldCamera;
     public GameObject m_QuestNotifIcon;
+    public Button m_FortrexMenuButton;
     /// <summary>
     /// The gauntlet's mission of each boss, by boss index.
     /// </summary>
@@ -45,6 +46,24 @@ public class WorldMapHUD : UIScreen
     private void Start()
     {
         MonoSingleton<UnityScreenManagerGame>.Instance.HideTransition();
+        InitOnboarding();
+    }
+
+    /// <summary>
+    /// Back from the onboarding's mission 1_3: Merlok's third power dialog, then the arrow on the Fortrex menu button.
+    /// </summary>
+    private void InitOnboarding()
+    {
+        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.DialogMerlokThirdPower)
+        {
+            DialogManager.Instance.ShowDialog(EDialog.DialogMerlokThirdPower, OnDialogMerlokThirdPowerDone);
+        }
+    }
+
+    private void OnDialogMerlokThirdPowerDone()
+    {
+        OnboardingManager.Instance.CompleteCurrentStep();
+        OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_FortrexMenuButton.transform, m_ScreenCameras[0]);
     }
 
     public void SetButtonsInteractability(bool aInteractable)
@@ -119,6 +138,11 @@ public class WorldMapHUD : UIScreen
     /// </summary>
     public void OnFortrexMenuClick()
     {
+        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOnFortrexMenu2)
+        {
+            OnboardingManager.Instance.CompleteCurrentStep();
+            OnboardingManager.Instance.HideTutorialArrow();
+        }
         MonoSingleton<WorldMapManager>.Instance.m_Fortrex.DisableControls(false);
         UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.FortrexMenu);
     }
