@@ -2295,13 +2295,15 @@ public class Part021Tests : IDisposable
     // s6-onboard
     // G21: from the save the Onboarding example ends in (ShowArrowOnMission_1_3), mission 1_3 (the mission of order 2, three
     // combat zones) is driven to from the map and fought: its zones' fights find Aaron, Axl and Lance, to the result screen; back
-    // on the map Merlok's third power dialog, the arrowed Fortrex menu button and its arrowed power collection button.
+    // on the map Merlok's third power dialog, the arrowed Fortrex menu button and its arrowed power collection button; the save's
+    // Rushing Strike unlock shows first, and the collection opened again gives the third power.
     [Fact]
-    public void G21_TheOnboardingsMissionOneThreeFindsAaronAxlAndLanceThenMerlokSendsToThePowerCollection()
+    public void G21_TheOnboardingsMissionOneThreeFindsAaronAxlAndLanceThenTheCollectionGivesTheThirdPower()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding1_3.txt")));
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(2));
         Assert.Equal(EScene.PowerCollection, UnityScreenManagerGame.Instance.CurrentLevel);
-        Assert.Equal(EOnboardingStep.GiveThirdPower, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.POISON_BURST));
+        Assert.Equal(EOnboardingStep.ShowArrowOnMission_1_4, OnboardingManager.Instance.CurrentOnboardingStep);
     }
 }
