@@ -2306,4 +2306,17 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.POISON_BURST));
         Assert.Equal(EOnboardingStep.ShowArrowOnMission_1_4, OnboardingManager.Instance.CurrentOnboardingStep);
     }
+
+    // G21: from the save Onboarding1_3 ends in (ShowArrowOnMission_1_4), mission 1_4 (order 3) is won, which completes
+    // PlayJestroIntro, then mission 2_1 (order 4), whose fight takes Macy beside Clay (CutSceneKnightsUnite) and whose win
+    // completes that step: the save is at ShowArrowOnMission_2_2.
+    [Fact]
+    public void G21_TheOnboardingsMissionsOneFourAndTwoOneAreWonToTheArrowOnMissionTwoTwo()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding1_4.txt")));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(3));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(4));
+        Assert.Contains(EKnightType.Macy, ProgressionManager.Instance.GetParty());
+        Assert.Equal(EOnboardingStep.ShowArrowOnMission_2_2, OnboardingManager.Instance.CurrentOnboardingStep);
+    }
 }
