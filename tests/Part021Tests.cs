@@ -1575,12 +1575,14 @@ public class Part021Tests : IDisposable
     }
 
     // G42, G43: the fight button of the mission of order 5 plays the battle suit cutscene (its scene's launcher): Merlok's
-    // line waits for taps, back is refused with the notice the code shows, Clay answers, and the cutscene ends on the map.
+    // line waits for taps, back is refused with the notice the code shows, Clay answers, and the cutscene ends in the mission's
+    // flow: its mech mission's scan (the onboarding's dash tutorial is not on, so the scan comes first).
     [Fact]
-    public void G42_TheMissionOfOrderFivePlaysTheBattleSuitCutsceneWithItsDialogThenTheMap()
+    public void G42_TheMissionOfOrderFivePlaysTheBattleSuitCutsceneWithItsDialogThenItsMechMission()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("BattleSuitCutscene.txt") }));
-        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EScene.TryPowerMech, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(5, CombatTransitionManager.Instance.CurrentMissionData.MissionOrder);
         Assert.True(OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.CutSceneMechIntro));
         Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.BATTLE_SUIT));
     }
@@ -2318,5 +2320,17 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(4));
         Assert.Contains(EKnightType.Macy, ProgressionManager.Instance.GetParty());
         Assert.Equal(EOnboardingStep.ShowArrowOnMission_2_2, OnboardingManager.Instance.CurrentOnboardingStep);
+    }
+
+    // G21: from the save Onboarding1_4 ends in (ShowArrowOnMission_2_2), mission 2_2 (order 5, a mech mission) plays the battle
+    // suit cutscene, after which the mission's flow starts the mech fight at once (ExplainDash: ClayMech and Clay, no scan); the
+    // fight's intro completes ExplainDash and shows the dash tutorial popup (the step WinMission_2_2).
+    [Fact]
+    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneToTheMechFightsDashTutorial()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_2.txt")));
+        Assert.Equal(5, CombatManager.Instance.MissionData.MissionOrder);
+        Assert.Contains(EKnightType.ClayMech, ProgressionManager.Instance.GetParty());
+        Assert.Equal(EOnboardingStep.WinMission_2_2, OnboardingManager.Instance.CurrentOnboardingStep);
     }
 }
