@@ -2324,13 +2324,16 @@ public class Part021Tests : IDisposable
 
     // G21: from the save Onboarding1_4 ends in (ShowArrowOnMission_2_2), mission 2_2 (order 5, a mech mission) plays the battle
     // suit cutscene, after which the mission's flow starts the mech fight at once (ExplainDash: ClayMech and Clay, no scan); the
-    // fight's intro completes ExplainDash and shows the dash tutorial popup (the step WinMission_2_2).
+    // fight's intro completes ExplainDash and shows the dash tutorial popup (the step WinMission_2_2); the goblin knocks the mech
+    // out, Clay fights on, the repaired mech is entered again and the fight ends on its chest.
     [Fact]
-    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneToTheMechFightsDashTutorial()
+    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneToTheMechFightsDashTutorialAndItsChest()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_2.txt")));
         Assert.Equal(5, CombatManager.Instance.MissionData.MissionOrder);
         Assert.Contains(EKnightType.ClayMech, ProgressionManager.Instance.GetParty());
         Assert.Equal(EOnboardingStep.WinMission_2_2, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.False(CombatManager.Instance.IsMechDown());
+        Assert.False(EnemySpawnManager.Instance.IsFightOngoing);
     }
 }
