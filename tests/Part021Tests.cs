@@ -1626,12 +1626,14 @@ public class Part021Tests : IDisposable
     }
 
     // G42, G43: the fight button of the mission of order 5 plays the battle suit cutscene (its scene's launcher): Merlok's
-    // line waits for taps, back is refused with the notice the code shows, Clay answers, and the cutscene ends on the map.
+    // line waits for taps, back is refused with the notice the code shows, Clay answers, and the cutscene ends in the mission's
+    // flow: its mech mission's scan (the onboarding's dash tutorial is not on, so the scan comes first).
     [Fact]
-    public void G42_TheMissionOfOrderFivePlaysTheBattleSuitCutsceneWithItsDialogThenTheMap()
+    public void G42_TheMissionOfOrderFivePlaysTheBattleSuitCutsceneWithItsDialogThenItsMechMission()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("BattleSuitCutscene.txt") }));
-        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EScene.TryPowerMech, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(5, CombatTransitionManager.Instance.CurrentMissionData.MissionOrder);
         Assert.True(OnboardingManager.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.CutSceneMechIntro));
         Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.BATTLE_SUIT));
     }
@@ -2341,5 +2343,48 @@ public class Part021Tests : IDisposable
         {
             Application.logMessageReceived -= vOnLog;
         }
+    }
+
+    // s6-onboard
+    // G21: from the save the Onboarding example ends in (ShowArrowOnMission_1_3), mission 1_3 (the mission of order 2, three
+    // combat zones) is driven to from the map and fought: its zones' fights find Aaron, Axl and Lance, to the result screen; back
+    // on the map Merlok's third power dialog, the arrowed Fortrex menu button and its arrowed power collection button; the save's
+    // Rushing Strike unlock shows first, and the collection opened again gives the third power.
+    [Fact]
+    public void G21_TheOnboardingsMissionOneThreeFindsAaronAxlAndLanceThenTheCollectionGivesTheThirdPower()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding1_3.txt")));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(2));
+        Assert.Equal(EScene.PowerCollection, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.POISON_BURST));
+        Assert.Equal(EOnboardingStep.ShowArrowOnMission_1_4, OnboardingManager.Instance.CurrentOnboardingStep);
+    }
+
+    // G21: from the save Onboarding1_3 ends in (ShowArrowOnMission_1_4), mission 1_4 (order 3) is won, which completes
+    // PlayJestroIntro, then mission 2_1 (order 4), whose fight takes Macy beside Clay (CutSceneKnightsUnite) and whose win
+    // completes that step: the save is at ShowArrowOnMission_2_2.
+    [Fact]
+    public void G21_TheOnboardingsMissionsOneFourAndTwoOneAreWonToTheArrowOnMissionTwoTwo()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding1_4.txt")));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(3));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(4));
+        Assert.Contains(EKnightType.Macy, ProgressionManager.Instance.GetParty());
+        Assert.Equal(EOnboardingStep.ShowArrowOnMission_2_2, OnboardingManager.Instance.CurrentOnboardingStep);
+    }
+
+    // G21: from the save Onboarding1_4 ends in (ShowArrowOnMission_2_2), mission 2_2 (order 5, a mech mission) plays the battle
+    // suit cutscene, after which the mission's flow starts the mech fight at once (ExplainDash: ClayMech and Clay, no scan); the
+    // fight's intro completes ExplainDash and shows the dash tutorial popup (the step WinMission_2_2); the goblin knocks the mech
+    // out, Clay fights on, the repaired mech is entered again and the fight ends on its chest.
+    [Fact]
+    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneToTheMechFightsDashTutorialAndItsChest()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_2.txt")));
+        Assert.Equal(5, CombatManager.Instance.MissionData.MissionOrder);
+        Assert.Contains(EKnightType.ClayMech, ProgressionManager.Instance.GetParty());
+        Assert.Equal(EOnboardingStep.WinMission_2_2, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.False(CombatManager.Instance.IsMechDown());
+        Assert.False(EnemySpawnManager.Instance.IsFightOngoing);
     }
 }
