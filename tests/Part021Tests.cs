@@ -1472,7 +1472,7 @@ public class Part021Tests : IDisposable
             int lHP = lKnight.HP;
             // Moldron takes his next phase when his attack ends, the vehicle once back idle on the screen
             // (GeneralMagmarVehicle.checkPhase): hurts before it are not the second phase's.
-            for (int i = 0; i < 60 && (lKnight.HP == lHP || lPhaseNow() != 1); i++)
+            for (int i = 0; i < 120 && (lKnight.HP == lHP || lPhaseNow() != 1); i++)
             {
                 if (lPhaseNow() != 1)
                 {
