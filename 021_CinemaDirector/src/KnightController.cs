@@ -322,7 +322,7 @@ public abstract class KnightController : CharacterController
 
 		// Reading .material makes per-renderer material instances, so the glow only affects this
 		// knight.
-		Material head = m_VisualReference.m_HelmetPart.GetComponent<SkinnedMeshRenderer>().material;
+		Material head = KnightVisualRef.m_HelmetPart.GetComponent<SkinnedMeshRenderer>().material;
 		Material chest = m_VisualReference.ChestPart.GetComponent<SkinnedMeshRenderer>().material;
 		Material leg = m_VisualReference.m_BasePart.GetComponent<SkinnedMeshRenderer>().material;
         Material arms = m_VisualReference.m_ArmsPart ? m_VisualReference.m_ArmsPart.GetComponent<SkinnedMeshRenderer>().material : null;
