@@ -76,7 +76,7 @@ public class QuakeBallPower : Power
     {
         if (null != m_Ball)
         {
-            m_Ball.GetComponentInChildren<TrailRenderer>().enabled = true;
+            m_Ball.GetComponentInChildren<TrailRenderer>(true).enabled = true;
 
             m_Ball.OnLifeCompleted -= OnBallLifeCompleted;
             m_Ball = null;

@@ -122,7 +122,7 @@ public class SnapperStandPower : Power
         if (m_Shell)
         {
             // Re-enables the trail so the next use from the pool shows it.
-            m_Shell.GetComponentInChildren<TrailRenderer>().enabled = true;
+            m_Shell.GetComponentInChildren<TrailRenderer>(true).enabled = true;
             m_Shell.OnLifeCompleted -= new Action(OnShellLifeCompleted);
             m_Shell.GetComponent<PlayingFX>().AddToPool();
             m_Shell = null;

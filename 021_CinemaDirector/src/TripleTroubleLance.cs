@@ -350,9 +350,9 @@ public class TripleTroubleLance : UnityBehaviour
 
 
       var fx = GetComponent<PlayingFX>();
-      if( fx )
+      if( fx && fx.gameObject.activeInHierarchy )
       {
-        // A cancel removes the FX at once; a normal end waits for the out animation.
+        // A cancel has already put the FX back in its pool; a normal end waits for the out animation.
         fx.FadeAndAddToPool( isPowerCancelled ? 0.0f : m_Data.m_OutAnimDuration );
       }
     }
