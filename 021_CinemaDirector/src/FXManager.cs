@@ -464,6 +464,10 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.FIREBALL_IMPACT, 3);
 		AddGenericCombatPool(EFX.DARK_PROJECTILE_IMPACT, 3);
 
+		//FX the Thundershock status plays on the knight's weapon from this pool
+		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_TRAIL, 1);
+		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_HIT, 3);
+
 		return mCombatGenericPoolGroup.Load(new Action<PoolGroup>(OnGenericPoolLoaded));
 	}
 
