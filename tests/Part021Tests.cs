@@ -2052,21 +2052,11 @@ public class Part021Tests : IDisposable
         "FLAME_WRECK",
         "GLOBE_OF_LIGHT",
         "GREATEST_HITS",
-        "HASTE",
         "HORRIBLE_HUNGER",
         "KINGS_ROSE",
         "MANOWAR",
         "MECH_MASTER",
         "METAL_MORPHOSIS",
-        "POWER_OF_SQUIRREL",
-        "PROTECTIVE_FORTRESS",
-        "QUAKE_BALL",
-        "RELENTLESS_RUST",
-        "SNAPPER_STAND",
-        "THUNDERSHOCK",
-        "TRIPLE_TROUBLE",
-        "ULTRA_ARMOUR_AWESOME_SAUCE",
-        "VICIOUS_VOLTAGE",
     };
 
     [Fact]
