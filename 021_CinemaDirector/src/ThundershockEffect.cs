@@ -24,7 +24,7 @@ public class ThundershockEffect : StatusEffect
 			{
 				// The weapon effect is added without the target's null and immunity checks used
 				// below.
-				PlayingFX weaponFx = MonoSingleton<FXManager>.Instance.PlayFX(mTypedData.m_StatusEffectFX, Vector3.zero, Vector3.up, 0.0f);
+				PlayingFX weaponFx = MonoSingleton<FXManager>.Instance.PlayFX(mTypedData.m_StatusEffectFX, Vector3.zero, Vector3.up, 0.0f, "Power");
 				mKnight.AddWeaponFX(weaponFx);
 			}
 			else
