@@ -2307,4 +2307,15 @@ public class Part021Tests : IDisposable
         Assert.Equal(EKnightType.ClayMech, ProgressionManager.Instance.m_SelectedKnightType);
         Assert.Equal(10, InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.ClayMech, EBlueprintEquipmentSlotType.Weapon));
     }
+
+    // Issue 26, G20: in a mech mission's pre-combat (the scan level's flow) the weakness evaluation screen's gem button opens
+    // the gem equip screen that flow loaded and keeps hidden, over the weakness screen.
+    [Fact]
+    public void TheWeaknessScreensGemButtonOpensTheGemEquipScreen()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WeaknessScreens.txt") }));
+
+        Assert.NotNull(Shown<EquipGemScreen>());
+        Assert.NotNull(Shown<WeaknessEvaluationScreen>());
+    }
 }
