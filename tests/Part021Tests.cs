@@ -2377,4 +2377,31 @@ public class Part021Tests : IDisposable
         Assert.False(CombatManager.Instance.IsMechDown());
         Assert.False(EnemySpawnManager.Instance.IsFightOngoing);
     }
+
+    // s6-screensA
+    // Issue 26, G20: a mech mission won that drops a blueprint: mission 21 fought as a debug player (the cheat screen's battle
+    // panel boosts the mech's attack), the chest of its last fight (the third of the rarity cycle, a silver one) drops a
+    // ClayMech weapon blueprint, the tenth its upgrade needs, so the blueprint result offers the mech upgrade, whose button
+    // goes to the mech upgrade room with the ClayMech selected.
+    [Fact]
+    public void AMechWinsBlueprintResultGoesToTheMechUpgradeRoom()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("MechBlueprintResult.txt")));
+
+        Assert.Equal(EScene.MechUpgradeRoom, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.MechUpgradeScreen));
+        Assert.Equal(EKnightType.ClayMech, ProgressionManager.Instance.m_SelectedKnightType);
+        Assert.Equal(10, InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.ClayMech, EBlueprintEquipmentSlotType.Weapon));
+    }
+
+    // Issue 26, G20: in a mech mission's pre-combat (the scan level's flow) the weakness evaluation screen's gem button opens
+    // the gem equip screen that flow loaded and keeps hidden, over the weakness screen.
+    [Fact]
+    public void TheWeaknessScreensGemButtonOpensTheGemEquipScreen()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WeaknessScreens.txt") }));
+
+        Assert.NotNull(Shown<EquipGemScreen>());
+        Assert.NotNull(Shown<WeaknessEvaluationScreen>());
+    }
 }
