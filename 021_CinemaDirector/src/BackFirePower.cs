@@ -156,10 +156,10 @@ public class BackFirePower : Power
 
 		if( m_Orbs!= null) {
 			// Only orbs still in the list are killed; thrown orbs are already removed and are left
-			// to finish their flight.
+			// to finish their flight. A cancel has already put them back in their pool.
 			for(int i=0;i<m_Orbs.Count; i++ ) {
 				BackFireOrb j_Orb = m_Orbs[i];
-				if( j_Orb != null ) {
+				if( j_Orb != null && j_Orb.gameObject.activeInHierarchy ) {
 					j_Orb.Kill();
 				}
 			}

@@ -113,7 +113,8 @@ public class DrainingScarfPower : Power
     protected override void ManagePowerDone (bool a_IsPowerCanceled)
     {
 
-		if (m_ActivationFX)
+		// A cancel has already put both effects back in their pool.
+		if (m_ActivationFX && m_ActivationFX.gameObject.activeInHierarchy)
         {
             m_ActivationFX.Stop();
             m_GenericCastingFX.Stop();

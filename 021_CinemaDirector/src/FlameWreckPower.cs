@@ -158,7 +158,7 @@ public class FlameWreckPower : Power
             m_WeaponFX.GetComponent<MeleeWeaponTrail>().enabled = false;
             // Both trails are turned off here, relying on the hammer effect having been created
             // whenever the weapon effect was.
-            m_HammerFX.GetComponentInChildren<MeleeWeaponTrail>().enabled = false;
+            m_HammerFX.GetComponentInChildren<MeleeWeaponTrail>(true).enabled = false;
         }
 
         if(mCaster && mCaster.GetKnightType() == EKnightType.Aaron)

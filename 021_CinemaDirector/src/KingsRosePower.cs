@@ -175,7 +175,7 @@ public class KingsRosePower : Power {
 			for (int i = 0; i < m_PetalList.Count; ++i) {
 				// The PlayingFX is read from the petal object, so petals and FX are taken from the
 				// same object here.
-				FadePetal(m_PetalList[i].GetComponent<PlayingFX>(), true);
+				FadePetal(m_PetalList[i].GetComponent<PlayingFX>(), !a_IsPowerCanceled);
 
 				m_PetalList[i].OnCollected -= OnPetalCollected;
 				m_PetalList[i].KillPetal();

@@ -149,7 +149,8 @@ public class ManowarPower : Power
 		// happens after the power ends.
 		StopAllCoroutines();
 
-		if ( m_TentaclesObject != null ) 
+		// A cancel has already put the tentacles back in their pool.
+		if ( m_TentaclesObject != null && m_TentaclesObject.gameObject.activeInHierarchy ) 
 		{
 			m_TentaclesObject.GetComponentInChildren<Animator>().SetTrigger("out");
 		}

@@ -55,7 +55,8 @@ public class MechMasterPower : Power
         if (a_IsPowerCanceled)
         {
 
-            if(m_CanonsFX != null)
+            // Already back in its pool when the cancel pooled the power's effects.
+            if(m_CanonsFX != null && m_CanonsFX.gameObject.activeInHierarchy)
             {
                 m_CanonsFX.Stop();
                 m_CanonsFX.AddToPool();

@@ -367,15 +367,18 @@ public abstract class Power : UnityBehaviour
 	}
 
 	/// <summary>
-	/// Resets the floor alpha saved when the fade began; this assumes WaitAndFadeZone has already
-	/// stored m_ZoneFloorMat.
+	/// Resets the floor alpha saved when the fade began, once WaitAndFadeZone has stored
+	/// m_ZoneFloorMat (a zone pooled before its floor appeared has none to reset).
 	/// </summary>
 	private void OnZonePooled(PlayingFX aZoneFX)
 	{
 		aZoneFX.OnAddedToPool -= OnZonePooled;
-		Color tempColor = m_ZoneFloorMat.GetColor("_TintColor");
-		tempColor.a = m_ZoneAlphaBaseValue;
-		m_ZoneFloorMat.SetColor("_TintColor", tempColor);
+		if (m_ZoneFloorMat != null)
+		{
+			Color tempColor = m_ZoneFloorMat.GetColor("_TintColor");
+			tempColor.a = m_ZoneAlphaBaseValue;
+			m_ZoneFloorMat.SetColor("_TintColor", tempColor);
+		}
 
 		FXReference fxRef  = aZoneFX.GetComponent<FXReference>();
 		((MonoBehaviour)fxRef.GetSpecificScript(0)).enabled = true;
