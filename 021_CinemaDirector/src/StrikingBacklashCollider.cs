@@ -95,7 +95,7 @@ public class StrikingBacklashCollider : MonoBehaviour, IPoolableObject
 
             aEnemy.ReceiveHit(m_HitData);
 
-            FXManager.Instance.PlayFX(m_Data.m_SmokeFX, aEnemy.transform.position, Vector3.zero, DUST_FX_DURATION);
+            FXManager.Instance.PlayFX(m_Data.m_SmokeFX, aEnemy.transform.position, Vector3.zero, DUST_FX_DURATION, "Power");
         }
     }
 
