@@ -2046,18 +2046,8 @@ public class Part021Tests : IDisposable
     // cameras, which any screen shown in a fight gives). The powers still failing are named here and in the README.
     static readonly string[] s_PowersStillFailing =
     {
-        "BACK_FIRE",
-        "CLEANSING_RAIN",
-        "DRAINING_SCARF",
-        "FLAME_WRECK",
         "GLOBE_OF_LIGHT",
-        "GREATEST_HITS",
         "HASTE",
-        "HORRIBLE_HUNGER",
-        "KINGS_ROSE",
-        "MANOWAR",
-        "MECH_MASTER",
-        "METAL_MORPHOSIS",
         "POWER_OF_SQUIRREL",
         "PROTECTIVE_FORTRESS",
         "QUAKE_BALL",
