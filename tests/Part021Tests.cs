@@ -2356,16 +2356,19 @@ public class Part021Tests : IDisposable
     // G21: from the save Onboarding1_4 ends in (ShowArrowOnMission_2_2), mission 2_2 (order 5, a mech mission) plays the battle
     // suit cutscene, after which the mission's flow starts the mech fight at once (ExplainDash: ClayMech and Clay, no scan); the
     // fight's intro completes ExplainDash and shows the dash tutorial popup (the step WinMission_2_2); the goblin knocks the mech
-    // out, Clay fights on, the repaired mech is entered again and the fight ends on its chest.
+    // out, Clay fights on, the repaired mech is entered again and the fight ends on its chest, whose onboarding blueprints (two
+    // of the silver mech table's first, the ClayMech weapon's) are won; the win completes WinMission_2_2 and the experience
+    // result goes on to the blueprint result.
     [Fact]
-    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneToTheMechFightsDashTutorialAndItsChest()
+    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneToTheMechFightsDashTutorialAndItsChestToTheBlueprintResult()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_2.txt")));
         Assert.Equal(5, CombatManager.Instance.MissionData.MissionOrder);
         Assert.Contains(EKnightType.ClayMech, ProgressionManager.Instance.GetParty());
-        Assert.Equal(EOnboardingStep.WinMission_2_2, OnboardingManager.Instance.CurrentOnboardingStep);
-        Assert.False(CombatManager.Instance.IsMechDown());
-        Assert.False(EnemySpawnManager.Instance.IsFightOngoing);
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(5));
+        Assert.Equal(EOnboardingStep.PopupMechUpgrade, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(2, LootManager.Instance.WonBlueprints.Count(b => b.m_Knight == EKnightType.ClayMech));
+        Assert.NotNull(Shown<ResultScreenBlueprint>());
     }
 
     // s6-screensA
