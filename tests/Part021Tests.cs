@@ -2358,7 +2358,8 @@ public class Part021Tests : IDisposable
     // fight's intro completes ExplainDash and shows the dash tutorial popup (the step WinMission_2_2); the goblin knocks the mech
     // out, Clay fights on, the repaired mech is entered again and the fight ends on its chest, whose onboarding blueprints (two
     // of the silver mech table's first, the ClayMech weapon's) are won; the win completes WinMission_2_2 and the experience
-    // result goes on to the blueprint result.
+    // result goes on to the blueprint result, whose world map button (its mech upgrade button hidden while the step is
+    // PopupMechUpgrade) goes back to the map.
     [Fact]
     public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneToTheMechFightsDashTutorialAndItsChestToTheBlueprintResult()
     {
@@ -2368,7 +2369,7 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(5));
         Assert.Equal(EOnboardingStep.PopupMechUpgrade, OnboardingManager.Instance.CurrentOnboardingStep);
         Assert.Equal(2, LootManager.Instance.WonBlueprints.Count(b => b.m_Knight == EKnightType.ClayMech));
-        Assert.NotNull(Shown<ResultScreenBlueprint>());
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 
     // s6-screensA
