@@ -2361,7 +2361,7 @@ public class Part021Tests : IDisposable
     // result goes on to the blueprint result, whose world map button (its mech upgrade button hidden while the step is
     // PopupMechUpgrade) goes back to the map.
     [Fact]
-    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneToTheMechFightsDashTutorialAndItsChestToTheBlueprintResult()
+    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneThroughTheMechFightsChestAndBlueprintResultBackToTheMap()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_2.txt")));
         Assert.Equal(5, CombatManager.Instance.MissionData.MissionOrder);
