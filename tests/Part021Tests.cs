@@ -2369,14 +2369,14 @@ public class Part021Tests : IDisposable
     }
 
     // s6-screensA
-    // Issue 26, G20: a mech mission won that drops a blueprint: mission 21 fought as a debug player (the cheat screen's battle
-    // panel boosts the mech's attack), the chest of its last fight (the third of the rarity cycle, a silver one) drops a
+    // Issue 26, G20: a mech mission won that drops a blueprint: mission 21 won by play (taps, the dash's swipes and the
+    // combo button; the mech's drag stops it after a dash), the chest of its last fight (the third of the rarity cycle, a silver one) drops a
     // ClayMech weapon blueprint, the tenth its upgrade needs, so the blueprint result offers the mech upgrade, whose button
     // goes to the mech upgrade room with the ClayMech selected.
     [Fact]
     public void AMechWinsBlueprintResultGoesToTheMechUpgradeRoom()
     {
-        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("MechBlueprintResult.txt")));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("MechBlueprintResult.txt") }));
 
         Assert.Equal(EScene.MechUpgradeRoom, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.MechUpgradeScreen));
