@@ -51,6 +51,7 @@ public class WorldMapHUD : UIScreen
 
     /// <summary>
     /// Back from the onboarding's mission 1_3: Merlok's third power dialog, then the arrow on the Fortrex menu button.
+    /// Back from mission 2_2: the mech upgrade teaser, then the arrow on the Fortrex menu button.
     /// </summary>
     private void InitOnboarding()
     {
@@ -58,9 +59,19 @@ public class WorldMapHUD : UIScreen
         {
             DialogManager.Instance.ShowDialog(EDialog.DialogMerlokThirdPower, OnDialogMerlokThirdPowerDone);
         }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupMechUpgrade)
+        {
+            UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PopupMechUpgradeTeaser, (Action)OnPopupMechUpgradeClosed);
+        }
     }
 
     private void OnDialogMerlokThirdPowerDone()
+    {
+        OnboardingManager.Instance.CompleteCurrentStep();
+        OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_FortrexMenuButton.transform, m_ScreenCameras[0]);
+    }
+
+    private void OnPopupMechUpgradeClosed()
     {
         OnboardingManager.Instance.CompleteCurrentStep();
         OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_FortrexMenuButton.transform, m_ScreenCameras[0]);
@@ -138,7 +149,8 @@ public class WorldMapHUD : UIScreen
     /// </summary>
     public void OnFortrexMenuClick()
     {
-        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOnFortrexMenu2)
+        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOnFortrexMenu2
+            || OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOnFortrexMenu)
         {
             OnboardingManager.Instance.CompleteCurrentStep();
             OnboardingManager.Instance.HideTutorialArrow();
