@@ -2398,4 +2398,18 @@ public class Part021Tests : IDisposable
         Assert.NotNull(Shown<EquipGemScreen>());
         Assert.NotNull(Shown<WeaknessEvaluationScreen>());
     }
+
+    // s8-mechup
+    // G21: from the save Onboarding2_2 ends in (PopupMechUpgrade), the map shows the mech upgrade teaser, whose close arrows the
+    // Fortrex menu button; the menu's arrowed mech upgrade button goes to the mech upgrade room, where Merlok's memory bits and
+    // blueprints pay the arrowed ClayMech weapon's upgrade, which completes UpgradeLvl01-05 (ShowArrowOnMission_2_3, saved); the
+    // arrowed back button goes back to the map.
+    [Fact]
+    public void G21_TheOnboardingsMechUpgradeTeaserLeadsThroughTheFortrexMenuToTheClayMechWeaponUpgradeAndBackToTheMap()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("OnboardingMechUpgrade.txt")));
+        Assert.Equal(2, ProgressionManager.Instance.EquipmentProgression.GetKnightProgression(EKnightType.ClayMech).ProgressionByEquipmentSlot[(int)EBlueprintEquipmentSlotType.Weapon].Level);
+        Assert.Equal(EOnboardingStep.ShowArrowOnMission_2_3, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+    }
 }
