@@ -51,6 +51,7 @@ public class WorldMapHUD : UIScreen
 
     /// <summary>
     /// Back from the onboarding's mission 1_3: Merlok's third power dialog, then the arrow on the Fortrex menu button.
+    /// Macy's and Aaron's mech unlock popups: their close unlocks the mech.
     /// </summary>
     private void InitOnboarding()
     {
@@ -58,6 +59,20 @@ public class WorldMapHUD : UIScreen
         {
             DialogManager.Instance.ShowDialog(EDialog.DialogMerlokThirdPower, OnDialogMerlokThirdPowerDone);
         }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupMacyMechUnlock)
+        {
+            PopupManagerGame.Instance.ShowMechUnlockPopup(EKnightType.Macy, () => OnMechUnlockPopupClosed(EKnightType.MacyMech));
+        }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupAaronMechUnlock)
+        {
+            PopupManagerGame.Instance.ShowMechUnlockPopup(EKnightType.Aaron, () => OnMechUnlockPopupClosed(EKnightType.AaronMech));
+        }
+    }
+
+    private void OnMechUnlockPopupClosed(EKnightType aMech)
+    {
+        ProgressionManager.Instance.UnlockCharacter(aMech);
+        OnboardingManager.Instance.CompleteCurrentStep();
     }
 
     private void OnDialogMerlokThirdPowerDone()

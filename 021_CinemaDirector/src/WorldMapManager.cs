@@ -282,7 +282,7 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
 
     /// <summary>
     /// The map puts the Fortrex back where and in the zone it was saved, lays out the zone's missions and shops,
-    /// starts the Fortrex with the camera following it and opens its HUD once the level is there.
+    /// starts the Fortrex and its sonar with the camera following it and opens its HUD once the level is there.
     /// </summary>
     private void Start()
     {
@@ -291,6 +291,7 @@ public class WorldMapManager : MonoSingleton<WorldMapManager>
         MonoSingleton<MissionManager>.Instance.InitMissionManager();
         MonoSingleton<MissionManager>.Instance.InitZoneElements(m_FortrexZone);
         m_Fortrex.InitFortrex();
+        m_SonarManager.InitSonarManager();
         WorldCam.InitWorldCam(m_Fortrex.transform);
         UnityScreenManagerGame.Instance.ChangeScreen(EScreen.WorldMapHUD);
     }
