@@ -2398,4 +2398,22 @@ public class Part021Tests : IDisposable
         Assert.NotNull(Shown<EquipGemScreen>());
         Assert.NotNull(Shown<WeaknessEvaluationScreen>());
     }
+
+    // s8-sonar
+    // G21: from the save at PopupMacyMechUnlock (the missions up to order 9 won), the map's HUD shows Macy's mech unlock popup,
+    // whose close unlocks the MacyMech (the step ExplainSonar); leaving mission 9's confirm then locks the map and opens the
+    // sonar tutorial, and a double tap on the Fortrex sends the sonar's pulse, which completes it (WinMission_2_8); the missions
+    // of order 10 to 13 are won (11 completes WinMission_2_8, 13 WinMission_2_10) and back on the map Aaron's mech unlock popup's
+    // close unlocks the AaronMech: the step WinMission_2_11.
+    [Fact]
+    public void G21_TheOnboardingsSonarAndMacysAndAaronsMechUnlocksLeadToWinMissionTwoEleven()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_7.txt")));
+        Assert.True(ProgressionManager.Instance.IsKnightTypeUnlocked(EKnightType.MacyMech));
+        Assert.True(ProgressionManager.Instance.IsKnightTypeUnlocked(EKnightType.AaronMech));
+        Assert.True(ProgressionManager.Instance.m_SonarDailyTutoShown);
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(13));
+        Assert.Equal(EOnboardingStep.WinMission_2_11, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+    }
 }
