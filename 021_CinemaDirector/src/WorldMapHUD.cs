@@ -52,6 +52,7 @@ public class WorldMapHUD : UIScreen
     /// <summary>
     /// Back from the onboarding's mission 1_3: Merlok's third power dialog, then the arrow on the Fortrex menu button.
     /// Back from mission 2_2: the mech upgrade teaser, then the arrow on the Fortrex menu button.
+    /// Macy's and Aaron's mech unlock popups: their close unlocks the mech.
     /// </summary>
     private void InitOnboarding()
     {
@@ -63,6 +64,20 @@ public class WorldMapHUD : UIScreen
         {
             UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PopupMechUpgradeTeaser, (Action)OnPopupMechUpgradeClosed);
         }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupMacyMechUnlock)
+        {
+            PopupManagerGame.Instance.ShowMechUnlockPopup(EKnightType.Macy, () => OnMechUnlockPopupClosed(EKnightType.MacyMech));
+        }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupAaronMechUnlock)
+        {
+            PopupManagerGame.Instance.ShowMechUnlockPopup(EKnightType.Aaron, () => OnMechUnlockPopupClosed(EKnightType.AaronMech));
+        }
+    }
+
+    private void OnMechUnlockPopupClosed(EKnightType aMech)
+    {
+        ProgressionManager.Instance.UnlockCharacter(aMech);
+        OnboardingManager.Instance.CompleteCurrentStep();
     }
 
     private void OnDialogMerlokThirdPowerDone()
