@@ -175,6 +175,10 @@ public class MissionConfirm : UIScreen
 		{
 			OnboardingManager.Instance.HideTutorialArrow();
 		}
+		else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupChallenge && m_MissionData.MissionOrder == 8)
+		{
+			OnChallengeTutoInitialized();
+		}
 	}
 
 	public void HideMissionConfirm()
@@ -239,7 +243,14 @@ public class MissionConfirm : UIScreen
 	private void OnChallengeTutoInitialized()
 	{
 		RData screen = EScreenMap.GetValue(EScreen.ChallengeContextPopup).m_Screen;
-		ScreenManager.Instance.ShowScreen(screen);
+		ScreenManager.Instance.ShowScreen(screen, new System.Action(OnChallengeContextPopupClosed));
+	}
+
+	// The challenge popup read, the challenges unlock and the confirm shows its mission's.
+	private void OnChallengeContextPopupClosed()
+	{
+		OnboardingManager.Instance.CompleteCurrentStep();
+		InitChallenge();
 	}
 
 	public void DeactiveAllButtons(List<int> aExcludedIndex = null, bool aFightButtonActive = false)

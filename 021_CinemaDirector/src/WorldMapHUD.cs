@@ -17,6 +17,7 @@ public class WorldMapHUD : UIScreen
     public Camera m_WorldCamera;
     public GameObject m_QuestNotifIcon;
     public Button m_FortrexMenuButton;
+    public Button m_QuestButton;
     /// <summary>
     /// The gauntlet's mission of each boss, by boss index.
     /// </summary>
@@ -51,6 +52,7 @@ public class WorldMapHUD : UIScreen
 
     /// <summary>
     /// Back from the onboarding's mission 1_3: Merlok's third power dialog, then the arrow on the Fortrex menu button.
+    /// Back from mission 2_4: the quest intro popup, then the arrow on the quest button.
     /// </summary>
     private void InitOnboarding()
     {
@@ -58,6 +60,16 @@ public class WorldMapHUD : UIScreen
         {
             DialogManager.Instance.ShowDialog(EDialog.DialogMerlokThirdPower, OnDialogMerlokThirdPowerDone);
         }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupQuest)
+        {
+            UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.IntroQuestPopup, (Action)OnPopupQuestDone);
+        }
+    }
+
+    private void OnPopupQuestDone()
+    {
+        OnboardingManager.Instance.CompleteCurrentStep();
+        OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_QuestButton.transform, m_ScreenCameras[0]);
     }
 
     private void OnDialogMerlokThirdPowerDone()
@@ -155,6 +167,11 @@ public class WorldMapHUD : UIScreen
 
     public void OnQuestClick()
     {
+        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ClickQuestMenu)
+        {
+            OnboardingManager.Instance.CompleteCurrentStep();
+            OnboardingManager.Instance.HideTutorialArrow();
+        }
         MonoSingleton<PopupManagerGame>.Instance.ShowQuestMenuPopup();
     }
 
