@@ -2398,4 +2398,22 @@ public class Part021Tests : IDisposable
         Assert.NotNull(Shown<EquipGemScreen>());
         Assert.NotNull(Shown<WeaknessEvaluationScreen>());
     }
+
+    // s8-quest
+    // G21: from the save at PopupQuest (missions 5 to 7 won), the map shows the quest intro popup and the arrow on its quest
+    // button; the quest menu holds the close button until the collect quest the onboarding's three powers completed is claimed
+    // (WinMission_2_5), and its close gives the TV power reward (the four forbidden powers); mission 2_5 (order 8) is won, back on
+    // the map the Fortrex stands at it and its confirm shows the challenge popup, whose close unlocks the challenges
+    // (WinMission_2_6); mission 2_6 (order 9) is won: the save is at PopupMacyMechUnlock.
+    [Fact]
+    public void G21_TheOnboardingsQuestIsClaimedThenMissionTwoFiveChallengePopupAndMissionTwoSixAreWonToMacysMechUnlock()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_5.txt")));
+        Assert.True(QuestManager.Instance.m_PowerQuestData[0].m_IsOwned);
+        Assert.True(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.RAVAGING_ROT));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(8));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(9));
+        Assert.True(OnboardingManager.Instance.IsChallengeActive);
+        Assert.Equal(EOnboardingStep.PopupMacyMechUnlock, OnboardingManager.Instance.CurrentOnboardingStep);
+    }
 }
