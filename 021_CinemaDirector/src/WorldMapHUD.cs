@@ -17,6 +17,7 @@ public class WorldMapHUD : UIScreen
     public Camera m_WorldCamera;
     public GameObject m_QuestNotifIcon;
     public Button m_FortrexMenuButton;
+    public Button m_QuestButton;
     /// <summary>
     /// The gauntlet's mission of each boss, by boss index.
     /// </summary>
@@ -53,6 +54,7 @@ public class WorldMapHUD : UIScreen
     /// Back from the onboarding's mission 1_3: Merlok's third power dialog, then the arrow on the Fortrex menu button.
     /// Back from mission 2_2: the mech upgrade teaser, then the arrow on the Fortrex menu button.
     /// Macy's and Aaron's mech unlock popups: their close unlocks the mech.
+    /// Back from mission 2_4: the quest intro popup, then the arrow on the quest button.
     /// </summary>
     private void InitOnboarding()
     {
@@ -72,12 +74,22 @@ public class WorldMapHUD : UIScreen
         {
             PopupManagerGame.Instance.ShowMechUnlockPopup(EKnightType.Aaron, () => OnMechUnlockPopupClosed(EKnightType.AaronMech));
         }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupQuest)
+        {
+            UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.IntroQuestPopup, (Action)OnPopupQuestDone);
+        }
     }
 
     private void OnMechUnlockPopupClosed(EKnightType aMech)
     {
         ProgressionManager.Instance.UnlockCharacter(aMech);
         OnboardingManager.Instance.CompleteCurrentStep();
+    }
+
+    private void OnPopupQuestDone()
+    {
+        OnboardingManager.Instance.CompleteCurrentStep();
+        OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_QuestButton.transform, m_ScreenCameras[0]);
     }
 
     private void OnDialogMerlokThirdPowerDone()
@@ -182,6 +194,11 @@ public class WorldMapHUD : UIScreen
 
     public void OnQuestClick()
     {
+        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ClickQuestMenu)
+        {
+            OnboardingManager.Instance.CompleteCurrentStep();
+            OnboardingManager.Instance.HideTutorialArrow();
+        }
         MonoSingleton<PopupManagerGame>.Instance.ShowQuestMenuPopup();
     }
 
