@@ -150,7 +150,6 @@ public class CombatManager : MonoSingleton<CombatManager>
 	List<KnightController> mKnightList = new List<KnightController>();
 	List<HitableObject> mDecoyList = new List<HitableObject>();
 
-    [System.NonSerialized]
     public RData m_MagicFluff;
 
     public RData m_AvaNPCRData;
