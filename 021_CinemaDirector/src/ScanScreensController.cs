@@ -1161,12 +1161,19 @@ public class ScanScreensController : MonoBehaviour
         mEvaluationScreen.OnRescanRequested += OnRescan;
         mEvaluationScreen.OnSaveCurrentCombo += OnSaveCurrentComboFromEvaluation;
         mEvaluationScreen.OnTryCurrentCombo += OnTryComboFromEvaluation;
+        mEvaluationScreen.OnForbiddenPowerRequested += OnForbiddenPowerRequested;
 
         mEvaluationScreen.gameObject.SetActive(true);
         mEvaluationRaycaster.enabled = true;
 
         // The second argument is true for every scan type except the mission intro.
         mEvaluationScreen.ShowScreen(m_Scanner, !(m_Scanner.ScanType == EScanType.MechMissionIntro), false);
+
+        // The first forbidden mission points at its forbidden power's elements.
+        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOpenPowerElements && CombatTransitionManager.Instance.IsNextCombatForbidden)
+        {
+            OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(mEvaluationScreen.m_ForbiddenPowerButton.transform, mEvaluationScreen.m_ScreenCameras[0], TutorialArrowScreen.ArrowOrientation.Down, 0f);
+        }
     }
 
     /// -----------------------------------------------------------
@@ -1184,6 +1191,7 @@ public class ScanScreensController : MonoBehaviour
         mEvaluationScreen.OnRescanRequested -= OnRescan;
         mEvaluationScreen.OnSaveCurrentCombo -= OnSaveCurrentComboFromEvaluation;
         mEvaluationScreen.OnTryCurrentCombo -= OnTryComboFromEvaluation;
+        mEvaluationScreen.OnForbiddenPowerRequested -= OnForbiddenPowerRequested;
 
         // The screen is hidden and reset before it is turned off so the next ShowEvaluationScreen
         // starts clean.
@@ -1192,6 +1200,33 @@ public class ScanScreensController : MonoBehaviour
 
         mEvaluationScreen.gameObject.SetActive(false);
         mEvaluationRaycaster.enabled = false;
+    }
+
+    /// -----------------------------------------------------------
+    /// OnForbiddenPowerRequested
+    /// -----------------------------------------------------------
+    void OnForbiddenPowerRequested()
+    {
+        if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.ShowArrowOpenPowerElements)
+        {
+            OnboardingManager.Instance.HideTutorialArrow();
+            OnboardingManager.Instance.CompleteCurrentStep();
+        }
+        StartCoroutine(ShowForbiddenStats());
+    }
+
+    IEnumerator ShowForbiddenStats()
+    {
+        Coroutine<UIScreen> screen = UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.MechMissionForbiddenStats, null);
+        yield return screen.coroutine;
+        MechMissionForbiddenStats forbiddenStats = screen.Value as MechMissionForbiddenStats;
+        forbiddenStats.OnCloseRequested = OnForbiddenStatsClosed;
+        forbiddenStats.SetForbiddenPower(EForbiddenPowerMap.GetForbiddenPowerData(CombatTransitionManager.Instance.CurrentMissionData.m_ForbiddenPower));
+    }
+
+    void OnForbiddenStatsClosed()
+    {
+        UnityScreenManagerGame.Instance.HideWidgetScreen(EScreen.MechMissionForbiddenStats);
     }
 
     /// -----------------------------------------------------------

@@ -15,12 +15,17 @@ public class WeaknessEvaluationScreen : UIScreen
     /// Rescan, save and try: only after a scan of a combo.
     /// </summary>
     public GameObject[] m_ScanButtons = new GameObject[0];
+    /// <summary>
+    /// Opens the forbidden power's elements: only before a forbidden mission's fight.
+    /// </summary>
+    public GameObject m_ForbiddenPowerButton;
 
     public event Action OnBackRequested;
     public event Action OnFightRequested;
     public event Action OnRescanRequested;
     public event Action OnSaveCurrentCombo;
     public event Action OnTryCurrentCombo;
+    public event Action OnForbiddenPowerRequested;
 
     private EquipGemScreen m_GemScreen;
     private KnightSelectorScreen m_KnightScreen;
@@ -64,6 +69,7 @@ public class WeaknessEvaluationScreen : UIScreen
         {
             m_ScanButtons[i].SetActive(aCanRescan);
         }
+        m_ForbiddenPowerButton.SetActive(CombatTransitionManager.Instance.IsNextCombatForbidden);
         m_Buttons.SetActive(!aWaitForButtons);
     }
 
@@ -104,6 +110,11 @@ public class WeaknessEvaluationScreen : UIScreen
     public void OnTryComboClicked()
     {
         Raise(OnTryCurrentCombo);
+    }
+
+    public void OnForbiddenPowerClicked()
+    {
+        Raise(OnForbiddenPowerRequested);
     }
 
     public void OnGemClicked()
