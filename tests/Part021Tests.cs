@@ -2398,4 +2398,21 @@ public class Part021Tests : IDisposable
         Assert.NotNull(Shown<EquipGemScreen>());
         Assert.NotNull(Shown<WeaknessEvaluationScreen>());
     }
+
+    // s8-m23
+    // G21: from the save the mech upgrade ends in (ShowArrowOnMission_2_3), mission 2_3 (order 6, a mech mission) goes through
+    // its scan's saved combo and is won (WinMission_2_3); mission 2_4 (order 7) is the first forbidden power mission
+    // (MECH_FORBIDDEN, Ravaging Rot): before its fight the weakness screen's arrowed forbidden power button opens the forbidden
+    // power's elements (ShowArrowOpenPowerElements), the forbidden intro plays, and its win completes WinMission_2_4: back on
+    // the map the step is PopupQuest (saved).
+    [Fact]
+    public void G21_TheOnboardingsMissionsTwoThreeAndTwoFourAreWonThroughTheForbiddenPowersElementsToThePopupQuest()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_3.txt")));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(6));
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(7));
+        Assert.Equal(EBattleType.MECH_FORBIDDEN, CombatManager.Instance.MissionData.BattleType);
+        Assert.Equal(EOnboardingStep.PopupQuest, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+    }
 }
