@@ -22,6 +22,14 @@ public static class InputScript
 	/// Frames a drag moves over.
 	/// </summary>
 	private const int DRAG_FRAMES = 10;
+	/// <summary>
+	/// Why a press finds nothing to press.
+	/// </summary>
+	private const string NONE_AT_PATH = "no active object at that path";
+	/// <summary>
+	/// Frames between two taps of a tapwhile.
+	/// </summary>
+	private const int TAP_WHILE_FRAMES = 200;
 
 	/// <summary>
 	/// The save the script names on its first line, or null.
@@ -110,6 +118,20 @@ public static class InputScript
 			case "frames":
 				EngineLoop.Step(int.Parse(aWords[1]));
 				return null;
+			case "tapwhile":
+				int vMost = 0;
+				bool vGiven = vCount > 2 && int.TryParse(aWords[vCount - 1], out vMost);
+				string vPath = Join(aWords, vGiven ? 1 : 0);
+				for (int i = 0; i < (vGiven ? vMost : WAIT_FRAMES); i += TAP_WHILE_FRAMES)
+				{
+					string vPressed = Press(vPath, 0, Vector2.zero);
+					if (vPressed != null)
+					{
+						return vPressed == NONE_AT_PATH ? null : vPressed;
+					}
+					EngineLoop.Step(TAP_WHILE_FRAMES);
+				}
+				return string.Format("an object at {0} still there after {1} frames", vPath, vGiven ? vMost : WAIT_FRAMES);
 		}
 		return "unknown step";
 	}
@@ -132,7 +154,7 @@ public static class InputScript
 		GameObject vTarget = Object.FindObjectsOfType<GameObject>().LastOrDefault(g => (g.name == aPath || GetPath(g).EndsWith("/" + aPath)) && (vChild < 0 || g.transform.parent != null && g.transform.parent.childCount > vChild && g.transform.parent.GetChild(vChild) == g.transform));
 		if (vTarget == null)
 		{
-			return "no active object at that path";
+			return NONE_AT_PATH;
 		}
 		Vector2 vPoint;
 		string vError = GetScreenPoint(vTarget, out vPoint);
