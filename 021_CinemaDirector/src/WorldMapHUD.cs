@@ -51,6 +51,7 @@ public class WorldMapHUD : UIScreen
 
     /// <summary>
     /// Back from the onboarding's mission 1_3: Merlok's third power dialog, then the arrow on the Fortrex menu button.
+    /// The shop step: the world minimap, the Fortrex and the HUD held until its Aurumville zoom. Lance's mech unlock popup.
     /// </summary>
     private void InitOnboarding()
     {
@@ -58,6 +59,22 @@ public class WorldMapHUD : UIScreen
         {
             DialogManager.Instance.ShowDialog(EDialog.DialogMerlokThirdPower, OnDialogMerlokThirdPowerDone);
         }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupShop)
+        {
+            MonoSingleton<WorldMapManager>.Instance.m_Fortrex.DisableControls();
+            SetButtonsInteractability(false);
+            OnWorldMinimapClick(false);
+        }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupLanceMechUnlock)
+        {
+            PopupManagerGame.Instance.ShowMechUnlockPopup(EKnightType.Lance, OnLanceMechUnlockPopupClosed);
+        }
+    }
+
+    private void OnLanceMechUnlockPopupClosed()
+    {
+        ProgressionManager.Instance.UnlockCharacter(EKnightType.LanceMech);
+        OnboardingManager.Instance.CompleteCurrentStep();
     }
 
     private void OnDialogMerlokThirdPowerDone()
