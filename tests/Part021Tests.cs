@@ -2398,4 +2398,20 @@ public class Part021Tests : IDisposable
         Assert.NotNull(Shown<EquipGemScreen>());
         Assert.NotNull(Shown<WeaknessEvaluationScreen>());
     }
+
+    // s8-shop
+    // G21: from the save segment D ends in (WinMission_2_11), mission 2_11 (order 14) is won (the step PopupShop, saved); back on
+    // the map the HUD opens the world minimap, whose arrowed Aurumville zoom completes PopupShop; mission 3_1 (order 15) is won
+    // (PopupLanceMechUnlock, saved), back on the map Lance's mech unlock popup's close unlocks the LanceMech (ExplainDashGPI,
+    // saved), then mission 16 is won.
+    [Fact]
+    public void G21_TheOnboardingsEndGoesThroughTheShopMinimapAndLancesMechUnlockToExplainDashGPI()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_11.txt")));
+        Assert.True(new[] { 14, 15, 16 }.All(m => ProgressionManager.Instance.IsMissionCompleted(m)));
+        Assert.True(OnboardingManager.Instance.IsShopUnlocked);
+        Assert.True(ProgressionManager.Instance.IsKnightTypeUnlocked(EKnightType.LanceMech));
+        Assert.Equal(EOnboardingStep.ExplainDashGPI, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+    }
 }
