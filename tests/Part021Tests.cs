@@ -2403,15 +2403,28 @@ public class Part021Tests : IDisposable
     // G21: from the save segment D ends in (WinMission_2_11), mission 2_11 (order 14) is won (the step PopupShop, saved); back on
     // the map the HUD opens the world minimap, whose arrowed Aurumville zoom completes PopupShop; mission 3_1 (order 15) is won
     // (PopupLanceMechUnlock, saved), back on the map Lance's mech unlock popup's close unlocks the LanceMech (ExplainDashGPI,
-    // saved), then mission 16 is won.
+    // saved), then missions 16 and 17 are won.
     [Fact]
     public void G21_TheOnboardingsEndGoesThroughTheShopMinimapAndLancesMechUnlockToExplainDashGPI()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_11.txt")));
-        Assert.True(new[] { 14, 15, 16 }.All(m => ProgressionManager.Instance.IsMissionCompleted(m)));
+        Assert.True(new[] { 14, 15, 16, 17 }.All(m => ProgressionManager.Instance.IsMissionCompleted(m)));
         Assert.True(OnboardingManager.Instance.IsShopUnlocked);
         Assert.True(ProgressionManager.Instance.IsKnightTypeUnlocked(EKnightType.LanceMech));
         Assert.Equal(EOnboardingStep.ExplainDashGPI, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+    }
+
+    // G21: from the save Onboarding2_11 ends in (ExplainDashGPI), mission 18's first zone is won, the way to its second zone
+    // crosses the ExplainDashGPICollider (the charge attack tutorial) and the second zone's reach finishes the onboarding
+    // (OnboadingFinished, saved), whatever the fight's end: there the very hard goblins KO the team, back to the map.
+    [Fact]
+    public void G21_TheOnboardingsDashGPIOnMissionEighteensWayToItsSecondZoneFinishesTheOnboarding()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("OnboardingDashGPI.txt")));
+        Assert.Equal(18, CombatManager.Instance.MissionData.MissionOrder);
+        Assert.Equal(EOnboardingStep.OnboadingFinished, OnboardingManager.Instance.CurrentOnboardingStep);
+        Assert.False(OnboardingManager.Instance.IsOnboardingActive);
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 }
