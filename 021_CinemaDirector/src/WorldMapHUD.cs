@@ -53,8 +53,9 @@ public class WorldMapHUD : UIScreen
     /// <summary>
     /// Back from the onboarding's mission 1_3: Merlok's third power dialog, then the arrow on the Fortrex menu button.
     /// Back from mission 2_2: the mech upgrade teaser, then the arrow on the Fortrex menu button.
-    /// Macy's and Aaron's mech unlock popups: their close unlocks the mech.
+    /// Macy's, Aaron's and Lance's mech unlock popups: their close unlocks the mech.
     /// Back from mission 2_4: the quest intro popup, then the arrow on the quest button.
+    /// The shop step: the world minimap, the Fortrex and the HUD held until its Aurumville zoom.
     /// </summary>
     private void InitOnboarding()
     {
@@ -77,6 +78,16 @@ public class WorldMapHUD : UIScreen
         else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupQuest)
         {
             UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.IntroQuestPopup, (Action)OnPopupQuestDone);
+        }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupShop)
+        {
+            MonoSingleton<WorldMapManager>.Instance.m_Fortrex.DisableControls();
+            SetButtonsInteractability(false);
+            OnWorldMinimapClick(false);
+        }
+        else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupLanceMechUnlock)
+        {
+            PopupManagerGame.Instance.ShowMechUnlockPopup(EKnightType.Lance, () => OnMechUnlockPopupClosed(EKnightType.LanceMech));
         }
     }
 
