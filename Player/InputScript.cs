@@ -80,6 +80,17 @@ public static class InputScript
 		return string.Join(" ", aWords.Skip(1).Take(aWords.Length - 1 - aAfter));
 	}
 
+	/// <summary>
+	/// The step's path and its frame count: its last word when that is a number (the path then stops before it), else WAIT_FRAMES.
+	/// </summary>
+	private static string CountedPath(string[] aWords, out int aFrames)
+	{
+		int vFrames = 0;
+		bool vCounted = aWords.Length > 2 && int.TryParse(aWords[aWords.Length - 1], out vFrames);
+		aFrames = vCounted ? vFrames : WAIT_FRAMES;
+		return Join(aWords, vCounted ? 1 : 0);
+	}
+
 	private static string RunStep(string[] aWords)
 	{
 		int vCount = aWords.Length;
@@ -103,13 +114,8 @@ public static class InputScript
 				EngineLoop.Step();
 				return null;
 			case "wait":
-				int vFrames = 0;
-				bool vCounted = vCount > 2 && int.TryParse(aWords[vCount - 1], out vFrames);
-				if (!vCounted)
-				{
-					vFrames = WAIT_FRAMES;
-				}
-				string vName = Join(aWords, vCounted ? 1 : 0);
+				int vFrames;
+				string vName = CountedPath(aWords, out vFrames);
 				for (int i = 0; i < vFrames && !Object.FindObjectsOfType<GameObject>().Any(g => g.name == vName); i++)
 				{
 					EngineLoop.Step();
@@ -119,10 +125,9 @@ public static class InputScript
 				EngineLoop.Step(int.Parse(aWords[1]));
 				return null;
 			case "tapwhile":
-				int vMost = 0;
-				bool vGiven = vCount > 2 && int.TryParse(aWords[vCount - 1], out vMost);
-				string vPath = Join(aWords, vGiven ? 1 : 0);
-				for (int i = 0; i < (vGiven ? vMost : WAIT_FRAMES); i += TAP_WHILE_FRAMES)
+				int vMost;
+				string vPath = CountedPath(aWords, out vMost);
+				for (int i = 0; i < vMost; i += TAP_WHILE_FRAMES)
 				{
 					string vPressed = Press(vPath, 0, Vector2.zero);
 					if (vPressed != null)
@@ -131,7 +136,7 @@ public static class InputScript
 					}
 					EngineLoop.Step(TAP_WHILE_FRAMES);
 				}
-				return string.Format("an object at {0} still there after {1} frames", vPath, vGiven ? vMost : WAIT_FRAMES);
+				return string.Format("an object at {0} still there after {1} frames", vPath, vMost);
 		}
 		return "unknown step";
 	}

@@ -61,11 +61,11 @@ public class WorldMapHUD : UIScreen
     {
         if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.DialogMerlokThirdPower)
         {
-            DialogManager.Instance.ShowDialog(EDialog.DialogMerlokThirdPower, OnDialogMerlokThirdPowerDone);
+            DialogManager.Instance.ShowDialog(EDialog.DialogMerlokThirdPower, OnStepDoneArrowOnFortrexMenu);
         }
         else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupMechUpgrade)
         {
-            UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PopupMechUpgradeTeaser, (Action)OnPopupMechUpgradeClosed);
+            UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PopupMechUpgradeTeaser, (Action)OnStepDoneArrowOnFortrexMenu);
         }
         else if (OnboardingManager.Instance.CurrentOnboardingStep == EOnboardingStep.PopupMacyMechUnlock)
         {
@@ -103,13 +103,7 @@ public class WorldMapHUD : UIScreen
         OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_QuestButton.transform, m_ScreenCameras[0]);
     }
 
-    private void OnDialogMerlokThirdPowerDone()
-    {
-        OnboardingManager.Instance.CompleteCurrentStep();
-        OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_FortrexMenuButton.transform, m_ScreenCameras[0]);
-    }
-
-    private void OnPopupMechUpgradeClosed()
+    private void OnStepDoneArrowOnFortrexMenu()
     {
         OnboardingManager.Instance.CompleteCurrentStep();
         OnboardingManager.Instance.ShowTutorialArrowAndTouchScreenMarker(m_FortrexMenuButton.transform, m_ScreenCameras[0]);
