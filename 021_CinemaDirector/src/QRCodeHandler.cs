@@ -95,7 +95,9 @@ public static class QRCodeHandler
         {
             m_QRCodeDetectedCallback = aQRCodeDetectedCallback;
         }
-        m_ReaderThread = new Thread(DecodeQR);
+        // A background thread, as the engine ends the game's threads when the app quits: a reader left running (the scan
+        // screen still open) would otherwise keep the process alive.
+        m_ReaderThread = new Thread(DecodeQR) { IsBackground = true };
         m_ReaderThread.Start();
     }
 
