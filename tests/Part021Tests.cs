@@ -2494,4 +2494,91 @@ public class Part021Tests : IDisposable
         Assert.False(OnboardingManager.Instance.IsOnboardingActive);
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
+
+    // collection
+    // Issue 31, G20/G36: from a save with the Staff of Merlok scanned (MerlokStaff.bytes), Battle Cry's scan opens the power
+    // collection on the Staff's page of the Merlok tab, whose link animation counts Battle Cry's bonus and opens the stat
+    // popup; a colour tab, then the Merlok tab again, and its info button opens the popup again.
+    [Fact]
+    public void G20_TheMerlokTabShowsAMerlokPowerWhoseLinkedUnlockAndInfoButtonOpenItsStatPopup()
+    {
+        string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
+        Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", "307");
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("MerlokStaff.bytes"), "--input", Example("MerlokPower.txt") }));
+            MerlockPowerDisplay vDisplay = Object.FindObjectOfType<MerlockPowerDisplay>();
+            Assert.Equal(EPower.THE_STAFF_OF_MERLOK, vDisplay.m_CentralPowerIconParent.GetComponentInChildren<PowerIconCollection>().Power);
+            Assert.Equal("2/5", vDisplay.m_BonusLabel.text);
+            Assert.NotNull(Object.FindObjectOfType<PopupMerlokBonusStats>());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", vOldMarker);
+        }
+    }
+
+    // Issue 31, G34: the quest menu's collect quest shows its powers in the card's slots; a tap on one shows its name in the
+    // tooltip, which leaves by itself after its time.
+    [Fact]
+    public void G34_ACollectQuestsPowerSlotShowsItsTooltip()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("QuestTooltip.txt") }));
+        ToolTip vTip = Object.FindObjectOfType<ToolTip>();
+        Assert.Equal(LocalizationManager.GetTermTranslation(EPowerMap.GetPowerData(EPower.STRONGHOLD_OF_RESOLUTION).m_PowerNameLocID.m_TextID), vTip.m_Text.text);
+        EngineLoop.Step(250);
+        Assert.Null(Object.FindObjectOfType<ToolTip>());
+    }
+
+    // Issue 31, G36: a tap on a locked power (Ice Dragon) shows the info panel's power hunt panel, whose button plays its video.
+    [Fact]
+    public void G36_ALockedPowersHuntPanelShowsAndItsButtonPlaysTheVideo()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerHunt.txt") }));
+        Assert.True(Object.FindObjectOfType<PowerHuntPanel>().gameObject.activeInHierarchy);
+        Assert.True(VideoPlaybackManager.Instance.IsPlaying);
+    }
+
+    // Issue 31, G16/G23: the cheat screen's system panel turns the frame rate and memory sampling on (the FPS overlay shows
+    // both), lets cutscenes be skipped and deletes the save.
+    [Fact]
+    public void G16_TheSystemCheatPanelsTogglesSampleTheProfilers()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("CheatProfilers.txt")));
+        string vText = Object.FindObjectOfType<FrameCounterOverlay>().m_FpsText.text;
+        Assert.Contains("FPS: Avr:", vText);
+        Assert.Contains("Curr Mem:", vText);
+        Assert.True(CheatManagerNex.Instance.m_CanSkipCustscene);
+        Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
+    }
+
+    // Issue 31, G14: the Player's process exits by itself once its script is done, though the scan it ends in still runs its
+    // QR code reader (no marker found).
+    [Fact]
+    public void G14_ThePlayerExitsAfterAScriptEndingInTheScan()
+    {
+        System.Diagnostics.ProcessStartInfo vStart = new System.Diagnostics.ProcessStartInfo("mono", "Player.exe --fresh --input \"" + Example("ShieldScan.txt") + "\"")
+        {
+            WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+            UseShellExecute = false,
+            RedirectStandardOutput = true
+        };
+        vStart.EnvironmentVariables["UNITY_PERSISTENT_DATA_PATH"] = Path.Combine(TEMP, "exit");
+        vStart.EnvironmentVariables.Remove("VUFORIA_CONTOUR_MARKER");
+        System.Text.StringBuilder vLog = new System.Text.StringBuilder();
+        using (System.Diagnostics.Process vPlayer = new System.Diagnostics.Process { StartInfo = vStart })
+        {
+            vPlayer.OutputDataReceived += (o, e) => { lock (vLog) { vLog.AppendLine(e.Data); } };
+            vPlayer.Start();
+            vPlayer.BeginOutputReadLine();
+            bool vExited = vPlayer.WaitForExit(300000);
+            if (!vExited)
+            {
+                vPlayer.Kill();
+            }
+            vPlayer.WaitForExit();
+            Assert.Contains("Player: the input script is done.", vLog.ToString());
+            Assert.True(vExited);
+        }
+    }
 }
