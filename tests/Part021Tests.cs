@@ -2498,7 +2498,8 @@ public class Part021Tests : IDisposable
     // collection
     // Issue 31, G20/G36: from a save with the Staff of Merlok scanned (MerlokStaff.bytes), Battle Cry's scan opens the power
     // collection on the Staff's page of the Merlok tab, whose link animation counts Battle Cry's bonus and opens the stat
-    // popup; a colour tab, then the Merlok tab again, and its info button opens the popup again.
+    // popup; a colour tab, then the Merlok tab again: a tap on its linked Stronghold of Resolution shows the Staff's bonus count,
+    // and its info button opens the popup again.
     [Fact]
     public void G20_TheMerlokTabShowsAMerlokPowerWhoseLinkedUnlockAndInfoButtonOpenItsStatPopup()
     {
@@ -2510,6 +2511,7 @@ public class Part021Tests : IDisposable
             MerlockPowerDisplay vDisplay = Object.FindObjectOfType<MerlockPowerDisplay>();
             Assert.Equal(EPower.THE_STAFF_OF_MERLOK, vDisplay.m_CentralPowerIconParent.GetComponentInChildren<PowerIconCollection>().Power);
             Assert.Equal("2/5", vDisplay.m_BonusLabel.text);
+            Assert.Equal("+2", vDisplay.m_StatBonusLabel.text);
             Assert.NotNull(Object.FindObjectOfType<PopupMerlokBonusStats>());
         }
         finally
