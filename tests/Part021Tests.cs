@@ -2494,4 +2494,43 @@ public class Part021Tests : IDisposable
         Assert.False(OnboardingManager.Instance.IsOnboardingActive);
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
+
+    // G32/G39 (issue 31): ChallengeMission.txt's challenge won, back on the map the won challenge button's feedback clip
+    // (ChallengeFeedbackCallback) gives the confirm's buttons and the Fortrex back: the Fortrex drives away to mission 18
+    // and back, and the confirm's next challenge (the first not done) is fought at once from its fight button.
+    [Fact]
+    public void G32_AfterAChallengeWonTheConfirmsFeedbackGivesTheMapBackAndTheNextChallengeIsFought()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChallengeNext.txt") }));
+
+        Assert.True(ChallengeManager.Instance.IsChallengeDoneForMission(ChallengeManager.Instance.GetCurrentMission(), 1));
+        Assert.Equal(EChallenge.KNIGHT_IS_SLOWER, ChallengeManager.Instance.CurrentChallengeId);
+        Assert.Equal(16, CombatManager.Instance.MissionData.MissionOrder);
+    }
+
+    // G32 (issue 31): from a save with four of mission 16's five challenges done, the last is won; back on the map the
+    // button's feedback starts the confirm's AllChallengeDone clip, whose end event shows the challenge reward popup; its
+    // confirm gives the map back (the Fortrex drives to mission 18) and the save keeps the completion reward.
+    [Fact]
+    public void G32_AMissionsLastChallengeWonShowsTheCompletionRewardPopupWhoseConfirmGivesTheMapBack()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChallengeReward.txt") }));
+
+        Assert.True(ChallengeManager.Instance.HasRewardCompletionDoneFor(0));
+        Assert.Equal(1, new[] { EChallengeRarity.BRONZE, EChallengeRarity.SILVER, EChallengeRarity.GOLD }.Sum(r => InventoryManager.Challenge.GetStudsQuantity(r)));
+        Assert.True(WorldMapManager.Instance.m_Fortrex.transform.position.x < -10f);
+        Assert.Contains("\"m_ChallengeRewardCompletionSaveList\":[true]", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
+    }
+
+    // G32/G39 (issue 31): the Fortrex's double tap sends the sonar's pulse; its growing sphere (a kinematic body, as a
+    // trigger between two colliders needs) meets the day's stud and reveals it, and the Fortrex driven over it collects it.
+    [Fact]
+    public void G39_TheSonarsPulseRevealsTheDaysStudAndTheFortrexDrivenOverItCollectsIt()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("SonarStud.txt") }));
+
+        Assert.Equal(1, ProgressionManager.Instance.m_StudSpawned);
+        Assert.Equal(1, new[] { EChallengeRarity.BRONZE, EChallengeRarity.SILVER, EChallengeRarity.GOLD }.Sum(r => InventoryManager.Challenge.GetStudsQuantity(r))
+            + new[] { EPowerColor.RED, EPowerColor.GREEN, EPowerColor.BLUE, EPowerColor.WHITE, EPowerColor.YELLOW }.Sum(c => InventoryManager.Challenge.GetStudsQuantity(c)));
+    }
 }
