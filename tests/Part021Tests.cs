@@ -2533,4 +2533,20 @@ public class Part021Tests : IDisposable
         Assert.Equal(1, new[] { EChallengeRarity.BRONZE, EChallengeRarity.SILVER, EChallengeRarity.GOLD }.Sum(r => InventoryManager.Challenge.GetStudsQuantity(r))
             + new[] { EPowerColor.RED, EPowerColor.GREEN, EPowerColor.BLUE, EPowerColor.WHITE, EPowerColor.YELLOW }.Sum(c => InventoryManager.Challenge.GetStudsQuantity(c)));
     }
+
+    // G39 (issue 31): with three zones unlocked a waypoint near the Fortrex opens its prompt (SpawnConfirm), whose spawn button
+    // opens the teleport minimap; its Aurumville waypoint teleports the Fortrex there (the zone's load through ZoneMapManager's
+    // streamed zone, the map pool's teleport effects) and gives it back its controls.
+    [Fact]
+    public void G39_AWaypointsPromptTeleportsTheFortrexThroughTheTeleportMinimap()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("Teleport.txt") }));
+
+        Vector3 vPosition = WorldMapManager.Instance.m_Fortrex.transform.position;
+        Assert.Equal(-100f, vPosition.x, 1);
+        Assert.Equal(-60f, vPosition.z, 1);
+        Assert.Equal(EZone.Aurumville, WorldMapManager.Instance.m_FortrexZone);
+        Assert.False(WorldMapManager.Instance.IsFastTravelling);
+        Assert.True(WorldMapManager.Instance.IsFortrexEnabled());
+    }
 }

@@ -104,8 +104,8 @@ public class TeleportMinimapPopup : BelmeZa.UIScreen
         yield return new WaitForSeconds(WAITING_TIME_STEP);
 
         // teleportation start
-        BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(EFX.TELEPORTATION_ACTIVE, aOldPosition);
-        BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(EFX.TELEPORTATION_UP, aOldPosition);
+        BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(EFX.TELEPORTATION_ACTIVE, aOldPosition, aPoolGroupName: FXManager.MAP_POOL_GROUP_NAME);
+        BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(EFX.TELEPORTATION_UP, aOldPosition, aPoolGroupName: FXManager.MAP_POOL_GROUP_NAME);
         yield return new WaitForSeconds(WAITING_TIME_STEP);
 
         BelmeZa.MonoSingleton<WorldMapManager>.Instance.LoadZone(aNewZone);
@@ -133,8 +133,8 @@ public class TeleportMinimapPopup : BelmeZa.UIScreen
             }
         }
 
-        BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(EFX.TELEPORTATION_DOWN, aNewPosition);
-        BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(EFX.TELEPORTATION_ACTIVE, aNewPosition);
+        BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(EFX.TELEPORTATION_DOWN, aNewPosition, aPoolGroupName: FXManager.MAP_POOL_GROUP_NAME);
+        BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(EFX.TELEPORTATION_ACTIVE, aNewPosition, aPoolGroupName: FXManager.MAP_POOL_GROUP_NAME);
 
         // fort rex close again
         fortrexController.SpawnVehiculeWithDissolve(fortrexController.gameObject);
