@@ -2494,4 +2494,18 @@ public class Part021Tests : IDisposable
         Assert.False(OnboardingManager.Instance.IsOnboardingActive);
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
+
+    // G37/G50 (issues 32, 33): Wasteland's boss mission 26 (its level's two GeneralGargPillars), a forbidden mech fight of General
+    // Garg's: his forbidden power, dive and stone drop, his army general's goblin on a pillar and his rest there, whose pillar the
+    // mech's shockwave breaks under him (his fall to his next phase; he is untouchable otherwise), twice, then his close combat
+    // until taps kill him; the chest and the result screens back to the map, the mission won.
+    [Fact]
+    public void GeneralGargsMissionIsFoughtThroughHisPillarsToHisChest()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightGeneralGarg.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EEnemy.GENERAL_GARG, CombatTransitionManager.Instance.CurrentMissionData.MinibossEnemyType);
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(26));
+    }
 }
