@@ -2508,4 +2508,17 @@ public class Part021Tests : IDisposable
         Assert.Equal(EEnemy.GENERAL_GARG, CombatTransitionManager.Instance.CurrentMissionData.MinibossEnemyType);
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(26));
     }
+
+    // G37/G50 (issues 32, 33): Aurumville's boss mission 24 on the Jestro vehicle's level (its tagged spawn, platform, jack in the
+    // box and secret shaft points): Sparkk's triple swing (the clip's SpawnSparkkAttack events) hurts the knight, taps take the
+    // vehicle through its phases (Jestro's mightiness from the second), to its death, the chest and the win back to the map.
+    [Fact]
+    public void TheJestroVehiclesMissionIsFoughtThroughItsPhasesToItsChest()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightJestroVehicle.txt") }));
+
+        Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+        Assert.Equal(EEnemy.JESTRO_VEHICLE, CombatTransitionManager.Instance.CurrentMissionData.m_CombatZoneConfigList[0].m_InitialEnemyList[0]);
+        Assert.True(ProgressionManager.Instance.IsMissionCompleted(24));
+    }
 }
