@@ -1216,8 +1216,9 @@ public class Part021Tests : IDisposable
     }
 
     // G48-G50: each regular enemy class mapped in EEnemyMap, spawned near Clay with its pools loaded as the combat loader loads
-    // them, is of its mapped class, acts (hurts Clay, leaves its spawn point or turns to him), and Clay's attacks kill it (and
-    // what it spawns) back to its pool.
+    // them, is of its mapped class and acts: each attack of its class (each state its class adds to the enemy state machine) starts
+    // and ends, and its attacks hurt Clay; then Clay's attacks kill it (and what it spawns) back to its pool. The enemies of
+    // s_AttacksNotPlayedOut only act (an attack starts, or they leave their spawn point or turn to him): the README says why.
     [Fact]
     public void EachRegularEnemyActsAgainstClayAndDiesBackToItsPool()
     {
@@ -1252,16 +1253,38 @@ public class Part021Tests : IDisposable
             EnemyController lEnemy = EnemySpawnManager.Instance.CreateEnemy(lType, lSpawn);
             Vector3 lFacing = lEnemy.VisualTransform.forward;
             Assert.Equal(EEnemyMap.GetEnemyData(lType).CharacterScriptClass, lEnemy.GetType());
+            // The class's own states follow the enemy's base states (ENEMY_STATE) in the state machine.
+            StateMachineGame lMachine = (StateMachineGame)typeof(CharacterController).GetField("mStateMachine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lEnemy);
+            int[] lAttacks = ((System.Collections.IDictionary)typeof(StateMachineGame).GetField("m_States", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(lMachine)).Keys.Cast<int>().Where(s => s > (int)ENEMY_STATE.FALL).ToArray();
+            var lStarted = new System.Collections.Generic.HashSet<int>();
+            var lEnded = new System.Collections.Generic.HashSet<int>();
+            foreach (int lState in lAttacks)
+            {
+                lMachine.AddState((CHARACTER_STATE)lState, StateMachineGame.TypeActionState.OnEnter, () => lStarted.Add(lState));
+                lMachine.AddState((CHARACTER_STATE)lState, StateMachineGame.TypeActionState.OnExit, () => lEnded.Add(lState));
+            }
+            bool lPlayedOut = !s_AttacksNotPlayedOut.Contains(lType);
+            bool lHurt = false;
             bool lActed = false;
-            for (int i = 0; i < 40 && !lActed; i++)
+            for (int i = 0; i < 150 && !(lPlayedOut ? lEnded.Count == lAttacks.Length && lHurt : lActed); i++)
             {
                 EngineLoop.Step(10);
-                lActed = lKnight.HP < lKnight.MaxHP || Vector3.Distance(lEnemy.transform.position, lSpawn) > 0.2f || Vector3.Angle(lFacing, lEnemy.VisualTransform.forward) > 5f;
+                lHurt |= lKnight.HP < lKnight.MaxHP;
+                lKnight.HP = lKnight.MaxHP;
+                lActed = lHurt || lStarted.Count > 0 || Vector3.Distance(lEnemy.transform.position, lSpawn) > 0.2f || Vector3.Angle(lFacing, lEnemy.VisualTransform.forward) > 5f;
+            }
+            if (lPlayedOut)
+            {
+                Assert.True(lHurt, lType + " does not hurt Clay");
+                Assert.True(lEnded.Count == lAttacks.Length, lType + " does not start and end its attack states " + string.Join(", ", lAttacks.Except(lEnded)));
             }
             Assert.True(lActed, lType + " does not act");
 
-            for (int i = 0; i < 30 && !lEnemy.IsDead(); i++)
+            for (int i = 0; i < 60 && !lEnemy.IsDead(); i++)
             {
+                lKnight.HP = lKnight.MaxHP;
+                Array.ForEach(lKnight.GetComponents<SquishedEffect>(), e => e.EndEffect());
                 lKnight.AttackTarget(lEnemy);
                 EngineLoop.Step(20);
             }
@@ -1271,6 +1294,8 @@ public class Part021Tests : IDisposable
                 CharacterController lSpawned = CombatManager.Instance.GetEnemyList().FirstOrDefault(e => !e.IsDead());
                 if (lSpawned != null)
                 {
+                    lKnight.HP = lKnight.MaxHP;
+                    Array.ForEach(lKnight.GetComponents<SquishedEffect>(), e => e.EndEffect());
                     lKnight.AttackTarget(lSpawned);
                 }
                 EngineLoop.Step(20);
@@ -1281,6 +1306,10 @@ public class Part021Tests : IDisposable
             FXManager.Instance.AddToPool(lPooled, "CombatSpecific");
         }
     }
+
+    static readonly EEnemy[] s_AttacksNotPlayedOut = { EEnemy.STONE_SORCERER, EEnemy.SPIDER_GRAVELLER, EEnemy.SPIDER_MUDSPITTER,
+        EEnemy.HOMING_GRAVELLER, EEnemy.VIRUSDISPENSER_BOULDRON, EEnemy.THUNDER_BOULDRON, EEnemy.STORMBRINGER_BOULDRON,
+        EEnemy.SPIDER_ELECTRICSHIFTER };
 
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
     // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
