@@ -1372,12 +1372,19 @@ public class Part021Tests : IDisposable
         Assert.Equal(19, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
-    // G45-G50: the forbidden boss mission 20 (Ravaging Rot's shield on Grimroc, after 16 to 19 are won): Grimroc smashes
-    // the knight through his three phases until taps kill him, and the win goes back to the map.
+    // G45-G50: the forbidden boss mission 20 (Ravaging Rot's shield on Grimroc, after 16 to 19 are won): Grimroc goes through
+    // each attack his data orders by phase, each carried out by its clip's events (the sounds they start): smash, hurl (the rock
+    // picked up, thrown, broken into a graveller), jump (the leap, the landing's squish), the third phase's thump, until taps
+    // kill him; the graveller left, the chest, and the win goes back to the map.
     [Fact]
     public void AForbiddenBossMissionIsWonBackToTheWorldMap()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightForbiddenBoss.txt") }));
+        string vLog = PlayerLog("--fresh", "--input", Example("FightForbiddenBoss.txt"));
+        foreach (string lSound in new[] { "Smash", "GrabRock", "HurlRock", "RockExplode", "Jump", "Land", "Crush", "Thump", "Death" })
+        {
+            Assert.Contains("Grimroc_" + lSound + "_SFX", vLog);
+        }
+        Assert.Contains("Graveller_Spawning_SFX", vLog);
 
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.Equal(EForbiddenPower.RAVAGING_ROT, CombatTransitionManager.Instance.CurrentMissionData.m_ForbiddenPower);

@@ -376,7 +376,7 @@ public class Grimroc : ForbiddenBoss
         PlayEnemyFX(m_Data.m_FXHurlStoneGrab, m_VisualReference.m_HurlRockTransform.position, transform.forward);
         MonoSingleton<GameAudioManager>.Instance.Play3DSound(GRABROCK_SFX, transform.position);
         // The rock is a pooled FX parented to the hand transform until it is thrown.
-        m_HurlRock = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXHurlRock, m_VisualReference.m_HurlRockTransform.position, m_VisualReference.m_HurlRockTransform.forward);
+        m_HurlRock = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXHurlRock, m_VisualReference.m_HurlRockTransform.position, m_VisualReference.m_HurlRockTransform.forward, 0f, "CombatSpecific");
         m_HurlRock.GetComponent<GrimrocRockProjectile>().Init(m_VisualReference.m_HurlRockTransform);
         m_HurlRock.OnAddedToPool += OnHurlRockReturnedToPool;
     }
@@ -487,7 +487,7 @@ public class Grimroc : ForbiddenBoss
     {
         // The marker lives one second longer than the anticipation and is then moved to the
         // target's ground position, not aSpawnPoint.
-        m_FXTarget = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXJumpTarget, aSpawnPoint, Quaternion.identity.eulerAngles, ((m_CurrentBossPhase == FORBIDDEN_BOSS_PHASE.PHASE_TWO) ? m_Data.m_JumpAnticipationTimeShort : m_Data.m_JumpAnticipationTime) + 1);
+        m_FXTarget = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXJumpTarget, aSpawnPoint, Quaternion.identity.eulerAngles, ((m_CurrentBossPhase == FORBIDDEN_BOSS_PHASE.PHASE_TWO) ? m_Data.m_JumpAnticipationTimeShort : m_Data.m_JumpAnticipationTime) + 1, "CombatSpecific");
         Vector3 pos = m_Target.transform.position;
         pos.y = 0;
         m_FXTarget.transform.position = pos;

@@ -348,6 +348,8 @@ public class Monstrox : ForbiddenBoss
 	private void EndDeathAnimEvent()
 	{
 		GoKO();
+		// His KO skips the base one: the end of its clip takes him out of the fight and back to his pool, as a rock enemy's death does.
+		StartCoroutine(PlayDeathRockFX());
 	}
 
 	protected override void OnDisable()
