@@ -1391,6 +1391,18 @@ public class Part021Tests : IDisposable
         Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
+    // G50: the attack states each boss's data orders in its first two phases, seen by the grouped boss test to start and end.
+    static readonly System.Collections.Generic.Dictionary<EEnemy, Enum[][]> s_BossPhaseAttacks = new System.Collections.Generic.Dictionary<EEnemy, Enum[][]>
+    {
+        { EEnemy.GRIMROC, new[] { new Enum[] { Grimroc.GRIMROC_STATE.SMASH, Grimroc.GRIMROC_STATE.HURL },
+            new Enum[] { Grimroc.GRIMROC_STATE.JUMP, Grimroc.GRIMROC_STATE.STUN, Grimroc.GRIMROC_STATE.SMASH, Grimroc.GRIMROC_STATE.HURL } } },
+        { EEnemy.RUINA, new[] { new Enum[] { Ruina.RUINA_STATE.CHAIN_LIGHTNING, Ruina.RUINA_STATE.WITCH_CIRCLE, Ruina.RUINA_STATE.LAUGHING, Ruina.RUINA_STATE.LIGHTNING_CHASER },
+            new Enum[] { Ruina.RUINA_STATE.ELECTRIC_SHIELD, Ruina.RUINA_STATE.KINETIC_SHIELD, Ruina.RUINA_STATE.PROXIMITY_SHOCKERS } } },
+        // Her second phase's summon waits for the first one's spiders to die, which Clay does not fight here.
+        { EEnemy.LAVALAND_LAVARIA, new[] { new Enum[] { Lavaria.LAVARIA_STATE.FIREBREATHIN, Lavaria.LAVARIA_STATE.FIREBREATHLOOP, Lavaria.LAVARIA_STATE.BACKSTABIN, Lavaria.LAVARIA_STATE.SUMMONENEMY },
+            new Enum[] { Lavaria.LAVARIA_STATE.FIREWHEELWALKTOCENTER, Lavaria.LAVARIA_STATE.FIREWHEELIN, Lavaria.LAVARIA_STATE.FIREWHEELLOOP, Lavaria.LAVARIA_STATE.STUNIN, Lavaria.LAVARIA_STATE.STUNLOOP, Lavaria.LAVARIA_STATE.STUNOUT } } },
+    };
+
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
     // Grimroc with the arena's Grimroc, the Beastmaster, Whiparella, Flama, Moldron, Jestro's final battle, Monstrox, General Magmar
     // and his vehicle) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt him (Jestro's phase 1
@@ -1399,7 +1411,8 @@ public class Part021Tests : IDisposable
     // second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's spirit vortex beside his arrows,
     // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack, the
     // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
-    // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst).
+    // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack Grimroc's, Ruina's and
+    // Lavaria's data order in those phases starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the fight.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
@@ -1459,12 +1472,26 @@ public class Part021Tests : IDisposable
             // Clay faces the vehicle's wheels, off its drive row: a contact's knockback (30) would slide him off the level, as
             // nothing in the engine stand-in stops a knocked-back body.
             lKnight.transform.position = lBoss.transform.position + (lBoss is GeneralMagmarVehicle ? new Vector3(0f, 0f, 5f) : new Vector3(6f, 0f, 0f));
+            // The attack states the boss's data orders in its first two phases (its attacks carried out by their clips' events),
+            // each seen to start and end.
+            Enum[][] lAttacks;
+            s_BossPhaseAttacks.TryGetValue(lEnemy, out lAttacks);
+            var lStarted = new System.Collections.Generic.HashSet<string>();
+            var lEnded = new System.Collections.Generic.HashSet<string>();
+            StateMachineGame lMachine = (StateMachineGame)typeof(CharacterController).GetField("mStateMachine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lBoss);
+            foreach (Enum lState in lAttacks == null ? new Enum[0] : lAttacks.SelectMany(a => a).Distinct())
+            {
+                lMachine.AddState(lState, StateMachineGame.TypeActionState.OnEnter, () => lStarted.Add(lState.ToString()));
+                lMachine.AddState(lState, StateMachineGame.TypeActionState.OnExit, () => { if (lStarted.Contains(lState.ToString())) lEnded.Add(lState.ToString()); });
+            }
+            Func<int, string> lPhaseAttacksLeft = p => lAttacks == null ? "" : string.Join(", ", lAttacks[p].Where(a => !lEnded.Contains(a.ToString())));
 
-            for (int i = 0; i < 40 && lKnight.HP == lKnight.MaxHP; i++)
+            for (int i = 0; i < 80 && (lKnight.HP == lKnight.MaxHP || lPhaseAttacksLeft(0) != ""); i++)
             {
                 EngineLoop.Step(30);
             }
             Assert.True(lKnight.HP < lKnight.MaxHP, lEnemy + " hurts Clay");
+            Assert.True(lPhaseAttacksLeft(0) == "", lEnemy + "'s first phase attacks not seen starting and ending: " + lPhaseAttacksLeft(0));
             // Flama's shield keeps hits off him until he tires.
             for (int i = 0; i < 40 && lBoss.IsInvincible; i++)
             {
@@ -1479,16 +1506,16 @@ public class Part021Tests : IDisposable
             int lHP = lKnight.HP;
             // Moldron takes his next phase when his attack ends, the vehicle once back idle on the screen
             // (GeneralMagmarVehicle.checkPhase): hurts before it are not the second phase's.
-            for (int i = 0; i < 120 && (lKnight.HP == lHP || lPhaseNow() != 1); i++)
+            for (int i = 0; i < 160 && (lKnight.HP == lHP || lPhaseNow() != 1 || lPhaseAttacksLeft(1) != ""); i++)
             {
                 if (lPhaseNow() != 1)
                 {
                     lHP = lKnight.HP;
                 }
-                if (lBoss is Moldron && Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
+                if ((lBoss is Moldron || lBoss is Lavaria) && Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
                 {
-                    // Moldron's boulder knocks Clay towards the zone's centre, and mission 1's level has no arena walls to stop
-                    // him: he comes back to the boss, as the player would.
+                    // Moldron's boulder knocks Clay towards the zone's centre (Lavaria's venom balls push him away), and mission 1's
+                    // level has no arena walls to stop him: he comes back to the boss, as the player would.
                     lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
                     lKnight.MasterRigidBody.velocity = Vector3.zero;
                 }
@@ -1496,6 +1523,22 @@ public class Part021Tests : IDisposable
             }
             Assert.Equal(1, lPhaseNow());
             Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
+            Assert.True(lPhaseAttacksLeft(1) == "", lEnemy + "'s second phase attacks not seen starting and ending: " + lPhaseAttacksLeft(1));
+            if (lBoss is Monstrox)
+            {
+                // Killed, his KO clip's end takes him out of the fight and back to his pool.
+                for (int i = 0; i < 40 && !lBoss.IsDead(); i++)
+                {
+                    lBoss.ReceiveHit(new HitData(lBoss.MaxHP, lKnight));
+                    EngineLoop.Step(30);
+                }
+                for (int i = 0; i < 20 && lBoss.gameObject.activeInHierarchy; i++)
+                {
+                    EngineLoop.Step(30);
+                }
+                Assert.False(lBoss.gameObject.activeInHierarchy, "Monstrox killed leaves the fight");
+                Assert.DoesNotContain(lBoss, CombatManager.Instance.GetEnemyList());
+            }
             ResetGame();
         }
     }

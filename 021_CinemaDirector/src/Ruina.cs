@@ -560,7 +560,7 @@ public class Ruina : ForbiddenBoss
 
     private void ThrowMines(Vector3 aStartPos, Vector3 aDir)
     {
-        MoldronVehicleMine VM = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_MineFX, transform.position + aStartPos + Vector3.up * 6f).GetComponentInChildren<MoldronVehicleMine>();
+        MoldronVehicleMine VM = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_MineFX, transform.position + aStartPos + Vector3.up * 6f, default(Vector3), 0f, "CombatSpecific").GetComponentInChildren<MoldronVehicleMine>();
         VM.Init(m_ElectricShockersHitData, null, m_Data.m_MineExplosionDelay, m_Data.m_MineDetonationDelay, m_Data.m_MineRange, m_Data.m_MineExplosionFX, aDir * 5f, false, m_Data.m_MineDetonatedFX);
 
         VM.MineExploded += OnMineExploded;
