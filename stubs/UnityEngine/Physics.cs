@@ -119,21 +119,22 @@ namespace UnityEngine
 					bool lTrigger = a.isTrigger || b.isTrigger, lMoving = (ra != null && !ra.isKinematic) || (rb != null && !rb.isKinematic);
 					if ((!lTrigger && !lMoving) || s_IgnoredPairs.Contains(Pair(a, b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)
 						|| !a.IsLive || !b.IsLive) continue;
+					if (!lTrigger) { Rub(a, b, lDt); Rub(b, a, lDt); }
 					Vector3 lPoint;
 					if (!Touch(a, b, out lPoint)) continue;
 					KeyValuePair<Collider, Collider> lPair = Pair(a, b);
 					lNow.Add(lPair);
-					if (!lTrigger) { PushOut(a, b); PushOut(b, a); Rub(a, b, lDt); Rub(b, a, lDt); }
+					if (!lTrigger) { PushOut(a, b); PushOut(b, a); }
 					Send(lPair, lTrigger, s_Contacts.Contains(lPair) ? "Stay" : "Enter", lPoint);
 				}
 			foreach (KeyValuePair<Collider, Collider> lPair in s_Contacts)
 				if (!lNow.Contains(lPair) && lPair.Key.IsLive && lPair.Value.IsLive) Send(lPair, lPair.Key.isTrigger || lPair.Value.isTrigger, "Exit", lPair.Key.Closest(lPair.Value.Center));
 			s_Contacts = lNow;
 		}
-		/// Alternating closest points from the smaller shape's centre: the shapes touch when a point of one lies in the other.
+		/// Alternating closest points: the shapes touch when a point of one lies in the other.
 		static bool Touch(Collider a, Collider b, out Vector3 point)
 		{
-			point = a.Extents.sqrMagnitude <= b.Extents.sqrMagnitude ? a.Center : b.Center;
+			point = a.Center;
 			for (int i = 0; i < 16; i++)
 			{
 				point = a.Closest(b.Closest(point));
@@ -153,16 +154,17 @@ namespace UnityEngine
 			float lInto = Vector3.Dot(lBody.velocity, lNormal);
 			if (lInto < 0f) lBody.velocity -= lNormal * lInto;
 		}
-		/// The engine's friction: a body that gravity presses onto a collider loses, each step, up to the pressure times the
-		/// two materials' average dynamic friction of its speed along the surface (a collider with no material adds none).
+		/// The engine's friction: a body that gravity presses onto a collider it rests on (the collider's point nearest the
+		/// body's centre lies in the body) loses, each step, up to the pressure times the two materials' average dynamic
+		/// friction of its speed along the surface (a collider with no material adds none).
 		static void Rub(Collider self, Collider other, float dt)
 		{
 			Rigidbody lBody = self.Body;
-			if (lBody == null || lBody.isKinematic || !lBody.useGravity) return;
+			float lFriction = ((self.material != null ? self.material.dynamicFriction : 0f) + (other.material != null ? other.material.dynamicFriction : 0f)) / 2f;
+			if (lFriction <= 0f || lBody == null || lBody.isKinematic || !lBody.useGravity || self.Distance(other.Closest(self.Center)) > 1e-3f) return;
 			Vector3 lNormal = other.Normal(self.Center);
 			float lPressure = -Vector3.Dot(gravity, lNormal) * dt;
-			float lFriction = ((self.material != null ? self.material.dynamicFriction : 0f) + (other.material != null ? other.material.dynamicFriction : 0f)) / 2f;
-			if (lPressure <= 0f || lFriction <= 0f) return;
+			if (lPressure <= 0f) return;
 			Vector3 lAlong = lBody.velocity - lNormal * Vector3.Dot(lBody.velocity, lNormal);
 			lBody.velocity -= Vector3.ClampMagnitude(lAlong, lFriction * lPressure);
 		}
