@@ -1230,9 +1230,14 @@ public class Part021Tests : IDisposable
             EEnemy.SPIDER_HUNTER, EEnemy.TECHNO_SCORPION, EEnemy.GLITCH_WARRIOR, EEnemy.TAINTED_BARBARIAN, EEnemy.STOMPER_PROTECTOR,
             EEnemy.STOMPER_RAGER, EEnemy.CROWD_PEBBLER_FIGHTER, EEnemy.STOMPER_SWORDMASTER, EEnemy.ELECTRICALTRAIL_GRAVELLER,
             EEnemy.STORM_GRAVELLER, EEnemy.BOULDRON_POUNDER, EEnemy.PEBBLER_LEADER, EEnemy.LAVA_BEETLE, EEnemy.BUG_SCARAB,
-            EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON, EEnemy.TECH_CRITTER };
+            EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON, EEnemy.TECH_CRITTER, EEnemy.UNLUCKY_SQUIREBOT,
+            EEnemy.ARENA_SQUIREBOT };
         KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
         EngineLoop.Step(200);
+        // The combat camera and the combat zone a fight keeps (a squirebot runs off the zone, through the level's walls and
+        // the camera's side colliders).
+        typeof(CombatManager).GetField("m_CombatCamera", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, Object.FindObjectOfType<CombatCamera>());
+        typeof(EnemySpawnManager).GetField("mCurrentCombatZone", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EnemySpawnManager.Instance, Object.FindObjectOfType<CombatZone>());
         foreach (EnemyData lData in lEnemies.Skip(1).Select(e => EEnemyMap.GetEnemyData(e)))
         {
             foreach (EnemyPreloadingData lSpawned in lData.EnemiesToPreload)
@@ -1260,13 +1265,15 @@ public class Part021Tests : IDisposable
             }
             Assert.True(lActed, lType + " does not act");
 
-            for (int i = 0; i < 30 && !lEnemy.IsDead(); i++)
+            // A squirebot is harmless: Clay's hits only drop memory bits, and after its zigzag it runs off back to its pool.
+            bool lRunsOff = lEnemy is UnluckySquirebot;
+            for (int i = 0; i < 30 && !lEnemy.IsDead() && !lRunsOff; i++)
             {
                 lKnight.AttackTarget(lEnemy);
                 EngineLoop.Step(20);
             }
-            Assert.True(lEnemy.IsDead(), lType + " is not killed");
-            for (int i = 0; i < 60 && (lEnemy.gameObject.activeInHierarchy || CombatManager.Instance.GetEnemyList().Any(e => !e.IsDead())); i++)
+            Assert.True(lEnemy.IsDead() || lRunsOff, lType + " is not killed");
+            for (int i = 0; i < (lRunsOff ? 150 : 60) && (lEnemy.gameObject.activeInHierarchy || CombatManager.Instance.GetEnemyList().Any(e => !e.IsDead())); i++)
             {
                 CharacterController lSpawned = CombatManager.Instance.GetEnemyList().FirstOrDefault(e => !e.IsDead());
                 if (lSpawned != null)
@@ -1388,11 +1395,12 @@ public class Part021Tests : IDisposable
     // Grimroc with the arena's Grimroc, the Beastmaster, Whiparella, Flama, Moldron, Jestro's final battle, Monstrox, General Magmar
     // and his vehicle) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt him (Jestro's phase 1
     // fireball, the Beastmaster's arrows, Whiparella's tail slash, Flama's fireballs, Moldron's boulder, the final battle's colossus
-    // crush, Monstrox's lightning ball, General Magmar's mighty blow, the vehicle's drive-by spikes), a hit takes them to their
+    // crush, Monstrox's lightning ball, General Magmar's mighty blow, the vehicle's contact), a hit takes them to their
     // second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's spirit vortex beside his arrows,
     // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack, the
     // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
-    // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst).
+    // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); Clay, knocked back (the vehicle's
+    // contact), stops on the level's floor.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
@@ -1449,9 +1457,7 @@ public class Part021Tests : IDisposable
                 EngineLoop.Step(450);
                 lBoss.SetPaused(false);
             }
-            // Clay faces the vehicle's wheels, off its drive row: a contact's knockback (30) would slide him off the level, as
-            // nothing in the engine stand-in stops a knocked-back body.
-            lKnight.transform.position = lBoss.transform.position + (lBoss is GeneralMagmarVehicle ? new Vector3(0f, 0f, 5f) : new Vector3(6f, 0f, 0f));
+            lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
 
             for (int i = 0; i < 40 && lKnight.HP == lKnight.MaxHP; i++)
             {
@@ -1472,7 +1478,7 @@ public class Part021Tests : IDisposable
             int lHP = lKnight.HP;
             // Moldron takes his next phase when his attack ends, the vehicle once back idle on the screen
             // (GeneralMagmarVehicle.checkPhase): hurts before it are not the second phase's.
-            for (int i = 0; i < 120 && (lKnight.HP == lHP || lPhaseNow() != 1); i++)
+            for (int i = 0; i < 240 && (lKnight.HP == lHP || lPhaseNow() != 1); i++)
             {
                 if (lPhaseNow() != 1)
                 {
@@ -1480,8 +1486,8 @@ public class Part021Tests : IDisposable
                 }
                 if (lBoss is Moldron && Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
                 {
-                    // Moldron's boulder knocks Clay towards the zone's centre, and mission 1's level has no arena walls to stop
-                    // him: he comes back to the boss, as the player would.
+                    // Moldron's boulder knocks Clay towards the zone's centre, as far as the level's wall: he comes back to the
+                    // boss, as the player would.
                     lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
                     lKnight.MasterRigidBody.velocity = Vector3.zero;
                 }
@@ -2493,5 +2499,22 @@ public class Part021Tests : IDisposable
         Assert.Equal(EOnboardingStep.OnboadingFinished, OnboardingManager.Instance.CurrentOnboardingStep);
         Assert.False(OnboardingManager.Instance.IsOnboardingActive);
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
+    }
+
+    // G46 (issue 32, the levels' fence): mission 19's Jestro, taken to his third phase by two taps, throws his life leech at
+    // Clay, whose knockback slides him on the floor the level's fence builds until its ground material's friction stops him,
+    // on the level and inside the fence's walls.
+    [Fact]
+    public void AKnightKnockedBackInAFightStopsOnTheLevel()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("KnockedBack.txt") }));
+
+        KnightController vKnight = CombatManager.Instance.GetControlledKnight();
+        Vector3 vPosition = vKnight.transform.position, vVelocity = vKnight.MasterRigidBody.velocity;
+        Assert.Equal(2, CombatManager.Instance.CurrentBossPhase);
+        Assert.InRange(vPosition.y, -0.5f, 0.5f);
+        Assert.InRange(vPosition.z, -7.5f, 7.5f);
+        Assert.InRange(new Vector3(vVelocity.x, 0f, vVelocity.z).magnitude, 0f, 0.1f);
+        Assert.NotNull(CombatManager.Instance.m_WallCollider);
     }
 }
