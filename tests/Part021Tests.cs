@@ -1231,9 +1231,14 @@ public class Part021Tests : IDisposable
             EEnemy.SPIDER_HUNTER, EEnemy.TECHNO_SCORPION, EEnemy.GLITCH_WARRIOR, EEnemy.TAINTED_BARBARIAN, EEnemy.STOMPER_PROTECTOR,
             EEnemy.STOMPER_RAGER, EEnemy.CROWD_PEBBLER_FIGHTER, EEnemy.STOMPER_SWORDMASTER, EEnemy.ELECTRICALTRAIL_GRAVELLER,
             EEnemy.STORM_GRAVELLER, EEnemy.BOULDRON_POUNDER, EEnemy.PEBBLER_LEADER, EEnemy.LAVA_BEETLE, EEnemy.BUG_SCARAB,
-            EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON, EEnemy.TECH_CRITTER };
+            EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON, EEnemy.TECH_CRITTER, EEnemy.UNLUCKY_SQUIREBOT,
+            EEnemy.ARENA_SQUIREBOT };
         KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
         EngineLoop.Step(200);
+        // The combat camera and the combat zone a fight keeps (a squirebot runs off the zone, through the level's walls and
+        // the camera's side colliders).
+        typeof(CombatManager).GetField("m_CombatCamera", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, Object.FindObjectOfType<CombatCamera>());
+        typeof(EnemySpawnManager).GetField("mCurrentCombatZone", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EnemySpawnManager.Instance, Object.FindObjectOfType<CombatZone>());
         foreach (EnemyData lData in lEnemies.Skip(1).Select(e => EEnemyMap.GetEnemyData(e)))
         {
             foreach (EnemyPreloadingData lSpawned in lData.EnemiesToPreload)
@@ -1281,15 +1286,17 @@ public class Part021Tests : IDisposable
             }
             Assert.True(lActed, lType + " does not act");
 
-            for (int i = 0; i < 60 && !lEnemy.IsDead(); i++)
+            // A squirebot is harmless: Clay's hits only drop memory bits, and after its zigzag it runs off back to its pool.
+            bool lRunsOff = lEnemy is UnluckySquirebot;
+            for (int i = 0; i < 60 && !lEnemy.IsDead() && !lRunsOff; i++)
             {
                 lKnight.HP = lKnight.MaxHP;
                 Array.ForEach(lKnight.GetComponents<SquishedEffect>(), e => e.EndEffect());
                 lKnight.AttackTarget(lEnemy);
                 EngineLoop.Step(20);
             }
-            Assert.True(lEnemy.IsDead(), lType + " is not killed");
-            for (int i = 0; i < 60 && (lEnemy.gameObject.activeInHierarchy || CombatManager.Instance.GetEnemyList().Any(e => !e.IsDead())); i++)
+            Assert.True(lEnemy.IsDead() || lRunsOff, lType + " is not killed");
+            for (int i = 0; i < (lRunsOff ? 150 : 60) && (lEnemy.gameObject.activeInHierarchy || CombatManager.Instance.GetEnemyList().Any(e => !e.IsDead())); i++)
             {
                 CharacterController lSpawned = CombatManager.Instance.GetEnemyList().FirstOrDefault(e => !e.IsDead());
                 if (lSpawned != null)
@@ -1437,12 +1444,13 @@ public class Part021Tests : IDisposable
     // Grimroc with the arena's Grimroc, the Beastmaster, Whiparella, Flama, Moldron, Jestro's final battle, Monstrox, General Magmar
     // and his vehicle) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt him (Jestro's phase 1
     // fireball, the Beastmaster's arrows, Whiparella's tail slash, Flama's fireballs, Moldron's boulder, the final battle's colossus
-    // crush, Monstrox's lightning ball, General Magmar's mighty blow, the vehicle's drive-by spikes), a hit takes them to their
+    // crush, Monstrox's lightning ball, General Magmar's mighty blow, the vehicle's contact), a hit takes them to their
     // second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's spirit vortex beside his arrows,
     // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack, the
     // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
     // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack Grimroc's, Ruina's and
-    // Lavaria's data order in those phases starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the fight.
+    // Lavaria's data order in those phases starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
+    // back (the vehicle's contact), stops on the level's floor.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
     {
@@ -1499,9 +1507,7 @@ public class Part021Tests : IDisposable
                 EngineLoop.Step(450);
                 lBoss.SetPaused(false);
             }
-            // Clay faces the vehicle's wheels, off its drive row: a contact's knockback (30) would slide him off the level, as
-            // nothing in the engine stand-in stops a knocked-back body.
-            lKnight.transform.position = lBoss.transform.position + (lBoss is GeneralMagmarVehicle ? new Vector3(0f, 0f, 5f) : new Vector3(6f, 0f, 0f));
+            lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
             // The attack states the boss's data orders in its first two phases (its attacks carried out by their clips' events),
             // each seen to start and end.
             Enum[][] lAttacks;
@@ -1536,7 +1542,7 @@ public class Part021Tests : IDisposable
             int lHP = lKnight.HP;
             // Moldron takes his next phase when his attack ends, the vehicle once back idle on the screen
             // (GeneralMagmarVehicle.checkPhase): hurts before it are not the second phase's.
-            for (int i = 0; i < 160 && (lKnight.HP == lHP || lPhaseNow() != 1 || lPhaseAttacksLeft(1) != ""); i++)
+            for (int i = 0; i < 240 && (lKnight.HP == lHP || lPhaseNow() != 1 || lPhaseAttacksLeft(1) != ""); i++)
             {
                 if (lPhaseNow() != 1)
                 {
@@ -1544,8 +1550,8 @@ public class Part021Tests : IDisposable
                 }
                 if ((lBoss is Moldron || lBoss is Lavaria) && Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
                 {
-                    // Moldron's boulder knocks Clay towards the zone's centre (Lavaria's venom balls push him away), and mission 1's
-                    // level has no arena walls to stop him: he comes back to the boss, as the player would.
+                    // Moldron's boulder knocks Clay towards the zone's centre (Lavaria's venom balls push him away), as far as the
+                    // level's wall: he comes back to the boss, as the player would.
                     lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
                     lKnight.MasterRigidBody.velocity = Vector3.zero;
                 }
@@ -2743,5 +2749,22 @@ public class Part021Tests : IDisposable
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.Equal(EEnemy.JESTRO_VEHICLE, CombatTransitionManager.Instance.CurrentMissionData.m_CombatZoneConfigList[0].m_InitialEnemyList[0]);
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(24));
+    }
+
+    // G46 (issue 32, the levels' fence): mission 19's Jestro, taken to his third phase by two taps, throws his life leech at
+    // Clay, whose knockback slides him on the floor the level's fence builds, slowed by its ground material's friction, and
+    // he stays on the level, inside the fence's walls.
+    [Fact]
+    public void AKnightKnockedBackInAFightStopsOnTheLevel()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("KnockedBack.txt") }));
+
+        KnightController vKnight = CombatManager.Instance.GetControlledKnight();
+        Vector3 vPosition = vKnight.transform.position;
+        Assert.Equal(2, CombatManager.Instance.CurrentBossPhase);
+        Assert.InRange(vPosition.y, -0.5f, 0.5f);
+        Assert.InRange(vPosition.x, -120f, 120f);
+        Assert.InRange(vPosition.z, -7.5f, 7.5f);
+        Assert.NotNull(CombatManager.Instance.m_WallCollider);
     }
 }

@@ -1,6 +1,7 @@
 // Engine stand-in: Physics. Ray, sphere-cast and overlap queries are answered from the live colliders (layer masks and
 // trigger choice respected). The fixed step (EngineLoop) moves rigidbodies, pushes non-trigger bodies out of what they
-// hit and sends OnTrigger/OnCollision Enter/Stay/Exit to pairs with a rigidbody, minding the ignore settings.
+// hit, slows them by the friction of the materials they rest on and sends OnTrigger/OnCollision Enter/Stay/Exit to pairs
+// with a rigidbody, minding the ignore settings.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -118,6 +119,7 @@ namespace UnityEngine
 					bool lTrigger = a.isTrigger || b.isTrigger, lMoving = (ra != null && !ra.isKinematic) || (rb != null && !rb.isKinematic);
 					if ((!lTrigger && !lMoving) || s_IgnoredPairs.Contains(Pair(a, b)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)
 						|| !a.IsLive || !b.IsLive) continue;
+					if (!lTrigger) { Rub(a, b, lDt); Rub(b, a, lDt); }
 					Vector3 lPoint;
 					if (!Touch(a, b, out lPoint)) continue;
 					KeyValuePair<Collider, Collider> lPair = Pair(a, b);
@@ -151,6 +153,20 @@ namespace UnityEngine
 			lBody.transform.position += lNormal * lDepth;
 			float lInto = Vector3.Dot(lBody.velocity, lNormal);
 			if (lInto < 0f) lBody.velocity -= lNormal * lInto;
+		}
+		/// The engine's friction: a body that gravity presses onto a collider it rests on (the collider's point nearest the
+		/// body's centre lies in the body) loses, each step, up to the pressure times the two materials' average dynamic
+		/// friction of its speed along the surface (a collider with no material adds none).
+		static void Rub(Collider self, Collider other, float dt)
+		{
+			Rigidbody lBody = self.Body;
+			float lFriction = ((self.material != null ? self.material.dynamicFriction : 0f) + (other.material != null ? other.material.dynamicFriction : 0f)) / 2f;
+			if (lFriction <= 0f || lBody == null || lBody.isKinematic || !lBody.useGravity || self.Distance(other.Closest(self.Center)) > 1e-3f) return;
+			Vector3 lNormal = other.Normal(self.Center);
+			float lPressure = -Vector3.Dot(gravity, lNormal) * dt;
+			if (lPressure <= 0f) return;
+			Vector3 lAlong = lBody.velocity - lNormal * Vector3.Dot(lBody.velocity, lNormal);
+			lBody.velocity -= Vector3.ClampMagnitude(lAlong, lFriction * lPressure);
 		}
 		static void Send(KeyValuePair<Collider, Collider> pair, bool trigger, string phase, Vector3 point)
 		{
