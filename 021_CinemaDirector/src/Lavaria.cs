@@ -109,7 +109,7 @@ public class Lavaria : BossController
 		base.SetupEnemy(aEnemyToSpawn, aVortexSpawning);
 		m_VisualReference = GetComponent<LavariaVisualReference>();
 		m_Data = (LavariaData)GetEnemyData();
-		SetTarget(MonoSingleton<CombatManager>.Instance.GetControlledKnight().GetComponent<HitableObject>());
+		UpdateTarget();
 		// Sorting by m_Attack makes each list index equal its attack's enum value, which
 		// m_Cooldown, ResetCooldown and every m_AttackLavaria[(int)attack] lookup rely on. The
 		// comparer never returns 0, so two entries with the same attack land in an arbitrary
@@ -171,7 +171,11 @@ public class Lavaria : BossController
 	protected override void OnEnterMoving()
 	{
 		base.OnEnterMoving();
-		m_MoveTarget = MonoSingleton<CombatManager>.Instance.GetControlledKnight().transform;
+		// The weakness screen's preview walks to its podium with no target and no knight in the fight.
+		if (m_Target != null)
+		{
+			m_MoveTarget = MonoSingleton<CombatManager>.Instance.GetControlledKnight().transform;
+		}
 	}
 
 	protected override void OnUpdateMoving()
@@ -180,7 +184,7 @@ public class Lavaria : BossController
 		// The boss keeps chasing until it is within the chosen attack's m_MaxDistanceLength of the
 		// knight. Single and triple fire breath share one state; StartFireBeamFX tells them apart
 		// by m_NextAttack.
-		if (!(Vector3.Distance(base.transform.position, m_MoveTarget.position) > m_Data.m_AttackLavaria[(int)m_NextAttack].m_MaxDistanceLength))
+		if (m_Target != null && !(Vector3.Distance(base.transform.position, m_MoveTarget.position) > m_Data.m_AttackLavaria[(int)m_NextAttack].m_MaxDistanceLength))
 		{
 			// COUNT stays the target if m_NextAttack matches no case.
 			LAVARIA_STATE state = LAVARIA_STATE.COUNT;
