@@ -242,6 +242,22 @@ public class Reex : ForbiddenBoss
         }
     }
 
+    public override void StartCombat()
+    {
+        base.StartCombat();
+        // A forbidden mission's intro plays his entrance, which brings Roog, before the fight starts; a fight with no such
+        // intro (the gauntlet's) plays it as the fight starts, and gives him back his moves when the intro would.
+        if (!m_Roog)
+            StartCoroutine(FightEntrance());
+    }
+
+    IEnumerator FightEntrance()
+    {
+        yield return StartCoroutine(ForbiddenFlourishEntrance(transform.position, Vector3.forward, true));
+        yield return new WaitForSeconds(3.5f);
+        SetPaused(false);
+    }
+
     void FlourishOut()
     {
         mAnimator.SetBool("IsRunning", true);
