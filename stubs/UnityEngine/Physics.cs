@@ -1,6 +1,7 @@
 // Engine stand-in: Physics. Ray, sphere-cast and overlap queries are answered from the live colliders (layer masks and
 // trigger choice respected). The fixed step (EngineLoop) moves rigidbodies, pushes non-trigger bodies out of what they
-// hit and sends OnTrigger/OnCollision Enter/Stay/Exit to pairs with a rigidbody, minding the ignore settings.
+// hit, slows them by the friction of the materials they rest on and sends OnTrigger/OnCollision Enter/Stay/Exit to pairs
+// with a rigidbody, minding the ignore settings.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -122,17 +123,17 @@ namespace UnityEngine
 					if (!Touch(a, b, out lPoint)) continue;
 					KeyValuePair<Collider, Collider> lPair = Pair(a, b);
 					lNow.Add(lPair);
-					if (!lTrigger) { PushOut(a, b); PushOut(b, a); }
+					if (!lTrigger) { PushOut(a, b); PushOut(b, a); Rub(a, b, lDt); Rub(b, a, lDt); }
 					Send(lPair, lTrigger, s_Contacts.Contains(lPair) ? "Stay" : "Enter", lPoint);
 				}
 			foreach (KeyValuePair<Collider, Collider> lPair in s_Contacts)
 				if (!lNow.Contains(lPair) && lPair.Key.IsLive && lPair.Value.IsLive) Send(lPair, lPair.Key.isTrigger || lPair.Value.isTrigger, "Exit", lPair.Key.Closest(lPair.Value.Center));
 			s_Contacts = lNow;
 		}
-		/// Alternating closest points: the shapes touch when a point of one lies in the other.
+		/// Alternating closest points from the smaller shape's centre: the shapes touch when a point of one lies in the other.
 		static bool Touch(Collider a, Collider b, out Vector3 point)
 		{
-			point = a.Center;
+			point = a.Extents.sqrMagnitude <= b.Extents.sqrMagnitude ? a.Center : b.Center;
 			for (int i = 0; i < 16; i++)
 			{
 				point = a.Closest(b.Closest(point));
@@ -151,6 +152,19 @@ namespace UnityEngine
 			lBody.transform.position += lNormal * lDepth;
 			float lInto = Vector3.Dot(lBody.velocity, lNormal);
 			if (lInto < 0f) lBody.velocity -= lNormal * lInto;
+		}
+		/// The engine's friction: a body that gravity presses onto a collider loses, each step, up to the pressure times the
+		/// two materials' average dynamic friction of its speed along the surface (a collider with no material adds none).
+		static void Rub(Collider self, Collider other, float dt)
+		{
+			Rigidbody lBody = self.Body;
+			if (lBody == null || lBody.isKinematic || !lBody.useGravity) return;
+			Vector3 lNormal = other.Normal(self.Center);
+			float lPressure = -Vector3.Dot(gravity, lNormal) * dt;
+			float lFriction = ((self.material != null ? self.material.dynamicFriction : 0f) + (other.material != null ? other.material.dynamicFriction : 0f)) / 2f;
+			if (lPressure <= 0f || lFriction <= 0f) return;
+			Vector3 lAlong = lBody.velocity - lNormal * Vector3.Dot(lBody.velocity, lNormal);
+			lBody.velocity -= Vector3.ClampMagnitude(lAlong, lFriction * lPressure);
 		}
 		static void Send(KeyValuePair<Collider, Collider> pair, bool trigger, string phase, Vector3 point)
 		{
