@@ -2494,4 +2494,46 @@ public class Part021Tests : IDisposable
         Assert.False(OnboardingManager.Instance.IsOnboardingActive);
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
+
+    // gauntlet bosses
+    // Issue 32, G37: the gauntlet's boss 5 (Gauntlet_5, Lavaria) fought from the popup: the cheats beat bosses 0 to 4, the
+    // popup's confirm shows her on the pre-combat weakness screen (her preview walks in with no knight to target) and the
+    // fight is won: her time is saved, posted to the leaderboard stand-in, and the gauntlet goes on to boss 6.
+    [Fact]
+    public void G37_TheGauntletsBossFiveLavariaIsFoughtFromThePopupToHerWinAndTime()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBoss5.txt")));
+        BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
+        Assert.Equal(6, vGauntlet.GauntletState);
+        Assert.InRange(vGauntlet.m_GauntletTimes[5], 1, 122999);
+        Assert.EndsWith("\"" + vGauntlet.m_GauntletTimes[5] + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+    }
+
+    // Issue 32, G37/G50: the gauntlet's boss 4 (Gauntlet_4, Reex) fought from the popup: with no forbidden intro in the
+    // gauntlet, Reex plays his entrance as the fight starts, which brings his brother Roog; the brothers fought down, the gold
+    // chest taken, the win's time is saved and posted, and the gauntlet goes on to boss 5.
+    [Fact]
+    public void G37_TheGauntletsBossFourReexFightsBesideRoogFromThePopupToTheirWinAndTime()
+    {
+        DropDebugIni();
+        string vLog = PlayerLog("--fresh", "--ini", Example("AppDebug.ini"), "--input", Example("GauntletBoss4.txt"));
+        Assert.Contains("Roog_Spawning_SFX", vLog);
+        Assert.Contains("Roog_Death_SFX", vLog);
+        BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
+        Assert.Equal(5, vGauntlet.GauntletState);
+        Assert.InRange(vGauntlet.m_GauntletTimes[4], 1, 122999);
+        Assert.EndsWith("\"" + vGauntlet.m_GauntletTimes[4] + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+    }
+
+    // Issue 32, G37: the gauntlet's other bosses each fought from the popup's confirm as the current boss (Jestro, Rogul, Ruina,
+    // General Magmar; the cheat beats bosses 0, 4 and 5): each win saves its own time (Rogul's too, now a boss in his data).
+    [Fact]
+    public void G37_TheGauntletsOtherBossesAreEachFoughtFromThePopupToAWinThatSavesItsTime()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBosses.txt")));
+        BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
+        Assert.Equal(7, vGauntlet.GauntletState);
+        Assert.All(new[] { 1, 2, 3, 6 }, i => Assert.InRange(vGauntlet.m_GauntletTimes[i], 1, 122999));
+        Assert.All(new[] { 0, 4, 5 }, i => Assert.Equal(123000, vGauntlet.m_GauntletTimes[i]));
+    }
 }
