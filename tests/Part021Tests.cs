@@ -2503,10 +2503,7 @@ public class Part021Tests : IDisposable
     public void G37_TheGauntletsBossFiveLavariaIsFoughtFromThePopupToHerWinAndTime()
     {
         Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBoss5.txt")));
-        BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
-        Assert.Equal(6, vGauntlet.GauntletState);
-        Assert.InRange(vGauntlet.m_GauntletTimes[5], 1, 122999);
-        Assert.EndsWith("\"" + vGauntlet.m_GauntletTimes[5] + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+        AssertGauntletBossWonAndPosted(5);
     }
 
     // Issue 32, G37/G50: the gauntlet's boss 4 (Gauntlet_4, Reex) fought from the popup: with no forbidden intro in the
@@ -2519,10 +2516,19 @@ public class Part021Tests : IDisposable
         string vLog = PlayerLog("--fresh", "--ini", Example("AppDebug.ini"), "--input", Example("GauntletBoss4.txt"));
         Assert.Contains("Roog_Spawning_SFX", vLog);
         Assert.Contains("Roog_Death_SFX", vLog);
+        AssertGauntletBossWonAndPosted(4);
+    }
+
+    /// <summary>
+    /// The gauntlet's boss aBoss, the current one, was won: the gauntlet is on to the next boss, the fight's own time (not the
+    /// cheat's 123000) is saved, and it is the last time posted to the leaderboard stand-in.
+    /// </summary>
+    static void AssertGauntletBossWonAndPosted(int aBoss)
+    {
         BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
-        Assert.Equal(5, vGauntlet.GauntletState);
-        Assert.InRange(vGauntlet.m_GauntletTimes[4], 1, 122999);
-        Assert.EndsWith("\"" + vGauntlet.m_GauntletTimes[4] + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+        Assert.Equal(aBoss + 1, vGauntlet.GauntletState);
+        Assert.InRange(vGauntlet.m_GauntletTimes[aBoss], 1, 122999);
+        Assert.EndsWith("\"" + vGauntlet.m_GauntletTimes[aBoss] + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
     }
 
     // Issue 32, G37: the gauntlet's other bosses each fought from the popup's confirm as the current boss (Jestro, Rogul, Ruina,
