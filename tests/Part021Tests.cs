@@ -2767,4 +2767,52 @@ public class Part021Tests : IDisposable
         Assert.InRange(vPosition.z, -7.5f, 7.5f);
         Assert.NotNull(CombatManager.Instance.m_WallCollider);
     }
+
+    // gauntlet bosses
+    // Issue 32, G37: the gauntlet's boss 5 (Gauntlet_5, Lavaria) fought from the popup: the cheats beat bosses 0 to 4, the
+    // popup's confirm shows her on the pre-combat weakness screen (her preview walks in with no knight to target) and the
+    // fight is won: her time is saved, posted to the leaderboard stand-in, and the gauntlet goes on to boss 6.
+    [Fact]
+    public void G37_TheGauntletsBossFiveLavariaIsFoughtFromThePopupToHerWinAndTime()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBoss5.txt")));
+        AssertGauntletBossWonAndPosted(5);
+    }
+
+    // Issue 32, G37/G50: the gauntlet's boss 4 (Gauntlet_4, Reex) fought from the popup: with no forbidden intro in the
+    // gauntlet, Reex plays his entrance as the fight starts, which brings his brother Roog; the brothers fought down, the gold
+    // chest taken, the win's time is saved and posted, and the gauntlet goes on to boss 5.
+    [Fact]
+    public void G37_TheGauntletsBossFourReexFightsBesideRoogFromThePopupToTheirWinAndTime()
+    {
+        DropDebugIni();
+        string vLog = PlayerLog("--fresh", "--ini", Example("AppDebug.ini"), "--input", Example("GauntletBoss4.txt"));
+        Assert.Contains("Roog_Spawning_SFX", vLog);
+        Assert.Contains("Roog_Death_SFX", vLog);
+        AssertGauntletBossWonAndPosted(4);
+    }
+
+    /// <summary>
+    /// The gauntlet's boss aBoss, the current one, was won: the gauntlet is on to the next boss, the fight's own time (not the
+    /// cheat's 123000) is saved, and it is the last time posted to the leaderboard stand-in.
+    /// </summary>
+    static void AssertGauntletBossWonAndPosted(int aBoss)
+    {
+        BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
+        Assert.Equal(aBoss + 1, vGauntlet.GauntletState);
+        Assert.InRange(vGauntlet.m_GauntletTimes[aBoss], 1, 122999);
+        Assert.EndsWith("\"" + vGauntlet.m_GauntletTimes[aBoss] + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
+    }
+
+    // Issue 32, G37: the gauntlet's other bosses each fought from the popup's confirm as the current boss (Jestro, Rogul, Ruina,
+    // General Magmar; the cheat beats bosses 0, 4 and 5): each win saves its own time (Rogul's too, now a boss in his data).
+    [Fact]
+    public void G37_TheGauntletsOtherBossesAreEachFoughtFromThePopupToAWinThatSavesItsTime()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBosses.txt")));
+        BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
+        Assert.Equal(7, vGauntlet.GauntletState);
+        Assert.All(new[] { 1, 2, 3, 6 }, i => Assert.InRange(vGauntlet.m_GauntletTimes[i], 1, 122999));
+        Assert.All(new[] { 0, 4, 5 }, i => Assert.Equal(123000, vGauntlet.m_GauntletTimes[i]));
+    }
 }
