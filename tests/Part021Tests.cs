@@ -2781,8 +2781,8 @@ public class Part021Tests : IDisposable
 
     // Issue 32, G37/G50: the gauntlet's boss 4 (Gauntlet_4, Reex) fought from the popup: with no forbidden intro in the
     // gauntlet, Reex plays his entrance as the fight starts, which brings his brother Roog; Roog escapes off the level through
-    // its fence and falls back on Clay (his death from above); the brothers fought down, the gold chest taken, the win's time
-    // is saved and posted, and the gauntlet goes on to boss 5.
+    // its fence and falls back on Clay (his death from above), then swims; the brothers fought down, the gold chest taken, the
+    // win's time is saved and posted, and the gauntlet goes on to boss 5.
     [Fact]
     public void G37_TheGauntletsBossFourReexFightsBesideRoogFromThePopupToTheirWinAndTime()
     {
@@ -2790,6 +2790,7 @@ public class Part021Tests : IDisposable
         string vLog = PlayerLog("--fresh", "--ini", Example("AppDebug.ini"), "--input", Example("GauntletBoss4.txt"));
         Assert.Contains("Roog_Spawning_SFX", vLog);
         Assert.Contains("Roog_DeathFromAbove_SFX", vLog);
+        Assert.Contains("Roog_EarthSwimLoop_SFX", vLog);
         Assert.Contains("Roog_Death_SFX", vLog);
         AssertGauntletBossWonAndPosted(4);
     }
