@@ -1269,7 +1269,9 @@ public class Part021Tests : IDisposable
                 lMachine.AddState((CHARACTER_STATE)lState, StateMachineGame.TypeActionState.OnEnter, () => lStarted.Add(lState));
                 lMachine.AddState((CHARACTER_STATE)lState, StateMachineGame.TypeActionState.OnExit, () => lEnded.Add(lState));
             }
-            bool lPlayedOut = !s_AttacksNotPlayedOut.Contains(lType);
+            // A squirebot is harmless: Clay's hits only drop memory bits, and after its zigzag it runs off back to its pool.
+            bool lRunsOff = lEnemy is UnluckySquirebot;
+            bool lPlayedOut = !s_AttacksNotPlayedOut.Contains(lType) && !lRunsOff;
             bool lHurt = false;
             bool lActed = false;
             for (int i = 0; i < 150 && !(lPlayedOut ? lEnded.Count == lAttacks.Length && lHurt : lActed); i++)
@@ -1286,8 +1288,6 @@ public class Part021Tests : IDisposable
             }
             Assert.True(lActed, lType + " does not act");
 
-            // A squirebot is harmless: Clay's hits only drop memory bits, and after its zigzag it runs off back to its pool.
-            bool lRunsOff = lEnemy is UnluckySquirebot;
             for (int i = 0; i < 60 && !lEnemy.IsDead() && !lRunsOff; i++)
             {
                 lKnight.HP = lKnight.MaxHP;
@@ -1314,8 +1314,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    static readonly EEnemy[] s_AttacksNotPlayedOut = { EEnemy.STONE_SORCERER, EEnemy.SPIDER_GRAVELLER, EEnemy.SPIDER_MUDSPITTER,
-        EEnemy.HOMING_GRAVELLER, EEnemy.VIRUSDISPENSER_BOULDRON, EEnemy.THUNDER_BOULDRON, EEnemy.STORMBRINGER_BOULDRON,
+    static readonly EEnemy[] s_AttacksNotPlayedOut = { EEnemy.THUNDER_BOULDRON, EEnemy.STORMBRINGER_BOULDRON,
         EEnemy.SPIDER_ELECTRICSHIFTER };
 
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
