@@ -1314,8 +1314,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    static readonly EEnemy[] s_AttacksNotPlayedOut = { EEnemy.STONE_SORCERER, EEnemy.SPIDER_GRAVELLER, EEnemy.SPIDER_MUDSPITTER,
-        EEnemy.HOMING_GRAVELLER, EEnemy.VIRUSDISPENSER_BOULDRON, EEnemy.THUNDER_BOULDRON, EEnemy.STORMBRINGER_BOULDRON,
+    static readonly EEnemy[] s_AttacksNotPlayedOut = { EEnemy.THUNDER_BOULDRON, EEnemy.STORMBRINGER_BOULDRON,
         EEnemy.SPIDER_ELECTRICSHIFTER };
 
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
