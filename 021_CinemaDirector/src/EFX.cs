@@ -203,6 +203,8 @@ public enum EFX
 
     SCAN_MERLOK_CELEBRATION = 561,
 
+    JESTRO_SLOW_ZONE = 562,
+
     /* MISSING */
     NONE = Int32.MaxValue,
 }

@@ -463,6 +463,7 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.LAVA_SOLDIER_CHARGE_IMPACT, 3);
 		AddGenericCombatPool(EFX.FIREBALL_IMPACT, 3);
 		AddGenericCombatPool(EFX.DARK_PROJECTILE_IMPACT, 3);
+		AddGenericCombatPool(EFX.JESTRO_SLOW_ZONE, 1);
 
 		//FX the Thundershock status plays on the knight's weapon from this pool
 		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_TRAIL, 1);
