@@ -1438,6 +1438,21 @@ public class Part021Tests : IDisposable
         { EEnemy.LAVALAND_LAVARIA, new[] { new Enum[] { Lavaria.LAVARIA_STATE.FIREBREATHIN, Lavaria.LAVARIA_STATE.FIREBREATHLOOP, Lavaria.LAVARIA_STATE.BACKSTABIN,
             Lavaria.LAVARIA_STATE.BACKSTABLOOP, Lavaria.LAVARIA_STATE.BACKSTABOUT, Lavaria.LAVARIA_STATE.SUMMONENEMY },
             new Enum[] { Lavaria.LAVARIA_STATE.FIREWHEELWALKTOCENTER, Lavaria.LAVARIA_STATE.FIREWHEELIN, Lavaria.LAVARIA_STATE.FIREWHEELLOOP, Lavaria.LAVARIA_STATE.STUNIN, Lavaria.LAVARIA_STATE.STUNLOOP, Lavaria.LAVARIA_STATE.STUNOUT } } },
+        { EEnemy.LAVALAND_BEASTMASTER, new[] { new Enum[] { BeastMaster.BEASTMASTER_STATE.REGULAR_SHOOT_SINGLE },
+            new Enum[] { BeastMaster.BEASTMASTER_STATE.REGULAR_SHOOT_SINGLE, BeastMaster.BEASTMASTER_STATE.VORTEX } } },
+        { EEnemy.LAVALAND_WHIPARELLA, new[] { new Enum[] { Whiparella.WHIPARELLA_STATE.TAIL_SLASH, Whiparella.WHIPARELLA_STATE.ORB_Of_FEAR },
+            new Enum[] { Whiparella.WHIPARELLA_STATE.TAIL_SLASH, Whiparella.WHIPARELLA_STATE.WALL_OF_FEAR } } },
+        // Flama's meteor storm is his phase change's, the first attack of his second phase.
+        { EEnemy.LAVALAND_FLAMA, new[] { new Enum[] { Flama.FLAMA_STATE.THROW_FIREBALL, Flama.FLAMA_STATE.THROW_FIRETRAPS, Flama.FLAMA_STATE.FATIGUED },
+            new Enum[] { Flama.FLAMA_STATE.FIRESTORM, Flama.FLAMA_STATE.THROW_FIREBALL, Flama.FLAMA_STATE.CALL_REINFORCEMENT, Flama.FLAMA_STATE.LASERBEAM, Flama.FLAMA_STATE.FATIGUED } } },
+        { EEnemy.LAVALAND_MOLDRON, new[] { new Enum[] { Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW },
+            new Enum[] { Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW,
+            Moldron.MOLDRON_STATE.SEISMIC_SLAM, Moldron.MOLDRON_STATE.STONE_BURST } } },
+        { EEnemy.JESTRO_FINAL_BATTLE, new[] { new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM },
+            new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.COSMIC_RAY, JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM } } },
+        { EEnemy.GENERAL_MAGMAR, new[] { new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP },
+            new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.ENRAGE, GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP,
+            GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERWALKTOCORNER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERROTATETOCENTER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERATTACK } } },
     };
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
@@ -1448,8 +1463,9 @@ public class Part021Tests : IDisposable
     // second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's spirit vortex beside his arrows,
     // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack, the
     // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
-    // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack Grimroc's, Ruina's and
-    // Lavaria's data order in those phases starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
+    // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack the data of Grimroc, Ruina,
+    // Lavaria, the Beastmaster, Whiparella, Flama, Moldron, the final battle and General Magmar order in those phases starts and
+    // ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
     // back (the vehicle's contact), stops on the level's floor.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
