@@ -204,6 +204,7 @@ public enum EFX
     SCAN_MERLOK_CELEBRATION = 561,
 
     JESTRO_SLOW_ZONE = 562,
+    JESTRO_CLONE_FX = 563,
 
     /* MISSING */
     NONE = Int32.MaxValue,

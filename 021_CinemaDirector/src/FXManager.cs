@@ -464,6 +464,7 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.FIREBALL_IMPACT, 3);
 		AddGenericCombatPool(EFX.DARK_PROJECTILE_IMPACT, 3);
 		AddGenericCombatPool(EFX.JESTRO_SLOW_ZONE, 1);
+		AddGenericCombatPool(EFX.JESTRO_CLONE_FX, 1);
 
 		//FX the Thundershock status plays on the knight's weapon from this pool
 		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_TRAIL, 1);
