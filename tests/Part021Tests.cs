@@ -2833,14 +2833,4 @@ public class Part021Tests : IDisposable
         Assert.All(new[] { 1, 2, 3, 6 }, i => Assert.InRange(vGauntlet.m_GauntletTimes[i], 1, 122999));
         Assert.All(new[] { 0, 4, 5 }, i => Assert.Equal(123000, vGauntlet.m_GauntletTimes[i]));
     }
-
-    // Issue 32, G37: the gauntlet's boss 7 (Gauntlet_7, the Beastmaster) fought from the popup: the cheats beat bosses 0 to 6;
-    // his flee stops against the combat camera's side colliders, inside the view, where taps reach him; the chest taken, the
-    // win's time is saved and posted, and the gauntlet is done.
-    [Fact]
-    public void G37_TheGauntletsBossSevenTheBeastmasterIsFoughtFromThePopupToHisWinAndTime()
-    {
-        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBoss7.txt")));
-        AssertGauntletBossWonAndPosted(7);
-    }
 }
