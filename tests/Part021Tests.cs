@@ -1445,13 +1445,19 @@ public class Part021Tests : IDisposable
         { EEnemy.LAVALAND_FLAMA, new[] { new Enum[] { Flama.FLAMA_STATE.THROW_FIREBALL, Flama.FLAMA_STATE.THROW_FIRETRAPS, Flama.FLAMA_STATE.FATIGUED },
             new Enum[] { Flama.FLAMA_STATE.FIRESTORM, Flama.FLAMA_STATE.THROW_FIREBALL, Flama.FLAMA_STATE.CALL_REINFORCEMENT, Flama.FLAMA_STATE.LASERBEAM, Flama.FLAMA_STATE.FATIGUED } } },
         { EEnemy.LAVALAND_MOLDRON, new[] { new Enum[] { Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW },
-            new Enum[] { Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW,
+            new Enum[] { Moldron.MOLDRON_STATE.PHASE_CHANGE, Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW,
             Moldron.MOLDRON_STATE.SEISMIC_SLAM, Moldron.MOLDRON_STATE.STONE_BURST } } },
         { EEnemy.JESTRO_FINAL_BATTLE, new[] { new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM },
             new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.COSMIC_RAY, JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM } } },
         { EEnemy.GENERAL_MAGMAR, new[] { new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP },
             new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.ENRAGE, GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP,
             GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERWALKTOCORNER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERROTATETOCENTER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERATTACK } } },
+        // The vehicle's ready-aim-fire only picks its pointed fire or its sweep, handing over to it as it starts (the sweep after a
+        // drive off the screen, picked again there at random): the sweep may come only in the second phase's time.
+        { EEnemy.GENERAL_MAGMAR_VEHICLE, new[] { new Enum[] { GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.POINTFORWARD,
+            GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRIVEBY, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.SUSTAINEDFIRE },
+            new Enum[] { GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.POINTFORWARD,
+            GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.SWEEPSIDEWAYS, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRIVEBY, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.SUSTAINEDFIRE } } },
     };
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
@@ -1460,11 +1466,11 @@ public class Part021Tests : IDisposable
     // fireball, the Beastmaster's arrows, Whiparella's tail slash, Flama's fireballs, Moldron's boulder, the final battle's colossus
     // crush, Monstrox's lightning ball, General Magmar's mighty blow, the vehicle's contact), a hit takes them to their
     // second phase (Reex's clothesline with Roog, Lavaria's triple fire breath, the Beastmaster's spirit vortex beside his arrows,
-    // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack, the
-    // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
-    // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack the data of Grimroc, Ruina,
-    // Lavaria, the Beastmaster, Whiparella, Flama, Moldron, the final battle and General Magmar order in those phases starts and
-    // ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
+    // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack (its
+    // clip casts his shield absorption), the final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's
+    // enrage and rock ripper, the vehicle's once it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack the data of Grimroc, Ruina,
+    // Lavaria, the Beastmaster, Whiparella, Flama, Moldron, the final battle, General Magmar and his vehicle order in those phases
+    // starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
     // back (the vehicle's contact), stops on the level's floor.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()

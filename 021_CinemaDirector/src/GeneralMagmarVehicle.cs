@@ -364,6 +364,7 @@ public class GeneralMagmarVehicle : BossController
         // Either ready-aim-fire variant, sweep or point-forward, restarts the ReadyAimFire
         // cooldown.
         m_Cooldown[(int)GeneralMagmarVehicleAttack.ReadyAimFire] = m_Data.m_GeneralMagmarVehicleAttack[(int)GeneralMagmarVehicleAttack.ReadyAimFire].m_Cooldown;
+        m_NextAttack = GeneralMagmarVehicleAttack.None;
     }
 
     private void DestinationReachedSweepSidewaysEvent()

@@ -685,7 +685,7 @@ public class Moldron : BossController {
         m_PhaseChangeFX.transform.parent = transform;
         m_PhaseChangeFX.transform.localRotation = Quaternion.identity;
 
-        GoIdle();
+        mAnimator.SetTrigger(CHANGE_PHASE_ANIMATION);
     }
 
     protected virtual void ResetAllCooldowns() {
