@@ -465,6 +465,11 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.DARK_PROJECTILE_IMPACT, 3);
 		AddGenericCombatPool(EFX.JESTRO_SLOW_ZONE, 1);
 		AddGenericCombatPool(EFX.JESTRO_CLONE_FX, 1);
+		AddGenericCombatPool(EFX.PILLAR_OF_FLAME, 3);
+		AddGenericCombatPool(EFX.SPIDER_FIRESHIFTER_FIREBALL, 3);
+		AddGenericCombatPool(EFX.SPIDER_WEB_BALL, 1);
+		AddGenericCombatPool(EFX.SPIDER_WEB_SHOOT, 1);
+		AddGenericCombatPool(EFX.SPIDER_WEB_IMPACT, 1);
 
 		//FX the Thundershock status plays on the knight's weapon from this pool
 		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_TRAIL, 1);
