@@ -1314,8 +1314,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    static readonly EEnemy[] s_AttacksNotPlayedOut = { EEnemy.THUNDER_BOULDRON, EEnemy.STORMBRINGER_BOULDRON,
-        EEnemy.SPIDER_ELECTRICSHIFTER };
+    static readonly EEnemy[] s_AttacksNotPlayedOut = { };
 
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
     // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
