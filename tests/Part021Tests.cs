@@ -1449,6 +1449,8 @@ public class Part021Tests : IDisposable
             Moldron.MOLDRON_STATE.SEISMIC_SLAM, Moldron.MOLDRON_STATE.STONE_BURST } } },
         { EEnemy.JESTRO_FINAL_BATTLE, new[] { new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM },
             new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.COSMIC_RAY, JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM } } },
+        { EEnemy.JESTRO, new[] { new Enum[] { JESTRO_STATE.THROW_FIRE, JESTRO_STATE.SUMMON_ENEMIES },
+            new Enum[] { JESTRO_STATE.THROW_LIFE_LEECH, JESTRO_STATE.SUMMON_CLONES } } },
         { EEnemy.GENERAL_MAGMAR, new[] { new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP },
             new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.ENRAGE, GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP,
             GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERWALKTOCORNER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERROTATETOCENTER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERATTACK } } },
@@ -1463,8 +1465,9 @@ public class Part021Tests : IDisposable
     // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack, the
     // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
     // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack the data of Grimroc, Ruina,
-    // Lavaria, the Beastmaster, Whiparella, Flama, Moldron, the final battle and General Magmar order in those phases starts and
-    // ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
+    // Lavaria, Jestro (the hit takes him under 80%, not to 50%, his third phase's start), the Beastmaster, Whiparella, Flama, Moldron,
+    // the final battle and General Magmar order in those phases starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the
+    // fight; Clay, knocked
     // back (the vehicle's contact), stops on the level's floor.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
@@ -1548,7 +1551,8 @@ public class Part021Tests : IDisposable
             {
                 EngineLoop.Step(30);
             }
-            lBoss.ReceiveHit(new HitData(lBoss.MaxHP / 2, lKnight));
+            // Jestro's second phase lasts from 80% of his life down to 50% (Jestro.UpdatePhase): half his life would end it too.
+            lBoss.ReceiveHit(new HitData(lBoss is Jestro ? lBoss.MaxHP / 3 : lBoss.MaxHP / 2, lKnight));
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : lBoss is Flama ? typeof(Flama).GetField("m_FlamaPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : lBoss is Lavaria ? typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance)
