@@ -1447,8 +1447,10 @@ public class Part021Tests : IDisposable
         { EEnemy.LAVALAND_MOLDRON, new[] { new Enum[] { Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW },
             new Enum[] { Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW,
             Moldron.MOLDRON_STATE.SEISMIC_SLAM, Moldron.MOLDRON_STATE.STONE_BURST } } },
-        { EEnemy.JESTRO_FINAL_BATTLE, new[] { new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM },
-            new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.COSMIC_RAY, JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM } } },
+        // The final battle's second phase: his pillar's exposure, broken as the mech's shockwave breaks it, drops him to his stun.
+        { EEnemy.JESTRO_FINAL_BATTLE, new[] { new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.ERUPTING_PILLAR, JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM },
+            new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.PILLAR_ASCENSION, JestroFB.JESTRO_FINAL_BATTLE_STATE.COSMIC_RAY, JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH,
+            JestroFB.JESTRO_FINAL_BATTLE_STATE.PILLAR_EXPOSURE, JestroFB.JESTRO_FINAL_BATTLE_STATE.JESTRO_STUNNED, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM } } },
         { EEnemy.JESTRO, new[] { new Enum[] { JESTRO_STATE.THROW_FIRE, JESTRO_STATE.SUMMON_ENEMIES },
             new Enum[] { JESTRO_STATE.THROW_LIFE_LEECH, JESTRO_STATE.SUMMON_CLONES } } },
         { EEnemy.GENERAL_MAGMAR, new[] { new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP },
@@ -1466,8 +1468,8 @@ public class Part021Tests : IDisposable
     // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
     // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack the data of Grimroc, Ruina,
     // Lavaria, Jestro (the hit takes him under 80%, not to 50%, his third phase's start), the Beastmaster, Whiparella, Flama, Moldron,
-    // the final battle and General Magmar order in those phases starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the
-    // fight; Clay, knocked
+    // the final battle (his pillars: their break effect is a mech mission's, in the generic pool as there) and General Magmar order
+    // in those phases starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
     // back (the vehicle's contact), stops on the level's floor.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
@@ -1493,6 +1495,12 @@ public class Part021Tests : IDisposable
                 AddEnemyPools(EEnemyMap.GetEnemyData(lSub.Enemy), lSub.Quantity);
             }
             FXManager.Instance.LoadCombatSpecificPool();
+            if (lData is JestroFBData)
+            {
+                // His pillars break with the effect a mech mission's generic pool holds (FXManager.LoadGenericCombatPool).
+                FXManager.Instance.AddGenericCombatPool(EFX.GPI_PILLAR_BREAK, 1);
+                ((PoolGroup)typeof(FXManager).GetField("mCombatGenericPoolGroup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(FXManager.Instance)).Load();
+            }
             CombatTransitionManager.Instance.StartCoroutine(CombatTransitionManager.Instance.LoadSoundBank(lData.SoundBankToLoad, "SFX"));
             if (lData is MonstroxData)
             {
@@ -1573,6 +1581,11 @@ public class Part021Tests : IDisposable
                     // level's wall: he comes back to the boss, as the player would.
                     lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
                     lKnight.MasterRigidBody.velocity = Vector3.zero;
+                }
+                foreach (JestroFBSpecialPillar lPillar in Object.FindObjectsOfType<JestroFBSpecialPillar>().Where(p => !p.m_IsInvulnerable))
+                {
+                    // The final battle's exposed pillar, broken as the mech's shockwave breaks it (MechController.BreakGPIs).
+                    lPillar.BreakGPI(lKnight.transform.position);
                 }
                 EngineLoop.Step(30);
             }
