@@ -1218,7 +1218,8 @@ public class Part021Tests : IDisposable
     // G48-G50: each regular enemy class mapped in EEnemyMap, spawned near Clay with its pools loaded as the combat loader loads
     // them, is of its mapped class and acts: each attack of its class (each state its class adds to the enemy state machine) starts
     // and ends, and its attacks hurt Clay; then Clay's attacks kill it (and what it spawns) back to its pool. The enemies of
-    // s_AttacksNotPlayedOut only act (an attack starts, or they leave their spawn point or turn to him): the README says why.
+    // s_AttacksNotPlayedOut only act (an attack starts, or they leave their spawn point or turn to him): the README says why. Clay
+    // walks up to the enemies of s_SpitAtAStillKnight as they attack.
     [Fact]
     public void EachRegularEnemyActsAgainstClayAndDiesBackToItsPool()
     {
@@ -1231,6 +1232,7 @@ public class Part021Tests : IDisposable
             EEnemy.SPIDER_HUNTER, EEnemy.TECHNO_SCORPION, EEnemy.GLITCH_WARRIOR, EEnemy.TAINTED_BARBARIAN, EEnemy.STOMPER_PROTECTOR,
             EEnemy.STOMPER_RAGER, EEnemy.CROWD_PEBBLER_FIGHTER, EEnemy.STOMPER_SWORDMASTER, EEnemy.ELECTRICALTRAIL_GRAVELLER,
             EEnemy.STORM_GRAVELLER, EEnemy.BOULDRON_POUNDER, EEnemy.PEBBLER_LEADER, EEnemy.LAVA_BEETLE, EEnemy.BUG_SCARAB,
+            EEnemy.MAGMA_CLAPPER, EEnemy.INFECTIOUS_CLAPPER, EEnemy.STOMPER_MAGE, EEnemy.PEBBLER_DRUID,
             EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON, EEnemy.TECH_CRITTER, EEnemy.UNLUCKY_SQUIREBOT,
             EEnemy.ARENA_SQUIREBOT };
         KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
@@ -1276,6 +1278,10 @@ public class Part021Tests : IDisposable
             bool lActed = false;
             for (int i = 0; i < 150 && !(lPlayedOut ? lEnded.Count == lAttacks.Length && lHurt : lActed); i++)
             {
+                if (s_SpitAtAStillKnight.Contains(lType))
+                {
+                    lKnight.MoveTo(lEnemy.transform.position);
+                }
                 EngineLoop.Step(10);
                 lHurt |= lKnight.HP < lKnight.MaxHP;
                 lKnight.HP = lKnight.MaxHP;
@@ -1313,6 +1319,10 @@ public class Part021Tests : IDisposable
             FXManager.Instance.AddToPool(lPooled, "CombatSpecific");
         }
     }
+
+    // A clapper spits on without end at a knight who stands still between its spit and move distances: Clay walks up to it (as
+    // a tap on the ground under it moves him), so it erupts, runs off and spits again.
+    static readonly EEnemy[] s_SpitAtAStillKnight = { EEnemy.MAGMA_CLAPPER, EEnemy.INFECTIOUS_CLAPPER };
 
     static readonly EEnemy[] s_AttacksNotPlayedOut = { EEnemy.THUNDER_BOULDRON, EEnemy.STORMBRINGER_BOULDRON,
         EEnemy.SPIDER_ELECTRICSHIFTER };

@@ -206,6 +206,10 @@ public enum EFX
     JESTRO_SLOW_ZONE = 562,
     JESTRO_CLONE_FX = 563,
 
+    MAGMA_CLAPPER_BALL = 570,
+    MAGMA_CLAPPER_BALL_FLOOR = 571,
+    STOMPER_MAGE_BOLT = 572,
+
     /* MISSING */
     NONE = Int32.MaxValue,
 }

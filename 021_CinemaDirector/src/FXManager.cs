@@ -466,6 +466,10 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.JESTRO_SLOW_ZONE, 1);
 		AddGenericCombatPool(EFX.JESTRO_CLONE_FX, 1);
 
+		AddGenericCombatPool(EFX.MAGMA_CLAPPER_BALL, 3);
+		AddGenericCombatPool(EFX.MAGMA_CLAPPER_BALL_FLOOR, 3);
+		AddGenericCombatPool(EFX.STOMPER_MAGE_BOLT, 3);
+
 		//FX the Thundershock status plays on the knight's weapon from this pool
 		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_TRAIL, 1);
 		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_HIT, 3);
