@@ -469,6 +469,7 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.MAGMA_CLAPPER_BALL, 3);
 		AddGenericCombatPool(EFX.MAGMA_CLAPPER_BALL_FLOOR, 3);
 		AddGenericCombatPool(EFX.STOMPER_MAGE_BOLT, 3);
+		AddGenericCombatPool(EFX.MAGMA_CLAPPER_ERUPT_BALL, 3);
 
 		//FX the Thundershock status plays on the knight's weapon from this pool
 		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_TRAIL, 1);
