@@ -1217,8 +1217,8 @@ public class Part021Tests : IDisposable
 
     // G48-G50: each regular enemy class mapped in EEnemyMap, spawned near Clay with its pools loaded as the combat loader loads
     // them, is of its mapped class and acts: each attack of its class (each state its class adds to the enemy state machine) starts
-    // and ends, and its attacks hurt Clay; then Clay's attacks kill it (and what it spawns) back to its pool. The enemies of
-    // s_AttacksNotPlayedOut only act (an attack starts, or they leave their spawn point or turn to him): the README says why.
+    // and ends, and its attacks hurt Clay; then Clay's attacks kill it (and what it spawns) back to its pool. Clay walks up
+    // to the enemies of s_SpitAtAStillKnight as they attack.
     [Fact]
     public void EachRegularEnemyActsAgainstClayAndDiesBackToItsPool()
     {
@@ -1231,6 +1231,7 @@ public class Part021Tests : IDisposable
             EEnemy.SPIDER_HUNTER, EEnemy.TECHNO_SCORPION, EEnemy.GLITCH_WARRIOR, EEnemy.TAINTED_BARBARIAN, EEnemy.STOMPER_PROTECTOR,
             EEnemy.STOMPER_RAGER, EEnemy.CROWD_PEBBLER_FIGHTER, EEnemy.STOMPER_SWORDMASTER, EEnemy.ELECTRICALTRAIL_GRAVELLER,
             EEnemy.STORM_GRAVELLER, EEnemy.BOULDRON_POUNDER, EEnemy.PEBBLER_LEADER, EEnemy.LAVA_BEETLE, EEnemy.BUG_SCARAB,
+            EEnemy.MAGMA_CLAPPER, EEnemy.INFECTIOUS_CLAPPER, EEnemy.STOMPER_MAGE, EEnemy.PEBBLER_DRUID,
             EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON, EEnemy.TECH_CRITTER, EEnemy.UNLUCKY_SQUIREBOT,
             EEnemy.ARENA_SQUIREBOT };
         KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
@@ -1271,11 +1272,15 @@ public class Part021Tests : IDisposable
             }
             // A squirebot is harmless: Clay's hits only drop memory bits, and after its zigzag it runs off back to its pool.
             bool lRunsOff = lEnemy is UnluckySquirebot;
-            bool lPlayedOut = !s_AttacksNotPlayedOut.Contains(lType) && !lRunsOff;
+            bool lPlayedOut = !lRunsOff;
             bool lHurt = false;
             bool lActed = false;
             for (int i = 0; i < 150 && !(lPlayedOut ? lEnded.Count == lAttacks.Length && lHurt : lActed); i++)
             {
+                if (s_SpitAtAStillKnight.Contains(lType))
+                {
+                    lKnight.MoveTo(lEnemy.transform.position);
+                }
                 EngineLoop.Step(10);
                 lHurt |= lKnight.HP < lKnight.MaxHP;
                 lKnight.HP = lKnight.MaxHP;
@@ -1314,7 +1319,9 @@ public class Part021Tests : IDisposable
         }
     }
 
-    static readonly EEnemy[] s_AttacksNotPlayedOut = { };
+    // A clapper spits on without end at a knight who stands still between its spit and move distances: Clay walks up to it (as
+    // a tap on the ground under it moves him), so it erupts, runs off and spits again.
+    static readonly EEnemy[] s_SpitAtAStillKnight = { EEnemy.MAGMA_CLAPPER, EEnemy.INFECTIOUS_CLAPPER };
 
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
     // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
