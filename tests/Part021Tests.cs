@@ -1437,6 +1437,10 @@ public class Part021Tests : IDisposable
         { EEnemy.LAVALAND_LAVARIA, new[] { new Enum[] { Lavaria.LAVARIA_STATE.FIREBREATHIN, Lavaria.LAVARIA_STATE.FIREBREATHLOOP, Lavaria.LAVARIA_STATE.BACKSTABIN,
             Lavaria.LAVARIA_STATE.BACKSTABLOOP, Lavaria.LAVARIA_STATE.BACKSTABOUT, Lavaria.LAVARIA_STATE.SUMMONENEMY },
             new Enum[] { Lavaria.LAVARIA_STATE.FIREWHEELWALKTOCENTER, Lavaria.LAVARIA_STATE.FIREWHEELIN, Lavaria.LAVARIA_STATE.FIREWHEELLOOP, Lavaria.LAVARIA_STATE.STUNIN, Lavaria.LAVARIA_STATE.STUNLOOP, Lavaria.LAVARIA_STATE.STUNOUT } } },
+        // Reex's phase change is his clothesline; Roog's own attacks, and his part in his brother's, seen on Roog.
+        { EEnemy.REEXROOG, new[] { new Enum[] { Reex.REEX_STATE.BAMBAM, Reex.REEX_STATE.BROTHER_FOOTBALL, Roog.ROOG_STATE.ESCAPE_DEATH_FROM_ABOVE, Roog.ROOG_STATE.SWIM,
+            Roog.ROOG_STATE.BLOCK, Roog.ROOG_STATE.BROTHER_FOOTBALL },
+            new Enum[] { Reex.REEX_STATE.BROTHER_CLOTHESLINE, Reex.REEX_STATE.BAMBAM, Reex.REEX_STATE.BROTHER_FOOTBALL, Roog.ROOG_STATE.BROTHER_CLOTHESLINE } } },
         { EEnemy.LAVALAND_BEASTMASTER, new[] { new Enum[] { BeastMaster.BEASTMASTER_STATE.REGULAR_SHOOT_SINGLE },
             new Enum[] { BeastMaster.BEASTMASTER_STATE.REGULAR_SHOOT_SINGLE, BeastMaster.BEASTMASTER_STATE.VORTEX } } },
         { EEnemy.LAVALAND_WHIPARELLA, new[] { new Enum[] { Whiparella.WHIPARELLA_STATE.TAIL_SLASH, Whiparella.WHIPARELLA_STATE.ORB_Of_FEAR },
@@ -1463,8 +1467,8 @@ public class Part021Tests : IDisposable
     // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack, the
     // final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's enrage and rock ripper, the vehicle's once
     // it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack the data of Grimroc, Ruina,
-    // Lavaria, the Beastmaster, Whiparella, Flama, Moldron, the final battle and General Magmar order in those phases starts and
-    // ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
+    // Lavaria, Reex and Roog, the Beastmaster, Whiparella, Flama, Moldron, the final battle and General Magmar order in those phases
+    // starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
     // back (the vehicle's contact), stops on the level's floor.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
@@ -1529,13 +1533,16 @@ public class Part021Tests : IDisposable
             s_BossPhaseAttacks.TryGetValue(lEnemy, out lAttacks);
             var lStarted = new System.Collections.Generic.HashSet<string>();
             var lEnded = new System.Collections.Generic.HashSet<string>();
-            StateMachineGame lMachine = (StateMachineGame)typeof(CharacterController).GetField("mStateMachine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lBoss);
+            // Roog's attack states are seen on Roog, whom Reex's entrance brought.
+            Func<Enum, string> lName = a => a.GetType().Name + "." + a;
             foreach (Enum lState in lAttacks == null ? new Enum[0] : lAttacks.SelectMany(a => a).Distinct())
             {
-                lMachine.AddState(lState, StateMachineGame.TypeActionState.OnEnter, () => lStarted.Add(lState.ToString()));
-                lMachine.AddState(lState, StateMachineGame.TypeActionState.OnExit, () => { if (lStarted.Contains(lState.ToString())) lEnded.Add(lState.ToString()); });
+                StateMachineGame lMachine = (StateMachineGame)typeof(CharacterController).GetField("mStateMachine", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(lState is Roog.ROOG_STATE ? Object.FindObjectOfType<Roog>() : lBoss);
+                lMachine.AddState(lState, StateMachineGame.TypeActionState.OnEnter, () => lStarted.Add(lName(lState)));
+                lMachine.AddState(lState, StateMachineGame.TypeActionState.OnExit, () => { if (lStarted.Contains(lName(lState))) lEnded.Add(lName(lState)); });
             }
-            Func<int, string> lPhaseAttacksLeft = p => lAttacks == null ? "" : string.Join(", ", lAttacks[p].Where(a => !lEnded.Contains(a.ToString())));
+            Func<int, string> lPhaseAttacksLeft = p => lAttacks == null ? "" : string.Join(", ", lAttacks[p].Where(a => !lEnded.Contains(lName(a))));
 
             for (int i = 0; i < 80 && (lKnight.HP == lKnight.MaxHP || lPhaseAttacksLeft(0) != ""); i++)
             {
@@ -1563,10 +1570,10 @@ public class Part021Tests : IDisposable
                 {
                     lHP = lKnight.HP;
                 }
-                if ((lBoss is Moldron || lBoss is Lavaria) && Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
+                if ((lBoss is Moldron || lBoss is Lavaria || lBoss is Reex) && Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
                 {
-                    // Moldron's boulder knocks Clay towards the zone's centre (Lavaria's venom balls push him away), as far as the
-                    // level's wall: he comes back to the boss, as the player would.
+                    // Moldron's boulder knocks Clay towards the zone's centre (Lavaria's venom balls push him away, Reex's football
+                    // too), as far as the level's wall: he comes back to the boss, as the player would.
                     lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
                     lKnight.MasterRigidBody.velocity = Vector3.zero;
                 }
