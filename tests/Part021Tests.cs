@@ -1429,6 +1429,9 @@ public class Part021Tests : IDisposable
     // G50: the attack states each boss's data orders in its first two phases, seen by the grouped boss test to start and end.
     static readonly System.Collections.Generic.Dictionary<EEnemy, Enum[][]> s_BossPhaseAttacks = new System.Collections.Generic.Dictionary<EEnemy, Enum[][]>
     {
+        // Rogul's data orders each of his attacks and his flee in every phase; his phases change what each attack throws.
+        { EEnemy.ROGUL, new[] { new Enum[] { Rogul.ROGUL_STATE.STONE_SHARD, Rogul.ROGUL_STATE.STONE_PATH, Rogul.ROGUL_STATE.STONE_COCOON, Rogul.ROGUL_STATE.STONE_SPIKES, Rogul.ROGUL_STATE.ROGUL_FLEE },
+            new Enum[] { Rogul.ROGUL_STATE.STONE_SHARD, Rogul.ROGUL_STATE.STONE_PATH, Rogul.ROGUL_STATE.STONE_COCOON, Rogul.ROGUL_STATE.STONE_SPIKES, Rogul.ROGUL_STATE.ROGUL_FLEE } } },
         { EEnemy.GRIMROC, new[] { new Enum[] { Grimroc.GRIMROC_STATE.SMASH, Grimroc.GRIMROC_STATE.HURL },
             new Enum[] { Grimroc.GRIMROC_STATE.JUMP, Grimroc.GRIMROC_STATE.STUN, Grimroc.GRIMROC_STATE.SMASH, Grimroc.GRIMROC_STATE.HURL } } },
         { EEnemy.RUINA, new[] { new Enum[] { Ruina.RUINA_STATE.CHAIN_LIGHTNING, Ruina.RUINA_STATE.WITCH_CIRCLE, Ruina.RUINA_STATE.LAUGHING, Ruina.RUINA_STATE.LIGHTNING_CHASER },
