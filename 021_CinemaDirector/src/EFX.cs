@@ -211,6 +211,7 @@ public enum EFX
     SPIDER_WEB_BALL = 566,
     SPIDER_WEB_SHOOT = 567,
     SPIDER_WEB_IMPACT = 568,
+    FIRE_SCORPION_TAIL_BOMB = 569,
 
     /* MISSING */
     NONE = Int32.MaxValue,

@@ -470,6 +470,8 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.SPIDER_WEB_BALL, 1);
 		AddGenericCombatPool(EFX.SPIDER_WEB_SHOOT, 1);
 		AddGenericCombatPool(EFX.SPIDER_WEB_IMPACT, 1);
+		AddGenericCombatPool(EFX.FIRE_SCORPION_TAIL_BOMB, 2);
+		AddGenericCombatPool(EFX.GENERIC_IMPACT, 3);
 
 		//FX the Thundershock status plays on the knight's weapon from this pool
 		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_TRAIL, 1);
