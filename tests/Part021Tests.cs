@@ -1155,6 +1155,19 @@ public class Part021Tests : IDisposable
     }
 
     /// <summary>
+    /// The combat HUD, handed to the combat manager as its intro does.
+    /// </summary>
+    static void ShowCombatHud()
+    {
+        var lHud = UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.CombatHUD);
+        for (int i = 0; i < 300 && lHud.keepWaiting; i++)
+        {
+            EngineLoop.Step();
+        }
+        typeof(CombatManager).GetField("mCombatHUD", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, lHud.Value);
+    }
+
+    /// <summary>
     /// An enemy's progression table, its visual and the effects it preloads put in the combat-specific pools, as the
     /// combat loader does.
     /// </summary>
@@ -1234,6 +1247,8 @@ public class Part021Tests : IDisposable
             EEnemy.DATA_SPECTER, EEnemy.DEFRAG_OCULUS, EEnemy.STORMBRINGER_BOULDRON, EEnemy.TECH_CRITTER, EEnemy.UNLUCKY_SQUIREBOT,
             EEnemy.ARENA_SQUIREBOT };
         KnightController lKnight = SpawnClayAgainst(lEnemies[0]);
+        // The tech critter's spider fears Clay, which locks the HUD's power buttons.
+        ShowCombatHud();
         EngineLoop.Step(200);
         // The combat camera and the combat zone a fight keeps (a squirebot runs off the zone, through the level's walls and
         // the camera's side colliders).
@@ -1249,6 +1264,20 @@ public class Part021Tests : IDisposable
         }
         FXManager.Instance.LoadCombatSpecificPool();
         EngineLoop.Step(100);
+        // No enemy's fight throws or logs an error (but the screen manager's complaint about the clickable panel's cameras, and
+        // the stone sorcerer's dust storm, which, cut short by Clay's hits before its damage starts, is stopped while inactive,
+        // as the README says).
+        var lErrors = new System.Collections.Generic.List<string>();
+        var lFailures = new System.Collections.Generic.List<string>();
+        Application.LogCallback lOnLog = (aText, aStack, aType) =>
+        {
+            if ((aType == LogType.Exception || aType == LogType.Error || aType == LogType.Assert) && !aText.Contains("doesn't have a camera in its camera list")
+                && !aText.Contains("'StoneSorcererDustStorm(Clone)' is inactive"))
+            {
+                lErrors.Add(aText + " " + aStack.Split('\n').FirstOrDefault());
+            }
+        };
+        Application.logMessageReceived += lOnLog;
 
         foreach (EEnemy lType in lEnemies)
         {
@@ -1311,7 +1340,11 @@ public class Part021Tests : IDisposable
             GameObject lPooled = FXManager.Instance.GetFromPool(EEnemyMap.GetEnemyData(lType).VisualReference, "CombatSpecific");
             Assert.Same(lEnemy.gameObject, lPooled);
             FXManager.Instance.AddToPool(lPooled, "CombatSpecific");
+            lFailures.AddRange(lErrors.Distinct().Select(e => lType + ": " + e));
+            lErrors.Clear();
         }
+        Application.logMessageReceived -= lOnLog;
+        Assert.True(lFailures.Count == 0, string.Join("\n", lFailures.ToArray()));
     }
 
     static readonly EEnemy[] s_AttacksNotPlayedOut = { };
@@ -1473,13 +1506,8 @@ public class Part021Tests : IDisposable
             EEnemy.JESTRO_FINAL_BATTLE, EEnemy.MONSTROX, EEnemy.GENERAL_MAGMAR, EEnemy.GENERAL_MAGMAR_VEHICLE })
         {
             KnightController lKnight = SpawnClayAgainst(lEnemy);
-            // The combat HUD, handed to the combat manager as its intro does (Whiparella's orbs of fear lock its power buttons).
-            var lHud = UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.CombatHUD);
-            for (int i = 0; i < 300 && lHud.keepWaiting; i++)
-            {
-                EngineLoop.Step();
-            }
-            typeof(CombatManager).GetField("mCombatHUD", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, lHud.Value);
+            // Whiparella's orbs of fear lock the HUD's power buttons.
+            ShowCombatHud();
             EngineLoop.Step(100);
             // The combat camera CombatManager.LoadingCompleted keeps (the vehicle ignores its side colliders).
             typeof(CombatManager).GetField("m_CombatCamera", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, Object.FindObjectOfType<CombatCamera>());
