@@ -2822,15 +2822,21 @@ public class Part021Tests : IDisposable
         Assert.EndsWith("\"" + vGauntlet.m_GauntletTimes[aBoss] + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
     }
 
-    // Issue 32, G37: the gauntlet's other bosses each fought from the popup's confirm as the current boss (Jestro, Rogul, General
-    // Magmar; the cheat beats bosses 0, 3, 4 and 5): each win saves its own time (Rogul's too, now a boss in his data).
+    // Issue 32, G37: the gauntlet's other bosses each fought from the popup's confirm as the current boss (Jestro, Rogul, Ruina
+    // (her storm gravellers cleared by Stronghold of Resolution), General Magmar; the cheat beats bosses 0, 4 and 5): each win
+    // saves its own time (Rogul's too, now a boss in his data). Then boss 7, the Beastmaster (the cheats beat bosses 0 to 6): his
+    // flee stops against the combat camera's side colliders, on screen, where taps reach him; his win's time is saved and posted.
     [Fact]
     public void G37_TheGauntletsOtherBossesAreEachFoughtFromThePopupToAWinThatSavesItsTime()
     {
         Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBosses.txt")));
         BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
         Assert.Equal(7, vGauntlet.GauntletState);
-        Assert.All(new[] { 1, 2, 6 }, i => Assert.InRange(vGauntlet.m_GauntletTimes[i], 1, 122999));
-        Assert.All(new[] { 0, 3, 4, 5 }, i => Assert.Equal(123000, vGauntlet.m_GauntletTimes[i]));
+        Assert.All(new[] { 1, 2, 3, 6 }, i => Assert.InRange(vGauntlet.m_GauntletTimes[i], 1, 122999));
+        Assert.All(new[] { 0, 4, 5 }, i => Assert.Equal(123000, vGauntlet.m_GauntletTimes[i]));
+        ResetGame();
+
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBoss7.txt")));
+        AssertGauntletBossWonAndPosted(7);
     }
 }
