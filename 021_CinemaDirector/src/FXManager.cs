@@ -472,7 +472,6 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.SPIDER_WEB_IMPACT, 1);
 		AddGenericCombatPool(EFX.FIRE_SCORPION_TAIL_BOMB, 2);
 		AddGenericCombatPool(EFX.GENERIC_IMPACT, 3);
-
 		AddGenericCombatPool(EFX.MAGMA_CLAPPER_BALL, 3);
 		AddGenericCombatPool(EFX.MAGMA_CLAPPER_BALL_FLOOR, 3);
 		AddGenericCombatPool(EFX.STOMPER_MAGE_BOLT, 3);
