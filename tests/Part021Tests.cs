@@ -1432,42 +1432,50 @@ public class Part021Tests : IDisposable
         Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
-    // G50: the attack states each boss's data orders in its first two phases, seen by the grouped boss test to start and end.
+    // G50: the attack states each boss's data orders in each phase (in its third, those not seen before), seen by the grouped boss
+    // test to start and end.
     static readonly System.Collections.Generic.Dictionary<EEnemy, Enum[][]> s_BossPhaseAttacks = new System.Collections.Generic.Dictionary<EEnemy, Enum[][]>
     {
         { EEnemy.GRIMROC, new[] { new Enum[] { Grimroc.GRIMROC_STATE.SMASH, Grimroc.GRIMROC_STATE.HURL },
-            new Enum[] { Grimroc.GRIMROC_STATE.JUMP, Grimroc.GRIMROC_STATE.STUN, Grimroc.GRIMROC_STATE.SMASH, Grimroc.GRIMROC_STATE.HURL } } },
+            new Enum[] { Grimroc.GRIMROC_STATE.JUMP, Grimroc.GRIMROC_STATE.STUN, Grimroc.GRIMROC_STATE.SMASH, Grimroc.GRIMROC_STATE.HURL },
+            new Enum[] { Grimroc.GRIMROC_STATE.THUMP } } },
         { EEnemy.RUINA, new[] { new Enum[] { Ruina.RUINA_STATE.CHAIN_LIGHTNING, Ruina.RUINA_STATE.WITCH_CIRCLE, Ruina.RUINA_STATE.LAUGHING, Ruina.RUINA_STATE.LIGHTNING_CHASER },
-            new Enum[] { Ruina.RUINA_STATE.ELECTRIC_SHIELD, Ruina.RUINA_STATE.KINETIC_SHIELD, Ruina.RUINA_STATE.PROXIMITY_SHOCKERS } } },
+            new Enum[] { Ruina.RUINA_STATE.ELECTRIC_SHIELD, Ruina.RUINA_STATE.KINETIC_SHIELD, Ruina.RUINA_STATE.PROXIMITY_SHOCKERS }, new Enum[0] } },
         // Her second phase's summon waits for the first one's spiders to die, which Clay does not fight here.
         { EEnemy.LAVALAND_LAVARIA, new[] { new Enum[] { Lavaria.LAVARIA_STATE.FIREBREATHIN, Lavaria.LAVARIA_STATE.FIREBREATHLOOP, Lavaria.LAVARIA_STATE.BACKSTABIN,
             Lavaria.LAVARIA_STATE.BACKSTABLOOP, Lavaria.LAVARIA_STATE.BACKSTABOUT, Lavaria.LAVARIA_STATE.SUMMONENEMY },
-            new Enum[] { Lavaria.LAVARIA_STATE.FIREWHEELWALKTOCENTER, Lavaria.LAVARIA_STATE.FIREWHEELIN, Lavaria.LAVARIA_STATE.FIREWHEELLOOP, Lavaria.LAVARIA_STATE.STUNIN, Lavaria.LAVARIA_STATE.STUNLOOP, Lavaria.LAVARIA_STATE.STUNOUT } } },
+            new Enum[] { Lavaria.LAVARIA_STATE.FIREWHEELWALKTOCENTER, Lavaria.LAVARIA_STATE.FIREWHEELIN, Lavaria.LAVARIA_STATE.FIREWHEELLOOP, Lavaria.LAVARIA_STATE.STUNIN, Lavaria.LAVARIA_STATE.STUNLOOP, Lavaria.LAVARIA_STATE.STUNOUT }, new Enum[0] } },
         { EEnemy.LAVALAND_BEASTMASTER, new[] { new Enum[] { BeastMaster.BEASTMASTER_STATE.REGULAR_SHOOT_SINGLE },
-            new Enum[] { BeastMaster.BEASTMASTER_STATE.REGULAR_SHOOT_SINGLE, BeastMaster.BEASTMASTER_STATE.VORTEX } } },
+            new Enum[] { BeastMaster.BEASTMASTER_STATE.REGULAR_SHOOT_SINGLE, BeastMaster.BEASTMASTER_STATE.VORTEX },
+            new Enum[] { BeastMaster.BEASTMASTER_STATE.SUMMONING, BeastMaster.BEASTMASTER_STATE.DYNAMITE } } },
         { EEnemy.LAVALAND_WHIPARELLA, new[] { new Enum[] { Whiparella.WHIPARELLA_STATE.TAIL_SLASH, Whiparella.WHIPARELLA_STATE.ORB_Of_FEAR },
-            new Enum[] { Whiparella.WHIPARELLA_STATE.TAIL_SLASH, Whiparella.WHIPARELLA_STATE.WALL_OF_FEAR } } },
+            new Enum[] { Whiparella.WHIPARELLA_STATE.TAIL_SLASH, Whiparella.WHIPARELLA_STATE.WALL_OF_FEAR }, new Enum[] { Whiparella.WHIPARELLA_STATE.FEAR_STORM } } },
         // Flama's meteor storm is his phase change's, the first attack of his second phase.
         { EEnemy.LAVALAND_FLAMA, new[] { new Enum[] { Flama.FLAMA_STATE.THROW_FIREBALL, Flama.FLAMA_STATE.THROW_FIRETRAPS, Flama.FLAMA_STATE.FATIGUED },
-            new Enum[] { Flama.FLAMA_STATE.FIRESTORM, Flama.FLAMA_STATE.THROW_FIREBALL, Flama.FLAMA_STATE.CALL_REINFORCEMENT, Flama.FLAMA_STATE.LASERBEAM, Flama.FLAMA_STATE.FATIGUED } } },
+            new Enum[] { Flama.FLAMA_STATE.FIRESTORM, Flama.FLAMA_STATE.THROW_FIREBALL, Flama.FLAMA_STATE.CALL_REINFORCEMENT, Flama.FLAMA_STATE.LASERBEAM, Flama.FLAMA_STATE.FATIGUED },
+            new Enum[] { Flama.FLAMA_STATE.INFERNO } } },
         { EEnemy.LAVALAND_MOLDRON, new[] { new Enum[] { Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW },
             new Enum[] { Moldron.MOLDRON_STATE.PHASE_CHANGE, Moldron.MOLDRON_STATE.BURROWING, Moldron.MOLDRON_STATE.AIMING, Moldron.MOLDRON_STATE.CHARGING, Moldron.MOLDRON_STATE.UPPERCUT, Moldron.MOLDRON_STATE.ROCK_THROW,
-            Moldron.MOLDRON_STATE.SEISMIC_SLAM, Moldron.MOLDRON_STATE.STONE_BURST } } },
-        // The final battle's second phase: his pillar's exposure, broken as the mech's shockwave breaks it, drops him to his stun.
+            Moldron.MOLDRON_STATE.SEISMIC_SLAM, Moldron.MOLDRON_STATE.STONE_BURST }, new Enum[] { Moldron.MOLDRON_STATE.MOLTEN_DETONATION } } },
+        // The final battle's second phase: his pillar's exposure, broken as the mech's shockwave breaks it, drops him to his stun. His
+        // third phase's stone call is not reached: back on his pillar (played again after its break, it can no longer be broken) he
+        // is out of reach for good.
         { EEnemy.JESTRO_FINAL_BATTLE, new[] { new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.ERUPTING_PILLAR, JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM },
             new Enum[] { JestroFB.JESTRO_FINAL_BATTLE_STATE.PILLAR_ASCENSION, JestroFB.JESTRO_FINAL_BATTLE_STATE.COSMIC_RAY, JestroFB.JESTRO_FINAL_BATTLE_STATE.COLOSSUS_CRUSH,
             JestroFB.JESTRO_FINAL_BATTLE_STATE.PILLAR_EXPOSURE, JestroFB.JESTRO_FINAL_BATTLE_STATE.JESTRO_STUNNED, JestroFB.JESTRO_FINAL_BATTLE_STATE.DESTRUCTIVE_STORM } } },
         { EEnemy.JESTRO, new[] { new Enum[] { JESTRO_STATE.THROW_FIRE, JESTRO_STATE.SUMMON_ENEMIES },
-            new Enum[] { JESTRO_STATE.THROW_LIFE_LEECH, JESTRO_STATE.SUMMON_CLONES } } },
+            new Enum[] { JESTRO_STATE.THROW_LIFE_LEECH, JESTRO_STATE.SUMMON_CLONES }, new Enum[] { JESTRO_STATE.CAST_SLOW_ZONE } } },
         { EEnemy.GENERAL_MAGMAR, new[] { new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP },
             new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.ENRAGE, GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDIN, GeneralMagmar.GENERALMAGMAR_STATE.WHIRLWINDLOOP,
-            GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERWALKTOCORNER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERROTATETOCENTER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERATTACK } } },
+            GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERWALKTOCORNER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERROTATETOCENTER, GeneralMagmar.GENERALMAGMAR_STATE.ROCKRIPPERATTACK },
+            new Enum[] { GeneralMagmar.GENERALMAGMAR_STATE.VACCUMWALKTOCENTER, GeneralMagmar.GENERALMAGMAR_STATE.VACCUM } } },
         // The vehicle's ready-aim-fire only picks its pointed fire or its sweep, handing over to it as it starts (the sweep after a
         // drive off the screen, picked again there at random): the sweep may come only in the second phase's time.
         { EEnemy.GENERAL_MAGMAR_VEHICLE, new[] { new Enum[] { GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.POINTFORWARD,
             GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRIVEBY, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.SUSTAINEDFIRE },
             new Enum[] { GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.POINTFORWARD,
-            GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.SWEEPSIDEWAYS, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRIVEBY, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.SUSTAINEDFIRE } } },
+            GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.SWEEPSIDEWAYS, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRIVEBY, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.SUSTAINEDFIRE },
+            new Enum[] { GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRAGONTRANSFORM, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRAGONBREATH } } },
     };
 
     // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
@@ -1479,9 +1487,10 @@ public class Part021Tests : IDisposable
     // Whiparella's wall of fear beside her tail slash, Flama's meteor storm once he tires, Moldron's at the end of his attack (its
     // clip casts his shield absorption), the final battle's cosmic ray, Monstrox's cast of the forbidden power, General Magmar's
     // enrage and rock ripper, the vehicle's once it drives back in), and they attack again (Grimroc's next smash, Moldron's stone burst); each attack the data of Grimroc, Ruina,
-    // Lavaria, Jestro (the hit takes him under 80%, not to 50%, his third phase's start), the Beastmaster, Whiparella, Flama, Moldron,
+    // Lavaria, Jestro (the first hit takes him under 80%, not to 50%, his third phase's start), the Beastmaster, Whiparella, Flama, Moldron,
     // the final battle (his pillars: their break effect is a mech mission's, in the generic pool as there), General Magmar and his
-    // vehicle order in those phases starts and ends (s_BossPhaseAttacks); Monstrox killed leaves the fight; Clay, knocked
+    // vehicle order in those phases starts and ends (s_BossPhaseAttacks), and another hit takes those with a third entry there into
+    // their third phase, where they hurt Clay and its new attacks start and end; Monstrox killed leaves the fight; Clay, knocked
     // back (the vehicle's contact), stops on the level's floor.
     [Fact]
     public void MendedBossesHurtClayAndGoThroughTheirPhases()
@@ -1546,7 +1555,7 @@ public class Part021Tests : IDisposable
                 lBoss.SetPaused(false);
             }
             lKnight.transform.position = lBoss.transform.position + new Vector3(6f, 0f, 0f);
-            // The attack states the boss's data orders in its first two phases (its attacks carried out by their clips' events),
+            // The attack states the boss's data orders in its phases (its attacks carried out by their clips' events),
             // each seen to start and end.
             Enum[][] lAttacks;
             s_BossPhaseAttacks.TryGetValue(lEnemy, out lAttacks);
@@ -1566,27 +1575,13 @@ public class Part021Tests : IDisposable
             }
             Assert.True(lKnight.HP < lKnight.MaxHP, lEnemy + " hurts Clay");
             Assert.True(lPhaseAttacksLeft(0) == "", lEnemy + "'s first phase attacks not seen starting and ending: " + lPhaseAttacksLeft(0));
-            // Flama's shield keeps hits off him until he tires.
-            for (int i = 0; i < 40 && lBoss.IsInvincible; i++)
-            {
-                EngineLoop.Step(30);
-            }
-            // Jestro's second phase lasts from 80% of his life down to 50% (Jestro.UpdatePhase): half his life would end it too.
-            lBoss.ReceiveHit(new HitData(lBoss is Jestro ? lBoss.MaxHP / 3 : lBoss.MaxHP / 2, lKnight));
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : lBoss is Flama ? typeof(Flama).GetField("m_FlamaPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : lBoss is Lavaria ? typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : typeof(EnemyController).GetField("m_CurrentPhase", BindingFlags.NonPublic | BindingFlags.Instance);
             Func<int> lPhaseNow = () => lBoss is Jestro || lBoss is GeneralMagmar || lBoss is GeneralMagmarVehicle ? CombatManager.Instance.CurrentBossPhase : Convert.ToInt32(lPhase.GetValue(lBoss));
-            int lHP = lKnight.HP;
-            // Moldron takes his next phase when his attack ends, the vehicle once back idle on the screen
-            // (GeneralMagmarVehicle.checkPhase): hurts before it are not the second phase's.
-            for (int i = 0; i < 240 && (lKnight.HP == lHP || lPhaseNow() != 1 || lPhaseAttacksLeft(1) != ""); i++)
+            Action lStep = () =>
             {
-                if (lPhaseNow() != 1)
-                {
-                    lHP = lKnight.HP;
-                }
                 if ((lBoss is Moldron || lBoss is Lavaria) && Vector3.Distance(lKnight.transform.position, lBoss.transform.position) > 12f)
                 {
                     // Moldron's boulder knocks Clay towards the zone's centre (Lavaria's venom balls push him away), as far as the
@@ -1600,10 +1595,33 @@ public class Part021Tests : IDisposable
                     lPillar.BreakGPI(lKnight.transform.position);
                 }
                 EngineLoop.Step(30);
+            };
+            // Each phase from the second taken by a hit, its attacks seen to start and end and Clay hurt again.
+            for (int n = 1; n < (lAttacks == null ? 2 : lAttacks.Length); n++)
+            {
+                // Flama's shield keeps hits off him until he tires.
+                for (int i = 0; i < 40 && lBoss.IsInvincible; i++)
+                {
+                    lStep();
+                }
+                // Jestro's second phase lasts from 80% of his life down to 50% (Jestro.UpdatePhase): half his life would end it too;
+                // a quarter more takes each into its third phase (under 33%, Jestro's 50%).
+                lBoss.ReceiveHit(new HitData(n == 2 ? lBoss.MaxHP / 4 : lBoss is Jestro ? lBoss.MaxHP / 3 : lBoss.MaxHP / 2, lKnight));
+                int lHP = lKnight.HP;
+                // Moldron takes his next phase when his attack ends, the vehicle once back idle on the screen
+                // (GeneralMagmarVehicle.checkPhase): hurts before it are not the new phase's.
+                for (int i = 0; i < 240 && (lKnight.HP == lHP || lPhaseNow() != n || lPhaseAttacksLeft(n) != ""); i++)
+                {
+                    if (lPhaseNow() != n)
+                    {
+                        lHP = lKnight.HP;
+                    }
+                    lStep();
+                }
+                Assert.Equal(n, lPhaseNow());
+                Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its phase " + (n + 1));
+                Assert.True(lPhaseAttacksLeft(n) == "", lEnemy + "'s phase " + (n + 1) + " attacks not seen starting and ending: " + lPhaseAttacksLeft(n));
             }
-            Assert.Equal(1, lPhaseNow());
-            Assert.True(lKnight.HP < lHP, lEnemy + " attacks again in its second phase");
-            Assert.True(lPhaseAttacksLeft(1) == "", lEnemy + "'s second phase attacks not seen starting and ending: " + lPhaseAttacksLeft(1));
             if (lBoss is Monstrox)
             {
                 // Killed, his KO clip's end takes him out of the fight and back to his pool.
