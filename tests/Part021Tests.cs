@@ -2776,12 +2776,15 @@ public class Part021Tests : IDisposable
     }
 
     // G37/G50 (issues 32, 33): Aurumville's boss mission 24 on the Jestro vehicle's level (its tagged spawn, platform, jack in the
-    // box and secret shaft points): Sparkk's triple swing (the clip's SpawnSparkkAttack events) hurts the knight, taps take the
+    // box and secret shaft points): Sparkk's triple swing (the clip's SpawnSparkkAttack events) hurts the knight, Sparkk's charge
+    // runs from its body beside his rig to his walk back (its sea dragon trail's wave and Jestro's call back), taps take the
     // vehicle through its phases (Jestro's mightiness from the second), to its death, the chest and the win back to the map.
     [Fact]
     public void TheJestroVehiclesMissionIsFoughtThroughItsPhasesToItsChest()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FightJestroVehicle.txt") }));
+        string vLog = PlayerLog("--fresh", "--input", Example("FightJestroVehicle.txt"));
+        Assert.Contains("JestroVehicle_SparkksWave_SFX", vLog);
+        Assert.Contains("JestroVehicle_CallBack_SFX", vLog);
 
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.Equal(EEnemy.JESTRO_VEHICLE, CombatTransitionManager.Instance.CurrentMissionData.m_CombatZoneConfigList[0].m_InitialEnemyList[0]);

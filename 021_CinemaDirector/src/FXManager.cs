@@ -470,6 +470,9 @@ public class FXManager : MonoSingleton<FXManager>
 		AddGenericCombatPool(EFX.SPIDER_WEB_BALL, 1);
 		AddGenericCombatPool(EFX.SPIDER_WEB_SHOOT, 1);
 		AddGenericCombatPool(EFX.SPIDER_WEB_IMPACT, 1);
+		AddGenericCombatPool(EFX.SPARKK_SEA_DRAGON_TRAIL, 1);
+		AddGenericCombatPool(EFX.SPARKK_SEA_DRAGON_TRAIL_COLLIDER, 10);
+		AddGenericCombatPool(EFX.SPARKK_SEA_DRAGON_WAVE, 1);
 
 		//FX the Thundershock status plays on the knight's weapon from this pool
 		AddGenericCombatPool(EFX.THUNDERSHOCK_WEAPON_TRAIL, 1);
