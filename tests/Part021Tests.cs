@@ -1155,6 +1155,15 @@ public class Part021Tests : IDisposable
     }
 
     /// <summary>
+    /// An exception, error or assert logged in a fight, but for the screen manager's complaint that the clickable panel of a
+    /// screen shown over the HUD has no camera (noise).
+    /// </summary>
+    static bool IsFightError(string aText, LogType aType)
+    {
+        return (aType == LogType.Exception || aType == LogType.Error || aType == LogType.Assert) && !aText.Contains("doesn't have a camera in its camera list");
+    }
+
+    /// <summary>
     /// The combat HUD, handed to the combat manager as its intro does.
     /// </summary>
     static void ShowCombatHud()
@@ -1272,8 +1281,7 @@ public class Part021Tests : IDisposable
         var lFailures = new System.Collections.Generic.List<string>();
         Application.LogCallback lOnLog = (aText, aStack, aType) =>
         {
-            if ((aType == LogType.Exception || aType == LogType.Error || aType == LogType.Assert) && !aText.Contains("doesn't have a camera in its camera list")
-                && !aText.Contains("'StoneSorcererDustStorm(Clone)' is inactive"))
+            if (IsFightError(aText, aType) && !aText.Contains("'StoneSorcererDustStorm(Clone)' is inactive"))
             {
                 lErrors.Add(aText + " " + aStack.Split('\n').FirstOrDefault());
             }
@@ -2293,7 +2301,7 @@ public class Part021Tests : IDisposable
     {
         const int MAX_FRAMES = 120, POWERS_PER_FIGHT = 40;
         System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
-        Application.LogCallback vOnLog = (aText, aStack, aType) => { if (aType != LogType.Log && aType != LogType.Warning && !aText.Contains("doesn't have a camera in its camera list")) vErrors.Add(aText.Split('\n')[0]); };
+        Application.LogCallback vOnLog = (aText, aStack, aType) => { if (IsFightError(aText, aType)) vErrors.Add(aText.Split('\n')[0]); };
         System.Collections.Generic.List<string> vFailed = new System.Collections.Generic.List<string>();
         CombatPowerUI vButton = null;
         int vCastInFight = 0;
@@ -2454,8 +2462,7 @@ public class Part021Tests : IDisposable
         System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
         Application.LogCallback vOnLog = (aText, aStack, aType) =>
         {
-            // A screen shown over the HUD logs that the clickable panel has no camera, as the measurement takes as noise.
-            if ((aType == LogType.Exception || aType == LogType.Error || aType == LogType.Assert) && !aText.Contains("doesn't have a camera in its camera list"))
+            if (IsFightError(aText, aType))
             {
                 vErrors.Add(aText + " " + aStack.Split('\n').FirstOrDefault());
             }
