@@ -2803,12 +2803,27 @@ public class Part021Tests : IDisposable
         Assert.Contains("\"m_ChallengeRewardCompletionSaveList\":[true]", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
     }
 
-    // G32/G39 (issue 31): the Fortrex's double tap sends the sonar's pulse; its growing sphere (a kinematic body, as a
-    // trigger between two colliders needs) meets the day's stud and reveals it, and the Fortrex driven over it collects it.
+    // G32/G39 (issues 31, 37): the Fortrex's double tap sends the sonar's pulse; its growing sphere (a kinematic body, as a
+    // trigger between two colliders needs) meets the day's stud and reveals it (the stud, its colour on its material, its
+    // hologram, the ping back), and the Fortrex driven over it collects it.
     [Fact]
     public void G39_TheSonarsPulseRevealsTheDaysStudAndTheFortrexDrivenOverItCollectsIt()
     {
-        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("SonarStud.txt") }));
+        string[] vLines = File.ReadAllLines(Example("SonarStud.txt"));
+        int vDrive = Array.IndexOf(vLines, "tap Mission_18");
+        string vPulse = Path.Combine(TEMP, "SonarPulse.txt");
+        File.WriteAllLines(vPulse, vLines.Skip(1).Take(vDrive - 1));
+        string vLog = PlayerLog("--fresh", "--save", Example("OnboardingDone.bytes"), "--input", vPulse);
+        Assert.DoesNotContain("Exception", vLog);
+        Assert.Contains("SonarPingBack_SFX", vLog);
+        SonarCollectible vStud = Object.FindObjectOfType<SonarCollectible>();
+        Assert.True(vStud.m_Stud.gameObject.activeSelf);
+        Assert.True(vStud.m_FXHolowgram.activeSelf);
+        Assert.Equal(WorldMapManager.Instance.SonarManager.GetStudColor(), vStud.m_Stud.material.GetColor("_EmissionColor2"));
+
+        string vDriveScript = Path.Combine(TEMP, "SonarDrive.txt");
+        File.WriteAllLines(vDriveScript, vLines.Skip(vDrive));
+        Assert.Null(InputScript.Run(vDriveScript));
 
         Assert.Equal(1, ProgressionManager.Instance.m_StudSpawned);
         Assert.Equal(1, new[] { EChallengeRarity.BRONZE, EChallengeRarity.SILVER, EChallengeRarity.GOLD }.Sum(r => InventoryManager.Challenge.GetStudsQuantity(r))
