@@ -200,12 +200,14 @@ namespace BelmeZa
 
         /// <summary>
         /// Returns true when the clamped position differs from the input. The result of Clamp is
-        /// compared against aValue but not written back to it.
+        /// compared against aValue and then written back to it.
         /// </summary>
         public virtual bool ClampIfRequired(ref Vector3 aValue)
         {
             Vector3 lTmp = Clamp(aValue);
-            return lTmp != aValue;
+            bool lChanged = lTmp != aValue;
+            aValue = lTmp;
+            return lChanged;
         }
         #endregion // protected
     }
