@@ -170,9 +170,9 @@ namespace BelmeZa
             }
 
             var size = itemRoot.Size;
-            // Add throws if this RData already has a size, so preloading an RData that was already
-            // measured fails here.
-            m_EntrySizeByRData.Add(aRData, size);
+            // Assigning lets a repeated load of an RData that was already measured refresh its
+            // size.
+            m_EntrySizeByRData[aRData] = size;
 
             aRData.Dispose();
             if(m_PendingRDataLoading.ContainsKey(aRData))
