@@ -380,8 +380,9 @@ namespace BelmeZa
                 return;
 
             int initialSection = m_CurrentSectionIndex;
+            int lSteps = 0;
             // Steps in the given direction with wraparound, skipping categories whose validation
-            // returns false.
+            // returns false, and stops after one full cycle.
             do
             {
                 m_CurrentSectionIndex += aDirection;
@@ -393,7 +394,7 @@ namespace BelmeZa
                 {
                     m_CurrentSectionIndex = m_Category.Count - 1;
                 }
-            } while (!ShowCategory(m_Category[m_CurrentSectionIndex]));
+            } while (!ShowCategory(m_Category[m_CurrentSectionIndex]) && ++lSteps < m_Category.Count);
 
             // The page is rebuilt only when the index actually changed. Refresh calls
             // UpdateSectionPage directly to force a rebuild.
