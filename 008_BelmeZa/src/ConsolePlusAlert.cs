@@ -125,7 +125,7 @@ namespace BelmeZa
                     }
 
                     // Open Debugging Screen
-                    if(m_KeepDisplay)
+                    else
                     {
                         if(GUILayout.Button("Console", GUILayout.Width(m_SizeButton), GUILayout.Height(m_SizeButton)))
                         {
