@@ -76,7 +76,7 @@ public class Part011Tests : IDisposable
         EngineLoop.Step();
         Assert.False(loader.MoveNext());
         Assert.Equal(2, created.Count);
-        Assert.Equal(new[] { objects[2] }, ready);
+        Assert.Equal(new[] { objects[0], objects[2] }, ready);
 
         // An object whose action reports an error does not hold the loader.
         var failing = new List<object> { Resources.Load("Launcher/LaunchedB") };

@@ -30,6 +30,7 @@ namespace BelmeZa
         /// the next entry.
         /// </summary>
         private IDelayedAction[] m_CurDelayedObject;
+        private object m_CurPendingObject;
         private Func<object, IDelayedAction[]> m_IntantiateFunc;       
         
         /// <summary>
@@ -76,6 +77,14 @@ namespace BelmeZa
             if (!Completed(m_CurDelayedObject))
                 return true;
 
+            if (m_CurPendingObject != null)
+            {
+                var loaded = m_CurPendingObject;
+                m_CurPendingObject = null;
+                if (OnTargetLoaded != null)
+                    OnTargetLoaded(loaded);
+            }
+
             // Reached only when the previous object finished, so it is dropped before moving to
             // the next entry.
             m_CurDelayedObject = null;
@@ -96,12 +105,14 @@ namespace BelmeZa
                 m_CurDelayedObject = m_IntantiateFunc(obj);
 
                 // OnTargetLoaded fires here only when the object is already complete on creation;
-                // an object that needs more frames never raises it from this loader.
+                // an object that needs more frames raises it on the frame it completes.
                 if (Completed(m_CurDelayedObject))
                 {
                     if (OnTargetLoaded != null)
                         OnTargetLoaded(obj);
                 }
+                else
+                    m_CurPendingObject = obj;
 
                 // With m_ForceDelayed even an object that finished immediately yields one frame,
                 // so at most one object is created per frame.
