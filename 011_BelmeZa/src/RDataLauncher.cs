@@ -68,7 +68,7 @@ namespace BelmeZa
             // Adds the target of every entry, including empty ones; null targets are later skipped
             // by the loader.
             foreach (var cur in aRDatas)
-                m_Objects.Add(cur.target);
+                m_Objects.Add(cur != null ? cur.target : null);
             
         }
 
@@ -76,7 +76,8 @@ namespace BelmeZa
         {
             // Releases the loaded data only after every object has been created and reported.
             foreach (var cur in m_List)
-                cur.Dispose();
+                if (cur != null)
+                    cur.Dispose();
             
             yield return null;
 
