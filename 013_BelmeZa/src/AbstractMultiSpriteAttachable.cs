@@ -58,10 +58,10 @@ namespace BelmeZa
 			/// </summary>
 			public void Extend(int aSize)
 			{
-				m_Vertices.Resize(m_Vertices.Length + m_VertexCount + aSize);
-				m_UVs.Resize(m_UVs.Length + m_VertexCount + aSize);
-				m_ColorModulate.Resize(m_ColorModulate.Length + m_VertexCount + aSize);
-				m_ColorAdd.Resize(m_ColorAdd.Length + m_VertexCount + aSize);
+				m_Vertices.Resize(m_VertexCount + aSize);
+				m_UVs.Resize(m_VertexCount + aSize);
+				m_ColorModulate.Resize(m_VertexCount + aSize);
+				m_ColorAdd.Resize(m_VertexCount + aSize);
 			}
 
 			public void Resize(int aSize)
