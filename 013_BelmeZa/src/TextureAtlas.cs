@@ -361,7 +361,8 @@ namespace BelmeZa {
 		}
 
 		public void ReleaseTextureAtlas(RData aTextureAtlasRData) {
-			ReleaseTextureAtlas((Texture2D) aTextureAtlasRData.target);
+			RData textureRData = (MultiSprite.UseMultiSpriteResolution() && !EndsWithExistingResolution(aTextureAtlasRData.path)) ? GetTextureRDataWithCurrentResolution(aTextureAtlasRData.path, aTextureAtlasRData.name, aTextureAtlasRData.type) : aTextureAtlasRData;
+			ReleaseTextureAtlas((Texture2D) textureRData.target);
 		}
 		
 		public void ReleaseTextureAtlas(TextureAtlas aTextureAtlas) {
