@@ -701,6 +701,8 @@ namespace BelmeZa
                 yield return StartCoroutine(WaitForChangeScreenTransitionToEnd(aHash, aScreen));
             }
 
+            aPlayTransition = aPlayTransition && m_IsTransitionEnabled;
+
             RData oldScreen = m_CurrentScreens.ContainsKey(m_MainLayer.m_LayerID) && 
                               m_CurrentScreens[m_MainLayer.m_LayerID].Count > 0 ? 
                                                 m_CurrentScreens[m_MainLayer.m_LayerID][0].m_RData : null;
