@@ -48,7 +48,7 @@ namespace ObreVik
 				if (IsValidImplementationClass<IStorageCheck>(aType)) {
 					InstanciateImplementation(aType, ref mStorageCheckImpl);
 				}
-				else if (IsValidImplementationClass<ICloudBackup>(aType)) {
+				if (IsValidImplementationClass<ICloudBackup>(aType)) {
 					InstanciateImplementation(aType, ref mCloudBackupImpl);
 				}
 			});
@@ -59,7 +59,8 @@ namespace ObreVik
 		{
 			// The interface is matched by its full name. The attribute may also come from a base
 			// class.
-			return aType.GetInterfaceExt(typeof(T).FullName) != null
+			return !aType.IsAbstract
+				&& aType.GetInterfaceExt(typeof(T).FullName) != null
 				&& GetCustomAttributes<ImplementationAttribute>(aType, true).GetEnumerator().MoveNext();
 		}
 
