@@ -32,6 +32,7 @@ public abstract class AbstractWeapon : UnityBehaviour, IPoolableObject
 	{
 		m_WeaponData = aWeaponData;
 		m_FollowingTarget = aFollowingTarget;
+		m_AttackTarget = null;
 		m_AttackHitDone = false;
 
 		// Placeholder in attempt to solve the lateral issue only
