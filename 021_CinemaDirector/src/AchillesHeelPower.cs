@@ -17,6 +17,7 @@ public class AchillesHeelPower : Power
     private List<CharacterController> m_StunedEnemies;
     private CombatCamera m_Cam;
     private CamShake m_CamShake;
+    private Coroutine m_ApplyEffectsRoutine;
 
     // Methods
     #region Methods
@@ -44,7 +45,7 @@ public class AchillesHeelPower : Power
         // toward this one.
         m_StunedEnemies = new List<CharacterController>();
         m_LegoFoot = PlayPowerFX(m_TypedPowerData.m_LegoFoot, m_CenterPos, Vector3.zero, GetDuration(), -1, false);
-        StartCoroutine(ApplyEffects());
+        m_ApplyEffectsRoutine = StartCoroutine(ApplyEffects());
 
         MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_TypedPowerData.m_AppearSFX, m_LegoFoot.transform, 1f, 0f);
     }
@@ -166,6 +167,12 @@ public class AchillesHeelPower : Power
 
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
+        if (m_ApplyEffectsRoutine != null)
+        {
+            StopCoroutine(m_ApplyEffectsRoutine);
+            m_ApplyEffectsRoutine = null;
+        }
+
         // The foot FX and the camera shake are stopped early only on cancel. On a normal end, the
         // FX has already run its timed duration.
         if (a_IsPowerCanceled == true)
