@@ -74,5 +74,6 @@ public class ActorInstantiator : MonoBehaviour
 			m_VisualGO = null;
 			m_Animator = null;
 		}
+		m_DisableActor = true;
 	}
 }
