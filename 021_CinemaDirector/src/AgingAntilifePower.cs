@@ -202,11 +202,11 @@ public class AgingAntilifePower : Power
     List<CharacterController> RefreshTargetRule()
     {
         if (IsCasterKnight)
-            return CombatEnemyUtil.FindEnemiesInRange(transform.position, m_TypedPowerData.m_ZoneRadius);
+            return CombatEnemyUtil.FindEnemiesInRange(m_CentralPoint, m_TypedPowerData.m_ZoneRadius);
         else
         {
             if (m_KnightList != null && m_KnightList.Count > 0)
-                return CombatEnemyUtil.FindKnightAndAlliesInRange(transform.position, m_TypedPowerData.m_ZoneRadius);
+                return CombatEnemyUtil.FindKnightAndAlliesInRange(m_CentralPoint, m_TypedPowerData.m_ZoneRadius);
             else
                 return new List<CharacterController>();  
         }
