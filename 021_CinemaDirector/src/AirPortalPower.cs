@@ -190,11 +190,12 @@ public class AirPortalPower : Power
 				
 					PlayPowerFX(mData.m_ImpactFX, impactPoint, Vector3.zero, MAX_FX_DURATION);
 					HitEnemiesInAOE(impactPoint);
+					mDroppedEnemies.RemoveAt(i);
+					i--;
 				}
 			}
 			
-			// Only the last landed enemy is removed per frame; others still grounded are caught
-			// again next frame.
+			// Landed enemies are removed in the loop above; this removes the last one if still listed.
 			if(enemyToRemove && mDroppedEnemies.Contains(enemyToRemove))
 			{
 				mDroppedEnemies.Remove(enemyToRemove);
