@@ -76,6 +76,7 @@ public class AllianceOfTheFortrexPower : Power
         {
             // Forces the vehicle into its exit sequence on both cancel and normal end.
             m_Fortrex.ManageDone(a_IsPowerCanceled);
+            m_Fortrex = null;
             m_FortrexFX = null;
         }
 
