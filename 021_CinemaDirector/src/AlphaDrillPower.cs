@@ -53,6 +53,8 @@ public class AlphaDrillPower : Power
         // A fresh list per unleash, so enemies from an earlier cast are never released twice.
         m_AffectedEnemyList = new List<CharacterController>();
         m_AnimatorCalled = false;
+        m_PullCCInfo = null;
+        m_VortexCCInfo = null;
         // Copied so Update can compare it with RemainingTime every frame.
         m_DrillOutDelay = m_TypedPowerData.m_DrillOutDelay;
 
@@ -429,6 +431,11 @@ public class AlphaDrillPower : Power
 
         if (m_VortexZone != null)
         {
+            for (int i = 0; i < m_VortexZone.m_Targets.Count; i++)
+            {
+                m_VortexZone.m_Targets[i].ReleaseCrowdControl(VORTEX_CC);
+            }
+
             m_VortexZone.ClearTargets();
             m_VortexZone.OnCharacterAdded = null;
             m_VortexZone.OnCharacterRemoved = null;
