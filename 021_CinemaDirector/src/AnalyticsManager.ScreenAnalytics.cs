@@ -117,8 +117,8 @@ public class ScreenAnalytics
 			_powerIDString = "NOPOWERSCANNED";	//When the quest is shown or a pure character is scanned
 		}
 		m_Manager.SetupParameter("Power ID", _powerIDString, 3, ref _parameterPairArray);
-		m_Manager.SetupParameter("Power ID 2", _powerIDString, 4, ref _parameterPairArray);
-		m_Manager.SetupParameter("Power ID 3", _powerIDString, 5, ref _parameterPairArray);
+		m_Manager.SetupParameter("Power ID 2", aPowerID2 == EPower.NONE ? "NOPOWERSCANNED" : aPowerID2.ToString(), 4, ref _parameterPairArray);
+		m_Manager.SetupParameter("Power ID 3", aPowerID3 == EPower.NONE ? "NOPOWERSCANNED" : aPowerID3.ToString(), 5, ref _parameterPairArray);
 
 		EZoneIndex zone = LastUnlockedZone();
 		m_Manager.SetupParameter("Zone progression", zone.ToString(), 6, ref _parameterPairArray);
@@ -246,7 +246,7 @@ public class ScreenAnalytics
 	public void EndLogTryItScreenEvent(bool aMech = false)
 	{
 		// Try-it durations are not divided by 60. TryItTimeGrouping treats them as seconds.
-		int _duration = MonoSingleton<AnalyticsManager>.Instance.GetEventDuration(AnalyticsEvent.TryItScreen);
+		int _duration = MonoSingleton<AnalyticsManager>.Instance.GetEventDuration(aMech ? AnalyticsEvent.MechTryItScreen : AnalyticsEvent.TryItScreen);
 
 		//New Event Parameters data setup to reduce calls and improve optimisation
 		string[] _parameterPairArray;
@@ -369,11 +369,11 @@ public class ScreenAnalytics
 		int _duration = MonoSingleton<AnalyticsManager>.Instance.GetEventDuration(AnalyticsEvent.IPHUBScreenAccess) / 60;
 		//New Event Parameters data setup to reuduce calls and improve optimisation
 		string[] _parameterPairArray;
-		m_Manager.CreateParameterArray(2, out _parameterPairArray);
+		m_Manager.CreateParameterArray(3, out _parameterPairArray);
 			
 		// Captures the screen the player came from before the last screen is updated below.
-		m_Manager.SetupParameter("From", m_LastScreenAnalytics.ToString(), 1, ref _parameterPairArray);
-		m_Manager.SetupParameter("Duration", TimeGrouping(_duration).ToString(), 2, ref _parameterPairArray);
+		m_Manager.SetupParameter("From", m_LastScreenAnalytics.ToString(), 2, ref _parameterPairArray);
+		m_Manager.SetupParameter("Duration", TimeGrouping(_duration).ToString(), 3, ref _parameterPairArray);
 		m_Manager.EndLogEventWithParameters(AnalyticsEvent.IPHUBScreenAccess, _parameterPairArray);
 		m_LastScreenAnalytics = AnalyticsEvent.IPHUBScreenAccess;
 	}
