@@ -190,6 +190,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>,ISavedGameDataAp
              
             //NOTE not everything is a state see the doc
             //adding event (not optional)
+            m_ParametersHelper[aEvent] = null;
             m_trackman.TrackCustom(m_ParametersHelper);
             if (m_ShowLogs)
             {
@@ -300,7 +301,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>,ISavedGameDataAp
             if (aParameters.Length > 0)
             {
                 // Same rule as LogEventWithParameters: an empty array resends the previous
-                // parameters. No TimedAction.End is sent here; only the custom data is tracked.
+                // parameters. TimedAction.End is sent after the custom data is tracked.
                 m_ParametersHelper.Clear(); 
             }
             //add Parameters as a list
@@ -317,6 +318,7 @@ public class AnalyticsManager : MonoSingleton<AnalyticsManager>,ISavedGameDataAp
              
             //NOTE not everything is a state see the doc
             m_trackman.TrackCustom(m_ParametersHelper);
+            m_trackman.TimedAction.End(aEvent.ToString());
             if (m_ShowLogs)
             {
                 string lDictString = string.Empty;
