@@ -186,8 +186,8 @@ public class AndroidPermissionGranter : MonoSingleton<AndroidPermissionGranter> 
 	}
 
 	void PromptAppsDetail(){
-		// Checks storage status whatever permission was last requested.
-		if (MonoSingleton<AndroidPermissionGranter>.Instance.GetWriteExternalStoragePermissionStatus () != EAndroidPermissionStatus.GRANTED) {
+		// Checks the status of the permission last requested.
+		if (MonoSingleton<AndroidPermissionGranter>.Instance.GetSpecificPermissionStatus (m_LastRequestPermission) != EAndroidPermissionStatus.GRANTED) {
 			m_AndroidPermissionGranterClass.CallStatic ("StartInstalledAppDetails", m_Activity);
 		}
 	}
