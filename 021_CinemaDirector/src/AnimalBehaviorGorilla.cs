@@ -92,7 +92,7 @@ public class AnimalBehaviorGorilla : UnityBehaviour
 	{
 		if (mCam != null) { mCam.StopCamShake(); }
 		
-		StopCoroutine("SquishOnImpact");
+		StopCoroutine("GorillaDoubleHit");
 
 		PlayingFX playFX = GetComponent<PlayingFX>();
 		if (playFX)
