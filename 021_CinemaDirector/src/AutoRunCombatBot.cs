@@ -224,8 +224,8 @@ public class AutoRunCombatBot : MonoBehaviour
                 return;
             }
 
-            // Any enemy found, even out of range, stops movement this tick.
-            if (m_BestEnemy != null)
+            // An enemy within spotting range stops movement this tick.
+            if (m_BestEnemy != null && (m_BestEnemy.transform.position - m_Knight.transform.position).magnitude <= MIN_DISTANCE_SPOTTED)
             {
                 return;
             }
