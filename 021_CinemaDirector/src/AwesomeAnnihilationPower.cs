@@ -47,7 +47,7 @@ public class AwesomeAnnihilationPower : Power
     public override void UnleashPower()
     {
         base.UnleashPower();
-        m_HitData = new HitData(m_PowerData.m_FlatDamage, mCaster, mPowerData.m_PowerElement)
+        m_HitData = new HitData(m_PowerData.m_FlatDamage, m_PowerCaster, mPowerData.m_PowerElement)
         {
             PowerColor = mPowerData.PowerColor,
             AttackPowerPercent = m_PowerData.m_AttackPower * m_DmgRatio
