@@ -24,6 +24,8 @@ public class BackFirePower : Power
 	
 	bool m_IsActive;
 	
+	Coroutine m_SpawnRoutine;
+	
 	AudioObject m_MagicLoopSfx;
 	
 	// Constructor ***************************************************************** 
@@ -52,7 +54,7 @@ public class BackFirePower : Power
 		// spawned.
 		mCaster.OnReceiveHit += OnReceiveHit;
 		
-		StartCoroutine(CreateAllOrbs());
+		m_SpawnRoutine = StartCoroutine(CreateAllOrbs());
 
 	}
 	
@@ -147,6 +149,13 @@ public class BackFirePower : Power
 		if(mCaster != null) {
 			mCaster.OnReceiveHit -= OnReceiveHit;
 		}
+
+		if (m_SpawnRoutine != null)
+		{
+			StopCoroutine(m_SpawnRoutine);
+			m_SpawnRoutine = null;
+		}
+		m_IsActive = false;
 
 		if (m_MagicLoopSfx != null)
 		{
