@@ -106,10 +106,10 @@ public class BadReputationPower : Power
         // checked for targetability again.
         yield return new WaitForSeconds(0.5f);
         
-        // An empty list asks for the power to end, but the steps below still run.
+        // A missing or empty list spreads nothing; the power ends below only if no mark is left.
         if (enemies == null || enemies.Count == 0)
         {
-            MonoSingleton<PowerActivationManager>.Instance.ForcePowerDone(mPowerData.PowerID);
+            enemies = new List<CharacterController>();
         }
 
         for (int i = 0; i < enemies.Count; i++)
