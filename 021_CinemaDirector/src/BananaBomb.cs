@@ -103,7 +103,10 @@ public class BananaBomb : UnityBehaviour, IPoolableObject
     public void OnPowerDone()
     {
         if (m_GiantExplosion != null)
+        {
             m_GiantExplosion.AddToPool();
+            m_GiantExplosion = null;
+        }
     }
 
     void SetRigidBody(bool aIsKinematic)
