@@ -79,7 +79,12 @@ public class BattleTutorialStep : AbstractTutorialStep
 	public void Restart ()
 	{
 		mNextSubStepIndex = -1;
-		mCurrentCombatSubStep.OnTutorialStepCompleted -= OnSubStepCompleted;
+		mLastWaveIndexCompleted = -1;
+		if (mCurrentCombatSubStep != null)
+		{
+			mCurrentCombatSubStep.OnTutorialStepCompleted -= OnSubStepCompleted;
+		}
+		ClearTriggerListener ();
 		MonoSingleton<CombatTransitionManager>.Instance.RestartCombat ();
 		// OnBattleArenaLoaded removes itself after the first arena load, so a restart has to
 		// subscribe it again.
@@ -247,7 +252,10 @@ public class BattleTutorialStep : AbstractTutorialStep
 		switch (mCurrentCombatSubStep.m_CompleteOnEvent)
 		{
 			case BattleTutorialSubStep.EndTrigger.EnemyWaveCompleted:
-				MonoSingleton<EnemySpawnManager>.Instance.OnWaveCompleted += OnWaveCompleted;
+				if (mCurrentCombatSubStep.m_StartTriggerType != BattleTutorialSubStep.StartTrigger.EnemyWaveCompleted)
+				{
+					MonoSingleton<EnemySpawnManager>.Instance.OnWaveCompleted += OnWaveCompleted;
+				}
 				break;
 
 			case BattleTutorialSubStep.EndTrigger.CombatWin:
@@ -274,7 +282,10 @@ public class BattleTutorialStep : AbstractTutorialStep
 				break;
 
 			case BattleTutorialSubStep.EndTrigger.ChestOpened:
-				MonoSingleton<EnemySpawnManager>.Instance.OnChestOpened += OnChestOpened;
+				if (mCurrentCombatSubStep.m_StartTriggerType != BattleTutorialSubStep.StartTrigger.ChestOpened)
+				{
+					MonoSingleton<EnemySpawnManager>.Instance.OnChestOpened += OnChestOpened;
+				}
 				break;
 
 			case BattleTutorialSubStep.EndTrigger.None:
@@ -294,6 +305,8 @@ public class BattleTutorialStep : AbstractTutorialStep
 		MonoSingleton<EnemySpawnManager>.Instance.OnChestOpened -= OnChestOpened;
 		MonoSingleton<EnemySpawnManager>.Instance.ReachNewBattleZone -= OnReachBattleZone;
 		MonoSingleton<EnemySpawnManager>.Instance.OnFightDone -= OnFigthDoneOnTile;
+		MonoSingleton<EnemySpawnManager>.Instance.OnChestSpawn -= OnChestSpawn;
+		MonoSingleton<CombatManager>.Instance.OnBattleEventDone -= OnBattleEventDone;
 		MonoSingleton<CombatManager>.Instance.OnCombatWin -= OnHandleCompleteCombatCheat;
 	}
 
