@@ -99,7 +99,7 @@ public class BeamJumpPower : Power
 
     /// <summary>
     /// Per-frame driver. Nothing moves until ChargeExplosion sets m_HaveChargePower. After
-    /// m_StopThePower is set, StopAllEffect runs every frame from then on.
+    /// m_StopThePower is set, StopAllEffect runs once, on the next frame.
     /// </summary>
     private void Update()
     {
@@ -111,10 +111,11 @@ public class BeamJumpPower : Power
                 UpdateTrailFX();
             }
         }
-        else
+        else if (m_HaveChargePower)
         {
             //Comme le knight est potentiellement déjà mort ou en en fade, il fallait éviter de faire crasher le jeu ici
             StopAllEffect();
+            m_HaveChargePower = false;
         }
     }
 
@@ -219,8 +220,12 @@ public class BeamJumpPower : Power
             }
             else
             {
-                // Assumes Explode has already set m_PreviousEnemyTargeting. If the timer fires
-                // again before the trail reaches the first target, this is still null.
+                // The current target must be hit before a new one is chosen, so Explode has
+                // already set m_PreviousEnemyTargeting here.
+                if (m_CurrentEnemyTargeting != null && !m_AlreadyExplode)
+                {
+                    return;
+                }
                 m_CurrentEnemyTargeting = CombatEnemyUtil.GetClosestEnemyInChainStrike(m_PreviousEnemyTargeting.transform.position, m_EnemiesAlreadyTouched);
                 if(m_CurrentEnemyTargeting != null)
                 {
@@ -277,9 +282,9 @@ public class BeamJumpPower : Power
         MonoSingleton<CombatManager>.Instance.GamePaused -= OnGamePaused;
         MonoSingleton<CombatManager>.Instance.GameResumed -= OnGameResumed;
         m_LoopSFX.Stop(2);
-        // When m_StopThePower is already set, Update has been running StopAllEffect, so it is not
-        // called again here.
-        if (m_StopThePower == false)
+        // Once Update has run StopAllEffect (m_StopThePower set, m_HaveChargePower cleared), it is
+        // not called again here.
+        if (m_StopThePower == false || m_HaveChargePower)
         {
             StopAllEffect();
         }
