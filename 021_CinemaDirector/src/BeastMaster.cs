@@ -219,7 +219,7 @@ public class BeastMaster : BossController, IArcher
         if (aPhase.m_EnableShoot == true)
         {
             m_ShootDelay += Time.deltaTime;
-            if (m_ShootDelay >= aPhase.m_ShootDelay)
+            if (m_ShootDelay >= aPhase.m_ShootDelay && m_Target != null)
             {
                 float l_Distance = Vector3.Distance(transform.position, m_Target.transform.position);
                 // When out of range the shoot timer is kept full, so the boss moves closer and
@@ -321,9 +321,9 @@ public class BeastMaster : BossController, IArcher
 
         float l_SqrDistance = (m_Target.transform.position.x - transform.position.x) * (m_Target.transform.position.x - transform.position.x) +
                               (m_Target.transform.position.z - transform.position.z) * (m_Target.transform.position.z - transform.position.z);
-        // Compares a squared distance with the unsquared m_ProjectileRange, unlike the plain
+        // Compares a squared distance with the squared m_ProjectileRange, unlike the plain
         // distance used in UpdateShootCooldown.
-        if (l_SqrDistance <= m_BeastMasterData.m_ProjectileRange)
+        if (l_SqrDistance <= m_BeastMasterData.m_ProjectileRange * m_BeastMasterData.m_ProjectileRange)
         {
             ChangeState(CHARACTER_STATE.IDLE);
         }
