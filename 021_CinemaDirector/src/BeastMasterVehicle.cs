@@ -50,6 +50,8 @@ public class BeastMasterVehicle : BossController
 
     float m_OverdriveTimer;
 
+    bool m_DeathBurnStarted = false;
+
     bool m_NextCatapultIsLeft = false;
 
     public enum BEASTMASTER_VEHICLE_STATE
@@ -88,6 +90,7 @@ public class BeastMasterVehicle : BossController
     protected override void InitStateMachine()
     {
         mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_CLAPPER_CLAW, StateMachineGame.TypeActionState.OnEnter, OnEnterClapperClaw);
+        mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_CLAPPER_CLAW, StateMachineGame.TypeActionState.OnExit, OnExitClapperClaw);
 
         mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_FIRE_BEAM_CHARGE, StateMachineGame.TypeActionState.OnEnter, OnEnterFireBeamCharge);
         mStateMachine.AddState(BEASTMASTER_VEHICLE_STATE.BVS_FIRE_BEAM, StateMachineGame.TypeActionState.OnEnter, OnEnterFireBeam);
@@ -760,6 +763,7 @@ public class BeastMasterVehicle : BossController
         StopFireBreath();
         KillAllEnemies();
         m_IsLookingPlayer = false;
+        m_DeathBurnStarted = false;
 
         mAnimator.SetTrigger("KO");
 
@@ -774,8 +778,9 @@ public class BeastMasterVehicle : BossController
 
     protected override void OnUpdateKO()
     {
-        if (mStateMachine.StateTimer >= 7f)
+        if (!m_DeathBurnStarted && mStateMachine.StateTimer >= 7f)
         {
+            m_DeathBurnStarted = true;
             StartCoroutine(PlayDeathBurnFX());
         }
     }

@@ -38,6 +38,7 @@ public class GeneralMagmarVehicle : BossController
     private float m_Idle_Delta = 0.0f;
     private float m_DriveByDelay = 0.0f;
     private bool m_DriveByRolling = false;
+    private bool m_DeathBurnStarted = false;
 
     private ColorModifier m_ColorModifier;
     private int m_PointFowardDamage;
@@ -802,6 +803,7 @@ public class GeneralMagmarVehicle : BossController
         m_VisualReference.m_WallsCollisionSampler.OnCollisionStart -= CollisionStart;
 
         SetWheelsMovementType(EWheelsMovementType.IDLE);
+        m_DeathBurnStarted = false;
         MonoSingleton<GameAudioManager>.Instance.Play3DSound(DEATH_ANIMATION_SFX,
                                                                       transform.position,
                                                                       0.0f,
@@ -810,8 +812,9 @@ public class GeneralMagmarVehicle : BossController
 
     protected override void OnUpdateKO()
     {
-        if (mStateMachine.StateTimer >= 7.0f)
+        if (!m_DeathBurnStarted && mStateMachine.StateTimer >= 7.0f)
         {
+            m_DeathBurnStarted = true;
             StartCoroutine(PlayDeathBurnFX(false));
         }
     }

@@ -78,6 +78,8 @@ public class MoldronVehicle : BossController
     // Speed
     private bool m_IsRushing;
 
+    private bool m_DeathBurnStarted;
+
     // For script animation 
     public enum EExhaustType
     {
@@ -298,6 +300,7 @@ public class MoldronVehicle : BossController
     protected override void OnEnterKO()
     {
         SetWheelsMovementType(EWheelsMovementType.IDLE);
+        m_DeathBurnStarted = false;
 
         // Remove collision sampler
         m_VisualReference.m_WallsCollisionSampler.OnCollisionStart -= CollisionStart;
@@ -313,10 +316,10 @@ public class MoldronVehicle : BossController
 
     protected override void OnUpdateKO()
     {
-        // Once the KO state passes 9.5 seconds this runs every frame, so a new burn coroutine is
-        // started on each update from then on.
-        if (mStateMachine.StateTimer >= 9.5f)
+        // Once the KO state passes 9.5 seconds the burn coroutine is started, once.
+        if (!m_DeathBurnStarted && mStateMachine.StateTimer >= 9.5f)
         {
+            m_DeathBurnStarted = true;
             StartCoroutine(PlayDeathBurnFX(false));
         }
     }
