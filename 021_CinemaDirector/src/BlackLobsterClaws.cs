@@ -131,6 +131,7 @@ public class BlackLobsterClawsPower : Power
         // A snapshot of the target with a fixed shadow height, taken before the next swing changes
         // m_ClawTargetPos.
         Vector3 clawOffset      = new Vector3() { x = m_ClawTargetPos.x, y = 0.7f, z = m_ClawTargetPos.z };
+        Vector3 clawTarget      = m_ClawTargetPos;
 
 
         MonoSingleton<GameAudioManager>.Instance.Play2DSound(FALL);
@@ -145,12 +146,12 @@ public class BlackLobsterClawsPower : Power
 
         // Both impact delays count from the previous yield, so the second claw lands at First plus
         // Second seconds after the claws FX.
-        SmashGround(clawOffset, isLeftClaw);
+        SmashGround(clawOffset, isLeftClaw, clawTarget);
 
         yield return m_SecnAnimImpactDelay;
        
         isLeftClaw = false;
-        SmashGround(clawOffset, isLeftClaw);
+        SmashGround(clawOffset, isLeftClaw, clawTarget);
     }
 
     private void PlayShadowFX(Vector3 anOffset,  bool isLeft , float aDuration)
@@ -163,22 +164,22 @@ public class BlackLobsterClawsPower : Power
 
     
 
-    private void SmashGround( Vector3 anOffset, bool isLeftClaw)
+    private void SmashGround( Vector3 anOffset, bool isLeftClaw, Vector3 aTarget)
     {
         MonoSingleton<GameAudioManager>.Instance.Play3DSound(IMPACT, anOffset);
-        HitAllEnemiesUnderClaws(!isLeftClaw);
+        HitAllEnemiesUnderClaws(!isLeftClaw, aTarget);
     }
 
  
 
-    private void HitAllEnemiesUnderClaws(bool isSecondHit)
+    private void HitAllEnemiesUnderClaws(bool isSecondHit, Vector3 aTarget)
     {
-		// Enemies are queried only on the first hit. Because the list is nulled after the first
-		// hit, the second hit finds no list and deals no damage.
-		if(!isSecondHit)
+		// Enemies are queried on the first hit, and again on the second hit when the list was
+		// nulled after the first hit.
+		if(!isSecondHit || mEnemyList == null)
 		{
         	// 65536 is passed directly as the layer mask to GetEnemiesInRange.
-        	mEnemyList = CombatEnemyUtil.GetEnemiesInRange(m_ClawTargetPos, m_Data.m_ImpactRange, null, 65536);
+        	mEnemyList = CombatEnemyUtil.GetEnemiesInRange(aTarget, m_Data.m_ImpactRange, null, 65536);
 		}
         if (mEnemyList != null)
         {
