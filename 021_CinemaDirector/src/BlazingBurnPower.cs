@@ -119,9 +119,8 @@ public class BlazingBurnPower : Power {
         }
         else
         {
-            // Falls back to the caster's position when no combat zone is active; with an enemy
-            // caster mCaster is null here.
-            lRes = mCaster.Position;
+            // Falls back to the caster's position when no combat zone is active.
+            lRes = m_PowerCaster.transform.position;
         }
         return lRes;
     }
