@@ -28,6 +28,7 @@ public class BombBlastBomb : MonoBehaviour, IPoolableObject
         }
         if (((1 << aCol.gameObject.layer) & 1024) != 0 || lColEnteredIsTeam)
         {
+            m_IsColliding = true;
             Explode();
         }
     }
