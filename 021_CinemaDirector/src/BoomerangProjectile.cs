@@ -106,7 +106,7 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
             float f = 6.2831855f * timer / time - 1.5707964f;
             float x = width * Mathf.Cos(f);
             float z = dist * Mathf.Sin(f);
-            this.m_ElipsePos.Set(x, this.m_Height, z + dist);
+            this.m_ElipsePos.Set(x, 0.0f, z + dist);
             // The local ellipse is rotated from forward into the throw direction and added to the
             // start position.
             this.m_Body.MovePosition(pos + q * this.m_ElipsePos);

@@ -122,9 +122,8 @@ public class TheCrossbowOfMerlokBoomerang : MonoBehaviour {
             float x = width * Mathf.Cos(t);
             float z = dist * Mathf.Sin(t);
 
-            // The Y component is the spawn height. Adding it to pos, which already holds that
-            // height, roughly doubles it after rotation.
-            m_ElipsePos.Set(x, m_Height, z + dist);
+            // The Y component is 0: pos already holds the spawn height.
+            m_ElipsePos.Set(x, 0f, z + dist);
             m_Body.MovePosition(pos +  q * m_ElipsePos);
 
             timer += Time.deltaTime;
