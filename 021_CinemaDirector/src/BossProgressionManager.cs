@@ -117,7 +117,7 @@ public class BossProgressionManager : ISavedGameDataApplicator
         else
         {
             lReturnValue = string.Format(WEEKLYBOSS_TIMER_FORMAT,
-                                                               mGauntletResetTimer.RemainingTime.Hours.ToString("00"),
+                                                               ((int)mGauntletResetTimer.RemainingTime.TotalHours).ToString("00"),
                                                                mGauntletResetTimer.RemainingTime.Minutes.ToString("00"),
                                                                mGauntletResetTimer.RemainingTime.Seconds.ToString("00"));
         }
@@ -338,7 +338,7 @@ public class BossProgressionManager : ISavedGameDataApplicator
         for (int i = 0; i < Mathf.Min((int)EGauntletState.ALL_BOSSES_DONE, aScore.m_Times.Length); ++i)
         {
             //keep smaller score
-            if (aScore.m_Times[i] < m_GauntletTimes[i])
+            if (aScore.m_Times[i] != 0 && (aScore.m_Times[i] < m_GauntletTimes[i] || m_GauntletTimes[i] == 0))
                 m_GauntletTimes[i] = aScore.m_Times[i];
         }
     }
