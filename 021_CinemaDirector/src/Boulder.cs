@@ -318,11 +318,10 @@ public class Boulder : DestructableGPI
     {
         ++m_NumberOfMiss;
         ChangeColor();
-        // Explodes once misses reach m_MaxNumberOfMiss; the inner hit comparison cannot change
-        // that result.
-        if (m_NumberOfMiss >= m_MaxNumberOfMiss)
+        // Explodes once hits reach m_MaxNumberOfHit or misses reach m_MaxNumberOfMiss.
+        if (m_NumberOfHit >= m_MaxNumberOfHit || m_NumberOfMiss >= m_MaxNumberOfMiss)
         {
-            if (m_NumberOfHit >= m_MaxNumberOfMiss || m_NumberOfMiss >= m_MaxNumberOfMiss)
+            if (m_NumberOfHit >= m_MaxNumberOfHit || m_NumberOfMiss >= m_MaxNumberOfMiss)
             {
                 Explode();
                 Destroy();
