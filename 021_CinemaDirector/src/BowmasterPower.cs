@@ -91,8 +91,8 @@ public class BowmasterPower : Power
 
         a_Enemy.ReceiveHit(m_HitData);
 
-        // Pulls the enemy's aggression to the bot; a cast that gives null when the enemy is no
-        // EnemyController would throw here.
+        // Pulls the enemy's aggression to the bot; the cast gives null when the enemy is no
+        // EnemyController, and SetTarget then does nothing.
         SetTarget(a_Enemy as EnemyController);
 
         m_ProjectileList.Remove(a_Projectile);
@@ -103,7 +103,7 @@ public class BowmasterPower : Power
     void SetTarget(EnemyController a_Enemy)
     {
         // Bosses and elites keep their own targets.
-        if (!a_Enemy.IsBoss && !a_Enemy.IsElite)
+        if (a_Enemy != null && !a_Enemy.IsBoss && !a_Enemy.IsElite)
         {
             a_Enemy.SetTarget(m_Bot);
         }
