@@ -281,7 +281,10 @@ public class BeamJumpPower : Power
         Time.timeScale = NORMAL_TIME;
         MonoSingleton<CombatManager>.Instance.GamePaused -= OnGamePaused;
         MonoSingleton<CombatManager>.Instance.GameResumed -= OnGameResumed;
-        m_LoopSFX.Stop(2);
+        if (m_LoopSFX != null)
+        {
+            m_LoopSFX.Stop(2);
+        }
         // Once Update has run StopAllEffect (m_StopThePower set, m_HaveChargePower cleared), it is
         // not called again here.
         if (m_StopThePower == false || m_HaveChargePower)

@@ -79,7 +79,8 @@ public class BladeOfBraveryPower : Power
 	/// </summary>
 	protected override void ManagePowerDone(bool a_IsPowerCanceled)
 	{
-		m_LoopSFX.Stop(1f);
+		if (m_LoopSFX != null)
+			m_LoopSFX.Stop(1f);
 
 		if (mCaster != null)
 			mCaster.OnHitEnemy -= OnHitEnemy;

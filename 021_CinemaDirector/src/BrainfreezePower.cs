@@ -180,8 +180,12 @@ public class BrainfreezePower : Power
             m_ColoredEnemies = null;
         }
 
-        // Only touched after UnleashPower; the storm loop is always started there.
-        m_LoopSFX.Stop(1f);
+        // The storm loop is missing when the power ends before UnleashPower or its sound did not
+        // play.
+        if (m_LoopSFX != null)
+        {
+            m_LoopSFX.Stop(1f);
+        }
         if (m_EnemyLoopSFX != null)
         {
             m_EnemyLoopSFX.Stop(1f);

@@ -46,6 +46,9 @@ public class BubbleGumMisfirePower : Power
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
         // Two-second fade-out on the loop; the bubble unsubscribes itself through OnPowerEnd.
-        m_LoopSFX.Stop(2);
+        if (m_LoopSFX != null)
+        {
+            m_LoopSFX.Stop(2);
+        }
     }
 }

@@ -196,7 +196,10 @@ public class CloverOfMisfortunePower : Power
 
 	protected override void ManagePowerDone( bool a_IsPowerCanceled )
 	{
-        m_LoopSFX.Stop(1f);
+        if (m_LoopSFX != null)
+        {
+            m_LoopSFX.Stop(1f);
+        }
         if (mCaster != null)
         {
             mCaster.OnHitEnemy -= OnHitEnemy;

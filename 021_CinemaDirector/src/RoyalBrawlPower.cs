@@ -91,7 +91,9 @@ public class RoyalBrawlPower : Power {
 	/// the power even if it was canceled.
 	/// </summary>
 	protected override void ManagePowerDone(bool a_IsPowerCanceled) {
-		m_LoopSFX.Stop(2.0f);
+		if(m_LoopSFX != null) {
+			m_LoopSFX.Stop(2.0f);
+		}
 		if(m_HealEffect != null) {
 			m_HealEffect.EndEffect();
 		}

@@ -38,6 +38,9 @@ public class SerpentOfAntivirusPower : Power
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
         // Fades the loop sound over two seconds instead of cutting it.
-        m_LoopSFX.Stop(2.0f);
+        if (m_LoopSFX != null)
+        {
+            m_LoopSFX.Stop(2.0f);
+        }
     }
 }
