@@ -77,6 +77,7 @@ public class BrokenHeartPower : Power
                 Vector3 newPos = Vector3.zero;
                 float currentTime = 0f;
                 Vector3 bending = Vector3.up;
+                Vector3 startPos = m_ActivateFX.transform.position;
                 MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_TypedPowerData.m_BounceSFX, m_ActivateFX.transform, 1, 0);
 
                 // The arc peaks halfway through the bounce, since sin of pi times the progress is
@@ -84,9 +85,9 @@ public class BrokenHeartPower : Power
                 while (currentTime < m_TypedPowerData.m_BounceDuration)
                 {
                     currentTime += Time.deltaTime;
-                    // Blends from the current position each frame, so the heart follows an enemy
-                    // that moves.
-                    newPos = Vector3.Lerp(m_ActivateFX.transform.position, m_TargetTransforme.position, currentTime / m_TypedPowerData.m_BounceDuration);
+                    // Blends from the bounce start toward the target's current position each frame,
+                    // so the heart follows an enemy that moves.
+                    newPos = Vector3.Lerp(startPos, m_TargetTransforme.position, currentTime / m_TypedPowerData.m_BounceDuration);
                     newPos.y += bending.y * Mathf.Sin(Mathf.Clamp01(currentTime / m_TypedPowerData.m_BounceDuration) * Mathf.PI) * m_TypedPowerData.m_BendingParam;
                     m_ActivateFX.transform.position = newPos;
                     yield return null;
