@@ -126,8 +126,9 @@ public class BullfrogSuperboundPower : Power
 
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
-        // Stopping the coroutines cancels frogs still in the air; m_Activated stays true, so
-        // Update keeps advancing the timer.
+        // Stopping the coroutines cancels frogs still in the air; clearing m_Activated stops
+        // Update from spawning more.
+        m_Activated = false;
         StopAllCoroutines();
     }
 }
