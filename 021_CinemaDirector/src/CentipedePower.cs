@@ -246,6 +246,8 @@ public class CentipedePower : Power {
                 }
             }
             this.m_AffectedEnemies.Remove(aDeadEnemy);
+            // Rebuilt so the freed slot is not reused and later followers stay at the end.
+            this.m_AffectedEnemies = new Dictionary<CharacterController, PlayingFX>(this.m_AffectedEnemies);
         }
     }
 
