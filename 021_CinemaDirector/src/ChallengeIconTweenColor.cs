@@ -125,7 +125,7 @@ public class ChallengeIconTweenColor : MonoBehaviour
         if (IsTooCloseOf(m_CurrentColorCheck))
         {
             //If destination changes then reset the settings allowing for a flashing effect.
-            m_CurrentColorCheck = (m_Orientation == 1) ? m_ToColor : m_FromColor;
+            m_CurrentColorCheck = (m_CurrentColorCheck == m_ToColor) ? m_FromColor : m_ToColor;
         }
 
         //Determines the orientation
@@ -138,9 +138,9 @@ public class ChallengeIconTweenColor : MonoBehaviour
         m_GreenDiff = Mathf.Abs(m_GreenDiff);
 
         //Interpolate the colors
-        newColor.r += m_RedDiff * m_Speed * Time.deltaTime * m_Orientation;
-        newColor.g += m_BlueDiff * m_Speed * Time.deltaTime * m_Orientation;
-        newColor.b += m_GreenDiff * m_Speed * Time.deltaTime * m_Orientation;
+        newColor.r = Mathf.MoveTowards(newColor.r, m_CurrentColorCheck.r, m_RedDiff * m_Speed * Time.deltaTime);
+        newColor.g = Mathf.MoveTowards(newColor.g, m_CurrentColorCheck.g, m_BlueDiff * m_Speed * Time.deltaTime);
+        newColor.b = Mathf.MoveTowards(newColor.b, m_CurrentColorCheck.b, m_GreenDiff * m_Speed * Time.deltaTime);
 
         //Update the image color
         m_Image.color = newColor;
@@ -155,11 +155,10 @@ public class ChallengeIconTweenColor : MonoBehaviour
     private void ResetColorLimit()
     {
         Color newColor = m_Image.color;
-        // Wraps channels above 1 back to near 0; negative values keep their sign, as % does for
-        // floats.
-        newColor.r = newColor.r % 1;
-        newColor.g = newColor.g % 1;
-        newColor.b = newColor.b % 1;
+        // Clamps each channel into the 0 to 1 range.
+        newColor.r = Mathf.Clamp01(newColor.r);
+        newColor.g = Mathf.Clamp01(newColor.g);
+        newColor.b = Mathf.Clamp01(newColor.b);
         m_Image.color = newColor;
     }
 
