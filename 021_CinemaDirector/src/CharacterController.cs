@@ -98,6 +98,7 @@ public abstract class CharacterController : HitableObject , IPoolableObject
     #region crowd control vars
     protected CrowdControlledInfo mCrowdControlledInfo;
     protected Dictionary<string, CrowdControlledInfo> mCrowdControlInfoByID = new Dictionary<string, CrowdControlledInfo>();
+    private bool mIsReleasingAllCrowdControls = false;
     #endregion
 
     protected int mFlatDamageToReceive = 0;
@@ -279,10 +280,10 @@ public abstract class CharacterController : HitableObject , IPoolableObject
             isCrit = aHitData.IsCrit;
             isCharged = aHitData.IsCharged;
             // The displayed number is the full calculated damage. Only damageTaken is lowered to
-            // MaxHP, and only when the raw HitData.Damage is above MaxHP. With MaxHP 500 and a raw
-            // 800, the text can show the full calculated figure while 500 is subtracted.
+            // MaxHP, and only when the calculated damage is above MaxHP. With MaxHP 500 and a
+            // calculated 800, the text shows the full calculated figure while 500 is subtracted.
             damageTaken = displayedDamage = CalculateDamageToReceive(aHitData);
-            if (aHitData.Damage > MaxHP)
+            if (damageTaken > MaxHP)
             {
                 damageTaken = MaxHP;
             }
@@ -362,7 +363,7 @@ public abstract class CharacterController : HitableObject , IPoolableObject
                     AnalyticsManager.BattleAnalytics.OnKnightReceivedDammage(damageTaken);
                     MonoSingleton<CombatManager>.Instance.ShowFriendlyDamage(damagePosition, displayedDamage, damageColor, damageTextIntensity);
                 }
-                else if (IsAlly() && !aHitData.Hitter.IsKnight())
+                else if (IsAlly() && (aHitData.Hitter == null || !aHitData.Hitter.IsKnight()))
                 {
                     MonoSingleton<CombatManager>.Instance.ShowFriendlyDamage(damagePosition, displayedDamage, damageColor, damageTextIntensity);
                 }
@@ -789,14 +790,15 @@ public abstract class CharacterController : HitableObject , IPoolableObject
 
     protected void ReleaseAllCrowdControls()
     {
+        mIsReleasingAllCrowdControls = true;
         if (null != mCrowdControlledInfo)
         {
             ReleaseCrowdControl(mCrowdControlledInfo.ID);
         }
 
         // ReleaseCrowdControl removes entries from this same dictionary, or re-promotes them,
-        // while the keys are being enumerated.
-        foreach (string key in mCrowdControlInfoByID.Keys)
+        // so the keys are copied before they are enumerated.
+        foreach (string key in mCrowdControlInfoByID.Keys.ToList())
         {
             ReleaseCrowdControl(key);
         }
@@ -806,6 +808,7 @@ public abstract class CharacterController : HitableObject , IPoolableObject
         {
             Destroy(item);
         }
+        mIsReleasingAllCrowdControls = false;
     }
 
     /// <summary>
@@ -834,7 +837,10 @@ public abstract class CharacterController : HitableObject , IPoolableObject
             {
                 if (IsDead())
                 {
-                    GoKO();
+                    if (!mIsReleasingAllCrowdControls)
+                    {
+                        GoKO();
+                    }
                 }
                 else
                 {
@@ -879,9 +885,12 @@ public abstract class CharacterController : HitableObject , IPoolableObject
                 }
                 if (IsDead())
                 {
-                    GoKO();
+                    if (!mIsReleasingAllCrowdControls)
+                    {
+                        GoKO();
+                    }
                 }
-                else
+                else if (!IsCrowdControlled())
                 {
                     GoIdle();
                 }
