@@ -74,6 +74,7 @@ public class ChickenBehaviorFallingEgg : UnityBehaviour, IPoolableObject
                 m_HasHit = true;
                 ApplyDamage(enemy);
             }
+            yield break;
         }
     }
 
@@ -105,7 +106,7 @@ public class ChickenBehaviorFallingEgg : UnityBehaviour, IPoolableObject
         m_Body.angularVelocity = Vector3.zero;
         m_Body.isKinematic = false;
         m_HasHit = false;
-        StopCoroutine("WaitUntilEnemyIsHit");
+        StopAllCoroutines();
     }
 
     public void OnExitPool()
