@@ -51,7 +51,8 @@ public class ChickenOutcomeProjectileChicken : Projectile
             EnemyController componentInChildren = aHitObject.GetComponentInChildren<EnemyController>();
             // The sound plays before the targetable check, so it also plays on enemies that cannot
             // be hit.
-            MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_Data.m_ExplodeSFX, componentInChildren.transform, 1f, 0.0f);
+            if (componentInChildren)
+                MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_Data.m_ExplodeSFX, componentInChildren.transform, 1f, 0.0f);
             if (componentInChildren && componentInChildren.IsTargetable())
             {
                 m_Body.isKinematic = true;
