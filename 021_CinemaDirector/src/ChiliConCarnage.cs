@@ -145,6 +145,7 @@ public class ChiliConCarnage : MonoBehaviour
             if (pEnemiesInRange[i].IsTargetable())
             {
                 // we stock the action to merlok death notify 
+                pEnemiesInRange[i].DeathReached -= m_OnDeathReached;
                 pEnemiesInRange[i].DeathReached += m_OnDeathReached;
                 pEnemiesInRange[i].ReceiveHit(m_PepperHitData);
                 ApplyChiliEffect(pEnemiesInRange[i]);
