@@ -27,6 +27,7 @@ public class ChiliConCarnagePower : Power
     private Dictionary<CharacterController, PlayingFX> m_BurnedEnemies;
     private PlayingFX m_CasterAuraFX;
     private AudioObject m_LoopSFX;
+    private Coroutine m_DropChilisRoutine;
 
     public ChiliConCarnagePower()
 	{
@@ -60,7 +61,7 @@ public class ChiliConCarnagePower : Power
             });
         }
 
-        StartCoroutine(DropChilis());
+        m_DropChilisRoutine = StartCoroutine(DropChilis());
     }
     IEnumerator DropChilis()
     {
@@ -145,6 +146,11 @@ public class ChiliConCarnagePower : Power
     /// </summary>
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
+        if (m_DropChilisRoutine != null)
+        {
+            StopCoroutine(m_DropChilisRoutine);
+            m_DropChilisRoutine = null;
+        }
         MonoSingleton<CoroutineManager>.Instance.StartCoroutine(FadeOutEnemiesEffect());
 
         if (mChilis != null)
@@ -177,8 +183,8 @@ public class ChiliConCarnagePower : Power
             }
         }        
 
-        // The dictionary is cleared in the same frame the fade coroutine starts, so that
-        // coroutine's loops run over whatever is left after this Clear.
+        // The dictionary is cleared in the same frame the fade coroutine starts; that
+        // coroutine has already copied the burn visuals before this Clear.
         if (m_BurnedEnemies != null)
         {
             m_BurnedEnemies.Clear();
@@ -196,6 +202,7 @@ public class ChiliConCarnagePower : Power
             // Unity's object bool check: skipped when the data asset is missing or destroyed.
             if (m_TypedPowerData)
             {
+                List<PlayingFX> burnVisuals = new List<PlayingFX>(m_BurnedEnemies.Values);
                 foreach (KeyValuePair<CharacterController, PlayingFX> kvp in m_BurnedEnemies)
                 {
                     MonoSingleton<FXManager>.Instance.StopParticleEmitters(kvp.Value.gameObject);
@@ -211,9 +218,9 @@ public class ChiliConCarnagePower : Power
                 // wait to die down.
                 yield return new WaitForSeconds(m_TypedPowerData.m_WaitingTimeFadeParticules);
 
-                foreach (KeyValuePair<CharacterController, PlayingFX> kvp in m_BurnedEnemies)
+                foreach (PlayingFX visual in burnVisuals)
                 {
-                    kvp.Value.AddToPool();
+                    visual.AddToPool();
                 }
             }
         }
