@@ -61,6 +61,7 @@ public class ChromeBellDome : UnityBehaviour
             // dome.
             List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_Data.m_IndvBellRange);
             EnemyController enemy = null;
+            bool couldHitBoss = m_CanHitBoss;
 
             for (int i = 0; i < enemies.Count; ++i)
             {
@@ -88,11 +89,11 @@ public class ChromeBellDome : UnityBehaviour
             if (OnDomeHit != null)
             {
                 m_HasRung = true;
-                // Only the last enemy in the loop decides this. For a boss the flag was just
-                // cleared above, so no trigger or callback fires.
+                // Only the last enemy in the loop decides this. For a boss the flag as it was
+                // before the loop decides whether the trigger and callback fire.
                 if (enemy.IsBoss || enemy.IsElite)
                 {
-                    if (m_CanHitBoss)
+                    if (couldHitBoss)
                     {
                         m_Animator.SetTrigger(HIT_TRIGGER);
                         OnDomeHit(transform.position, m_BellID);
