@@ -29,6 +29,7 @@ namespace CinemaDirector
         /// <param name="time">The new time of the track.</param>
         public override void SetTime(float time)
         {
+            elapsedTime = time;
             IEnumerable<TimelineItem> timelineItems = GetTimelineItems();
             // Only passes the local time on; no item is triggered or ended here. Local time is
             // negative before an item's firetime.
