@@ -68,7 +68,7 @@ namespace CinemaDirector
 
             if (m_FixInterpolation)
                 FixedInterpolationAnimationUpdate(Actor, 0.0f);
-            else
+            else if (m_AnimationClip != null)
 			    m_Animator.Play (m_AnimationClip.name, Layer, Normalizedtime);
 
             m_AnimationPlaying = true;
@@ -152,7 +152,7 @@ namespace CinemaDirector
         {
             // A zero-length clip is skipped, because the normalization below divides by its
             // length.
-            if (m_AnimationClip.length == 0.0f)
+            if (m_AnimationClip == null || m_AnimationClip.length == 0.0f)
                 return;
 
             // Snaps to the start of the current frame. At 30 fps, time 0.51 gives frame 15, which
