@@ -51,7 +51,7 @@ namespace CinemaDirector
 				return;
 			}
 
-            SetMaterialPropertyValueWithTime(time);
+            SetMaterialPropertyValueWithTime(Mathf.Min(time, duration));
         }
 		
 		public override void UpdateTime (GameObject Actor, float time, float deltaTime)
@@ -81,7 +81,7 @@ namespace CinemaDirector
         float GetRangeFrom(float aMaxX, float aMinX, float aMaxY, float aMinY, float aX)
         {
             // With initial 1, final 3, duration 4 and time 1, this gives 2 * 1 / 4 + 1 = 1.5. It
-            // is not clamped: time 5 gives 3.5, which SetTime reaches when m_DontHide is set.
+            // is not clamped: time 5 would give 3.5, so SetTime passes at most the duration.
             return ((aMaxY - aMinY) * (aX - aMinX) / (aMaxX - aMinX) + aMinY);
         }
 		

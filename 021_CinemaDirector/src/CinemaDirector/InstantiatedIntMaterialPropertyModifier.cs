@@ -48,9 +48,8 @@ namespace CinemaDirector
 				}
 				else
 				{
-					// Time is cast to int, so the value moves in whole-second steps and keeps
-					// extrapolating past m_FinalValue while time exceeds duration.
-					m_MaterialPropertyModifier.ApplyValueToMaterialProperty(GetRangeFrom((int)duration, 0, m_FinalValue, m_InitialValue, (int)time));
+					// Past the item's end the final value is held.
+					m_MaterialPropertyModifier.ApplyValueToMaterialProperty(m_FinalValue);
 				}
 				return;
 			}
