@@ -47,9 +47,11 @@ namespace UnityEngine
 		public struct MinMaxCurve
 		{
 			float m_Min, m_Max;
+			ParticleSystemCurveMode m_Mode;
 
-			public MinMaxCurve(float constant) { m_Min = m_Max = constant; }
-			public MinMaxCurve(float multiplier, AnimationCurve curve) { m_Min = m_Max = 0f; }
+			public MinMaxCurve(float constant) { m_Min = m_Max = constant; m_Mode = ParticleSystemCurveMode.Constant; }
+			public MinMaxCurve(float multiplier, AnimationCurve curve) { m_Min = m_Max = 0f; m_Mode = ParticleSystemCurveMode.Curve; }
+			public ParticleSystemCurveMode mode { get { return m_Mode; } }
 			public float constant { get { return m_Max; } set { m_Min = m_Max = value; } }
 			public float constantMin { get { return m_Min; } set { m_Min = value; } }
 			public float constantMax { get { return m_Max; } set { m_Max = value; } }
@@ -112,4 +114,6 @@ namespace UnityEngine
 			public MinMaxCurve z { get { return m_System.m_VelocityZ; } set { m_System.m_VelocityZ = value; } }
 		}
 	}
+
+	public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
 }

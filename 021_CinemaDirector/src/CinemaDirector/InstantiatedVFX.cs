@@ -95,7 +95,8 @@ namespace CinemaDirector
 					// The editor scrub wraps time by the shortest start lifetime, so the preview
 					// loops rather than matching a long-running effect. A lifetime of zero makes
 					// the modulo NaN.
-					m_ParticleSystem[i].Simulate(time % m_ParticleSystem[i].main.startLifetime.constantMin);
+					var startLifetime = m_ParticleSystem[i].main.startLifetime;
+					m_ParticleSystem[i].Simulate(time % (startLifetime.mode == ParticleSystemCurveMode.Constant ? startLifetime.constantMax : startLifetime.constantMin));
 				}
 			}
 		}
