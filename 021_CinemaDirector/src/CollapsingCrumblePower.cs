@@ -90,13 +90,17 @@ public class CollapsingCrumblePower : Power
         
     private IEnumerator WaitAndDestroyRemainingPillar()
     {        
-        // Collapses every pillar just before the fade time. Pillars that already collapsed are not
-        // flagged as skipped here, so they go through DestroyPillar again.
+        // Collapses every pillar just before the fade time. Pillars that already collapsed are
+        // skipped here.
         yield return new WaitForSeconds( GetDuration() - m_TypedPowerData.m_WaitingTimeFadeParticules );
 
         FunctionUtil.uForEach( m_Pillars, aPillar =>
         {
-            DestroyPillar( aPillar );
+            if( !aPillar.m_IsDestroyed )
+            {
+                aPillar.m_IsDestroyed = true;
+                DestroyPillar( aPillar );
+            }
         } );
     }
 
