@@ -93,7 +93,9 @@ public class ColorModifier : MonoBehaviour
         // lives. After 2 s at a blink speed of 1.5, the glow speed is 4.
         m_GlowSpeed += Time.deltaTime * m_BlinkSpeed;
         // Alpha swings between 0.5 and 1.0 around 0.75.
-        m_CurrentColor.a = .75f + Mathf.Cos(m_Timer * m_GlowSpeed) * .25f;
+        float newAlpha = .75f + Mathf.Cos(m_Timer * m_GlowSpeed) * .25f;
+        m_IsAlphaGrowing = newAlpha > m_CurrentColor.a;
+        m_CurrentColor.a = newAlpha;
 
         foreach (FxRendererIndex renderer in m_FxRendererIndexes)
         {
@@ -103,8 +105,7 @@ public class ColorModifier : MonoBehaviour
             renderer.GetInstanceMaterial().color = m_CurrentColor;
         }
 
-        // Nothing in the shown code changes m_IsAlphaGrowing, so this condition stays false from
-        // both flags' defaults.
+        // The blink sound plays each time the alpha changes direction.
         if (m_IsAlphaGrowingLastState != m_IsAlphaGrowing && m_BlinkSound != null && m_BlinkSound != "")
         {
             var sfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_BlinkSound);
