@@ -90,11 +90,11 @@ public class CombatEnemyUtil
             }
 
             float minDistance = float.MaxValue;
+            closestEnemy = null;
             for (int j = 0; j < characters.Count; ++j)
             {
                 // Excluded enemies are skipped but never removed from the list. If only excluded
-                // enemies remain, closestEnemy keeps the previous pick, and that pick is added
-                // again or null is added, until aMaxAmount is reached.
+                // enemies remain, no pick is made and the search stops.
                 if (aExcludedEnemies != null && aExcludedEnemies.Contains(characters[j]))
                 {
                     continue;
@@ -106,6 +106,11 @@ public class CombatEnemyUtil
                     minDistance = distance;
                     closestEnemy = characters[j];
                 }
+            }
+
+            if (closestEnemy == null)
+            {
+                break;
             }
 
             result.Add(closestEnemy);
@@ -370,10 +375,9 @@ public class CombatEnemyUtil
         Vector3 result = Vector2.zero;
         Vector2 randomPos = UnityEngine.Random.insideUnitCircle;
         randomPos.Normalize();
-        // Random.Range(aMaxRadius, aMinRadius) plus aMinRadius gives a radius in [2*aMinRadius,
-        // aMaxRadius + aMinRadius), not [aMinRadius, aMaxRadius]. For example min 1 and max 3
-        // gives a radius between 2 and 4.
-        randomPos *= (UnityEngine.Random.Range(aMaxRadius, aMinRadius) + aMinRadius);
+        // Random.Range(aMinRadius, aMaxRadius) gives a radius in [aMinRadius, aMaxRadius]. For
+        // example min 1 and max 3 gives a radius between 1 and 3.
+        randomPos *= UnityEngine.Random.Range(aMinRadius, aMaxRadius);
         result = new Vector3(randomPos.x, 0.0f, randomPos.y);
         result += aFrom.position;
         // The height is set outright to aYOffset, so the height of aFrom is dropped.
@@ -416,10 +420,10 @@ public class CombatEnemyUtil
         Vector3 result = Vector2.zero;
         Vector2 randomPos = UnityEngine.Random.insideUnitCircle;
         randomPos.Normalize();
-        // The same radius formula as GetRandomPositionAround: the result lies in [2*aMinRadius,
-        // aMaxRadius + aMinRadius). Normalizing insideUnitCircle first puts the point on the
+        // The same radius formula as GetRandomPositionAround: the result lies in [aMinRadius,
+        // aMaxRadius]. Normalizing insideUnitCircle first puts the point on the
         // circle edge, so the spread comes only from the radius.
-        randomPos *= (UnityEngine.Random.Range(aMaxRadius, aMinRadius) + aMinRadius);
+        randomPos *= UnityEngine.Random.Range(aMinRadius, aMaxRadius);
         result = new Vector3(randomPos.x, 0.0f, randomPos.y);
         result += aFrom;
         result.y = aYOffset;
