@@ -242,7 +242,7 @@ public class CombatHUD : UIScreen
         for (int i = 0; i < m_EliteElementWeakness.Count; i++)
         {
             // Slot i shows the boss's i-th weakness. Extra UI slots, NONE entries and null slot
-            // infos are hidden. A null slot still reaches the else branch, which reads its fields.
+            // infos are hidden. A null slot is skipped by both branches.
             if (i < ladata.m_EliteElementalWeakness.Count && ladata.m_EliteElementalWeakness[i] != EElement.NONE && m_EliteElementWeakness[i] != null)
             {
                 //Can display Weakness
@@ -251,7 +251,7 @@ public class CombatHUD : UIScreen
                 m_EliteElementWeakness[i].m_Element = ladata.m_EliteElementalWeakness[i];
                 m_EliteElementWeakness[i].m_EffectiveGO.SetActive(false);
             }
-            else
+            else if (m_EliteElementWeakness[i] != null)
             {
                 m_EliteElementWeakness[i].m_Parent.SetActive(false);
                 m_EliteElementWeakness[i].m_Element = EElement.NONE;
