@@ -853,7 +853,7 @@ public class CombatLoader
 				{
 					if (ProgressionManager.PowerProgressionManager.IsPowerUnlocked(optionalToPreload[j].Power))
 					{
-						FXManager.Instance.AddPowerPool(toPreloadNew[j].Object, toPreloadNew[j].Quantity);
+						FXManager.Instance.AddPowerPool(optionalToPreload[j].Object, optionalToPreload[j].Quantity);
 					}
 				}
 
