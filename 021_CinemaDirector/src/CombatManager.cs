@@ -356,9 +356,10 @@ public class CombatManager : MonoSingleton<CombatManager>
                 combatZone.StopComboCamera();
             }
 
-            // The mech offsets are restored whatever the mission type.
-            m_CameraCombatZone.m_Pos.m_Offset = m_MechCombatCamPos;
-            m_CameraNavigate.m_Pos.m_Offset = m_MechNavigateCamPos;
+            // The offsets matching the mission type are restored.
+            bool lIsMechLevel = (MechUtil.IsMechMission(mMissionData) || MechUtil.IsArenaMechMission(mMissionData));
+            m_CameraCombatZone.m_Pos.m_Offset = lIsMechLevel ? m_MechCombatCamPos : m_KnightCombatCamPos;
+            m_CameraNavigate.m_Pos.m_Offset = lIsMechLevel ? m_MechNavigateCamPos : m_KnightNavigateCamPos;
         }
 	}
 
