@@ -70,7 +70,8 @@ public class CombatPowerUI : UnityBehaviour
         // Set references
         mClickButton = GetComponent<PlaySoundOnClick>();
 
-        // This adds a handler on every call to SetPower, and OnDestroy removes only one of them.
+        // Any handler from an earlier call is removed first, so only one stays registered.
+        MonoSingleton<PowerActivationManager>.Instance.PowerCastStarted -= OnPowerCastStarted;
         MonoSingleton<PowerActivationManager>.Instance.PowerCastStarted += OnPowerCastStarted;
 
         // On a repeat call mPowerData still holds the previous power. On TryPower the button then
@@ -488,7 +489,7 @@ public class CombatPowerUI : UnityBehaviour
             KnightController controlledKnight = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
             // If the knight is still crowd controlled or afraid, every power button stays locked
             // after this power ends.
-            if (controlledKnight.IsCrowdControlled() || controlledKnight.GetComponent<FearEffect>())
+            if (controlledKnight != null && combatHUD != null && (controlledKnight.IsCrowdControlled() || controlledKnight.GetComponent<FearEffect>()))
             {
                 combatHUD.PowerHUD.SetPowerButtonsLocked(true);
             }
