@@ -133,8 +133,8 @@ public class CombatSpawnManager : MonoBehaviour
             {
                 SpawnCombatCube(MissionSpawnList[iter]);
                 CombatCube cube = MissionSpawnList[iter];
-                // Needs FightData set on every non-null cube after the current one.
-                bool isLavaland = cube.FightData.m_ZoneIndex == EZoneIndex.LAVALAND;
+                // A cube without FightData is treated as not being in Lavaland.
+                bool isLavaland = cube.FightData != null && cube.FightData.m_ZoneIndex == EZoneIndex.LAVALAND;
                 cube.SetInactiveCombatCube(isLavaland);
             }
         }
