@@ -486,9 +486,9 @@ public class ComboPowerManager : MonoSingleton<ComboPowerManager>
     #region Soundbanks loading
     public IEnumerator LoadComboPowersSoundBanks()
     {
-        // Polls each frame until Category1 is set, which happens once LoadComboCategories has
-        // finished.
-        while (MonoSingleton<ComboPowerManager>.Instance.Category1 == null)
+        // Polls each frame until the outcome phase power is set, which happens last in
+        // LoadComboCategories.
+        while (MonoSingleton<ComboPowerManager>.Instance.m_OutcomePhasePower == null)
         {
             yield return null;
         }
