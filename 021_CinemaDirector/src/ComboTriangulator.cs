@@ -80,7 +80,7 @@ public class ComboTriangulator : MonoBehaviour {
 		if( MonoSingleton<ComboPowerManager>.Instance.m_ScanPower1 != EPower.NONE && EPowerMap.GetPowerData(MonoSingleton<ComboPowerManager>.Instance.m_ScanPower1).m_IsForbiddenPower && m_Power1.m_Icon != null) {
 			m_Power1.m_Icon.fillOrigin = (int)Image.OriginHorizontal.Right;
 		}
-		else {
+		else if(m_Power1.m_Icon != null) {
 			m_Power1.m_Icon.fillOrigin = (int)Image.OriginHorizontal.Left;
 		}
 		
@@ -90,7 +90,7 @@ public class ComboTriangulator : MonoBehaviour {
 		if( MonoSingleton<ComboPowerManager>.Instance.m_ScanPower2 != EPower.NONE && EPowerMap.GetPowerData(MonoSingleton<ComboPowerManager>.Instance.m_ScanPower2).m_IsForbiddenPower && m_Power2.m_Icon != null) {
 			m_Power2.m_Icon.fillOrigin = (int)Image.OriginHorizontal.Right;
 		}
-		else {
+		else if(m_Power2.m_Icon != null) {
 			m_Power2.m_Icon.fillOrigin = (int)Image.OriginHorizontal.Left;
 		}
 		m_Power2BG.SetPower( MonoSingleton<ComboPowerManager>.Instance.m_ScanPower2, true );
@@ -99,7 +99,7 @@ public class ComboTriangulator : MonoBehaviour {
 		if( MonoSingleton<ComboPowerManager>.Instance.m_ScanPower3 != EPower.NONE && EPowerMap.GetPowerData(MonoSingleton<ComboPowerManager>.Instance.m_ScanPower3).m_IsForbiddenPower && m_Power3.m_Icon != null) {
 			m_Power3.m_Icon.fillOrigin = (int)Image.OriginHorizontal.Right;
 		}
-		else {
+		else if(m_Power3.m_Icon != null) {
 			m_Power3.m_Icon.fillOrigin = (int)Image.OriginHorizontal.Left;
 		}
 		m_Power3BG.SetPower( MonoSingleton<ComboPowerManager>.Instance.m_ScanPower3, true );
@@ -274,7 +274,7 @@ public class ComboTriangulator : MonoBehaviour {
 	
 	public void ResetCharge() {
 		ChangeState(TRIANGULATOR_STATE.NORMAL);
-		OnPowerDecrease(EPower.NONE, m_RechargeRate);
+		OnPowerDecrease(EPower.NONE, COMBO_POWER_DURATION);
 		m_IglooButton.interactable = false;
 		m_Animator.SetTrigger(RESET);
 	}
