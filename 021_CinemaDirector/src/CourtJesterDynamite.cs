@@ -30,6 +30,7 @@ public class CourtJesterDynamite : MonoBehaviour
     private IEnumerator Shoot()
     {
         float startTime = Time.time;
+        Vector3 groundPosition = this.transform.position;
 
         // Runs for m_DynamiteDuration seconds; a zero duration skips the loop and the dynamite
         // never moves.
@@ -37,9 +38,10 @@ public class CourtJesterDynamite : MonoBehaviour
         {
             yield return null;
 
-            // Lerps from the current position, not the start, so each frame closes a growing
+            // Lerps from the current position without lift, not the start, so each frame closes a growing
             // fraction of the remaining gap and follows a moving target.
-            Vector3 newStartPosition = Vector3.Lerp( this.transform.position, GetEndPosition(), ( ( Time.time - startTime ) / m_Data.m_DynamiteDuration ) );
+            groundPosition = Vector3.Lerp( groundPosition, GetEndPosition(), ( ( Time.time - startTime ) / m_Data.m_DynamiteDuration ) );
+            Vector3 newStartPosition = groundPosition;
             // Sine of progress times PI is 0 at both ends and 1 halfway, e.g. m_BendingParam 2
             // lifts the dynamite by 2 at mid-flight.
             newStartPosition.y +=  Mathf.Sin( Mathf.Clamp01( ( Time.time - startTime ) / m_Data.m_DynamiteDuration ) *Mathf.PI ) * m_Data.m_BendingParam * Vector3.up.y;
