@@ -269,6 +269,9 @@ public class CraftGemScreen : UIScreen {
 	}
 
 	public void OnCelebrationButtonOKClick() {
+		if (m_BackButtonBlockedByCelebration) {
+			return;
+		}
 		MonoSingleton<InputManager>.Instance.UnregisterBackButton(OnCelebrationButtonOKClick);
 		MonoSingleton<InputManager>.Instance.RegisterBackButton(OnBackButtonPressed);
 		m_StateMachine.SetState(EMode.Crafting);
