@@ -76,6 +76,9 @@ public class CraftPowerIcon : GenericPowerIcon
    // -------------------------------
    private PlayingFX m_SelectedFX;
 
+   // False until SetIsSelected has applied its look once, since the default state value is SELECTED
+   private bool m_HasAppliedSelected = false;
+
    //
    // Delay for the 'Power_Scan_Celebration' FX
    //
@@ -164,8 +167,9 @@ public class CraftPowerIcon : GenericPowerIcon
    {
       // Repeat calls are skipped so the frame FX coroutine does not restart each time the state is
       // reapplied.
-      if( m_CurrentState == EPowerIconState.SELECTED ) return;
+      if( m_HasAppliedSelected && m_CurrentState == EPowerIconState.SELECTED ) return;
 
+      m_HasAppliedSelected = true;
       m_CurrentState = EPowerIconState.SELECTED;
 
       SetFrameSprite( m_FrameSelectedSprite );
