@@ -35,10 +35,18 @@ public class CraftingCelebrationPopup : UIScreen
       }
    }
 
-   void Start()
+   void OnEnable()
    {
       InputManager.Instance.RegisterBackButton(OnBackButtonPressed);
+   }
 
+   void OnDisable()
+   {
+      Destroy();
+   }
+
+   void Start()
+   {
       ResetAnimationVariables();
    }
 
@@ -111,8 +119,8 @@ public class CraftingCelebrationPopup : UIScreen
    }
 
    /// <summary>
-   /// Unity does not call a method named Destroy by itself, so this unregister runs only if other
-   /// code calls it.
+   /// Unity does not call a method named Destroy by itself; OnDisable calls it whenever the popup
+   /// is hidden or destroyed.
    /// </summary>
    void Destroy()
    {
