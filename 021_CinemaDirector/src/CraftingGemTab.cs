@@ -165,9 +165,9 @@ public class CraftingGemTab : MonoBehaviour
             lSelectedIndex = lBestOwnedGem;
         }
 
-        // GoTo gets an index from the full list, and that only matches the tab list if each
-        // color's gems are in order within their block.
-        m_ScrollList.GoTo(lSelectedIndex, true, EScrollCause.Other);
+        // GoTo gets an index within this color's block, and that only matches the tab list if
+        // each color's gems are in order within their block.
+        m_ScrollList.GoTo(lSelectedIndex == -1 ? -1 : lSelectedIndex - lBeg, true, EScrollCause.Other);
 	}
 
 	public void UpdateSelectedPanel()
