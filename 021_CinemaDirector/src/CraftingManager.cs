@@ -120,10 +120,10 @@ public class CraftingManager : MonoSingleton<CraftingManager>, ISavedGameDataApp
 
 	public void UseAllGems(int aUseCount){
 		for (int i = 0; i < aUseCount; i++) {
-			// Each of the aUseCount passes subtracts aUseCount, so every gem loses aUseCount
-			// squared durability. For example, 3 gives 3 passes of 3, which is 9. Owned and
+			// Each of the aUseCount passes subtracts one, so every gem loses aUseCount
+			// durability. Owned and
 			// unowned gems are both affected.
-			UseGems (m_Gem, aUseCount);
+			UseGems (m_Gem, 1);
 		}
 	}
 
