@@ -258,4 +258,10 @@ public class CraftingPopup : UIScreen
    {
       InputManager.Instance.UnregisterBackButton(OnBackButtonPressed);
    }
+
+   protected override void OnDestroy()
+   {
+      base.OnDestroy();
+      Destroy();
+   }
 }
