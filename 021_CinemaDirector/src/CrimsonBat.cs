@@ -71,7 +71,8 @@ public class CrimsonBat : MonoBehaviour
 
         SetWingSpeed( m_Data.m_WingsAttackSpeed );
 
-        GameAudioManager.Instance.Play3DSoundWithParent( m_Data.m_HitSFX, m_Enemy.transform, 1, 0 );
+        if( m_Enemy != null )
+            GameAudioManager.Instance.Play3DSoundWithParent( m_Data.m_HitSFX, m_Enemy.transform, 1, 0 );
         
         PlayEndCasting();
         PlayHealCaster();
@@ -83,7 +84,8 @@ public class CrimsonBat : MonoBehaviour
         }
 
         // The hit lands ATTACK_DURATION after the heal started, not at contact.
-        m_Enemy.ReceiveHit( m_HitData );
+        if( m_Enemy != null && m_Enemy.IsTargetable() )
+            m_Enemy.ReceiveHit( m_HitData );
     }
 
     private void PlayHealCaster()
