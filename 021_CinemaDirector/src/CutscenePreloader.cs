@@ -149,6 +149,8 @@ public class CutscenePreloader {
 
 	void ResetReferences() {
 		m_Cutscene = ECutscene.None;
+		if(m_CutsceneGO != null)
+			UnityEngine.Object.Destroy(m_CutsceneGO);
 		m_CutsceneGO = null;
 		m_CutsceneLoader = null;
 		m_CutsceneContainer = null;
