@@ -39,6 +39,11 @@ public class DamageOverTimeEffect : StatusEffect
 		DamagePercent = damageOverTimeData.m_DamagePercent;
 		m_DamagePercent = damageOverTimeData.m_DamagePercent;
 		mStacks = 0;
+		if (m_EffectFX != null)
+		{
+			m_EffectFX.AddToPool();
+			m_EffectFX = null;
+		}
 		// The looping effect FX is only attached when the holder has a CharacterController.
 		if (!RData.IsNullOrEmpty(damageOverTimeData.m_KnightEffectFX) && GetComponent<CharacterController>() != null)
 		{
