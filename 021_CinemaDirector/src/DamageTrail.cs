@@ -31,13 +31,15 @@ public class DamageTrail : MonoBehaviour, IPoolableObject
     private float m_LastDropX;
     private float m_LastDropZ;
     private float m_SpawnDistanceCollider;
+    private bool m_Started;
     
     /// <summary>
     /// Runs after Init, since it reads the values Init stores; the shared status data is built once
-    /// and reused by every zone.
+    /// per Init and reused by every zone.
     /// </summary>
     private void Start()
     {
+        m_Started = true;
         m_DamageOverTimeData = new DamageOverTimeData();
         m_DamageOverTimeData.HitFrequency = m_HitFrequency;
         m_DamageOverTimeData.m_StatusClass = typeof(DamageOverTimeEffect);
@@ -49,6 +51,8 @@ public class DamageTrail : MonoBehaviour, IPoolableObject
         m_HitData.HitSoundName = m_OnHitSoundName;
         m_DamageOverTimeData.m_HitData = m_HitData;
 
+        m_LastDropX = m_Caster.transform.position.x;
+        m_LastDropZ = m_Caster.transform.position.z;
         CreateFirstDamageZone(m_Caster.transform.position + m_OffsetCollision);
     }
 
@@ -68,6 +72,11 @@ public class DamageTrail : MonoBehaviour, IPoolableObject
         m_PowerColor = aPowerColor;
         m_PowerElement = aPowerElement;
         m_OffsetCollision = aOffsetCollision;
+
+        if (m_Started)
+        {
+            Start();
+        }
     }
 
     void Update()
