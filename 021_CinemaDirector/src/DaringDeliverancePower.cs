@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
 
@@ -75,8 +76,8 @@ public class DaringDeliverancePower : Power
 			mCaster.ReleaseCrowdControl(mCaster.CrowdControlledInfo.ID);
 		}
 
-		// Iterates the dictionary keys while releasing each entry.
-		foreach (string vID in mCaster.CrowdControlledList.Keys)
+		// Iterates a copy of the dictionary keys while releasing each entry.
+		foreach (string vID in new List<string>(mCaster.CrowdControlledList.Keys))
 		{
 			mCaster.ReleaseCrowdControl(vID);
 		}
