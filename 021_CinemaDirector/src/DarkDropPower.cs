@@ -53,7 +53,11 @@ public class DarkDropPower : Power
 
 	protected override void ManagePowerDone(bool a_IsPowerCanceled)
 	{
-		// The loop sound is faded over one second; it is not null-checked here.
-		m_LoopSFX.Stop(1f);
+		// The loop sound is faded over one second, when one is playing.
+		if (m_LoopSFX != null)
+		{
+			m_LoopSFX.Stop(1f);
+			m_LoopSFX = null;
+		}
 	}
 }
