@@ -94,10 +94,9 @@ public class DemonEyeElement : UnityBehaviour
         m_MainTransform.forward = (a_NewTargetPosition - m_MainTransform.position).normalized;
 
         Vector3 eulerAngle = m_MainTransform.eulerAngles;
-        // eulerAngles come back in 0..360, so a small negative tilt reads near 360 and is clamped
-        // to the positive limit.
-        eulerAngle.x = Mathf.Clamp(m_MainTransform.eulerAngles.x , m_EulerAngleXClamp * -1, m_EulerAngleXClamp);
-        eulerAngle.y = Mathf.Clamp(m_MainTransform.eulerAngles.y, m_EulerAngleYClamp * -1, m_EulerAngleYClamp);
+        // eulerAngles come back in 0..360, so they are mapped to -180..180 before clamping.
+        eulerAngle.x = Mathf.Clamp(Mathf.DeltaAngle(0f, m_MainTransform.eulerAngles.x), m_EulerAngleXClamp * -1, m_EulerAngleXClamp);
+        eulerAngle.y = Mathf.Clamp(Mathf.DeltaAngle(0f, m_MainTransform.eulerAngles.y), m_EulerAngleYClamp * -1, m_EulerAngleYClamp);
 
         m_MainTransform.eulerAngles = eulerAngle;
     }
