@@ -27,6 +27,7 @@ public class DepthChargePower : Power
 	private InvincibilityEffect m_InvincibilityEffect;
 	private bool m_HasJumpedOut;
 	private float m_InitialAttackRange;
+	private bool m_HasSavedAttackRange;
 	
 	private Rigidbody m_KnightRigidbody;
 	private Collider m_KnightCollider;
@@ -51,7 +52,7 @@ public class DepthChargePower : Power
 	{
 		// A jump-out collider hit pushes the caster back by m_JumpOutBack against its facing, then
 		// surfaces it. Disabling and clearing the collider makes this fire once.
-		if(m_DepthChargeCollider && m_DepthChargeCollider.IsColliding)
+		if(m_DepthChargeCollider && m_DepthChargeCollider.IsColliding && !m_HasJumpedOut)
 		{
 			mCaster.transform.position += (mCaster.transform.forward * mTypedPowerData.m_JumpOutBack) * -1;
 			JumpOut();
@@ -77,6 +78,7 @@ public class DepthChargePower : Power
 		// reach is held at 1.5.
 		m_InitialAttackRange = mCaster.KnightVisualRef.m_CanAttackSphere.radius;
 		mCaster.KnightVisualRef.m_CanAttackSphere.radius = 1.5f;
+		m_HasSavedAttackRange = true;
 		StartCoroutine(DIGGING_COROUTINE);
 	}
 
@@ -289,9 +291,10 @@ public class DepthChargePower : Power
 		StopSlowAndInvincibility();
 		if(mCaster != null)
 		{
-			if(mCaster.KnightVisualRef.m_CanAttackSphere != null)
+			if(m_HasSavedAttackRange && mCaster.KnightVisualRef.m_CanAttackSphere != null)
 			{
 				mCaster.KnightVisualRef.m_CanAttackSphere.radius = m_InitialAttackRange;
+				m_HasSavedAttackRange = false;
 			}
 			mCaster.IsListeningInput = true;
 			mCaster.OnAttack -= JumpOut;
@@ -301,6 +304,8 @@ public class DepthChargePower : Power
 		if(a_IsPowerCanceled && mCaster)
 		{
 			mCaster.VisualTransform.localPosition = Vector3.zero;
+			mCaster.IsInvincible = false;
+			EnableKnightColliders(true);
 		}
 		else if (!m_HasJumpedOut)
 		{
