@@ -115,10 +115,13 @@ public class DialogManager : MonoSingleton<DialogManager>, DialogInterface
 
 	void OnDialogComplete()
 	{
-        // The dialog is hidden before the callback runs, so the callback already sees IsVisible as
-        // false, and the second unsubscribe inside HideDialog is a no-op.
+        // When mHideUponCompletion is set, the dialog is hidden before the callback runs, so the callback
+        // already sees IsVisible as false, and the second unsubscribe inside HideDialog is a no-op.
         mDialogPopup.OnDialogDone -= OnDialogComplete;
-        HideDialog();
+        if (mHideUponCompletion)
+        {
+            HideDialog();
+        }
 
 		if (mOnDialogCompleteCallbak != null)
 		{
