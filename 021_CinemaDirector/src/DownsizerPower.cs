@@ -128,7 +128,7 @@ public class DownsizerPower : Power
 
         for (int i = 0; i < m_EnemiesToHit.Count; ++i)
         {
-            if (!m_EnemiesToHit[i].IsImmuneToColor(mPowerData.PowerColor))
+            if (m_EnemiesToHit[i] && !m_EnemiesToHit[i].IsImmuneToColor(mPowerData.PowerColor))
             {
                 PlayingFX grow = PlayPowerFX(m_TypedPowerData.m_GrowFX, m_EnemiesToHit[i].transform.position, Vector3.zero, 1 + m_TypedPowerData.m_WaitingTimeFadeParticules, 1);
                 grow.transform.parent = m_EnemiesToHit[i].transform;
