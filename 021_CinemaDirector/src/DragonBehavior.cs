@@ -144,9 +144,9 @@ public class DragonBehavior : ComboPowerBehavior
 				l_Data.m_KnightEffectFX		= m_TypedData.m_ImpactFx;
 				l_Data.m_EffectFXPoolName	= "Power";
 				l_Data.m_Caster				= m_Caster;
-				// The effect lasts the whole phase. OnCollisionEnd ends it early when the enemy
+				// The effect lasts the rest of the phase. OnCollisionEnd ends it early when the enemy
 				// leaves the breath.
-				l_Data.m_Duration			= m_Duration;
+				l_Data.m_Duration			= m_RemainingTime;
 				l_Data.m_CustomParent		= l_Character.VisualReference.OverheadTransform;
 				l_Data.m_StatusClass		= typeof(DamageOverTimeEffect);
 				l_Data.m_PowerColor			= m_PowerData.PowerColor;
