@@ -259,12 +259,12 @@ public class DreadfulDisintegrationAI : MonoBehaviour
             }
         }
 
-        // Compares the forward projection of the points one unit left and right of the destination
+        // Compares the distance to the points one unit left and right of the destination
         // to pick which side to pass on; the sign also sets the later spin direction.
-        var left = Vector3.Dot(m_Transform.forward, (m_StateDestination - m_Transform.right) - m_Transform.position);
-        var right = Vector3.Dot(m_Transform.forward, (m_StateDestination + m_Transform.right) - m_Transform.position); 
+        var left = ((m_StateDestination - m_Transform.right) - m_Transform.position).sqrMagnitude;
+        var right = ((m_StateDestination + m_Transform.right) - m_Transform.position).sqrMagnitude; 
         
-        m_StateSign = left > right ? -1 : 1; // choose the closest position
+        m_StateSign = left > right ? 1 : -1; // choose the closest position
 
         m_StateRadius = m_StateRadius * m_StateSign;
     }
