@@ -142,7 +142,7 @@ public class DynamiteScurrier : EnemyController
     {
         // No dynamite is thrown while crowd controlled or knocked out, even if the throw animation
         // reaches this point.
-        if (mStateMachine.CompareState(ENEMY_STATE.CROWD_CONTROLLED) || mStateMachine.CompareState(ENEMY_STATE.KO))
+        if (mStateMachine.CompareState(ENEMY_STATE.CROWD_CONTROLLED) || mStateMachine.CompareState(ENEMY_STATE.KO) || m_Target == null)
         {
             return;
         }

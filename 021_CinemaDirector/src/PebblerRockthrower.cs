@@ -10,7 +10,7 @@ public class PebblerRockthrower : DynamiteScurrier {
 
         // A stunned or knocked-out thrower must not release a projectile that was queued before
         // the state change.
-        if(mStateMachine.CompareState(ENEMY_STATE.CROWD_CONTROLLED) || mStateMachine.CompareState(ENEMY_STATE.KO)) {
+        if(mStateMachine.CompareState(ENEMY_STATE.CROWD_CONTROLLED) || mStateMachine.CompareState(ENEMY_STATE.KO) || m_Target == null) {
 
             return;
         }
