@@ -10,7 +10,7 @@ public enum EPowerOwnCount {
   OwnsBetween101And150 = 101,		
   OwnsBetween151And200 = 151,		
   OwnsBetween201And250 = 201,		
-  OwnsBetween251And300 = 201,		
+  OwnsBetween251And300 = 251,		
   OwnsMoreThan301 = 301,		
   OwnsAll = 10000		
 }
