@@ -91,7 +91,7 @@ public class EarthquakePower : Power
 		mCrackFX = PlayPowerFX(mEarthquakeData.m_CrackFX, centerArena, Vector3.zero, GetDuration());
 		
 		// Lowers the crack 2 units so it sits below the floor surface.
-		FunctionUtil.uSetY( mCrackFX.transform.position, mCrackFX.transform.position.y - Y_OFFSET);
+		mCrackFX.transform.position = mCrackFX.transform.position - new Vector3(0f, Y_OFFSET, 0f);
 
 		GetFxItems(mCrackFX);
 
@@ -216,8 +216,13 @@ public class EarthquakePower : Power
 	
 	protected override void ManagePowerDone(bool a_IsPowerCanceled)
 	{
-		// Enemies already in the crack keep their pool callback; only the list is dropped.
+		// Enemies already in the crack keep their pool callback; the list and the crack listener are dropped.
 		StopCoroutine("OpenCrack");
+
+		if(mSampler != null)
+		{
+			mSampler.OnCollisionStart -= OnEnterCrack;
+		}
 
 		if(mEnemiesInCrack != null)
 		{
