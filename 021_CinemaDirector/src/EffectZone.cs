@@ -140,7 +140,11 @@ public class EffectZone : MonoBehaviour
                     {
                         for (int i = 0; i < this.mStatusEffectList.Count; i++)
                         {
-                            this.CheckApplyStatus(character, this.mStatusEffectList[i]);
+                            StatusEffectData lData = this.mStatusEffectList[i];
+                            if (!lStatuses.Exists(s => s.GetType() == lData.m_StatusClass))
+                            {
+                                this.CheckApplyStatus(character, lData);
+                            }
                         }
                     }
                 }
