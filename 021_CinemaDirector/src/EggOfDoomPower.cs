@@ -139,6 +139,7 @@ public class EggOfDoomPower : Power
 
     private void ExplosionTime()
     {
+        m_ChickenTaunt = false;
         m_ChickenCloneComponent.OnReceiveHit -= OnReceiveHit;
         // Detaches the decoy before pooling so enemies stop targeting it.
         m_ChickenCloneComponent.enabled = false;
@@ -195,6 +196,7 @@ public class EggOfDoomPower : Power
         }
         // Stops pending countdown or hatch coroutines so no explosion runs after the power ends.
         StopAllCoroutines();
+        m_ChickenTaunt = false;
         if (m_EnnemiesInRange != null)
         {
             m_EnnemiesInRange.Clear();
