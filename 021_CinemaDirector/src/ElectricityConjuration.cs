@@ -20,6 +20,7 @@ public class ElectricityConjuration : ComboPowerConjuration
 
     Renderer m_CloudRenderer;
     Material m_Material;
+    Coroutine m_FadeInRoutine;
 
     ParalyzedEffectData m_EffectData;
 
@@ -52,7 +53,7 @@ public class ElectricityConjuration : ComboPowerConjuration
 
         // Run on CoroutineManager rather than this component, so the fade goes on after this phase
         // stops its own coroutines.
-        CoroutineManager.Instance.StartCoroutine(FadeCloud(true));
+        m_FadeInRoutine = CoroutineManager.Instance.StartCoroutine(FadeCloud(true));
 
         // Built once and shared by every enemy this cloud stuns.
         m_EffectData = new ParalyzedEffectData();
@@ -101,19 +102,21 @@ public class ElectricityConjuration : ComboPowerConjuration
     }
 
     /// <summary>
-    /// The loop never ends by itself. Alpha moves by one unit per second and is not clamped, so it
-    /// only stops when the coroutine is stopped.
+    /// The fade-in never ends by itself. Alpha moves by one unit per second and is not clamped, so it
+    /// only stops when the coroutine is stopped. The fade-out runs for CLOUD_FADETIME.
     /// </summary>
     IEnumerator FadeCloud(bool aIsFadeIn)
     {
+        float elapsed = 0f;
         float dissolve = 1f;
         if (aIsFadeIn)
         {
             dissolve = 0f;
         }
 
-        while (true)
+        while (aIsFadeIn || elapsed < CLOUD_FADETIME)
         {
+            elapsed += Time.deltaTime;
             if (aIsFadeIn)
             {
                 dissolve += Time.deltaTime;
@@ -135,14 +138,18 @@ public class ElectricityConjuration : ComboPowerConjuration
 
     public override void ManagePhaseDone(bool aIsPhaseCanceled)
     {
+        // Stops the fade-in started by this phase so only the fade-out writes alpha.
+        if (m_FadeInRoutine != null)
+        {
+            CoroutineManager.Instance.StopCoroutine(m_FadeInRoutine);
+            m_FadeInRoutine = null;
+        }
+
         // Fades the cloud out; the FX itself is released CLOUD_FADETIME after m_RemainingTime.
         CoroutineManager.Instance.StartCoroutine(FadeCloud(false));
 
         if (aIsPhaseCanceled)
         {
-            // Stops every coroutine on the shared manager, both fades included, and not only the
-            // ones started here.
-            CoroutineManager.Instance.StopAllCoroutines();
             if (m_Enemies != null)
             {
                 // Only a cancel removes the stun. On normal completion enemies stay paralyzed for
