@@ -1725,6 +1725,7 @@ public abstract class EnemyController : CharacterController
 
         // Applied on top of the base HP; the elite setter calls it again after recomputing HP.
         InitChallengeData();
+        mHP = Stats.MaxHP;
 
         // Clears the override, so IsAlly then depends only on m_isCreatedByPower.
         m_IsOverridingHitLayer = false;
@@ -2034,6 +2035,7 @@ public abstract class EnemyController : CharacterController
                 Stats.m_DamageReductionPercent = GetEnemyData().m_DamageReductionPercent * m_EliteDamageReductionPercentMultiplier;
 
                 InitChallengeData();
+                mHP = Stats.MaxHP;
                 AddRedCircleVFX();
                 if (CombatManager.Instance.MissionData.BattleType != EBattleType.ARENA)
                 {
