@@ -21,6 +21,8 @@ public class EnemyLevelProgression
     Level = aToCopy.Level;
     Damage = aToCopy.Damage;
     HP = aToCopy.HP;
+    Defense = aToCopy.Defense;
+    CustomStatList = (EnemyCustomStat[])aToCopy.CustomStatList.Clone();
   }
 
   public int this[string aStatName]
