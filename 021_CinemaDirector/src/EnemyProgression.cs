@@ -49,14 +49,14 @@ public class EnemyProgression
 
 		foreach(EnemyCustomStat custom in CustomStatList)
 		{
-			if(custom.Name == aStatName)
+			if(custom != null && custom.Name == aStatName)
 			{
 				wantedStat = custom;
 				break;
 			}
 		}
 
-		return wantedStat.Value;
+		return wantedStat != null ? wantedStat.Value : 0f;
 	}
 }
 
