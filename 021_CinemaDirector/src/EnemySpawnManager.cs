@@ -303,7 +303,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 			yield break;
 		}
 
-		// m_UseBattleCamAnyway runs the battle intro and counters even in zones without a fight.
+		// m_UseBattleCamAnyway runs the battle intro even in zones without a fight.
 		if (DoesZoneHaveFight (aTileIndex) || mMissionData.m_CombatZoneConfigList [aTileIndex].m_UseBattleCamAnyway) 
 		{
 			IsFightOngoing = true;
@@ -350,7 +350,8 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 
 			// The count drops when the fight starts, not when it ends, so AreAllFightDone is
 			// already true during the last fight.
-			mFightLeft--;
+			if (DoesZoneHaveFight (aTileIndex))
+				mFightLeft--;
 
 			CombatHUD screen = ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.CombatHUD].m_Screen) as CombatHUD;
 			if(screen != null)
