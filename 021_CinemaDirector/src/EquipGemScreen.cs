@@ -505,7 +505,8 @@ public class EquipGemScreen : UIScreen
                 currInfo.m_Animator.SetTrigger(LAST_ENERGY_USED_ID);
             }
             //As we have to wait both animations to finish, we need to have a count of our callback!
-            m_ScreenGemInfo[i].m_GemInfoCallback.m_AnimationFinishCallback += OnGemUsedAnimationFinish;
+            currInfo.m_GemInfoCallback.m_AnimationFinishCallback -= OnGemUsedAnimationFinish;
+            currInfo.m_GemInfoCallback.m_AnimationFinishCallback += OnGemUsedAnimationFinish;
         }
         // Once the fight starts every control is locked so the equipment cannot change.
         m_FightButton.interactable = false;
