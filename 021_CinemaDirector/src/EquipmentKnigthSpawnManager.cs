@@ -32,9 +32,8 @@ public class EquipmentKnigthSpawnManager : MonoSingleton<EquipmentKnigthSpawnMan
     private List<RData> m_SoundBankListToUnLoad;
 
     /// <summary>
-    /// The getter reads the unlocked list at the current index. The setter stores the raw enum
-    /// value as the index, which matches the getter only when the enum value equals that
-    /// character's position in the list.
+    /// The getter reads the unlocked list at the current index. The setter stores the
+    /// character's position in the unlocked list as the index, so it matches the getter.
     /// </summary>
     public EKnightType CurrentKnightType
     {
@@ -45,7 +44,7 @@ public class EquipmentKnigthSpawnManager : MonoSingleton<EquipmentKnigthSpawnMan
 
         set
         {
-            this.m_CurrentKnightIndex = (int)value;
+            this.m_CurrentKnightIndex = this.GetcharacterList().IndexOf(value);
         }
     }
 
