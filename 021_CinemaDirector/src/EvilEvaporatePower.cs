@@ -128,9 +128,8 @@ public class EvilEvaporatePower: Power
         else
         {
             CharacterController knight = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
-            // Compares a squared distance with m_MaxHeadRange unsquared, e.g. range 9 admits a
-            // knight within 3 units.
-            if (Vector3.SqrMagnitude(m_SpawnPos - knight.Position) <= m_Data.m_MaxHeadRange)
+            // Compares squared distances, so m_MaxHeadRange acts as a linear range.
+            if (Vector3.SqrMagnitude(m_SpawnPos - knight.Position) <= m_Data.m_MaxHeadRange * m_Data.m_MaxHeadRange)
                 newTragetList.Add(knight);
         }
 
@@ -165,6 +164,7 @@ public class EvilEvaporatePower: Power
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
         StopAllCoroutines();
+        DeleteTargetHelper();
         if (m_Head != null)
         {
             m_Head.SpawnOut();
