@@ -146,6 +146,7 @@ public class EvilEvaporateVapeHead : UnityBehaviour, IPoolableObject
         {
             StopAllCoroutines();
             m_CurrentTarget = null;
+            m_IsFollowingTarget = false;
         }
 
         if (m_TargetList.Contains(a_NewTarget))
@@ -158,6 +159,10 @@ public class EvilEvaporateVapeHead : UnityBehaviour, IPoolableObject
         {
             StopAllCoroutines();
             StartCoroutine(MOVE_TO_VEC_ID);
+        }
+        else if (!m_IsFollowingTarget)
+        {
+            StartCoroutine(MOVE_TO_CHAR_ID);
         }
     }
 
