@@ -55,8 +55,18 @@ public class ExplosionBehavior : ComboPowerBehavior
             // so each bomb explodes once.
             bomb.GetComponent<ExplosionBehaviorBomb>().OnGroundTouched += OnBombLanding;
             m_Bombs.Add(bomb);
+            StartCoroutine(ForgetBombAfterLifetime(bomb));
 
             yield return new WaitForSeconds(m_TypedData.m_RainDelay);
+        }
+    }
+
+    IEnumerator ForgetBombAfterLifetime(PlayingFX aBomb)
+    {
+        yield return new WaitForSeconds(BOMB_FX_LIFETIME);
+        if (m_Bombs != null)
+        {
+            m_Bombs.Remove(aBomb);
         }
     }
 
@@ -71,6 +81,10 @@ public class ExplosionBehavior : ComboPowerBehavior
         PlayingFX bomb = aBomb.GetComponent<PlayingFX>();
         if (bomb != null)
         {
+            if (m_Bombs != null)
+            {
+                m_Bombs.Remove(bomb);
+            }
             bomb.AddToPool();
             bomb = null;
         }
