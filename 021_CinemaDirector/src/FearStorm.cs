@@ -130,7 +130,7 @@ public class FearStorm : MonoBehaviour
             m_GatheringFX = null;
         }
 
-        for(int lIndex = 0; lIndex < m_OrbFX.Count; lIndex++)
+        for(int lIndex = m_OrbFX.Count - 1; lIndex >= 0; lIndex--)
         {
             // Orb Kill pools the orb, which fires OnOrbAddedToPool and removes it from m_OrbFX
             // during this loop; the list is cleared afterwards.
