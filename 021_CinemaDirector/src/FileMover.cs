@@ -138,6 +138,8 @@ public static class FileMover
         HashSet<FileInfo> lSaveGameFileList = new HashSet<FileInfo>();
         HashSet<FileInfo> lSaveGameBackupList = new HashSet<FileInfo>();
 
+        if (!aFromDirectory.Exists) return;
+
         foreach (FileInfo lFileInfo in aFromDirectory.GetFiles("*" + SaveManager.SAVE_GAME_EXTENTION)) lSaveGameFileList.Add(lFileInfo);
         foreach (FileInfo lFileInfo in aFromDirectory.GetFiles("*" + SaveManager.SAVE_GAME_EXTENTION + BACKUP_EXTENSION)) lSaveGameBackupList.Add(lFileInfo);
 
@@ -199,7 +201,7 @@ public static class FileMover
             {
                 // After the rename, the source may only remain as its backup. That is why the
                 // delete target depends on aAvoidFromFileBackuping.
-                if (File.Exists(aFilenameFrom))
+                if (File.Exists(aAvoidFromFileBackuping ? aFilenameFrom : lFilenameFromBackup))
                 {
                     File.Delete(aAvoidFromFileBackuping ? aFilenameFrom : lFilenameFromBackup);
                 }
