@@ -35,7 +35,7 @@ public class FirebreatherBloblin : EnemyController
 	protected override void InitStateMachine()
 	{
 		mStateMachine.AddState(FIREBREATHER_BLOBLIN_STATE.RANGED_ATTACK, StateMachineGame.TypeActionState.OnEnter, OnEnterRangedAttack);
-		mStateMachine.AddState(FIREBREATHER_BLOBLIN_STATE.RANGED_ATTACK, StateMachineGame.TypeActionState.OnEnter, OnUpdateRangedAttack);
+		mStateMachine.AddState(FIREBREATHER_BLOBLIN_STATE.RANGED_ATTACK, StateMachineGame.TypeActionState.Update, OnUpdateRangedAttack);
 
 		mStateMachine.AddState(FIREBREATHER_BLOBLIN_STATE.DRAGON_BREATH, StateMachineGame.TypeActionState.OnEnter, OnEnterDragonBreath);
 		mStateMachine.AddState(FIREBREATHER_BLOBLIN_STATE.DRAGON_BREATH, StateMachineGame.TypeActionState.OnExit, OnExitDragonBreath);
@@ -144,6 +144,11 @@ public class FirebreatherBloblin : EnemyController
 	protected override void OnUpdateMoving()
 	{
 		base.OnUpdateMoving();
+
+		if (m_Target == null)
+		{
+			return;
+		}
 
 		// Returns to idle as soon as either attack is available, leaving the choice of attack to
 		// OnUpdateIdle.
