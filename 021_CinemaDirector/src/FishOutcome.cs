@@ -174,6 +174,7 @@ public class FishOutcome : ComboPowerOutcome
         if (m_Loop_SFX != null)
         {
             m_Loop_SFX.FadeOut(m_TypedData.m_TrailFadeoutDuration);
+            m_Loop_SFX = null;
         }
     }
     
@@ -182,11 +183,22 @@ public class FishOutcome : ComboPowerOutcome
         // Stops the kill loop, fade and orb flights; the fish FX end on their own lifetime.
         StopAllCoroutines();
 
+        if (m_Loop_SFX != null)
+        {
+            m_Loop_SFX.FadeOut(m_TypedData.m_TrailFadeoutDuration);
+            m_Loop_SFX = null;
+        }
+
 		if(m_Caster != null)
 			m_Caster.ResetFootstepSFXOverride();
 
-        // Targets are cleared so fish returned to a pool stop following the caster.
-        FunctionUtil.uForEach(m_Fishes, aFish => aFish.m_Behavior.m_TargetToFollow = null);
+        // Targets and dissolve handlers are cleared so fish returned to a pool stop following the caster.
+        FunctionUtil.uForEach(m_Fishes, aFish =>
+        {
+            aFish.m_Behavior.m_TargetToFollow = null;
+            aFish.m_Behavior.OnDissolveStart -= OnLittleFishStartsToDecay;
+            aFish.m_Behavior.OnDissolveEnd -= OnLittleFishFullyDecayed;
+        });
         m_Fishes.Clear();
     }
 }
