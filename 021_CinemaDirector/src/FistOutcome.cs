@@ -152,6 +152,7 @@ public class FistOutcome : ComboPowerOutcome
 		else
 		{
 			m_Fist.MoveTo(CombatEnemyUtil.GetRandomEnemy(null));
+			StopCoroutine("Cooldown");
 			// The next target is chosen a fixed m_ActivateFxCooldown after the fist sets off,
 			// whether or not the attack has finished by then.
 			StartCoroutine("Cooldown");
