@@ -81,6 +81,10 @@ public class FlamaFireTrapImpact : MonoBehaviour, IPoolableObject
 	private void OnHammerReturnedToPool(PlayingFX aHammerFX)
 	{
 		aHammerFX.OnAddedToPool -= OnHammerReturnedToPool;
+		if (m_FireHammerFX == aHammerFX)
+		{
+			m_FireHammerFX = null;
+		}
 		PlayingFX component = GetComponent<PlayingFX>();
 		if (component != null)
 		{
