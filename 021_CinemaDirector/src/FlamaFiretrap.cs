@@ -93,6 +93,7 @@ public class FlamaFiretrap : Projectile
 	private void OnTrapReturnedToPool(PlayingFX aTrapFX)
 	{
 		aTrapFX.OnAddedToPool -= OnTrapReturnedToPool;
+		m_FireTrap = null;
 		StopCoroutine("FailSafeKill");
 		PlayingFX component = GetComponent<PlayingFX>();
 		if (component != null)
