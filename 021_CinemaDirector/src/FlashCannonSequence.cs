@@ -113,7 +113,7 @@ public class FlashCannonSequence : UnityBehaviour, IPoolableObject
         for (int i = 0; i < m_ParticleSystems.Length; ++i)
         {
             ParticleSystem.EmissionModule tempEmission = m_ParticleSystems[i].emission;
-            tempEmission.enabled = false;
+            tempEmission.enabled = true;
         }      
 
         m_FxOut.SetActive(false);
