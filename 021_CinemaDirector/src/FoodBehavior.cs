@@ -7,6 +7,7 @@ public class FoodBehavior : ComboPowerBehavior
 {
 	private FoodBehaviorData mData;
 	private PlayingFX mCauldronFX;
+	private Vector3 mCauldronPosition;
 	private HitData mHitData;
 
 	public FoodBehavior()
@@ -27,8 +28,9 @@ public class FoodBehavior : ComboPowerBehavior
 			IsCrit = true
 		};
 
-		// The cauldron fx lives exactly until the explosion delay ends, and its position is still
-		// read after that point.
+		// The cauldron fx lives exactly until the explosion delay ends, so its position is stored
+		// for use after that point.
+		mCauldronPosition = transform.position;
 		mCauldronFX = BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX(mData.m_CauldronFX, transform.position, Vector3.zero, mData.m_CauldronExplosionDelay, "Power", -1f, true, false);
 
 		BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play2DSound(mData.m_AppearSFX);
@@ -42,23 +44,23 @@ public class FoodBehavior : ComboPowerBehavior
 
 		BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play2DSound(mData.m_CauldronBurstSFX);
 
-		PlayingFX effect = PlayComboFX(mData.m_BurstFX, mCauldronFX.transform.position, Vector3.zero, m_Duration, m_Duration - 1f );
+		PlayingFX effect = PlayComboFX(mData.m_BurstFX, mCauldronPosition, Vector3.zero, m_Duration, m_Duration - 1f );
 		// The second burst copies the first one's position and rotation after the 90-degree turn,
 		// giving a crossed pair.
 		effect.transform.Rotate( 0, 90, 0 );
 		PlayComboFX(mData.m_BurstFX, effect.transform.position, Vector3.zero, m_Duration, m_Duration - 1f);
 
-		PlayComboFX(mData.m_GreenGenBurstFX, mCauldronFX.transform.position, Vector3.zero, m_Duration, m_Duration - 1f);
+		PlayComboFX(mData.m_GreenGenBurstFX, mCauldronPosition, Vector3.zero, m_Duration, m_Duration - 1f);
 
 		// 65536 is a mask value handed to the enemy query as it stands.
-		List<CharacterController> mEnemies = CombatEnemyUtil.GetEnemiesInRange(mCauldronFX.transform.position, mData.m_ExplosionRange, null, 65536);
+		List<CharacterController> mEnemies = CombatEnemyUtil.GetEnemiesInRange(mCauldronPosition, mData.m_ExplosionRange, null, 65536);
 
 		for (int i = 0; i < mEnemies.Count; i++)
 		{
 			mEnemies[i].ReceiveHit(mHitData);
 			// An enemy standing exactly at the cauldron gives a zero vector, and normalized then
 			// yields zero, so it gets no push.
-			Vector3 knockbackDir = mEnemies[i].Position - mCauldronFX.transform.position;
+			Vector3 knockbackDir = mEnemies[i].Position - mCauldronPosition;
 			mEnemies[i].KnockBack(knockbackDir.normalized, mData.m_KnockbackStrength);
 		}
 	}
