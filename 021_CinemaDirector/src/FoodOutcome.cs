@@ -13,6 +13,7 @@ public class FoodOutcome : ComboPowerOutcome
 	private HealEffectData mRegularHealData;
 	private HealEffectData mBoostHealData;
 	private GenericPowerData mPowerData;
+	private bool mAPBoostApplied = false;
 
 	private AudioObject m_LoopySound = null;
 
@@ -111,6 +112,7 @@ public class FoodOutcome : ComboPowerOutcome
 	private void StartHPRegenAndAPBoost()
 	{
 		m_Caster.AddDealtDamageMultiplier(mData.m_APIncrease);
+		mAPBoostApplied = true;
 
 		HealEffect healEffect = m_Caster.AddStatusEffect<HealEffect>(mPowerData.PowerColor, true);
 		healEffect.Init(mRegularHealData);
@@ -124,9 +126,13 @@ public class FoodOutcome : ComboPowerOutcome
 		StopCoroutine("SpawnVegesAtRandomLocations");
 		// This ends every status effect on the caster, not only the heal this outcome added.
 		m_Caster.EndAllStatusEffect();
-		// This undoes the damage multiplier added in StartHPRegenAndAPBoost. It runs even if
-		// activation never happened.
-		m_Caster.AddDealtDamageMultiplier(-mData.m_APIncrease);
+		// This undoes the damage multiplier added in StartHPRegenAndAPBoost. It runs only if
+		// the multiplier was added.
+		if(mAPBoostApplied)
+		{
+			m_Caster.AddDealtDamageMultiplier(-mData.m_APIncrease);
+			mAPBoostApplied = false;
+		}
 
 		if(m_LoopySound != null)
 		{
