@@ -141,9 +141,9 @@ public class ArticBreathPower : Power
 
     private void FilterEnemyList()
     {
-        var enemyList = CombatEnemyUtil.GetTargetableEnemyList();
-        // The cone result becomes the new affected list, so enemies outside it lose their effects
-        // on every scan.
+        var enemyList = new List<CharacterController>(mAffectedEnemyList);
+        // The cone result becomes the new affected list, so previously affected enemies outside it
+        // lose their effects on every scan.
         var enemiesInCone = CombatEnemyUtil.GetEnemiesInCone(mTarget.transform, mData.m_BeamDimensions.x, mData.m_BeamDimensions.y);
         
         for (int i = 0; i < enemyList.Count; i++)

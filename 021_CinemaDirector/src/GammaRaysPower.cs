@@ -138,9 +138,9 @@ public class GammaRaysPower : Power
 
 	private void		FilterEnemyList	()
 	{
-		// Enemies outside the new cone lose their effects; the cone list then replaces the
-		// affected list.
-		List<CharacterController>	tempListCopy	= CombatEnemyUtil.GetTargetableEnemyList();
+		// Previously affected enemies outside the new cone lose their effects; the cone list
+		// then replaces the affected list.
+		List<CharacterController>	tempListCopy	= new List<CharacterController>( mAffectedEnemyList );
 
 		List<CharacterController>	tempNewList		= CombatEnemyUtil.GetEnemiesInCone( mTarget.transform,
 																							 mData.m_RayDimensions.x,
