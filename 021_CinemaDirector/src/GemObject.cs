@@ -147,7 +147,9 @@ public class GemObject : MonoBehaviour
 			m_Delay -= Time.deltaTime;
 			// Calls Show again with the remaining delay; once that reaches zero or below the
 			// dissolve starts.
-			Show(m_DissolveDuration, m_Delay);
+			float lDuration = m_DissolveDuration;
+			m_DissolveDuration = -1;
+			Show(lDuration, m_Delay);
 			return;
 		}
 
