@@ -174,7 +174,7 @@ public class GeneralMagmarVehicle_DriveBy : MonoBehaviour
 	    {
 		    // Each Kill pools the effect, and the pool handler may remove entries while this loop
 		    // runs.
-		    for (int i = 0; i < m_Spikes.Count; ++i)
+		    for (int i = m_Spikes.Count - 1; i >= 0; --i)
 		    {
 			    if (m_Spikes[i].m_Spike != null)
 			    {
