@@ -507,6 +507,7 @@ public class GeneralGarg : ForbiddenBoss
 	protected void OnEnterStoneDrop()
 	{
 		m_AttackTimer = 0f;
+		m_AttackCount = 0;
 
 		m_StoneProjectileList = new List<GenericFXStoneProjectile>();
 
@@ -959,7 +960,7 @@ public class GeneralGarg : ForbiddenBoss
 			{
 				++lNextHop;
 			}
-			m_CurrentHop = lNextHop;
+			m_CurrentHop = lNextHop - 1;
 			
 			// Set hop data
 			m_AttackCount = 0;
