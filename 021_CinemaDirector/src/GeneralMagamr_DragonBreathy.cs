@@ -160,6 +160,7 @@ public class GeneralMagmarVehicle_DragonBreath : MonoBehaviour
 	{
 		// Stops the sequences first so no coroutine brings effects back after cleanup.
 		StopAllCoroutines();
+		m_IsAttackActive = false;
 		if (m_PlayingFx != null)
 		{
 			m_PlayingFx.Stop();
