@@ -472,7 +472,7 @@ public class GeneralMagmarVehicle : BossController
             SetWheelsMovementType(EWheelsMovementType.FORWARD);
             m_DriveByRolling = true;
 
-        }else
+        }else if (m_DriveByRolling)
         {
             m_DriveByAttack.Attacking();
 
