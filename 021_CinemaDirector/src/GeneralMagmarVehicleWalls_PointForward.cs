@@ -106,6 +106,7 @@ public class GeneralMagmarVehicle_PointForward : MonoBehaviour
 
 	public void StopAll()
 	{
+		StopAllCoroutines();
 		m_Active = false;
 		if (m_AuraFireFx != null)
 		{
@@ -118,6 +119,7 @@ public class GeneralMagmarVehicle_PointForward : MonoBehaviour
 			// StopAttack starts the wall's own fade, which pools it after the fade.
 			m_FireLine.StopAttack();
 			m_FireLine = null;
+			m_FireLineFx = null;
 		}
 		
 		if (m_FireLineFx != null)
