@@ -139,6 +139,7 @@ public class GeneralToast: MonoBehaviour
         if (m_DisplayTime > m_GeneralToastData.m_DisplayTimeMaximum)
         {
             Hide();
+            m_HasBeenInitialized = false;
         }
     }
 
