@@ -197,8 +197,8 @@ public class GenericPopupInfo : UIScreen
 
     public void OnSmallRetryClick()
     {
-        // This handler does not call RemoveBack, so the back registration made for SMALL_RETRY
-        // stays in place after hiding.
+        // The back registration made for SMALL_RETRY is removed before hiding.
+        RemoveBack();
         if (mCallback != null)
         {
             mCallback();
