@@ -117,6 +117,8 @@ public class GiantGrowthEffect : StatusEffect {
     public void UpdateDamageMultiplier(float aDamageMult) {
         if (m_MultipliedCounter > 0) {
             m_Target.AddDealtDamageMultiplier(-aDamageMult * m_MultipliedCounter);
+        } else {
+            m_Target.AddDealtDamageMultiplier(-m_DamageMultiplier);
         }
 
         m_MultipliedCounter ++;
