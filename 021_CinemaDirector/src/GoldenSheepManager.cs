@@ -83,8 +83,8 @@ public class GoldenSheepManager : MonoSingleton<GoldenSheepManager>, ISavedGameD
     {
         if (IsReadyToSpawnGoldenSheep())
         {
-            // Cleared before spawning; if no spawn point is found, only m_IsSheepActive can
-            // trigger another attempt.
+            // Cleared before spawning; if no spawn point is found, it is set again so the next
+            // frame tries again, as m_IsSheepActive does.
             m_IsSheepReadyToSpawn = false;
             SpawnGoldenSheep(MonoSingleton<WorldMapManager>.Instance.m_Fortrex);
         }
@@ -113,6 +113,10 @@ public class GoldenSheepManager : MonoSingleton<GoldenSheepManager>, ISavedGameD
         if (foundSpawnPoint)
         {
             InstanciateGoldenSheep(aFortrex, spawnPosition);
+        }
+        else if (!m_IsSheepActive)
+        {
+            m_IsSheepReadyToSpawn = true;
         }
     }
 
