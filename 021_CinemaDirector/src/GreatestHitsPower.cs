@@ -18,6 +18,10 @@ public class GreatestHitsPower : Power
     {
         mTypedPowerData = mPowerData.SpecificData as GreatestHitsData;
         m_LastPowerData = GetLastPowerData();
+        if (m_LastPowerData == null)
+        {
+            return;
+        }
         // Color and duration are written into shared power data, so ManagePowerDone must restore
         // them.
         mPowerData.PowerColor = m_LastPowerData.PowerColor; 
@@ -58,6 +62,10 @@ public class GreatestHitsPower : Power
         {
             // The random pick is stored as the last used power, so the next replay reuses it.
             mLastPower = GetRandomPower();
+            if (mLastPower == EPower.NONE)
+            {
+                return null;
+            }
             MonoSingleton<PowerActivationManager>.Instance.LastUsedPower = mLastPower;
         }
         return PowerUtil.GetPowerData(mLastPower);
@@ -76,8 +84,11 @@ public class GreatestHitsPower : Power
                 filteredPowerList.Add(power);
             }
         }
+        if (filteredPowerList.Count == 0)
+        {
+            return EPower.NONE;
+        }
         randomIndex = Random.Range(0, filteredPowerList.Count);
-        // Throws if the filtered list is empty, since Random.Range(0, 0) returns 0.
         return filteredPowerList[randomIndex];
     }
 
