@@ -124,13 +124,17 @@ public class FallingRock : MonoBehaviour, IPoolableObject
     }
 
 	/// <summary>
-	/// Returns how many stunned enemies remain; unknown enemies leave the count unchanged.
+	/// Returns how many stunned enemies remain; an unknown enemy gives -1.
 	/// </summary>
 	public int UpdateStunedList(EnemyController aEnemy)
 	{
 		if(m_StunedEnemies.Contains(aEnemy))
 		{
 			m_StunedEnemies.Remove(aEnemy);
+		}
+		else
+		{
+			return -1;
 		}
 
 		return m_StunedEnemies.Count;

@@ -64,13 +64,18 @@ public class GroundPoundExplosion : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns how many stunned enemies remain; zero means the power can end.
+    /// Returns how many stunned enemies remain; zero means the power can end. An unknown enemy
+    /// gives -1.
     /// </summary>
     public int UpdateStunedList(EnemyController aEnemy)
     {
         if (m_StunedEnemies.Contains(aEnemy))
         {
             m_StunedEnemies.Remove(aEnemy);
+        }
+        else
+        {
+            return -1;
         }
         return m_StunedEnemies.Count;
     }

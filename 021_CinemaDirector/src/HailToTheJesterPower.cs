@@ -66,9 +66,9 @@ public class HailToTheJesterPower : Power
         // is forced to finish.
         if (lEnemy.IsDead())
         {
-            // Killing an enemy that was never stunned also triggers this check, which ends the
-            // power if the list is already empty.
-            if (UpdateStunedList(lEnemy) == 0)
+            // Killing an enemy that was never stunned does not reach this check, so it cannot end
+            // the power.
+            if (m_StunedEnemies.Contains(lEnemy) && UpdateStunedList(lEnemy) == 0)
             {
 
                 MonoSingleton<PowerActivationManager>.Instance.ForcePowerDone(mPowerData.PowerID); 
