@@ -69,6 +69,7 @@ public class HealingOutcome : ComboPowerOutcome
         // while health stays low.
         if (!IsCriticalHealOnCooldown && IsAtCriticalHealth)
         {
+            m_LastCriticalHealTime = Time.time;
             HealEffect healEff = m_Caster.AddStatusEffect<HealEffect>(m_PowerData.PowerColor, true);
             if (healEff != null)
                 healEff.Init(m_CriticalHealData);
