@@ -75,7 +75,7 @@ public class HornblowerPower : Power
                     Vector3.zero, TWO_SECONDS, -1, false);
 
         // Both coroutines use the horn FX position, so they must start after m_ActivateFX is set.
-        StartCoroutine(HornBlows());
+        StartCoroutine("HornBlows");
         StartCoroutine(SpawnDesingrate());
     }
 
@@ -228,10 +228,11 @@ public class HornblowerPower : Power
     }
 
     /// <summary>
-    /// Only the speed effect is ended here; the horn FX expires by its own lifetime.
+    /// Only the horn blows and the speed effect are ended here; the horn FX expires by its own lifetime.
     /// </summary>
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
+        StopCoroutine("HornBlows");
         if (m_Effect != null)
         {
             m_Effect.EndEffect();
