@@ -202,11 +202,11 @@ public class HowblitzerBot : UnityBehaviour, IPoolableObject
     private void OnUpdateIdle()
     {
         LookForTarget();
-        // Changes to SEEK but does not return, so the patrol check below still runs this tick and
-        // can set WAIT right away.
+        // Changes to SEEK and returns, so the patrol check below does not run this tick.
         if (m_CanFlash && m_Target != null)
         {
             m_StateMachine.SetState(HOWBLITZER_BOT_STATE.SEEK);
+            return;
         }
 
         // m_DirToGo is a patrol point near the caster, not a direction. Coming within 1.5 units of
