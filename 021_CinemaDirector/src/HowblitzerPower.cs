@@ -58,9 +58,9 @@ public class HowblitzerPower : Power
                 MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(EXPLOSION_SFX, m_Bot.transform, 1.0f);
             }
 
-            // m_Bot is used here without a null check, so a power that ends inside the 0.5 s spawn
-            // delay reaches this line with m_Bot still unset.
-            if (m_PowerData != null)
+            // A power that ends inside the 0.5 s spawn delay reaches this line with m_Bot still
+            // unset.
+            if (m_PowerData != null && m_Bot != null)
             {
                 PlayPowerFX(m_PowerData.m_ExplosionFX, m_Bot.transform.position, Vector3.zero, 2.0f);
             }
