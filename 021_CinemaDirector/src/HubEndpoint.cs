@@ -54,7 +54,7 @@ public class HubEndpoint
 			// Returns null while the fake-URL flag is set.
 			if (MonoSingleton<LegoIdManager>.Instance.m_FakeUrl) return null;
 			WWWForm formData = new WWWForm();
-			foreach(var parameter in m_Params)
+			foreach(var parameter in m_Params ?? new KeyValuePair<string, string>[0])
 			{
 				formData.AddField(parameter.Key, parameter.Value);
 			}
