@@ -107,7 +107,12 @@ public abstract class HubItemsLoader : MonoBehaviour
         for (int i = 0; i < lItemsCount; i++)
         {
             HubItemData lData = aHubItemData[i];
-            GameObject lItem = Instantiate(aItemProvider(lData).target) as GameObject;
+            RData lRData = aItemProvider(lData);
+            if (lRData == null)
+            {
+                continue;
+            }
+            GameObject lItem = Instantiate(lRData.target) as GameObject;
 
             if (aContainer != null)
             {
