@@ -29,12 +29,14 @@ public class HubVideosScreen : HubItemsLoader
     protected override IEnumerator LoadItems()
     {
         yield return m_VideoItem.Load();
+        yield return m_VideoFeaturedItem.Load();
     }
 
     protected override void DisposeItems()
     {
         m_VideoItem.Dispose();
-        // Called after the template is disposed so the assets it alone held can be unloaded.
+        m_VideoFeaturedItem.Dispose();
+        // Called after the templates are disposed so the assets they alone held can be unloaded.
         Resources.UnloadUnusedAssets();
     }
 
