@@ -36,9 +36,9 @@ public class HyperKickProjectile : MonoBehaviour, IPoolableObject {
     }
     private void Update()
     {
-        // Moves toward the point 100 units along the forward vector measured from the world
-        // origin, not from the projectile, at m_ProjectileSpeed units per second.
-        this.transform.position = Vector3.MoveTowards(this.transform.position, transform.forward * 100, Time.deltaTime * m_PowerData.m_ProjectileSpeed );
+        // Moves toward the point 100 units along the forward vector measured from the
+        // projectile, at m_ProjectileSpeed units per second.
+        this.transform.position = Vector3.MoveTowards(this.transform.position, this.transform.position + transform.forward * 100, Time.deltaTime * m_PowerData.m_ProjectileSpeed );
     }
 
     private void OnTriggerEnter(Collider a_Col)
@@ -91,6 +91,7 @@ public class HyperKickProjectile : MonoBehaviour, IPoolableObject {
 
     public void OnExitPool()
     {
+        GetComponent<SphereCollider>().enabled = true;
 
     }
 }
