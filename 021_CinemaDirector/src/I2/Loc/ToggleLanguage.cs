@@ -22,6 +22,9 @@ namespace I2.Loc
 			else
 				iCurrent = (iCurrent+1) % languages.Count;
 
+			if (languages.Count > 0)
+				LocalizationManager.CurrentLanguage = languages[iCurrent];
+
 			Invoke ("test", 3);
 		}
 	}
