@@ -1123,8 +1123,9 @@ public class InventoryManager : MonoSingleton<InventoryManager>, ISavedGameDataA
     {
         // at this point the two files are merged, if one or the both of the local/cloud
         // combo has a Merlok Power at first index, we need to verify if it exist in the merged save.
-        if (aLocalSaveData.m_InventoryData.m_SavedComboPowers[1][0] == EPower.THE_STAFF_OF_MERLOK
+        if ((aLocalSaveData.m_InventoryData.m_SavedComboPowers[1][0] == EPower.THE_STAFF_OF_MERLOK
             || aCloudSaveData.m_InventoryData.m_SavedComboPowers[1][0] == EPower.THE_STAFF_OF_MERLOK)
+            && aMergedSaveData.m_InventoryData.m_SavedComboPowers[1][0] != EPower.THE_STAFF_OF_MERLOK)
         {
             // the Combo IS remove from the local/cloud? then the Merlok is also remove in the merged save, we need to slide down all combo
             if (aMergedSaveData.m_InventoryData.m_SavedComboPowers[3][0] == EPower.NONE || aMergedSaveData.m_InventoryData.m_SavedComboPowers[4][0] == EPower.NONE)
