@@ -87,7 +87,7 @@ public class InvertedChargePower : Power
 
         // Charge is held in 0..1; hits past full or empty are lost. Example: 0.9 + 0.2 gives 1,
         // and 0.1 - 0.3 gives 0.
-        m_Accumulation += a_IsHurt ? -a_Amount : a_Amount;
+        m_Accumulation += a_IsHurt ? -Mathf.Abs(a_Amount) : a_Amount;
         m_Accumulation = m_Accumulation <= 1 ? m_Accumulation : 1;
         m_Accumulation = m_Accumulation >= 0 ? m_Accumulation : 0;
 
