@@ -93,6 +93,7 @@ public class JestroFB : ForbiddenBoss
     private const float SUMMON_MINION_DELAY = 1.0f;
 
     protected int m_LightningCount = 0;
+    protected int m_LightningDropCount = 0;
     protected List<JestroFBElectricOrb> m_LightningOrb;
 
     protected bool[,] m_DropGrid;
@@ -422,6 +423,7 @@ public class JestroFB : ForbiddenBoss
     {
         m_AttackTimer = 0.0f;
         m_LightningCount = 0;
+        m_LightningDropCount = 0;
         m_CurrentStepPhase = 0;
         m_LightningOrb = new List<JestroFBElectricOrb>();
         mAnimator.SetBool("CastStorm", true);
@@ -475,10 +477,11 @@ public class JestroFB : ForbiddenBoss
         {
             // Bolts are spaced by the interval: with an interval of 0.5, the first drops at 0.5 s,
             // the second at 1.0 s, and so on until the storm duration ends.
-            if (m_AttackTimer >= m_Data.m_LightningBoltInterval * (m_LightningCount + 1))
+            if (m_AttackTimer >= m_Data.m_LightningBoltInterval * (m_LightningDropCount + 1))
             {
                 StartCoroutine(DropLightning());
                 m_LightningCount++;
+                m_LightningDropCount++;
             }
         }
         else if(m_LightningOrb.Count == m_LightningCount)
