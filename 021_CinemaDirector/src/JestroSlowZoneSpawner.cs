@@ -81,7 +81,7 @@ public class JestroSlowZoneSpawner : MonoBehaviour
             Vector3 lDirToCenter = m_KnightTransform.position - m_PortalFX.transform.position;
             // The pull is a steady acceleration of 30 toward the center, regardless of distance or
             // mass.
-            m_KnightRigidBody.AddForce(-lDirToCenter.normalized* 30f, ForceMode.Acceleration);
+            m_KnightRigidBody.AddForce(-lDirToCenter.normalized* 30f * (Time.deltaTime / Time.fixedDeltaTime), ForceMode.Acceleration);
         }
     }
 
