@@ -479,6 +479,7 @@ public class JestroVehicle : BossController, MaelstromOfDarknessAndFireCaster, J
         if (m_MightinessCoroutine != null)
         {
             StopCoroutine(m_MightinessCoroutine);
+            AddDealtDamageMultiplier(-m_Data.m_MightinessData.m_DamageBuffPercent);
         }
 
         m_MightinessCoroutine = StartCoroutine(MightinessTimer());
@@ -502,6 +503,7 @@ public class JestroVehicle : BossController, MaelstromOfDarknessAndFireCaster, J
             yield return null;
         }
 
+        m_MightinessCoroutine = null;
         RemoveMightinessBuff();
     }
 
@@ -894,6 +896,8 @@ public class JestroVehicle : BossController, MaelstromOfDarknessAndFireCaster, J
         if (m_MightinessCoroutine != null)
         {
             StopCoroutine(m_MightinessCoroutine);
+            m_MightinessCoroutine = null;
+            RemoveMightinessBuff();
         }
 
         if (m_SparkkCharge != null)
