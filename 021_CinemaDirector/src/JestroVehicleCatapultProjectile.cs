@@ -119,6 +119,7 @@ public class JestroVehicleCatapultProjectile : Projectile
         if (m_CatapultProjectileVFX != null)
         {
             m_CatapultProjectileVFX.AddToPool();
+            m_CatapultProjectileVFX = null;
         }
         
         if (m_DelayKillCoroutine != null) 
