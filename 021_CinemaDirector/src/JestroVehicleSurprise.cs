@@ -94,6 +94,7 @@ public class JestroSurprise : MonoBehaviour
 
     private void OnEnterStartSurprise()
     {
+        m_Animator.SetBool(ACTIVATION_FLAG, false);
         m_VoidFlashFX = MonoSingleton<FXManager>.Instance.PlayFX(m_JestroSurpriseData.m_VoidFlashFXRData, transform.position, Vector3.zero, 0.0f, "CombatSpecific");
         MonoSingleton<GameAudioManager>.Instance.Play2DSound(BOX_APPEAR_SFX);
     }
@@ -116,6 +117,7 @@ public class JestroSurprise : MonoBehaviour
     private void OnExitStartSurprise()
     {
         if(m_VoidFlashFX != null) m_VoidFlashFX.AddToPool();
+        m_VoidFlashFX = null;
     }
 
     private void OnEnterPlayMusic()
@@ -133,6 +135,7 @@ public class JestroSurprise : MonoBehaviour
     private void OnExitPlayMusic()
     {
         if(m_MusicFX != null) m_MusicFX.AddToPool();
+        m_MusicFX = null;
     }
 
     private void OnEnterSpawnEnemy()
@@ -213,6 +216,9 @@ public class JestroSurprise : MonoBehaviour
         if(m_VoidFlashFX != null) m_VoidFlashFX.AddToPool();
         if(m_MusicFX != null) m_MusicFX.AddToPool();
         if(m_SmokePuffFX != null) m_SmokePuffFX.AddToPool();
+        m_VoidFlashFX = null;
+        m_MusicFX = null;
+        m_SmokePuffFX = null;
         m_Initialized = false;
     }
 
