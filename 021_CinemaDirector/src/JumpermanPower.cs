@@ -113,14 +113,14 @@ public class JumpermanPower : Power
         mCaster.KnockBack(Vector3.down, mData.m_KnightFlyUpSpeed);
         MonoSingleton<GameAudioManager>.Instance.Play3DSound(KNIGHT_FALL_SFX, mBombFX.transform.position, 0f, 500f);
 
-        // The fall ends once the caster's height drops to Y_OFFSET. The reticle shrinks each frame
-        // by a factor that grows as the caster nears the ground, e.g. at half the start height it
-        // is scaled by 0.5.
+        // The fall ends once the caster's height drops to Y_OFFSET. The reticle shrinks with the
+        // caster's height, e.g. at half the start height it is at half its size.
+        Vector3 reticleScale = mReticleFX.transform.localScale;
         while (mCaster.Position.y > Y_OFFSET)
         {
             resDistance = mCaster.Position.y;
-            float residualScale = 1 - resDistance / inidistance;
-            mReticleFX.transform.localScale = Vector3.Scale(mReticleFX.transform.localScale, Vector3.one * residualScale);
+            float residualScale = resDistance / inidistance;
+            mReticleFX.transform.localScale = reticleScale * residualScale;
             yield return new WaitForEndOfFrame();
         }
 
