@@ -40,6 +40,7 @@ public class KingsRosePetal : LootableObject
 		m_HealAmount = PowerUtil.GetEffect(aData.m_HealPercent, aData.GenericData.PowerColor);
 
 		m_FX = aFX;
+		m_AuraFX = null;
 
 		// Kick the petals
 		m_Body.isKinematic = false;
