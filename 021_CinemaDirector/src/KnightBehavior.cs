@@ -160,8 +160,8 @@ public class KnightBehavior : ComboPowerBehavior
 
         if (null != m_KnightList)
         {
-            // Knights still running when the phase ends get a disappear FX; their trails are
-            // pooled here.
+            // Knights still running when the phase ends get a disappear FX; their trails and
+            // knight FX are pooled here.
             for (int i = 0, length = m_KnightList.Count; i < length; ++i)
             {
                 if (m_KnightList[i].m_TrailRef != null)
@@ -172,6 +172,7 @@ public class KnightBehavior : ComboPowerBehavior
 
                 m_KnightList[i].OnMovingEnd -= OnKnightMovingEnd;
                 AddDisappearFx(m_KnightList[i].transform.position);
+                m_KnightList[i].m_Fx.AddToPool();
             }
 
             m_KnightList.Clear();
