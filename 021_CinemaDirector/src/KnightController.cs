@@ -1178,7 +1178,7 @@ public abstract class KnightController : CharacterController
 	{
 		if (KnightVisualRef.m_HitEnemiesCollision)
 		{
-			KnightVisualRef.m_HitEnemiesCollision.GetCollisions(LayerMaskConstants.ENEMY).Contains(aTarget.gameObject);
+			return KnightVisualRef.m_HitEnemiesCollision.GetCollisions(LayerMaskConstants.ENEMY).Contains(aTarget.gameObject);
 		}
 
 		return true;
@@ -1485,8 +1485,8 @@ public abstract class KnightController : CharacterController
 
 			bool isImmuneToPower = false;
 
-			// Reads aECtrl without a null check. It is only reached when a current power is set.
-			if (m_CurrentPower != null)
+			// Only checked on enemy controllers, and only when a current power is set.
+			if (m_CurrentPower != null && aECtrl != null)
 			{
 				isImmuneToPower = aECtrl.IsImmuneToColor(HitColor);
 			}
@@ -1545,7 +1545,7 @@ public abstract class KnightController : CharacterController
                 Vector3 vectDir = aHitable.transform.position - transform.position;
                 Vector3 position = hitPos;
 
-                if (aECtrl != null)
+                if (aECtrl != null && aECtrl.VisualReference.HitFXParent != null)
                 {
                     position = aECtrl.VisualReference.HitFXParent.transform.position;
                 }
