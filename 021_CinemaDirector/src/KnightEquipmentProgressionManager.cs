@@ -292,7 +292,7 @@ public class KnightEquipmentProgressionManager : ISavedGameDataApplicator
 
         int blueprintCount;
         ItemProgressionEntry itemProgressEntry = GetNextLevelProgressionInfoForSlot(aSlotType, aKnightType, out blueprintCount);
-        if (itemProgressEntry != null)
+        if (itemProgressEntry != null && GetCurrentEquipmentSlotLevelForKnight(aSlotType, aKnightType) < GetEquipmentMaximumLevelByEquipmentSlotTypeForKnight(aSlotType, aKnightType))
         {
             int resourceCount = mInventoryManager.GetBlueprintCountForKnightEquipmentSlot(aKnightType, aSlotType);
             // Blueprints are counted per knight and per slot, so each slot of each knight has its
