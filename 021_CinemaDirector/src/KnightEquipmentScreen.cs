@@ -364,6 +364,7 @@ public class KnightEquipmentScreen : BelmeZa.UIScreen
 		}
 		
 		m_EquipmentUpgradeGoingOn = false;
+		EnableKnightButtons();
 		
 		yield break;
 	}
