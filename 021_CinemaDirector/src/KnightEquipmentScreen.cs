@@ -233,6 +233,8 @@ public class KnightEquipmentScreen : BelmeZa.UIScreen
 		BelmeZa.MonoSingleton<FXManager>.Instance.RemoveUISpecificPools();
 		
 		BelmeZa.MonoSingleton<InputManager>.Instance.OnBackButtonPressed -= OnClickBackButton;		
+		BelmeZa.MonoSingleton<EquipmentKnigthSpawnManager>.Instance.OnKnightChanged -= OnKnightChanged;
+		BelmeZa.MonoSingleton<EquipmentKnigthSpawnManager>.Instance.OnKnightMovedToIdlePosition -= OnKnightReady;
 		BelmeZa.MonoSingleton<EquipmentKnigthSpawnManager>.Instance.UnloadSoundBanks();
 		
 		

@@ -432,6 +432,7 @@ public class KnightUpgradeScreen : UIScreen
         // The spawn manager may already be destroyed during teardown, so it is checked before use.
         if (EquipmentKnigthSpawnManager.IsInstantiated)
         {
+            EquipmentKnigthSpawnManager.Instance.OnKnightChanged -= OnKnightChanged;
             EquipmentKnigthSpawnManager.Instance.UnloadSoundBanks();
         }
         base.OnDestroy();
