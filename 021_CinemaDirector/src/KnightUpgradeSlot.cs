@@ -345,6 +345,7 @@ public class KnightUpgradeSlot : UnityBehaviour
         // itself afterwards.
         if (mProgressionManager.UpgradeEquipment(mSlotType, mKnightType))
         {
+            mProgressionManager.OnKnightEquipmentUpgradeComplete -= OnUpgradeCompleted;
             mProgressionManager.OnKnightEquipmentUpgradeComplete += OnUpgradeCompleted;
         }
         else
