@@ -217,7 +217,8 @@ public class KnightVisualController : MonoBehaviour
 					// slots on this renderer are dropped at the top tier. This runs even when no
 					// Lvl6 chest renderer exists, in which case the base chest part receives the
 					// material.
-					m_KnightVisualReference.m_ChestPart.materials = new Material[1]
+					SkinnedMeshRenderer chestPartTarget = (m_KnightVisualReference.m_ChestPartLvl6 != null) ? m_KnightVisualReference.m_ChestPartLvl6 : m_KnightVisualReference.m_ChestPart;
+					chestPartTarget.materials = new Material[1]
 					{
 						chestMatlvl6RData.target as Material
 					};
@@ -230,9 +231,9 @@ public class KnightVisualController : MonoBehaviour
 							// indexes by the slot value. Old properties are captured after the new
 							// material is assigned, and the glow thickness is then set to 0.3 on
 							// the fresh material.
-							m_FxHandler.m_UpgradeFXs[1].SetOldProperties(m_KnightVisualReference.m_ChestPart);
+							m_FxHandler.m_UpgradeFXs[1].SetOldProperties(chestPartTarget);
 						}
-						m_KnightVisualReference.m_ChestPart.materials[0].SetFloat("_GlowThickness", 0.3f);
+						chestPartTarget.materials[0].SetFloat("_GlowThickness", 0.3f);
 					}
 				}
 				break;
