@@ -136,6 +136,27 @@ public class Part001Tests : IDisposable
 	}
 
 	[Fact]
+	public void PreloadingARowAlreadyMeasuredEndsWithoutError()
+	{
+		BuildList();
+		EngineLoop.Step(1);
+		AddEntries(2);
+		int lExceptions = 0;
+		Application.LogCallback lLog = (m, s, t) => { if (t == LogType.Exception) lExceptions++; };
+		Application.logMessageReceived += lLog;
+		try
+		{
+			m_List.PreloadRData(new System.Collections.Generic.List<RData> { s_Row });
+			EngineLoop.Step(3);
+		}
+		finally
+		{
+			Application.logMessageReceived -= lLog;
+		}
+		Assert.Equal(0, lExceptions);
+	}
+
+	[Fact]
 	public void GlideKeepsTheEndOfTheAxisThatStoppedFirst()
 	{
 		DampVector2 lDamping = DampVector2.Start(new Vector2(100f, 100f), 0f, Vector2.zero, new Vector2(25f, 500f));

@@ -197,6 +197,21 @@ public class Part017Tests : IDisposable
 	}
 
 	[Fact]
+	public void ChangeScreen_WithTransitionsDisabled_ShowsNoTransitionScreen()
+	{
+		m_Manager.IsTranstitionEnabled = false;
+		m_Manager.ChangeScreenWithTransition(A, Popup);
+		bool lTransitionShown = false;
+		for (int i = 0; i < 40; i++)
+		{
+			EngineLoop.Step();
+			lTransitionShown |= m_Manager.ContainsScreen(Popup);
+		}
+		Assert.NotNull(m_Manager.GetScreen(A));
+		Assert.False(lTransitionShown);
+	}
+
+	[Fact]
 	public void LoadPrevious_WithNoHistory_DoesNotBlockLaterChanges()
 	{
 		m_Manager.LoadPrevious();
