@@ -1219,6 +1219,29 @@ public class Part021Tests : IDisposable
         Assert.Same(lGoblin.gameObject, FXManager.Instance.GetFromPool(lGoblinVisual, "CombatSpecific"));
     }
 
+    // G48-G49, G54: a hit bigger than a goblin's life on its shield is blocked; killed while held by a crowd control, another
+    // one waiting, the goblin dies once (one DeathReached) back to its pool.
+    [Fact]
+    public void AShieldBlocksAHitAboveTheGoblinsLife_AndKilledWhileCrowdControlledItDiesOnce()
+    {
+        KnightController lKnight = SpawnClayAgainst(EEnemy.GOBLIN);
+        EnemyController lGoblin = EnemySpawnManager.Instance.CreateEnemy(EEnemy.GOBLIN, new Vector3(-1.5f, 0f, 0f));
+        EngineLoop.Step(30);
+        lGoblin.AddShieldEffect(1f);
+        lGoblin.ReceiveHit(new HitData(lGoblin.MaxHP * 2, lKnight));
+        Assert.Equal(lGoblin.MaxHP, lGoblin.HP);
+
+        int lDeaths = 0;
+        lGoblin.DeathReached += aCharacter => lDeaths++;
+        Assert.True(lGoblin.GetCrowdControlled(new CrowdControlledInfo("Held")));
+        lGoblin.GetCrowdControlled(new CrowdControlledInfo("Waiting"));
+        lGoblin.ReceiveHit(new HitData(lGoblin.MaxHP, lKnight));
+        Assert.True(lGoblin.IsDead());
+        Assert.Equal(1, lDeaths);
+        EngineLoop.Step(300);
+        Assert.False(lGoblin.gameObject.activeInHierarchy);
+    }
+
     // G48-G49: a kamikaze goblin spawned by Clay runs at him and blows up: its explosion comes from the effects its data
     // preloads, it hurts Clay, and the goblin goes back to its pool.
     [Fact]
