@@ -745,6 +745,29 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // Issue 40, G43: a dialog shown with aHideUponCompletion false (as a tutorial step shows it) stays shown past its last
+    // line, the caller being told; it hides when asked.
+    [Fact]
+    public void ADialogShownNotToHideStaysShownPastItsLastLine()
+    {
+        using (BootToSplash("Dialog"))
+        {
+            bool vDone = false;
+            DialogManager.Instance.ShowDialog(EDialog.DialogMerlokPowerIntro, () => vDone = true, null, false);
+            DialogPopup vPopup = DialogManager.Instance.GetDialogPopup();
+            for (int i = 0; i < 10 && !vDone; i++)
+            {
+                Tap();
+                EngineLoop.Step(100);
+            }
+            Assert.True(vDone);
+            Assert.True(vPopup.gameObject.activeSelf);
+            Assert.True(DialogManager.Instance.IsVisible);
+            DialogManager.Instance.HideDialog();
+            Assert.False(vPopup.gameObject.activeSelf);
+        }
+    }
+
     // G42: the end-game scene's launcher preloads its cutscene from the mapper and plays it: its actor, VFX and sound
     // are loaded, its dialog line waits for taps, and once it ends the launcher goes back to the world map.
     [Fact]
@@ -810,6 +833,22 @@ public class Part021Tests : IDisposable
         Assert.True(vPreloader.m_CutsceneLoader.m_Cutscene.RunningTime < 1f);
         EngineLoop.Step(10);
         Assert.Null(GameObject.Find("SkipButton"));
+    }
+
+    // Issue 40, G42: unloading a preloaded cutscene (as the Fortrex intro's end does) takes its object out of the scene.
+    [Fact]
+    public void AnUnloadedCutsceneLeavesNoObjectInTheScene()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--frames", "1000" }));
+        CutscenePreloader vPreloader = null;
+        CutsceneManager.Instance.PreloadCutscene(ECutscene.Clay_Fortrex_Intro, p => vPreloader = p);
+        EngineLoop.Step(5);
+        GameObject vCutscene = vPreloader.m_CutsceneGO;
+        Assert.NotNull(vCutscene);
+
+        CutsceneManager.Instance.UnloadAndRemoveCutsceneFromDictionary(ECutscene.Clay_Fortrex_Intro);
+        EngineLoop.Step();
+        Assert.True(vCutscene == null);
     }
 
     // G15: the sharer's QR code of a power, seen by the camera (the stand-in reading the image file its setting names),
@@ -2181,6 +2220,28 @@ public class Part021Tests : IDisposable
         Assert.True(vGem.m_Owned);
         Assert.Equal(10 - vGem.m_StudColorRequirement.Count, InventoryManager.Challenge.GetStudsQuantity(EPowerColor.GREEN));
         Assert.False(CraftingManager.Instance.m_Gem[4].m_Owned);
+    }
+
+    // Issue 40, G33: the back key during a crafted gem's celebration is held off; once the celebration's quit button shows,
+    // its tap closes the celebration and the button.
+    [Fact]
+    public void TheBackKeyIsHeldOffDuringTheGemCelebrationUntilItsQuitButtonShows()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("CraftGem.txt") }));
+        CraftGemScreen vScreen = Shown<CraftGemScreen>();
+        string vScript = Path.Combine(TEMP, "CelebrationBack.txt");
+        File.WriteAllText(vScript, "key Escape\n");
+        Assert.Null(InputScript.Run(vScript));
+        Assert.True(vScreen.m_CraftingCelebration.gameObject.activeSelf);
+
+        for (int i = 0; i < 300 && !vScreen.m_QuitCelebrationButton.activeSelf; i++)
+        {
+            EngineLoop.Step();
+        }
+        File.WriteAllText(vScript, "tap QuitCelebrationButton\n");
+        Assert.Null(InputScript.Run(vScript));
+        Assert.False(vScreen.m_CraftingCelebration.gameObject.activeSelf);
+        Assert.False(vScreen.m_QuitCelebrationButton.activeSelf);
     }
 
     // Issue 26, G20: with four saved combos, the mech mission's saved combos screen saves the last scanned combo in place of
