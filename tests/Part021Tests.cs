@@ -206,6 +206,18 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // G08: the boot's storage move (FileMover) with videos to move but no saves folder yet: the saves' move finds none and
+    // lets the boot go on to the videos.
+    [Fact]
+    public void G08_TheStorageMoveWithNoSavesFolderMovesNoSaveAndGoesOn()
+    {
+        string vRoot = Path.Combine(TEMP, "G08NoSaves");
+        DirectoryInfo vTo = new DirectoryInfo(Path.Combine(vRoot, "External") + Path.DirectorySeparatorChar);
+
+        FileMover.MoveAllSaveFilesFromDirToDir(new DirectoryInfo(Path.Combine(vRoot, "Internal") + Path.DirectorySeparatorChar), vTo);
+        Assert.False(vTo.Exists);
+    }
+
     // G14: the scan camera's way down from the first scan (Scanner): the clip's first event tells the scanner the camera
     // is down and stops the animator; once the impact shake is under way the scanner lets it go on to its second event.
     [Fact]
