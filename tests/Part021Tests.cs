@@ -150,6 +150,28 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // G04 (issue 40): both devices hold the staff combo that the power grid adds; the sign-in's merge keeps it once, in row 1.
+    [Fact]
+    public void TheStaffComboOfBothDevicesIsKeptOnceWhenTheirSavesMerge()
+    {
+        using (StartServers())
+        {
+            BootDevice("Part021DeviceA");
+            SignIn("player-1");
+            InventoryManager.Instance.AddStaffComboPower();
+            SaveGame();
+
+            BootDevice("Part021DeviceB");
+            InventoryManager.Instance.AddStaffComboPower();
+            SaveGame();
+            SignIn("player-1");
+
+            EPower[,] vCombos = InventoryManager.Instance.GetSavedComboPowers();
+            Assert.Equal(EPower.THE_STAFF_OF_MERLOK, vCombos[1, 0]);
+            Assert.NotEqual(EPower.THE_STAFF_OF_MERLOK, vCombos[2, 0]);
+        }
+    }
+
     [Fact]
     public void TheLaunchAndTheSessionEventsReachTheTracker()
     {
@@ -1143,6 +1165,28 @@ public class Part021Tests : IDisposable
         Assert.Equal(2, ProgressionManager.Instance.EquipmentProgression.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.ClayMech).Level);
         Assert.Equal(1, ProgressionManager.Instance.EquipmentProgression.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay).Level);
         Assert.True(InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.ClayMech, EBlueprintEquipmentSlotType.Weapon) < 10);
+    }
+
+    // G29 (issue 40): with blueprints and memory bits to spare, Clay's weapon is upgraded up to its table's last level and no
+    // further.
+    [Fact]
+    public void AnEquipmentSlotIsNotUpgradedPastItsLastLevel()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("Blueprints.bytes"), "--frames", "1000" }));
+        KnightEquipmentProgressionManager vEquipment = ProgressionManager.Instance.EquipmentProgression;
+        InventoryManager.Instance.mBlueprintList.OfType<EquipmentBlueprint>()
+            .First(b => b.m_Knight == EKnightType.Clay && b.m_SlotType == EBlueprintEquipmentSlotType.Weapon).m_CurrentStackSize = 500;
+        InventoryManager.Instance.Wallet.AddCurrencyByType(ECurrencyType.MemoryBit, 100000, EEconomyEventLocation.KnightUpgradeScreen);
+
+        int vUpgrades = 0;
+        while (vUpgrades < 10 && vEquipment.UpgradeEquipment(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay))
+        {
+            vUpgrades++;
+        }
+
+        KnightEquipmentProgressionData vWeapon = vEquipment.GetEquipmentSlotProgressionForKnight(EBlueprintEquipmentSlotType.Weapon, EKnightType.Clay);
+        Assert.Equal(5, vWeapon.Level);
+        Assert.Equal(4, vUpgrades);
     }
 
     [Fact]
