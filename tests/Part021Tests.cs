@@ -2498,6 +2498,16 @@ public class Part021Tests : IDisposable
         Assert.True(vFailed.Count == 0, string.Join("\n", vFailed.ToArray()));
     }
 
+    // G51: Brainfreeze, whose loop sound starts at its unleash, cast from the combat HUD and cancelled two frames later, during
+    // the knight's cast: the cancel ends it and no power is left on the knight.
+    [Fact]
+    public void G51_APowerCancelledDuringItsCastEndsWithoutItsLoopSound()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        Assert.Null(CastFromTheHud(vButton, EPower.BRAINFREEZE, 2));
+        Assert.Null(CombatManager.Instance.GetControlledKnight().GetComponent<Power>());
+    }
+
     /// <summary>
     /// The try-it-now mission's fight built by the combat loader for Clay, run until its goblins fight; their life is raised so
     /// the fight lasts through every power. Gives the combat HUD's first power button.
