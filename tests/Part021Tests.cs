@@ -1770,7 +1770,15 @@ public class Part021Tests : IDisposable
                 }
                 // Jestro's second phase lasts from 80% of his life down to 50% (Jestro.UpdatePhase): half his life would end it too;
                 // a quarter more takes each into its third phase (under 33%, Jestro's 50%).
-                lBoss.ReceiveHit(new HitData(n == 2 ? lBoss.MaxHP / 4 : lBoss is Jestro ? lBoss.MaxHP / 3 : lBoss.MaxHP / 2, lKnight));
+                int lDamage = n == 2 ? lBoss.MaxHP / 4 : lBoss is Jestro ? lBoss.MaxHP / 3 : lBoss.MaxHP / 2;
+                int lBossHP = lBoss.HP;
+                lBoss.ReceiveHit(new HitData(lDamage, lKnight));
+                // Monstrox's gaseous form dodges a hit in five (Monstrox.ReceiveHit, m_MissChance): the player hits him again.
+                for (int i = 0; i < 10 && lBoss is Monstrox && lBoss.HP == lBossHP; i++)
+                {
+                    lStep();
+                    lBoss.ReceiveHit(new HitData(lDamage, lKnight));
+                }
                 int lHP = lKnight.HP;
                 // Moldron takes his next phase when his attack ends, the vehicle once back idle on the screen
                 // (GeneralMagmarVehicle.checkPhase): hurts before it are not the new phase's.
