@@ -149,7 +149,10 @@ public class LavaBerserker : EnemyController
         {
             if (m_Ref.m_AttackSampler.IsCollidingWith(m_Target.gameObject))
             {
-                ChangeState(BERSERKER_STATE.MELEE_ATTACK);
+                if (m_AttackCD <= 0)
+                {
+                    ChangeState(BERSERKER_STATE.MELEE_ATTACK);
+                }
             }
             else
             {
