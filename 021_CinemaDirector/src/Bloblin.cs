@@ -73,8 +73,8 @@ public class Bloblin : PoundingBloblin
         DecreaseCooldowns();
         LookAtTarget();
 
-        // m_Target is not null-checked here, unlike in OnUpdateMoving.
-        float tDistanceToTarget = Vector3.Distance(transform.position, m_Target.transform.position);
+        // As in the move state, with no target the distance is infinite, so it returns to moving.
+        float tDistanceToTarget = m_Target ? Vector3.Distance(transform.position, m_Target.transform.position) : Mathf.Infinity;
 
         if (tDistanceToTarget > mData.m_PoundAttackRange)
         {

@@ -93,8 +93,8 @@ public class LavaBloblin : PoundingBloblin
 
         this.LookAtTarget();
 
-        // Unlike the move state, this reads m_Target without a null check.
-        float distanceFromTarget = Vector3.Distance(transform.position, m_Target.transform.position);
+        // As in the move state, with no target the distance is infinite, so it returns to moving.
+        float distanceFromTarget = m_Target ? Vector3.Distance(transform.position, m_Target.transform.position) : Mathf.Infinity;
     
         if (distanceFromTarget > mData.m_PoundAttackRange)
         {

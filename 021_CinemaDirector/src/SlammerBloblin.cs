@@ -50,8 +50,8 @@ public class SlammerBloblin : PoundingBloblin
     {
         base.OnUpdateMoving();
         DecreaseCooldowns();
-        // m_Target is used without a null check in both moving and idle.
-        float distance = Vector3.Distance(transform.position, m_Target.transform.position);
+        // With no target the distance is infinite, so it keeps moving.
+        float distance = m_Target ? Vector3.Distance(transform.position, m_Target.transform.position) : Mathf.Infinity;
         if (distance < m_Data.m_PoundAttackRange)
         {
             // Once in range the bloblin stops and waits in idle for its countdown.
@@ -64,7 +64,7 @@ public class SlammerBloblin : PoundingBloblin
         base.OnUpdateIdle();
         DecreaseCooldowns();
         LookAtTarget();
-        float distance = Vector3.Distance(transform.position, m_Target.transform.position);
+        float distance = m_Target ? Vector3.Distance(transform.position, m_Target.transform.position) : Mathf.Infinity;
         if (distance > m_Data.m_PoundAttackRange)
         {
             ChangeState(CHARACTER_STATE.MOVE);
