@@ -23,7 +23,7 @@ public class LavaDragonTrailEffect : TrailEffect
 		m_CharacterAffected = new List<CharacterController>();
 
 		base.Init(aData);
-		StartCoroutine(WaitToDropNova());
+		StartCoroutine("WaitToDropNova");
 	}
 
 	protected override void ColliderDropped(TrailCollider aCollider) {}
@@ -61,8 +61,7 @@ public class LavaDragonTrailEffect : TrailEffect
 
 	protected override void EffectDone()
 	{
-		// Stopping by name matches nothing here, because the coroutine was started from an
-		// IEnumerator, not from a string.
+		// Stopping by name matches here, because the coroutine was started from a string.
 		StopCoroutine("WaitToDropNova");
 		if (this.m_WindZone != null) {
 			this.m_WindZone.AddToPool ();
@@ -132,7 +131,7 @@ public class LavaDragonTrailEffect : TrailEffect
 			mTrailFX = null;
 		}
 
-		List<CharacterController> enemyList = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_Data.m_NovaRadius, null);
+		List<CharacterController> enemyList = CombatEnemyUtil.GetEnemiesInRange(m_WindZone.transform.position, m_Data.m_NovaRadius, null);
 		for (int i = 0; i < enemyList.Count; i++) {
 			HitableObject hitableObject = enemyList[i].GetComponent<HitableObject>();
 			// Every enemy in range gets the same HitData instance.
