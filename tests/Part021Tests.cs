@@ -1482,6 +1482,40 @@ public class Part021Tests : IDisposable
     // a tap on the ground under it moves him), so it erupts, runs off and spits again.
     static readonly EEnemy[] s_SpitAtAStillKnight = { EEnemy.MAGMA_CLAPPER, EEnemy.INFECTIOUS_CLAPPER };
 
+    // Issue 42: a stomper warrior (a lava soldier) that has made its charged attack is hurt by one of Clay's hits: its
+    // charged attack comes again.
+    [Fact]
+    public void AHurtStomperWarriorMakesItsChargedAttackAgain()
+    {
+        KnightController lKnight = SpawnClayAgainst(EEnemy.STOMPER_WARRIOR);
+        EngineLoop.Step(200);
+        EnemyController lEnemy = EnemySpawnManager.Instance.CreateEnemy(EEnemy.STOMPER_WARRIOR, new Vector3(-2f, 0f, 0f));
+        StateMachineGame lMachine = (StateMachineGame)typeof(CharacterController).GetField("mStateMachine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lEnemy);
+        int lCharged = 0;
+        lMachine.AddState(LavaSoldier.LAVA_SOLDIER_STATE.CHARGED_ATTACK, StateMachineGame.TypeActionState.OnEnter, () => lCharged++);
+        for (int i = 0; i < 150 && lCharged == 0; i++)
+        {
+            lKnight.HP = lKnight.MaxHP;
+            EngineLoop.Step(10);
+        }
+        Assert.Equal(1, lCharged);
+
+        int lLife = lEnemy.HP;
+        lKnight.AttackTarget(lEnemy);
+        for (int i = 0; i < 30 && lEnemy.HP == lLife; i++)
+        {
+            EngineLoop.Step(2);
+        }
+        Assert.InRange(lEnemy.HP, 1, lLife - 1);
+        int lChargedBefore = lCharged;
+        for (int i = 0; i < 150 && lCharged == lChargedBefore; i++)
+        {
+            lKnight.HP = lKnight.MaxHP;
+            EngineLoop.Step(10);
+        }
+        Assert.True(lCharged > lChargedBefore, "no charged attack after the hurt");
+    }
+
     // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
     // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
     // fight ends with the zone's chest; then the HUD's switch brings Macy in for Clay.

@@ -121,7 +121,7 @@ public class LavaSoldier : EnemyController
     {
         base.GetHurt();
 
-        // Stops both cooldown coroutines as well; only the normal attack timer is restarted below.
+        // Stops both cooldown coroutines as well; both timers are restarted below.
         StopAllCoroutines();
 
         mAnimator.ResetTrigger("NormalAttack");
@@ -129,6 +129,7 @@ public class LavaSoldier : EnemyController
         mAnimator.SetBool("IsRunning", false);
 
         RandomizeAttackCountDown();
+        RandomizeChargedAttackCountDown();
     }
 
     private void OnExitNormalAttack()
