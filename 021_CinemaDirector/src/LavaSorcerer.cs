@@ -190,6 +190,7 @@ public class LavaSorcerer : EnemyController
         }
         else
         {
+            ProtectivedomeCooldownReset();
             GoIdle();
         }
     }
@@ -259,13 +260,12 @@ public class LavaSorcerer : EnemyController
 
     protected virtual void RemoveDomedAllie(PlayingFX aDomeFX)
     {
-        // Reads from m_ProtectiveDome, the most recent dome this caster created, not from the FX
-        // passed in.
-        CharacterController domed = m_ProtectiveDome.GetComponent<ProtectiveDome>().GetTarget();
+        // Reads from the FX passed in, which is the dome being returned to the pool.
+        CharacterController domed = aDomeFX.GetComponent<ProtectiveDome>().GetTarget();
 
 
-        m_ProtectiveDome.OnAddedToPool -= RemoveDomedAllie;
-        m_ProtectiveDome.GetComponent<ProtectiveDome>().Kill();
+        aDomeFX.OnAddedToPool -= RemoveDomedAllie;
+        aDomeFX.GetComponent<ProtectiveDome>().Kill();
         domed.DeathReached -= RemoveDomesOnDefeatedAllie;
 
         MonoSingleton<AudioManager>.Instance.StopSound("Enemy_LavaSorcerer_SpecialAttack");
@@ -278,7 +278,15 @@ public class LavaSorcerer : EnemyController
     {
         aAllie.DeathReached -= RemoveDomesOnDefeatedAllie;
         // Returning the dome to the pool triggers RemoveDomedAllie, which does the cleanup.
-        m_ProtectiveDome.AddToPool();
+        ProtectiveDome[] domes = aAllie.GetComponentsInChildren<ProtectiveDome>();
+        for (int i = 0; i < domes.Length; ++i)
+        {
+            PlayingFX playingDome = domes[i].GetComponent<PlayingFX>();
+            if (playingDome != null)
+            {
+                playingDome.AddToPool();
+            }
+        }
     }
 
     protected virtual void OnProtectiveDomeDone()
