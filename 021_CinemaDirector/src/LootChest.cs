@@ -40,6 +40,7 @@ public class LootChest : MonoBehaviour, IPoolableObject
 	/// </summary>
 	IEnumerator Spawn()
 	{
+		GetComponent<BoxCollider>().enabled = true;
 		GetComponent<Collider>().isTrigger = false ;
 
 		m_SpawnFX.SetActive (true) ;
