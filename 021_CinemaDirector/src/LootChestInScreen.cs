@@ -79,14 +79,14 @@ public class LootChestInScreen : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Auto-open sets the rarity used for the sound but does not call DisplayChest, so the model
-	/// and animator stay whichever were chosen last, bronze by default.
+	/// Auto-open displays the chest of the auto-open rarity, which sets the model, animator and
+	/// the rarity used for the sound, before opening it.
 	/// </summary>
 	void OnEnable()
 	{
 		if(m_AutoOpen)
 		{
-			m_Rarity = m_AutoOpenRarity ;
+			DisplayChest (m_AutoOpenRarity) ;
 			Open ();
 		}
 	}
