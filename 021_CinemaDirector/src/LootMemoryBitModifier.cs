@@ -24,10 +24,10 @@ public class LootMemoryBitModifier : StatusEffect {
         m_BaseDropChance = m_LootStats.m_DropChance;
 
         float rewardModifier = LootManager.Instance.MemoryBitGainedModifier;
-        // Base min and max include the global reward modifier, so EffectDone restores the modified
-        // values rather than the raw ones.
-        m_BaseMax = (int) (m_LootStats.m_MaxDrop * rewardModifier);
-        m_BaseMin = (int) (m_LootStats.m_MinDrop * rewardModifier);
+        // Base min and max hold the raw values, so EffectDone restores them; the global reward
+        // modifier is applied only to the values set while the effect lasts.
+        m_BaseMax = m_LootStats.m_MaxDrop;
+        m_BaseMin = m_LootStats.m_MinDrop;
 
         // The chance is either set directly or scaled; a base of 0.2 with a modifier of 0.5 gives
         // 0.3.
@@ -36,8 +36,8 @@ public class LootMemoryBitModifier : StatusEffect {
             m_BaseDropChance + ( m_BaseDropChance * m_Data.m_MemoryBitChanceModifier ) );
 
         // Ceil rounds up, so any nonzero product drops at least one.
-        m_LootStats.SetMaxDrop( (int)Mathf.Ceil( m_BaseMax * m_Data.m_MemoryBitDropRateModifier ) );
-        m_LootStats.SetMinDrop( (int)Mathf.Ceil( m_BaseMin * m_Data.m_MemoryBitDropRateModifier ) );
+        m_LootStats.SetMaxDrop( (int)Mathf.Ceil( (int) (m_BaseMax * rewardModifier) * m_Data.m_MemoryBitDropRateModifier ) );
+        m_LootStats.SetMinDrop( (int)Mathf.Ceil( (int) (m_BaseMin * rewardModifier) * m_Data.m_MemoryBitDropRateModifier ) );
 
         // LootStats is assigned back after each change.
         m_Enemy.LootStats = m_LootStats;
