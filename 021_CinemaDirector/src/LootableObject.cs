@@ -110,6 +110,7 @@ public class LootableObject : MonoBehaviour, IPoolableObject
         // by default.
         if (m_HitGround == false && m_ActivationTimer > m_ActivationTime)
         {
+            m_HitGround = true;
             StartCoroutine(Float());
             StartCoroutine(TrackPlayerAndMagnet());
             StartCoroutine(SpendLife());
