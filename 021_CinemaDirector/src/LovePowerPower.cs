@@ -230,8 +230,8 @@ public class LovePowerPower : Power
                     loopSfx = null;
                 });
 
-            m_LoopSfxList.Add(loopSfx);
         }
+        m_LoopSfxList.Add(loopSfx);
 
 		/* Get the controller or remove the controller and create another one*/
 		ParalyzedEffect controller = a_Target.gameObject.GetComponent<ParalyzedEffect>();
@@ -321,7 +321,11 @@ public class LovePowerPower : Power
 
             // Assumes the newest loop sound belongs to the current target; it is added in
             // SetTarget just before.
-            m_LoopSfxList[m_LoopSfxList.Count - 1].Stop(m_TypedPowerData.m_LoopSfxFadeOut);
+            AudioObject loopSfx = m_LoopSfxList[m_LoopSfxList.Count - 1];
+            if (loopSfx != null)
+            {
+                loopSfx.Stop(m_TypedPowerData.m_LoopSfxFadeOut);
+            }
             m_ParalyzedEnemy = null;
         }
     }
@@ -332,8 +336,8 @@ public class LovePowerPower : Power
         {
             a_Character.DeathReached -= OnTauntedEnemyDeathReached;
 
-            // Releases the taunt and fades the FX for the dead enemy; its entry stays in the list
-            // until ClearFxByEnemy.
+            // Releases the taunt and fades the FX for the dead enemy; its entry is then removed
+            // from the list.
             m_FxByEnemyList.uForEach(fxByEnemy => 
             {
                 EnemyController enemy = a_Character as EnemyController;
@@ -344,6 +348,9 @@ public class LovePowerPower : Power
                     fxByEnemy.m_Fx.FadeAndAddToPool(m_TypedPowerData.m_WaitingTimeFadeParticules);
                 }
             });
+
+            EnemyController deadEnemy = a_Character as EnemyController;
+            m_FxByEnemyList.RemoveAll(fxByEnemy => fxByEnemy.m_Enemy == deadEnemy);
         }
     }
 
