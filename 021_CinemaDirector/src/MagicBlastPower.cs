@@ -19,6 +19,7 @@ public class MagicBlastPower : Power
 	private Dictionary<CharacterController ,PlayingFX> m_BlastedEnemies;
 	private	HitData								m_HitData;
 	private	AudioObject							m_LoopSFX = null;
+	private List<PlayingFX>						m_LiveProjectiles = new List<PlayingFX>();
 
 	public override void Cast()
 	{
@@ -64,6 +65,12 @@ public class MagicBlastPower : Power
 	protected override void ManagePowerDone(bool a_IsPowerCanceled)
 	{
         base.StopAllCoroutines();
+
+		foreach(PlayingFX liveProjectile in m_LiveProjectiles)
+		{
+			liveProjectile.AddToPool();
+		}
+		m_LiveProjectiles.Clear();
 
 		if(mCaster != null)
 		{
@@ -121,6 +128,7 @@ public class MagicBlastPower : Power
 		yield return new WaitForSeconds(m_TypedPowerData.m_DelayBeforeFall);
 
         PlayingFX projectile = PlayPowerFX(m_TypedPowerData.m_ProjectileFX , aEnemy.Position + aEnemy.transform.up*m_TypedPowerData.m_ProjectileHeight , Vector3.zero , 0 , -1 , false);
+		m_LiveProjectiles.Add(projectile);
 
 		projectile.GetComponent<MagicBlastProjectile>().Init(m_TypedPowerData , aEnemy , m_BlastedEnemies , m_HitData);
 
@@ -134,6 +142,7 @@ public class MagicBlastPower : Power
 			yield return null;
 		}
 
+		m_LiveProjectiles.Remove(projectile);
 		projectile.AddToPool();
 	}
 
