@@ -65,13 +65,12 @@ public class MagicConjurationTransformation : UnityBehaviour, IPoolableObject
 
 	private void EnableAttachedEnemy(bool a_Enable, Transform a_Exception)
 	{
-		// Renderers are always re-enabled here whatever a_Enable is; only the visual-parent
-		// children below follow a_Enable.
+		// Renderers and the visual-parent children below both follow a_Enable.
 		Renderer[] l_RendererArray = (m_AttachedCharacter.VisualReference as EnemyVisualReference).RendererList.ToArray();
 
 		for(int i = 0; i < l_RendererArray.Length; ++i)
 		{
-			l_RendererArray[i].enabled = true;
+			l_RendererArray[i].enabled = a_Enable;
 		}
 		
 		Transform l_VFX = m_AttachedCharacter.GetComponent<CharacterVisualReference>().m_VisualParent;
