@@ -167,6 +167,7 @@ public class MagiciansHatPower : Power
         {
             // remove the FX from the gameplay
             m_ShieldFX.AddToPool();
+            m_ShieldFX = null;
         }
     }
 
