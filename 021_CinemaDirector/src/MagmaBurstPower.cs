@@ -50,12 +50,13 @@ public class MagmaBurstPower : Power
         float deltaTime = Time.deltaTime;
         if (m_ExplosionsGOArray[0] != null && m_CurrentScale.x < 1f)
         {
-            for (int i = 0; i < m_ExplosionsGOArray.Length; i++)
+            for (int i = 0; i < m_TypedPowerData.m_NbOfPulses; i++)
             {
                 m_CurrentScale = m_ExplosionsGOArray[i].transform.localScale;
                 m_CurrentScale.x += deltaTime;
                 m_CurrentScale.y += deltaTime;
                 m_CurrentScale.z += deltaTime;
+                m_ExplosionsGOArray[i].transform.localScale = m_CurrentScale;
             }           
         }
     }
@@ -98,9 +99,8 @@ public class MagmaBurstPower : Power
         yield return new WaitForSeconds(m_TypedPowerData.m_ExplosionCooldown);
         GameAudioManager.Instance.Play3DSoundWithParent(EXPLOSION_SOUND, mCaster.transform,1.0f,0.0f);
 
-        // Loops over the full array, so every slot must be filled: m_NbOfPulses is expected to be
-        // 5.
-        for (int i = 0; i < m_ExplosionsGOArray.Length; i++)
+        // Loops over the spawned pulses only (m_NbOfPulses slots).
+        for (int i = 0; i < m_TypedPowerData.m_NbOfPulses; i++)
         {               
 			var enemiesToHit = CombatEnemyUtil.GetEnemiesInRange(m_ExplosionsGOArray[i].transform.position, m_TypedPowerData.m_ExplosionDiameter , null , MASK_ENEMY);
 
@@ -117,7 +117,7 @@ public class MagmaBurstPower : Power
        	yield return new WaitForSeconds(m_TypedPowerData.m_ExplosionCooldown);
 
         //destroy particules
-        for (int i = 0; i < m_ExplosionsGOArray.Length; i++)
+        for (int i = 0; i < m_TypedPowerData.m_NbOfPulses; i++)
         {
             FXManager.Instance.StopParticleEmitters(m_ExplosionsGOArray[i].gameObject);
         }
