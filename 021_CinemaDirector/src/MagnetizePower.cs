@@ -40,13 +40,13 @@ public class MagnetizePower : Power
 
 	void Update()
 	{
-		// Trails are indexed in step with m_EnnemiesInRange, so this assumes one trail per enemy
+		// Trails are indexed in step with m_EnnemiesAlreadyPulled, one trail per pulled enemy
 		// at the same index; once the stun lands m_StopPull_FX freezes the trails in place.
 		if(!m_StopPull_FX && m_EnnemiesInRange != null && m_PullTrails.Count >= 1 && m_PullTrails != null && m_PullTrails.Count >= 1)
 		{
-			for (int indexEnnemi =  0; indexEnnemi < m_EnnemiesInRange.Count; indexEnnemi++)
+			for (int indexEnnemi =  0; indexEnnemi < m_PullTrails.Count; indexEnnemi++)
 			{
-				m_PullTrails[indexEnnemi].transform.position = m_EnnemiesInRange[indexEnnemi].transform.position;
+				m_PullTrails[indexEnnemi].transform.position = m_EnnemiesAlreadyPulled[indexEnnemi].transform.position;
 			}
 		}
 	}
