@@ -235,9 +235,10 @@ public class ManicPumpkinPower : Power
             yield return null;
         }
 
-        // Scare again if enough power time remains for a full burst afterwards; otherwise start
-        // the crack and burst.
-        if( MonoSingleton<PowerActivationManager>.Instance.RemainingTime >= m_TypedPowerData.m_AfterExplosionDuration )
+        // Scare again if enough power time remains for another cooldown cycle and a full burst
+        // afterwards; otherwise start the crack and burst.
+        if( MonoSingleton<PowerActivationManager>.Instance.RemainingTime >= 
+            m_TypedPowerData.m_CooldownDuration + m_TypedPowerData.m_AfterExplosionDuration )
         {
             Fear();
         }
