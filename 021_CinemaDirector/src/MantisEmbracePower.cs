@@ -171,6 +171,7 @@ public class MantisEmbracePower : Power
             hitObj.ReceiveHit( m_AaronArrowHitData );
         }
         
+        m_AaronArrowHitData = null;
         m_AttackLimiter = 0;
     }
     
