@@ -69,12 +69,12 @@ public class MaxPowerPower : Power
             mCaster.m_PowerElement = mPowerData.m_PowerElement;
 
             // Despite the names, this is the largest damage roll: Min + Range + 1. With Min 10,
-            // Range 5, effect 0.5: max 16, boosted 24, new range 34.
+            // Range 5, effect 0.5: max 16, boosted 24, new range 13.
             int lMaxHealth = mCaster.DamageRange + mCaster.MinDamage + 1;
 
             int lNewHealth = (int)(lMaxHealth * (GetEffect(mTypedPowerData.m_MaxDamageRatio) + 1));
 
-            mCaster.DamageRange = lNewHealth + mCaster.MinDamage;
+            mCaster.DamageRange = lNewHealth - mCaster.MinDamage - 1;
 
             // Clears the cached hit data, presumably so it is built again with the new range and
             // element.
