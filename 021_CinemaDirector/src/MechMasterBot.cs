@@ -230,10 +230,10 @@ public class MechMasterBot : UnityBehaviour, IPoolableObject
 
         if(m_RandomizeCoroutine != null)
         {
-            StopCoroutine(RandomizeDirection());
+            StopCoroutine(m_RandomizeCoroutine);
         }
 
-        StartCoroutine(RandomizeDirection());
+        m_RandomizeCoroutine = StartCoroutine(RandomizeDirection());
 
     } 
 
@@ -301,8 +301,8 @@ public class MechMasterBot : UnityBehaviour, IPoolableObject
         }
         else
         {
-            StopCoroutine(RandomizeDirection());
-            StartCoroutine(RandomizeDirection());
+            StopCoroutine(m_RandomizeCoroutine);
+            m_RandomizeCoroutine = StartCoroutine(RandomizeDirection());
         }
 
         m_Body.velocity = Vector3.zero;
