@@ -11,6 +11,8 @@ public class MechMissionComboUI
 {
     private const short NUMBER_OF_POWER_IN_COMBO = 3;
 
+    private static readonly Dictionary<RectTransform, Vector2> s_ElementBasePositions = new Dictionary<RectTransform, Vector2>();
+
     [Serializable]
     public class ComboPanel
     {
@@ -130,15 +132,21 @@ public class MechMissionComboUI
                         }
 
 
+                        RectTransform elementTransform = aComboPanels[aComboIndex].m_Elements[panelElementIndex].rectTransform;
+                        Vector2 newPosition;
+                        if (!s_ElementBasePositions.TryGetValue(elementTransform, out newPosition))
+                        {
+                            newPosition = elementTransform.anchoredPosition;
+                            s_ElementBasePositions[elementTransform] = newPosition;
+                        }
                         if (ZeroedElements > 0)
                         {
-                            Vector2 newPosition = aComboPanels[aComboIndex].m_Elements[panelElementIndex].rectTransform.anchoredPosition;
                             // Each missing element shifts the image left by its own width times
                             // the count, e.g. 2 missing earlier slots with width 40 gives 80
-                            // units. The offset adds up over repeated calls.
-                            newPosition.x -= aComboPanels[aComboIndex].m_Elements[panelElementIndex].rectTransform.sizeDelta.x * ZeroedElements;
-                            aComboPanels[aComboIndex].m_Elements[panelElementIndex].rectTransform.anchoredPosition = newPosition;
+                            // units. The offset is measured from the image's original position.
+                            newPosition.x -= elementTransform.sizeDelta.x * ZeroedElements;
                         }
+                        elementTransform.anchoredPosition = newPosition;
 
                         panelElementIndex++;
                     }
