@@ -105,11 +105,17 @@ public class MechMissionForbiddenIntro : UIScreen
     }
 
     /// <summary>
-    /// Boss variant; it has no fail-safe stop of its own, so the timer started on wake can still
-    /// close the screen after 10 seconds.
+    /// Boss variant; it stops the timer started on wake, since its sequence can run past
+    /// 10 seconds.
     /// </summary>
     public IEnumerator StartForbiddenIntroPreBoss(EForbiddenPower aForbiddenPower, bool aReturnCombatCamera = false)
     {
+        if (m_FailSafeCoroutine != null)
+        {
+            StopCoroutine(m_FailSafeCoroutine);
+            m_FailSafeCoroutine = null;
+        }
+
         // Clear all players input
         PauseKnight(true);
         SetInCombatWithForbiddenBoss();
