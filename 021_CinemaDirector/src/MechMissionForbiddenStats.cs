@@ -180,6 +180,13 @@ public class MechMissionForbiddenStats : UIScreen
 
     void OnDestroy()
 	{
+		if(m_previewImageLoader != null)
+		{
+			MonoSingleton<CoroutineManager>.Instance.StopCoroutine(m_previewImageLoader);
+			m_previewImageLoader = null;
+		}
+		UnloadCurPreview();
+
 		// Unregister to listen back button
 		MonoSingleton<InputManager>.Instance.UnregisterBackButton(OnCloseClicked);
 		base.OnDestroy();
