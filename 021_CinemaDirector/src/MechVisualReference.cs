@@ -140,14 +140,14 @@ public class MechVisualReference : KnightVisualReference
 		
 		float timer = 0.0f;
 		
-		// Lerp clamps t to 1, so the value reaches the target exactly and the loop ends.
+		// Once the timer reaches the duration the value is set to the target exactly and the loop ends.
 		while(m_CurrentDissolve != aWantedValue)
 		{
 			timer += Time.deltaTime;
 
 			// Interpolates from the value at start, so an interrupted fade resumes from where it
 			// stopped.
-			m_CurrentDissolve = Mathf.Lerp(initialValue, aWantedValue, timer / aDuration);
+			m_CurrentDissolve = timer >= aDuration ? aWantedValue : Mathf.Lerp(initialValue, aWantedValue, timer / aDuration);
 			
 			UpdateDissolveInMaterials();
 
