@@ -58,10 +58,8 @@ public class MerlokConjuration : ComboPowerConjuration
                     continue;
                 }
 
-                Vector3 pullDirection = (transform.position - enemy.transform.position).normalized;
-                // Moves by m_ForcePull world units per frame, so the pull speed depends on frame
-                // rate.
-                enemy.transform.position += pullDirection * m_TypedData.m_ForcePull;
+                // Moves by m_ForcePull world units per second, stopping at the centre.
+                enemy.transform.position = Vector3.MoveTowards(enemy.transform.position, transform.position, m_TypedData.m_ForcePull * Time.deltaTime);
 
                 if (!m_EnnemiesAlreadyPulled.Contains(enemy))
                 {
