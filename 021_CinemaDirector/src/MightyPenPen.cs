@@ -191,7 +191,7 @@ public class MightyPenPen : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
 
         // Big, boss and elite enemies get the resistance debuff instead of being knocked out.
-        if(m_Target.GetData().TargetType == ETargetType.BIG || m_Target.IsBoss || m_Target.IsElite)
+        if(m_Target != null && (m_Target.GetData().TargetType == ETargetType.BIG || m_Target.IsBoss || m_Target.IsElite))
         {
             ApplyElementalResistReduction();
         }
