@@ -119,8 +119,8 @@ public class MindBenderPower : Power
         for (int i = 0; i < m_Enemies.Count; i++) {
             if (m_Enemies[i] != null) {
                 CharacterController enemy = m_Enemies[i];
-                // This subscribes again on every scan, so the handler can be registered several
-                // times for one enemy.
+                // Removing first keeps a single registration per enemy across scans.
+                enemy.DeathReached -= OnEnemyDeath;
                 enemy.DeathReached += OnEnemyDeath;
 
                 // Get CC
