@@ -412,8 +412,7 @@ public class MissionConfirm : UIScreen
 		{
 			return;
 		}
-		// GetChallengeDataIndex assumes GetChallengeByIndex returns non-null for every icon slot,
-		// because it dereferences the result.
+		// GetChallengeDataIndex skips icon slots for which GetChallengeByIndex returns null.
 		m_ChallengeFeedbackIndex = GetChallengeDataIndex(lastChallenge);
 		if (m_ChallengeFeedbackIndex == -1)
 		{
@@ -456,7 +455,7 @@ public class MissionConfirm : UIScreen
 	{
 		for (int i = 0, imax = m_ChallengeIconList.Length; i < imax; i++)
 		{
-			if (m_MissionData.GetChallengeByIndex(i).m_UniqueId == aChallengeData.m_UniqueId)
+			if (m_MissionData.GetChallengeByIndex(i) != null && m_MissionData.GetChallengeByIndex(i).m_UniqueId == aChallengeData.m_UniqueId)
 			{
 				return i;
 			}
