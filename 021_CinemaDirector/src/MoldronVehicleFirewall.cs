@@ -34,6 +34,7 @@ public class MoldronVehicleFirewall : MonoBehaviour, IPoolableObject
     {
         // Starting the fade-out from fully visible avoids a jump if the fade-in was still running.
         m_CurrentVerticalFade = 1;
+        StopAllCoroutines();
         StartCoroutine(FadeOut());
         // Statuses are cleared at once, so the wall stops hurting while it is still fading out.
         m_EffectZone.ClearAllStatuses();
