@@ -68,7 +68,7 @@ public class MoldronVehicleMine : Projectile
             {
                 Explode();
             }
-            else
+            else if (!m_HasDetonated)
             {
                 StartCoroutine(Detonate());
             }
