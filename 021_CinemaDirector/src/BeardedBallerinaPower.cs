@@ -158,12 +158,15 @@ public class BeardedBallerinaPower : Power
 
     private void OnCharacterRemoved(CharacterController a_Character)
     {
-        DamageOverTimeEffect doTComp = a_Character.GetComponent<DamageOverTimeEffect>();
-        if (doTComp != null)
+        // Only the DamageOverTimeEffect that this power applied and tracks is ended.
+        foreach (DamageOverTimeEffect doTComp in a_Character.GetComponents<DamageOverTimeEffect>())
         {
-            m_DamageOverTimeEffectList.Remove(doTComp);
-            doTComp.EndEffect();
-            doTComp = null;
+            if (m_DamageOverTimeEffectList.Contains(doTComp))
+            {
+                m_DamageOverTimeEffectList.Remove(doTComp);
+                doTComp.EndEffect();
+                break;
+            }
         }
     }
 

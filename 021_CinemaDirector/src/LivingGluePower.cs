@@ -260,9 +260,12 @@ public class LivingGluePower : Power {
             stunnedEffect.EndEffect();
         }
 
-        DamageOverTimeEffect dotEffect = a_Character.gameObject.GetComponent<DamageOverTimeEffect>();
-        if (dotEffect != null) {
-            dotEffect.EndEffect();
+        // Only a damage-over-time effect from this caster is ended.
+        foreach (DamageOverTimeEffect dotEffect in a_Character.gameObject.GetComponents<DamageOverTimeEffect>()) {
+            if (dotEffect.Caster == mCaster) {
+                dotEffect.EndEffect();
+                break;
+            }
         }
     }
 

@@ -199,9 +199,16 @@ public class MonsterBehavior : ComboPowerBehavior
 	/// </summary>
 	private void OnCharacterRemoved(CharacterController a_Enemy)
 	{
-		// This ends whichever DamageOverTimeEffect the enemy carries, without checking that this
-		// caster applied it.
-		var affectedChara = a_Enemy.GetComponent<DamageOverTimeEffect>();
+		// Only the DamageOverTimeEffect that this behavior applied and tracks is ended.
+		DamageOverTimeEffect affectedChara = null;
+		foreach (DamageOverTimeEffect effect in a_Enemy.GetComponents<DamageOverTimeEffect>())
+		{
+			if (m_TentacleDOTEffectList.Contains(effect))
+			{
+				affectedChara = effect;
+				break;
+			}
+		}
 		if(affectedChara != null)
 		{
 			affectedChara.EndEffect();

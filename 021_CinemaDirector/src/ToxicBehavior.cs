@@ -123,14 +123,17 @@ public class ToxicBehavior : ComboPowerBehavior
     }
   }
   /// <summary>
-  /// Ends any damage-over-time effect on the target, without checking which caster applied it.
+  /// Ends the damage-over-time effect that this caster applied to the target.
   /// </summary>
   private void OnCharacterRemoved(CharacterController a_Character)
   {
-    DamageOverTimeEffect statusEffect = a_Character.GetComponent<DamageOverTimeEffect>();
-    if (statusEffect != null)
+    foreach (DamageOverTimeEffect statusEffect in a_Character.GetComponents<DamageOverTimeEffect>())
     {
-      statusEffect.EndEffect();
+      if (statusEffect.Caster == m_Caster)
+      {
+        statusEffect.EndEffect();
+        break;
+      }
     }
   }
 
