@@ -2550,6 +2550,41 @@ public class Part021Tests : IDisposable
         Assert.Null(CombatManager.Instance.GetControlledKnight().GetComponent<Power>());
     }
 
+    // Issue 42: Needle Storm cast from the combat HUD, its goblin killed before the needle rain starts (m_DelayForRain): the
+    // storm moves on from the dead goblin with no error, and the power runs to its end.
+    [Fact]
+    public void ANeedleStormWhoseGoblinDiesBeforeItsRainMovesOnWithoutAnError()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
+        Application.LogCallback vOnLog = (aText, aStack, aType) => { if (IsFightError(aText, aType)) vErrors.Add(aText.Split('\n')[0]); };
+        Application.logMessageReceived += vOnLog;
+        try
+        {
+            CoroutineManager.Instance.StartCoroutine(KillTheNeedleStormsGoblin());
+            Assert.Null(CastFromTheHud(vButton, EPower.NEEDLE_STORM, 1500));
+        }
+        finally
+        {
+            Application.logMessageReceived -= vOnLog;
+        }
+        Assert.Empty(vErrors);
+    }
+
+    /// <summary>
+    /// Waits for the needle storm to pick its goblin, then kills it.
+    /// </summary>
+    static System.Collections.IEnumerator KillTheNeedleStormsGoblin()
+    {
+        FieldInfo vTarget = typeof(NeedleStormPower).GetField("m_Target", BindingFlags.NonPublic | BindingFlags.Instance);
+        NeedleStormPower vPower;
+        while ((vPower = Object.FindObjectOfType<NeedleStormPower>()) == null || !(vTarget.GetValue(vPower) is EnemyController))
+        {
+            yield return null;
+        }
+        ((CharacterController)vTarget.GetValue(vPower)).GoKO();
+    }
+
     /// <summary>
     /// The try-it-now mission's fight built by the combat loader for Clay, run until its goblins fight; their life is raised so
     /// the fight lasts through every power. Gives the combat HUD's first power button.

@@ -138,6 +138,10 @@ public class NeedleStormPower : Power
 
     private void EnableNeedlesRain(bool aEnable)
     {
+        if (m_NeedlesFX == null)
+        {
+            return;
+        }
         m_NeedlesFX.GetComponent<FXReference>().ChildFx.SetActive(aEnable);
     }
 
@@ -170,7 +174,7 @@ public class NeedleStormPower : Power
     private IEnumerator PlayNeedles()
     {
         yield return new WaitForSeconds(m_TypedPowerData.m_DelayForRain);
-        // m_NeedlesFX exists only after m_DelayForRain. EnableNeedlesRain must not run before
+        // m_NeedlesFX exists only after m_DelayForRain. EnableNeedlesRain does nothing before
         // this, and ApplySlowToEnemies sets m_EffectZone here, which ApplyOverTimeDamages then
         // needs.
         m_NeedlesFX = PlayPowerFX(m_TypedPowerData.m_NeedlesFX, m_NeedleStormFX.transform.position + Vector3.up * m_TypedPowerData.m_NeedlesFXOffset, Vector3.zero, RemainingTime + m_TypedPowerData.m_WaitingTimeFadeParticules, RemainingTime);
