@@ -28,6 +28,7 @@ public class NinjaStrikePower : Power
     private HitData m_HitData;
 
     private AudioObject m_LoopSfx;
+    private AudioObject m_SpinLoopSfx;
 
     private PlayingFX m_SpinFx;
 
@@ -131,7 +132,10 @@ public class NinjaStrikePower : Power
         Vector3 newEulerAngle = mCaster.transform.eulerAngles;
         // Waits one frame so the spin starts after the current frame has finished.
         yield return m_WaitForEndOfFrame;
-        GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_ActivateSfx);
+        m_SpinLoopSfx = GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_ActivateSfx);
+        if (m_SpinLoopSfx != null) {
+            m_SpinLoopSfx.SetPlayingCompleteCallback((IAudioObject) => { m_SpinLoopSfx = null; });
+        }
 
         TransformAllEnemy();
         PlayingFX transparentFx = PlayPowerFX(m_TypedPowerData.m_TransparentFx, mCaster.Position, Vector3.zero, MonoSingleton<PowerActivationManager>.Instance.RemainingTime);
@@ -198,6 +202,9 @@ public class NinjaStrikePower : Power
         if (m_LoopSfx != null) {
             // Sound and spin effect fade over the same time the spin slows down.
             m_LoopSfx.Stop(neededTime);
+        }
+        if (m_SpinLoopSfx != null) {
+            m_SpinLoopSfx.Stop(neededTime);
         }
         m_SpinFx.FadeAndAddToPool(neededTime);
         while (time < neededTime) {
@@ -461,6 +468,10 @@ public class NinjaStrikePower : Power
         if (m_LoopSfx != null) {
             m_LoopSfx.Stop();
             m_LoopSfx = null;
+        }
+        if (m_SpinLoopSfx != null) {
+            m_SpinLoopSfx.Stop();
+            m_SpinLoopSfx = null;
         }
 
 
