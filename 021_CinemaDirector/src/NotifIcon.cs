@@ -135,7 +135,7 @@ public class NotifIcon : MonoBehaviour
                 continue;
             }
 
-            gameObject.SetActive(NotifIconManager.Instance.CheckStepActive(m_Step[i]));
+            gameObject.SetActive(NotifIconManager.Instance.CheckStepActive(m_Step[i], m_CanRemoveFlow));
             break;
         }
     }
