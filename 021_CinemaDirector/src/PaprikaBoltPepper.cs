@@ -23,8 +23,9 @@ public class PaprikaBoltPepper : UnityBehaviour, IPoolableObject
 		mBoltData = aBoltData;
 		mBurnDoTData = aBurnDoTData;
 
-		// Subscribed each time the pepper leaves the pool; OnHit unsubscribes only on an enemy
-		// hit, so a pepper pooled without one keeps its handler and the next Init adds a second.
+		// Subscribed each time the pepper leaves the pool; any handler left from a previous use
+		// without an enemy hit is removed first so only one stays subscribed.
+		mSampler.OnCollisionStart -= OnHit;
 		mSampler.OnCollisionStart += OnHit;
 
 		mBody.AddForce(Vector3.down * mBoltData.m_PepperDropSpeed, ForceMode.Impulse);
