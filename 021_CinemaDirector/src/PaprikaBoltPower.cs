@@ -108,6 +108,7 @@ public class PaprikaBoltPower : Power
 			for (int i = 0; i < mEnemies.Count; i++)
 			{
 				var lEnemy = mEnemies[i];
+				lEnemy.DeathReached -= EnemyDied;
 
 				// Ends whatever BurnEffect the enemy carries, not only one from this power.
 				var lBurn = lEnemy.GetComponent<BurnEffect>();
