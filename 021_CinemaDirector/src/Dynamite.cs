@@ -322,9 +322,13 @@ public class Dynamite : Projectile
         base.Bounce(aDirection);
 
         // After a bounce the dynamite switches to timed mode and explodes when its fuse runs out.
+        bool fuseRunning = !mExplodeOnCollision;
         mExplodeOnCollision = false;
         GetComponent<TrajectoryPrediction>().enabled = false;
-        StartCoroutine(WaitAndExplode());
+        if (!fuseRunning)
+        {
+            StartCoroutine(WaitAndExplode());
+        }
     }
 
     protected override void OnHit(Collider aOther)

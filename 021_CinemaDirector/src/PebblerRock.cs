@@ -241,15 +241,19 @@ public class PebblerRock : Projectile
     }
 
     /// <summary>
-    /// After a deflection the rock switches to fuse mode and its blink countdown starts again.
+    /// After a deflection the rock switches to fuse mode and its blink countdown starts if not already running.
     /// </summary>
     public override void Bounce(Vector3 aDirection)
     {
         base.Bounce(aDirection);
+        bool fuseRunning = !mExplodeOnCollision;
         mExplodeOnCollision = false;
         GetComponent<TrajectoryPrediction>().enabled = false;
 
-        StartCoroutine(WaitAndExplode());
+        if (!fuseRunning)
+        {
+            StartCoroutine(WaitAndExplode());
+        }
     }
 
     protected override void OnHit(Collider aOther)
