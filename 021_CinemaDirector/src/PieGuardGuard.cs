@@ -92,9 +92,8 @@ public class PieGuardGuard : MonoBehaviour
 
             // Aims at the caster's position at fire time; pies do not track afterward.
             Vector3 lToShoot = this.m_Data.m_Caster.transform.position - this.m_PieSpawn.position;
-            // Overwrites Y with the spawn height instead of zeroing it, so the direction carries
-            // that height as its Y part.
-            lToShoot.y = this.m_PieSpawn.position.y;
+            // Zeroes Y so the pie flies flat.
+            lToShoot.y = 0f;
             bullet.Shoot(lToShoot, this.m_Data.m_PieSpeed);
 
 
