@@ -453,7 +453,7 @@ public class PlayerKnightController : MonoBehaviour
     //Unregister callback
     //##########################################
 
-    void OnDisable()
+    protected virtual void OnDisable()
     {
         // Unsubscribes only if the panel is still active; otherwise it is not looked up.
         if(MonoSingleton<UnityScreenManagerGame>.Instance.ContainsActiveScreen(EScreenMap.Value[EScreen.GameplayClickablePanel].m_Screen))
@@ -475,6 +475,8 @@ public class PlayerKnightController : MonoBehaviour
         mKnightController.DetachFromStateMachine(CHARACTER_STATE.MOVE, StateMachineGame.TypeActionState.Update, OnUpdateMoving);
         mKnightController.DetachFromStateMachine(CHARACTER_STATE.MOVE, StateMachineGame.TypeActionState.OnExit, OnExitMoving);
         mKnightController.DetachFromStateMachine(KNIGHT_STATE.CHARGING, StateMachineGame.TypeActionState.Update, OnUpdateCharge);
+        mKnightController.DetachFromStateMachine(KNIGHT_STATE.ATTACK, StateMachineGame.TypeActionState.Update, OnUpdateAttack);
+        mKnightController.DetachFromStateMachine(KNIGHT_STATE.CHARGE_ATTACK, StateMachineGame.TypeActionState.Update, OnUpdateChargeAttack);
 
         // Stops any pending charge delay so it cannot fire on a disabled knight.
         StopAllCoroutines();

@@ -53,6 +53,14 @@ public class PlayerMechController : PlayerKnightController
 		base.OnEnable();
 	}
 	
+	protected override void OnDisable()
+	{
+		mKnightController.DetachFromStateMachine(MECH_STATE.DASH, StateMachineGame.TypeActionState.OnEnter, OnEnterDash);
+		mKnightController.DetachFromStateMachine(MECH_STATE.DASH, StateMachineGame.TypeActionState.FixedUpdate, OnUpdateDash);
+		mKnightController.DetachFromStateMachine(MECH_STATE.DASH, StateMachineGame.TypeActionState.OnExit, OnExitDash);
+		base.OnDisable();
+	}
+	
 	//Own MouseDown method for Swiping
 	public override void MouseDown(Vector2 aPos)
 	{
