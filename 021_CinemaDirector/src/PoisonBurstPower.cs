@@ -114,8 +114,8 @@ public class PoisonBurstPower : Power
 				// The attack-power percent is negated so that, as a speed multiplier, it slows the
 				// target.
 				statusData.m_SpeedMultiplier = -m_TypedPowerData.m_SpeedModifierAttackPowerPercent;
-				// GetEffect is applied twice: once to m_PoisonDuration and again to the result.
-				statusData.m_Duration = GetEffect(stunDuration);
+				// GetEffect is applied once, to m_PoisonDuration.
+				statusData.m_Duration = stunDuration;
 				statusData.m_Caster = mCaster;
 				statusData.m_Color = Color.green;
 				statusData.m_StatusClass = typeof(ChangeGlobalSpeedEffect);
