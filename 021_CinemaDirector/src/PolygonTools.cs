@@ -124,9 +124,9 @@ public class PolygonTools {
         {
             for (int i = 0; i < indices.Length; i += 3)
             {
-                tris[i] = indices[i];
-                tris[i + 1] = indices[i + 1];
-                tris[i + 2] = indices[i + 2];
+                tris[i] = indices[i] + poly.Length;
+                tris[i + 1] = indices[i + 1] + poly.Length;
+                tris[i + 2] = indices[i + 2] + poly.Length;
             }
             triIdx += indices.Length; // offset triIdx by indices.Length
 
@@ -134,10 +134,10 @@ public class PolygonTools {
             for (int i = 0; i < indices.Length; i += 3)
             {
                 // Reversing the index order flips the winding so this cap faces the other way. The
-                // indices are offset into the top ring.
-                tris[triIdx + i]     = indices[i + 2] + poly.Length;
-                tris[triIdx + i + 1] = indices[i + 1] + poly.Length;
-                tris[triIdx + i + 2] = indices[i] + poly.Length;
+                // indices stay in the bottom ring.
+                tris[triIdx + i]     = indices[i + 2];
+                tris[triIdx + i + 1] = indices[i + 1];
+                tris[triIdx + i + 2] = indices[i];
             }
             // Update triangle index offset accordingly
             triIdx += indices.Length;
