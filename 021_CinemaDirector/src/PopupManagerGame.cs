@@ -484,12 +484,20 @@ public class PopupManagerGame : MonoSingleton<PopupManagerGame>
 	{
 		UIScreen chargeTutorialPopup = null;
 		// Polls every frame until the screen exists; never ends if it is never created. The close
-		// callback is never used here.
+		// callback runs once the screen is gone again.
 		while (chargeTutorialPopup == null)
 		{
 			chargeTutorialPopup = ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ChargeAttackTutorialPopup].m_Screen);
 			yield return chargeTutorialPopup;
 			yield return new WaitForEndOfFrame();
+		}
+		while (ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.ChargeAttackTutorialPopup].m_Screen) != null)
+		{
+			yield return null;
+		}
+		if (aOnClosePopupCallback != null)
+		{
+			aOnClosePopupCallback();
 		}
 	}
 
