@@ -22,6 +22,7 @@ public class BlueprintMissingPopup : UIScreen
 
     public void Hide()
     {
+        InputManager.Instance.UnregisterBackButton(Hide);
         // Hidden before the callback runs, so the callback can open another screen.
         UnityScreenManagerGame.Instance.HideWidgetScreen(this);
 

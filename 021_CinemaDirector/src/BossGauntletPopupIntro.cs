@@ -34,6 +34,7 @@ public class BossGauntletPopupIntro : UIScreen
 
 	public void OnCloseClicked()
 	{
+		MonoSingleton<InputManager>.Instance.UnregisterBackButton(OnCloseClicked);
 		MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(this);
 		// Closing gives world map control back to the player. Choosing the gauntlet passes control
 		// to OnGauntletClicked on the map HUD instead.

@@ -30,6 +30,7 @@ public class IntroQuestPopup : UIScreen
 
     public void Hide()
     {
+        MonoSingleton<InputManager>.Instance.UnregisterBackButton(Hide);
         // Unlike the max-level popup, this hides first and then runs the callback.
         MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(this);
 

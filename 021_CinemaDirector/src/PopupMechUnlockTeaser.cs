@@ -64,14 +64,15 @@ public class PopupMechUnlockTeaser : UIScreen
         var knightMechToast = I2.Loc.LocalizationManager.GetTermTranslation("Battlesuit/ToastDesc");
         m_MechNameLabel.text = string.Format(knightMechToast, knightName);
 
-        // Registered here and unregistered only in OnDestroy, so back works until the widget is
-        // destroyed.
+        // Registered here and unregistered in Hide and OnDestroy, so back works until the popup
+        // closes.
         MonoSingleton<InputManager>.Instance.RegisterBackButton(Hide);
         m_TeaserSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound("FullMeter_SFX");
     }
 
     public void Hide()
     {
+        MonoSingleton<InputManager>.Instance.UnregisterBackButton(Hide);
         if (OnPopupClosed != null)
         {
             OnPopupClosed();

@@ -23,6 +23,7 @@ public class PowerMaxLevelPopup : UIScreen
 
     public void BackButtonClick()
     {
+        MonoSingleton<InputManager>.Instance.UnregisterBackButton(BackButtonClick);
         if (m_Callback != null)
         {
             // The callback runs before the hide call, so it runs while this screen is still shown.

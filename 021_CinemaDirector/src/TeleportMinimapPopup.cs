@@ -45,6 +45,7 @@ public class TeleportMinimapPopup : BelmeZa.UIScreen
 
     public void OnClickClose()
     {
+        BelmeZa.MonoSingleton<InputManager>.Instance.UnregisterBackButton(OnClickClose);
         if (OnClickCloseEvent != null)
         {
             OnClickCloseEvent();

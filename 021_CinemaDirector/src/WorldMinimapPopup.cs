@@ -159,6 +159,7 @@ public class WorldMinimapPopup : UIScreen
             return;
         }
 
+        BelmeZa.MonoSingleton<InputManager>.Instance.UnregisterBackButton(OnClickClose);
         // The Out trigger is set before hiding so the exit animation can start.
         m_MapAnimator.SetTrigger("Out");
 
