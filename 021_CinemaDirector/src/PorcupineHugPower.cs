@@ -485,9 +485,14 @@ public class PorcupineHugPower : Power
 		StopCoroutine("StartPowerEffect");
 		StopCoroutine("MaterialsUpdate");
 		
-		// Restores the saved textures even if MaterialsUpdate was stopped before its own restore
-		// step.
+		// Restores the saved textures, glow and dissolve even if MaterialsUpdate was stopped before
+		// its own restore step.
 		SwapMetalAndGoldTextures(false);
+		if (mCaster != null)
+		{
+			SetFloatMaterials(DISSOLVE_ID, REMOVED_VALUE);
+			StopGlow();
+		}
 
 		if( m_LoopSFX != null ) {
 			m_LoopSFX.FadeOut(2.0f);
