@@ -2585,6 +2585,25 @@ public class Part021Tests : IDisposable
         ((CharacterController)vTarget.GetValue(vPower)).GoKO();
     }
 
+    // Issue 42: Goose Bumps, cast from the combat HUD, ends itself once its wave has passed, before its duration: it is deactivated
+    // once. Stronghold of Resolution, cancelled as the HUD cancels it, is deactivated once, by the cancel, and its duration is not
+    // done after it.
+    [Fact]
+    public void G51_APowerEndedEarlyOrCancelledIsDeactivatedOnce()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        int vDeactivated = 0, vDurationDone = 0;
+        PowerActivationManager.Instance.PowerDeactivated += aPower => vDeactivated++;
+        PowerActivationManager.Instance.PowerDurationDone += aPower => vDurationDone++;
+        Assert.Null(CastFromTheHud(vButton, EPower.GOOSE_BUMPS, 900));
+        Assert.Equal(1, vDeactivated);
+
+        vDeactivated = vDurationDone = 0;
+        Assert.Null(CastFromTheHud(vButton, EPower.STRONGHOLD_OF_RESOLUTION, 60));
+        Assert.Equal(1, vDeactivated);
+        Assert.Equal(0, vDurationDone);
+    }
+
     /// <summary>
     /// The try-it-now mission's fight built by the combat loader for Clay, run until its goblins fight; their life is raised so
     /// the fight lasts through every power. Gives the combat HUD's first power button.

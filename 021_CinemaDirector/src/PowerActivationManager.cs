@@ -13,6 +13,7 @@ public class PowerActivationManager : BelmeZa.MonoSingleton<PowerActivationManag
     private bool mIsLastPowerActive;
     private bool mIsInstantChargingAttack = false;
     private bool mIsChargeAttackReady;
+    private Coroutine mPowerDurationRoutine;
 
     // Power has finished
     public event System.Action<EPower> PowerDeactivated;
@@ -123,7 +124,7 @@ public class PowerActivationManager : BelmeZa.MonoSingleton<PowerActivationManag
     {
         // The duration runs as a coroutine on this singleton, so it only advances while this
         // object is active.
-        StartCoroutine(ExecutePowerDuration(aPower, aDuration, aUseUnscaledDeltaTime));
+        mPowerDurationRoutine = StartCoroutine(ExecutePowerDuration(aPower, aDuration, aUseUnscaledDeltaTime));
     }
 
     //  Deactivates the currently-active power.
@@ -156,7 +157,12 @@ public class PowerActivationManager : BelmeZa.MonoSingleton<PowerActivationManag
     // Called when the end of a combo power is reached/
     public void ForcePowerDone(EPower aPower)
     {
-        StopCoroutine("ExecutePowerDuration");
+        if (mPowerDurationRoutine != null)
+        {
+            StopCoroutine(mPowerDurationRoutine);
+            mPowerDurationRoutine = null;
+        }
+        m_PowerCurrentlyActive = false;
         DeactivatedPower(aPower);
     }
 
@@ -176,6 +182,12 @@ public class PowerActivationManager : BelmeZa.MonoSingleton<PowerActivationManag
         // PowerCanceled fires before PowerDeactivated, and both receive the power before it is
         // reset to NONE. Unlike natural expiry, PowerDurationDone and the finish sound do not fire
         // here.
+        if (mPowerDurationRoutine != null)
+        {
+            StopCoroutine(mPowerDurationRoutine);
+            mPowerDurationRoutine = null;
+        }
+        m_PowerCurrentlyActive = false;
         if (PowerCanceled != null)
         {
             PowerCanceled(mPowerActivated);
