@@ -50,7 +50,15 @@ public class PowerCollectionInfoPanel : PowerInfoPanel
         base.Start();
         // Forwards the icon's mastery event straight to this panel's own subscribers; unhooked in
         // OnDestroy.
-        m_PowerIcon.OnPowerMastered += OnPowerMastered;
+        m_PowerIcon.OnPowerMastered += ForwardPowerMastered;
+    }
+
+    private void ForwardPowerMastered(GenericPowerData aPowerData, PlayingFX aFX)
+    {
+        if (OnPowerMastered != null)
+        {
+            OnPowerMastered(aPowerData, aFX);
+        }
     }
 
     private void OnDestroy()
@@ -63,7 +71,7 @@ public class PowerCollectionInfoPanel : PowerInfoPanel
         // Releases the loaded preview asset so it does not outlive the panel.
         UnloadCurPreview();
 
-        m_PowerIcon.OnPowerMastered -= OnPowerMastered;
+        m_PowerIcon.OnPowerMastered -= ForwardPowerMastered;
         m_PowerIcon.Destroy();
     }
 
@@ -395,8 +403,6 @@ public class PowerCollectionInfoPanel : PowerInfoPanel
 
                 m_CurLoadedPreview = textureToShow;
             }
-
-            m_MerlokPowerPreviewCoroutine = null;
         }
     }
 
