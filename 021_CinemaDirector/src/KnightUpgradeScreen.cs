@@ -409,12 +409,7 @@ public class KnightUpgradeScreen : UIScreen
 
     protected void OnDestroy()
     {
-        // Unsubscribed only while onboarding is active, matching the condition used when
-        // subscribing in Start.
-        if (OnboardingManager.Instance.IsOnboardingActive)
-        {
-            OnboardingManager.Instance.OnOnboardingStepCompleted -= InitOnboarding;
-        }
+        OnboardingManager.Instance.OnOnboardingStepCompleted -= InitOnboarding;
 
         for (int i = 0; i < EquipmentSlotList.Count; i++)
         {

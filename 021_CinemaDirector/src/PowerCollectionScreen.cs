@@ -389,11 +389,8 @@ public class PowerCollectionScreen : PowerCollection
     protected void OnDestroy()
     {
         //Reset the Onboarding Delegate just in case
-        if (OnboardingManager.Instance.IsOnboardingActive)
-        {
-            //Reset the completed delegate for the next tutorial
-            OnboardingManager.Instance.OnOnboardingStepCompleted -= InitOnboarding;
-        }
+        //Reset the completed delegate for the next tutorial
+        OnboardingManager.Instance.OnOnboardingStepCompleted -= InitOnboarding;
 
         // Stops a line sound that is still playing when the screen is destroyed.
         if (m_MerlokLinesProgressSound != null && m_MerlokLinesProgressSound.IsPlaying())
@@ -475,7 +472,10 @@ public class PowerCollectionScreen : PowerCollection
         if ((--m_MerlokLinesProgressCount) <= 0)
         {
             m_MerlokLinesProgressCount = 0;
-            m_MerlokLinesProgressSound.Stop(0.25f);
+            if (m_MerlokLinesProgressSound != null)
+            {
+                m_MerlokLinesProgressSound.Stop(0.25f);
+            }
             m_MerlokLinesProgressSound = null;
         }
     }
