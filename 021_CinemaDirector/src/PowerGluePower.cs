@@ -115,6 +115,7 @@ public class PowerGluePower : Power
 	/// </summary>
 	protected override void ManagePowerDone(bool a_IsPowerCanceled)
 	{
+		StopCoroutine("PlayGlueSplat");
 		List<CharacterController> enemies = CombatEnemyUtil.GetAliveEnemyList();
 		for (int i = 0; i < enemies.Count; i++)
 		{
