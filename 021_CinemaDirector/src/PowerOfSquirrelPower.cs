@@ -169,8 +169,18 @@ public class PowerOfSquirrelPower : Power
 			yield return fps;
 		}
 
-		// Taken off only after the final jump starts, so that last landing can still be reported
-		// if it arrives within this same frame.
+		// Taken off only after the final jump has landed: the element moves for the attack
+		// duration, timed as it times it, and reports its landing at the end of that frame.
+		if(m_TypedPowerData.m_ElementImpactCount > 0)
+		{
+			float attackTime = 0f;
+			while(attackTime < m_TypedPowerData.m_ElementAttackDuration)
+			{
+				attackTime += Time.deltaTime;
+				yield return fps;
+			}
+			yield return fps;
+		}
 		m_Element.OnImpact -= OnImpact;
 	}
 	
