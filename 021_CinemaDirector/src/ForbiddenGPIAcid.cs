@@ -47,9 +47,8 @@ public class ForbiddenGPIAcid : ForbiddenGPI
 
     private void SpitAcid()
     {
-        // The int Range excludes its upper bound, so the last spawn point is never picked. This
-        // requires at least 2 spawn points.
-        int lRand = UnityEngine.Random.Range(0, m_SpawnPointFX.Count - 1);
+        // The int Range excludes its upper bound, so any spawn point can be picked.
+        int lRand = UnityEngine.Random.Range(0, m_SpawnPointFX.Count);
 
         FXManager.Instance.PlayFX(EFX.ACID_SHOOT, m_SpawnPointFX[lRand].position, transform.forward, 1.5f, "CombatSpecific");
 

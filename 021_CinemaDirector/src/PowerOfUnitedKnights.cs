@@ -81,7 +81,7 @@ public class PowerOfUnitedKnightsPower : Power
             ResetKnightList();   
         }
 
-        m_KnightType = m_UnlockedPlayerListAlterable[Random.Range(0, m_UnlockedPlayerListAlterable.Count - 1)];
+        m_KnightType = m_UnlockedPlayerListAlterable[Random.Range(0, m_UnlockedPlayerListAlterable.Count)];
         RemoveKnightInList(m_KnightType);
 
         switch (m_KnightType)
