@@ -440,6 +440,7 @@ public class PowerOfUnitedKnightsClone : MonoBehaviour, IPoolableObject, IArcher
             if (!m_AlreadyWaitingPatrol)
             {
                 m_Animator.SetBool(ANIM_RUN, false);
+                m_Rigidbody.velocity = Vector3.zero;
                 m_AlreadyWaitingPatrol = true;
 
                 StopCoroutine(PATROL_COROUTINE_ID);
