@@ -172,6 +172,28 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // Issue 42: a power mastered on the device before signing in, and not in the account's cloud save, stays mastered when the
+    // sign-in merges the two saves.
+    [Fact]
+    public void APowerMasteredBeforeSigningInStaysMasteredWhenTheSavesMerge()
+    {
+        using (StartServers())
+        {
+            BootDevice("Part021DeviceA");
+            SignIn("player-1");
+            ProgressionManager.PowerProgressionManager.UnlockPower(EPower.POISON_BURST);
+            SaveGame();
+
+            BootDevice("Part021DeviceB");
+            ProgressionManager.PowerProgressionManager.UnlockPower(EPower.POISON_BURST);
+            ProgressionManager.PowerProgressionManager.SetPowerMastered(EPower.POISON_BURST, true);
+            SaveGame();
+            SignIn("player-1");
+
+            Assert.True(ProgressionManager.PowerProgressionManager.GetProgression(EPower.POISON_BURST).IsPowerMastered);
+        }
+    }
+
     [Fact]
     public void TheLaunchAndTheSessionEventsReachTheTracker()
     {

@@ -909,12 +909,12 @@ public class PowerProgressionManager : ISavedGameDataApplicator
                     PowerProgressionData target = progressionDataFound;
                     PowerProgressionData source = loaded;
 
-                    if (target.m_StartCount != 0 && target.m_StartCount < loaded.m_StartCount)
+                    if (loaded.m_StartCount != 0)
                     {
                         // A legacy star count in the incoming entry is converted at 20 XP per star
                         // and never lowers XP. For example, 4 stars gives 80, and max(80, 60)
-                        // keeps 80. The conversion is used only when the target also holds a
-                        // nonzero star count that is smaller than the incoming one.
+                        // keeps 80. The conversion is used whenever the incoming entry holds a
+                        // nonzero star count.
                         int convertedXP = loaded.m_StartCount * LEGACY_STAR_XP_CONVERSION;
                         target.m_PowerXP = Math.Max(convertedXP, target.m_PowerXP);
                     }
@@ -923,10 +923,9 @@ public class PowerProgressionManager : ISavedGameDataApplicator
                         target.m_PowerXP = source.m_PowerXP;
                     }
 
-                    // Mastery is taken from whichever list is merged last, not combined with OR.
-                    // Since cloud data is merged after local data, cloud mastery wins for powers
-                    // present in both.
-                    target.m_IsPowerMastered = source.m_IsPowerMastered;
+                    // Mastery is combined with OR: if either save has mastered the power, the
+                    // merged save has too.
+                    target.m_IsPowerMastered = (source.m_IsPowerMastered || target.m_IsPowerMastered);
                     // The seen flag is sticky: if either save has seen the power, the merged save
                     // has too.
                     target.m_HasBeenSeen = (source.m_HasBeenSeen || target.m_HasBeenSeen);
