@@ -32,6 +32,10 @@ public class PowerQuest : ScriptableObject
 		{
 			status = PowerQuestStatus.COMPLETED;
 		}
+		else if (cNbPowerReq > 0 && cNbPowerReq < aData.m_PowerRequired.Length)
+		{
+			status = PowerQuestStatus.IN_PROGRESS;
+		}
 
 		return status;
 	}
