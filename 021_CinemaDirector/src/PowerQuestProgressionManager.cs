@@ -171,8 +171,8 @@ public class PowerQuestProgressionManager : ISavedGameDataApplicator
 	/// </summary>
 	public void MergeSaveGameData(SaveGameData aLocalSaveData, SaveGameData aCloudSaveData, SaveGameData aMergedSaveData)
 	{
-		PowerQuestStatus[] aLocalPowerQuestStatus = aLocalSaveData.m_ProgressionData.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList;
-		PowerQuestStatus[] aCloudPowerQuestStatus = aCloudSaveData.m_ProgressionData.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList;
+		PowerQuestStatus[] aLocalPowerQuestStatus = aLocalSaveData.m_ProgressionData.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList ?? new PowerQuestStatus[0];
+		PowerQuestStatus[] aCloudPowerQuestStatus = aCloudSaveData.m_ProgressionData.m_PowerQuestProgressionSaveData.m_PowerQuestStatusList ?? new PowerQuestStatus[0];
 
 		// The longer list sets the length; entries present in only one save are copied as they
 		// are.
