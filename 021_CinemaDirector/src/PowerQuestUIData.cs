@@ -390,6 +390,11 @@ public class PowerQuestUIData : VirtualScrollItem
 
     public void OnChestClicked()
     {
+        if (MonoSingleton<ProgressionManager>.Instance.PowerQuestProgression.m_PowerQuestProgressions[m_QuestIndex].m_Status == PowerQuestStatus.COMPLETED)
+        {
+            return;
+        }
+        m_Chest.GetComponent<ButtonIgloo>().enabled = false;
         // The quest is marked completed before the reward is applied, and the save in
         // ProcessReward persists both together.
         MonoSingleton<ProgressionManager>.Instance.PowerQuestProgression.m_PowerQuestProgressions[m_QuestIndex].m_Status = PowerQuestStatus.COMPLETED;
