@@ -37,9 +37,9 @@ public class PowerSelector : UIScreen
 
     public void OnClickBack()
     {
-        // Back works only before the power selection onboarding step is done and while no video
+        // Back works only after the power selection onboarding step is done and while no video
         // plays.
-        if (!MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerSelection) && !MonoSingleton<VideoPlaybackManager>.Instance.IsPlaying)
+        if (MonoSingleton<OnboardingManager>.Instance.IsSingleOnboardingStepCompleted(ESingleOnboardingStep.PowerSelection) && !MonoSingleton<VideoPlaybackManager>.Instance.IsPlaying)
         {
             // Unregistering before the scene change stops a second press from triggering again.
             MonoSingleton<InputManager>.Instance.UnregisterBackButton(OnClickBack);
