@@ -500,22 +500,20 @@ public class PreCombatSelectorController : MonoBehaviour
 		if (mKnightSelector != null)
 		{
 			PreCombatScreen component = mKnightSelector.GetComponent<PreCombatScreen>();
-			// The thresholds depend on where each screen sits in m_ScreenOrder when every screen
-			// is present: knight 0, power 1, weakness 2, equip 3, craft 4. Equip checks against 5
-			// because craft is reached through its own button, not through Next. When a screen is
-			// skipped, the counts shift. For example, with power and weakness only (Count 2),
-			// power shows Next because 2 > 2 is false only for weakness.
+			// Knight, power and weakness show Next when another screen follows them in
+			// m_ScreenOrder. Equip checks against 5, so it never shows Next, because craft is
+			// reached through its own button, not through Next.
 			component.SetNextButton(m_ScreenOrder.Count > 1);
 		}
 		if (mPowerSelector != null)
 		{
 			PreCombatScreen component2 = mPowerSelector.GetComponent<PreCombatScreen>();
-			component2.SetNextButton(m_ScreenOrder.Count > 2);
+			component2.SetNextButton(m_ScreenOrder.Count > m_ScreenOrder.IndexOf(EScreen.PowerSelectorCollection) + 1);
 		}
 		if (m_WeaknessEvaluationScreen != null)
 		{
 			PreCombatScreen component3 = m_WeaknessEvaluationScreen.GetComponent<PreCombatScreen>();
-			component3.SetNextButton(m_ScreenOrder.Count > 3);
+			component3.SetNextButton(m_ScreenOrder.Count > m_ScreenOrder.IndexOf(EScreen.WeaknessEvaluation) + 1);
 		}
 		if (m_EquipGemScreen != null)
 		{
