@@ -530,6 +530,10 @@ public class ProgressionAnalytics
         {
             ret = EPlayTimeGrouping.PlayedBetween3And4Hours;
         }
+        else if (aTime.TotalHours < 6)
+        {
+            ret = EPlayTimeGrouping.PlayedBetween4And6Hours;
+        }
         else if (aTime.TotalHours < 8)
         {
             ret = EPlayTimeGrouping.PlayedBetween6And8Hours;
