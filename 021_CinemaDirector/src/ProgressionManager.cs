@@ -414,7 +414,7 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
 		EKnightType knightType = mParty.Count > 0 && mParty[0] != EKnightType.None ? mParty[0] : EKnightType.Clay;
 
 		//failsafe, a mech cant be in the party! 
-		if((int)knightType > (int)EKnightType.ClayMech)
+		if((int)knightType >= (int)EKnightType.AxlMech)
 		{
 			knightType = EKnightType.Clay;
 		}
