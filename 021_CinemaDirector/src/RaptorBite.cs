@@ -53,6 +53,8 @@ public class RaptorBite : MonoBehaviour, IPoolableObject
 
     void OnPowerCanceled(EPower aPower)
     {
+        if (aPower != mTypedPowerData.GenericData.PowerID)
+            return;
         MonoSingleton<PowerActivationManager>.Instance.PowerCanceled -= OnPowerCanceled;
         if (m_Traps != null)
         {
