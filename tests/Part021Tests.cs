@@ -2415,6 +2415,28 @@ public class Part021Tests : IDisposable
         Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.ResultScreenExperience));
     }
 
+    // Issue 42: the same experience result skipped by a tap, then left by its continue button, gives the team the fight's
+    // experience once.
+    [Fact]
+    public void TheExperienceResultSkippedThenContinuedAddsTheFightsExperienceOnce()
+    {
+        string[] vLines = File.ReadAllLines(Example("ResultTapToSkip.txt"));
+        string vFight = Path.Combine(TEMP, "ExperienceResultFight.txt");
+        File.WriteAllLines(vFight, vLines.Skip(1).Take(Array.IndexOf(vLines, "wait ResultScreenExperience 1500")).Concat(new[] { "frames 5" }));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("OnboardingDone.bytes"), "--input", vFight }));
+        int vXp = ProgressionManager.Instance.EarnedXP;
+        int vFightXp = (int)typeof(ResultScreenExperience).GetField("m_ExperienceToAdd", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Object.FindObjectOfType<ResultScreenExperience>());
+
+        string vContinue = Path.Combine(TEMP, "ExperienceResultContinue.txt");
+        File.WriteAllLines(vContinue, new[] { "tap ResultScreenExperience/Content/m_GlobalClickCatcher", "frames 30",
+            "tap ResultScreenExperience/Content/m_SkipButton", "wait WorldMapHUD 1500" });
+        Assert.Null(InputScript.Run(vContinue));
+
+        Assert.True(vFightXp > 0);
+        Assert.Equal(vXp + vFightXp, ProgressionManager.Instance.EarnedXP);
+    }
+
     // Issue 26, G33: on the gem equip screen, with the red gem picked for the left slot, the info button opens the gem stats
     // popup over it.
     [Fact]

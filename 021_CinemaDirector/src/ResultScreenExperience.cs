@@ -242,6 +242,7 @@ public class ResultScreenExperience : UIScreen
         // bar jumps straight to its resulting fill. At max level nothing is added.
         if (!this.m_IsXpReceived)
         {
+            this.m_IsXpReceived = true;
             if (!MonoSingleton<CharacterLevelManager>.Instance.IsMaxCharacterLevel)
             {
                 MonoSingleton<ProgressionManager>.Instance.AddEarnedXp(this.m_ExperienceToAdd, false);
@@ -311,11 +312,13 @@ public class ResultScreenExperience : UIScreen
 
         this.m_GlobalClickCatcher.raycastTarget = false;
         this.m_SkipButton.interactable = false;
-        // m_IsLevelXpReceived is set only when AddExperience levelled up. In other cases,
-        // including experience already added by a skip, experience is added here again.
-        if ( !this.m_IsLevelXpReceived )
+        // Team experience is added here only if neither the flow nor a skip has added it yet,
+        // and never at max level.
+        if ( !this.m_IsXpReceived )
         {
-            MonoSingleton<ProgressionManager>.Instance.AddEarnedXp( this.m_ExperienceToAdd , false );
+            this.m_IsXpReceived = true;
+            if ( !MonoSingleton<CharacterLevelManager>.Instance.IsMaxCharacterLevel )
+                MonoSingleton<ProgressionManager>.Instance.AddEarnedXp( this.m_ExperienceToAdd , false );
         }
 
 
