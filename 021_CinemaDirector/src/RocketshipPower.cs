@@ -103,11 +103,9 @@ public class RocketshipPower : Power
 
 	private void ApplyDamageToEnemies()
 	{
-		MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(TAKEOFF_SOUND, m_RocketFX.transform, 1f);
-		// The centre is looked up again each frame, so it follows the current closest enemy and
-		// can differ from where the rocket was placed.
+		// The centre is where the rocket was placed.
 		List<CharacterController> enemiesHit = CombatEnemyUtil.GetEnemiesInRangeExcept(
-			GetSpawnPosition(), m_TypedPowerData.m_DamageZoneDiameter, m_EnemiesHit);
+			m_RocketFX.transform.position, m_TypedPowerData.m_DamageZoneDiameter, m_EnemiesHit);
 
 		foreach (var i in enemiesHit)
 		{
@@ -135,6 +133,7 @@ public class RocketshipPower : Power
 	{
 		yield return new WaitForSeconds(TAKEOFF_DAMAGE_TIME);
 		m_SlowCollider.enabled = false;
+		MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(TAKEOFF_SOUND, m_RocketFX.transform, 1f);
 		
 		float timer = 0f;
 		while(timer < FIRE_DURATION)
