@@ -341,7 +341,7 @@ public class Rogul : ForbiddenBoss
 				case FORBIDDEN_BOSS_PHASE.PHASE_THREE:
 					destinationCount = 3;
 				StartCoroutine(CreateStonePath(transform.position, directions[1], m_StonePathDamage));
-				StartCoroutine(CreateStonePath(transform.position, directions[0], m_StoneShardDamage));
+				StartCoroutine(CreateStonePath(transform.position, directions[0], m_StonePathDamage));
 				StartCoroutine(CreateStonePath(transform.position, directions[2], m_StonePathDamage));
 				break;
 				default:
