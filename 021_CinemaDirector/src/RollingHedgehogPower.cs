@@ -82,12 +82,9 @@ public class RollingHedgehogPower : Power
             m_CanDash = false;
             Dash();
 
-            // With a real target the next dash is started by the collision; with no target it is
-            // started by CheckDistance after the cooldown.
-            if(m_Target == null)
-            {
-                StartCoroutine("CheckDistance");
-            }
+            // The next dash is started by CheckDistance after the cooldown; a collision with the
+            // real target replaces it with the redash cooldown.
+            StartCoroutine("CheckDistance");
         }
     }
 
@@ -137,8 +134,7 @@ public class RollingHedgehogPower : Power
         m_NewEulerAngle = mCaster.transform.eulerAngles;
         float time = 0;
         float timeNeeded = m_PowerData.m_SpinAccelarationTime;
-        // Input stays disabled for the whole power; ManagePowerDone turns it back on only if
-        // m_Sampler was set.
+        // Input stays disabled for the whole power; ManagePowerDone turns it back on.
         mCaster.IsListeningInput = false;
 
         // Disable physic collision with knight
@@ -271,6 +267,7 @@ public class RollingHedgehogPower : Power
 
                 m_Target = null;
 
+                StopCoroutine("CheckDistance");
                 StartCoroutine("WaitAndReDash");
             }
             else if (temp != m_Target)
@@ -325,8 +322,8 @@ public class RollingHedgehogPower : Power
         if (m_Sampler != null)
         {
             m_Sampler.OnCollisionStart -= OnCollisionStart;
-            mCaster.IsListeningInput = true;
         }
+        mCaster.IsListeningInput = true;
 
         if(m_LoopSFX != null)
         {
