@@ -407,7 +407,7 @@ public class Roog : ForbiddenBoss
                     m_SwimLoop_SFX.FadeIn(1.0f);
                 }
             }
-            else
+            else if (m_SwimInProgress)
             {
                 // Fixed step per FixedUpdate, so the spiral completes in m_SwimDuration seconds
                 // regardless of frame rate.
