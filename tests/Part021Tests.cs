@@ -150,6 +150,34 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // Issue 42: a sign-in whose cloud read fails (no connection, not a missing save) loads the local save and leaves the
+    // unread cloud save alone: the saves after it stay local.
+    [Fact]
+    public void ACloudReadThatFailsAtTheSignInKeepsTheAccountsCloudSave()
+    {
+        using (GameServers vServers = StartServers())
+        {
+            BootDevice("Part021DeviceA");
+            SignIn("player-1");
+            InventoryManager.Instance.AddEarnedBlueprint("BlueprintA", 2);
+            SaveGame();
+            string vCloudSave = Path.Combine(Path.Combine(Path.Combine(TEMP, "Part021Saves"), "player-1"), "save.txt");
+            string vCloud = File.ReadAllText(vCloudSave);
+
+            BootDevice("Part021DeviceB");
+            WebRedirect.Clear();
+            WebRedirect.Add(Where2GoManager.Instance.GameServerURL + "/save/v2", "http://127.0.0.1:1/save/v2");
+            WebRedirect.Add("https://", vServers.PingUrl + "/");
+            SignIn("player-1");
+            EngineLoop.Step(60);
+            WebRedirect.Clear();
+            WebRedirect.Add("https://", vServers.PingUrl + "/");
+            SaveGame();
+
+            Assert.Equal(vCloud, File.ReadAllText(vCloudSave));
+        }
+    }
+
     // G04 (issue 40): both devices hold the staff combo that the power grid adds; the sign-in's merge keeps it once, in row 1.
     [Fact]
     public void TheStaffComboOfBothDevicesIsKeptOnceWhenTheirSavesMerge()

@@ -311,10 +311,10 @@ internal class SaveManager : MonoSingleton<SaveManager>
                         {
                             this.m_LocalStorage.DeleteGuestSaveGame();
                         }
-                        // Marks the cloud as read so later saves may write to it; SaveGameData
-                        // refuses cloud writes until this is set, which keeps an unread cloud save
-                        // from being overwritten.
-                        this.m_IsCloudSaveLoaded = true;
+                        // Marks the cloud as read, when the read succeeded or found no file, so
+                        // later saves may write to it; SaveGameData refuses cloud writes until this
+                        // is set, which keeps an unread cloud save from being overwritten.
+                        this.m_IsCloudSaveLoaded = aCloudResult == EAsyncResult.SUCCESS || aCloudResult == EAsyncResult.FILE_NOT_FOUND;
                         // Forces a save after loading so the merged or upgraded result reaches
                         // both storages.
                         this.m_NeedSaveToRefreshCloudData = true;
@@ -932,6 +932,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
         if (this.mOfflineData != null)
         {
             saveGameData = this.ReadSaveData(this.mOfflineData, this.mOfflineUserName);
+            this.UpdateSaveDataFromOlderVersions(saveGameData);
         }
         else
         {
