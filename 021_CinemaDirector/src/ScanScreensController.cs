@@ -621,13 +621,19 @@ public class ScanScreensController : MonoBehaviour
                     m_CharacterSoundbanks.AddRange(enemyData.SoundBankToLoad);
                     yield return StartCoroutine(CombatTransitionManager.Instance.LoadSoundBank(enemyData.SoundBankToLoad, SoundCategory.SFX.ToString()));
 
-                    // Add throws if two enemy types share a visual or preload object, unlike the
-                    // ContainsKey check in AddKnightFXToPool.
-                    quantityByPool.Add(enemyData.VisualReference, 1);
+                    // A visual or preload object shared by two enemy types is pooled once at its
+                    // first quantity, like the ContainsKey check in AddKnightFXToPool.
+                    if (!quantityByPool.ContainsKey(enemyData.VisualReference))
+                    {
+                        quantityByPool.Add(enemyData.VisualReference, 1);
+                    }
 
                     foreach (PreloadingData preloadingData in enemyData.ToPreload)
                     {
-                        quantityByPool.Add(preloadingData.Object, preloadingData.Quantity);
+                        if (!quantityByPool.ContainsKey(preloadingData.Object))
+                        {
+                            quantityByPool.Add(preloadingData.Object, preloadingData.Quantity);
+                        }
                     }
                 }
             }
@@ -763,6 +769,11 @@ public class ScanScreensController : MonoBehaviour
             if (aWave.DelayBetweenSpawn > 0)
             {
                 yield return new WaitForSeconds(aWave.DelayBetweenSpawn);
+
+                if (!MonoSingleton<EnemySpawnManager>.Instance.IsFightOngoing)
+                {
+                    yield break;
+                }
             }
         }
 
