@@ -662,7 +662,7 @@ public class Scanner : MonoBehaviour
 	private void OnApplicationPause(bool aPauseStatus)
 	{
 		if (!m_CurrentlyScanning)
-			m_WorldCamera.enabled = aPauseStatus;
+			m_WorldCamera.enabled = !aPauseStatus;
 	}
 
 	private void OnApplicationFocus(bool state)
