@@ -35,6 +35,8 @@ public class ScreamingShatterPower : Power
 
     private Vector3 m_SpawnPoint;
 
+    private bool m_HasSetImmunity;
+
     #endregion
 
     #region Public Methods
@@ -187,6 +189,7 @@ public class ScreamingShatterPower : Power
         }
 
         m_PowerCaster.IsInvincible = true;
+        m_HasSetImmunity = true;
     }
 
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
@@ -217,11 +220,12 @@ public class ScreamingShatterPower : Power
             m_IconAnimator.SetTrigger("Out");
         }
 
-        if (m_PowerCaster != null)
+        if (m_PowerCaster != null && m_HasSetImmunity)
         {
-            // Clears invincibility whether or not it was set by this power.
+            // Clears invincibility only when it was set by this power.
             m_PowerCaster.IsInvincible = false;
         }
+        m_HasSetImmunity = false;
     }
 
     #endregion
