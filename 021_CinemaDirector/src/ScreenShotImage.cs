@@ -94,6 +94,11 @@ public class ScreenShotImage : MonoBehaviour
 
     public void OnResolutionChanged()
     {
+        if (!isActiveAndEnabled)
+        {
+            return;
+        }
+
         ClearScreenShot();
         TakeScreenShot();
     }
