@@ -53,6 +53,7 @@ public class ScurrierWarrior : EnemyController
         // The data must be set before the resets below, since they all read from it.
         mVisualReference = GetComponent<ScurrierWarriorVisualReference>();
         mData = GetEnemyData() as ScurrierWarriorData;
+        m_HitStrenght = mData.HitStrengthResistance;
         ResetWhirlwindDamageLoop();
         RandomizeAttackCoolDown();
         ResetWhirlWindCoolDown();
