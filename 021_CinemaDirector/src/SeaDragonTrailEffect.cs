@@ -94,7 +94,8 @@ public class SeaDragonTrailEffect : TrailEffect
             main.startLifetime = duration;
         }
 
-        return MonoSingleton<FXManager>.Instance.PlayFX(m_ColliderRData, m_TimeEndPower, "Power", m_TimeEndPower, false);
+        float powerTimeLeft = m_TimeEndPower - Time.time;
+        return MonoSingleton<FXManager>.Instance.PlayFX(m_ColliderRData, powerTimeLeft, "Power", powerTimeLeft, false);
     }
 
     /// <summary>
