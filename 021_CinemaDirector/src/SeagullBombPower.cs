@@ -42,6 +42,7 @@ public class SeagullBombPower : Power
         // Init Dot Data
         m_DotData = new DamageOverTimeData();
         m_DotData.HitFrequency = m_TypedPowerData.m_DotAttackFrequence;
+        m_DotData.m_Duration = m_TypedPowerData.m_BlindAndDotDuration;
         m_DotData.m_PowerColor = mPowerData.PowerColor;
         m_DotData.m_HitData = dotDamageData;
         m_DotData.m_PowerElement = mPowerData.m_PowerElement;
