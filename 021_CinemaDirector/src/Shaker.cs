@@ -16,7 +16,17 @@ public class Shaker : MonoBehaviour
     private float m_StartMagnitude;
     private float m_EndMagnitude;
     private bool mIsShaking;
+    private Vector3 m_OriginalPos;
 
+
+    private void OnDisable()
+    {
+        if (mIsShaking)
+        {
+            transform.position = m_OriginalPos;
+            mIsShaking = false;
+        }
+    }
 
     private void OnEnable()
     {
@@ -35,6 +45,7 @@ public class Shaker : MonoBehaviour
         float elapsed = 0.0f;
      
         Vector3 originalPos = transform.position;
+        m_OriginalPos = originalPos;
         mIsShaking = true;
 
         // A zero duration skips the loop entirely. The object is then only reset to its original
