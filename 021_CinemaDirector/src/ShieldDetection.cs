@@ -417,6 +417,9 @@ public class ShieldDetection
             }
         }
 
+        if (oi < 3)
+            return false;
+
         // Squaring the yaw difference avoids an absolute value, so the bands compare magnitudes: a
         // difference of 120 degrees gives 14400, inside the first band, and 240 degrees gives
         // 57600, inside the second. Any pair outside both bands fails the combo.
