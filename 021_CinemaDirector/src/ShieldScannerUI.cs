@@ -63,6 +63,8 @@ public class ShieldScannerUI : UIScreen
 
 	public RData m_ElementComparisonTable;
 	private RectTransform mShieldTargetFrameTransform;
+	private Vector3 mPowerNameBasePos;
+	private bool mPowerNameBasePosSet = false;
 
 	private const string VIDEO_NAME = "Touchpoint_6";
 	private const int MAX_RANDOM_VIDEO = 6;
@@ -199,10 +201,16 @@ public class ShieldScannerUI : UIScreen
 		else
 		{
 			m_PowerName.text = aPowerData.m_PowerNameLocID.Text.ToUpper();
+			RectTransform rt = m_PowerName.rectTransform;
+			if (!mPowerNameBasePosSet)
+			{
+				mPowerNameBasePos = rt.localPosition;
+				mPowerNameBasePosSet = true;
+			}
+			rt.localPosition = mPowerNameBasePos;
 			if (aPowerData.m_IsMerlokPower)
 			{
-				RectTransform rt = m_PowerName.rectTransform;
-				rt.localPosition = rt.localPosition + Vector3.up * OFFSET_MERLOKPOWER_NAME;
+				rt.localPosition = mPowerNameBasePos + Vector3.up * OFFSET_MERLOKPOWER_NAME;
 			}
 
 			PowerColorData pColorData = EPowerColorMap.GetPowerColorData(aPowerData.PowerColor);
