@@ -17,7 +17,7 @@ public class ShieldsContourMarkerEventHandler : MonoBehaviour, IContourMarkerTra
     float mLastAutoFocusTimeDone = 0.0f;
     /// <summary>
     /// Count of shields the scanner accepted; incremented on accepted detection and decremented on
-    /// every loss, so it can go below zero if a loss arrives for a rejected marker.
+    /// the loss of a marker that was not still pending.
     /// </summary>
     int m_ShieldDetected = 0;
     /// <summary>
@@ -102,10 +102,14 @@ public class ShieldsContourMarkerEventHandler : MonoBehaviour, IContourMarkerTra
     public void OnContourMarkerLost(ContourMarker aContourMarker)
     {
         DebugNex.Log("Contour Marker Lost: MarkerID=" + aContourMarker.MarkerID);
+        bool aWasPending = m_PendingContourMarkerResult != null && m_PendingContourMarkerResult.ContourMarker.MarkerID == aContourMarker.MarkerID;
         m_PendingContourMarkerResult = null;
         mShieldScanner.OnShieldLost(aContourMarker.MarkerID);
 
-        --m_ShieldDetected;
+        if (!aWasPending)
+        {
+            --m_ShieldDetected;
+        }
     }
     void AutoFocus()
     {
