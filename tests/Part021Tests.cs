@@ -1188,6 +1188,26 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, InventoryManager.Challenge.GetStudsQuantity((StudsShopItemData)vItem.m_ShopItemData));
     }
 
+    // Issue 42: a shop item bought on one device only stays bought when that device's save merges with the other's, whichever of
+    // the two (local or cloud) bought it.
+    [Fact]
+    public void AShopItemBoughtOnOneDeviceOnlyStaysBoughtWhenTheSavesMerge()
+    {
+        Func<bool, SaveGameData> vSave = aOwned =>
+        {
+            SaveGameData vData = new SaveGameData();
+            vData.m_ShopProgressionData.Add(new ShopProgressionData());
+            vData.m_ShopProgressionData[0].m_ItemsProgression.Add(new ShopItemProgressionData { m_ItemIndex = 3, m_Owned = aOwned });
+            return vData;
+        };
+        foreach (bool vBoughtLocally in new[] { true, false })
+        {
+            SaveGameData vMerged = new SaveGameData();
+            ShopManager.Instance.MergeSaveGameData(vSave(vBoughtLocally), vSave(!vBoughtLocally), vMerged);
+            Assert.True(vMerged.m_ShopProgressionData[0].m_ItemsProgression[0].m_Owned);
+        }
+    }
+
     [Fact]
     public void TheWorldMapFortrexButtonOpensTheFortrexMenuAndStopsTheFortrex()
     {

@@ -353,7 +353,7 @@ public class ShopManager : MonoSingleton<ShopManager>, ISavedGameDataApplicator
 		UnregisterTimer();
 		RegisterTimer();
 
-		if (aSaveData.m_ShopProgressionData != null)
+		if (aSaveData.m_ShopProgressionData != null && !wasTimerHoured && !wasTimerMinuted)
 		{
 			List<ShopProgressionData> lShopProgressionDatas = aSaveData.m_ShopProgressionData;
 
@@ -559,6 +559,10 @@ public class ShopManager : MonoSingleton<ShopManager>, ISavedGameDataApplicator
 		{
 			aMergedSaveData.m_ShopProgressionData.AddRange(aLocalSaveData.m_ShopProgressionData);
 		}
+		else
+		{
+			aMergedSaveData.m_ShopProgressionData.AddRange(aCloudSaveData.m_ShopProgressionData);
+		}
 
 		List<ShopProgressionData> nShopProgressionLocalData = aLocalSaveData.m_ShopProgressionData;
 		List<ShopProgressionData> nShopProgressionRemoteData = aCloudSaveData.m_ShopProgressionData;
@@ -597,7 +601,7 @@ public class ShopManager : MonoSingleton<ShopManager>, ISavedGameDataApplicator
 
 							if(nItemMerged != null)
 							{
-								nItemMerged.m_Owned = nItemToBeMerged.m_Owned && nItemMerged.m_Owned;
+								nItemMerged.m_Owned = nItemToBeMerged.m_Owned || nItemMerged.m_Owned;
 								nItemMerged.m_ItemIndex = nItemToBeMerged.m_ItemIndex;
 							}
 						}
