@@ -1407,6 +1407,25 @@ public class Part021Tests : IDisposable
         Assert.False(lGoblin.gameObject.activeInHierarchy);
     }
 
+    // Issue 42: a gradual shrink on a goblin that ends before the goblin has finished shrinking: the goblin gets its size and
+    // defence back and the effect goes.
+    [Fact]
+    public void AShrinkEndedBeforeTheGoblinHasShrunkGivesItsSizeAndDefenceBack()
+    {
+        SpawnClayAgainst(EEnemy.GOBLIN);
+        EnemyController lGoblin = EnemySpawnManager.Instance.CreateEnemy(EEnemy.GOBLIN, new Vector3(-1.5f, 0f, 0f));
+        EngineLoop.Step(30);
+        Vector3 lScale = lGoblin.VisualTransform.localScale;
+        int lDefense = lGoblin.Stats.Defense;
+        ShrinkEffect lShrink = lGoblin.AddStatusEffect<ShrinkEffect>();
+        lShrink.Init(new ShrinkEffectData { m_Target = lGoblin, m_IsKnight = false, m_Duration = 0.1f, m_ScaleMultiplier = lScale * 0.5f,
+            m_ScaleSpeed = lScale * 0.01f, m_DefenseMultiplier = 1f, m_StatusClass = typeof(ShrinkEffect) });
+        EngineLoop.Step(60);
+        Assert.True(lGoblin.GetComponent<ShrinkEffect>() == null);
+        Assert.Equal(lScale, lGoblin.VisualTransform.localScale);
+        Assert.Equal(lDefense, lGoblin.Stats.Defense);
+    }
+
     // G48-G49: a kamikaze goblin spawned by Clay runs at him and blows up: its explosion comes from the effects its data
     // preloads, it hurts Clay, and the goblin goes back to its pool.
     [Fact]

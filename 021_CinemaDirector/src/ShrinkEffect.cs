@@ -106,10 +106,13 @@ public class ShrinkEffect : StatusEffect
 
     IEnumerator Grow()
     {
-        // If shrinking never finished, nothing regrows here and Grow ends without restoring stats
-        // or destroying itself.
+        // If shrinking never finished, it is stopped and scale and stats are restored at once
+        // before the effect is removed.
         if(!m_HasShrink)
         {
+            StopCoroutine("Shrink");
+            yield return null;
+            InstantGrow();
             yield break;
         }
 
