@@ -143,9 +143,10 @@ public class SilkSpiderPower : Power
             }
             else
             {
-                // Removing inside the forward loop shifts the next element into slot i, so that
-                // enemy is skipped this pass.
+                // Removing inside the forward loop shifts the next element into slot i, so the
+                // index is stepped back to visit that enemy this pass.
                 m_PoisonnedEnemies.Remove(m_PoisonnedEnemies[i]);
+                --i;
                 CheckForcePowerDone();
             }
         }
