@@ -161,6 +161,7 @@ public class SilverPegasusPower : Power
                                                           m_TypedPowerData.m_HitGroundSFX
         }));
         // Landing is detected through the crowd-control behaviour finishing, not through a timer.
+        aEnemy.CrowdControlledBehaviorDone -= OnBehaviourDone;
         aEnemy.CrowdControlledBehaviorDone += OnBehaviourDone;
     }
 
