@@ -64,6 +64,7 @@ public class SinglePowerActivation : GenericPowerActivation
 		mAnimator.ResetTrigger("PowerShieldShoot");
 		mAnimator.ResetTrigger("PowerSwordRaise");
 		mAnimator.ResetTrigger("PowerGroundPound");
+		mAnimator.ResetTrigger("PowerDragonStrike");
 
 		mAnimator.SetTrigger("PowerCanceled");
 		base.EndPowerActivation();
