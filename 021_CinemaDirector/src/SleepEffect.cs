@@ -16,11 +16,13 @@ public class SleepEffect : CrowdControlEffect
     Transform m_Transform;
     Vector3 m_StartingScale;
     PlayingFX mFX;
+    StatusEffectData mSleepData;
 
     public override void Init(StatusEffectData aData)
     {
         base.Init(aData);
 
+        mSleepData = aData;
         m_Transform = m_Controller.VisualTransform;
 
         // When another running sleep is already on this character, this new one only extends it
@@ -146,6 +148,15 @@ public class SleepEffect : CrowdControlEffect
         {
             mDuration = aNewDuration;
             mTimeLeft = aNewDuration;
+
+            m_Controller.ReleaseCrowdControl("Asleep");
+            m_Controller.GetCrowdControlled(
+                new CrowdControlledInfo("Asleep", typeof(StunBehavior), ECrowdControlPriority.STUNNED, mSleepData.m_PowerColor,
+                    new CrowdControlParams
+                    {
+                        m_Duration = aNewDuration
+                    })
+            );
         }
 
         StopCoroutine("Awaken");
