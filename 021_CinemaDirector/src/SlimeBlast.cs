@@ -81,6 +81,7 @@ public class SlimeBlastBall : DirectProjectile
     CharacterController m_Thrower;
     LayerMaskConstants m_HitMask;
     SlimeBlastData m_Data;
+    bool m_HasBlasted;
 
 
     public void Init( CharacterController aThrower, LayerMaskConstants aHitMask )
@@ -91,6 +92,7 @@ public class SlimeBlastBall : DirectProjectile
         m_Data = PowerUtil.GetPowerData( EPower.SLIME_BLAST ).SpecificData as SlimeBlastData;
         m_Thrower = aThrower;
         m_HitMask = aHitMask;
+        m_HasBlasted = false;
         StopCoroutine( "FailSafeKill" );
         StartCoroutine( "FailSafeKill" );
     }
@@ -147,6 +149,9 @@ public class SlimeBlastBall : DirectProjectile
         // blast off.
         if( ( ( 1 << aOther.gameObject.layer ) & ( int ) m_HitMask ) == 0 )
             return; // it isn't our wanted Layers
+        if( m_HasBlasted )
+            return; // this ball already hit its enemies
+        m_HasBlasted = true;
 
         // find enemies near the ball
         List<CharacterController> enemiesInRange = CombatEnemyUtil.GetCharactersInRange( transform.position, m_Data.m_SlimeHitRadius, ( int ) m_HitMask );
