@@ -92,7 +92,7 @@ public class SoundConjuration : ComboPowerConjuration
 		{
 			MonoSingleton<OptionsManager>.Instance.UpdateMusicVolume(m_MusicVolume, true);
 		}
-		else if(m_PowerData.m_Category != MonoSingleton<ComboPowerManager>.Instance.GetBehaviorComboCategory ||
+		else if(m_PowerData.m_Category != MonoSingleton<ComboPowerManager>.Instance.GetBehaviorComboCategory &&
 			m_PowerData.m_Category != MonoSingleton<ComboPowerManager>.Instance.GetOutcomeComboCategory) 
 			MonoSingleton<OptionsManager>.Instance.UpdateMusicVolume(m_MusicVolume, true);
     }
