@@ -1426,6 +1426,33 @@ public class Part021Tests : IDisposable
         Assert.Equal(lDefense, lGoblin.Stats.Defense);
     }
 
+    // Issue 42: a goblin under another caster's damage over time walks into Clay's Sour Strike trail, out and in again: the other
+    // effect keeps running, and the trail's own effect is replaced, not doubled.
+    [Fact]
+    public void TheSourStrikeTrailLeavesAnotherCastersDamageOverTimeAndReplacesItsOwn()
+    {
+        KnightController lKnight = SpawnClayAgainst(EEnemy.GOBLIN);
+        EnemyController lGoblin = EnemySpawnManager.Instance.CreateEnemy(EEnemy.GOBLIN, new Vector3(-1.5f, 0f, 0f));
+        EngineLoop.Step(30);
+        DamageOverTimeEffect lOther = lGoblin.AddStatusEffect<DamageOverTimeEffect>();
+        lOther.Init(new DamageOverTimeData { HitFrequency = 1f, m_HitData = new HitData(1, lGoblin), m_Caster = lGoblin, m_StatusClass = typeof(DamageOverTimeEffect) });
+
+        // The trail as SourStrikePower starts it once the fight has loaded its data, but for its colliders and smoke.
+        System.Collections.IEnumerator lLoad = PowerUtil.GetPowerData(EPower.SOUR_STRIKE).LoadSpecificPowerData();
+        while (lLoad.MoveNext()) { }
+        BindingFlags lAny = BindingFlags.NonPublic | BindingFlags.Instance;
+        SourStrikeTrailEffect lTrail = lKnight.AddStatusEffect<SourStrikeTrailEffect>(EPowerColor.NONE, true);
+        typeof(SourStrikeTrailEffect).GetField("m_Data", lAny).SetValue(lTrail, new SourStrikeTrailEffectData { m_HitFrequency = 1f, m_HitDamage = new HitData(1, lKnight) });
+        typeof(StatusEffect).GetField("m_Caster", lAny).SetValue(lTrail, lKnight);
+        typeof(TrailEffect).GetField("m_CharacterOnTrailList", lAny).SetValue(lTrail, new System.Collections.Generic.List<CharacterController>());
+
+        lTrail.OnCharacterEnterTrailCollider(lGoblin);
+        lTrail.OnCharacterLeavesTrailCollider(lGoblin);
+        lTrail.OnCharacterEnterTrailCollider(lGoblin);
+        Assert.False(lOther.IsDestroyed);
+        Assert.Single(lGoblin.GetComponents<DamageOverTimeEffect>().Where(aEffect => aEffect.Caster == lKnight && !aEffect.IsDestroyed));
+    }
+
     // G48-G49: a kamikaze goblin spawned by Clay runs at him and blows up: its explosion comes from the effects its data
     // preloads, it hurts Clay, and the goblin goes back to its pool.
     [Fact]

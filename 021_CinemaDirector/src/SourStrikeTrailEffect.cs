@@ -108,7 +108,7 @@ public class SourStrikeTrailEffect : TrailEffect
 
     protected override void CharacterEnteredTrail(CharacterController aEnemy)
     {
-        DamageOverTimeEffect lDamageOverTimeEffect = aEnemy.GetComponent<DamageOverTimeEffect>();
+        DamageOverTimeEffect lDamageOverTimeEffect = aEnemy.GetComponents<DamageOverTimeEffect>().FirstOrDefault(aEffect => aEffect.Caster == m_Caster);
         if (lDamageOverTimeEffect != null)
         {
             if (lDamageOverTimeEffect != null)
