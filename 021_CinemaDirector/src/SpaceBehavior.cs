@@ -15,6 +15,7 @@ public class SpaceBehavior : ComboPowerBehavior
 	private SpaceBehaviorData m_TypedData = null;
 	private List<SpaceBehaviorProjectile> m_ProjectileList = null;
 	private List<CharacterController> m_EnemiesInEffectZone = null;
+	private Dictionary<CharacterController, DamageOverTimeEffect> m_AddedDoTEffects = new Dictionary<CharacterController, DamageOverTimeEffect>();
 	private SpaceBehaviorEffectZone m_EffectZone = null;
 	private Coroutine m_Cooldown = null;
 	private HitData m_HitData = null;
@@ -93,6 +94,7 @@ public class SpaceBehavior : ComboPowerBehavior
 			lDoTData.m_PowerColor = m_PowerData.PowerColor;
 			lDoTData.m_PowerElement = m_PowerData.m_PowerElement;
 			lDoTEffect.Init(lDoTData);
+			m_AddedDoTEffects[a_Enemy] = lDoTEffect;
 		}
 	}
 	
@@ -112,9 +114,17 @@ public class SpaceBehavior : ComboPowerBehavior
 	
 	private void RemoveDoTEffect(CharacterController a_Enemy)
 	{
+		DamageOverTimeEffect lAddedEffect;
+		
+		if (!m_AddedDoTEffects.TryGetValue(a_Enemy, out lAddedEffect))
+		{
+			return;
+		}
+		
+		m_AddedDoTEffects.Remove(a_Enemy);
 		DamageOverTimeEffect lDoTEffect = a_Enemy.GetComponent<DamageOverTimeEffect>();
 		
-		if (lDoTEffect != null)
+		if (lDoTEffect != null && lDoTEffect == lAddedEffect)
 		{
 			lDoTEffect.EndEffect();
 		}
