@@ -24,7 +24,7 @@ public class SpaceOutcomeProjectile : UnityBehaviour, IPoolableObject
 		m_Duration = a_Duration;
 		m_Fx = a_Fx;
 		// Casts from the child FX toward the root, along the fall line.
-		Vector3 lDirection = (m_FxReference.ChildFx.transform.position - transform.position).normalized;
+		Vector3 lDirection = (transform.position - m_FxReference.ChildFx.transform.position).normalized;
 		RaycastHit lRaycastHit;
 		bool lLanded = Physics.Raycast(m_FxReference.ChildFx.transform.position, lDirection, out lRaycastHit, RAYCAST_MAX_DISTANCE, 1 << 16);
 		// The crack child is shown only when the raycast finds nothing.
