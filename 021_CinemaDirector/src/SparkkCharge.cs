@@ -620,6 +620,10 @@ public class SparkkCharge : MonoBehaviour
         m_Animator.SetBool(CHANGE_DIRECTION_LEFT_ANIMFLAG, false);
         m_Animator.SetBool(CHANGE_DIRECTION_DONE_ANIMFLAG, true);
         m_StateMachine.SetState(eSparkkChargeState.Idle);
+        if (!m_SparkkHooked)
+        {
+            HookSparkk();
+        }
         //stop walk loop sfx
         GameAudioManager.Instance.StopSound(SPARKK_CHARGE_WALK_LOOP_SFX);
     }
@@ -734,6 +738,7 @@ public class SparkkCharge : MonoBehaviour
         if (m_AnticipationFX != null)
         {
             m_AnticipationFX.AddToPool();
+            m_AnticipationFX = null;
         }
     }
 
@@ -776,6 +781,7 @@ public class SparkkCharge : MonoBehaviour
         }
 
         m_EmpoweredSparkkFX.AddToPool();
+        m_EmpoweredSparkkFX = null;
     }
 
     /// <summary>
