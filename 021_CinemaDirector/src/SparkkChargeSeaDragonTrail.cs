@@ -25,6 +25,9 @@ public class SparkkChargeSeaDragonTrail : MonoBehaviour, ITrailCollision
 
     private Coroutine m_DropColliderCoroutine;
     private Coroutine m_SeaDragonWaveCoroutine;
+
+    // How many trail colliders each character is currently inside.
+    private Dictionary<CharacterController, int> m_CharactersInTrail = new Dictionary<CharacterController, int>();
     #endregion
 
     #region Public Methods
@@ -43,6 +46,7 @@ public class SparkkChargeSeaDragonTrail : MonoBehaviour, ITrailCollision
             m_TrailCollidersPlayingFX.Clear();
         }
 
+        m_CharactersInTrail.Clear();
         m_Caster = aCaster;
         m_Data = aData;
         m_SeaDragonWaveHitData = aWaveHitData;
@@ -218,6 +222,10 @@ public class SparkkChargeSeaDragonTrail : MonoBehaviour, ITrailCollision
             return;
         }
 
+        int sEnterCount;
+        m_CharactersInTrail.TryGetValue(aCharacter, out sEnterCount);
+        m_CharactersInTrail[aCharacter] = sEnterCount + 1;
+
         // Only adds a slow when the character has none, so overlapping colliders do not stack it.
         ChangeGlobalSpeedEffect sChangeGlobalSpeed = aCharacter.GetComponent<ChangeGlobalSpeedEffect>();
 
@@ -243,6 +251,14 @@ public class SparkkChargeSeaDragonTrail : MonoBehaviour, ITrailCollision
         {
             return;
         }
+
+        int sCount;
+        if (m_CharactersInTrail.TryGetValue(aCharacter, out sCount) && sCount > 1)
+        {
+            m_CharactersInTrail[aCharacter] = sCount - 1;
+            return;
+        }
+        m_CharactersInTrail.Remove(aCharacter);
 
         // Ends any ChangeGlobalSpeedEffect on the character, including one this trail did not add.
         ChangeGlobalSpeedEffect sChangeGlobalSpeed = aCharacter.gameObject.GetComponent<ChangeGlobalSpeedEffect>();
@@ -296,6 +312,7 @@ public class SparkkChargeSeaDragonTrail : MonoBehaviour, ITrailCollision
         }
 
         // Only the controlled knight has its slow removed here.
+        m_CharactersInTrail.Clear();
         OnCharacterLeavesTrailCollider(CombatManager.Instance.GetControlledKnight());
         ClearTrailCollider();
     }
