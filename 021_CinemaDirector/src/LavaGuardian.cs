@@ -94,8 +94,9 @@ public class LavaGuardian : EnemyController
     {
         base.OnUpdateMoving();
 
-        // Assumes a target is set while moving; there is no null check here, unlike the idle
-        // update.
+        if (m_Target == null)
+            return;
+
         float distance = Vector3.Distance(transform.position, m_Target.transform.position);
 
         // Ready to attack only counts inside melee range, so in practice this stops the move once

@@ -93,6 +93,8 @@ public class SpiderFireshifter : EnemyController
     protected override void OnUpdateMoving()
     {
         base.OnUpdateMoving();
+        if (m_Target == null)
+            return;
 
         float distance = Mathf.Pow(this.transform.position.x - m_Target.transform.position.x, 2) 
             + Mathf.Pow(this.transform.position.z - m_Target.transform.position.z, 2);

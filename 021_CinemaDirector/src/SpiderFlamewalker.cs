@@ -97,6 +97,9 @@ public class SpiderFlamewalker : EnemyController
     {
         base.OnUpdateMoving();
 
+        if (m_Target == null)
+            return;
+
         float distance = Vector3.Distance(transform.position, m_Target.transform.position);
 
         // Strictly less than, while idle moves on strictly greater, so exactly 4 stays idle.
