@@ -66,7 +66,8 @@ public class SpiritBehaviorReturnHeal : UnityBehaviour, IPoolableObject
 
     public void OnEnterPool()
     {
-        // The collision handler is not removed here, only on a hit.
+        // The collision handler is removed here as well as on a hit.
+        mSampler.OnCollisionStart -= OnHitMech;
         StopCoroutine("MakeProjectileTravel");
     }
 
