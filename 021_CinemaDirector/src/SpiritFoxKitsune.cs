@@ -33,6 +33,7 @@ public class SpiritFoxKitsune : UnityBehaviour, IPoolableObject
     private HitData m_HitData = null;
     private StateMachineGame m_StateMachine = null;
     private bool m_IsAttacking = false;
+    private Coroutine m_AttackRoutine = null;
     private float m_Timer = 0;
 
     #region Unity Methods
@@ -41,6 +42,7 @@ public class SpiritFoxKitsune : UnityBehaviour, IPoolableObject
     {
         m_Data = aData;
         m_Caster = aCaster;
+        m_IsAttacking = false;
 
         InitStateMachine();
 
@@ -111,16 +113,24 @@ public class SpiritFoxKitsune : UnityBehaviour, IPoolableObject
     private void OnExitAttack()
     {
         m_IsAttacking = false;
-        // StopCoroutine given a fresh Attack() enumerator does not stop the running instance. The
-        // leap keeps going until it calls SetState itself.
-        StopCoroutine(Attack());
+        // Stops the running leap through its stored handle.
+        StopAttackRoutine();
+    }
+
+    private void StopAttackRoutine()
+    {
+        if (m_AttackRoutine != null)
+        {
+            StopCoroutine(m_AttackRoutine);
+            m_AttackRoutine = null;
+        }
     }
 
     private void OnUpdateAttack()
     {
         if (m_CurrentTarget != null && m_CurrentTarget.IsDead())
         {
-            StopCoroutine(Attack());
+            StopAttackRoutine();
             m_StateMachine.SetState(EFoxState.ORBIT);            
         }
     }
@@ -180,8 +190,8 @@ public class SpiritFoxKitsune : UnityBehaviour, IPoolableObject
     private void OnEnterAttack()
     {
         m_IsAttacking = true;
-        StopCoroutine(Attack());
-        StartCoroutine(Attack());
+        StopAttackRoutine();
+        m_AttackRoutine = StartCoroutine(Attack());
     }
 
     private void OnExitOrbit()
