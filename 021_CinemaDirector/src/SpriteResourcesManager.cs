@@ -188,8 +188,16 @@ public class SpriteResourcesManager : MonoSingleton<SpriteResourcesManager> {
 			return;
 		}
 		
-		// Goes through the sprite's texture, so it releases whichever entry first matches that
-		// texture, not necessarily the entry for this sprite.
+		// Releases the entry holding this sprite; falls back to its texture when no entry holds it.
+		foreach(KeyValuePair<string,TextureRefCountData> vPair in m_TexturesReference)
+		{
+			if(vPair.Value.m_Sprite == a_Sprite)
+			{
+				DeleteReference(vPair.Key);
+				return;
+			}
+		}
+		
 		DeleteReference(a_Sprite.texture);
 	}
 }
