@@ -15,8 +15,8 @@ public class LightBurstPower : Power
 	private LightBurstData m_TypedPowerData;
 	private HitData m_HitData;
 	/// <summary>
-	/// The fixed size of 5 limits m_NbOfPulses; the loops below read every slot, so fewer pulses
-	/// leave null entries.
+	/// Sized to m_NbOfPulses on each cast, so the loops below, which read every slot, find a pulse
+	/// in each.
 	/// </summary>
 	private PlayingFX[] m_ExplosionsGOArray = new PlayingFX[5];
 
@@ -57,6 +57,7 @@ public class LightBurstPower : Power
 
 	private void SpawnAllBursts()
 	{
+		m_ExplosionsGOArray = new PlayingFX[m_TypedPowerData.m_NbOfPulses];
 		// Example: 5 pulses give a step of 2π/5, about 72 degrees, and the random offset turns the
 		// whole ring.
 		float alpha = (2.0f * Mathf.PI) / m_TypedPowerData.m_NbOfPulses;

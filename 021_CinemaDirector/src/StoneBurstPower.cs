@@ -63,8 +63,8 @@ public class StoneBurstPower : Power
     private void SpawnAllBursts()
     {
         // Each burst sits on a circle around the caster at equal angular steps; with 5 pulses
-        // delta is 2π/5, about 72 degrees. The burst array holds 5 slots, so m_NbOfPulses must not
-        // exceed 5.
+        // delta is 2π/5, about 72 degrees. The burst array is sized to m_NbOfPulses on each cast.
+        m_ExplosionsGOArray = new PlayingFX[m_TypedPowerData.m_NbOfPulses];
         float delta = (Mathf.PI * 2f) / m_TypedPowerData.m_NbOfPulses;
         // A random rotation of the whole ring makes the bursts land at different angles on each
         // cast, while their spacing stays the same.
@@ -112,8 +112,8 @@ public class StoneBurstPower : Power
     {
         yield return new WaitForSeconds(m_TypedPowerData.m_ExplosionCooldown);
 
-        // Every slot of the array is read here, so every slot must hold a burst, which means
-        // m_NbOfPulses must equal the array length.
+        // Every slot of the array is read here; each holds a burst, since the array is sized to
+        // m_NbOfPulses.
         foreach (PlayingFX fx in m_ExplosionsGOArray)
         {
             // The diameter value is passed where a range is expected. An enemy inside the overlap
