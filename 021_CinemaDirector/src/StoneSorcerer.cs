@@ -442,10 +442,10 @@ public class StoneSorcerer : EnemyController
 	{
 		// move the stone sorcerer toward currentTarget
 		Vector3 pos = new Vector3(m_Target.transform.position.x, m_Target.transform.position.y, m_Target.transform.position.z);
-		// The position built from the target above is overwritten here. The result comes from the
-		// sorcerer's own position, passed through the CombatManager calls.
-		pos = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(Collider, transform.position, 1);
-		pos = MonoSingleton<CombatManager>.Instance.MoveIfOverWall(Collider, transform.position);
+		// The position built from the target above is passed through the CombatManager calls,
+		// which keep it inside the arena and off the walls.
+		pos = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(Collider, pos, 1);
+		pos = MonoSingleton<CombatManager>.Instance.MoveIfOverWall(Collider, pos);
 		// The sorcerer is placed FLY_UP_SPEED, that is 20 units, above the ground point, and
 		// gravity brings it down, since HideStoneSorcerer(false) turns gravity back on.
 		pos.y += FLY_UP_SPEED;
