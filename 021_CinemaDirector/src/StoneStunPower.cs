@@ -22,6 +22,8 @@ public class StoneStunPower : Power
     private float m_StunDuration = 0;
     private int m_ParalysisEffectsCount = 0;
     private HashSet<CharacterController> m_BeingTarggeted = new HashSet<CharacterController>();
+    private Coroutine m_CreateSpheresRoutine;
+    private Coroutine m_StopSpheresRoutine;
 
     //=========================================================================================
     public StoneStunPower()
@@ -59,7 +61,7 @@ public class StoneStunPower : Power
         m_StunDuration = mPowerData.SpecificData.m_IsDurationExpandable ? PowerUtil.GetDuration(m_TypedPowerData.m_PetrifiedDuration, mPowerData.PowerColor) : m_TypedPowerData.m_PetrifiedDuration;
 
         StopCoroutine(CreateAllSphere());
-        StartCoroutine(CreateAllSphere());
+        m_CreateSpheresRoutine = StartCoroutine(CreateAllSphere());
     }
 
     private IEnumerator CreateAllSphere()
@@ -87,7 +89,7 @@ public class StoneStunPower : Power
         // the last petrify to finish inside the power.
         float spheresAliveTime = m_TypedPowerData.Duration - m_TypedPowerData.m_PetrifiedDuration;
         spheresAliveTime = mPowerData.SpecificData.m_IsDurationExpandable ? PowerUtil.GetDuration(spheresAliveTime, mPowerData.PowerColor) : spheresAliveTime;
-        StartCoroutine(StopSpheresAfterDelay(spheresAliveTime));
+        m_StopSpheresRoutine = StartCoroutine(StopSpheresAfterDelay(spheresAliveTime));
 
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(CREATE_SPHERE_SFX);
 
@@ -181,6 +183,18 @@ public class StoneStunPower : Power
 
     protected override void ManagePowerDone(bool aIsPowerCanceled)
     {
+        if (m_CreateSpheresRoutine != null)
+        {
+            StopCoroutine(m_CreateSpheresRoutine);
+            m_CreateSpheresRoutine = null;
+        }
+
+        if (m_StopSpheresRoutine != null)
+        {
+            StopCoroutine(m_StopSpheresRoutine);
+            m_StopSpheresRoutine = null;
+        }
+
         if (m_LoopSFX != null)
             m_LoopSFX.Stop();
 
