@@ -14,6 +14,8 @@ public class StormDragonTrailEffect : TrailEffect
 
     List<CharacterController> m_HitterEnemyList = new List<CharacterController>();
 
+    bool m_HittingEnemies = false;
+
     float m_ExplosionPeriod = 0;
 
     const string m_EffectName = "StormDragonElectrocute";
@@ -32,6 +34,7 @@ public class StormDragonTrailEffect : TrailEffect
         
         // The list is cleared because an effect instance can be initialized again.
         m_HitterEnemyList.Clear();
+        m_HittingEnemies = false;
 
         base.Init(aData);
     }
@@ -64,11 +67,16 @@ public class StormDragonTrailEffect : TrailEffect
 
     protected override void CharacterEnteredTrail(CharacterController aEnemy)
     {
-        // The same enemy can be added more than once, and every entry gets hit again each time
-        // another enemy enters.
-        m_HitterEnemyList.Add(aEnemy);
+        // Each enemy is queued once and hit on the next tick.
+        if(!m_HitterEnemyList.Contains(aEnemy))
+        {
+            m_HitterEnemyList.Add(aEnemy);
+        }
 
-        StartCoroutine(HitEnemies());
+        if(!m_HittingEnemies)
+        {
+            StartCoroutine(HitEnemies());
+        }
     }
 
     protected override void EffectDone()
@@ -108,6 +116,8 @@ public class StormDragonTrailEffect : TrailEffect
     {
         // HitData is changed in place here, so these settings stay on m_ExplodeDamage for later
         // hits.
+        m_HittingEnemies = true;
+
         HitData hitData = m_TypedData.m_ExplodeDamage;
         hitData.PowerColor = m_Data.GenericData.PowerColor;
         hitData.HitStrength = EHitStrength.WEAK;
@@ -115,13 +125,18 @@ public class StormDragonTrailEffect : TrailEffect
         hitData.HitFX = m_Data.m_ElectrocuteFX;
         hitData.FxPoolName = "Power";
 
-        for (int i = 0; i < m_HitterEnemyList.Count; ++i)
+        while (m_HitterEnemyList.Count > 0)
         {
-            m_HitterEnemyList[i].ReceiveHit(hitData);
+            for (int i = 0; i < m_HitterEnemyList.Count; ++i)
+            {
+                m_HitterEnemyList[i].ReceiveHit(hitData);
+            }
+            m_HitterEnemyList.Clear();
+
+            // Enemies that enter during this wait are hit on the next tick.
+            yield return (new WaitForSeconds(m_Data.m_TrailTickFrequency));
         }
 
-        // This wait is the last step, so the coroutine hits each enemy once per call and does not
-        // repeat on a tick.
-        yield return (new WaitForSeconds(m_Data.m_TrailTickFrequency));
+        m_HittingEnemies = false;
     }
 }
