@@ -144,11 +144,17 @@ public class StormEye : EnemyController
 	}
 
 	/// <summary>
-	/// Called from the laser animation, not from the state machine. It needs a live target, because
-	/// the aim direction is read from m_Target.
+	/// Called from the laser animation, not from the state machine. Without a target it only goes
+	/// back to idle, because the aim direction is read from m_Target.
 	/// </summary>
 	private void OnLaserLaunched()
 	{
+		if (m_Target == null)
+		{
+			ChangeState(CHARACTER_STATE.IDLE);
+			return;
+		}
+
 		m_EyeExplosionFX = FXManager.Instance.PlayFX(m_Data.m_EyeBeamEyeFX, m_Ref.m_EyeTransform.position, Vector3.forward);
 		// Turns the eye burst to face the eye's yaw plus 90 degrees.
 		m_EyeExplosionFX.transform.Rotate(90, m_Ref.m_EyeTransform.rotation.eulerAngles.y + 90, 90);
@@ -186,8 +192,11 @@ public class StormEye : EnemyController
 
 	private void OnUpdateFireCyclone()
 	{
-		LookAtTarget();
-		MoveTowards(m_Target.transform.position);
+		if (m_Target != null)
+		{
+			LookAtTarget();
+			MoveTowards(m_Target.transform.position);
+		}
 	}
 
 	/// <summary>
