@@ -267,7 +267,7 @@ public class StunningShowmanshipClone : MonoBehaviour, IPoolableObject
 
 	private void OnExitAttack() {
 		m_Animator.SetBool(ANIM_RUN, true);
-		StopCoroutine(Attack());
+		StopCoroutine(ATTACK_COROUTINE_ID);
 	}
 
 	private void OnEnterDespawn() {
