@@ -166,6 +166,8 @@ public class SunFlarePower : Power {
 
         if(mBurningEnemies != null) {
             for(int i = 0; i < mBurningEnemies.Count; i++) {
+                mBurningEnemies[i].DeathReached -= EnemyBurnedToDeath;
+
                 // Ends the burn and blind on every affected enemy, including effects this power
                 // did not create.
                 BurnEffect burnEffect = mBurningEnemies[i].GetComponent<BurnEffect>();
