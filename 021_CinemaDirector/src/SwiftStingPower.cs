@@ -57,7 +57,7 @@ public class SwiftStingPower : Power
         }
 
         // While we have entries
-        while (entryCount > 1)
+        while (entryCount > 0)
         {
             m_NextTarget = CombatEnemyUtil.GetRandomEnemyExcept(m_AlreadyTargetted);
             if (m_NextTarget == null)
