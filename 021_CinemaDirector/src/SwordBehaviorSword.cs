@@ -144,7 +144,7 @@ public class SwordBehaviorSword : MonoBehaviour, IPoolableObject
 
     private void Update()
     {
-        if (!m_IsUpdating)
+        if (!m_IsUpdating || !m_IsComingBack)
         {
             return;
         }
