@@ -193,6 +193,7 @@ public class TailBomb : Projectile
 	{
 		base.Bounce(aDirection);
 		GetComponent<TrajectoryPrediction>().enabled = false;
+		StopCoroutine("WaitAndExplode");
 		StartCoroutine("WaitAndExplode");
 	}
 
