@@ -155,6 +155,16 @@ public class TechCritter : EnemyController
 			m_DashWallFX.FadeAndAddToPool(1f);
 			m_DashWallFX = null;
 		}
+		for (int i = 0; i < NB_CORRUPTION_RAYS; i++)
+		{
+			if (m_CorrutionRayFX[i] != null)
+			{
+				m_CorrutionRayFX[i].transform.parent = null;
+				m_CorrutionRayFX[i].GetComponent<EffectZone>().ClearAllStatuses();
+				m_CorrutionRayFX[i].FadeAndAddToPool(1f);
+				m_CorrutionRayFX[i] = null;
+			}
+		}
 		base.GoKO();
 	}
 
