@@ -25,8 +25,9 @@ public class TechTreeHealLeaf : UnityBehaviour
 		m_MoveSpeed = aLeafMoveSpeed;
 		m_KnightRef = aKnight;
 
-		// The handler is added on every Init; a leaf reused from the pool and initialised again
-		// gets it once more.
+		// The handler is removed before it is added, so a leaf reused from the pool and initialised again
+		// holds it only once.
+		m_Sampler.OnCollisionStart -= OnReturnedToKnight;
 		m_Sampler.OnCollisionStart += OnReturnedToKnight;
 		// Started by name so that StopCoroutine with the same string can end it.
 		StartCoroutine("MoveBackToKnight");
