@@ -224,6 +224,8 @@ public class TechTreePower : Power
 		leafCmp.Init(mCaster, m_Data.m_LeafMoveSpeed);
 		m_LeafList.Add(leafCmp);
 
+		// A leaf pooled at the end of its lifetime still holds this handler when it is reused.
+		leafCmp.OnKnightReached -= OnKnightReached;
 		leafCmp.OnKnightReached += OnKnightReached;
 	}
 
@@ -305,6 +307,7 @@ public class TechTreePower : Power
 			for (int i = 0; i < m_LeafList.Count; i++)
 			{
 				// Leaves still flying at the end are pooled without healing.
+				m_LeafList[i].OnKnightReached -= OnKnightReached;
 				m_LeafList[i].Kill();
 			}
 
