@@ -279,9 +279,12 @@ public class TeleportToZoneCheatsPanel : CheatSectionPanel
 
         // Teleport to Fortrex
         TeleportFortrex(new Vector3(-65.55f, 5, 33.79f));
-        // This call runs right after TeleportFortrex disabled controls, and unlike the other
-        // shortcuts it is made without checking that the world map manager or the fortrex exists.
-        WorldMapManager.Instance.m_Fortrex.EnableControls();
+        // This call runs right after TeleportFortrex disabled controls, and only when the world
+        // map manager and the fortrex exist.
+        if (WorldMapManager.IsInstantiated && WorldMapManager.Instance.m_Fortrex != null)
+        {
+            WorldMapManager.Instance.m_Fortrex.EnableControls();
+        }
 
         //Set Knight Levels.
         SetEquipmentLevel(EKnightType.Clay, 20);
