@@ -439,12 +439,11 @@ public class TheAxeOfMerlokPower : MerlokPower
 
         // Start the whirlwind looping sound
         m_WhirlwindSphere = activationFx.gameObject.GetComponentInChildren<WhirlwindSphere>();
-        // FadeIn is called before the null check below, so a null result from Play2DSound throws
-        // here.
+        // Play2DSound may return null, so the sound is faded in only when it exists.
         m_WhirlwindLoopingSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_WhirlwindActivateSfx, 1f, 0.0f);
-        m_WhirlwindLoopingSfx.FadeIn(m_TypedPowerData.m_WhirlwindSfxFadeTime);
         if (m_WhirlwindLoopingSfx != null)
         {
+            m_WhirlwindLoopingSfx.FadeIn(m_TypedPowerData.m_WhirlwindSfxFadeTime);
             // Clears the field when the sound ends by itself, so StopWhirlwindSfx does not stop a
             // finished sound.
             m_WhirlwindLoopingSfx.SetPlayingCompleteCallback((IAudioObject) =>
