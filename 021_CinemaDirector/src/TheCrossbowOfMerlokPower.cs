@@ -386,9 +386,13 @@ public class TheCrossbowOfMerlokPower : MerlokPower
             HitSoundName = m_TypedPowerData.m_SoaringEagleHitSfx,
             MerlokPowerWeakness = m_TypedPowerData.GenericData.PowerID
         };
-        // Random target is used without a null check, so this phase relies on at least one enemy
-        // being alive.
+        // With no enemy alive the phase only waits its configured duration.
         CharacterController targetEnemy = CombatEnemyUtil.GetRandomEnemy();
+        if (targetEnemy == null)
+        {
+            yield return new WaitForSeconds(m_TypedPowerData.m_SoaringEagleDuration);
+            yield break;
+        }
         Transform fxParent = targetEnemy.GetComponent<CharacterVisualReference>().HitFXParent;
         PlayingFX targetFX = PlayPowerFX(m_TypedPowerData.m_SoaringEagleTargetFX, targetEnemy.transform.position, Vector3.zero, m_TypedPowerData.m_SoaringEagleDuration);
         targetFX.transform.parent = targetEnemy.transform;
