@@ -11,6 +11,7 @@ public class TheHammerOfMerlokPower : MerlokPower
 	
 	protected float m_FullPowerDuration;
 	private Vector3 m_CenterPosition;
+	private Vector3 m_SpecialDeliveryPosition;
 	private PlayingFX m_HammerFX;
 	private PlayingFX m_SpecialDeliveryRocketFX;
 	private Poulet m_Chicken;
@@ -256,6 +257,7 @@ public class TheHammerOfMerlokPower : MerlokPower
 		// centre instead.
 		Vector3 lSpawnPosition = lClosestEnemy != null ? lClosestEnemy.transform.position : CombatEnemyUtil.GetRandomPositionAroundPosition( m_CenterPosition, m_TypedPowerData.m_SpecialDeliveryMaxSpawnDistance );
 
+		m_SpecialDeliveryPosition = lSpawnPosition;
 		float lRandom = UnityEngine.Random.Range(0f, 1f);
 		
 		// A random sign picks the rocket's facing, left or right with equal odds.
@@ -305,9 +307,9 @@ public class TheHammerOfMerlokPower : MerlokPower
 
 		};
 		
-		// The blast is centred on the caster, not on the landing point, and runs once at the crash
+		// The blast is centred on the landing point, and runs once at the crash
 		// and once when the items spawn.
-		List<CharacterController> lEnemiesInRange = CombatEnemyUtil.GetEnemiesInRange(mCaster.transform.position, m_TypedPowerData.m_SpecialDeliveryExplosionRadius);
+		List<CharacterController> lEnemiesInRange = CombatEnemyUtil.GetEnemiesInRange(m_SpecialDeliveryPosition, m_TypedPowerData.m_SpecialDeliveryExplosionRadius);
 		for( int i = 0; i < lEnemiesInRange.Count; i++)
 		{
 			if( lEnemiesInRange[i] != null && lEnemiesInRange[i].IsTargetable() )
