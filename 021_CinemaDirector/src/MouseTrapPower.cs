@@ -35,8 +35,8 @@ public class MouseTrapPower : Power
             // The order matters: rotating around the hero first turns the FX's forward axis, then
             // the translation pushes it out along that axis and lifts it by m_FallHeight.
             fx.transform.RotateAround(mCaster.transform.position, mCaster.transform.up, anAngle * i);
-            fx.transform.Translate(fx.transform.forward * mTypedPowerData.m_InsideDistance);
-            fx.transform.Translate(fx.transform.up * mTypedPowerData.m_FallHeight);
+            fx.transform.Translate(fx.transform.forward * mTypedPowerData.m_InsideDistance, Space.World);
+            fx.transform.Translate(fx.transform.up * mTypedPowerData.m_FallHeight, Space.World);
             // This only sets the cheese's resting orientation; its position is already fixed.
             fx.transform.eulerAngles = new Vector3(270.0f, 0.0f, 0.0f);
 
@@ -55,8 +55,8 @@ public class MouseTrapPower : Power
             // MouseTrap.Dissolve.
             PlayingFX aFX = PlayPowerFX(mTypedPowerData.m_TrapFX, mCaster.transform.position, Vector3.zero, 0.0f, -1.0f);
             aFX.transform.RotateAround(mCaster.transform.position, mCaster.transform.up, anAngle * i);
-            aFX.transform.Translate(aFX.transform.forward * mTypedPowerData.m_OutsideDistance);
-            aFX.transform.Translate(aFX.transform.up * mTypedPowerData.m_FallHeight);
+            aFX.transform.Translate(aFX.transform.forward * mTypedPowerData.m_OutsideDistance, Space.World);
+            aFX.transform.Translate(aFX.transform.up * mTypedPowerData.m_FallHeight, Space.World);
             aFX.GetComponent<MouseTrap>().Init(mTypedPowerData, mCaster, i);
         }
     }

@@ -527,8 +527,8 @@ public class TheMaceOfMerlokPower : MerlokPower
 			// RotateAround, then moving forward and up, places trap i on a circle of radius
 			// m_TrapSpawnDistance at m_FallHeight.
 			status.transform.RotateAround(m_CenterPosition, mCaster.transform.up, (360f / m_TypedPowerData.m_TrapNumber) * i);
-			status.transform.Translate(status.transform.forward * m_TypedPowerData.m_TrapSpawnDistance);
-			status.transform.Translate(status.transform.up * m_TypedPowerData.m_FallHeight);
+			status.transform.Translate(status.transform.forward * m_TypedPowerData.m_TrapSpawnDistance, Space.World);
+			status.transform.Translate(status.transform.up * m_TypedPowerData.m_FallHeight, Space.World);
 			// Init must follow positioning; it enables gravity so the trap falls from the placed
 			// height.
 			status.GetComponentInChildren<TheMaceOfMerlokMouseTrap>().Init(m_TypedPowerData, mCaster, i);
