@@ -2742,6 +2742,20 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, vDurationDone);
     }
 
+    // Issue 42: The Sword of Merlok cast from the combat HUD while its linked Max Power is not unlocked (so its max power part,
+    // which raises the knight's damage range, does not run): when it ends the knight's damage range is the one he had.
+    [Fact]
+    public void TheSwordOfMerlokWithoutItsMaxPowerGivesTheKnightHisDamageRangeBack()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        Assert.False(ProgressionManager.PowerProgressionManager.IsPowerUnlocked(EPower.MAX_POWER));
+        KnightController vKnight = CombatManager.Instance.GetControlledKnight();
+        int vRange = vKnight.DamageRange;
+        Assert.NotEqual(0, vRange);
+        Assert.Null(CastFromTheHud(vButton, EPower.THE_SWORD_OF_MERLOK, 120));
+        Assert.Equal(vRange, vKnight.DamageRange);
+    }
+
     /// <summary>
     /// The try-it-now mission's fight built by the combat loader for Clay, run until its goblins fight; their life is raised so
     /// the fight lasts through every power. Gives the combat HUD's first power button.

@@ -67,6 +67,7 @@ public class TheSwordOfMerlokPower : MerlokPower
         // overwritten on every cast.
         m_TypedPowerData.m_EggAttackData.Caster = mCaster;
         m_TypedPowerData.m_EggAttackData.PowerData = m_TypedPowerData.GenericData;
+        m_OldDamageRange = mCaster.DamageRange;
         InitWeapon();
     }
 
@@ -158,8 +159,8 @@ public class TheSwordOfMerlokPower : MerlokPower
     {
         if (mCaster != null)
         {
-            // Restores the caster's melee state changed by CastMaxPower; m_OldDamageRange is only
-            // set there, so without max power it is still 0 here.
+            // Restores the caster's melee state changed by CastMaxPower; m_OldDamageRange is
+            // captured in Init, so it holds this cast's value even without max power.
             mCaster.m_PowerElement = null;
             mCaster.MeleeHitData = null;
             mCaster.DamageRange = m_OldDamageRange;
