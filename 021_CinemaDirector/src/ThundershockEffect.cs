@@ -11,6 +11,8 @@ public class ThundershockEffect : StatusEffect
 
 		private ThundershockEffectData mTypedData;
 
+		private bool mBonusesApplied;
+
 		public ThundershockEffect()
 		{
 		}
@@ -33,12 +35,13 @@ public class ThundershockEffect : StatusEffect
 				mKnight.AddWeaponFX(trailFX);	
 			}
 
-			// With an immune power color the knight only gets the visuals, but EffectDone still
-			// subtracts the bonuses.
+			// With an immune power color the knight only gets the visuals, and EffectDone has no
+			// bonuses to subtract.
 			if (mKnight != null && !MonoSingleton<ChallengeManager>.Instance.IsColorInImmunityList(mKnight.CurrentPower.PowerColor))
 			{
 				mKnight.AddDealtDamageMultiplier(mTypedData.m_WeaponDamageModifier);
 				mKnight.AddFlatDamage(mTypedData.m_BaseFlatDamage);
+				mBonusesApplied = true;
 
 				mKnight.m_PowerElement = mTypedData.m_PowerElement;
 
@@ -54,8 +57,12 @@ public class ThundershockEffect : StatusEffect
 			mKnight.RemoveWeaponHitPowerFX();
 
 			// Applying the negated values undoes the additive bonuses from Init.
-			mKnight.AddDealtDamageMultiplier(-mTypedData.m_WeaponDamageModifier);
-			mKnight.AddFlatDamage(-mTypedData.m_BaseFlatDamage);
+			if (mBonusesApplied)
+			{
+				mKnight.AddDealtDamageMultiplier(-mTypedData.m_WeaponDamageModifier);
+				mKnight.AddFlatDamage(-mTypedData.m_BaseFlatDamage);
+				mBonusesApplied = false;
+			}
 
 			mKnight.m_PowerElement = null;
 

@@ -21,6 +21,7 @@ using UnityEngine;
         private List<EElement> m_PowerElements;
         private int mHitRefNumber;
         private Rigidbody m_RigidBody;
+        private bool m_BuffAdded;
         public WildBoarEffect()
         {
         }
@@ -51,6 +52,7 @@ using UnityEngine;
                 m_Knight.m_PowerElement = m_PowerElements;
                 m_Knight.AddDealtDamageMultiplier(m_AttackDamageMultiplier);
                 m_Knight.AddFlatDamage(m_FlatBaseDamage);
+                m_BuffAdded = true;
             }
 
             // The hit handler and speed change are applied even when the power color is immune,
@@ -121,9 +123,12 @@ using UnityEngine;
             m_Knight.m_PowerElement = null;
             m_Knight.OnHitEnemy -= Knight_OnHitEnemy;
             // Each bonus is removed by adding its negation.
-            m_Knight.AddFlatDamage(-m_FlatBaseDamage);
+            if (m_BuffAdded)
+            {
+                m_Knight.AddFlatDamage(-m_FlatBaseDamage);
+                m_Knight.AddDealtDamageMultiplier(-m_AttackDamageMultiplier);
+            }
             m_Knight.ChangeMoveSpeed(-m_SpeedMultiplier, true);
-            m_Knight.AddDealtDamageMultiplier(-m_AttackDamageMultiplier);
             base.EffectDone();
         }
     }
