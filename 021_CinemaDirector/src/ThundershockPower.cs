@@ -50,17 +50,21 @@ public class ThundershockPower : Power
         // fade in; e.g. a 10 s power gives 10 - 0.5 - 0.3 = 9.2 s.
         float effectRemainingDuration = GetDuration() - FX_WAIT_TIME - SCREEN_FADE_IN_TIME;
         List<CharacterController>  enemies = CombatEnemyUtil.GetAliveEnemyList();
+        m_EnemyList = new List<CharacterController>();
         for (int i = 0; i < enemies.Count; ++i)
         {
             CharacterController enemy = enemies[i];
             // Dead or untargetable enemies are skipped.
             if (enemy != null && enemy.IsTargetable())
             {
-                enemy.GetCrowdControlled(
+                if (enemy.GetCrowdControlled(
                     new CrowdControlledInfo(
                         CONFUSED_EFFECT_ID, typeof(ConfusedBehaviour),
                         ECrowdControlPriority.BLIND, mPowerData.PowerColor,
-                        effectRemainingDuration, EFX.BLIND_ICON));
+                        effectRemainingDuration, EFX.BLIND_ICON)))
+                {
+                    m_EnemyList.Add(enemy);
+                }
             }
         }
 
