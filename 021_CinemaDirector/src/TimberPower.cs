@@ -182,7 +182,7 @@ public class TimberPower : Power
                 currAngle = temp;
             }
 
-            currAngle += SLICE_START;
+            currAngle = Mathf.Repeat(currAngle + SLICE_START, 360.0f);
 
             // For example, an angle of 100 becomes 122.5 / 45 = 2.72, which truncates to 2, giving
             // zone 3.
