@@ -2756,6 +2756,35 @@ public class Part021Tests : IDisposable
         Assert.Equal(vRange, vKnight.DamageRange);
     }
 
+    // Issue 42: Touchdown cast from the combat HUD, the game paused and resumed during its jump delay, before its slow motion:
+    // the game goes on at full speed.
+    [Fact]
+    public void G51_TouchdownPausedAndResumedBeforeItsSlowMotionGoesOnAtFullSpeed()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        float vResumedScale = -1f;
+        CoroutineManager.Instance.StartCoroutine(PauseAndResumeOnceUnleashed(() => vResumedScale = Time.timeScale));
+        Assert.Null(CastFromTheHud(vButton, EPower.TOUCHDOWN, 200));
+        Assert.Equal(1f, vResumedScale);
+    }
+
+    /// <summary>
+    /// Once Touchdown is unleashed, the game paused and resumed a frame later as the pause screen does; then aResumed.
+    /// </summary>
+    static System.Collections.IEnumerator PauseAndResumeOnceUnleashed(Action aResumed)
+    {
+        FieldInfo vHitData = typeof(TouchdownPower).GetField("m_HitData", BindingFlags.NonPublic | BindingFlags.Instance);
+        TouchdownPower vPower;
+        while ((vPower = Object.FindObjectOfType<TouchdownPower>()) == null || vHitData.GetValue(vPower) == null)
+        {
+            yield return null;
+        }
+        CombatManager.Instance.OnGamePaused();
+        yield return null;
+        CombatManager.Instance.OnGameResumed();
+        aResumed();
+    }
+
     /// <summary>
     /// The try-it-now mission's fight built by the combat loader for Clay, run until its goblins fight; their life is raised so
     /// the fight lasts through every power. Gives the combat HUD's first power button.

@@ -76,7 +76,7 @@ public class TouchdownPower : Power
     /// Holds the scale in effect before a pause, so resuming restores the slow motion rather than
     /// 1.
     /// </summary>
-    private float m_CurrentTimescale;
+    private float m_CurrentTimescale = 1f;
 
     public override void Cast()
     {
