@@ -43,6 +43,7 @@ public class ToxicBehaviorProjectile : UnityBehaviour, IPoolableObject
   public void Move(Vector3 a_ToGo)
   {
     m_ToGo = a_ToGo;
+    m_Follow = null;
     StopCoroutine("MoveUpdate");
     StartCoroutine("MoveUpdate");
   }
