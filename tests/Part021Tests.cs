@@ -2785,6 +2785,32 @@ public class Part021Tests : IDisposable
         aResumed();
     }
 
+    // Issue 42: Transformation cast on the goblins, one of them a boss (confused but not turned into a chicken); after the power
+    // the boss is killed: it dies back to its pool with no error.
+    [Fact]
+    public void G51_ABossOnlyConfusedByTransformationDiesAfterThePowerWithNoError()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        EnemyController vBoss = (EnemyController)CombatManager.Instance.GetEnemyList()[0];
+        vBoss.IsBoss = true;
+        Assert.Null(CastFromTheHud(vButton, EPower.TRANSFORMATION, 600));
+        System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
+        Application.LogCallback vOnLog = (aText, aStack, aType) => { if (IsFightError(aText, aType)) vErrors.Add(aText.Split('\n')[0]); };
+        Application.logMessageReceived += vOnLog;
+        try
+        {
+            vBoss.ReceiveHit(new HitData(vBoss.MaxHP * 2, CombatManager.Instance.GetControlledKnight()));
+            Assert.True(vBoss.IsDead());
+            EngineLoop.Step(300);
+        }
+        finally
+        {
+            Application.logMessageReceived -= vOnLog;
+        }
+        Assert.Empty(vErrors);
+        Assert.False(vBoss.gameObject.activeInHierarchy);
+    }
+
     /// <summary>
     /// The try-it-now mission's fight built by the combat loader for Clay, run until its goblins fight; their life is raised so
     /// the fight lasts through every power. Gives the combat HUD's first power button.

@@ -14,6 +14,7 @@ public class TransformationPower : Power
     private Dictionary<EnemyController, PlayingFX> m_TransformedEnemiesDict;
     private AudioObject m_LoopSFX;
     private List<PlayingFX> m_ChickenList;
+    private List<EnemyController> m_WatchedEnemies;
     private const string CONFUSED_ID = "Confused";
 
     #region Functions
@@ -31,6 +32,7 @@ public class TransformationPower : Power
         MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_TransformationAppear_SFX);
 
         m_TransformedEnemiesDict = new Dictionary<EnemyController, PlayingFX>();
+        m_WatchedEnemies = new List<EnemyController>();
 
         // The explosion effect lives for the power duration plus the particle fade time, so it
         // fades out instead of cutting off.
@@ -74,6 +76,7 @@ public class TransformationPower : Power
                 // Every non-immune enemy is watched, so killing a boss or elite during the power
                 // also drops chickens.
                 enemyController.DeathReached += OnDeathReached;
+                m_WatchedEnemies.Add(enemyController);
 
                 // if no transformable enemies end the power
                 if (enemies.Count <= 0)
@@ -285,6 +288,17 @@ public class TransformationPower : Power
             }
 
             m_TransformedEnemiesDict.Clear();
+        }
+        if (m_WatchedEnemies != null)
+        {
+            for (int i = 0; i < m_WatchedEnemies.Count; i++)
+            {
+                if (m_WatchedEnemies[i] != null)
+                {
+                    m_WatchedEnemies[i].DeathReached -= OnDeathReached;
+                }
+            }
+            m_WatchedEnemies.Clear();
         }
         if (m_LoopSFX != null)
         {
