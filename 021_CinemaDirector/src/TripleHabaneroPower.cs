@@ -211,6 +211,12 @@ public class TripleHabaneroPower : Power
       } );
     }
 
+    if( m_CurrentBreath != null && m_CurrentBreath.gameObject.activeInHierarchy )
+    {
+      m_CurrentBreath.FadeAndAddToPool( m_TypedPowerData.m_WaitingTimeFadeParticules );
+    }
+    m_CurrentBreath = null;
+
     if( m_LoopSFX != null )
     {
       m_LoopSFX.Stop( m_TypedPowerData.m_WaitingTimeFadeParticules );
