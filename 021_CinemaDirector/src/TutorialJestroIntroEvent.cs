@@ -110,7 +110,10 @@ public class TutorialJestroIntroEvent : MissionEvent
         // Resume then pause again, letting the spawned minions register before the battle freezes
         // for the rest of the dialog.
         CombatManager.Instance.ResumeBattle();
-        CombatManager.Instance.PauseBattle(true);
+        if (!mIsDialogComplete)
+        {
+            CombatManager.Instance.PauseBattle(true);
+        }
         
         mIsMinionsSpawnComplete = true;
         if (mIsDialogComplete)
