@@ -660,6 +660,10 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 	/// </summary>
 	IEnumerator LoadCurrentSingleTutorialStep()
 	{
+		if (!mCurrentSingleTutorialStepData.IsLoaded)
+		{
+			yield return mCurrentSingleTutorialStepData.Load();
+		}
 		mCurrentSingleTutorialStep = mCurrentSingleTutorialStepData.target as AbstractTutorialStep;
 		yield return null;
 		mCurrentSingleTutorialStep.OnTutorialStepInitialized += OnSingleTutorialStepInitialized;
