@@ -287,6 +287,7 @@ public abstract class UIScreenWithLogin :  UIScreen
 		MonoSingleton<LegoIdManager>.Instance.OnLoggedIn -= OnLegoIDLoggedIn;
 		
 		MonoSingleton<PopupManagerGame>.Instance.CloseLoadingPopup();
+		m_IsCheckingConnection = false;
 	}
 #endregion
 
