@@ -20,6 +20,7 @@ public class UltraArmourAwesomeSauceOrb : MonoBehaviour
     public void Init(Vector3 aTargetPosition)
     {
         mTargetPosition = aTargetPosition;
+        mIsDone = false;
         StartCoroutine(SpawnAnim());
     }
 
