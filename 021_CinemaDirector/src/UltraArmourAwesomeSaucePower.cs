@@ -110,7 +110,7 @@ public class UltraArmourAwesomeSaucePower : Power
 
     private IEnumerator CheckEffectDone()
     {
-        while (mOrbContainer.IsDone == false)
+        while (mOrbContainer.OrbCount < mTypedPowerData.OrbCount && mOrbContainer.IsDone == false)
         {
             yield return null;
         }
