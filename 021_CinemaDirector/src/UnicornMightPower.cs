@@ -73,7 +73,7 @@ public class UnicornMightPower : Power
             dir = (UnityEngine.Random.Range(0, 2) == 1);
             // Height ratio is 0.2 + i * 0.8 / count; with 4 unicorns that is 0.2, 0.4, 0.6, 0.8. A
             // count of zero skips the loop.
-            Vector3 fxPos = CombatEnemyUtil.GetWorldPositionByRatio(cam, new Vector2(dir ? 0 : 1, MIN_SCREEN + (i * (MAX_SCREEN / m_Data.m_NumOfUnicorns))), 100);
+            Vector3 fxPos = CombatEnemyUtil.GetWorldPositionByRatio(cam, new Vector2(dir ? 1 : 0, MIN_SCREEN + (i * (MAX_SCREEN / m_Data.m_NumOfUnicorns))), 100);
             PlayingFX unicornFX = PlayPowerFX(m_Data.m_UnicornsFX, fxPos, Vector3.zero, fullDuration, -1, false);
 
             UnicornMightHitter handle = unicornFX.GetComponent<UnicornMightHitter>();
