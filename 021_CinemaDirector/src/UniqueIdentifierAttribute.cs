@@ -20,7 +20,7 @@ public class UniqueIdentifierAttribute : PropertyAttribute
             if (property.stringValue == "") 
             {
                 property.stringValue = System.Guid.NewGuid().ToString();
-                property.serializedObject.Update();
+                property.serializedObject.ApplyModifiedProperties();
             }
             
             EditorGUI.PropertyField(position, property, label);
