@@ -505,7 +505,7 @@ public class UnityScreenManagerGame : MonoSingleton<UnityScreenManagerGame>
                 // default is used if that screen is already open.
                 if (levelInfo.Level != mCurrentLevel)
                 {
-                    ChangeLevelAdditive(levelInfo.Level, aUseTransition: true, aOpenedScreenInfo: levelInfo.OpenedScreenInfo, aCanBack: false, aHideOnlyWidgets: false, aSaveMainScreen: true, aAdditiveScenes: m_AdditivesScenes);
+                    ChangeLevelAdditive(levelInfo.Level, aUseTransition: true, aOpenedScreenInfo: levelInfo.OpenedScreenInfo, aCanBack: false, aHideOnlyWidgets: false, aSaveMainScreen: true, aAdditiveScenes: new List<EScene>(m_AdditivesScenes));
                 }
                 else if (levelInfo.OpenedScreenInfo.ScreenType != mCurrentScreenType)
                 {
