@@ -37,7 +37,7 @@ public class UnluckySquirebot : EnemyController
             // until needed.
             PlayingFX lFX = MonoSingleton<FXManager>.Instance.PlayFX(lData.m_DeathFX, transform.position, Vector3.zero, 3f, "CombatSpecific");
             lFX.transform.parent = transform;
-            lFX.transform.position = Vector3.zero;
+            lFX.transform.localPosition = Vector3.zero;
             lFX.gameObject.SetActive(false);
             m_EnemyDeathFX = lFX;
 
