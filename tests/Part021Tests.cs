@@ -354,6 +354,27 @@ public class Part021Tests : IDisposable
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 
+    // Issue 44: a video asked for before the movie player has loaded is refused and leaves the manager free: once the boot
+    // has loaded the player, the next video plays.
+    [Fact]
+    public void AVideoAskedForBeforeTheMoviePlayerHasLoadedIsRefusedAndTheNextOnePlays()
+    {
+        using (StartServers())
+        {
+            ResetGame();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TEMP, "Part021Video"));
+            Program.LoadBootScene();
+            Assert.False(VideoPlaybackManager.Instance.PlayVideo("Touchpoint_3"));
+            for (int i = 0; i < 1000 && !ApplicationManager.Instance.m_GameLaunched; i++)
+            {
+                EngineLoop.Step();
+            }
+
+            Assert.True(VideoPlaybackManager.Instance.PlayVideo("Touchpoint_3"));
+            Assert.True(VideoPlaybackManager.Instance.IsPlaying);
+        }
+    }
+
     /// <summary>
     /// Boots against the server stand-in until the splash screen's buttons are enabled, as the Player does, from empty
     /// persistent data in a folder of its own (the engine keeps the preferences of a folder it has read).

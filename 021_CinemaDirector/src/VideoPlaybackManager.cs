@@ -134,7 +134,7 @@ public class VideoPlaybackManager: MonoSingleton<VideoPlaybackManager>
 	private IEnumerator LoadMoviePlayer()
 	{
 		// The prefab data is loaded asynchronously, so the controller and UI fields stay null
-		// until this coroutine finishes; PlayVideo before then can fail on them.
+		// until this coroutine finishes; PlayVideo before then is refused.
 		yield return MoviePlayerData.Load();
 
 		mVideoPlayerGo = Instantiate(MoviePlayerData.target) as GameObject;
@@ -288,7 +288,7 @@ public class VideoPlaybackManager: MonoSingleton<VideoPlaybackManager>
 		// A second call while a video is playing returns false without loading anything, but it
 		// still clears the pause flag and overwrites the start position and external link used by
 		// the current video.
-		bool lAllowPlay = !mIsPlaying;
+		bool lAllowPlay = !mIsPlaying && mVideoController != null;
 
 		mIsPaused = false;
 		mPercentStartPosition = aPercentStartPosition;
@@ -741,9 +741,8 @@ public class VideoPlaybackManager: MonoSingleton<VideoPlaybackManager>
 
 		if(OnVideoPlaybackError != null)
 		{
-			// This also dereferences the controller, so an error raised from the cache path before
-			// LoadMoviePlayer finishes would hit a null controller.
-			OnVideoPlaybackError(mCurrentVideoPath, mVideoController.GetCurrentVideoProgression());
+			// The progression is read from the controller only once LoadMoviePlayer has created it.
+			OnVideoPlaybackError(mCurrentVideoPath, mVideoController != null ? mVideoController.GetCurrentVideoProgression() : 0);
 		}
 
 	}
