@@ -130,6 +130,14 @@ public class VirtualJoystick : MonoBehaviour
     /// </summary>
     private bool GetInputUp()
     {
+        bool vFingerPresent = false;
+        foreach (Touch aTouch in Input.touches)
+        {
+            if (aTouch.fingerId == m_FingerIndex)
+                vFingerPresent = true;
+        }
+        if (!vFingerPresent)
+            return true;
         Touch vCurrentTouch = GetCurrentTouch();
         return vCurrentTouch.phase == TouchPhase.Canceled || vCurrentTouch.phase == TouchPhase.Ended;
     }
