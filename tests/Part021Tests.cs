@@ -1619,6 +1619,23 @@ public class Part021Tests : IDisposable
     // a tap on the ground under it moves him), so it erupts, runs off and spits again.
     static readonly EEnemy[] s_SpitAtAStillKnight = { EEnemy.MAGMA_CLAPPER, EEnemy.INFECTIOUS_CLAPPER };
 
+    // Issue 44: a thunder bouldron (a volcano bloblin) killed back to its pool and spawned again from it: its data, which every
+    // bouldron shares, orders its dragon breath once.
+    [Fact]
+    public void AThunderBouldronSpawnedAgainFromItsPoolHasItsDragonBreathOnce()
+    {
+        KnightController lKnight = SpawnClayAgainst(EEnemy.THUNDER_BOULDRON);
+        for (int n = 0; n < 2; n++)
+        {
+            EnemyController lEnemy = EnemySpawnManager.Instance.CreateEnemy(EEnemy.THUNDER_BOULDRON, new Vector3(-3f, 0f, 0f));
+            EngineLoop.Step(30);
+            lEnemy.ReceiveHit(new HitData(lEnemy.MaxHP * 2, lKnight));
+            EngineLoop.Step(300);
+            Assert.False(lEnemy.gameObject.activeInHierarchy);
+        }
+        Assert.Single(EEnemyMap.GetEnemyData(EEnemy.THUNDER_BOULDRON).m_Attack, a => a.m_AttackState == (int)VolcanoBloblin.VOLCANO_BLOBLIN_STATE.DRAGON_BREATH);
+    }
+
     // Issue 42: a stomper warrior (a lava soldier) that has made its charged attack is hurt by one of Clay's hits: its
     // charged attack comes again.
     [Fact]

@@ -45,9 +45,12 @@ public class VolcanoBloblin : FirestarterBloblin
         m_VolcanoBloblinData = (VolcanoBloblinData)GetEnemyData();
         m_VisualData = (VolcanoBloblinVisualReference)VisualReference;
 
-        // Adds to a list on the shared data object on every setup; each pooled reuse adds another
-        // breath entry unless the list is reset elsewhere.
-        m_VolcanoBloblinData.m_Attack.Add(new EnemyAttack(m_VolcanoBloblinData.m_FireBreathCooldown, m_VolcanoBloblinData.m_FireBreathRange, false, (int)VOLCANO_BLOBLIN_STATE.DRAGON_BREATH));
+        // The list is on the data object every instance and pooled reuse shares, so the breath entry
+        // is added only when it is not there yet.
+        if (!m_VolcanoBloblinData.m_Attack.Exists(aAttack => aAttack.m_AttackState == (int)VOLCANO_BLOBLIN_STATE.DRAGON_BREATH))
+        {
+            m_VolcanoBloblinData.m_Attack.Add(new EnemyAttack(m_VolcanoBloblinData.m_FireBreathCooldown, m_VolcanoBloblinData.m_FireBreathRange, false, (int)VOLCANO_BLOBLIN_STATE.DRAGON_BREATH));
+        }
 
         m_DragonBreathObj = m_VisualData.m_FireBreathMouth.GetComponent<FireBreathAttack>();
         // The breath object reports each character it touches through OnDragonBreathHit, which
