@@ -11,6 +11,7 @@ public class WaitStartMissionTutorialStep : ScreenTutorialStep
 	public void PrepareFromBattleTutorialStepRestart()
 	{
 		// Waits for any screen load; only a power selector screen is hooked.
+		BelmeZa.ScreenManager.OnScreenLoaded -= OnPowerSelectorScreenLoaded;
 		BelmeZa.ScreenManager.OnScreenLoaded += OnPowerSelectorScreenLoaded;
 	}
 
@@ -27,6 +28,7 @@ public class WaitStartMissionTutorialStep : ScreenTutorialStep
 	{
 		// Detach first so a second selection finish cannot validate again.
 		m_PowerSelector.OnSelectionFinished -= OnBattleLaunch;
+		BelmeZa.ScreenManager.OnScreenLoaded -= OnPowerSelectorScreenLoaded;
 		ValidateCompletion();
 	}
 		
