@@ -219,6 +219,10 @@ public class WallOfFear : Projectile
 	{
 		// Coroutines stop first so the collider loop can't respawn an impact effect after cleanup.
 		StopAllCoroutines();
+		if (m_WallColliders.activeSelf)
+		{
+			MonoSingleton<BelmeZa.AudioManager>.Instance.StopSound("Whiparella_WallOfFear_Burning_Loop_SFX");
+		}
 		if (null != m_BoltFX)
 		{
 			m_BoltFX.AddToPool();
