@@ -28,6 +28,7 @@ public class WayPointMiniMap : MonoBehaviour
         // since the player is already there.
         m_Button.gameObject.SetActive(IsCloseOfFortrexIcon() == false);
         m_BounceTween.enabled = IsCloseOfFortrexIcon() == false;
+        m_Button.interactable = true;
 
         if(IsZoneUnlocked == false) 
         {
