@@ -178,6 +178,23 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // Issue 44: a cloud save posted while the game server cannot be reached reports the error to its caller.
+    [Fact]
+    public void ACloudSavePostedWithoutConnectionReportsTheErrorToItsCaller()
+    {
+        using (StartServers())
+        {
+            BootDevice("Part021DeviceA");
+            WebRedirect.Add(Where2GoManager.Instance.GameServerURL + "/save/v2", "http://127.0.0.1:1/save/v2");
+            object vCloud = typeof(LegoIdManager).Assembly.GetType("CloudServices").GetProperty("Instance").GetValue(null, null);
+            EAsyncResult? vResult = null;
+            vCloud.GetType().GetMethod("PostSavegame").Invoke(vCloud, new object[] { "player-1", new byte[] { 1 }, (Action<EAsyncResult>)(r => vResult = r) });
+            EngineLoop.Step(5);
+
+            Assert.Equal(EAsyncResult.ERROR, vResult);
+        }
+    }
+
     // G04 (issue 40): both devices hold the staff combo that the power grid adds; the sign-in's merge keeps it once, in row 1.
     [Fact]
     public void TheStaffComboOfBothDevicesIsKeptOnceWhenTheirSavesMerge()

@@ -103,6 +103,7 @@ class WebRequestManager : MonoSingleton<WebRequestManager>
 			www = new UnityWebRequest(aUrl, "POST");
 			UploadHandlerRaw uploadHandler = new UploadHandlerRaw(aPostData);
 			www.uploadHandler = uploadHandler;
+			www.downloadHandler = new DownloadHandlerBuffer();
 		}
 		else
 		{
