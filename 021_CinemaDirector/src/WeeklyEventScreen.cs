@@ -65,12 +65,8 @@ public class WeeklyEventScreen : UIScreen
         {
             AudioManager.Instance.LoadSoundBank(m_SoundBankInfo, OnSoundBankLoaded);
         }
-        // The countdown starts once and then keeps running, so re-enabling does not stack
-        // coroutines.
-        if(m_TimeLeftUpdater == null)
-        {
-            m_TimeLeftUpdater = StartCoroutine(UpdateTimeRemaining());
-        }
+        // Unity stops coroutines on disable, so the countdown restarts on each enable.
+        m_TimeLeftUpdater = StartCoroutine(UpdateTimeRemaining());
 
         // Returning from a battle shows the engaged boss, which can differ from the current boss
         // if the rotation changed.
