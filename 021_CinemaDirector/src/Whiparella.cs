@@ -706,8 +706,8 @@ public class Whiparella : BossController
 
     protected virtual void UpdateStateCooldowns()
     {
-        // This assumes m_Target is a non-null KnightController; a null target throws here.
-        if ( !(m_Target as KnightController).IsDead() )
+        // This assumes a set m_Target is a KnightController; with no target the checks are skipped.
+        if ( m_Target != null && !(m_Target as KnightController).IsDead() )
         {
             GoChase();
             switch ( m_CurrentPhase )
