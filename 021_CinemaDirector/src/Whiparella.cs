@@ -61,7 +61,7 @@ public class Whiparella : BossController
     private PlayingFX                       m_DeathFX               ;
     #endregion
 
-    private Coroutine                       m_FearStormCoroutine    ;
+    protected Coroutine                     m_FearStormCoroutine    ;
 
     #region Animation Trigger Events
     private const string                    TAIL_SLASH              = "IsTailSlash"         ;

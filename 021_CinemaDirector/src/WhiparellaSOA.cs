@@ -31,6 +31,7 @@ public class WhiparellaSOA : Whiparella {
 
 
 	private VenomBite m_VenomBiteComponent;
+	private Coroutine m_VenomBiteRoutine;
 
 	private PlayingFX m_ShieldOfAbsorbtion;
 
@@ -204,7 +205,7 @@ public class WhiparellaSOA : Whiparella {
 
 	protected virtual void OnStartVenomBite()
 	{
-		StartCoroutine (VenomBite ());
+		m_VenomBiteRoutine = StartCoroutine (VenomBite ());
 		m_ShieldOfAbsorbtion = MonoSingleton<FXManager>.Instance.PlayFX (m_SOAData.m_ShieldOfAbsorbtionFX, m_SOAVisualReference.m_ShieldOfAbsorbtionFxSpawn.position, Quaternion.identity.eulerAngles, 8.0f, "CombatSpecific");
 		m_ShieldOfAbsorbtion.transform.SetParent(m_SOAVisualReference.m_ShieldOfAbsorbtionFxSpawn);
 		m_ShieldOfAbsorbtion.GetComponent<ShieldOfAbsorbtionFX> ().Activate ();
@@ -241,6 +242,11 @@ public class WhiparellaSOA : Whiparella {
 	/// </summary>
 	private void OnExitVenomBite()
 	{
+		if (m_VenomBiteRoutine != null)
+		{
+			StopCoroutine (m_VenomBiteRoutine);
+			m_VenomBiteRoutine = null;
+		}
 		mAnimator.SetTrigger(VENOM_BITE_OVER);
 		SetStaggerable();
 		ResetVenomBiteCooldown();
@@ -250,7 +256,7 @@ public class WhiparellaSOA : Whiparella {
 
 	protected override void StartFearStorm()
 	{
-		StartCoroutine (FearStorm (true));
+		m_FearStormCoroutine = StartCoroutine (FearStorm (true));
 	}
 
 	protected override void ResetAllCooldowns()
