@@ -94,6 +94,7 @@ public class
 					// Re-applies current speed along the new heading so the tornado reverses
 					// sharply at the lower bound.
 					m_Body.AddForce(m_TravelDirection * m_Body.velocity.magnitude, ForceMode.Impulse);
+					m_IsSlowedDown = true;
 				}
 			}
 
@@ -104,8 +105,8 @@ public class
 				if (!m_IsSlowedDown)
 				{
 					m_Body.AddForce(m_TravelDirection * m_Body.velocity.magnitude, ForceMode.Impulse);
-					// Only the upper bound sets this flag, so a kick at the upper bound is skipped
-					// until speed climbs back above the threshold.
+					// Setting this flag skips further bound kicks until speed climbs back above
+					// the threshold.
 					m_IsSlowedDown = true;
 				}
 			}
