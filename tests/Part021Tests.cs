@@ -3026,6 +3026,37 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // Issue 44, G55: the Wind combo cast from the mech HUD: its conjuration holds the goblin in the air at its last frame, and when
+    // it ends it lets him fall: his body is not left frozen (kinematic) in the air.
+    [Fact]
+    public void G55_TheWindConjurationLetsTheGoblinItHoldsFallWhenItEnds()
+    {
+        string vScript = Path.Combine(TEMP, "WindMechFight.txt");
+        File.WriteAllLines(vScript, File.ReadLines(Example("MechMission.txt")).Skip(1).TakeWhile(aLine => !aLine.StartsWith("hold ")));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("MechReady.bytes"), "--input", vScript }));
+        ComboCheatCategorySelector vCheat = new GameObject("ComboCheat").AddComponent<ComboCheatCategorySelector>();
+        vCheat.m_ComboCheats = new GameObject("ComboCheats");
+        for (int i = 0; i < 3; i++)
+        {
+            vCheat.UpdateCategories(EComboCategory.Wind, i);
+        }
+        vCheat.OnApplyClicked();
+        RunUntil(() => !vCheat.gameObject.activeSelf, 600);
+        CharacterController vGoblin = CombatManager.Instance.GetEnemyList()[0];
+        vGoblin.MaxHP = 1000000;
+        vGoblin.HP = vGoblin.MaxHP;
+        MechCombatHUD vHud = Shown<MechCombatHUD>();
+        PowerActivationManager.Instance.ChargePower(ComboPowerManager.Instance.RechargeRateSum + 1f);
+        RunUntil(() => vHud.m_Triangulator.m_IglooButton.interactable, 60);
+        vHud.ComboPowerButtonPressed();
+        Func<bool> vConjuring = () => Object.FindObjectsOfType<WindConjuration>().Any(aPhase => aPhase.gameObject.activeInHierarchy);
+        RunUntil(vConjuring, 600);
+        RunUntil(() => !vConjuring(), 300);
+        EngineLoop.Step(10);
+        Assert.False(vGoblin.IsDead());
+        Assert.False(vGoblin.GetComponent<Rigidbody>().isKinematic);
+    }
+
     // s6-onboard
     // G21: from the save the Onboarding example ends in (ShowArrowOnMission_1_3), mission 1_3 (the mission of order 2, three
     // combat zones) is driven to from the map and fought: its zones' fights find Aaron, Axl and Lance, to the result screen; back

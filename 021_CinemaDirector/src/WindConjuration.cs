@@ -19,6 +19,7 @@ public class WindConjuration : ComboPowerConjuration {
 	private WindConjurationData		m_TypedData;
 	private List<CharacterController>	m_EnemiesCCed;
 	private StatusEffectData			m_StunEffectData;
+	private bool					m_EnemiesHeld;
 
 	private	AudioObject				m_LoopSFX;
 
@@ -46,6 +47,7 @@ public class WindConjuration : ComboPowerConjuration {
 		}
 
 		m_EnemiesCCed = new List<CharacterController>();
+		m_EnemiesHeld = false;
 
 		// The FX lasts the full remaining time and starts fading ANIM_CYCLONE_TIMING seconds
 		// before it ends.
@@ -89,10 +91,12 @@ public class WindConjuration : ComboPowerConjuration {
 
 			// Freezing by making the body kinematic holds enemies mid-air until phase 2.
 			AffectAllEnemies(1);
+			m_EnemiesHeld = true;
 
 			yield return new WaitForSeconds(m_TypedData.m_TrappedInAirDuration);
 
 			AffectAllEnemies(2);
+			m_EnemiesHeld = false;
 		}
 	}
 
@@ -202,13 +206,18 @@ public class WindConjuration : ComboPowerConjuration {
 			m_LoopSFX.FadeOut(aIsPhaseCanceled ? 0 : 1f);
 		}
 
-		// A normal end leaves enemies in their current state; only a cancel forces the release.
+		// A normal end releases enemies still held in the air; only a cancel forces the full undo.
 		if (m_EnemiesCCed != null)
 		{
 			if (aIsPhaseCanceled == true)
 			{
 				AffectAllEnemies(3);
 			}
+			else if (m_EnemiesHeld)
+			{
+				AffectAllEnemies(2);
+			}
+			m_EnemiesHeld = false;
 			m_EnemiesCCed.Clear();
 			m_EnemiesCCed = null;
 		}
