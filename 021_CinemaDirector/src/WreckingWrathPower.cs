@@ -265,6 +265,7 @@ public class WreckingWrathPower : Power
             StartCoroutine("MoveToAttack");
 
             yield return m_AttackCD;
+            GetTarget();
         }
 
         m_IsAttacking = false;
@@ -291,6 +292,9 @@ public class WreckingWrathPower : Power
     private IEnumerator MoveToAttack()
     {
         yield return m_AttackDelay;
+
+        if (m_Target == null)
+            yield break;
 
         m_SnapAnim.SetActive(true);
         m_IsAttacking = true;
@@ -339,6 +343,16 @@ public class WreckingWrathPower : Power
         }
 
         yield return m_ReturnDelay;
+
+        //move the head back to where the lunge started
+        timer = 0;
+        Vector3 bitePos = m_ChompTransform.position;
+        while (timer < travelDuration)
+        {
+            timer += Time.deltaTime;
+            m_ChompTransform.position = Vector3.Lerp(bitePos, startPos, m_PowerData.m_ReturnCurve.Evaluate(timer / travelDuration));
+            yield return m_WaitForFrame;
+        }
 
         m_EnemiesInRange.Clear();
         m_EnemiesInRange = null;
