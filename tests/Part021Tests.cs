@@ -2866,6 +2866,45 @@ public class Part021Tests : IDisposable
         Assert.False(vBoss.gameObject.activeInHierarchy);
     }
 
+    // Issue 44, G51: Yeti Sneeze cast from the combat HUD, its goblin moved away once it is unleashed (he walks back to Clay):
+    // the first goo ball is sneezed at where the goblin is at the sneeze, not where he stood at the cast.
+    [Fact]
+    public void G51_YetiSneezeAimsItsGooBallAtWhereItsGoblinIsAtTheSneeze()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        CharacterController vGoblin = CombatManager.Instance.GetEnemyList()[0];
+        float vMiss = -1f;
+        CoroutineManager.Instance.StartCoroutine(MoveTheGoblinAndWatchTheFirstSneeze(vGoblin, aMiss => vMiss = aMiss));
+        Assert.Null(CastFromTheHud(vButton, EPower.YETI_SNEEZE, 600));
+        Assert.InRange(vMiss, 0f, 0.5f);
+    }
+
+    /// <summary>
+    /// Once Yeti Sneeze is unleashed, its goblin moved 6 units away; at the first sneeze, aMissed gets how far from the goblin
+    /// the goo ball's line of flight meets the ground.
+    /// </summary>
+    static System.Collections.IEnumerator MoveTheGoblinAndWatchTheFirstSneeze(CharacterController aGoblin, Action<float> aMissed)
+    {
+        FieldInfo vProxy = typeof(YetiSneezePower).GetField("m_Proxy", BindingFlags.NonPublic | BindingFlags.Instance);
+        YetiSneezePower vPower;
+        while ((vPower = Object.FindObjectOfType<YetiSneezePower>()) == null || vProxy.GetValue(vPower) == null)
+        {
+            yield return null;
+        }
+        aGoblin.transform.position += new Vector3(0f, 0f, -6f);
+        bool vSneezed = false;
+        ((EventProxy)vProxy.GetValue(vPower)).OnAnimationEvent += aName =>
+        {
+            if (!vSneezed)
+            {
+                vSneezed = true;
+                Transform vBall = Object.FindObjectsOfType<YetiSneezeProjectile>().Single(aBall => aBall.gameObject.activeInHierarchy).transform;
+                Vector3 vLanding = vBall.position - vBall.forward * (vBall.position.y / vBall.forward.y);
+                aMissed(Vector3.Distance(vLanding, new Vector3(aGoblin.Position.x, 0f, aGoblin.Position.z)));
+            }
+        };
+    }
+
     /// <summary>
     /// The try-it-now mission's fight built by the combat loader for Clay, run until its goblins fight; their life is raised so
     /// the fight lasts through every power. Gives the combat HUD's first power button.

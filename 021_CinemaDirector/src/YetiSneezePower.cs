@@ -136,6 +136,7 @@ public class YetiSneezePower : Power
 			// pulled inside the arena with PADDING.
 			m_TargetPos = CombatEnemyUtil.GetRandomPositionAround(mCaster.transform, m_PowerData.m_RandomRange, RANDOM_MIN_RANGE, 0.7f) ;
 			m_TargetPos = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(null, m_TargetPos, PADDING) ;
+			m_IsFollowingTarget = false ;
 		}
 		else
 		{
@@ -221,6 +222,8 @@ public class YetiSneezePower : Power
 	{
 		if(m_Target != null)
 		{
+			m_TargetPos = m_Target.Position ;
+			m_TargetPos.y = 0.0f ;
 			m_RotateRoot.transform.LookAt(m_TargetPos) ;
 		}
 	}
