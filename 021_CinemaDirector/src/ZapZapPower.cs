@@ -25,13 +25,13 @@ public class ZapZapPower : Power
 	}
 
 	/// <summary>
-	/// Sinks the traps 0.1 units per frame until y drops below -8, then returns them to the pool.
+	/// Sinks the traps 0.1 units per frame until y drops below -8 or the target is reached, then returns them to the pool.
 	/// </summary>
 	IEnumerator SpawnOut()
 	{
-		// The target is 10 units below, so the -8 check is reached before MoveTowards stops.
+		// The target is 10 units below; the loop ends at the -8 check or when MoveTowards reaches the target.
 		Vector3 target = new Vector3(m_traps.transform.position.x, m_traps.transform.position.y - 10.0f, m_traps.transform.position.z) ;
-		while(m_traps.transform.position.y > -8.0f)
+		while(m_traps.transform.position.y > -8.0f && m_traps.transform.position != target)
 		{
 			m_traps.transform.position = Vector3.MoveTowards(m_traps.transform.position, target, 0.1f) ;
 			yield return null ;
