@@ -218,9 +218,9 @@ public class ZoneMapManager : MonoSingleton<ZoneMapManager>
 
     public void FortrexTeleport(Vector3 aDestination)
     {
-        // m_IsTeleporting is not set here, so the teleport zone is only forced once that flag is
-        // true.
+        // The teleport zone is forced to load until the Fortrex is found standing in it.
         m_TeleportZone = GetZone(aDestination);
+        m_IsTeleporting = true;
     }
 
     public bool IsInViewport(Collider aCollider)
