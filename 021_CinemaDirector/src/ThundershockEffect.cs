@@ -62,9 +62,8 @@ public class ThundershockEffect : StatusEffect
 				mKnight.AddDealtDamageMultiplier(-mTypedData.m_WeaponDamageModifier);
 				mKnight.AddFlatDamage(-mTypedData.m_BaseFlatDamage);
 				mBonusesApplied = false;
+				mKnight.m_PowerElement = null;
 			}
-
-			mKnight.m_PowerElement = null;
 
 			base.EffectDone();
 		}

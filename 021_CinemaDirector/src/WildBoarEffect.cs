@@ -120,11 +120,11 @@ using UnityEngine;
             {
                 KillProjectile();
             }
-            m_Knight.m_PowerElement = null;
             m_Knight.OnHitEnemy -= Knight_OnHitEnemy;
             // Each bonus is removed by adding its negation.
             if (m_BuffAdded)
             {
+                m_Knight.m_PowerElement = null;
                 m_Knight.AddFlatDamage(-m_FlatBaseDamage);
                 m_Knight.AddDealtDamageMultiplier(-m_AttackDamageMultiplier);
             }
