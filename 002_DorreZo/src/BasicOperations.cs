@@ -15,7 +15,7 @@ namespace DorreZo {
 			// Play an animation.
 			mc.GotoAndPlay("my-anim");
 			// The byte overload stops on the given frame index, here the first one.
-			mc.GotoAndStop("my-anim", (byte)0);
+			mc.GotoAndStop("my-anim", 0);
 			mc.Play();
 			mc.Stop();
 			mc.NextAnim();
@@ -45,7 +45,7 @@ namespace DorreZo {
 			int totalTime = mc.totalTimeMilSec;
 
 			// Get the progress as a fraction.
-			float progress = (float)currentTime / (float)totalTime;
+			float progress = currentTime / (float)totalTime;
 
 			// Get the number of times that the animation has been played back.
 			int playTimes = mc.playTimes;

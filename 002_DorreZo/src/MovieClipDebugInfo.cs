@@ -191,7 +191,7 @@ namespace DorreZo {
 					string.Format(
 						"       {0,-24} {1,-5} {2,-4} {3,-5} {4,-6} {5,-7} {6,-7} {7,-12} {8,-10}", BoneName(i, boneLookup), timelines[i].currentFrameIndex,
 						bones[i].currentDisplay,
-						timelines[i].scale, timelines[i].offset, total, current, total == 0 ? 0 : (float)current / (float)total, flags[i]), style);
+						timelines[i].scale, timelines[i].offset, total, current, total == 0 ? 0 : current / (float)total, flags[i]), style);
 
 				style.fontStyle = FontStyle.Normal;
 				style.normal.textColor = Color.white;

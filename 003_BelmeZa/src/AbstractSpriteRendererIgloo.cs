@@ -64,7 +64,7 @@ namespace BelmeZa
 		
 		public IAtlasIgloo GetAtlas {
 			get {
-				return ( IAtlasIgloo ) Atlas;
+				return Atlas;
 			}
 		}
 

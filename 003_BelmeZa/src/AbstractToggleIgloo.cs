@@ -131,7 +131,7 @@ namespace BelmeZa
 		
 		public IAtlasIgloo GetAtlas {
 			get {
-				return ( IAtlasIgloo ) Atlas;
+				return Atlas;
 			}
 		}
 

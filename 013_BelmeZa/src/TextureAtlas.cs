@@ -207,14 +207,14 @@ namespace BelmeZa {
 		/// x=256, y=0, w=128: u=0.25, v=1.0, u extent 0.125 - 0.5/1024.
 		/// </summary>
 		private void PreCalculateUV(int aPos, Texture2D aTexture, Cell aCell){
-			m_PreCalcUVs[aPos++] = (float)aCell.m_X / (float)aTexture.width;
-			m_PreCalcUVs[aPos++] = (float)(aTexture.height - aCell.m_Y)  / (float)aTexture.height;
+			m_PreCalcUVs[aPos++] = aCell.m_X / (float)aTexture.width;
+			m_PreCalcUVs[aPos++] = (aTexture.height - aCell.m_Y)  / (float)aTexture.height;
 			if(aCell.m_Rotated == 1){
-				m_PreCalcUVs[aPos++] = (float)aCell.m_Width  / (float)aTexture.height - 0.5f / aTexture.height; //make half pixel offset to avoid bilinear at sprite edge
-				m_PreCalcUVs[aPos++] = (float)aCell.m_Height / (float)aTexture.width - 0.5f / aTexture.width;
+				m_PreCalcUVs[aPos++] = aCell.m_Width  / (float)aTexture.height - 0.5f / aTexture.height; //make half pixel offset to avoid bilinear at sprite edge
+				m_PreCalcUVs[aPos++] = aCell.m_Height / (float)aTexture.width - 0.5f / aTexture.width;
 			}else{
-				m_PreCalcUVs[aPos++] = (float)aCell.m_Width  / (float)aTexture.width - 0.5f / aTexture.width;
-				m_PreCalcUVs[aPos++] = (float)aCell.m_Height / (float)aTexture.height - 0.5f / aTexture.height;
+				m_PreCalcUVs[aPos++] = aCell.m_Width  / (float)aTexture.width - 0.5f / aTexture.width;
+				m_PreCalcUVs[aPos++] = aCell.m_Height / (float)aTexture.height - 0.5f / aTexture.height;
 			}
 		}
 

@@ -93,7 +93,7 @@ namespace BelmeZa
 					// With nothing to download, the ratio is 1, which avoids a division by zero.
 					if (TotalDownload != 0)
 					{
-						return (float)CurrentProgress / (float)TotalDownload;
+						return CurrentProgress / (float)TotalDownload;
 					}
 					return 1f;
 				}
@@ -401,7 +401,7 @@ else
 		{
 			get
 			{
-				return m_OldUpdateWayContent == null ? 0 : (float)m_OldUpdateWayContent.m_DownloadProgress / (float)m_OldUpdateWayContent.m_UpdateSize;
+				return m_OldUpdateWayContent == null ? 0 : m_OldUpdateWayContent.m_DownloadProgress / (float)m_OldUpdateWayContent.m_UpdateSize;
 			}
 		}
 
@@ -714,7 +714,7 @@ else
 		{
 			// The id is only used to match this run with the PendingRoutine queued just below. It
 			// is derived from the start time.
-			int hash = (int)Time.realtimeSinceStartup.GetHashCode();
+			int hash = Time.realtimeSinceStartup.GetHashCode();
 
 			Coroutine routine = this.StartCoroutineAdvanced(UpdateAllBundle_Internal(hash, aAssetbundleUpdate));
 

@@ -122,7 +122,7 @@ namespace BelmeZa
                     // Play mode in the editor is never cached, so switching the config's current tier
                     // takes effect at once. For example, a reference height of 720 over a main height
                     // of 1440 gives 0.5.
-                    return ((float)ResolutionIglooConfig.GetResolutionData(ResolutionIglooConfig.Instance.m_CurrentResolution).m_ReferenceHeight / 
+                    return (ResolutionIglooConfig.GetResolutionData(ResolutionIglooConfig.Instance.m_CurrentResolution).m_ReferenceHeight / 
                            (float)MainResolutionReference.m_ReferenceHeight);
                 }
                 
@@ -137,7 +137,7 @@ namespace BelmeZa
                     }
                     else
                     {
-                        s_ResolutionRefRatio = (float)BestResolution.m_ReferenceHeight / (float)MainResolutionReference.m_ReferenceHeight;
+                        s_ResolutionRefRatio = BestResolution.m_ReferenceHeight / (float)MainResolutionReference.m_ReferenceHeight;
                     }
                 }
                 return s_ResolutionRefRatio.Value;

@@ -36,7 +36,7 @@ namespace BelmeZa.Core.RuntimeInit
                 // One action per frame. With 4 actions, progression reads 0.25, 0.5, 0.75, 1. An
                 // exception stops the coroutine and leaves m_IsCompleted false.
                 INITIALIZER_ACTIONS[i++].Invoke();
-                m_Progression = (float)i / (float)INITIALIZER_ACTIONS.Count;
+                m_Progression = i / (float)INITIALIZER_ACTIONS.Count;
                 yield return null;
             }
 
