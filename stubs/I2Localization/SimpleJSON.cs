@@ -29,7 +29,7 @@ namespace I2.Loc.SimpleJSON
 			if (c == '"') return new JSONData(ParseString(s, ref i));
 			if (c == '{' || c == '[')
 			{
-				JSONNode lNode = c == '{' ? (JSONNode)new JSONClass() : new JSONArray();
+				JSONNode lNode = c == '{' ? new JSONClass() : new JSONArray();
 				char lClose = c == '{' ? '}' : ']';
 				i++;
 				SkipSpaces(s, ref i);

@@ -34,7 +34,7 @@ namespace UnityEngine
 				{
 					Type t = lMethod.GetParameters()[0].ParameterType;
 					object lValue = t == typeof(AnimationEvent) ? lArg : t == typeof(float) ? floatParameter : t == typeof(int) ? intParameter
-						: t.IsEnum ? Enum.ToObject(t, intParameter) : t == typeof(string) ? stringParameter : (object)objectReferenceParameter;
+						: t.IsEnum ? Enum.ToObject(t, intParameter) : t == typeof(string) ? stringParameter : objectReferenceParameter;
 					if (lValue != null && !t.IsInstanceOfType(lValue))
 					{
 						Debug.LogError("Failed to call function " + functionName + " of class " + lMb.GetType().Name + ": its parameter type " + t.Name + " is not one an AnimationEvent can pass.");

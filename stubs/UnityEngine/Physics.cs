@@ -175,7 +175,7 @@ namespace UnityEngine
 		}
 		static void Send(Collider self, Collider other, bool trigger, string phase, Vector3 point)
 		{
-			object lArg = trigger ? (object)other : new Collision(other, new[] { new ContactPoint { m_Point = point - other.Normal(point) * other.Distance(point), m_Normal = other.Normal(self.Center) } });
+			object lArg = trigger ? other : new Collision(other, new[] { new ContactPoint { m_Point = point - other.Normal(point) * other.Distance(point), m_Normal = other.Normal(self.Center) } });
 			Rigidbody lBody = self.Body;
 			self.gameObject.SendMessage((trigger ? "OnTrigger" : "OnCollision") + phase, lArg, SendMessageOptions.DontRequireReceiver);
 			if (lBody != null && lBody.gameObject != self.gameObject) lBody.gameObject.SendMessage((trigger ? "OnTrigger" : "OnCollision") + phase, lArg, SendMessageOptions.DontRequireReceiver);

@@ -22,6 +22,6 @@ namespace UnityEngine.UI
 		public virtual float flexibleHeight => -1f;
 		public virtual float flexibleWidth => -1f;
 
-		public Texture mainTexture => overrideSprite != null ? overrideSprite.texture : (Texture)Texture2D.whiteTexture;
+		public Texture mainTexture => overrideSprite != null ? overrideSprite.texture : Texture2D.whiteTexture;
 	}
 }
