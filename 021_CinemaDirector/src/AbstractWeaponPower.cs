@@ -41,7 +41,7 @@ public abstract class AbstractWeaponPower : Power
 
 	protected virtual void OnWeaponHit(CharacterController aHitTarget)
 	{
-		HitData damageData = new HitData(m_WeaponData.m_WeaponBaseDamage, (CharacterController)mCaster, mPowerData.m_PowerElement);
+		HitData damageData = new HitData(m_WeaponData.m_WeaponBaseDamage, mCaster, mPowerData.m_PowerElement);
 		damageData.PowerColor = mPowerData.PowerColor;
 		damageData.AttackPowerPercent = m_WeaponData.m_WeaponDamageRatio;
 		aHitTarget.ReceiveHit(damageData);

@@ -24,7 +24,7 @@ public class AgingAntiLifeDamageOverTimeEffect : DamageOverTimeEffect
             {
                 // The rounding happens once, when the value is set, so later HP changes do not
                 // update the hit.
-                int lFinalDamage = (int)Mathf.RoundToInt(m_Controller.HP * value);
+                int lFinalDamage = Mathf.RoundToInt(m_Controller.HP * value);
                 m_HitData.ResetHitData(lFinalDamage);
             }
         }

@@ -99,7 +99,7 @@ public class AgingAntilifePower : Power
         // The scale tween stays off until ManagePowerDone turns it on for the fade-out.
         m_TweenScale.enabled = false;
 
-        m_LoopSfx = (AudioObject)MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_LoopSfx);
+        m_LoopSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_LoopSfx);
         if (m_LoopSfx != null)
             m_LoopSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) => m_LoopSfx = null);
 
@@ -133,7 +133,7 @@ public class AgingAntilifePower : Power
         if (IsCasterKnight)
         {
             PlayingFX fx = PlayPowerFX(m_TypedPowerData.m_HealParticle, a_Enemy.VisualTransform.position, Vector3.zero, RemainingTime + 1f, RemainingTime);
-            FollowParticle followParticle = (FollowParticle)fx.gameObject.GetComponent<FollowParticle>();
+            FollowParticle followParticle = fx.gameObject.GetComponent<FollowParticle>();
             followParticle.Init(followParticleParam, fx);
         }
     }
@@ -172,7 +172,7 @@ public class AgingAntilifePower : Power
         if (result != null)
             return;
 
-        result = (AgingAntiLifeDamageOverTimeEffect)a_Character.AddStatusEffect<AgingAntiLifeDamageOverTimeEffect>(mPowerData.PowerColor);
+        result = a_Character.AddStatusEffect<AgingAntiLifeDamageOverTimeEffect>(mPowerData.PowerColor);
         if (result != null)
         {
             result.Init(new DamageOverTimeData

@@ -424,7 +424,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
         m_PreloaderScreen.UpdateProgressionData(0.1f);
         if (MonoSingleton<ResourcesLoader>.Instance.UpdateSize > 0)
         {
-            if (ObreVik.CurrentDevice.HasStorageFreeSpace((long)MonoSingleton<ResourcesLoader>.Instance.UpdateSize))
+            if (ObreVik.CurrentDevice.HasStorageFreeSpace(MonoSingleton<ResourcesLoader>.Instance.UpdateSize))
             {
                 m_MaxDownloadProgress = 0.0f;
                 m_DownloadProgress = UpdateDownloadProgressBar();

@@ -345,7 +345,7 @@ public class BeastMasterVehicle : BossController
 
     void UpdateCoolDowns()
     {
-        float healthPercent = (float)mHP/(float)MaxHP;
+        float healthPercent = mHP/(float)MaxHP;
 
         // Each phase's m_MaxHP is compared with a fraction of health, not with raw HP. With 450 of
         // 1000 HP the fraction is 0.45, which moves the boss on if the next phase's value is 0.5.

@@ -73,7 +73,7 @@ public class BlueprintShopItem : ShopItem
         int _CurrentSlotLevel = 0;
         ItemProgressionEntry _Data = MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetNextLevelProgressionInfoForSlot(m_EquipmentType, m_KnightType, out _CurrentSlotLevel);
         // A slot level of zero gives infinity or NaN in float division.
-        return (float)GetBluePrintOwnedCount() / (float)_CurrentSlotLevel;
+        return GetBluePrintOwnedCount() / (float)_CurrentSlotLevel;
     }
 
     public override int GetCurrentItemLevel()

@@ -34,9 +34,9 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
         // The reference is cleared when the sound finishes so later Stop calls never touch a
         // finished audio object.
         this.m_AudioObj = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("Power_Boomerang", this.gameObject.transform, 1f, 0.0f);
-        if ((UnityEngine.Object) this.m_AudioObj != (UnityEngine.Object) null)
+        if (this.m_AudioObj != null)
         {
-            this.m_AudioObj.SetPlayingCompleteCallback((System.Action<IAudioObject>) (IAudioObject => this.m_AudioObj = (AudioObject) null));
+            this.m_AudioObj.SetPlayingCompleteCallback((IAudioObject => this.m_AudioObj = null));
         }
         // The loop is flown at the spawn height, and the return target adds the same height to the
         // caster so the projectile homes at that level.
@@ -55,10 +55,10 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
         // starting next to the caster does not end the power at once.
         if ((double) Vector3.Distance(this.m_Body.position, this.m_Caster.transform.position) >= 1.5 || !this.m_Arrived)
             return;
-        if ((UnityEngine.Object) this.m_AudioObj != (UnityEngine.Object) null)
+        if (this.m_AudioObj != null)
             this.m_AudioObj.Stop();
         PlayingFX component = this.GetComponent<PlayingFX>();
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+        if (component != null)
             component.AddToPool();
         // Ending the power here is the only exit shown; if the caster is never reached the power
         // runs until ended elsewhere.
@@ -72,7 +72,7 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
             return;
         // Every enemy on that layer inside the radius is hit, not just the one touched, so one
         // contact can damage a group; the list is rebuilt on every trigger.
-        this.m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(this.transform.position, this.m_Data.m_BoomerangRadius, (List<CharacterController>) null, 65536);
+        this.m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(this.transform.position, this.m_Data.m_BoomerangRadius, null, 65536);
         this.ApplyDamageToAllEnemies();
         MonoSingleton<AudioManager>.Instance.PlaySound("Boomerang_Hit", 1f, 0.0f, 0.0f);
     }
@@ -111,7 +111,7 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
             // start position.
             this.m_Body.MovePosition(pos + q * this.m_ElipsePos);
             timer += Time.deltaTime;
-            yield return (object) null;
+            yield return null;
         }
     }
 

@@ -32,7 +32,7 @@ public class BoomstickPower : Power
     public override void Cast()
     {
         this.m_PowerData = this.mPowerData.SpecificData as BoomstickData;
-        this.mCaster.CastPower(this.mPowerData.PowerID, new System.Action(this.UnleashPower), (System.Action) null);
+        this.mCaster.CastPower(this.mPowerData.PowerID, new System.Action(this.UnleashPower), null);
     }
 
     public override void UnleashPower()
@@ -44,15 +44,15 @@ public class BoomstickPower : Power
         // Data must exist before the status effects are initialized with it below.
         this.CreateDatas();
         this.m_BuffEffect = this.mCaster.AddStatusEffect<DamageDealtModifier>(this.mPowerData.PowerColor, true);
-        if ((UnityEngine.Object) this.m_BuffEffect != (UnityEngine.Object) null)
+        if (this.m_BuffEffect != null)
             this.m_BuffEffect.Init(this.m_BuffData);
         this.m_HitFXEffect = this.mCaster.AddStatusEffect<MeleeHitVisualModifier>(this.mPowerData.PowerColor, true);
-        if ((UnityEngine.Object) this.m_HitFXEffect != (UnityEngine.Object) null)
+        if (this.m_HitFXEffect != null)
             this.m_HitFXEffect.Init(this.m_HitFXData);
         MonoSingleton<GameAudioManager>.Instance.Play2DSound("Boomstick_Appear", 1f, 0.0f);
         this.m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("Boomstick_Loop", this.mCaster.transform, 1f, 0.0f);
-        if ((UnityEngine.Object) this.m_LoopSFX != (UnityEngine.Object) null)
-            this.m_LoopSFX.SetPlayingCompleteCallback((System.Action<IAudioObject>) (IAudioObject => this.m_LoopSFX = (AudioObject) null));
+        if (this.m_LoopSFX != null)
+            this.m_LoopSFX.SetPlayingCompleteCallback((IAudioObject => this.m_LoopSFX = null));
         // The aura outlives the power by the fade time so its particles can fade out.
         PlayingFX playingFx = this.PlayPowerFX(this.m_PowerData.m_AuraFX, this.mCaster.Position, Vector3.zero, this.GetDuration() + this.m_PowerData.m_WaitingTimeFadeParticules, this.GetDuration(), false);
         playingFx.SetParent(this.mCaster.transform);
@@ -84,7 +84,7 @@ public class BoomstickPower : Power
             PoolName = "Power",
             m_StatusClass = typeof (MeleeHitVisualModifier)
         };
-        this.m_HitData = new HitData(this.m_PowerData.m_FlatShotgunDamage, (CharacterController) this.mCaster, this.mPowerData.m_PowerElement);
+        this.m_HitData = new HitData(this.m_PowerData.m_FlatShotgunDamage, this.mCaster, this.mPowerData.m_PowerElement);
         this.m_HitData.AttackPowerPercent = this.m_PowerData.m_ShotgunAttackPower;
         this.m_HitData.PowerColor = this.mPowerData.PowerColor;
         this.m_HitData.HitFX = this.m_PowerData.m_HitFX;
@@ -135,7 +135,7 @@ public class BoomstickPower : Power
         {
             CharacterController characterController = enemiesInCone[index];
             // Null entries from the cone query are skipped.
-            if ((UnityEngine.Object) characterController != (UnityEngine.Object) null)
+            if (characterController != null)
                 characterController.ReceiveHit(this.m_HitData);
         }
     }
@@ -148,7 +148,7 @@ public class BoomstickPower : Power
     {
         if (aToStick)
         {
-            RData aObject = (RData) null;
+            RData aObject = null;
             switch (this.mCaster.GetKnightType())
             {
                 case EKnightType.Clay:
@@ -215,20 +215,20 @@ public class BoomstickPower : Power
     /// </summary>
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
-        if ((UnityEngine.Object) this.m_LoopSFX != (UnityEngine.Object) null)
+        if (this.m_LoopSFX != null)
             this.m_LoopSFX.Stop(a_IsPowerCanceled ? 0.0f : 1f);
-        if ((UnityEngine.Object) this.m_BuffEffect != (UnityEngine.Object) null)
+        if (this.m_BuffEffect != null)
             this.m_BuffEffect.EndEffect();
-        if ((UnityEngine.Object) this.m_HitFXEffect != (UnityEngine.Object) null)
+        if (this.m_HitFXEffect != null)
             this.m_HitFXEffect.EndEffect();
-        if ((UnityEngine.Object) this.mCaster != (UnityEngine.Object) null)
+        if (this.mCaster != null)
         {
             this.mCaster.AttackEvent -= new System.Action<bool>(this.OnAttack);
             // Restoring only when m_LanceRef is set guards against ending without having started.
-            if (this.mCaster.GetKnightType() == EKnightType.Lance && (UnityEngine.Object) this.m_LanceRef != (UnityEngine.Object) null)
+            if (this.mCaster.GetKnightType() == EKnightType.Lance && this.m_LanceRef != null)
                 this.SetLanceStuff(false);
         }
-        if (!((UnityEngine.Object) this.mCaster != (UnityEngine.Object) null))
+        if (!(this.mCaster != null))
             return;
         this.SwitchWeapon(false);
     }

@@ -33,7 +33,7 @@ public class BoostOfVictoryPower : Power
     public override void Cast()
     {
         this.m_TypedPowerData = this.mPowerData.SpecificData as BoostOfVictoryData;
-        this.mCaster.CastPower(this.m_TypedPowerData.GenericData.PowerID, new System.Action(this.UnleashPower), (System.Action) null);
+        this.mCaster.CastPower(this.m_TypedPowerData.GenericData.PowerID, new System.Action(this.UnleashPower), null);
     }
 
     public override void UnleashPower()
@@ -42,8 +42,8 @@ public class BoostOfVictoryPower : Power
         this.m_Stacks = 0;
         this.m_AaronController = this.mCaster as AaronCharacterController;
         this.m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(this.m_TypedPowerData.m_LoopSFX, this.mCaster.transform, 1f, 0.0f);
-        if ((UnityEngine.Object) this.m_LoopSFX != (UnityEngine.Object) null)
-            this.m_LoopSFX.SetPlayingCompleteCallback((System.Action<IAudioObject>) (IAudioObject => this.m_LoopSFX = (AudioObject) null));
+        if (this.m_LoopSFX != null)
+            this.m_LoopSFX.SetPlayingCompleteCallback((IAudioObject => this.m_LoopSFX = null));
         MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(this.m_TypedPowerData.m_AppearSFX, this.mCaster.transform, 1f, 0.0f);
         this.m_IsNotGlowed = true;
         this.m_InitialShieldMatColor = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[0].color;
@@ -68,10 +68,10 @@ public class BoostOfVictoryPower : Power
             if (this.m_Enemies.Count == 0)
             {
                 this.InitEnemiesList();
-                yield return (object)null;
+                yield return null;
             }
             else
-                yield return (object) new WaitForSeconds(3f);
+                yield return new WaitForSeconds(3f);
         }
     }
 
@@ -102,7 +102,7 @@ public class BoostOfVictoryPower : Power
     {
         aEnemy.DeathReached -= new System.Action<CharacterController>(this.DeathReached);
         // A new kill replaces the previous grow effect instead of stacking them.
-        if ((UnityEngine.Object) this.m_GrowFX != (UnityEngine.Object) null)
+        if (this.m_GrowFX != null)
             this.m_GrowFX.AddToPool();
         this.m_GrowFX = this.PlayPowerFX(this.m_TypedPowerData.m_GrowFX, this.mCaster.Position, Vector3.zero, 1.5f, -1f, false);
         PlayingFX playingFx = this.PlayPowerFX(this.m_TypedPowerData.m_ImpactFX, aEnemy.transform.position, Vector3.zero, 1f, -1f, false);
@@ -120,22 +120,22 @@ public class BoostOfVictoryPower : Power
         if (this.m_IsNotGlowed)
             this.mCaster.AddGlowEffect(false, MonoSingleton<PowerActivationManager>.Instance.RemainingTime + this.m_TypedPowerData.m_WaitingTimeFadeParticules, Color.white, -1f, -1f);
         // A grow sound plays only if none is already playing, so quick kills do not overlap it.
-        if (!((UnityEngine.Object) this.m_GrowSFX == (UnityEngine.Object) null))
+        if (!(this.m_GrowSFX == null))
             return;
         this.m_GrowSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(this.m_TypedPowerData.m_GrowSFX, this.mCaster.transform, 1f, 0.0f);
-        if (!((UnityEngine.Object) this.m_GrowSFX != (UnityEngine.Object) null))
+        if (!(this.m_GrowSFX != null))
             return;
-        this.m_GrowSFX.SetPlayingCompleteCallback((System.Action<IAudioObject>) (IAudioObject => this.m_GrowSFX = (AudioObject) null));
+        this.m_GrowSFX.SetPlayingCompleteCallback((IAudioObject => this.m_GrowSFX = null));
     }
 
     private void AddGiantGrowthEffect()
     {
         GiantGrowthEffect component = this.mCaster.GetComponent<GiantGrowthEffect>();
         // An existing growth effect is kept as is, so a repeated cast does not reset its scale.
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+        if (component != null)
             return;
         GiantGrowthEffect giantGrowthEffect = this.mCaster.AddStatusEffect<GiantGrowthEffect>(this.m_TypedPowerData.GenericData.PowerColor, true);
-        if ((UnityEngine.Object) giantGrowthEffect != (UnityEngine.Object) null)
+        if (giantGrowthEffect != null)
         {
             giantGrowthEffect.Init(new GiantGrowthEffectData()
             {
@@ -148,8 +148,8 @@ public class BoostOfVictoryPower : Power
                 m_BaseFlatDamage = this.m_TypedPowerData.m_FlatBaseDamage,
                 m_NewScale = Vector3.one,
                 m_MaxScale = new Vector3(this.m_TypedPowerData.m_MaxScale, this.m_TypedPowerData.m_MaxScale, this.m_TypedPowerData.m_MaxScale),
-                m_Target = (CharacterController) this.mCaster,
-                m_GiantStepFX = (RData) null,
+                m_Target = this.mCaster,
+                m_GiantStepFX = null,
                 m_PowerColor = this.mPowerData.PowerColor,
                 m_PowerElement = this.mPowerData.m_PowerElement
             });
@@ -160,7 +160,7 @@ public class BoostOfVictoryPower : Power
     private void UpdateGiantEffect()
     {
         GiantGrowthEffect component = this.mCaster.GetComponent<GiantGrowthEffect>();
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+        if (component != null)
         {
             component.UpdateScale(this.m_TypedPowerData.m_StackBiggerRatio);
             component.UpdateDamageMultiplier(this.m_TypedPowerData.m_StackDamageRatio);
@@ -168,7 +168,7 @@ public class BoostOfVictoryPower : Power
         }
         // From the fifth stack on, Aaron's shooting offset is turned off; ManagePowerDone turns it
         // back on.
-        if (this.m_Stacks < 5 || !((UnityEngine.Object) this.m_AaronController != (UnityEngine.Object) null))
+        if (this.m_Stacks < 5 || !(this.m_AaronController != null))
             return;
         this.m_AaronController.WantShootingOffset = false;
     }
@@ -201,22 +201,22 @@ public class BoostOfVictoryPower : Power
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
         this.StopAllCoroutines();
-        if ((UnityEngine.Object) this.m_AaronController != (UnityEngine.Object) null)
+        if (this.m_AaronController != null)
             this.m_AaronController.WantShootingOffset = true;
         this.m_IsNotGlowed = true;
         if (a_IsPowerCanceled)
         {
             this.StopGlow();
-            if ((bool) (UnityEngine.Object) this.m_ActivateFX)
+            if ((bool) this.m_ActivateFX)
                 this.m_ActivateFX.AddToPool();
-            if ((bool) (UnityEngine.Object) this.m_CastingFX)
+            if ((bool) this.m_CastingFX)
                 this.m_CastingFX.AddToPool();
-            if ((bool) (UnityEngine.Object) this.m_AuraFX)
+            if ((bool) this.m_AuraFX)
                 this.m_AuraFX.AddToPool();
-            if ((UnityEngine.Object) this.mCaster != (UnityEngine.Object) null)
+            if (this.mCaster != null)
             {
                 GiantGrowthEffect component = this.mCaster.GetComponent<GiantGrowthEffect>();
-                if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+                if (component != null)
                 {
                     component.EndEffect();
                     this.mCaster.m_PowerElement = null;
@@ -228,13 +228,13 @@ public class BoostOfVictoryPower : Power
         {
             for (int index = 0; index < this.m_Enemies.Count; ++index)
             {
-                if ((UnityEngine.Object) this.m_Enemies[index] != (UnityEngine.Object) null)
+                if (this.m_Enemies[index] != null)
                     this.m_Enemies[index].DeathReached -= new System.Action<CharacterController>(this.DeathReached);
             }
             this.m_Enemies.Clear();
-            this.m_Enemies = (List<CharacterController>) null;
+            this.m_Enemies = null;
         }
-        if (!((UnityEngine.Object) this.m_LoopSFX != (UnityEngine.Object) null))
+        if (!(this.m_LoopSFX != null))
             return;
         this.m_LoopSFX.FadeOut(2f);
     }

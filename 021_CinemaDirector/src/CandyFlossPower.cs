@@ -151,7 +151,7 @@ public class CandyFlossPower : Power
     {
         aReturnedFloss.OnCollected -= OnCollectedToGrowCone;
         // mNumOfHits is at least 1 here, since a floss exists only after a hit has been counted.
-        mCone.m_CandyScaler.transform.localScale += Vector3.one / (float)mNumOfHits;
+        mCone.m_CandyScaler.transform.localScale += Vector3.one / mNumOfHits;
         mFlossFXList.Remove(aReturnedFloss);
     }
 
@@ -213,7 +213,7 @@ public class CandyFlossPower : Power
                                             mCaster, 
                                             mPowerData.m_PowerElement)
                                 {
-                                   AttackPowerPercent   = mData.m_APPPercentBase * aNumEnemies / (float)NUM_OF_CHOMPS,
+                                   AttackPowerPercent   = mData.m_APPPercentBase * aNumEnemies / NUM_OF_CHOMPS,
                                    HitFX                = mData.m_ImpactFX,
                                    FxPoolName           = "Power",
                                    PowerColor           = mPowerData.PowerColor,

@@ -86,7 +86,7 @@ public class ChallengePopup : UIScreen
 				newSize.x = m_MaskRectTransform.rect.width;
 				// Each item is sized for 15 missions and shrinks by 280 units for every missing
 				// one. For example, 10 missions take 1400 units off the item height.
-				newSize.y = currentItem.Height - 280f * (float)(15 - missionDataList.Count);
+				newSize.y = currentItem.Height - 280f * (15 - missionDataList.Count);
 				currentItem.UpdateSize(newSize);
 				// Waiting a frame between items gives each one a layout pass before the next is
 				// added.

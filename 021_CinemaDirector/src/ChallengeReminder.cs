@@ -15,7 +15,7 @@ public class ChallengeReminder : MonoBehaviour
 		string text = MonoSingleton<ChallengeManager>.Instance.CurrentChallengeLinkageTexture;
 		// The texture reference held from any earlier Init is released before a new one is taken,
 		// so reference counts stay balanced.
-		if (m_Icon.texture != (Texture)null)
+		if (m_Icon.texture != null)
 		{
 			MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.DeleteReference(m_Icon.texture);
 		}
@@ -33,7 +33,7 @@ public class ChallengeReminder : MonoBehaviour
 	
 	public void OnDestroy()
 	{
-		if (m_Icon.texture != (Texture)null)
+		if (m_Icon.texture != null)
 		{
 			MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.DeleteReference(m_Icon.texture);
 			m_Icon.texture = null;
@@ -52,7 +52,7 @@ public class ChallengeReminder : MonoBehaviour
 	
 	private void Refresh()
 	{
-		if (m_Icon.texture != (Texture)null)
+		if (m_Icon.texture != null)
 		{
 			Canvas.ForceUpdateCanvases();
 		}

@@ -36,7 +36,7 @@ public class ChallengeTutorialStep : ScreenTutorialStep
     public override void Begin(bool aReset = false)
     {
         // Launch the default animation
-        ((MonoBehaviour)MonoSingleton<CoroutineManager>.Instance).StartCoroutine(SetupCameraAnimation());
+        (MonoSingleton<CoroutineManager>.Instance).StartCoroutine(SetupCameraAnimation());
     }    
 
     private void PreloadScreen()
@@ -164,7 +164,7 @@ public class ChallengeTutorialStep : ScreenTutorialStep
         }
 
         m_LastCombatCube = BelmeZa.MonoSingleton<WorldMapManager>.Instance.GetCombatCubeByIndex(aZone, aIndex);
-        m_CreateMissionConfirm = ((MonoBehaviour)MonoSingleton<CoroutineManager>.Instance).StartCoroutine(CreateMissionConfirm(m_LastCombatCube));
+        m_CreateMissionConfirm = (MonoSingleton<CoroutineManager>.Instance).StartCoroutine(CreateMissionConfirm(m_LastCombatCube));
     }
 
     private IEnumerator CreateMissionConfirm(CombatCube aCombatCube)

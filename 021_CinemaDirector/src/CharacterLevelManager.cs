@@ -82,7 +82,7 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
 		}
 		// Experience is a fraction of the current level's span, e.g. span 150 at rate 0.2 gives
 		// 30.
-		num = ((float)levelXPRequired2 - (float)levelXPRequired) * num3;
+		num = (levelXPRequired2 - (float)levelXPRequired) * num3;
 		if (!aBattleWon)
 		{
 			// A negative fight index is clamped to 0 so it can index the per-chest table.
@@ -178,7 +178,7 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
 		{
 			// Adding preview experience lets the bar show a gain before it is recorded; the result
 			// is capped at full but may be negative.
-			result = (num4 + (float)aExperienceToAdd) / num5;
+			result = (num4 + aExperienceToAdd) / num5;
 			if (result > 1f)
 			{
 				result = 1f;

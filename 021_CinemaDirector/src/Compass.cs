@@ -124,7 +124,7 @@ public class Compass : MonoBehaviour {
         }
         // Reads the atlas after the load has completed and then disposes the handle. Sprites are
         // swapped inside the atlas already assigned to m_Sprite.
-        this.m_Sprite.SetAtlas((IAtlasIgloo)(this.m_CompassVisual.m_Atlas.target as AtlasIgloo));
+        this.m_Sprite.SetAtlas((this.m_CompassVisual.m_Atlas.target as AtlasIgloo));
         this.m_CompassVisual.m_Atlas.Dispose();
         switch (this.m_CompassType)
         {
@@ -303,7 +303,7 @@ public class Compass : MonoBehaviour {
             screenLootDirection.Normalize();
             // Puts the arrow on a ring with a radius of 30% of the screen height. For example, at
             // 1080 px high the arrow sits 324 px from the centre.
-            lootScreenPos = vScreenCenter + screenLootDirection * (float)Screen.height * 0.3f;
+            lootScreenPos = vScreenCenter + screenLootDirection * Screen.height * 0.3f;
 
             float angleX = Mathf.Atan2(lootScreenPos.y - vScreenCenter.y, lootScreenPos.x - vScreenCenter.x);
             // 57.29578 converts radians to degrees. Negating the Euler angles on the icon keeps it

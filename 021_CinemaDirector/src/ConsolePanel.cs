@@ -330,7 +330,7 @@ public class ConsolePanel : CheatSectionPanel
 	public void NextAutoCompleteStep()
 	{
 		// Advances one step and clamps at Parameter so the enum never goes past its last value.
-		m_CurAutoCompleteStep = (AutoCompleteStep)m_CurAutoCompleteStep + 1;
+		m_CurAutoCompleteStep = m_CurAutoCompleteStep + 1;
 		m_CurAutoCompleteStep = (AutoCompleteStep)Mathf.Min((int)m_CurAutoCompleteStep, (int)AutoCompleteStep.Parameter);
 
 		UpdateSuggestionList();

@@ -47,14 +47,14 @@ public class CosmicInvasionPower : Power
 		m_HitData = new HitData(0, base.mCaster, base.mPowerData.m_PowerElement);
 		// Example: total 12 over a 5 second power at 2 attacks per second gives 12 / 4 / 2 = 1.5
 		// per hit.
-		m_HitData.AttackPowerPercent = m_TypedPowerData.m_TotalAP / num / (float)m_TypedPowerData.m_AttackPerSec;
+		m_HitData.AttackPowerPercent = m_TypedPowerData.m_TotalAP / num / m_TypedPowerData.m_AttackPerSec;
 		m_HitData.PowerColor = base.mPowerData.PowerColor;
 		m_HitData.IsCrit = true;
 		m_DotData = new DamageOverTimeData
 		{
 			m_HitData = m_HitData,
 			m_Duration = num,
-			HitFrequency = 1f / (float)m_TypedPowerData.m_AttackPerSec,
+			HitFrequency = 1f / m_TypedPowerData.m_AttackPerSec,
 			m_Caster = base.mCaster,
 			m_PowerColor = base.mPowerData.PowerColor,
 			m_PowerElement = base.mPowerData.m_PowerElement,

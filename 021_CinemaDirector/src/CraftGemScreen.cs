@@ -79,7 +79,7 @@ public class CraftGemScreen : UIScreen {
 		if (!m_IsInPreCombat) {
 			MonoSingleton<FXManager>.Instance.LoadUISPecificPools(OnUISpecificPoolLoaded);
 			m_ScanButtonObj.SetActive(true);
-			((Selectable)m_ScanButton).interactable = MonoSingleton<OnboardingManager>.Instance.IsGemTutorialFinish;
+			(m_ScanButton).interactable = MonoSingleton<OnboardingManager>.Instance.IsGemTutorialFinish;
 		}
 	}
 
@@ -184,7 +184,7 @@ public class CraftGemScreen : UIScreen {
 		if (MonoSingleton<CraftingManager>.Instance.IsEveryGemCrafted()) {
 			//Complete the first part of the Gem on-boarding
 			MonoSingleton<OnboardingManager>.Instance.CompleteCurrentStep();
-			((Selectable)m_ScanButton).interactable = MonoSingleton<OnboardingManager>.Instance.IsGemTutorialFinish;
+			(m_ScanButton).interactable = MonoSingleton<OnboardingManager>.Instance.IsGemTutorialFinish;
 			return;
 		}
 		// Picks the cheapest uncrafted gem from the first tab that has one; IsEveryGemCrafted

@@ -92,13 +92,13 @@ public class DebugSpawnMonster : UIScreen
 		m_ButtonCount++;
 		// Column index. With m_RowCount 8 the first button (count 1) goes to column 0, row 1;
 		// count 8 starts column 1 at row 0.
-		m_Row = (int)Math.Floor((float)m_ButtonCount / (float)m_RowCount);
+		m_Row = (int)Math.Floor(m_ButtonCount / (float)m_RowCount);
 		GameObject gameObject = UnityEngine.Object.Instantiate(m_ButtonBase);
 		m_Buttons.Add(gameObject);
 		gameObject.transform.SetParent(m_ButtonBase.transform.parent);
 		gameObject.transform.localScale = Vector3.one;
 		gameObject.GetComponentInChildren<TextMeshProUGUI>().text = (EEnemyMap.GetValue(aType).target as CharacterData).m_CharacterClassName + " (" + m_KeyboardShortcut.ToString() + ")";
-		gameObject.transform.localPosition = m_ButtonBase.transform.localPosition + new Vector3((float)m_Row * m_ButtonWidth, (float)(m_ButtonCount % m_RowCount) * (0f - m_ButtonHeight), 0f);
+		gameObject.transform.localPosition = m_ButtonBase.transform.localPosition + new Vector3(m_Row * m_ButtonWidth, (m_ButtonCount % m_RowCount) * (0f - m_ButtonHeight), 0f);
 		DebugSpawnMonsterButton component = gameObject.GetComponent<DebugSpawnMonsterButton>();
 		component.m_Enemy = aType;
 		// Shortcuts go A to Z, then keypad keys; once KeypadEquals is reached every later button

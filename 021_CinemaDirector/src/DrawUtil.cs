@@ -163,7 +163,7 @@ public class DrawUtil
     public static void DrawCircle(Vector3 aPos, float aRadius, Color aColor, int aFaces = 16, float aDuration = 0, bool aDepthTest = true)
     {
         // Sets the step per face. For example, 16 faces give 22.5 degrees.
-        float angle = 360f / (float)aFaces;
+        float angle = 360f / aFaces;
         float currentAngle = 0;
         Vector3 start = aPos;
         Vector3 end = aPos;

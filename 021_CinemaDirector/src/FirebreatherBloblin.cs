@@ -248,8 +248,8 @@ public class FirebreatherBloblin : EnemyController
 	{
 		base.InitEnemyStats();
 		// Damage values are read from stats and truncated to whole numbers.
-		m_DragonBreathDamage = (int)GetEnemyStat("Dragon_Breath");
-		m_FireBallDamage = (int)GetEnemyStat("Fireball");
+		m_DragonBreathDamage = GetEnemyStat("Dragon_Breath");
+		m_FireBallDamage = GetEnemyStat("Fireball");
 	}
 
 	override protected void CancelAttackForCutscene()

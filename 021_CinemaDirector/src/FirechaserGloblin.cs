@@ -157,7 +157,7 @@ public class FirechaserGloblin : EnemyController
 	protected override void InitEnemyStats()
 	{
 		base.InitEnemyStats();
-		m_FireTrailDamage = (int)GetEnemyStat("FireTrail");
+		m_FireTrailDamage = GetEnemyStat("FireTrail");
 	}
 
 	protected override void OnEnterKO()

@@ -115,7 +115,7 @@ public class FirefliesPower : Power
 	{
 		yield return new WaitForSeconds(0.2f) ;
 
-		HitData hitData = new HitData(mTypedPowerData.m_FlatBaseDamage, (CharacterController)mCaster, mPowerData.m_PowerElement);
+		HitData hitData = new HitData(mTypedPowerData.m_FlatBaseDamage, mCaster, mPowerData.m_PowerElement);
 		hitData.AttackPowerPercent = aFirefly.m_Damage;
 		hitData.PowerColor = mPowerData.PowerColor;
 		

@@ -34,7 +34,7 @@ public class FirestarterBloblin : PoundingBloblin {
     protected override void InitEnemyStats()
     {
         base.InitEnemyStats();
-        m_PillarOfFlameDamage = (int)GetEnemyStat("DoT");
+        m_PillarOfFlameDamage = GetEnemyStat("DoT");
     }
 
     public override void SetupEnemy(EEnemy aEnemyToSpawn, bool aVortexSpawning)

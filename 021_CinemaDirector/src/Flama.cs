@@ -90,18 +90,18 @@ public class Flama : BossController {
 	}
 
 	override protected void InitStateMachine() {
-		mStateMachine.AddState((Enum)FLAMA_STATE.WAIT_FOR_COMBATZONE, StateMachineGame.TypeActionState.OnEnter, OnStateEnterWaitForCombatZone);
-		mStateMachine.AddState((Enum)FLAMA_STATE.MOVE, StateMachineGame.TypeActionState.OnEnter, OnStateEnterMove);
-		mStateMachine.AddState((Enum)FLAMA_STATE.MOVE, StateMachineGame.TypeActionState.FixedUpdate, OnStateUpdateMove);
-		mStateMachine.AddState((Enum)FLAMA_STATE.MOVE, StateMachineGame.TypeActionState.OnExit, OnStateExitMove);
-		mStateMachine.AddState((Enum)FLAMA_STATE.THROW_FIREBALL, StateMachineGame.TypeActionState.OnEnter, OnStateEnterThrowFireball);
-		mStateMachine.AddState((Enum)FLAMA_STATE.CALL_REINFORCEMENT, StateMachineGame.TypeActionState.OnEnter, OnStateEnterCallReinforcement);
-		mStateMachine.AddState((Enum)FLAMA_STATE.THROW_FIRETRAPS, StateMachineGame.TypeActionState.OnEnter, OnStateEnterThrowFiretraps);
-		mStateMachine.AddState((Enum)FLAMA_STATE.FATIGUED, StateMachineGame.TypeActionState.OnEnter, OnStateEnterFatigued);
-		mStateMachine.AddState((Enum)FLAMA_STATE.FATIGUED, StateMachineGame.TypeActionState.Update, OnStateUpdateFatigued);
-		mStateMachine.AddState((Enum)FLAMA_STATE.FIRESTORM, StateMachineGame.TypeActionState.OnEnter, OnStateFireStorm);
-		mStateMachine.AddState((Enum)FLAMA_STATE.INFERNO, StateMachineGame.TypeActionState.OnEnter, OnStateInferno);
-		mStateMachine.AddState((Enum)FLAMA_STATE.LASERBEAM, StateMachineGame.TypeActionState.OnEnter, OnStateLaserBeam);
+		mStateMachine.AddState(FLAMA_STATE.WAIT_FOR_COMBATZONE, StateMachineGame.TypeActionState.OnEnter, OnStateEnterWaitForCombatZone);
+		mStateMachine.AddState(FLAMA_STATE.MOVE, StateMachineGame.TypeActionState.OnEnter, OnStateEnterMove);
+		mStateMachine.AddState(FLAMA_STATE.MOVE, StateMachineGame.TypeActionState.FixedUpdate, OnStateUpdateMove);
+		mStateMachine.AddState(FLAMA_STATE.MOVE, StateMachineGame.TypeActionState.OnExit, OnStateExitMove);
+		mStateMachine.AddState(FLAMA_STATE.THROW_FIREBALL, StateMachineGame.TypeActionState.OnEnter, OnStateEnterThrowFireball);
+		mStateMachine.AddState(FLAMA_STATE.CALL_REINFORCEMENT, StateMachineGame.TypeActionState.OnEnter, OnStateEnterCallReinforcement);
+		mStateMachine.AddState(FLAMA_STATE.THROW_FIRETRAPS, StateMachineGame.TypeActionState.OnEnter, OnStateEnterThrowFiretraps);
+		mStateMachine.AddState(FLAMA_STATE.FATIGUED, StateMachineGame.TypeActionState.OnEnter, OnStateEnterFatigued);
+		mStateMachine.AddState(FLAMA_STATE.FATIGUED, StateMachineGame.TypeActionState.Update, OnStateUpdateFatigued);
+		mStateMachine.AddState(FLAMA_STATE.FIRESTORM, StateMachineGame.TypeActionState.OnEnter, OnStateFireStorm);
+		mStateMachine.AddState(FLAMA_STATE.INFERNO, StateMachineGame.TypeActionState.OnEnter, OnStateInferno);
+		mStateMachine.AddState(FLAMA_STATE.LASERBEAM, StateMachineGame.TypeActionState.OnEnter, OnStateLaserBeam);
 		base.InitStateMachine();
 	}
 
@@ -126,7 +126,7 @@ public class Flama : BossController {
 		// which the phase checks ensure by comparing against Length - 1.
 		m_FlamaPhase++;
 		ResetTimer();
-		ChangeState((Enum)FLAMA_STATE.MOVE);
+		ChangeState(FLAMA_STATE.MOVE);
 	}
 
 	private void ResetTimer() {
@@ -148,15 +148,15 @@ public class Flama : BossController {
 
 		// Float casts keep this from being an integer division that would always give 0 below full
 		// health.
-		float hpRatio = (float)mHP / (float)MaxHP;
+		float hpRatio = mHP / (float)MaxHP;
 
 		// Skipped while fatigued, because the fatigued update runs the same check once its
 		// duration ends. m_MaxHP of the next phase is an HP ratio: at 400 of 1000 HP the ratio is
 		// 0.4, which is below a threshold of 0.5, so the meteor storm starts.
-		if(!mStateMachine.CompareState((Enum)FLAMA_STATE.FATIGUED) && m_FlamaPhase < (m_FlamaData.m_Phases.Length - 1) && hpRatio < m_FlamaData.m_Phases[m_FlamaPhase + 1].m_MaxHP) {
+		if(!mStateMachine.CompareState(FLAMA_STATE.FATIGUED) && m_FlamaPhase < (m_FlamaData.m_Phases.Length - 1) && hpRatio < m_FlamaData.m_Phases[m_FlamaPhase + 1].m_MaxHP) {
 			MonoSingleton<GameAudioManager>.Instance.PlayVO("FlamaRandomQuote", VOType.SecondaryQueued);
 			MonoSingleton<GameAudioManager>.Instance.PlayKnightRandomQuote(EKnightType.None);
-			ChangeState((Enum)FLAMA_STATE.FIRESTORM);
+			ChangeState(FLAMA_STATE.FIRESTORM);
 		}
 	}
 
@@ -231,7 +231,7 @@ public class Flama : BossController {
 			m_SinProgress = 0;
 			if(m_FatiguedAfterNextSin) {
 				m_VisualReference.m_FlamaRef.localPosition = new Vector3(0,0,0);
-				ChangeState((Enum)FLAMA_STATE.FATIGUED);
+				ChangeState(FLAMA_STATE.FATIGUED);
 				m_FatiguedAfterNextSin = false;
 				return;
 			}
@@ -264,7 +264,7 @@ public class Flama : BossController {
 			// time. The window is strictly between the previous and the current timer value.
 			if(triggerTime > m_LastTimer && triggerTime < m_Timer) {
 				m_ActionParam_Ammount = m_FlamaData.m_Phases[m_FlamaPhase].m_FireBallActions[i].m_Ammount;
-				ChangeState((Enum)FLAMA_STATE.THROW_FIREBALL);
+				ChangeState(FLAMA_STATE.THROW_FIREBALL);
 			}
 		}
 
@@ -275,7 +275,7 @@ public class Flama : BossController {
 				// Unity's int Random.Range excludes its maximum, so min 1 and max 3 spawn either 1
 				// or 2 enemies.
 				m_ActionParam_Ammount = UnityEngine.Random.Range(m_FlamaData.m_Phases[m_FlamaPhase].m_ReinforcementAction[i].m_SpawnMin, m_FlamaData.m_Phases[m_FlamaPhase].m_ReinforcementAction[i].m_SpawnMax);
-				ChangeState((Enum)FLAMA_STATE.CALL_REINFORCEMENT);
+				ChangeState(FLAMA_STATE.CALL_REINFORCEMENT);
 			}
 		}
 
@@ -284,7 +284,7 @@ public class Flama : BossController {
 			triggerTime = m_FlamaData.m_Phases[m_FlamaPhase].m_FireTrapsAction[i].m_TriggerTime;
 			if(triggerTime > m_LastTimer && triggerTime < m_Timer) {
 				m_ActionParam_Ammount = UnityEngine.Random.Range(m_FlamaData.m_Phases[m_FlamaPhase].m_FireTrapsAction[i].m_SpawnMin, m_FlamaData.m_Phases[m_FlamaPhase].m_FireTrapsAction[i].m_SpawnMax);
-				ChangeState((Enum)FLAMA_STATE.THROW_FIRETRAPS);
+				ChangeState(FLAMA_STATE.THROW_FIRETRAPS);
 				MonoSingleton<GameAudioManager>.Instance.Play3DSound("Flama_ThrowFireTraps_SFX", transform.position, 0, 500); 
 			}
 		}
@@ -293,7 +293,7 @@ public class Flama : BossController {
 		for(int i = 0; i < m_FlamaData.m_Phases[m_FlamaPhase].m_InfernoAction.Count; i++) {
 			triggerTime = m_FlamaData.m_Phases[m_FlamaPhase].m_InfernoAction[i].m_TriggerTime;
 			if(triggerTime > m_LastTimer && triggerTime < m_Timer) {
-				ChangeState((Enum)FLAMA_STATE.INFERNO);
+				ChangeState(FLAMA_STATE.INFERNO);
 			}
 		}
 
@@ -301,7 +301,7 @@ public class Flama : BossController {
 		for(int i = 0; i < m_FlamaData.m_Phases[m_FlamaPhase].m_LaserBeamAction.Count; i++) {
 			triggerTime = m_FlamaData.m_Phases[m_FlamaPhase].m_LaserBeamAction[i].m_TriggerTime;
 			if(triggerTime > m_LastTimer && triggerTime < m_Timer) {
-				ChangeState((Enum)FLAMA_STATE.LASERBEAM);
+				ChangeState(FLAMA_STATE.LASERBEAM);
 			}
 		}
 	}
@@ -455,20 +455,20 @@ public class Flama : BossController {
 	private void OnStateUpdateFatigued() {
 		m_Timer += Time.deltaTime;
 		if(m_Timer >= m_FlamaData.m_Phases[m_FlamaPhase].m_FatiguedDuration) {
-			float hpRatio = (float)mHP / (float)MaxHP;
+			float hpRatio = mHP / (float)MaxHP;
 			// The phase change that hits skip during fatigue happens here instead, so damage taken
 			// while tired can still trigger the next meteor storm.
 			if(m_FlamaPhase < (m_FlamaData.m_Phases.Length - 1) && hpRatio < m_FlamaData.m_Phases[m_FlamaPhase+1].m_MaxHP) {
 				MonoSingleton<GameAudioManager>.Instance.PlayVO("FlamaRandomQuote", VOType.SecondaryQueued);
 				MonoSingleton<GameAudioManager>.Instance.PlayKnightRandomQuote(EKnightType.None);
 				RemoveIcon(EFX.STUNNED_FX, "CombatSpecific");
-				ChangeState((Enum)FLAMA_STATE.FIRESTORM);
+				ChangeState(FLAMA_STATE.FIRESTORM);
 			}
 			else {
 				RemoveIcon(EFX.STUNNED_FX, "CombatSpecific");
 				mAnimator.SetTrigger("GoIdle");
 				ResetTimer();
-				ChangeState((Enum)FLAMA_STATE.MOVE);
+				ChangeState(FLAMA_STATE.MOVE);
 			}
 		}
 	}
@@ -571,7 +571,7 @@ public class Flama : BossController {
 		}
 
 		m_InfernoFX = null;
-		ChangeState((Enum)FLAMA_STATE.MOVE);
+		ChangeState(FLAMA_STATE.MOVE);
 	}
 
 	private IEnumerator ShowInfernoWarning(bool aShowLeftWarning, bool aShowRightWarning) {
@@ -742,18 +742,18 @@ public class Flama : BossController {
 		// Only the first idle, before any phase has started, begins the fight. Later idles do
 		// nothing here.
 		if(m_FlamaPhase == -1) {
-			ChangeState((Enum)FLAMA_STATE.WAIT_FOR_COMBATZONE);
+			ChangeState(FLAMA_STATE.WAIT_FOR_COMBATZONE);
 		}
 	}
 
 	#endregion
 
 	private void OnAnimEnd() {
-		ChangeState((Enum)CHARACTER_STATE.IDLE);
+		ChangeState(CHARACTER_STATE.IDLE);
 	}
 
 	private void OnAnimEvent_ActionDone() {
-		ChangeState((Enum)FLAMA_STATE.MOVE);
+		ChangeState(FLAMA_STATE.MOVE);
 	}
 
 	protected override void CancelAttackForCutscene() {

@@ -60,7 +60,7 @@ public class FlamaChargedAttack : DirectProjectile
 				// Damage falls off linearly with distance from the blast centre: with 100 max
 				// damage and a radius of 4, a knight 1 unit away takes 75 and one at the edge
 				// takes 0.
-				int aDamage = Mathf.RoundToInt((float)m_AOEMaxDamage * (1f - magnitude / m_AOERadius));
+				int aDamage = Mathf.RoundToInt(m_AOEMaxDamage * (1f - magnitude / m_AOERadius));
 				component.ReceiveHit(new HitData(aDamage, mCharacter));
 			}
 		}

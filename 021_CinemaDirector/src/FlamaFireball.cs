@@ -40,7 +40,7 @@ public class FlamaFireball : DirectProjectile
 			if (component != null)
 			{
 				// Every knight in range takes the full max damage, with no distance falloff.
-				int aDamage = Mathf.RoundToInt((float)m_AOEMaxDamage);
+				int aDamage = Mathf.RoundToInt(m_AOEMaxDamage);
 				component.ReceiveHit(new HitData(aDamage, mCharacter));
 			}
 		}

@@ -86,7 +86,7 @@ public class FlamaInferno : MonoBehaviour, IPoolableObject
 			m_Speed += Time.deltaTime;
 		}
 		Vector3 position = base.transform.position;
-		float num = m_Speed * Time.deltaTime * (float)m_Direction;
+		float num = m_Speed * Time.deltaTime * m_Direction;
 		position.x += num;
 		base.transform.position = position;
 		// Distance travelled, counted in absolute value so it works in either direction.

@@ -224,7 +224,7 @@ public class FlamaUltimate : BossController
 	{
 		base.ReceiveHit(aHitData);
 
-		float hpRatio = (float)mHP / (float)MaxHP;
+		float hpRatio = mHP / (float)MaxHP;
 
 		switch (m_CurrentPhase)
 		{

@@ -25,7 +25,7 @@ public class FloatingText : MonoBehaviour
 	{
 		m_IsArenaDamage = false;
 		m_FadeDelay = 0.5f;
-		m_Label.SetText("{0}", (float)aDamageValue);
+		m_Label.SetText("{0}", aDamageValue);
 		// The vertex gradient shows only for plain white damage.
 		m_Label.enableVertexGradient = (aColor == Color.white);
 		m_Label.color = aColor;
@@ -44,7 +44,7 @@ public class FloatingText : MonoBehaviour
 		
 		m_IsArenaDamage = true;
 		m_FadeDelay = 1.5f;
-		m_Label.SetText("{0}", (float)Mathf.Abs(aDamageValue));
+		m_Label.SetText("{0}", Mathf.Abs(aDamageValue));
 		m_Label.enableVertexGradient = (aColor == Color.white);
 		m_Label.color = aColor;
 		transform.position = aPosition;

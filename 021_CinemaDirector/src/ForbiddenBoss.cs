@@ -210,7 +210,7 @@ public class ForbiddenBoss : EnemyController
     {
         if (MaxHP != 0)
         {
-            float hpPercent = (float)mHP / (float)MaxHP;
+            float hpPercent = mHP / (float)MaxHP;
             int nextPhase = (int)m_CurrentBossPhase + 1;
             // The bounds check stops phase growth at the last threshold listed.
             if (GetForbiddenBossData().m_PhaseHpStart.Length > nextPhase && hpPercent <= GetForbiddenBossData().m_PhaseHpStart[nextPhase])

@@ -46,7 +46,7 @@ public class ForbiddenGPIFire : ForbiddenGPI
 
 		this.m_StateMachine = new StateMachineGame();
 
-		this.m_StateMachine.AddState((System.Enum)ForbiddenGPIFire.FORBIDDEN_GPI_FIRE_STATE.IDLE, StateMachineGame.TypeActionState.OnEnter, new Action(this.OnEnterIdle));
+		this.m_StateMachine.AddState(ForbiddenGPIFire.FORBIDDEN_GPI_FIRE_STATE.IDLE, StateMachineGame.TypeActionState.OnEnter, new Action(this.OnEnterIdle));
 		this.m_StateMachine.AddState(ForbiddenGPIFire.FORBIDDEN_GPI_FIRE_STATE.IDLE, StateMachineGame.TypeActionState.Update, new Action(this.OnUpdateIdle));
 		this.m_StateMachine.AddState(ForbiddenGPIFire.FORBIDDEN_GPI_FIRE_STATE.IDLE, StateMachineGame.TypeActionState.OnExit, new Action(this.OnExitIdle));
 

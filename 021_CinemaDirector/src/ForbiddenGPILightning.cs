@@ -68,7 +68,7 @@ public class ForbiddenGPILightning : ForbiddenGPI
 		KnightController knightController = aChar.GetComponent<KnightController>();
 
 		// Only one idle FX exists per field, attached to the first knight that gets it.
-		if (this.m_IdleFX == null && knightController && !RData.IsNullOrEmpty((IRData)this.Data.m_InGPIIdleFX))
+		if (this.m_IdleFX == null && knightController && !RData.IsNullOrEmpty(this.Data.m_InGPIIdleFX))
 		{
 			this.m_IdleFX = MonoSingleton<FXManager>.Instance.PlayFX(this.Data.m_InGPIIdleFX);
 			this.m_IdleFX.SetParent(knightController.KnightVisualRef.HitFXParent.transform);
@@ -155,7 +155,7 @@ public class ForbiddenGPILightning : ForbiddenGPI
 
 				// A character with 200 max HP and a percent of 0.05 takes (int)(200 * 0.05 * 2) =
 				// 20 damage; the cast truncates toward zero.
-				int dmgValue = (int)(((float)character.Key.MaxHP) * this.TypedData.m_LightningDamagePercent * 2f);
+				int dmgValue = (int)((character.Key.MaxHP) * this.TypedData.m_LightningDamagePercent * 2f);
 
 				// One HitData object is reused for every character and is reset before each hit.
 				this.m_LightningHitData.ResetHitData(dmgValue, 0, 0, null, null);

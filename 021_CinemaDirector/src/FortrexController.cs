@@ -232,7 +232,7 @@ public class FortrexController : MonoBehaviour
         }
 
         // Input only counts while no UI element is selected.
-        bool duringMouseMove = (EventSystem.current.currentSelectedGameObject == (GameObject)null) && Input.GetMouseButton(0);
+        bool duringMouseMove = (EventSystem.current.currentSelectedGameObject == null) && Input.GetMouseButton(0);
         // The release frame still triggers one more path computation, as long as a press was
         // counted before it.
         bool movementStopped = Input.GetMouseButtonUp(0) && mMousedownTime > 0f;
@@ -347,7 +347,7 @@ public class FortrexController : MonoBehaviour
         WorldCam worldCam = MonoSingleton<WorldMapManager>.Instance.WorldCam;
         if (worldCam.IsShowingMapLocation())
             return;
-        if ((UnityEngine.Object)Camera.main == (UnityEngine.Object)null)
+        if (Camera.main == null)
             return;
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         int layerMask = 1024;
@@ -501,7 +501,7 @@ public class FortrexController : MonoBehaviour
         m_Rigidbody.angularVelocity = Vector3.zero;
         m_Rigidbody.constraints = RigidbodyConstraints.FreezeAll;
 
-        if (mFloorMarker != (UnityEngine.Object)null)
+        if (mFloorMarker != null)
             mFloorMarker.gameObject.SetActive(false);
     }
 
@@ -652,7 +652,7 @@ public class FortrexController : MonoBehaviour
 
             Vector3 vel = m_Rigidbody.velocity;
             // Caps the speed at m_MaxSpeed. A max of zero or less means no cap.
-            if ((double)m_MaxSpeed > 0.0 && (double)vel.magnitude > (double)m_MaxSpeed)
+            if (m_MaxSpeed > 0.0 && (double)vel.magnitude > m_MaxSpeed)
             {
                 vel.Normalize();
                 vel *= m_MaxSpeed;
@@ -697,7 +697,7 @@ public class FortrexController : MonoBehaviour
     {
         FreezeRotationY(true);
         MonoSingleton<ProgressionManager>.Instance.m_FortrexPos = transform.position;
-        if (mFloorMarker != (UnityEngine.Object)null)
+        if (mFloorMarker != null)
             mFloorMarker.gameObject.SetActive(false);
     }
 
@@ -996,7 +996,7 @@ public class FortrexController : MonoBehaviour
         Vector3 shakeOffset = Vector3.zero;
         // Intensity decays by m_Damping each frame. The vertical shake is zeroed so the model
         // stays on the ground.
-        if ((double)m_FortrexShake.m_CurTimeLeft > 0.0)
+        if (m_FortrexShake.m_CurTimeLeft > 0.0)
         {
             m_FortrexShake.m_CurTimeLeft -= Time.unscaledDeltaTime;
             m_FortrexShake.m_CurIntensity *= m_FortrexShake.m_Damping;
@@ -1020,12 +1020,12 @@ public class FortrexController : MonoBehaviour
 
     private bool IsMouseOverFortrex()
     {
-        if ((UnityEngine.Object)Camera.main != (UnityEngine.Object)null)
+        if (Camera.main != null)
         {
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
             // Only a hit on this object's own transform counts, not on its children.
-            if (Physics.Raycast(ray, out hit, float.PositiveInfinity, 8192) && (UnityEngine.Object)hit.transform == (UnityEngine.Object)transform)
+            if (Physics.Raycast(ray, out hit, float.PositiveInfinity, 8192) && hit.transform == transform)
                 return true;
         }
         return false;

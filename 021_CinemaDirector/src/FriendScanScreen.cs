@@ -253,7 +253,7 @@ public class FriendScanScreen : UIScreen
 			}
 					
 			m_Icon.sprite = MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.AddSpriteReference(MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.PowerIconPath(powerData.PowerNameID));
-			m_Slider.value = (int) ProgressionManager.PowerProgressionManager.GetProgression(aPower).PowerXP;
+			m_Slider.value = ProgressionManager.PowerProgressionManager.GetProgression(aPower).PowerXP;
 			m_IconFamilyColor.SetActive(false);
 			
 			// The family star is only shown once XP reaches 100. It is hidden first so that a

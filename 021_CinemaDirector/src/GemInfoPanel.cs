@@ -311,7 +311,7 @@ public class GemInfoPanel : SnapingScrollListItem
 			int num2 = m_DurabilityColors.Length;
 			// Maps durability to one of three sprites. With max 6: 6 gives floor(5/6*3)=2 (Full),
 			// 3 gives floor(2/6*3)=1, 1 gives 0. Values of 0 or below clamp to 0.
-			int num3 = Mathf.FloorToInt((float)Mathf.Max(0, num - 1) / (float)gemMaxDurability * num2);
+			int num3 = Mathf.FloorToInt(Mathf.Max(0, num - 1) / (float)gemMaxDurability * num2);
 			m_DurabilityColor.ChangeSprite($"UI_ICO_EnergyGem" + m_DurabilityColors[num3] + "_Ui");
 		}
 	}

@@ -949,7 +949,7 @@ public class GeneralGarg : ForbiddenBoss
 	{
 		// m_CurrentHop indexes m_HopAtHp, whose entries are health fractions. When HP falls past
 		// several thresholds at once, the loop moves past all of them, so only one hop is made.
-		float lHpPercent = (float)mHP / (float)MaxHP;
+		float lHpPercent = mHP / (float)MaxHP;
 		
 		int lNextHop = m_CurrentHop + 1;
 		if (m_Data.m_ManoamanoData.m_HopAtHp.Length > lNextHop && lHpPercent < m_Data.m_ManoamanoData.m_HopAtHp[lNextHop])

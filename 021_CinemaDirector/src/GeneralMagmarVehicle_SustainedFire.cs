@@ -50,7 +50,7 @@ public class GeneralMagmarVehicle_SustainedFire : MonoBehaviour
 		m_BombHitData = aHit;
 		// Self damage is the bomb damage times the multiplier, cut to an integer: 50 times 0.3
 		// gives 15.
-		int selfHit = (int) ((float) m_BombHitData.Damage * m_Data.m_SustainedFireData.m_MagmarSelfInflictedDamageMultiplier);
+		int selfHit = (int) (m_BombHitData.Damage * m_Data.m_SustainedFireData.m_MagmarSelfInflictedDamageMultiplier);
 		m_SelfHitHitData = new HitData(selfHit,aCaster);
 		m_Target = aTarget;
 		mVisualRef = aVisualRef;

@@ -22,7 +22,7 @@ public class GlobeOfLightPower : Power
 		
 		m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(mTypedPowerData.m_LoopSFX);
 		m_Activate = PlayPowerFX(mTypedPowerData.m_ActivateFX, mCaster.transform.position, Vector3.zero, GetDuration() + mTypedPowerData.m_WaitingTimeFadeParticules, GetDuration());
-		m_Activate.GetComponent<GlobeObject>().Init(mTypedPowerData, (CharacterController)mCaster);
+		m_Activate.GetComponent<GlobeObject>().Init(mTypedPowerData, mCaster);
 	}
 
 	/// <summary>

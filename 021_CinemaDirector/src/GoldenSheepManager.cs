@@ -138,7 +138,7 @@ public class GoldenSheepManager : MonoSingleton<GoldenSheepManager>, ISavedGameD
         {
             // Index over count spreads candidates around the circle; with 25 points, index 5 gives
             // 0.2, which is 72 degrees.
-            spawnCandidate = GetSpawnInRadius(aCenter, m_SpawnRadius, ((float)indexes[i] / (float)indexes.Length));
+            spawnCandidate = GetSpawnInRadius(aCenter, m_SpawnRadius, (indexes[i] / (float)indexes.Length));
             if (SpawnPointSanityCheck(spawnCandidate, out aBestSpawn))
             {
                 return true;

@@ -65,7 +65,7 @@ public class GooGeyserPower : Power
         Collider tCollider = m_ActivateFx.GetComponent<Collider>();
         tCollider.enabled = true;
 
-        Vector3 lClosestTarget = CombatEnemyUtil.GetClosestTargetDirection((CharacterController)mCaster);
+        Vector3 lClosestTarget = CombatEnemyUtil.GetClosestTargetDirection(mCaster);
 
         Vector3 lClosestPointInArena = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(tCollider, mCaster.transform.position + (mCaster.transform.forward * mTypedPowerData.m_HitzoneSpawningDistance), 0);
 

@@ -21,7 +21,7 @@ public class HealingOutcome : ComboPowerOutcome
     /// HP is cast to float so the ratio is not truncated by integer division; at 40 of 100 HP the
     /// ratio is 0.4, under the 0.5 default.
     /// </summary>
-    private bool IsAtCriticalHealth { get { return (((float)m_Caster.HP / (float)m_Caster.MaxHP) <= m_TypedData.m_CriticalHealthLevel); } }
+    private bool IsAtCriticalHealth { get { return ((m_Caster.HP / (float)m_Caster.MaxHP) <= m_TypedData.m_CriticalHealthLevel); } }
 
     public override void InitialisePhase(ComboPowerPhaseData aPhaseData, GenericPowerData aPowerData)
     {

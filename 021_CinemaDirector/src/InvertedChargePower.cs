@@ -162,7 +162,7 @@ public class InvertedChargePower : Power
     private void HitEnemies()
     {
         //Calculation
-        float flatDamageInterval = (float)(m_TypedPowerData.m_MaxFlatDamage - m_TypedPowerData.m_MinFlatDamage);
+        float flatDamageInterval = (m_TypedPowerData.m_MaxFlatDamage - m_TypedPowerData.m_MinFlatDamage);
 
         // Example: flat 50..150 at charge 0.4 gives 40 + 50 = 90.
         int flatdmg = Mathf.RoundToInt(flatDamageInterval * m_Accumulation);

@@ -697,7 +697,7 @@ public class Jestro : BossController
 		// A phase changes only from the phase just before it, so a big hit from above 80% to below
 		// 50% moves one phase per idle update. Phase 1 goes to phase 2 at 80% or less, and phase 2
 		// goes to phase 3 at 50% or less.
-		if(((float)mHP / (float)MaxHP) <= 0.8f && mCurrentPhase is JestroPhase1)
+		if((mHP / (float)MaxHP) <= 0.8f && mCurrentPhase is JestroPhase1)
 		{
 
 			MonoSingleton<GameAudioManager>.Instance.PlayVO("JestroRandomQuote", VOType.SecondaryQueued);
@@ -709,7 +709,7 @@ public class Jestro : BossController
 			SwitchPhase();
 			return true;
 		}
-		else if(((float)mHP / (float)MaxHP) <= 0.5f && mCurrentPhase is JestroPhase2)
+		else if((mHP / (float)MaxHP) <= 0.5f && mCurrentPhase is JestroPhase2)
 		{
 			MonoSingleton<GameAudioManager>.Instance.PlayVO("JestroRandomQuote", VOType.SecondaryQueued);
 			MonoSingleton<GameAudioManager>.Instance.PlayKnightRandomQuote(EKnightType.None);

@@ -203,7 +203,7 @@ public abstract class KnightController : CharacterController
 		Stats.AttackPower = attackPower;
 		// Damage spread is ±10% of attack power. Example: attack 100 gives a range of 10, so min
 		// damage is 90 and the stored range becomes 20, covering 90 to 110.
-		mDamageRange = (int)((float)Stats.AttackPower * 0.1f);
+		mDamageRange = (int)(Stats.AttackPower * 0.1f);
 		mMinDamage = Stats.AttackPower - mDamageRange;
 		// Doubled after computing the minimum, so the range spans both sides of the attack power.
 		mDamageRange *= 2;
@@ -1428,7 +1428,7 @@ public abstract class KnightController : CharacterController
         {
             if (OnReceiveArenaHeal != null)
             {
-                float healPercentage = (float)aAmmount / (float)MaxHP;
+                float healPercentage = aAmmount / (float)MaxHP;
                 OnReceiveArenaHeal(healPercentage);
             }
         }

@@ -71,7 +71,7 @@ public class KnightEquipmentCurrentTierProgressionView : MonoBehaviour
     {
         // Example: level 12 in tier 10 to 15 targets 0.4; with the bar at 0.2 the increase is 0.2
         // and animates.
-        float rRateIncreaseFromLast = (float)(aProgressionData.Level - aProgressionData.CurrentTierMinLevel) / (float)mCurrentTierLevelCount - ProgressBar.fillAmount;
+        float rRateIncreaseFromLast = (aProgressionData.Level - aProgressionData.CurrentTierMinLevel) / (float)mCurrentTierLevelCount - ProgressBar.fillAmount;
         if (rRateIncreaseFromLast > 0 && aQuietImmediateUpdate == false)
         {
             // Coroutines run on CoroutineManager, so one is only started while this view is

@@ -202,19 +202,19 @@ public class KnightLifeBar : NexProgressBar
 	{
 		// Integer HP and MaxHP are cast to float first; MaxHP of zero gives an infinite or NaN
 		// ratio.
-		this.SetLifeBarColor((float)this.CharacterController.HP / (float)this.CharacterController.MaxHP);
+		this.SetLifeBarColor(this.CharacterController.HP / (float)this.CharacterController.MaxHP);
 		base.OnPlayProgressBarAnimDone();
 	}
 
 	private void SetHPToCurrentCharacter()
 	{
-		base.StartCoroutine(this.FrontgroundMeterAnim((float)this.CharacterController.HP / (float)this.CharacterController.MaxHP, 2f));
-		base.StartCoroutine(this.BackgroundMeterAnim((float)this.CharacterController.HP / (float)this.CharacterController.MaxHP, 2f));
+		base.StartCoroutine(this.FrontgroundMeterAnim(this.CharacterController.HP / (float)this.CharacterController.MaxHP, 2f));
+		base.StartCoroutine(this.BackgroundMeterAnim(this.CharacterController.HP / (float)this.CharacterController.MaxHP, 2f));
 		if (MeterFXSlider != null)
 		{
-			base.StartCoroutine(this.MeterFXAnim((float)this.CharacterController.HP / (float)this.CharacterController.MaxHP, this.MeterFXSlider, 2f));
+			base.StartCoroutine(this.MeterFXAnim(this.CharacterController.HP / (float)this.CharacterController.MaxHP, this.MeterFXSlider, 2f));
 		}
-		this.SetLifeBarColor((float)this.CharacterController.HP / (float)this.CharacterController.MaxHP);
+		this.SetLifeBarColor(this.CharacterController.HP / (float)this.CharacterController.MaxHP);
 	}
 
 	/// <summary>
@@ -226,7 +226,7 @@ public class KnightLifeBar : NexProgressBar
 		base.StopAllCoroutines();
 		this.MeterWhiteFX.color = new Color(this.MeterWhiteFX.color.r, this.MeterWhiteFX.color.g, this.MeterWhiteFX.color.b, 0f);
 		this.MeterWhiteFX.gameObject.SetActive(false);
-		base.StartCoroutine(this.PlayProgressBarAnim((float)this.CharacterController.HP / (float)this.CharacterController.MaxHP, EProgressAnim.FrontgroundFirst));
+		base.StartCoroutine(this.PlayProgressBarAnim(this.CharacterController.HP / (float)this.CharacterController.MaxHP, EProgressAnim.FrontgroundFirst));
 	}
 
 	private IEnumerator WhiteFlashAnim()

@@ -168,7 +168,7 @@ public class KnightUpgradeSlot : UnityBehaviour
 		    tierIndex = Math.Min(tierIndex, 5);
 		
         // Needed for ClayMech
-        if ((int)mKnightType == 0 && tierIndex == 1)
+        if (mKnightType == 0 && tierIndex == 1)
         {
             tierIndex -= 1;
         }

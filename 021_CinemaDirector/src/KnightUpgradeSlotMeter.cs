@@ -74,7 +74,7 @@ public class KnightUpgradeSlotMeter : MonoBehaviour
 
 		// Count over cost, e.g. 3 of 10 blueprints gives 0.3; a zero cost yields infinity or NaN,
 		// not an exception.
-		float blueprintAcquiredRatio = (float)aInventoryManager.GetBlueprintCountForKnightEquipmentSlot(aKnightType, aSlotType) / (float)aProgressionData.NextLevelBlueprintCost;
+		float blueprintAcquiredRatio = aInventoryManager.GetBlueprintCountForKnightEquipmentSlot(aKnightType, aSlotType) / (float)aProgressionData.NextLevelBlueprintCost;
 		if (aProgressionData.DisplayedBlueprintProgression != blueprintAcquiredRatio)
 		{
 			// The animation only starts while this object is active; an inactive meter keeps its
@@ -156,7 +156,7 @@ public class KnightUpgradeSlotMeter : MonoBehaviour
     {
         // Short pause before the bar starts filling.
         yield return new WaitForSeconds(0.5f);
-        float blueprintAcquiredRatio = (float)aInventoryManager.GetBlueprintCountForKnightEquipmentSlot(aKnightType, aSlotType) / (float)aProgressionData.NextLevelBlueprintCost;
+        float blueprintAcquiredRatio = aInventoryManager.GetBlueprintCountForKnightEquipmentSlot(aKnightType, aSlotType) / (float)aProgressionData.NextLevelBlueprintCost;
 
         // Clamped to 1 so extra blueprints beyond the cost never overfill the bar.
         float targetProgress = Mathf.Min(1.0f, blueprintAcquiredRatio);

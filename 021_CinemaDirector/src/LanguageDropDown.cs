@@ -139,7 +139,7 @@ public class LanguageDropDown : MonoBehaviour
 
         // Index over active count, e.g. index 3 of 6 gives 0.5 and content y = -615 + 615 = 0. No
         // active languages divides by zero, giving a non-finite factor.
-        float factor = ((float)m_ScrollIndex) / ((float)m_LanguageActive);
+        float factor = (m_ScrollIndex) / ((float)m_LanguageActive);
         
         float scroll = m_ScrollDistance * factor; 
         Vector3 contentPosition = m_Content.transform.localPosition;

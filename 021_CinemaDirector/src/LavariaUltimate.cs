@@ -1007,7 +1007,7 @@ public class LavariaUltimate : BossController
     void SetStun()
     {
         List<CharacterController> listOfIgnore = new List<CharacterController>();
-        listOfIgnore.Add((CharacterController)MonoSingleton<CombatManager>.Instance.GetControlledKnight());
+        listOfIgnore.Add(MonoSingleton<CombatManager>.Instance.GetControlledKnight());
         CharacterController enemyToStun = CombatEnemyUtil.GetNearestEnemyInGivenSlice(MIN_STUN_ANGLE, MAX_STUN_ANGLE, transform.position, transform.forward, listOfIgnore);
 
         float StunDuration;

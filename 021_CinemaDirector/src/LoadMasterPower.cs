@@ -36,7 +36,7 @@ public class LoadMasterPower : Power
 		base.UnleashPower();
 		// Each jump is taken to last about 2 seconds plus the interval, which sets how long the
 		// effects stay.
-		m_Data.Duration = (float)m_Data.m_MinNumberOfJumps * (m_Data.m_JumpInterval + 2f);
+		m_Data.Duration = m_Data.m_MinNumberOfJumps * (m_Data.m_JumpInterval + 2f);
 		Vector3 vector = mCaster.Position + mCaster.transform.forward * 4f;
 		m_SquireBotFX = PlayPowerFX(m_Data.m_SquireBotFX, vector, Vector3.zero, m_Data.Duration);
 		m_Bot = m_SquireBotFX.GetComponentInChildren<LoadMasterBot>();

@@ -659,7 +659,7 @@ public class Moldron : BossController {
     bool CheckPhase() {
         // Guards the division so that a MaxHP of zero never triggers a phase change.
         if (MaxHP != 0) {
-            float currentHpPercentage = (float) mHP / (float) MaxHP;
+            float currentHpPercentage = mHP / (float) MaxHP;
             // m_MinimumPhaseHpPercentage is indexed by the current phase and compared as a 0..1
             // ratio; for example, 300 of 1000 HP gives 0.3, which is below a 0.5 threshold and
             // triggers the change.

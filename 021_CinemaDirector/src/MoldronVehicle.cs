@@ -913,7 +913,7 @@ public class MoldronVehicle : BossController
             // mHP and MaxHP are cast to float before dividing; integer division would give 0 for
             // any HP below max and trigger a phase change at once. The MaxHP check above avoids
             // dividing by zero. Example: 300 / 1000 gives 0.3.
-            float l_HPPercentage = (float)mHP / (float)MaxHP;
+            float l_HPPercentage = mHP / (float)MaxHP;
             // m_MinimumPhaseHpPercentage is indexed by m_CurrentPhase, so it needs an entry for
             // every phase the boss can be in while idle. OnEnterPhaseChange raises the phase by
             // one each time this passes.

@@ -207,7 +207,7 @@ public class NeedleStormPower : Power
     private void ApplyOverTimeDamages()
     {
         DamageOverTimeData aDamageOverTimeData = new DamageOverTimeData();
-        HitData aHitData = new HitData((int)m_TypedPowerData.m_FlatBaseDamage, mCaster, mPowerData.m_PowerElement)
+        HitData aHitData = new HitData(m_TypedPowerData.m_FlatBaseDamage, mCaster, mPowerData.m_PowerElement)
         {
             AttackPowerPercent = m_TypedPowerData.m_AP,
             PowerColor = mPowerData.PowerColor, 

@@ -31,7 +31,7 @@ public class NexoBladePower : Power
     public override void UnleashPower()
     {
         base.UnleashPower();
-        m_HitData = new HitData((int)mTypedPowerData.m_TargetFlatBaseDamage, mCaster, mPowerData.m_PowerElement);
+        m_HitData = new HitData(mTypedPowerData.m_TargetFlatBaseDamage, mCaster, mPowerData.m_PowerElement);
         m_HitData.PowerColor = mPowerData.PowerColor;
         m_HitData.HitStrength = EHitStrength.WEAK;
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound("Power_NexoBlade", 1, 0);

@@ -40,7 +40,7 @@ public class NightmareLullabyPower : Power
             m_FleeRange	    = m_TypedPowerData.m_FearFleeDistance
         };
 
-        m_HitData = new HitData((int)m_TypedPowerData.m_FlatDamage, mCaster, mPowerData.m_PowerElement) {
+        m_HitData = new HitData(m_TypedPowerData.m_FlatDamage, mCaster, mPowerData.m_PowerElement) {
             AttackPowerPercent  = m_TypedPowerData.m_AttackPower,
             HitFX               = m_TypedPowerData.m_ImpactFX,
             HitFXColors         = m_TypedPowerData.m_ImpactFXColors,

@@ -55,7 +55,7 @@ public class NinjaStrikePower : Power
         NinjaStrikeProjectile.s_YOffset = m_TypedPowerData.m_ProjectileFxYOffset;
         m_WaitForEndOfFrame = new WaitForEndOfFrame();
 
-        m_HitData = new HitData((int)m_TypedPowerData.m_FlatDamage, mCaster, mPowerData.m_PowerElement) {
+        m_HitData = new HitData(m_TypedPowerData.m_FlatDamage, mCaster, mPowerData.m_PowerElement) {
             AttackPowerPercent = m_TypedPowerData.m_DamageRatio,
             PowerColor 	= mPowerData.PowerColor,
             HitSoundName = m_TypedPowerData.m_HitSfx

@@ -147,7 +147,7 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 	{
 		if (m_ShowOnboardingLogs)
 		{
-			Debug.Log("[ONBOARDING] Complete Onboarding step" + ((EOnboardingStep)(m_CurrentOnboardingStep)).ToString() );
+			Debug.Log("[ONBOARDING] Complete Onboarding step" + ((m_CurrentOnboardingStep)).ToString() );
 		}
 #if ENABLE_ANALYTICS
 	    AnalyticsManager.ProgressionAnalytics.LogSubTutorialProgressionStepCompleted(m_CurrentOnboardingStep);
@@ -178,7 +178,7 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 		{ 
 			if (m_ShowOnboardingLogs)
 			{
-				Debug.Log("[ONBOARDING] Current Onboarding step" + ((EOnboardingStep)(m_CurrentOnboardingStep)).ToString() );
+				Debug.Log("[ONBOARDING] Current Onboarding step" + ((m_CurrentOnboardingStep)).ToString() );
 			}
 			return m_CurrentOnboardingStep;
 		}
@@ -195,7 +195,7 @@ public class OnboardingManager : BelmeZa.MonoSingleton<OnboardingManager>, ISave
 		m_CurrentOnboardingStep = aOnboardingStep;
 		if (m_ShowOnboardingLogs)
 		{
-			Debug.Log("[ONBOARDING] Set Onboarding step to " + ((EOnboardingStep)(m_CurrentOnboardingStep)).ToString() );
+			Debug.Log("[ONBOARDING] Set Onboarding step to " + ((m_CurrentOnboardingStep)).ToString() );
 		}
 	}
 

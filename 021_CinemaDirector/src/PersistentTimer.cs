@@ -60,7 +60,7 @@ public class PersistentTimer
 
 	public string TimerName { get { return mTimerName; } }
 	public TimeSpan Elapsed { get { return UnbiasedTime.Instance.Now() - mStartTime; } }
-	public float Progress { get { return Mathf.Clamp((float)Elapsed.Ticks / (float)Duration.Ticks, 0.0f, 1.0f); } }
+	public float Progress { get { return Mathf.Clamp(Elapsed.Ticks / (float)Duration.Ticks, 0.0f, 1.0f); } }
 	public TimeSpan RemainingTime { get { return Duration - Elapsed; } }
 	public DateTime StartTime { get { return mStartTime; } set { mStartTime = value; } }
 	public DateTime CompletionTime { get { return mStartTime + Duration; } }

@@ -149,7 +149,7 @@ public class PlayerKnightController : MonoBehaviour
         CombatDamageFX damageFX = ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.CombatDamageFX].m_Screen) as CombatDamageFX;
         // Intensity scales with the share of max HP this hit takes, times 20: a 10 damage hit on
         // 100 max HP gives 2.
-        float tRedFlashIntensity = ((float)mKnightController.CalculateDamageToReceive(aHitData) / (float)mKnightController.MaxHP) * 20; //20 IS ALPHACONSTANT
+        float tRedFlashIntensity = (mKnightController.CalculateDamageToReceive(aHitData) / (float)mKnightController.MaxHP) * 20; //20 IS ALPHACONSTANT
         damageFX.Flash(tRedFlashIntensity);
     }
 

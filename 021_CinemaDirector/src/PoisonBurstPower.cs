@@ -53,7 +53,7 @@ public class PoisonBurstPower : Power
 	{
 		// Angle step between pulses in radians: with 4 pulses, 2π/4 ≈ 1.571, so pulses sit 90°
 		// apart. m_NbPulses of zero gives an infinite step and spawns nothing.
-		float num = 6.28318548f / (float)(m_TypedPowerData.m_NbPulses);
+		float num = 6.28318548f / (m_TypedPowerData.m_NbPulses);
 		// A random offset within one step rotates the whole ring, so the pattern differs per cast
 		// while the spacing stays even.
 		float axis = UnityEngine.Random.Range(0f, num);
@@ -63,7 +63,7 @@ public class PoisonBurstPower : Power
 		{
 			// Point on the unit circle in the XZ plane; the Y of 0 keeps pulses level with the
 			// caster before the radius and position are applied.
-			Vector3 vector = new Vector3(Mathf.Cos(num * (float)i + axis), 0f, Mathf.Sin(num * (float)i + axis));
+			Vector3 vector = new Vector3(Mathf.Cos(num * i + axis), 0f, Mathf.Sin(num * i + axis));
 			vector *= m_TypedPowerData.m_PulseRadius;
 			vector += mCaster.transform.position;
 
@@ -98,7 +98,7 @@ public class PoisonBurstPower : Power
 		for (int i = 0; i < ennemies.Count; i++)
 		{
 			// A fresh HitData per enemy keeps each ReceiveHit call from sharing one object.
-			HitData hitData = new HitData(m_TypedPowerData.m_ExplosionFlatBaseDamage, (CharacterController)mCaster, mPowerData.m_PowerElement);
+			HitData hitData = new HitData(m_TypedPowerData.m_ExplosionFlatBaseDamage, mCaster, mPowerData.m_PowerElement);
 			hitData.PowerColor = mPowerData.PowerColor;
 			hitData.AttackPowerPercent = m_TypedPowerData.m_ExplosionAttackPowerPercent;
 			hitData.HitStrength = EHitStrength.MEDIUM;

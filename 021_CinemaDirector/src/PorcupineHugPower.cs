@@ -83,7 +83,7 @@ public class PorcupineHugPower : Power
 		
 		m_DamageOverTimeData = new DamageOverTimeData {
 			HitFrequency = m_TypedPowerData.m_DOTHitFrequency,
-			m_HitData = new HitData(m_TypedPowerData.m_FlatBaseDamage, (CharacterController)mCaster, mPowerData.m_PowerElement) {
+			m_HitData = new HitData(m_TypedPowerData.m_FlatBaseDamage, mCaster, mPowerData.m_PowerElement) {
 				AttackPowerPercent = m_TypedPowerData.m_AP, 
 				PowerColor = mPowerData.PowerColor,
 			},

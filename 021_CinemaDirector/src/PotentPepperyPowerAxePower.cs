@@ -47,7 +47,7 @@ public class PotentPepperyPowerAxePower : Power
         // The count is scaled by power colour; a result of zero spawns no peppers.
         int n       = (int)PowerUtil.GetEffect(mTypedPowerData.m_NumberOfPeppers, mPowerData.PowerColor);
         // Deg2Rad times Rad2Deg cancels out, so this is just 360/n degrees, e.g. 60 for 6 peppers.
-        float angle = (360.0f / (float)n) * Mathf.Deg2Rad * Mathf.Rad2Deg;
+        float angle = (360.0f / n) * Mathf.Deg2Rad * Mathf.Rad2Deg;
         Vector3 endPoint = Vector3.zero;
         for (int i = 0; i < n; ++i)
         {

@@ -100,7 +100,7 @@ public class Poulet : LootableObject
 
 		// Heals the knight being controlled, which may be a different character from aLootedBy;
 		// the FX is still parented to aLootedBy.
-		CharacterController controlledKnight = (CharacterController)MonoSingleton<CombatManager>.Instance.GetControlledKnight();
+		CharacterController controlledKnight = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
 		controlledKnight.Heal(mHealValue);
 
 		if (m_UseTempHealFx)

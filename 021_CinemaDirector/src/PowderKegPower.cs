@@ -27,7 +27,7 @@ public class PowderKegPower : Power
 		base.UnleashPower();
 
 		// Create Powerdata
-        m_HitData = new HitData(/*FlatBase*/ m_TypedPowerData.m_FlatBaseDamage, /*Caster*/ (CharacterController)mCaster, mPowerData.m_PowerElement)
+        m_HitData = new HitData(/*FlatBase*/ m_TypedPowerData.m_FlatBaseDamage, /*Caster*/ mCaster, mPowerData.m_PowerElement)
         {
             AttackPowerPercent = m_TypedPowerData.m_AP,
             PowerColor = mPowerData.PowerColor

@@ -319,9 +319,9 @@ public abstract class Power : UnityBehaviour
 		mCaster.SpawnSelectedFX();
 
 		FXReference fxRef  = aAuraFX.GetComponent<FXReference>();
-		((MonoBehaviour) fxRef.GetSpecificScript(1)).enabled = true;
-		((MonoBehaviour) fxRef.GetSpecificScript(2)).enabled = true;
-		((MonoBehaviour) fxRef.GetSpecificScript(3)).enabled = false;
+		(fxRef.GetSpecificScript(1)).enabled = true;
+		(fxRef.GetSpecificScript(2)).enabled = true;
+		(fxRef.GetSpecificScript(3)).enabled = false;
 	}
 
 	private System.Collections.IEnumerator WaitAndFadeAura(PlayingFX aFX)
@@ -330,9 +330,9 @@ public abstract class Power : UnityBehaviour
 		yield return new WaitForSeconds(RemainingTime -  mPowerData.SpecificData.m_WaitingTimeFadeParticules);
 		
 		FXReference fxRef  = aFX.GetComponent<FXReference>();
-		((MonoBehaviour) fxRef.GetSpecificScript(1)).enabled = false;
-		((MonoBehaviour) fxRef.GetSpecificScript(2)).enabled = false;
-		((MonoBehaviour) fxRef.GetSpecificScript(3)).enabled = true;
+		(fxRef.GetSpecificScript(1)).enabled = false;
+		(fxRef.GetSpecificScript(2)).enabled = false;
+		(fxRef.GetSpecificScript(3)).enabled = true;
 	}
 
 	#endregion
@@ -381,9 +381,9 @@ public abstract class Power : UnityBehaviour
 		}
 
 		FXReference fxRef  = aZoneFX.GetComponent<FXReference>();
-		((MonoBehaviour)fxRef.GetSpecificScript(0)).enabled = true;
-		((MonoBehaviour)fxRef.GetSpecificScript(1)).enabled = true;
-		((MonoBehaviour)fxRef.GetSpecificScript(2)).enabled = false;
+		(fxRef.GetSpecificScript(0)).enabled = true;
+		(fxRef.GetSpecificScript(1)).enabled = true;
+		(fxRef.GetSpecificScript(2)).enabled = false;
 	}
 	
 	private System.Collections.IEnumerator WaitAndFadeZone(PlayingFX aFX, float aDuration, float aFadingTime)
@@ -397,9 +397,9 @@ public abstract class Power : UnityBehaviour
 		yield return new WaitForSeconds(aDuration - aFadingTime);
 		
 		FXReference fxRef  = aFX.GetComponent<FXReference>();
-		((MonoBehaviour)fxRef.GetSpecificScript(0)).enabled = false;
-		((MonoBehaviour)fxRef.GetSpecificScript(1)).enabled = false;
-		((MonoBehaviour)fxRef.GetSpecificScript(2)).enabled = true;
+		(fxRef.GetSpecificScript(0)).enabled = false;
+		(fxRef.GetSpecificScript(1)).enabled = false;
+		(fxRef.GetSpecificScript(2)).enabled = true;
 
 		Color temp = m_ZoneFloorMat.GetColor("_TintColor");
 		m_ZoneAlphaBaseValue = temp.a;

@@ -98,7 +98,7 @@ public class PowerIcon : GenericPowerIcon
 
         // m_PowerProgression was already refreshed by UpdateProgression above; this reload keeps
         // it in step with the new Power after the early return.
-        m_PowerProgression = (PowerProgression)ProgressionManager.PowerProgressionManager.GetProgression(Power);
+        m_PowerProgression = ProgressionManager.PowerProgressionManager.GetProgression(Power);
 
         var clickFX = PowerButton.GetComponent<ClickFX>();
 
@@ -418,7 +418,7 @@ public class PowerIcon : GenericPowerIcon
 
     public void UpdateProgression()
     {
-        m_PowerProgression = (PowerProgression)ProgressionManager.PowerProgressionManager.GetProgression(Power);
+        m_PowerProgression = ProgressionManager.PowerProgressionManager.GetProgression(Power);
         RefreshIconState(m_Frame.SpriteName);
     }
 
@@ -464,7 +464,7 @@ public class PowerIcon : GenericPowerIcon
         // Hidden first so a null progression or an unmastered power leaves the level image off.
         PowerLevelImage.gameObject.SetActive(false);
 
-        PowerProgression progression = (PowerProgression)ProgressionManager.PowerProgressionManager.GetProgression(Power);
+        PowerProgression progression = ProgressionManager.PowerProgressionManager.GetProgression(Power);
 
         if (progression == null)
             return;

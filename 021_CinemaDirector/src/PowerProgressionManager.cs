@@ -856,7 +856,7 @@ public class PowerProgressionManager : ISavedGameDataApplicator
         
         // A zero value counts as unset, so local data is preferred unless it is 0, in which case
         // the cloud value is used.
-        aMergedProgressionData.m_PowerUnlockedToDisplay = ((int)aLocalProgressionData.m_PowerUnlockedToDisplay != 0) ? aLocalProgressionData.m_PowerUnlockedToDisplay : aCloudProgressionData.m_PowerUnlockedToDisplay;
+        aMergedProgressionData.m_PowerUnlockedToDisplay = (aLocalProgressionData.m_PowerUnlockedToDisplay != 0) ? aLocalProgressionData.m_PowerUnlockedToDisplay : aCloudProgressionData.m_PowerUnlockedToDisplay;
 
         // Use an intermediate data structure to add the progression lists.
         // If a power is in both lists, keep the higher Star count or power XP.

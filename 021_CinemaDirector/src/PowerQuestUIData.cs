@@ -445,10 +445,10 @@ public class PowerQuestUIData : VirtualScrollItem
                 case ERewardType.REWARD_DAMAGE:
                     // The amount is a fraction, so 0.1 turns 200 attack into 220. Integer stats
                     // are truncated.
-                    characterStats.AttackPower = (int)((1f + aRewardAmount) * (float)characterStats.AttackPower);
+                    characterStats.AttackPower = (int)((1f + aRewardAmount) * characterStats.AttackPower);
                     break;
                 case ERewardType.REWARD_HEALTH:
-                    characterStats.MaxHP = (int)((1f + aRewardAmount) * (float)characterStats.MaxHP);
+                    characterStats.MaxHP = (int)((1f + aRewardAmount) * characterStats.MaxHP);
                     break;
                 case ERewardType.REWARD_SPEED:
                     characterStats.Speed *= (1f + aRewardAmount);
@@ -457,7 +457,7 @@ public class PowerQuestUIData : VirtualScrollItem
                     characterStats.CriticalChance *= (1f + aRewardAmount);
                     break;
                 case ERewardType.REWARD_DEFENSE:
-                    characterStats.Defense = (int)((1 + aRewardAmount) * (float)characterStats.Defense);
+                    characterStats.Defense = (int)((1 + aRewardAmount) * characterStats.Defense);
                     break;
             }
         }

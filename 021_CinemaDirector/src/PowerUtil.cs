@@ -590,7 +590,7 @@ public class PowerUtil
         PowerProgressionManager progression = ProgressionManager.PowerProgressionManager;
         // Per-star share of the total percent: level 2, star count 10, percent 0.5 gives 0.2 * 0.5
         // + 1 = 1.1. A star count of 0 divides by zero and gives infinity or NaN.
-        return ((float)aFamilyLevel / (float)progression.DurationStatsEnhances.StarCount) * progression.DurationStatsEnhances.Percent + 1;
+        return (aFamilyLevel / (float)progression.DurationStatsEnhances.StarCount) * progression.DurationStatsEnhances.Percent + 1;
     }
 
     public static float GetPowerRechargeRateBonus(EPowerColor aPowerColor)
@@ -601,7 +601,7 @@ public class PowerUtil
     public static float GetPowerRechargeRateBonus(int aFamilyLevel)
     {
         PowerProgressionManager progression = ProgressionManager.PowerProgressionManager;
-        return ((float)aFamilyLevel / (float)progression.RechargeRateEnhances.StarCount) * progression.RechargeRateEnhances.Percent + 1;
+        return (aFamilyLevel / (float)progression.RechargeRateEnhances.StarCount) * progression.RechargeRateEnhances.Percent + 1;
     }
 
     public static float GetPowerEffectBonus(EPowerColor aPowerColor)
@@ -612,7 +612,7 @@ public class PowerUtil
     public static float GetPowerEffectBonus(int aFamilyLevel)
     {
         PowerProgressionManager progression = ProgressionManager.PowerProgressionManager;
-        return ((float)aFamilyLevel / (float)progression.EffectEnhances.StarCount) * progression.EffectEnhances.Percent + 1;
+        return (aFamilyLevel / (float)progression.EffectEnhances.StarCount) * progression.EffectEnhances.Percent + 1;
     }
 
     /// <summary>

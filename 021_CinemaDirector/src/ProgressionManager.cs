@@ -321,7 +321,7 @@ public class ProgressionManager : MonoSingleton<ProgressionManager>, ISavedGameD
 	public void ClearParty()
 	{
 		//Fill up the list to max size.
-		while(mParty.Count < (int)mParty.Capacity)
+		while(mParty.Count < mParty.Capacity)
 		{
 			// The list is built with capacity 2, so filling it to Capacity makes the party a fixed
 			// two-slot list. Slots are never removed afterwards, only set to None. Calling this
@@ -1004,8 +1004,8 @@ public class QuestData
         {
             // Quests closer to completion sort first, because the other quest's ratio is compared
             // with this one's. Example: 3/4 (0.75) comes before 1/2 (0.5).
-            float ratio = ((float)(GetCurrentProgression()) / (float)(GetObjectiveCount()));
-            float otherRatio = ((float)(otherQuestsData.GetCurrentProgression()) / (float)(otherQuestsData.GetObjectiveCount()));
+            float ratio = ((GetCurrentProgression()) / (float)(GetObjectiveCount()));
+            float otherRatio = ((otherQuestsData.GetCurrentProgression()) / (float)(otherQuestsData.GetObjectiveCount()));
 
             int ratioComparison = otherRatio.CompareTo(ratio);
 

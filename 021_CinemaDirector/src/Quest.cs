@@ -176,7 +176,7 @@ public class Quest : SnapingScrollListItem
         int lObjectiveCount = m_QuestData.GetObjectiveCount();
 
         // Set progression slider
-        float value = (float)lProgression / (float)lObjectiveCount;
+        float value = lProgression / (float)lObjectiveCount;
         if (float.IsNaN(value))
         {
             value = 0.0f;

@@ -175,7 +175,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 		List<QuestData> list = new List<QuestData>();
 		for (int i = 0; i < childList.Length; i++)
 		{
-			QuestData data = (QuestData)childList[i];
+			QuestData data = childList[i];
 			if (!data.m_IsOwned || !aFilterOwnedQuest)
 			{
 				list.Add(data);
@@ -240,7 +240,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 		int objectiveCount = aQuestData.GetObjectiveCount();
 		// A zero objective gives 0/0 = NaN, which is treated as no progress. A positive count over
 		// zero gives infinity and still counts as complete.
-		float progressPercent = (float)progressValue / (float)objectiveCount;
+		float progressPercent = progressValue / (float)objectiveCount;
 		if (float.IsNaN(progressPercent))
 		{
 			progressPercent = 0f;

@@ -199,8 +199,8 @@ public class QuestMenu : UIScreen
         QuestData lQuestData1 = MonoSingleton<QuestManager>.Instance.GetCurrentDisplayedQuestDataByType(aQ1);
         QuestData lQuestData2 = MonoSingleton<QuestManager>.Instance.GetCurrentDisplayedQuestDataByType(aQ2);
 
-        float lQuestProgression1 = lQuestData1 == null ? 0 : ((float)lQuestData1.GetCurrentProgression() / (float)lQuestData1.GetObjectiveCount()) ;
-        float lQuestProgression2 = lQuestData2 == null ? 0 : ((float)lQuestData2.GetCurrentProgression() / (float)lQuestData2.GetObjectiveCount());
+        float lQuestProgression1 = lQuestData1 == null ? 0 : (lQuestData1.GetCurrentProgression() / (float)lQuestData1.GetObjectiveCount()) ;
+        float lQuestProgression2 = lQuestData2 == null ? 0 : (lQuestData2.GetCurrentProgression() / (float)lQuestData2.GetObjectiveCount());
         return (int)((lQuestProgression2 - lQuestProgression1) * 100);
     }
 

@@ -128,7 +128,7 @@ public class RatTidePower : Power
         // Rats are spread evenly from +cone/2 toward -cone/2; e.g. a 60 degree cone with 4 rats
         // starts at 30 and steps by -15, so the last rat sits at -15, not -30. Zero rats would
         // divide by zero.
-        float angleDiff = -m_TypedPowerData.m_ConeAngle / (float)m_TypedPowerData.m_RatAmount;
+        float angleDiff = -m_TypedPowerData.m_ConeAngle / m_TypedPowerData.m_RatAmount;
         float currentAngle = m_TypedPowerData.m_ConeAngle / 2.0f;
         float delayMax = m_TypedPowerData.m_IntraZigzagIntervalDelayMax;
         float delayMin = m_TypedPowerData.m_IntraZigzagIntervalDelayMin;

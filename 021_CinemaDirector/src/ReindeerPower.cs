@@ -292,7 +292,7 @@ public class ReindeerPower : Power
 		OnDefaultCollision(a_Projectile);
 		// Each gift gives a quarter of the memory bits, rounded up; with 10 bits every gift drops
 		// 3.
-		MonoSingleton<LootManager>.Instance.SpawnMemoryBit(Mathf.CeilToInt(GetMemoryBitsToDrop() / (float)NB_OF_GIFT), a_Projectile.transform.position, null, false, true, false, "CombatGeneric");
+		MonoSingleton<LootManager>.Instance.SpawnMemoryBit(Mathf.CeilToInt(GetMemoryBitsToDrop() / NB_OF_GIFT), a_Projectile.transform.position, null, false, true, false, "CombatGeneric");
 	}
 
 	private void OnEnemyCollision(ReindeerProjectile a_Projectile)

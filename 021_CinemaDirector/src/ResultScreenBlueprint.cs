@@ -443,8 +443,8 @@ public class ResultScreenBlueprint : UIScreen, IBlueprintAnimReceiver {
     }
 
     IEnumerator UpdateProgressBarStatus(bool aIsInstant) {
-        float aProgress = Math.Min(1, (float)CurrentBPCount / (float)CurrentBPTotalCount);
-        float aPreviousProgress = Math.Min(1, (float)PreviousBPCount / (float)CurrentBPTotalCount);
+        float aProgress = Math.Min(1, CurrentBPCount / (float)CurrentBPTotalCount);
+        float aPreviousProgress = Math.Min(1, PreviousBPCount / (float)CurrentBPTotalCount);
 
 		SetProgressBarColor(aPreviousProgress);
 		

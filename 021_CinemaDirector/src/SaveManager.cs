@@ -597,7 +597,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
             {
                 bool flag = equipmentKnightData[i].m_KnightType >= 6;
                 int level = equipmentData[j].m_Level;
-                int num = (!flag) ? Mathf.CeilToInt((float)level / 5f) : Mathf.CeilToInt((float)level / 6f);
+                int num = (!flag) ? Mathf.CeilToInt(level / 5f) : Mathf.CeilToInt(level / 6f);
                 equipmentData[j].m_Level = num;
                 int num2 = (!flag) ? ((level - 1) % 5) : ((level - 1) % 6);
                 if (num2 > 0)
@@ -732,13 +732,13 @@ internal class SaveManager : MonoSingleton<SaveManager>
     private void GiveSpecificEquipmentLevelProgression(int aLeftover, int aSavedLevel, EKnightType aKnightType, EBlueprintEquipmentSlotType aSlotType, SaveGameData aSaveData)
     {
         bool flag = (int)aKnightType >= 6;
-        float num = (float)aLeftover / ((!flag) ? 4f : 5f);
-        int num2 = Mathf.CeilToInt((float)aSavedLevel / ((!flag) ? 5f : 6f));
+        float num = aLeftover / ((!flag) ? 4f : 5f);
+        int num2 = Mathf.CeilToInt(aSavedLevel / ((!flag) ? 5f : 6f));
         num2 = ((!flag) ? Math.Min(6, num2) : Math.Min(3, num2));
         EquipmentProgressionTable progressionTableBySlotType = ProgressionManager.EquipmentProgressionManager.GetProgressionTableBySlotType(aSlotType, aKnightType);
         ItemProgressionEntry itemProgressionEntry = progressionTableBySlotType[num2];
         int blueprintCost = itemProgressionEntry.BlueprintCost;
-        int num3 = Mathf.CeilToInt(num * (float)blueprintCost);
+        int num3 = Mathf.CeilToInt(num * blueprintCost);
         num3 = Math.Min(num3, blueprintCost);
         // The mech table is searched after the knight table, so a match in the mech table wins.
         string text = this.FindBlueprintIDToGive(aKnightType, aSlotType);

@@ -43,7 +43,7 @@ public class ScanOrBackTutorialStep : ScreenTutorialStep
     {
         ProgressionManager.PowerProgressionManager.OnScanPowerSuccessfull -= OnScanSuccessfull;
 
-        ((UnityEngine.Events.UnityEvent)((Button)mTutorialButton).onClick).RemoveListener(mTutorialButtonListener);
+        ((mTutorialButton).onClick).RemoveListener(mTutorialButtonListener);
         MonoSingleton<TutorialManager>.Instance.HideTutorialMarker();
         BelmeZa.MonoSingleton<DialogManager>.Instance.HideDialog();
 

@@ -171,7 +171,7 @@ public class ScurrierShaman : EnemyController
     {
         // Starts from the shaman's own health percentage, so only allies lower than itself are
         // chosen. When no ally qualifies, it heals itself.
-        float lowestHealth = (float) this.HP / (float) this.MaxHP * 100;
+        float lowestHealth = this.HP / (float) this.MaxHP * 100;
         bool hasFoundEnemyToHeal = false;
         var targetableEnemyList = CombatEnemyUtil.GetTargetableEnemyList();
         
@@ -179,7 +179,7 @@ public class ScurrierShaman : EnemyController
         {
             // Assumes MaxHP is above zero. With a zero MaxHP the percentage comes out as NaN or
             // infinity.
-            float enemyHealthPercentage = ((float) enemy.HP / (float) enemy.MaxHP) * 100f;
+            float enemyHealthPercentage = (enemy.HP / (float) enemy.MaxHP) * 100f;
             if (enemyHealthPercentage < lowestHealth)
             {
                 lowestHealth = enemyHealthPercentage;

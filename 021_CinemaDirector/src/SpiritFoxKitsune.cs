@@ -68,19 +68,19 @@ public class SpiritFoxKitsune : UnityBehaviour, IPoolableObject
     {
         m_StateMachine = new StateMachineGame();
 
-        m_StateMachine.AddState((Enum) EFoxState.INITIALISATION,StateMachineGame.TypeActionState.OnEnter, OnEnterInitialisation);
+        m_StateMachine.AddState(EFoxState.INITIALISATION,StateMachineGame.TypeActionState.OnEnter, OnEnterInitialisation);
         
-        m_StateMachine.AddState((Enum) EFoxState.ORBIT,StateMachineGame.TypeActionState.OnEnter, OnEnterObrit);
-        m_StateMachine.AddState((Enum) EFoxState.ORBIT,StateMachineGame.TypeActionState.FixedUpdate, OnUpdateOrbit);
-        m_StateMachine.AddState((Enum) EFoxState.ORBIT,StateMachineGame.TypeActionState.OnExit, OnExitOrbit);
+        m_StateMachine.AddState(EFoxState.ORBIT,StateMachineGame.TypeActionState.OnEnter, OnEnterObrit);
+        m_StateMachine.AddState(EFoxState.ORBIT,StateMachineGame.TypeActionState.FixedUpdate, OnUpdateOrbit);
+        m_StateMachine.AddState(EFoxState.ORBIT,StateMachineGame.TypeActionState.OnExit, OnExitOrbit);
         
-        m_StateMachine.AddState((Enum) EFoxState.ATTACK,StateMachineGame.TypeActionState.OnEnter, OnEnterAttack);
-        m_StateMachine.AddState((Enum) EFoxState.ATTACK,StateMachineGame.TypeActionState.Update, OnUpdateAttack);
-        m_StateMachine.AddState((Enum) EFoxState.ATTACK,StateMachineGame.TypeActionState.OnExit, OnExitAttack);
+        m_StateMachine.AddState(EFoxState.ATTACK,StateMachineGame.TypeActionState.OnEnter, OnEnterAttack);
+        m_StateMachine.AddState(EFoxState.ATTACK,StateMachineGame.TypeActionState.Update, OnUpdateAttack);
+        m_StateMachine.AddState(EFoxState.ATTACK,StateMachineGame.TypeActionState.OnExit, OnExitAttack);
 
-        m_StateMachine.AddState((Enum) EFoxState.DESPAWN, StateMachineGame.TypeActionState.OnEnter, OnEnterDespawn);
+        m_StateMachine.AddState(EFoxState.DESPAWN, StateMachineGame.TypeActionState.OnEnter, OnEnterDespawn);
         
-        m_StateMachine.SetState((Enum)EFoxState.INITIALISATION);
+        m_StateMachine.SetState(EFoxState.INITIALISATION);
     }
 
     private void FixedUpdate()

@@ -250,7 +250,7 @@ public class SqueezeWrenchPower: Power
             m_PowerElement  = mPowerData.m_PowerElement
         };
 
-        m_ExplosionDamage  = new HitData(m_Data.m_FlatDamage, (CharacterController) mCaster, mPowerData.m_PowerElement )
+        m_ExplosionDamage  = new HitData(m_Data.m_FlatDamage, mCaster, mPowerData.m_PowerElement )
         {
             AttackPowerPercent  = m_Data.m_APPercent,
             PowerColor          = mPowerData.PowerColor,

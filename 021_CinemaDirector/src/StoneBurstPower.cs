@@ -40,7 +40,7 @@ public class StoneBurstPower : Power
 
         PlayPowerFX(m_TypedPowerData.m_ActivationFX, mCaster.transform.position, Vector3.zero, 0f, -1f, false);
 
-        m_HitData = new HitData(m_TypedPowerData.m_FlatDamageExplosion, (CharacterController)mCaster, mPowerData.m_PowerElement);
+        m_HitData = new HitData(m_TypedPowerData.m_FlatDamageExplosion, mCaster, mPowerData.m_PowerElement);
         m_HitData.PowerColor = mPowerData.PowerColor;
         m_HitData.AttackPowerPercent = m_TypedPowerData.m_ExplosionAttackPercent;
 

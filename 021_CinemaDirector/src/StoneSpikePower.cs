@@ -69,7 +69,7 @@ public class StoneSpikePower : Power
 
     private HitData CreateHitData()
     {
-        HitData hitData = new HitData(m_TypedPowerData.m_FlatBaseDmg, (CharacterController)mCaster, mPowerData.m_PowerElement);
+        HitData hitData = new HitData(m_TypedPowerData.m_FlatBaseDmg, mCaster, mPowerData.m_PowerElement);
         hitData.PowerColor = mPowerData.PowerColor;
         hitData.AttackPowerPercent = m_TypedPowerData.m_DamgePercent;
         return hitData;

@@ -17,7 +17,7 @@ public class SwiftStingExplosion : MonoBehaviour
     /// </summary>
     public void Init(int aEnemyCount, int aEnemyAlreadyTargetted)
     {
-        float lPercent = (float)aEnemyAlreadyTargetted / (float)aEnemyCount;
+        float lPercent = aEnemyAlreadyTargetted / (float)aEnemyCount;
         int lParticleCount = (int)(lPercent * m_FXNbStep);
         // The result is never negative, so the base FX is always on; the explosion layer needs at
         // least 75% of the enemies hit.

@@ -230,7 +230,7 @@ public class TheMaceOfMerlokPower : MerlokPower
     private void OnHitBySwing(GameObject aSwingedObject)
     {
         // Built per contact, so each swing touch creates a fresh hit.
-        HitData hit = new HitData((int)(m_TypedPowerData.m_MaceFlatDamage), mCaster, m_TypedPowerData.GenericData.m_PowerElement)
+        HitData hit = new HitData((m_TypedPowerData.m_MaceFlatDamage), mCaster, m_TypedPowerData.GenericData.m_PowerElement)
         {
 			AttackPowerPercent = m_TypedPowerData.m_MacerAPRatio,
 			PowerColor = m_TypedPowerData.GenericData.PowerColor,

@@ -33,7 +33,7 @@ public class ThunderingThrashPower : Power
     /// </summary>
     public override void Cast()
     {
-        m_Data = ((GenericPowerData)this.mPowerData).SpecificData as ThunderingThrashData;
+        m_Data = (this.mPowerData).SpecificData as ThunderingThrashData;
         /// The CASTER is a Knight
         if (mCaster != null)
         {

@@ -29,7 +29,7 @@ public class TicTacToePower : Power
 
     public override void Cast()
     {
-        m_Data = ((GenericPowerData)this.mPowerData).SpecificData as TicTacToeData;
+        m_Data = (this.mPowerData).SpecificData as TicTacToeData;
         mCaster.CastPower(mPowerData.PowerID, UnleashPower);
     }
 

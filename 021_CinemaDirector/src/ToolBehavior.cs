@@ -121,7 +121,7 @@ public class ToolBehavior : ComboPowerBehavior
 		// Spacing is 360 / count. Example: 20 projectiles gives 18 degrees each, starting from a
 		// random offset. A count of 0 skips the loop.
 		float angle = Random.value * 360f;
-		float angleStep = 360f / (float)this.m_TypedData.m_ProjectileCount;
+		float angleStep = 360f / this.m_TypedData.m_ProjectileCount;
 		for (int i = 0; i < this.m_TypedData.m_ProjectileCount; i++)
 		{
 			PlayingFX playingFX = base.PlayComboFX(this.m_TypedData.m_ProjectileFx, base.transform.position, Vector3.zero, this.m_RemainingTime, -1f);

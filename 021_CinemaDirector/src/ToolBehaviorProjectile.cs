@@ -58,7 +58,7 @@ public class ToolBehaviorProjectile : UnityBehaviour, IPoolableObject
 	{
 		// The frame's movement is split into 4 sub-steps, with targets checked after each one so
 		// fast projectiles do not skip over enemies.
-		Vector3 step = this.m_Dir * (a_Speed / (float)COLLISION_DETECTION_COUNT);
+		Vector3 step = this.m_Dir * (a_Speed / COLLISION_DETECTION_COUNT);
 		for (int i = 0; i < COLLISION_DETECTION_COUNT; i++)
 		{
 			base.transform.position += step * Time.deltaTime;

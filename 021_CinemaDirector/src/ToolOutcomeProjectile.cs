@@ -43,7 +43,7 @@ public class ToolOutcomeProjectile : UnityBehaviour, IPoolableObject
 		}
 		// The frame's movement is split into 2 sub-steps, with targets checked after each one to
 		// limit skipping past enemies.
-		Vector3 step = this.m_Dir * (this.m_Speed / (float)COLLISION_DETECTION_COUNT);
+		Vector3 step = this.m_Dir * (this.m_Speed / COLLISION_DETECTION_COUNT);
 		for (int i = 0; i < COLLISION_DETECTION_COUNT; i++)
 		{
 			base.transform.position += step * Time.deltaTime;

@@ -220,7 +220,7 @@ public class UltraArmorActivatePower : Power
 	private void CreateHitData(CharacterController a_Character, bool a_IsHitter)
 	{
 		var lFlatDamageBase = a_IsHitter ? mTypedPowerData.m_HitFlatDamage 			: mTypedPowerData.m_BounceFlatDamage;
-		HitData lData		= new HitData(lFlatDamageBase, (CharacterController) mCaster, mPowerData.m_PowerElement)
+		HitData lData		= new HitData(lFlatDamageBase, mCaster, mPowerData.m_PowerElement)
 		{
 			AttackPowerPercent	= a_IsHitter ? mTypedPowerData.m_HitterRatioDamage 		: mTypedPowerData.m_BounceRatioDamage,
 			PowerColor			= mPowerData.PowerColor,

@@ -46,7 +46,7 @@ public class UnicornMightPower : Power
 
         // Example: duration 10 and fade 2 give 12 seconds of FX life.
         float fullDuration = GetDuration() + m_Data.m_WaitingTimeFadeParticules;
-        m_HitData = new HitData(m_Data.m_FlatDamage, (CharacterController)mCaster, mPowerData.m_PowerElement)
+        m_HitData = new HitData(m_Data.m_FlatDamage, mCaster, mPowerData.m_PowerElement)
             {
                 AttackPowerPercent = m_Data.m_AttackPercent,
                 PowerColor = mPowerData.PowerColor

@@ -214,7 +214,7 @@ public class VideoCachingManager : MonoSingleton<VideoCachingManager>
 			++completed;
             // Progress counts finished attempts, not successes: with 4 missing videos, each pass
             // adds 0.25 whether or not the file was written.
-            m_VideoDownloadProgression = (float)completed / (float)total;
+            m_VideoDownloadProgression = completed / (float)total;
             UpdateProgressionDisplay(m_VideoDownloadProgression);
 
 			yield return ApplicationManager.UnloadUnusedAssets();

@@ -524,7 +524,7 @@ public class VideoPlaybackManager: MonoSingleton<VideoPlaybackManager>
 		{
 			// Position over duration scaled to 0-100 and truncated, e.g. 4500 of 9000 gives 50; a
 			// duration of zero makes the float division non-finite before the int cast.
-			return (int)((((float)mVideoController.GetSeekPosition() / (float)mVideoController.GetDuration()) * 100.0f)); //in percent
+			return (int)(((mVideoController.GetSeekPosition() / (float)mVideoController.GetDuration()) * 100.0f)); //in percent
 		}
 		return 0;
 	}

@@ -97,7 +97,7 @@ public class WaterWallPower : Power
     {
         // The ratio is applied to the HUD camera's pixel size but the ray is cast from the combat
         // camera; for example, 0.75 across a 1920-pixel HUD gives x = 1440.
-        Ray lRay = MonoSingleton<CombatManager>.Instance.GetCamera.ScreenPointToRay(new Vector3((float)m_HudCamera.pixelWidth * a_Ratio.x, (float)m_HudCamera.pixelHeight * a_Ratio.y, 0.0f));
+        Ray lRay = MonoSingleton<CombatManager>.Instance.GetCamera.ScreenPointToRay(new Vector3(m_HudCamera.pixelWidth * a_Ratio.x, m_HudCamera.pixelHeight * a_Ratio.y, 0.0f));
         RaycastHit hit;
         // Only layer mask 1024, layer 10, is hit; on a miss, hit.point stays at its default of
         // zero.

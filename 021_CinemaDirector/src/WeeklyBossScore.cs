@@ -16,10 +16,10 @@ public class WeeklyBossScore : MonoBehaviour
 			if (!MonoSingleton<CombatManager>.Instance.IsGamePaused() && this.m_IsTimerRunning)
 			{
 				this.m_FightTimer += Time.deltaTime;
-				this.m_TrackingEnemyController.FightTimer = TimeSpan.FromSeconds((double)this.m_FightTimer);
+				this.m_TrackingEnemyController.FightTimer = TimeSpan.FromSeconds(this.m_FightTimer);
 				// Hundredths of a second, e.g. 345 ms shows as 34; minutes past 59 wrap because
 				// TimeSpan.Minutes excludes hours.
-				int value = (int)((float)this.m_TrackingEnemyController.FightTimer.Milliseconds / 10f);
+				int value = (int)(this.m_TrackingEnemyController.FightTimer.Milliseconds / 10f);
 				this.m_TimerText.text = string.Format("{0:0}:{1:00}:{2:00}", this.m_TrackingEnemyController.FightTimer.Minutes, this.m_TrackingEnemyController.FightTimer.Seconds, value);
 			}
 		}

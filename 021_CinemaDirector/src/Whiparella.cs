@@ -643,7 +643,7 @@ public class Whiparella : BossController
         // The MaxHP check guards against dividing by zero before the stats are set.
         if ( MaxHP != 0 )
         {
-            float tHpPrecentage = (float)mHP / (float)MaxHP;
+            float tHpPrecentage = mHP / (float)MaxHP;
             // The HP fraction is indexed by the current phase, so the array needs an entry for
             // every phase that can still change. With a threshold of 0.66, 60 of 100 HP triggers
             // the change.

@@ -14,7 +14,7 @@ public class WhiparellaSOA : Whiparella {
 		/// <summary>
 		/// Values continue after the base states so they never collide with them.
 		/// </summary>
-		WHIP_STRIKE = (int)WHIPARELLA_STATE.COUNT,
+		WHIP_STRIKE = WHIPARELLA_STATE.COUNT,
 		VENOM_BITE,
 	}
 
