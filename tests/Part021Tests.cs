@@ -150,7 +150,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // Issue 42: a sign-in whose cloud read fails (no connection, not a missing save) loads the local save and leaves the
+    // A sign-in whose cloud read fails (no connection, not a missing save) loads the local save and leaves the
     // unread cloud save alone: the saves after it stay local.
     [Fact]
     public void ACloudReadThatFailsAtTheSignInKeepsTheAccountsCloudSave()
@@ -178,7 +178,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // Issue 44: a cloud save posted while the game server cannot be reached reports the error to its caller.
+    // A cloud save posted while the game server cannot be reached reports the error to its caller.
     [Fact]
     public void ACloudSavePostedWithoutConnectionReportsTheErrorToItsCaller()
     {
@@ -195,7 +195,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G04 (issue 40): both devices hold the staff combo that the power grid adds; the sign-in's merge keeps it once, in row 1.
+    // Both devices hold the staff combo that the power grid adds; the sign-in's merge keeps it once, in row 1.
     [Fact]
     public void TheStaffComboOfBothDevicesIsKeptOnceWhenTheirSavesMerge()
     {
@@ -217,7 +217,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // Issue 42: a power mastered on the device before signing in, and not in the account's cloud save, stays mastered when the
+    // A power mastered on the device before signing in, and not in the account's cloud save, stays mastered when the
     // sign-in merges the two saves.
     [Fact]
     public void APowerMasteredBeforeSigningInStaysMasteredWhenTheSavesMerge()
@@ -295,10 +295,10 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G08: the boot's storage move (FileMover) with videos to move but no saves folder yet: the saves' move finds none and
+    // The boot's storage move (FileMover) with videos to move but no saves folder yet: the saves' move finds none and
     // lets the boot go on to the videos.
     [Fact]
-    public void G08_TheStorageMoveWithNoSavesFolderMovesNoSaveAndGoesOn()
+    public void TheStorageMoveWithNoSavesFolderMovesNoSaveAndGoesOn()
     {
         string vRoot = Path.Combine(TEMP, "G08NoSaves");
         DirectoryInfo vTo = new DirectoryInfo(Path.Combine(vRoot, "External") + Path.DirectorySeparatorChar);
@@ -307,7 +307,7 @@ public class Part021Tests : IDisposable
         Assert.False(vTo.Exists);
     }
 
-    // G14: the scan camera's way down from the first scan (Scanner): the clip's first event tells the scanner the camera
+    // The scan camera's way down from the first scan (Scanner): the clip's first event tells the scanner the camera
     // is down and stops the animator; once the impact shake is under way the scanner lets it go on to its second event.
     [Fact]
     public void ScanCameraGoesDownFromTheScanInTwoPartsAroundTheImpactShake()
@@ -343,7 +343,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(1, Program.Main(new[] { "--fresh", "--frames", "1000", "--input", vScript }));
     }
 
-    // G13, G21: on a first launch the splash's Play plays the intro video for its length, then the onboarding goes on to
+    // On a first launch the splash's Play plays the intro video for its length, then the onboarding goes on to
     // its next step and hands over to its first mission.
     [Fact]
     public void PlayOnAFirstLaunchPlaysTheIntroVideoForItsLengthThenHandsOverToTheFirstMission()
@@ -361,7 +361,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, CombatTransitionManager.Instance.CurrentMissionData.MissionOrder);
     }
 
-    // G19: from a save with the onboarding done, Play goes to the world map without the video.
+    // From a save with the onboarding done, Play goes to the world map without the video.
     [Fact]
     public void PlayWithTheOnboardingDoneGoesToTheWorldMapWithoutTheIntroVideo()
     {
@@ -371,7 +371,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 
-    // Issue 44: a video asked for before the movie player has loaded is refused and leaves the manager free: once the boot
+    // A video asked for before the movie player has loaded is refused and leaves the manager free: once the boot
     // has loaded the player, the next video plays.
     [Fact]
     public void AVideoAskedForBeforeTheMoviePlayerHasLoadedIsRefusedAndTheNextOnePlays()
@@ -420,7 +420,7 @@ public class Part021Tests : IDisposable
         return vServers;
     }
 
-    // G05, G17, G19, G11: a returning player, from the splash: a login with no account is refused, register, log out
+    // A returning player, from the splash: a login with no account is refused, register, log out
     // through the confirmation popup, log in again with the server's token; Play to the world map, the main menu, its
     // Options screen, and the text language changed to French through the language popup.
     [Fact]
@@ -461,7 +461,7 @@ public class Part021Tests : IDisposable
         "DesignBalancing/Loot", "DesignBalancing/Mission", "DesignBalancing/Progression", "DesignBalancing/RandomBattle",
         "DesignBalancing/Zone", "DesignBalancing/Shop", "ComboCategory/Design/Data", "Power/Design/Data" };
 
-    // G09: the boot's check and update downloads the design bundles with the language's, and the design data the boot
+    // The boot's check and update downloads the design bundles with the language's, and the design data the boot
     // reads comes from the bundles it opens, not from Resources.
     [Fact]
     public void TheBootDownloadsTheDesignBundlesAndReadsTheDesignDataFromThem()
@@ -480,7 +480,7 @@ public class Part021Tests : IDisposable
         Assert.DoesNotContain("without having the assetbundle opened", vLog);
     }
 
-    // G09/G11: a voice language change downloads the new language's bundle config and finds the design bundles it needs,
+    // A voice language change downloads the new language's bundle config and finds the design bundles it needs,
     // so it completes instead of offering a retry.
     [Fact]
     public void TheOptionsVoiceLanguageChoiceChecksTheBundlesAndSwitchesTheVoice()
@@ -572,7 +572,7 @@ public class Part021Tests : IDisposable
         Assert.False(LoadingTransitionManager.Instance.ShowLoadingTips);
     }
 
-    // G16: with the debug ini, a drag across the screen opens the cheat screen; its progression panel's cheat unlocks
+    // With the debug ini, a drag across the screen opens the cheat screen; its progression panel's cheat unlocks
     // every zone and its system panel opens the debug console on the system section.
     [Fact]
     public void ADragAcrossTheScreenOpensTheCheatScreenWhoseButtonsRunTheCheats()
@@ -598,7 +598,7 @@ public class Part021Tests : IDisposable
         Assert.Null(Object.FindObjectOfType<CheatScreen>());
     }
 
-    // G07: the debug ini's DisplayFps shows the FPS counter overlay at the launch, refreshed each second.
+    // The debug ini's DisplayFps shows the FPS counter overlay at the launch, refreshed each second.
     [Fact]
     public void TheDebugIniShowsTheFpsCounterOverlay()
     {
@@ -708,7 +708,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void G17_InfoPopupShowsItsTextsAndButtons_AndItsButtonRunsTheCallbackAndClosesIt()
+    public void InfoPopupShowsItsTextsAndButtons_AndItsButtonRunsTheCallbackAndClosesIt()
     {
         using (BootToSplash())
         {
@@ -729,7 +729,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void G17_AnAnnouncementWaitsWhileOneOfTheSamePriorityIsShown()
+    public void AnAnnouncementWaitsWhileOneOfTheSamePriorityIsShown()
     {
         using (BootToSplash())
         {
@@ -746,7 +746,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void G17_AForbiddenBackShowsItsNoticeForTwoSeconds_AndAnotherPressMeanwhileRestartsThem()
+    public void AForbiddenBackShowsItsNoticeForTwoSeconds_AndAnotherPressMeanwhileRestartsThem()
     {
         using (BootToSplash())
         {
@@ -764,7 +764,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void G17_ALoginWithoutConnectionShowsTheConnectionLostPopup_AndARetryThatConnectsClosesIt()
+    public void ALoginWithoutConnectionShowsTheConnectionLostPopup_AndARetryThatConnectsClosesIt()
     {
         using (GameServers vServers = BootToSplash())
         {
@@ -783,7 +783,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void G18_AToastIsShownOnTheToastScreenInItsKindsPanel()
+    public void AToastIsShownOnTheToastScreenInItsKindsPanel()
     {
         using (BootToSplash())
         {
@@ -798,7 +798,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void G05_RegisterLogOutAndLogInFromTheSplash_TheServerGivesTheAccountItsToken()
+    public void RegisterLogOutAndLogInFromTheSplash_TheServerGivesTheAccountItsToken()
     {
         using (BootToSplash())
         {
@@ -821,7 +821,7 @@ public class Part021Tests : IDisposable
     }
 
     [Fact]
-    public void G05_ALoginWithNoAccountIsRefused_ClosesTheLoadingPopup_AndLeavesTheSplashReadyToRegister()
+    public void ALoginWithNoAccountIsRefused_ClosesTheLoadingPopup_AndLeavesTheSplashReadyToRegister()
     {
         using (BootToSplash())
         {
@@ -837,7 +837,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G43: a dialog of the map shows its lines in the popup with the speaker's name, a tap finishing a line's typing and
+    // A dialog of the map shows its lines in the popup with the speaker's name, a tap finishing a line's typing and
     // a later tap (after the popup's delay) going on; past the last line the popup hides and the caller is told.
     [Fact]
     public void ADialogShowsItsLinesWithTheSpeakerAndTapsGoOnToItsEnd()
@@ -867,7 +867,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // Issue 40, G43: a dialog shown with aHideUponCompletion false (as a tutorial step shows it) stays shown past its last
+    // A dialog shown with aHideUponCompletion false (as a tutorial step shows it) stays shown past its last
     // line, the caller being told; it hides when asked.
     [Fact]
     public void ADialogShownNotToHideStaysShownPastItsLastLine()
@@ -890,7 +890,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G42: the end-game scene's launcher preloads its cutscene from the mapper and plays it: its actor, VFX and sound
+    // The end-game scene's launcher preloads its cutscene from the mapper and plays it: its actor, VFX and sound
     // are loaded, its dialog line waits for taps, and once it ends the launcher goes back to the world map.
     [Fact]
     public void TheEndGameCutscenePlaysItsTracksWaitsOnItsDialogThenGoesToTheWorldMap()
@@ -926,7 +926,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G42: a cutscene seen before, in a mission already won, can be skipped: a double tap brings the skip button, whose
+    // A cutscene seen before, in a mission already won, can be skipped: a double tap brings the skip button, whose
     // tap ends the cutscene at once (the callers are told it finished) and hides the button.
     [Fact]
     public void ADoubleTapOnAnInGameCutsceneSeenBeforeShowsTheSkipButtonThatEndsIt()
@@ -957,7 +957,7 @@ public class Part021Tests : IDisposable
         Assert.Null(GameObject.Find("SkipButton"));
     }
 
-    // Issue 40, G42: unloading a preloaded cutscene (as the Fortrex intro's end does) takes its object out of the scene.
+    // Unloading a preloaded cutscene (as the Fortrex intro's end does) takes its object out of the scene.
     [Fact]
     public void AnUnloadedCutsceneLeavesNoObjectInTheScene()
     {
@@ -973,7 +973,7 @@ public class Part021Tests : IDisposable
         Assert.True(vCutscene == null);
     }
 
-    // G15: the sharer's QR code of a power, seen by the camera (the stand-in reading the image file its setting names),
+    // The sharer's QR code of a power, seen by the camera (the stand-in reading the image file its setting names),
     // gives the pixels the code reader decodes, and the sharer reads back the shared power and level; an image without a
     // code gives the reader nothing.
     [Fact]
@@ -1011,7 +1011,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G15: a code the sharer did not make is not supported, one whose hour has passed (beyond the quarter of an hour
+    // A code the sharer did not make is not supported, one whose hour has passed (beyond the quarter of an hour
     // allowed) has expired, and one that starts later than the device's time is told apart.
     [Fact]
     public void ASharedPowerCodeIsRefusedWhenNotTheGamesExpiredOrNotStartedYet()
@@ -1091,7 +1091,7 @@ public class Part021Tests : IDisposable
         EngineLoop.Step();
     }
 
-    // G51: every power of the enum is mapped (EPowerMap) to its data, which names the Power class the combat HUD adds to
+    // Every power of the enum is mapped (EPowerMap) to its data, which names the Power class the combat HUD adds to
     // the knight and the specific data it reads, with the FX it preloads into the power pool; a forbidden boss's power
     // (EForbiddenPowerMap) is one of them.
     [Fact]
@@ -1131,7 +1131,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G55: each power's combo category (EComboCategoryMap) gives the three phase data a combo is assembled from, each
+    // Each power's combo category (EComboCategoryMap) gives the three phase data a combo is assembled from, each
     // naming the effect prefab that carries the category's Conjuration, Behavior or Outcome.
     [Fact]
     public void EveryPowerHasAComboCategoryWhosePhasesCarryTheirEffects()
@@ -1226,7 +1226,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, InventoryManager.Challenge.GetStudsQuantity((StudsShopItemData)vItem.m_ShopItemData));
     }
 
-    // Issue 42: a shop item bought on one device only stays bought when that device's save merges with the other's, whichever of
+    // A shop item bought on one device only stays bought when that device's save merges with the other's, whichever of
     // the two (local or cloud) bought it.
     [Fact]
     public void AShopItemBoughtOnOneDeviceOnlyStaysBoughtWhenTheSavesMerge()
@@ -1275,7 +1275,7 @@ public class Part021Tests : IDisposable
         Assert.True(InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.ClayMech, EBlueprintEquipmentSlotType.Weapon) < 10);
     }
 
-    // G29 (issue 40): with blueprints and memory bits to spare, Clay's weapon is upgraded up to its table's last level and no
+    // With blueprints and memory bits to spare, Clay's weapon is upgraded up to its table's last level and no
     // further.
     [Fact]
     public void AnEquipmentSlotIsNotUpgradedPastItsLastLevel()
@@ -1393,7 +1393,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G47-G49: in a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
+    // In a knight mission's fight, Clay's attack clip fires OnMeleeHit; the hit reaches the goblin in reach and shows
     // its damage number; the combo's next hits kill it, and the goblin dies back to its pool.
     [Fact]
     public void ClaysMeleeHitsKillAGoblinBackToThePool()
@@ -1422,7 +1422,7 @@ public class Part021Tests : IDisposable
         Assert.Same(lGoblin.gameObject, FXManager.Instance.GetFromPool(lGoblinVisual, "CombatSpecific"));
     }
 
-    // G48-G49, G54: a hit bigger than a goblin's life on its shield is blocked; killed while held by a crowd control, another
+    // A hit bigger than a goblin's life on its shield is blocked; killed while held by a crowd control, another
     // one waiting, the goblin dies once (one DeathReached) back to its pool.
     [Fact]
     public void AShieldBlocksAHitAboveTheGoblinsLife_AndKilledWhileCrowdControlledItDiesOnce()
@@ -1445,7 +1445,7 @@ public class Part021Tests : IDisposable
         Assert.False(lGoblin.gameObject.activeInHierarchy);
     }
 
-    // Issue 42: a gradual shrink on a goblin that ends before the goblin has finished shrinking: the goblin gets its size and
+    // A gradual shrink on a goblin that ends before the goblin has finished shrinking: the goblin gets its size and
     // defence back and the effect goes.
     [Fact]
     public void AShrinkEndedBeforeTheGoblinHasShrunkGivesItsSizeAndDefenceBack()
@@ -1464,7 +1464,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(lDefense, lGoblin.Stats.Defense);
     }
 
-    // Issue 42: a goblin under another caster's damage over time walks into Clay's Sour Strike trail, out and in again: the other
+    // A goblin under another caster's damage over time walks into Clay's Sour Strike trail, out and in again: the other
     // effect keeps running, and the trail's own effect is replaced, not doubled.
     [Fact]
     public void TheSourStrikeTrailLeavesAnotherCastersDamageOverTimeAndReplacesItsOwn()
@@ -1491,7 +1491,7 @@ public class Part021Tests : IDisposable
         Assert.Single(lGoblin.GetComponents<DamageOverTimeEffect>().Where(aEffect => aEffect.Caster == lKnight && !aEffect.IsDestroyed));
     }
 
-    // G48-G49: a kamikaze goblin spawned by Clay runs at him and blows up: its explosion comes from the effects its data
+    // A kamikaze goblin spawned by Clay runs at him and blows up: its explosion comes from the effects its data
     // preloads, it hurts Clay, and the goblin goes back to its pool.
     [Fact]
     public void AKamikazeGoblinExplodesOnTheKnightBackToItsPool()
@@ -1509,7 +1509,7 @@ public class Part021Tests : IDisposable
         Assert.True(lKnight.HP < lKnight.MaxHP);
     }
 
-    // G48-G50: each regular enemy class mapped in EEnemyMap, spawned near Clay with its pools loaded as the combat loader loads
+    // Each regular enemy class mapped in EEnemyMap, spawned near Clay with its pools loaded as the combat loader loads
     // them, is of its mapped class and acts: each attack of its class (each state its class adds to the enemy state machine) starts
     // and ends, and its attacks hurt Clay; then Clay's attacks kill it (and what it spawns) back to its pool. Clay walks up
     // to the enemies of s_SpitAtAStillKnight as they attack.
@@ -1636,7 +1636,7 @@ public class Part021Tests : IDisposable
     // a tap on the ground under it moves him), so it erupts, runs off and spits again.
     static readonly EEnemy[] s_SpitAtAStillKnight = { EEnemy.MAGMA_CLAPPER, EEnemy.INFECTIOUS_CLAPPER };
 
-    // Issue 44: a thunder bouldron (a volcano bloblin) killed back to its pool and spawned again from it: its data, which every
+    // A thunder bouldron (a volcano bloblin) killed back to its pool and spawned again from it: its data, which every
     // bouldron shares, orders its dragon breath once.
     [Fact]
     public void AThunderBouldronSpawnedAgainFromItsPoolHasItsDragonBreathOnce()
@@ -1653,7 +1653,7 @@ public class Part021Tests : IDisposable
         Assert.Single(EEnemyMap.GetEnemyData(EEnemy.THUNDER_BOULDRON).m_Attack, a => a.m_AttackState == (int)VolcanoBloblin.VOLCANO_BLOBLIN_STATE.DRAGON_BREATH);
     }
 
-    // Issue 42: a stomper warrior (a lava soldier) that has made its charged attack is hurt by one of Clay's hits: its
+    // A stomper warrior (a lava soldier) that has made its charged attack is hurt by one of Clay's hits: its
     // charged attack comes again.
     [Fact]
     public void AHurtStomperWarriorMakesItsChargedAttackAgain()
@@ -1687,7 +1687,7 @@ public class Part021Tests : IDisposable
         Assert.True(lCharged > lChargedBefore, "no charged attack after the hurt");
     }
 
-    // G45-G47: the combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
+    // The combat loader builds the try-it-now mission's fight (level content, knight, enemies, pools, screens); its
     // intro starts the combat zone with the initial goblin; Clay's attacks kill it, the wave after it comes and dies, and the
     // fight ends with the zone's chest; then the HUD's switch brings Macy in for Clay.
     [Fact]
@@ -1726,7 +1726,7 @@ public class Part021Tests : IDisposable
         Assert.False(lKnight.gameObject.activeInHierarchy);
     }
 
-    // G45-G49, G56, G57: from the world map (onboarding done) mission 16 is picked, two knights are chosen, the intro brings
+    // From the world map (onboarding done) mission 16 is picked, two knights are chosen, the intro brings
     // Clay in and Macy switches in, taps on the goblins kill the waves, the game is paused and resumed, a hold charges an
     // attack, the chest opens and the win's result screen gives XP; its skip goes back to the world map with the mission
     // completed. The win is reported to analytics as won, and with no blueprint won its XP and memory bits are saved.
@@ -1751,7 +1751,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G45-G49: a VERY_HARD mission (after missions 16 and 17 are won) is fought without a tap: a kamikaze goblin blows up on
+    // A VERY_HARD mission (after missions 16 and 17 are won) is fought without a tap: a kamikaze goblin blows up on
     // Clay, then a melee goblin and a rock-throwing pebbler KO Clay, Macy takes over and is KO'd, the fight is lost, and the
     // lose screen's world map button goes back to the map.
     [Fact]
@@ -1765,7 +1765,7 @@ public class Part021Tests : IDisposable
         Assert.False(ProgressionManager.Instance.IsMissionCompleted(18));
     }
 
-    // G45-G50: the boss mission 19 (after 16 to 18 are won): Jestro's phases change as taps bring his life under 80% then
+    // The boss mission 19 (after 16 to 18 are won): Jestro's phases change as taps bring his life under 80% then
     // 50% (he teleports to the field's centre), he dies back to his pool, the chest comes and the win goes back to the map.
     [Fact]
     public void ABossFoughtThroughItsPhasesIsWonBackToTheWorldMap()
@@ -1777,7 +1777,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(19, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
-    // G45-G50: the forbidden boss mission 20 (Ravaging Rot's shield on Grimroc, after 16 to 19 are won): Grimroc goes through
+    // The forbidden boss mission 20 (Ravaging Rot's shield on Grimroc, after 16 to 19 are won): Grimroc goes through
     // each attack his data orders by phase, each carried out by its clip's events (the sounds they start): smash, hurl (the rock
     // picked up, thrown, broken into a graveller), jump (the leap, the landing's squish), the third phase's thump, until taps
     // kill him; the graveller left, the chest, and the win goes back to the map.
@@ -1796,7 +1796,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(20, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
-    // G50: the attack states each boss's data orders in each phase (in its third, those not seen before), seen by the grouped boss
+    // The attack states each boss's data orders in each phase (in its third, those not seen before), seen by the grouped boss
     // test to start and end.
     static readonly System.Collections.Generic.Dictionary<EEnemy, Enum[][]> s_BossPhaseAttacks = new System.Collections.Generic.Dictionary<EEnemy, Enum[][]>
     {
@@ -1849,7 +1849,7 @@ public class Part021Tests : IDisposable
             new Enum[] { GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRAGONTRANSFORM, GeneralMagmarVehicle.GENERAL_MAGMAR_VEHICLE_STATE.DRAGONBREATH } } },
     };
 
-    // G50: the bosses mended from their data (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
+    // The bosses (Rogul, Ruina, Reex with his brother Roog, whose entrance spawns him, Lavaria, Jestro,
     // Grimroc with the arena's Grimroc, the Beastmaster, Whiparella, Flama, Moldron, Jestro's final battle, Monstrox, General Magmar
     // and his vehicle) fight Clay in mission 1's level set up as the combat loader does: their attacks hurt him (Jestro's phase 1
     // fireball, the Beastmaster's arrows, Whiparella's tail slash, Flama's fireballs, Moldron's boulder, the final battle's colossus
@@ -1864,7 +1864,7 @@ public class Part021Tests : IDisposable
     // their third phase, where they hurt Clay and its new attacks start and end; Monstrox killed leaves the fight; Clay, knocked
     // back (the vehicle's contact), stops on the level's floor.
     [Fact]
-    public void MendedBossesHurtClayAndGoThroughTheirPhases()
+    public void BossesHurtClayAndGoThroughTheirPhases()
     {
         foreach (EEnemy lEnemy in new[] { EEnemy.ROGUL, EEnemy.RUINA, EEnemy.REEXROOG, EEnemy.LAVALAND_LAVARIA, EEnemy.JESTRO, EEnemy.GRIMROC,
             EEnemy.ARENA_GRIMROC, EEnemy.LAVALAND_BEASTMASTER, EEnemy.LAVALAND_WHIPARELLA, EEnemy.LAVALAND_FLAMA, EEnemy.LAVALAND_MOLDRON,
@@ -2018,10 +2018,10 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G14: the Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
+    // The Fortrex menu's power collection opens, its scan button starts the scan level; the tracker stand-in reports
     // the marker the setting names, the scanner finds it in its target frame and unlocks the power whose shield border it is.
     [Fact]
-    public void G14_FromThePowerCollectionTheScannedShieldsMarkerUnlocksItsPower()
+    public void FromThePowerCollectionTheScannedShieldsMarkerUnlocksItsPower()
     {
         string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
         Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", "184");
@@ -2038,11 +2038,11 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G15: the first save's power collection shares a power (its share screen makes the power's QR code, kept as an
+    // The first save's power collection shares a power (its share screen makes the power's QR code, kept as an
     // image); the second save's scan sees that image through the camera (the stand-in reading the file its setting names)
     // and receives the power at the sharer's level.
     [Fact]
-    public void G15_APowerSharedFromOneSaveIsReceivedByAnotherScanningItsCode()
+    public void APowerSharedFromOneSaveIsReceivedByAnotherScanningItsCode()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("FriendShare.txt") }));
         FriendScanScreen vShare = Object.FindObjectOfType<FriendScanScreen>();
@@ -2088,7 +2088,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, InventoryManager.Instance.GetBlueprintCountForVehiculeSlot(EKnightType.Clay, EBlueprintVehiclePartType.VehiclePart3));
     }
 
-    // G34: the world map's quest button opens the quest menu, whose cards come from the QUEST pool of the map; the share
+    // The world map's quest button opens the quest menu, whose cards come from the QUEST pool of the map; the share
     // quest the save completed is claimed, its memory bits paid, and the save keeps it owned with its counter cleared.
     [Fact]
     public void TheQuestMenuClaimsTheCompletedShareQuestsMemoryBitsAndSavesItOwned()
@@ -2107,7 +2107,7 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G33: with crafting unlocked, the mission's pre-combat goes from the weakness screen to the gem equip screen; the owned
+    // With crafting unlocked, the mission's pre-combat goes from the weakness screen to the gem equip screen; the owned
     // red gem is picked from the left slot's list, and the fight starts using one of its energies.
     [Fact]
     public void BeforeAMissionsFightTheOwnedGemIsEquippedInTheLeftSlotAndUsedByTheFight()
@@ -2119,7 +2119,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(2, vGem.m_Durability);
     }
 
-    // G20 level up: the won fight's experience takes the team up from level 1 on the experience result screen, which shows
+    // Level up: the won fight's experience takes the team up from level 1 on the experience result screen, which shows
     // the new level (the program's level up after a fight; LevelUpScreen has no caller).
     [Fact]
     public void AWonFightsExperienceLevelsTheTeamUpOnTheResultScreen()
@@ -2130,10 +2130,10 @@ public class Part021Tests : IDisposable
         Assert.Equal(CharacterLevelManager.Instance.CharacterLevel.ToString(), Object.FindObjectOfType<ResultScreenExperience>().m_LevelNumberLabel.text);
     }
 
-    // G14, G36: after the unlock the scanner brings the shield down onto the knight, shows the power's name (its term) and
+    // After the unlock the scanner brings the shield down onto the knight, shows the power's name (its term) and
     // goes back to the power collection, which plays the new power's unlock effect.
     [Fact]
-    public void G14_AfterTheUnlockTheScanShowsThePowersNameAndGoesBackToTheCollection()
+    public void AfterTheUnlockTheScanShowsThePowersNameAndGoesBackToTheCollection()
     {
         string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
         Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", "184");
@@ -2150,11 +2150,11 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G42, G43: the fight button of the mission of order 5 plays the battle suit cutscene (its scene's launcher): Merlok's
+    // The fight button of the mission of order 5 plays the battle suit cutscene (its scene's launcher): Merlok's
     // line waits for taps, back is refused with the notice the code shows, Clay answers, and the cutscene ends in the mission's
     // flow: its mech mission's scan (the onboarding's dash tutorial is not on, so the scan comes first).
     [Fact]
-    public void G42_TheMissionOfOrderFivePlaysTheBattleSuitCutsceneWithItsDialogThenItsMechMission()
+    public void TheMissionOfOrderFivePlaysTheBattleSuitCutsceneWithItsDialogThenItsMechMission()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("BattleSuitCutscene.txt") }));
         Assert.Equal(EScene.TryPowerMech, UnityScreenManagerGame.Instance.CurrentLevel);
@@ -2163,7 +2163,7 @@ public class Part021Tests : IDisposable
         Assert.Null(CutsceneManager.Instance.GetCutsceneLoader(ECutscene.BATTLE_SUIT));
     }
 
-    // G21, G43: from a fresh start the onboarding's first mission is fought to the main menu: Merlok's dialog at the first
+    // From a fresh start the onboarding's first mission is fought to the main menu: Merlok's dialog at the first
     // wave, the tutorial arrow on the power button, the power cast resuming the battle, Jestro's intro event at the last
     // wave, the arrow on the chest, Merlok's Fortrex event, the result screen to the main menu; there Merlok's Fortrex menu
     // dialog, the arrow on the Fortrex menu button, the menu's power collection button to Merlok's power intro, the arrowed
@@ -2172,7 +2172,7 @@ public class Part021Tests : IDisposable
     // the second zone, its fight to the result; then the power collection: Ava's real scan dialog, the fake scan video giving
     // Rushing Strike, its arrowed icon, Ava's scan video dialog, the real scan button to the scan and its back to the map.
     [Fact]
-    public void G21_TheOnboardingsFirstBattleIsFoughtThroughItsDialogsArrowsAndEventsToTheFortrexMenuTutorial()
+    public void TheOnboardingsFirstBattleIsFoughtThroughItsDialogsArrowsAndEventsToTheFortrexMenuTutorial()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding.txt")));
         Assert.True(ProgressionManager.Instance.IsMissionCompleted((int)EAdventureMission.MechMonsters2));
@@ -2182,11 +2182,11 @@ public class Part021Tests : IDisposable
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 
-    // G55/G58: a mech mission picked on the world map goes through the scan level's mech intro; with no camera frame a
+    // A mech mission picked on the world map goes through the scan level's mech intro; with no camera frame a
     // saved combo is chosen on the saved combos screen, the mech fights (hits, shockwave, dash) until its combo is charged
     // and the HUD's combo button casts it: conjuration, behaviour and outcome of the combo's three categories run.
     [Fact]
-    public void G58_AMechMissionsSavedComboIsChargedByTheMechsHitsAndCastFromItsHud()
+    public void AMechMissionsSavedComboIsChargedByTheMechsHitsAndCastFromItsHud()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("MechMission.txt") }));
 
@@ -2201,10 +2201,10 @@ public class Part021Tests : IDisposable
         Assert.IsType<SpeedOutcome>(ComboPhase("m_OutcomePhase"));
     }
 
-    // G58 challenge: a completed mission's cube opens its confirm again, which offers its challenges; the second one (enemies
+    // Challenge: a completed mission's cube opens its confirm again, which offers its challenges; the second one (enemies
     // with more health) is picked and won: it is saved done, pays its red stud, and the confirm then offers the next one.
     [Fact]
-    public void G58_AChallengePickedInACompletedMissionsConfirmIsDoneOnAWin()
+    public void AChallengePickedInACompletedMissionsConfirmIsDoneOnAWin()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChallengeMission.txt") }));
 
@@ -2221,7 +2221,7 @@ public class Part021Tests : IDisposable
         return typeof(ComboPowerManager).GetField(aField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ComboPowerManager.Instance);
     }
 
-    // G12: a tap on a power of the collection plays its name callout from the power's voice bank; the music and the other
+    // A tap on a power of the collection plays its name callout from the power's voice bank; the music and the other
     // sounds are ducked while it plays and come back when it ends.
     [Fact]
     public void APowerCalloutFromTheCollectionDucksTheMusicWhileItPlays()
@@ -2234,7 +2234,7 @@ public class Part021Tests : IDisposable
         Assert.True(vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 1", vDucked) > 0);
     }
 
-    // G10: on the main menu's Options screen the quality drop-down opens its list and a choice sets the quality, which the
+    // On the main menu's Options screen the quality drop-down opens its list and a choice sets the quality, which the
     // player's prefs keep for the next launch; the chosen one shows its check mark.
     [Fact]
     public void TheOptionsQualityDropDownChangesTheQualityAndKeepsItInThePrefs()
@@ -2248,7 +2248,7 @@ public class Part021Tests : IDisposable
         Assert.False(vDropDown.m_DropDownListButtonChoices[1].gameObject.activeSelf);
     }
 
-    // G09: at the launch after the server's bundle version went up, the boot's check downloads the new version's bundles
+    // At the launch after the server's bundle version went up, the boot's check downloads the new version's bundles
     // and opens them; the design data is read from them.
     [Fact]
     public void AfterTheServersBundleVersionGoesUpTheNextBootUpdatesTheBundlesAndOpensThem()
@@ -2277,11 +2277,11 @@ public class Part021Tests : IDisposable
         Assert.NotSame(Resources.Load<GenericPowerData>("DesignData/Powers/LongGong"), PowerUtil.GetPowerData(EPower.LONG_GONG));
     }
 
-    // G51, G52, G54: in mission 16 a hit on a goblin fills the equipped powers' meters on the combat HUD; Poison Burst is cast
+    // In mission 16 a hit on a goblin fills the equipped powers' meters on the combat HUD; Poison Burst is cast
     // from its button (its slow on the goblins) and expires, Stronghold of Resolution's aura kills the last goblins (the
     // script waits for their chest without another tap) and is cancelled when the fight is won; back to the world map.
     [Fact]
-    public void G51_PowersCastFromTheCombatHudAfterHitsChargeThem()
+    public void PowersCastFromTheCombatHudAfterHitsChargeThem()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerFight.txt") }));
 
@@ -2291,10 +2291,10 @@ public class Part021Tests : IDisposable
         Assert.False(PowerActivationManager.Instance.PowerIsCurrentlyActive);
     }
 
-    // G53: the power collection opens on the saved newly unlocked power (Hammer Time) and tries it; a hit fills its meter and
+    // The power collection opens on the saved newly unlocked power (Hammer Time) and tries it; a hit fills its meter and
     // the weapon it summons kills the goblins left (the script waits for the chest without another tap).
     [Fact]
-    public void G53_TheWeaponPowerTriedFromTheCollectionKillsTheGoblins()
+    public void TheWeaponPowerTriedFromTheCollectionKillsTheGoblins()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("TryHammerTime.txt") }));
 
@@ -2302,9 +2302,9 @@ public class Part021Tests : IDisposable
         Assert.Equal(EPower.HAMMER_TIME, InventoryManager.Instance.GetEquippedPowers()[0]);
     }
 
-    // G54: Battle Cry tried from the collection heals the knight and stuns the goblins in range, each with its STUNNED_FX icon.
+    // Battle Cry tried from the collection heals the knight and stuns the goblins in range, each with its STUNNED_FX icon.
     [Fact]
-    public void G54_BattleCryTriedFromTheCollectionStunsTheGoblins()
+    public void BattleCryTriedFromTheCollectionStunsTheGoblins()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("TryBattleCry.txt") }));
 
@@ -2314,7 +2314,7 @@ public class Part021Tests : IDisposable
         Assert.Contains(Object.FindObjectsOfType<PlayingFX>(), aFx => aFx.name == "StunnedFx(Clone)" && aFx.gameObject.activeInHierarchy);
     }
 
-    // Issue 14, arena: mission 22's combat zone is an arena: its two waves are fought as rounds, each ending on the
+    // Arena: mission 22's combat zone is an arena: its two waves are fought as rounds, each ending on the
     // ArenaRoundResult screen, then the battle's result; the win goes to the weekly arena (next day), not to the missions.
     [Fact]
     public void AnArenaFightsRoundsEndOnTheirResultsAndTheWinMovesTheArenaOn()
@@ -2329,10 +2329,10 @@ public class Part021Tests : IDisposable
         Assert.Equal(21, ProgressionManager.Instance.HighestCompletedMissionOrder);
     }
 
-    // Issue 14, G51: with four powers unlocked the pre-combat goes through the power selector; its third slot takes
+    // With four powers unlocked the pre-combat goes through the power selector; its third slot takes
     // Poison Burst (the green tab's power) in place of Battle Cry and the fight casts it from the HUD's third power button.
     [Fact]
-    public void G51_FourUnlockedPowersAreChosenOnThePowerSelectorAndTheChosenOneIsCast()
+    public void FourUnlockedPowersAreChosenOnThePowerSelectorAndTheChosenOneIsCast()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerSelector.txt") }));
 
@@ -2341,10 +2341,10 @@ public class Part021Tests : IDisposable
         Assert.True(PowerActivationManager.Instance.PowerIsCurrentlyActive);
     }
 
-    // Issue 14, G51: a shield power tried from the collection (Battle Cry's script with Reflective Shield's save) is cast: its
+    // A shield power tried from the collection (Battle Cry's script with Reflective Shield's save) is cast: its
     // shield effect (the ReflectiveShield that bounces projectiles) is raised and follows the knight.
     [Fact]
-    public void G51_TheReflectiveShieldTriedFromTheCollectionShieldsTheKnight()
+    public void TheReflectiveShieldTriedFromTheCollectionShieldsTheKnight()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("TryReflectiveShield.bytes"), "--input", Example("TryBattleCry.txt") }));
 
@@ -2352,10 +2352,10 @@ public class Part021Tests : IDisposable
         Assert.True(Vector3.Distance(CombatManager.Instance.GetControlledKnight().transform.position, vShield.transform.position) < 0.1f);
     }
 
-    // Issue 14, G51: Rushing Strike cast in mission 16 dashes at the nearest goblin: its trigger knocks the goblin out on the
+    // Rushing Strike cast in mission 16 dashes at the nearest goblin: its trigger knocks the goblin out on the
     // way, and the dash ends at the arena's wall.
     [Fact]
-    public void G51_RushingStrikeDashesThroughItsTargetUpToTheWall()
+    public void RushingStrikeDashesThroughItsTargetUpToTheWall()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("RushingStrike.txt") }));
         Func<int> vAlive = () => Object.FindObjectsOfType<EnemyController>().Count(aEnemy => aEnemy.gameObject.activeInHierarchy && !aEnemy.IsDead());
@@ -2365,11 +2365,11 @@ public class Part021Tests : IDisposable
         Assert.InRange(CombatManager.Instance.GetControlledKnight().transform.position.z, -7.5f, 7.5f);
     }
 
-    // Issue 14, G55: combo phases take the parts of their effects through the effect's FXReference child: MechMission's script
+    // Combo phases take the parts of their effects through the effect's FXReference child: MechMission's script
     // with a saved Luck, Fish and Squirebot combo casts Fish's conjuration, Squirebot's behaviour (its fat squirebot read from the
     // effect's child) and Luck's outcome (its casting effect's colours set on the child).
     [Fact]
-    public void G55_ComboPhasesFindTheChildrenOfTheirEffects()
+    public void ComboPhasesFindTheChildrenOfTheirEffects()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("MixedCombo.bytes"), "--input", Example("MechMission.txt") }));
 
@@ -2380,11 +2380,11 @@ public class Part021Tests : IDisposable
     }
 
     // zones
-    // Issue 25, G39: a zone gate whose requirements the save meets (Aurumville's: team level 2, Clay, mission 22 won) unlocks its
+    // A zone gate whose requirements the save meets (Aurumville's: team level 2, Clay, mission 22 won) unlocks its
     // zone, adds the unlock toast and opens, and the Fortrex drives through it to the zone's first mission; Knightonia's Clay
     // vehicle gate, its vehicle built, unlocks its vehicle zone and the Fortrex entering the zone turns into Clay's vehicle.
     [Fact]
-    public void G39_AGateWhoseRequirementsAreMetUnlocksItsZoneAndTheFortrexDrivesIn()
+    public void AGateWhoseRequirementsAreMetUnlocksItsZoneAndTheFortrexDrivesIn()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("AurumvilleGate.txt") }));
 
@@ -2403,10 +2403,10 @@ public class Part021Tests : IDisposable
         Assert.False(WorldMapManager.Instance.m_Fortrex.m_FortrexVehicle.gameObject.activeSelf);
     }
 
-    // Issue 25, G39: Knightonia's Clay vehicle gate, Clay's vehicle not built, stops the Fortrex that reaches it and shows the
+    // Knightonia's Clay vehicle gate, Clay's vehicle not built, stops the Fortrex that reaches it and shows the
     // vehicle requirement screen, locked: its garage button rather than its unlock button.
     [Fact]
-    public void G39_ALockedVehicleGateShowsItsRequirementScreen()
+    public void ALockedVehicleGateShowsItsRequirementScreen()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("VehicleGateLocked.txt") }));
 
@@ -2419,12 +2419,12 @@ public class Part021Tests : IDisposable
     }
 
     // gauntlet
-    // Issue 24, G37: a registered player opens the gauntlet from the world map; its confirm fights the current boss (Grimroc,
+    // A registered player opens the gauntlet from the world map; its confirm fights the current boss (Grimroc,
     // boss 0); won, the popup shows his time and the next boss, and the leaderboard stand-in holds the posted time. The next
     // launch beats the other bosses by cheat, so any boss may be picked: Grimroc is picked and fought again, and his better
     // time is kept.
     [Fact]
-    public void G37_TheGauntletsCurrentBossIsFoughtFromItsPopupAndItsBestTimeKeptAndPosted()
+    public void TheGauntletsCurrentBossIsFoughtFromItsPopupAndItsBestTimeKeptAndPosted()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("GauntletFight.txt") }));
         BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
@@ -2453,7 +2453,7 @@ public class Part021Tests : IDisposable
     }
 
     // screens
-    // Issue 26, G20: the Options screen's back button leaves it for the main menu it was opened from.
+    // The Options screen's back button leaves it for the main menu it was opened from.
     [Fact]
     public void TheOptionsScreensBackButtonGoesBackToTheMainMenu()
     {
@@ -2464,7 +2464,7 @@ public class Part021Tests : IDisposable
         Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.OptionsScreen));
     }
 
-    // Issue 26, G36: a power at its top XP is mastered in the power collection: the mastery intro popup, then the power and its
+    // A power at its top XP is mastered in the power collection: the mastery intro popup, then the power and its
     // mastery button; the star flies to its colour tab and the mastery tutorial is done.
     [Fact]
     public void APowerAtItsTopXpIsMasteredFromThePowerCollection()
@@ -2477,7 +2477,7 @@ public class Part021Tests : IDisposable
         Assert.Equal("1", Object.FindObjectsOfType<PowerGridTab>().Single(aTab => aTab.m_Color == vColor).m_StarCountText.text);
     }
 
-    // Issue 26, G33: the crafting screen's green tab shows the green gems; its best craftable one is crafted with green studs.
+    // The crafting screen's green tab shows the green gems; its best craftable one is crafted with green studs.
     [Fact]
     public void TheCraftingScreensGreenTabCraftsAGreenGem()
     {
@@ -2491,7 +2491,7 @@ public class Part021Tests : IDisposable
         Assert.False(CraftingManager.Instance.m_Gem[4].m_Owned);
     }
 
-    // Issue 40, G33: the back key during a crafted gem's celebration is held off; once the celebration's quit button shows,
+    // The back key during a crafted gem's celebration is held off; once the celebration's quit button shows,
     // its tap closes the celebration and the button.
     [Fact]
     public void TheBackKeyIsHeldOffDuringTheGemCelebrationUntilItsQuitButtonShows()
@@ -2513,7 +2513,7 @@ public class Part021Tests : IDisposable
         Assert.False(vScreen.m_QuitCelebrationButton.activeSelf);
     }
 
-    // Issue 26, G20: with four saved combos, the mech mission's saved combos screen saves the last scanned combo in place of
+    // With four saved combos, the mech mission's saved combos screen saves the last scanned combo in place of
     // the third (its save is cancelled once first); the other slots keep theirs.
     [Fact]
     public void TheLastScannedComboReplacesASavedOneWhenTheFourSlotsAreFull()
@@ -2526,7 +2526,7 @@ public class Part021Tests : IDisposable
         Assert.False(InventoryManager.Instance.IsComboPowerNeedToBeSaved());
     }
 
-    // Issue 26, G29: in the knight upgrade room the helmet's upgrade with its blueprints missing shows the missing blueprint
+    // In the knight upgrade room the helmet's upgrade with its blueprints missing shows the missing blueprint
     // popup (the shop is unlocked), whose close goes back to the room with nothing upgraded.
     [Fact]
     public void AnUpgradeWithItsBlueprintsMissingShowsTheMissingBlueprintPopup()
@@ -2539,7 +2539,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(10, InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.Clay, EBlueprintEquipmentSlotType.Weapon));
     }
 
-    // Issue 26, G20: on the world map, driving to mission 17 (team level 3 required, the team is at 1) shows its requirement in
+    // On the world map, driving to mission 17 (team level 3 required, the team is at 1) shows its requirement in
     // place of its confirm; driving on to Knightonia's touch point shows its confirm, whose video button plays a touch point
     // video and, the video over, puts the touch point away.
     [Fact]
@@ -2552,7 +2552,7 @@ public class Part021Tests : IDisposable
         Assert.DoesNotContain(true, ProgressionManager.Instance.ZoneProgression.m_ActiveTouchPointZone);
     }
 
-    // Issue 26, G20: the result screens' tap anywhere: on the experience result of mission 16 a first tap skips its experience
+    // The result screens' tap anywhere: on the experience result of mission 16 a first tap skips its experience
     // flow to its end, a second one leaves for the world map.
     [Fact]
     public void ATapOnTheExperienceResultSkipsItsFlowThenLeavesForTheMap()
@@ -2564,7 +2564,7 @@ public class Part021Tests : IDisposable
         Assert.Null(UnityScreenManagerGame.Instance.GetScreen(EScreen.ResultScreenExperience));
     }
 
-    // Issue 42: the same experience result skipped by a tap, then left by its continue button, gives the team the fight's
+    // The same experience result skipped by a tap, then left by its continue button, gives the team the fight's
     // experience once.
     [Fact]
     public void TheExperienceResultSkippedThenContinuedAddsTheFightsExperienceOnce()
@@ -2586,7 +2586,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(vXp + vFightXp, ProgressionManager.Instance.EarnedXP);
     }
 
-    // Issue 26, G33: on the gem equip screen, with the red gem picked for the left slot, the info button opens the gem stats
+    // On the gem equip screen, with the red gem picked for the left slot, the info button opens the gem stats
     // popup over it.
     [Fact]
     public void TheGemEquipScreensInfoButtonOpensTheGemStatsPopup()
@@ -2597,7 +2597,7 @@ public class Part021Tests : IDisposable
         Assert.NotNull(Shown<EquipGemScreen>());
     }
 
-    // Issue 26, G17: the popups the program shows by an EScreen value open from their openers without a throw, each closed by
+    // The popups the program shows by an EScreen value open from their openers without a throw, each closed by
     // its own button: the crafting screen's studs popup, the TV power reward, the max power level, the shield scan help,
     // the sonar tutorial and the time combo's feedback.
     [Fact]
@@ -2638,7 +2638,7 @@ public class Part021Tests : IDisposable
         Assert.True(vClosed);
     }
 
-    // Issue 26, G32: the Fortrex menu's challenge button lists the zones' missions with challenges; mission 16's compass marks it
+    // The Fortrex menu's challenge button lists the zones' missions with challenges; mission 16's compass marks it
     // as the mission to head for, and the list's confirm goes back to the world map.
     [Fact]
     public void TheFortrexMenusChallengeListMarksAMissionsCompass()
@@ -2650,7 +2650,7 @@ public class Part021Tests : IDisposable
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.WorldMapHUD));
     }
 
-    // Issue 26, G30: the garage's scan button goes to the shield scan (the scan level and its scanner screen).
+    // The garage's scan button goes to the shield scan (the scan level and its scanner screen).
     [Fact]
     public void TheGaragesScanButtonOpensTheShieldScan()
     {
@@ -2661,7 +2661,7 @@ public class Part021Tests : IDisposable
     }
 
     // powersC
-    // G51-G54 (issue 22): every power of EPowerMap, loaded as the combat loader loads an equipped power (its data, sound banks
+    // Every power of EPowerMap, loaded as the combat loader loads an equipped power (its data, sound banks
     // and pool, the last power's pool removed first), is given to the combat HUD's first button in a try-it-now fight the
     // combat loader builds, charged and clicked: its cast runs to its end (or, past MAX_FRAMES, is cancelled as the HUD
     // cancels it) with no exception and no error logged (but the screen manager's complaint about the clickable panel's
@@ -2672,7 +2672,7 @@ public class Part021Tests : IDisposable
     };
 
     [Fact]
-    public void G51_EveryPowerCastFromTheCombatHudRunsWithoutAnError()
+    public void EveryPowerCastFromTheCombatHudRunsWithoutAnError()
     {
         const int MAX_FRAMES = 120, POWERS_PER_FIGHT = 40;
         System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
@@ -2733,17 +2733,17 @@ public class Part021Tests : IDisposable
         Assert.True(vFailed.Count == 0, string.Join("\n", vFailed.ToArray()));
     }
 
-    // G51: Brainfreeze, whose loop sound starts at its unleash, cast from the combat HUD and cancelled two frames later, during
+    // Brainfreeze, whose loop sound starts at its unleash, cast from the combat HUD and cancelled two frames later, during
     // the knight's cast: the cancel ends it and no power is left on the knight.
     [Fact]
-    public void G51_APowerCancelledDuringItsCastEndsWithoutItsLoopSound()
+    public void APowerCancelledDuringItsCastEndsWithoutItsLoopSound()
     {
         CombatPowerUI vButton = BuildTryItNowFight();
         Assert.Null(CastFromTheHud(vButton, EPower.BRAINFREEZE, 2));
         Assert.Null(CombatManager.Instance.GetControlledKnight().GetComponent<Power>());
     }
 
-    // Issue 42: Needle Storm cast from the combat HUD, its goblin killed before the needle rain starts (m_DelayForRain): the
+    // Needle Storm cast from the combat HUD, its goblin killed before the needle rain starts (m_DelayForRain): the
     // storm moves on from the dead goblin with no error, and the power runs to its end.
     [Fact]
     public void ANeedleStormWhoseGoblinDiesBeforeItsRainMovesOnWithoutAnError()
@@ -2778,11 +2778,11 @@ public class Part021Tests : IDisposable
         ((CharacterController)vTarget.GetValue(vPower)).GoKO();
     }
 
-    // Issue 42: Goose Bumps, cast from the combat HUD, ends itself once its wave has passed, before its duration: it is deactivated
+    // Goose Bumps, cast from the combat HUD, ends itself once its wave has passed, before its duration: it is deactivated
     // once. Stronghold of Resolution, cancelled as the HUD cancels it, is deactivated once, by the cancel, and its duration is not
     // done after it.
     [Fact]
-    public void G51_APowerEndedEarlyOrCancelledIsDeactivatedOnce()
+    public void APowerEndedEarlyOrCancelledIsDeactivatedOnce()
     {
         CombatPowerUI vButton = BuildTryItNowFight();
         int vDeactivated = 0, vDurationDone = 0;
@@ -2797,7 +2797,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, vDurationDone);
     }
 
-    // Issue 42: The Sword of Merlok cast from the combat HUD while its linked Max Power is not unlocked (so its max power part,
+    // The Sword of Merlok cast from the combat HUD while its linked Max Power is not unlocked (so its max power part,
     // which raises the knight's damage range, does not run): when it ends the knight's damage range is the one he had.
     [Fact]
     public void TheSwordOfMerlokWithoutItsMaxPowerGivesTheKnightHisDamageRangeBack()
@@ -2811,10 +2811,10 @@ public class Part021Tests : IDisposable
         Assert.Equal(vRange, vKnight.DamageRange);
     }
 
-    // Issue 42: Touchdown cast from the combat HUD, the game paused and resumed during its jump delay, before its slow motion:
+    // Touchdown cast from the combat HUD, the game paused and resumed during its jump delay, before its slow motion:
     // the game goes on at full speed.
     [Fact]
-    public void G51_TouchdownPausedAndResumedBeforeItsSlowMotionGoesOnAtFullSpeed()
+    public void TouchdownPausedAndResumedBeforeItsSlowMotionGoesOnAtFullSpeed()
     {
         CombatPowerUI vButton = BuildTryItNowFight();
         float vResumedScale = -1f;
@@ -2840,10 +2840,10 @@ public class Part021Tests : IDisposable
         aResumed();
     }
 
-    // Issue 42: Transformation cast on the goblins, one of them a boss (confused but not turned into a chicken); after the power
+    // Transformation cast on the goblins, one of them a boss (confused but not turned into a chicken); after the power
     // the boss is killed: it dies back to its pool with no error.
     [Fact]
-    public void G51_ABossOnlyConfusedByTransformationDiesAfterThePowerWithNoError()
+    public void ABossOnlyConfusedByTransformationDiesAfterThePowerWithNoError()
     {
         CombatPowerUI vButton = BuildTryItNowFight();
         EnemyController vBoss = (EnemyController)CombatManager.Instance.GetEnemyList()[0];
@@ -2866,10 +2866,10 @@ public class Part021Tests : IDisposable
         Assert.False(vBoss.gameObject.activeInHierarchy);
     }
 
-    // Issue 44, G51: Yeti Sneeze cast from the combat HUD, its goblin moved away once it is unleashed (he walks back to Clay):
+    // Yeti Sneeze cast from the combat HUD, its goblin moved away once it is unleashed (he walks back to Clay):
     // the first goo ball is sneezed at where the goblin is at the sneeze, not where he stood at the cast.
     [Fact]
-    public void G51_YetiSneezeAimsItsGooBallAtWhereItsGoblinIsAtTheSneeze()
+    public void YetiSneezeAimsItsGooBallAtWhereItsGoblinIsAtTheSneeze()
     {
         CombatPowerUI vButton = BuildTryItNowFight();
         CharacterController vGoblin = CombatManager.Instance.GetEnemyList()[0];
@@ -2992,12 +2992,12 @@ public class Part021Tests : IDisposable
     }
 
     // combo
-    // Issue 23, G55: every combo category's conjuration, behaviour and outcome run from the mech HUD: MechMission's script up to
+    // Every combo category's conjuration, behaviour and outcome run from the mech HUD: MechMission's script up to
     // its fight, then for each category the game's combo cheat loads a combo of its three phases (the last combo stopped, its
     // banks and pools removed), a full charge and the HUD's combo button cast it (the goblins' life raised so the fight lasts);
     // the conjuration and behaviour run to their end, the outcome 50 frames more. No phase throws or logs an error.
     [Fact]
-    public void G55_EveryComboCategorysPhasesRunFromTheMechHud()
+    public void EveryComboCategorysPhasesRunFromTheMechHud()
     {
         string vScript = Path.Combine(TEMP, "G55MechFight.txt");
         File.WriteAllLines(vScript, File.ReadLines(Example("MechMission.txt")).Skip(1).TakeWhile(aLine => !aLine.StartsWith("hold ")));
@@ -3065,10 +3065,10 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // Issue 44, G55: the Wind combo cast from the mech HUD: its conjuration holds the goblin in the air at its last frame, and when
+    // The Wind combo cast from the mech HUD: its conjuration holds the goblin in the air at its last frame, and when
     // it ends it lets him fall: his body is not left frozen (kinematic) in the air.
     [Fact]
-    public void G55_TheWindConjurationLetsTheGoblinItHoldsFallWhenItEnds()
+    public void TheWindConjurationLetsTheGoblinItHoldsFallWhenItEnds()
     {
         string vScript = Path.Combine(TEMP, "WindMechFight.txt");
         File.WriteAllLines(vScript, File.ReadLines(Example("MechMission.txt")).Skip(1).TakeWhile(aLine => !aLine.StartsWith("hold ")));
@@ -3097,12 +3097,12 @@ public class Part021Tests : IDisposable
     }
 
     // s6-onboard
-    // G21: from the save the Onboarding example ends in (ShowArrowOnMission_1_3), mission 1_3 (the mission of order 2, three
+    // From the save the Onboarding example ends in (ShowArrowOnMission_1_3), mission 1_3 (the mission of order 2, three
     // combat zones) is driven to from the map and fought: its zones' fights find Aaron, Axl and Lance, to the result screen; back
     // on the map Merlok's third power dialog, the arrowed Fortrex menu button and its arrowed power collection button; the save's
     // Rushing Strike unlock shows first, and the collection opened again gives the third power.
     [Fact]
-    public void G21_TheOnboardingsMissionOneThreeFindsAaronAxlAndLanceThenTheCollectionGivesTheThirdPower()
+    public void TheOnboardingsMissionOneThreeFindsAaronAxlAndLanceThenTheCollectionGivesTheThirdPower()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding1_3.txt")));
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(2));
@@ -3111,11 +3111,11 @@ public class Part021Tests : IDisposable
         Assert.Equal(EOnboardingStep.ShowArrowOnMission_1_4, OnboardingManager.Instance.CurrentOnboardingStep);
     }
 
-    // G21: from the save Onboarding1_3 ends in (ShowArrowOnMission_1_4), mission 1_4 (order 3) is won, which completes
+    // From the save Onboarding1_3 ends in (ShowArrowOnMission_1_4), mission 1_4 (order 3) is won, which completes
     // PlayJestroIntro, then mission 2_1 (order 4), whose fight takes Macy beside Clay (CutSceneKnightsUnite) and whose win
     // completes that step: the save is at ShowArrowOnMission_2_2.
     [Fact]
-    public void G21_TheOnboardingsMissionsOneFourAndTwoOneAreWonToTheArrowOnMissionTwoTwo()
+    public void TheOnboardingsMissionsOneFourAndTwoOneAreWonToTheArrowOnMissionTwoTwo()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding1_4.txt")));
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(3));
@@ -3124,7 +3124,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(EOnboardingStep.ShowArrowOnMission_2_2, OnboardingManager.Instance.CurrentOnboardingStep);
     }
 
-    // G21: from the save Onboarding1_4 ends in (ShowArrowOnMission_2_2), mission 2_2 (order 5, a mech mission) plays the battle
+    // From the save Onboarding1_4 ends in (ShowArrowOnMission_2_2), mission 2_2 (order 5, a mech mission) plays the battle
     // suit cutscene, after which the mission's flow starts the mech fight at once (ExplainDash: ClayMech and Clay, no scan); the
     // fight's intro completes ExplainDash and shows the dash tutorial popup (the step WinMission_2_2); the goblin knocks the mech
     // out, Clay fights on, the repaired mech is entered again and the fight ends on its chest, whose onboarding blueprints (two
@@ -3132,7 +3132,7 @@ public class Part021Tests : IDisposable
     // result goes on to the blueprint result, whose world map button (its mech upgrade button hidden while the step is
     // PopupMechUpgrade) goes back to the map.
     [Fact]
-    public void G21_TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneThroughTheMechFightsChestAndBlueprintResultBackToTheMap()
+    public void TheOnboardingsMissionTwoTwoGoesFromTheBattleSuitCutsceneThroughTheMechFightsChestAndBlueprintResultBackToTheMap()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_2.txt")));
         Assert.Equal(5, CombatManager.Instance.MissionData.MissionOrder);
@@ -3144,7 +3144,7 @@ public class Part021Tests : IDisposable
     }
 
     // s6-screensA
-    // Issue 26, G20: a mech mission won that drops a blueprint: mission 21 won by play (taps, the dash's swipes and the
+    // A mech mission won that drops a blueprint: mission 21 won by play (taps, the dash's swipes and the
     // combo button; the mech's drag stops it after a dash), the chest of its last fight (the third of the rarity cycle, a silver one) drops a
     // ClayMech weapon blueprint, the tenth its upgrade needs, so the blueprint result offers the mech upgrade, whose button
     // goes to the mech upgrade room with the ClayMech selected.
@@ -3159,7 +3159,7 @@ public class Part021Tests : IDisposable
         Assert.Equal(10, InventoryManager.Instance.GetBlueprintCountForKnightEquipmentSlot(EKnightType.ClayMech, EBlueprintEquipmentSlotType.Weapon));
     }
 
-    // Issue 26, G20: in a mech mission's pre-combat (the scan level's flow) the weakness evaluation screen's gem button opens
+    // In a mech mission's pre-combat (the scan level's flow) the weakness evaluation screen's gem button opens
     // the gem equip screen that flow loaded and keeps hidden, over the weakness screen.
     [Fact]
     public void TheWeaknessScreensGemButtonOpensTheGemEquipScreen()
@@ -3171,12 +3171,12 @@ public class Part021Tests : IDisposable
     }
 
     // s8-mechup
-    // G21: from the save Onboarding2_2 ends in (PopupMechUpgrade), the map shows the mech upgrade teaser, whose close arrows the
+    // From the save Onboarding2_2 ends in (PopupMechUpgrade), the map shows the mech upgrade teaser, whose close arrows the
     // Fortrex menu button; the menu's arrowed mech upgrade button goes to the mech upgrade room, where Merlok's memory bits and
     // blueprints pay the arrowed ClayMech weapon's upgrade, which completes UpgradeLvl01-05 (ShowArrowOnMission_2_3, saved); the
     // arrowed back button goes back to the map.
     [Fact]
-    public void G21_TheOnboardingsMechUpgradeTeaserLeadsThroughTheFortrexMenuToTheClayMechWeaponUpgradeAndBackToTheMap()
+    public void TheOnboardingsMechUpgradeTeaserLeadsThroughTheFortrexMenuToTheClayMechWeaponUpgradeAndBackToTheMap()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("OnboardingMechUpgrade.txt")));
         Assert.Equal(2, ProgressionManager.Instance.EquipmentProgression.GetKnightProgression(EKnightType.ClayMech).ProgressionByEquipmentSlot[(int)EBlueprintEquipmentSlotType.Weapon].Level);
@@ -3185,13 +3185,13 @@ public class Part021Tests : IDisposable
     }
 
     // s8-sonar
-    // G21: from the save at PopupMacyMechUnlock (the missions up to order 9 won), the map's HUD shows Macy's mech unlock popup,
+    // From the save at PopupMacyMechUnlock (the missions up to order 9 won), the map's HUD shows Macy's mech unlock popup,
     // whose close unlocks the MacyMech (the step ExplainSonar); leaving mission 9's confirm then locks the map and opens the
     // sonar tutorial, and a double tap on the Fortrex sends the sonar's pulse, which completes it (WinMission_2_8); the missions
     // of order 10 to 13 are won (11 completes WinMission_2_8, 13 WinMission_2_10) and back on the map Aaron's mech unlock popup's
     // close unlocks the AaronMech: the step WinMission_2_11.
     [Fact]
-    public void G21_TheOnboardingsSonarAndMacysAndAaronsMechUnlocksLeadToWinMissionTwoEleven()
+    public void TheOnboardingsSonarAndMacysAndAaronsMechUnlocksLeadToWinMissionTwoEleven()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_7.txt")));
         Assert.True(ProgressionManager.Instance.IsKnightTypeUnlocked(EKnightType.MacyMech));
@@ -3203,13 +3203,13 @@ public class Part021Tests : IDisposable
     }
 
     // s8-quest
-    // G21: from the save at PopupQuest (missions 5 to 7 won), the map shows the quest intro popup and the arrow on its quest
+    // From the save at PopupQuest (missions 5 to 7 won), the map shows the quest intro popup and the arrow on its quest
     // button; the quest menu holds the close button until the collect quest the onboarding's three powers completed is claimed
     // (WinMission_2_5), and its close gives the TV power reward (the four forbidden powers); mission 2_5 (order 8) is won, back on
     // the map the Fortrex stands at it and its confirm shows the challenge popup, whose close unlocks the challenges
     // (WinMission_2_6); mission 2_6 (order 9) is won: the save is at PopupMacyMechUnlock.
     [Fact]
-    public void G21_TheOnboardingsQuestIsClaimedThenMissionTwoFiveChallengePopupAndMissionTwoSixAreWonToMacysMechUnlock()
+    public void TheOnboardingsQuestIsClaimedThenMissionTwoFiveChallengePopupAndMissionTwoSixAreWonToMacysMechUnlock()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_5.txt")));
         Assert.True(QuestManager.Instance.m_PowerQuestData[0].m_IsOwned);
@@ -3221,13 +3221,13 @@ public class Part021Tests : IDisposable
     }
 
     // s8-m23
-    // G21: from the save the mech upgrade ends in (ShowArrowOnMission_2_3), mission 2_3 (order 6, a mech mission) goes through
+    // From the save the mech upgrade ends in (ShowArrowOnMission_2_3), mission 2_3 (order 6, a mech mission) goes through
     // its scan's saved combo and is won (WinMission_2_3); mission 2_4 (order 7) is the first forbidden power mission
     // (MECH_FORBIDDEN, Ravaging Rot): before its fight the weakness screen's arrowed forbidden power button opens the forbidden
     // power's elements (ShowArrowOpenPowerElements), the forbidden intro plays, and its win completes WinMission_2_4: back on
     // the map the step is PopupQuest (saved).
     [Fact]
-    public void G21_TheOnboardingsMissionsTwoThreeAndTwoFourAreWonThroughTheForbiddenPowersElementsToThePopupQuest()
+    public void TheOnboardingsMissionsTwoThreeAndTwoFourAreWonThroughTheForbiddenPowersElementsToThePopupQuest()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_3.txt")));
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(6));
@@ -3238,12 +3238,12 @@ public class Part021Tests : IDisposable
     }
 
     // s8-shop
-    // G21: from the save segment D ends in (WinMission_2_11), mission 2_11 (order 14) is won (the step PopupShop, saved); back on
+    // From the save segment D ends in (WinMission_2_11), mission 2_11 (order 14) is won (the step PopupShop, saved); back on
     // the map the HUD opens the world minimap, whose arrowed Aurumville zoom completes PopupShop; mission 3_1 (order 15) is won
     // (PopupLanceMechUnlock, saved), back on the map Lance's mech unlock popup's close unlocks the LanceMech (ExplainDashGPI,
     // saved), then missions 16 and 17 are won.
     [Fact]
-    public void G21_TheOnboardingsEndGoesThroughTheShopMinimapAndLancesMechUnlockToExplainDashGPI()
+    public void TheOnboardingsEndGoesThroughTheShopMinimapAndLancesMechUnlockToExplainDashGPI()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("Onboarding2_11.txt")));
         Assert.True(new[] { 14, 15, 16, 17 }.All(m => ProgressionManager.Instance.IsMissionCompleted(m)));
@@ -3253,11 +3253,11 @@ public class Part021Tests : IDisposable
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 
-    // G21: from the save Onboarding2_11 ends in (ExplainDashGPI), mission 18's first zone is won, the way to its second zone
+    // From the save Onboarding2_11 ends in (ExplainDashGPI), mission 18's first zone is won, the way to its second zone
     // crosses the ExplainDashGPICollider (the charge attack tutorial) and the second zone's reach finishes the onboarding
     // (OnboadingFinished, saved), whatever the fight's end: there the very hard goblins KO the team, back to the map.
     [Fact]
-    public void G21_TheOnboardingsDashGPIOnMissionEighteensWayToItsSecondZoneFinishesTheOnboarding()
+    public void TheOnboardingsDashGPIOnMissionEighteensWayToItsSecondZoneFinishesTheOnboarding()
     {
         Assert.Equal(0, RunWithDebugIni(Example("OnboardingLog.ini"), "--input", Example("OnboardingDashGPI.txt")));
         Assert.Equal(18, CombatManager.Instance.MissionData.MissionOrder);
@@ -3266,12 +3266,12 @@ public class Part021Tests : IDisposable
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
     }
 
-    // Issue 31, G20/G36: from a save with the Staff of Merlok scanned (MerlokStaff.bytes), Battle Cry's scan opens the power
+    // From a save with the Staff of Merlok scanned (MerlokStaff.bytes), Battle Cry's scan opens the power
     // collection on the Staff's page of the Merlok tab, whose link animation counts Battle Cry's bonus and opens the stat
     // popup; a colour tab, then the Merlok tab again: a tap on its linked Stronghold of Resolution shows the Staff's bonus count,
     // and its info button opens the popup again.
     [Fact]
-    public void G20_TheMerlokTabShowsAMerlokPowerWhoseLinkedUnlockAndInfoButtonOpenItsStatPopup()
+    public void TheMerlokTabShowsAMerlokPowerWhoseLinkedUnlockAndInfoButtonOpenItsStatPopup()
     {
         string vOldMarker = Environment.GetEnvironmentVariable("VUFORIA_CONTOUR_MARKER");
         Environment.SetEnvironmentVariable("VUFORIA_CONTOUR_MARKER", "307");
@@ -3290,10 +3290,10 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // Issue 31, G34: the quest menu's collect quest shows its powers in the card's slots; a tap on one shows its name in the
+    // The quest menu's collect quest shows its powers in the card's slots; a tap on one shows its name in the
     // tooltip, which leaves by itself after its time.
     [Fact]
-    public void G34_ACollectQuestsPowerSlotShowsItsTooltip()
+    public void ACollectQuestsPowerSlotShowsItsTooltip()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("QuestTooltip.txt") }));
         ToolTip vTip = Object.FindObjectOfType<ToolTip>();
@@ -3302,19 +3302,19 @@ public class Part021Tests : IDisposable
         Assert.Null(Object.FindObjectOfType<ToolTip>());
     }
 
-    // Issue 31, G36: a tap on a locked power (Ice Dragon) shows the info panel's power hunt panel, whose button plays its video.
+    // A tap on a locked power (Ice Dragon) shows the info panel's power hunt panel, whose button plays its video.
     [Fact]
-    public void G36_ALockedPowersHuntPanelShowsAndItsButtonPlaysTheVideo()
+    public void ALockedPowersHuntPanelShowsAndItsButtonPlaysTheVideo()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("PowerHunt.txt") }));
         Assert.True(Object.FindObjectOfType<PowerHuntPanel>().gameObject.activeInHierarchy);
         Assert.True(VideoPlaybackManager.Instance.IsPlaying);
     }
 
-    // Issue 31, G16/G23: the cheat screen's system panel turns the frame rate and memory sampling on (the FPS overlay shows
+    // The cheat screen's system panel turns the frame rate and memory sampling on (the FPS overlay shows
     // both), lets cutscenes be skipped and deletes the save.
     [Fact]
-    public void G16_TheSystemCheatPanelsTogglesSampleTheProfilers()
+    public void TheSystemCheatPanelsTogglesSampleTheProfilers()
     {
         Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("CheatProfilers.txt")));
         string vText = Object.FindObjectOfType<FrameCounterOverlay>().m_FpsText.text;
@@ -3324,10 +3324,10 @@ public class Part021Tests : IDisposable
         Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
     }
 
-    // Issue 31, G14: the Player's process exits by itself once its script is done, though the scan it ends in still runs its
+    // The Player's process exits by itself once its script is done, though the scan it ends in still runs its
     // QR code reader (no marker found).
     [Fact]
-    public void G14_ThePlayerExitsAfterAScriptEndingInTheScan()
+    public void ThePlayerExitsAfterAScriptEndingInTheScan()
     {
         System.Diagnostics.ProcessStartInfo vStart = new System.Diagnostics.ProcessStartInfo("mono", "Player.exe --fresh --input \"" + Example("ShieldScan.txt") + "\"")
         {
@@ -3354,11 +3354,11 @@ public class Part021Tests : IDisposable
         }
     }
 
-    // G32/G39 (issue 31): ChallengeMission.txt's challenge won, back on the map the won challenge button's feedback clip
+    // ChallengeMission.txt's challenge won, back on the map the won challenge button's feedback clip
     // (ChallengeFeedbackCallback) gives the confirm's buttons and the Fortrex back: the Fortrex drives away to mission 18
     // and back, and the confirm's next challenge (the first not done) is fought at once from its fight button.
     [Fact]
-    public void G32_AfterAChallengeWonTheConfirmsFeedbackGivesTheMapBackAndTheNextChallengeIsFought()
+    public void AfterAChallengeWonTheConfirmsFeedbackGivesTheMapBackAndTheNextChallengeIsFought()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChallengeNext.txt") }));
 
@@ -3367,11 +3367,11 @@ public class Part021Tests : IDisposable
         Assert.Equal(16, CombatManager.Instance.MissionData.MissionOrder);
     }
 
-    // G32 (issue 31): from a save with four of mission 16's five challenges done, the last is won; back on the map the
+    // From a save with four of mission 16's five challenges done, the last is won; back on the map the
     // button's feedback starts the confirm's AllChallengeDone clip, whose end event shows the challenge reward popup; its
     // confirm gives the map back (the Fortrex drives to mission 18) and the save keeps the completion reward.
     [Fact]
-    public void G32_AMissionsLastChallengeWonShowsTheCompletionRewardPopupWhoseConfirmGivesTheMapBack()
+    public void AMissionsLastChallengeWonShowsTheCompletionRewardPopupWhoseConfirmGivesTheMapBack()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("ChallengeReward.txt") }));
 
@@ -3381,11 +3381,11 @@ public class Part021Tests : IDisposable
         Assert.Contains("\"m_ChallengeRewardCompletionSaveList\":[true]", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Resources/Configs/GuestData.bytes")));
     }
 
-    // G32/G39 (issues 31, 37): the Fortrex's double tap sends the sonar's pulse; its growing sphere (a kinematic body, as a
+    // The Fortrex's double tap sends the sonar's pulse; its growing sphere (a kinematic body, as a
     // trigger between two colliders needs) meets the day's stud and reveals it (the stud, its colour on its material, its
     // hologram, the ping back), and the Fortrex driven over it collects it.
     [Fact]
-    public void G39_TheSonarsPulseRevealsTheDaysStudAndTheFortrexDrivenOverItCollectsIt()
+    public void TheSonarsPulseRevealsTheDaysStudAndTheFortrexDrivenOverItCollectsIt()
     {
         string[] vLines = File.ReadAllLines(Example("SonarStud.txt"));
         int vDrive = Array.IndexOf(vLines, "tap Mission_18");
@@ -3408,11 +3408,11 @@ public class Part021Tests : IDisposable
             + new[] { EPowerColor.RED, EPowerColor.GREEN, EPowerColor.BLUE, EPowerColor.WHITE, EPowerColor.YELLOW }.Sum(c => InventoryManager.Challenge.GetStudsQuantity(c)));
     }
 
-    // G39 (issue 31): with three zones unlocked a waypoint near the Fortrex opens its prompt (SpawnConfirm), whose spawn button
+    // With three zones unlocked a waypoint near the Fortrex opens its prompt (SpawnConfirm), whose spawn button
     // opens the teleport minimap; its Aurumville waypoint teleports the Fortrex there (the zone's load through ZoneMapManager's
     // streamed zone, the map pool's teleport effects) and gives it back its controls.
     [Fact]
-    public void G39_AWaypointsPromptTeleportsTheFortrexThroughTheTeleportMinimap()
+    public void AWaypointsPromptTeleportsTheFortrexThroughTheTeleportMinimap()
     {
         Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("Teleport.txt") }));
 
@@ -3424,7 +3424,7 @@ public class Part021Tests : IDisposable
         Assert.True(WorldMapManager.Instance.IsFortrexEnabled());
     }
 
-    // G37/G50 (issues 32, 33): Wasteland's boss mission 26 (its level's two GeneralGargPillars), a forbidden mech fight of General
+    // Wasteland's boss mission 26 (its level's two GeneralGargPillars), a forbidden mech fight of General
     // Garg's: his forbidden power, dive and stone drop, his army general's goblin on a pillar and his rest there, whose pillar the
     // mech's shockwave breaks under him (his fall to his next phase; he is untouchable otherwise), twice, then his close combat
     // until taps kill him; the chest and the result screens back to the map, the mission won.
@@ -3438,7 +3438,7 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(26));
     }
 
-    // G37/G50 (issues 32, 33): Aurumville's boss mission 24 on the Jestro vehicle's level (its tagged spawn, platform, jack in the
+    // Aurumville's boss mission 24 on the Jestro vehicle's level (its tagged spawn, platform, jack in the
     // box and secret shaft points): Sparkk's triple swing (the clip's SpawnSparkkAttack events) hurts the knight, Sparkk's charge
     // runs from its body beside his rig to his walk back (its sea dragon trail's wave and Jestro's call back), taps take the
     // vehicle through its phases (Jestro's mightiness from the second), to its death, the chest and the win back to the map.
@@ -3454,7 +3454,7 @@ public class Part021Tests : IDisposable
         Assert.True(ProgressionManager.Instance.IsMissionCompleted(24));
     }
 
-    // G46 (issue 32, the levels' fence): mission 19's Jestro, taken to his third phase by two taps, throws his life leech at
+    // The levels' fence: mission 19's Jestro, taken to his third phase by two taps, throws his life leech at
     // Clay, whose knockback slides him on the floor the level's fence builds, slowed by its ground material's friction, and
     // he stays on the level, inside the fence's walls.
     [Fact]
@@ -3472,22 +3472,22 @@ public class Part021Tests : IDisposable
     }
 
     // gauntlet bosses
-    // Issue 32, G37: the gauntlet's boss 5 (Gauntlet_5, Lavaria) fought from the popup: the cheats beat bosses 0 to 4, the
+    // The gauntlet's boss 5 (Gauntlet_5, Lavaria) fought from the popup: the cheats beat bosses 0 to 4, the
     // popup's confirm shows her on the pre-combat weakness screen (her preview walks in with no knight to target) and the
     // fight is won: her time is saved, posted to the leaderboard stand-in, and the gauntlet goes on to boss 6.
     [Fact]
-    public void G37_TheGauntletsBossFiveLavariaIsFoughtFromThePopupToHerWinAndTime()
+    public void TheGauntletsBossFiveLavariaIsFoughtFromThePopupToHerWinAndTime()
     {
         Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBoss5.txt")));
         AssertGauntletBossWonAndPosted(5);
     }
 
-    // Issue 32, G37/G50: the gauntlet's boss 4 (Gauntlet_4, Reex) fought from the popup: with no forbidden intro in the
+    // The gauntlet's boss 4 (Gauntlet_4, Reex) fought from the popup: with no forbidden intro in the
     // gauntlet, Reex plays his entrance as the fight starts, which brings his brother Roog; Roog escapes off the level through
     // its fence and falls back on Clay (his death from above), then swims; the brothers fought down, the gold chest taken, the
     // win's time is saved and posted, and the gauntlet goes on to boss 5.
     [Fact]
-    public void G37_TheGauntletsBossFourReexFightsBesideRoogFromThePopupToTheirWinAndTime()
+    public void TheGauntletsBossFourReexFightsBesideRoogFromThePopupToTheirWinAndTime()
     {
         DropDebugIni();
         string vLog = PlayerLog("--fresh", "--ini", Example("AppDebug.ini"), "--input", Example("GauntletBoss4.txt"));
@@ -3510,12 +3510,12 @@ public class Part021Tests : IDisposable
         Assert.EndsWith("\"" + vGauntlet.m_GauntletTimes[aBoss] + "\"]}", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServersSaves", LegoIdManager.Instance.Token, "times.json")));
     }
 
-    // Issue 32, G37: the gauntlet's other bosses each fought from the popup's confirm as the current boss (Jestro, Rogul, Ruina
+    // The gauntlet's other bosses each fought from the popup's confirm as the current boss (Jestro, Rogul, Ruina
     // (her storm gravellers cleared by Stronghold of Resolution), General Magmar; the cheat beats bosses 0, 4 and 5): each win
     // saves its own time (Rogul's too, now a boss in his data). Then boss 7, the Beastmaster (the cheats beat bosses 0 to 6): his
     // flee stops against the combat camera's side colliders, on screen, where taps reach him; his win's time is saved and posted.
     [Fact]
-    public void G37_TheGauntletsOtherBossesAreEachFoughtFromThePopupToAWinThatSavesItsTime()
+    public void TheGauntletsOtherBossesAreEachFoughtFromThePopupToAWinThatSavesItsTime()
     {
         Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBosses.txt")));
         BossProgressionManager vGauntlet = ProgressionManager.Instance.BossProgressionManager;
