@@ -73,9 +73,8 @@ namespace BelmeZa
                 var itemMeta = m_ItemMetaDataList[i];
                 if (itemMeta.Entry == aModel)
                 {
-                    var removedItem = m_ItemMetaDataList[i];
                     m_ItemMetaDataList.RemoveAt(i);
-                    ItemRemoved.SafeInvoke(removedItem);
+                    ItemRemoved.SafeInvoke(itemMeta);
                 }
             }
         }
@@ -91,10 +90,9 @@ namespace BelmeZa
                  var itemMeta = m_ItemMetaDataList[i];
                  if (itemMeta.Index == aIndex)
                  {
-                     var removedItem = m_ItemMetaDataList[i];
                      m_ItemMetaDataList.RemoveAt(i);
-                     ItemRemoved.SafeInvoke(removedItem);
-                     removedItem.StateChanged -= MetaStateChanged;
+                     ItemRemoved.SafeInvoke(itemMeta);
+                     itemMeta.StateChanged -= MetaStateChanged;
                  }
             }
         }
