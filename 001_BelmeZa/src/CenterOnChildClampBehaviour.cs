@@ -26,34 +26,34 @@ namespace BelmeZa
         {
             get
             {
-                var aLowContainerBoundClamp = Vector2.zero;
+                var lowClampBounds = Vector2.zero;
                 if (m_LockX)
                 {
-                    aLowContainerBoundClamp.x = float.NegativeInfinity;
+                    lowClampBounds.x = float.NegativeInfinity;
                 }
                 else if (m_Viewport.Width > m_ItemContainer.MaxWidth)
                 {
-                    aLowContainerBoundClamp.x = m_Viewport.Left - m_ItemContainer.MaxLeft;
+                    lowClampBounds.x = m_Viewport.Left - m_ItemContainer.MaxLeft;
                 }
                 else
                 {
-                    aLowContainerBoundClamp.x = -(m_ItemContainer.MaxRight - m_Viewport.Right) - ViewPortRightPadding;
+                    lowClampBounds.x = -(m_ItemContainer.MaxRight - m_Viewport.Right) - ViewPortRightPadding;
                 }
 
                 if (m_LockY)
                 {
-                    aLowContainerBoundClamp.y = float.NegativeInfinity;
+                    lowClampBounds.y = float.NegativeInfinity;
                 }
                 else if (m_Viewport.Height > m_ItemContainer.MaxHeight)
                 {
-                    aLowContainerBoundClamp.y = m_Viewport.Bottom - m_ItemContainer.MaxBottom;
+                    lowClampBounds.y = m_Viewport.Bottom - m_ItemContainer.MaxBottom;
                 }
                 else
                 {
-                    aLowContainerBoundClamp.y = -(m_ItemContainer.MaxTop - m_Viewport.Top) - ViewPortTopPadding;
+                    lowClampBounds.y = -(m_ItemContainer.MaxTop - m_Viewport.Top) - ViewPortTopPadding;
                 }
 
-                return aLowContainerBoundClamp;
+                return lowClampBounds;
             }
         }
 
@@ -61,34 +61,34 @@ namespace BelmeZa
         {
             get
             {
-                var aHighContainerBoundClamp = Vector2.zero;
+                var highClampBounds = Vector2.zero;
                 if (m_LockX)
                 {
-                    aHighContainerBoundClamp.x = float.PositiveInfinity;
+                    highClampBounds.x = float.PositiveInfinity;
                 }
                 else if (m_Viewport.Width > m_ItemContainer.MaxWidth)
                 {
-                    aHighContainerBoundClamp.x = m_Viewport.Right - m_ItemContainer.MaxRight;
+                    highClampBounds.x = m_Viewport.Right - m_ItemContainer.MaxRight;
                 }
                 else
                 {
-                    aHighContainerBoundClamp.x = -(m_ItemContainer.MaxLeft - m_Viewport.Left) + ViewPortLeftPadding;
+                    highClampBounds.x = -(m_ItemContainer.MaxLeft - m_Viewport.Left) + ViewPortLeftPadding;
                 }
 
                 if (m_LockY)
                 {
-                    aHighContainerBoundClamp.y = float.PositiveInfinity;
+                    highClampBounds.y = float.PositiveInfinity;
                 }
                 else if (m_Viewport.Height > m_ItemContainer.MaxHeight)
                 {
-                    aHighContainerBoundClamp.y = m_Viewport.Top - m_ItemContainer.MaxTop;
+                    highClampBounds.y = m_Viewport.Top - m_ItemContainer.MaxTop;
                 }
                 else
                 {
-                    aHighContainerBoundClamp.y = -(m_ItemContainer.MaxBottom - m_Viewport.Bottom) + ViewPortBottomPadding;
+                    highClampBounds.y = -(m_ItemContainer.MaxBottom - m_Viewport.Bottom) + ViewPortBottomPadding;
                 }
 
-                return aHighContainerBoundClamp;
+                return highClampBounds;
             }
         }
 
