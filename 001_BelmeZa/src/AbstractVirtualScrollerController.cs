@@ -264,12 +264,12 @@ namespace BelmeZa {
         /// <summary>
         /// Gets called when the user scroll with the mouse wheel.
         /// </summary>
-        /// <param name="aVector2">Vector2 given by scroll action. <see cref="IMouseWheelController#Scroll"/></param>
-        protected virtual void MouseWheelControllerOnScroll(Vector2 aVector2) {
+        /// <param name="aDelta">Vector2 given by scroll action. <see cref="IMouseWheelController#Scroll"/></param>
+        protected virtual void MouseWheelControllerOnScroll(Vector2 aDelta) {
             // The wheel vector is added straight to the local position, with no ScrollSpeedScaler
             // applied here. The sum then goes through ScrollTo, so it is clamped and the anchor
             // resets to Custom.
-            ScrollTo(m_ItemContainer.LocalPosition + (Vector3) aVector2);
+            ScrollTo(m_ItemContainer.LocalPosition + (Vector3) aDelta);
         }
     }
 }
