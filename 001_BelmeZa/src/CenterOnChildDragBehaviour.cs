@@ -12,8 +12,8 @@ namespace BelmeZa
 
         protected override void OnEndDrag(PointerEventData aEventData)
         {
-            var momentum = new Vector2(m_Deceleration, m_Deceleration);
-            m_PositionDamping = DampVector2.Start(m_Momentum, momentum, Time.time, m_ItemContainer.LocalPosition, ClampOnChild);
+            var deceleration = new Vector2(m_Deceleration, m_Deceleration);
+            m_PositionDamping = DampVector2.Start(m_Momentum, deceleration, Time.time, m_ItemContainer.LocalPosition, ClampOnChild);
             IsDragging = false;
             DispatchDragEnd(aEventData);
         }
