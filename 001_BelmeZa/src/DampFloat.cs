@@ -69,8 +69,7 @@ namespace BelmeZa
         {
             // Peak of v·t − d·t² is v² / (4d). Example: speed 100, deceleration 50 gives 10000 /
             // 200 = 50 past the start.
-            var distance = ((aSpeed * aSpeed) / (4f * aDeceleration)) + aCurrentPosition;
-            return distance;
+            return ((aSpeed * aSpeed) / (4f * aDeceleration)) + aCurrentPosition;
         }
 
         public static float DecelerationToReachTarget(float aSpeed, float aCurrentPosition, float aEndPosition)
