@@ -53,10 +53,9 @@ namespace BelmeZa
             // Maps the content offset to 0..1 across the scrollable range. Example: MaxWidth 1000
             // and viewport width 400 give a range of 600; an offset of 300 gives 0.5.
             var offset = m_Viewport.Left - m_ItemContainer.MaxLeft - m_ItemContainer.LocalPosition.x;
-            var x = m_ItemContainer.MaxWidth - m_Viewport.Width;
+            var range = m_ItemContainer.MaxWidth - m_Viewport.Width;
 
-            var value = Mathf.Clamp01(offset / x);
-            UpdateScrollbarHandle(value);
+            UpdateScrollbarHandle(Mathf.Clamp01(offset / range));
         }
 
 

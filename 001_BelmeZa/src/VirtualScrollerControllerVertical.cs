@@ -47,10 +47,9 @@ namespace BelmeZa
             // Example: MaxHeight 1000 and viewport height 400 give a range of 600; an offset of
             // 150 gives 0.25. Clamp01 keeps overshoot within 0..1.
             var offset = m_ItemContainer.LocalPosition.y - (m_Viewport.Top - m_ItemContainer.MaxTop);
-            var y = m_ItemContainer.MaxHeight - m_Viewport.Height;
+            var range = m_ItemContainer.MaxHeight - m_Viewport.Height;
 
-            var value = Mathf.Clamp01(offset / y);
-            UpdateScrollbarHandle(value);
+            UpdateScrollbarHandle(Mathf.Clamp01(offset / range));
         }
 
         protected virtual void UpdateScrollbarHandle(float aValue)
