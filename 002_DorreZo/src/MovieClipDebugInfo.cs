@@ -149,18 +149,18 @@ namespace DorreZo {
 
 			scrollPosition = GUILayout.BeginScrollView(scrollPosition);
 
-			MovieClipSystem c = MovieClipSystem.instance;
-			SkeletonAnim skeletonAnim = c.GetState(mc.skeletonId);
-			BoneFlag[] flags = c.GetBoneFlags(mc.skeletonId);
-			Slot[] bones = c.GetSlots(mc.skeletonId);
-			Timeline[] timelines = c.GetTimelines(mc.skeletonId);
+			MovieClipSystem system = MovieClipSystem.instance;
+			SkeletonAnim skeletonAnim = system.GetState(mc.skeletonId);
+			BoneFlag[] flags = system.GetBoneFlags(mc.skeletonId);
+			Slot[] bones = system.GetSlots(mc.skeletonId);
+			Timeline[] timelines = system.GetTimelines(mc.skeletonId);
 			var boneLookup = mc.library.skeletons.armatures[mc.skeletonDataId].boneLookup;
 
 			style.fontStyle = FontStyle.Normal;
 			GUILayout.Label(string.Format("Total Time: {0}  Play Times: {1}  Progess: {2,-8:F5}  Flags: {3}",
 				skeletonAnim.totalTimeMilSec,
 				skeletonAnim.currentPlayTimes, skeletonAnim.progress,
-				c.GetFlags(mc.skeletonId)), style);
+				system.GetFlags(mc.skeletonId)), style);
 			GUILayout.Label(
 				string.Format("Frame Time Interval: ({0}, {1}]  Next Event Index: {2}", skeletonAnim.previousTimeMilSec, skeletonAnim.currentTimeMilSec,
 					skeletonAnim.nextEvent),
