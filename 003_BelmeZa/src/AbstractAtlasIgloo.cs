@@ -49,11 +49,11 @@ namespace BelmeZa
 		public void Rebuild()
 		{
 			// Extra items in the longer list are ignored rather than failing.
-			int mCount = Mathf.Min(m_Resolutions.Count, m_AtlasDatas.Count);
+			int lCount = Mathf.Min(m_Resolutions.Count, m_AtlasDatas.Count);
 
-			m_AtlasByRes = new Dictionary<T, RData>(mCount);
+			m_AtlasByRes = new Dictionary<T, RData>(lCount);
 
-			for (int i = 0; i < mCount; i++)
+			for (int i = 0; i < lCount; i++)
 			{
 				// On a duplicate resolution the first pairing wins and later ones are skipped.
 				if (!m_AtlasByRes.ContainsKey(m_Resolutions[i]))
