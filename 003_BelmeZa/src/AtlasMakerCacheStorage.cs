@@ -55,14 +55,14 @@ namespace BelmeZa
 
 		public void Add(AbstractAtlasMakerCacheHandle<UnityEngine.Sprite> aHandle)
 		{
-			AtlasMakerCacheSpriteHandle sprite = (AtlasMakerCacheSpriteHandle)aHandle;
+			AtlasMakerCacheSpriteHandle handle = (AtlasMakerCacheSpriteHandle)aHandle;
 
 			// This mapping must match Find; otherwise a lookup returns the variant with the wrong
 			// flip.
-			if (!sprite.m_HorizontalFlip && !sprite.m_VerticalFlip) m_SpriteVariations[0] = sprite;
-			else if (sprite.m_VerticalFlip == false) m_SpriteVariations[1] = sprite;
-			else if (sprite.m_HorizontalFlip == false) m_SpriteVariations[2] = sprite;
-			else m_SpriteVariations[3] = sprite;
+			if (!handle.m_HorizontalFlip && !handle.m_VerticalFlip) m_SpriteVariations[0] = handle;
+			else if (handle.m_VerticalFlip == false) m_SpriteVariations[1] = handle;
+			else if (handle.m_HorizontalFlip == false) m_SpriteVariations[2] = handle;
+			else m_SpriteVariations[3] = handle;
 		}
 
 		/// <summary>
