@@ -43,9 +43,9 @@ namespace BelmeZa
 				{
 					// Counts never go below one in the map, because an entry is removed when its
 					// count reaches zero.
-					int val = --m_EntryMap[aEntry];
+					int count = --m_EntryMap[aEntry];
 
-					if (val == 0)
+					if (count == 0)
 					{
 						m_EntryMap.Remove(aEntry);
 					}
