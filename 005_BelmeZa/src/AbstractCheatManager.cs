@@ -343,10 +343,8 @@ namespace BelmeZa
         /// <param name="aCheatsMethodValidation">matching validation methods</param>
         private void LinkMethodValidation(List<MethodCheat> aCheatsMethod, List<MethodCheat> aCheatsMethodValidation)
         {
-            foreach (var curValidation in aCheatsMethodValidation)
+            foreach (var validation in aCheatsMethodValidation)
             {
-                var validation = curValidation;
-
                 // A validation matches a cheat by Category and Title; only the first matching
                 // cheat gets it, and later validations with the same pair overwrite earlier ones.
                 var index = aCheatsMethod.FindIndex(x => validation.m_Cheat.Category == x.m_Cheat.Category && validation.m_Cheat.Title == x.m_Cheat.Title);
