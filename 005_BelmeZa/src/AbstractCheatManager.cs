@@ -465,7 +465,6 @@ namespace BelmeZa
 
         private void CheckPropertiesValidity(List<MethodCheat> aProperties)
         {
-            var test = aProperties;
             // Walks backwards so RemoveAt does not shift entries still to be visited.
             for (var i = aProperties.Count - 1; i >= 0; i--)
             {
@@ -475,7 +474,7 @@ namespace BelmeZa
                 {
                     if (!PropertyCheatValidity(curProperty))
                     {
-                        test.RemoveAt(i);
+                        aProperties.RemoveAt(i);
                     }
                 }
             }
@@ -527,8 +526,6 @@ namespace BelmeZa
         /// <param name="aMethods"></param>
         private void CheckMethodsValidity(List<MethodCheat> aMethods, Dictionary<KeyCode, MethodCheat> aKeysMethod)
         {
-            var test = aMethods;
-
             for (var i = aMethods.Count - 1; i >= 0; i--)
             {
                 var curMethod = aMethods[i];
@@ -538,11 +535,11 @@ namespace BelmeZa
                 {
                     if (!ParamMethodCheatValidity(curMethod))
                     {
-                        test.RemoveAt(i);
+                        aMethods.RemoveAt(i);
                         continue;
                     }
 
-                    var keyCodeAttribute = test[i].m_Cheat as CheatKeyCodeAttribute;
+                    var keyCodeAttribute = aMethods[i].m_Cheat as CheatKeyCodeAttribute;
 
                     if (keyCodeAttribute != null)
                     {
@@ -558,11 +555,11 @@ namespace BelmeZa
                                 MyDebug.LogWarning(key +
                                           " already use for another cheat. " + curMethod.m_Set.Name +
                                           " is removed from cheat, assigned another KEYCode ");
-                                test.RemoveAt(i);
+                                aMethods.RemoveAt(i);
                             }
                             else
                             {
-                                aKeysMethod.Add(key, test[i]);
+                                aKeysMethod.Add(key, aMethods[i]);
                             }
                         }
                     }
