@@ -126,7 +126,7 @@ namespace BelmeZa
 
             // Seven slots so the array can be indexed by ESelectionState values; CreateTopHud and
             // CreateCheatScrollView fill slots 0 to 5 by enum position.
-            m_ConsoleComponentTransform = new RectTransform[7];
+            m_ConsoleComponentTransform = new RectTransform[(int)ESelectionState.EselectionCount];
             CreateCheatConsoleBaseUi();
             CreateCheatLineDisplayPool(max);
             OnSectionChangePressed(1);
@@ -218,14 +218,14 @@ namespace BelmeZa
             lChildrenRectTransform.SetParent(lRectTransform);
             UGuiFactory.SnapToAnchorBounds(lChildrenRectTransform, new Vector2(0f, 0f), new Vector2(0.2f, 1f));
             leftButton.onClick.AddListener(() => { OnSectionChangePressed(-1); });
-            m_ConsoleComponentTransform[0] = lChildrenRectTransform;
+            m_ConsoleComponentTransform[(int)ESelectionState.EselectionPrevious] = lChildrenRectTransform;
 
             Button rightButton = UGuiFactory.CreateButtonWithLabel("NextSectionButton", "→", (int)(SECTION_LABEL_SIZE * s_ZoomFactor), lRectTransform, m_MainSprite, m_MainMaterial);
             lChildrenRectTransform = rightButton.GetComponent<RectTransform>();
             lChildrenRectTransform.SetParent(lRectTransform);
             UGuiFactory.SnapToAnchorBounds(lChildrenRectTransform, new Vector2(0.5f, 0f), new Vector2(0.7f, 1f));
             rightButton.onClick.AddListener(() => { OnSectionChangePressed(1); });
-            m_ConsoleComponentTransform[1] = lChildrenRectTransform;
+            m_ConsoleComponentTransform[(int)ESelectionState.EselectionNext] = lChildrenRectTransform;
 
             Button closeButton = UGuiFactory.CreateButtonWithLabel("CloseButton", "X", (int)(SECTION_LABEL_SIZE * s_ZoomFactor), lRectTransform, m_MainSprite, m_MainMaterial);
             ColorBlock closeColorBlock = closeButton.colors;
@@ -236,7 +236,7 @@ namespace BelmeZa
             lChildrenRectTransform.SetParent(lRectTransform);
             UGuiFactory.SnapToAnchorBounds(lChildrenRectTransform, new Vector2(0.9f, 0f), new Vector2(1f, 1f));
             closeButton.onClick.AddListener(() => { MonoSingleton<AbstractCheatManager>.Instance.HideCheats(); });
-            m_ConsoleComponentTransform[4] = lChildrenRectTransform;
+            m_ConsoleComponentTransform[(int)ESelectionState.EselectionClose] = lChildrenRectTransform;
 
             Button refreshButton = UGuiFactory.CreateButtonWithLabel("RefreshButton", "Refresh", (int)(SECTION_LABEL_SIZE * s_ZoomFactor), lRectTransform, m_MainSprite, m_MainMaterial);
             ColorBlock refreshColorBLock = refreshButton.colors;
@@ -247,7 +247,7 @@ namespace BelmeZa
             lChildrenRectTransform.SetParent(lRectTransform);
             UGuiFactory.SnapToAnchorBounds(lChildrenRectTransform, new Vector2(0.7f, 0f), new Vector2(0.8f, 1f));
             refreshButton.onClick.AddListener(UpdateSectionPage);
-            m_ConsoleComponentTransform[2] = lChildrenRectTransform;
+            m_ConsoleComponentTransform[(int)ESelectionState.EselectionRefresh] = lChildrenRectTransform;
 
             m_SectionNameLabel = UGuiFactory.CreateLabel("SectionNameLabel", "Cheats", (int)(SECTION_LABEL_SIZE * s_ZoomFactor), lRectTransform);
             lChildrenRectTransform = m_SectionNameLabel.GetComponent<RectTransform>();
@@ -260,7 +260,7 @@ namespace BelmeZa
             UGuiFactory.SnapToAnchorBounds(lChildrenRectTransform, new Vector2(0.8f, 0f), new Vector2(0.9f, 1f));
             lSimpleComponentTrigger.color = Color.green;
             lSimpleComponentTrigger.m_OnDeltaPositionChanged = OnRepositionWindow;
-            m_ConsoleComponentTransform[3] = lChildrenRectTransform;
+            m_ConsoleComponentTransform[(int)ESelectionState.EselectionWindow] = lChildrenRectTransform;
 
             Text lMoveTable = UGuiFactory.CreateLabel("MoveWindowLabel", "Move\nWindow", (int)(MISC_LABEL_SIZE * s_ZoomFactor), lChildrenRectTransform);
             lChildrenRectTransform = lMoveTable.GetComponent<RectTransform>();
@@ -292,7 +292,7 @@ namespace BelmeZa
             lChildrenRectTransform.sizeDelta = new Vector2(RESIZE_BUTTON_SIZE, RESIZE_BUTTON_SIZE);
             lResize.color = Color.green;
             lResize.m_OnDeltaPositionChanged = OnResizeWindow;
-            m_ConsoleComponentTransform[5] = lChildrenRectTransform;
+            m_ConsoleComponentTransform[(int)ESelectionState.EselectionResize] = lChildrenRectTransform;
             Text lMoveTable = UGuiFactory.CreateLabel("SectionNameLabel", "Resize\nWindow", 10, lChildrenRectTransform);
             UGuiFactory.SnapToAnchorBounds(lMoveTable.rectTransform, new Vector2(0.0f, 0.0f), new Vector2(1.0f, 1.0f));
         }
