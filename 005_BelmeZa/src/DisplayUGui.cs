@@ -262,8 +262,8 @@ namespace BelmeZa
             lSimpleComponentTrigger.m_OnDeltaPositionChanged = OnRepositionWindow;
             m_ConsoleComponentTransform[(int)ESelectionState.EselectionWindow] = lChildrenRectTransform;
 
-            Text lMoveTable = UGuiFactory.CreateLabel("MoveWindowLabel", "Move\nWindow", (int)(MISC_LABEL_SIZE * s_ZoomFactor), lChildrenRectTransform);
-            lChildrenRectTransform = lMoveTable.GetComponent<RectTransform>();
+            Text lMoveLabel = UGuiFactory.CreateLabel("MoveWindowLabel", "Move\nWindow", (int)(MISC_LABEL_SIZE * s_ZoomFactor), lChildrenRectTransform);
+            lChildrenRectTransform = lMoveLabel.GetComponent<RectTransform>();
             UGuiFactory.SnapToAnchorBounds(lChildrenRectTransform, new Vector2(0.0f, 0.0f), new Vector2(1.0f, 1.0f));
         }
 
@@ -293,8 +293,8 @@ namespace BelmeZa
             lResize.color = Color.green;
             lResize.m_OnDeltaPositionChanged = OnResizeWindow;
             m_ConsoleComponentTransform[(int)ESelectionState.EselectionResize] = lChildrenRectTransform;
-            Text lMoveTable = UGuiFactory.CreateLabel("SectionNameLabel", "Resize\nWindow", 10, lChildrenRectTransform);
-            UGuiFactory.SnapToAnchorBounds(lMoveTable.rectTransform, new Vector2(0.0f, 0.0f), new Vector2(1.0f, 1.0f));
+            Text lResizeLabel = UGuiFactory.CreateLabel("SectionNameLabel", "Resize\nWindow", 10, lChildrenRectTransform);
+            UGuiFactory.SnapToAnchorBounds(lResizeLabel.rectTransform, new Vector2(0.0f, 0.0f), new Vector2(1.0f, 1.0f));
         }
 
         private void CreateSelectedImage(RectTransform aParentTransform)
