@@ -303,34 +303,34 @@ namespace BelmeZa
             // without one, m_SelectionImage stays null.
             if (GetComponent<CheatControllerInput>() == null)
                 return;
-            const int tIbordureSize = 16;
-            Color[] tColor = new Color[tIbordureSize * tIbordureSize];
+            const int tTextureSize = 16;
+            Color[] tPixels = new Color[tTextureSize * tTextureSize];
             Color tTransparentPixel = new Color(1f, 1f, 1f, 0.4f);
 
             // Border thickness scales with zoom and is at least one pixel. At zoom 1, 16 / 3 is
             // about 5.33, which gives 5.
-            var tBaseSize = (int)(tIbordureSize / 3f * s_ZoomFactor);
-            tBaseSize = Mathf.Max(1, tBaseSize);
-            for (int tXindex = 0; tXindex < tIbordureSize; tXindex++)
+            var tBorderSize = (int)(tTextureSize / 3f * s_ZoomFactor);
+            tBorderSize = Mathf.Max(1, tBorderSize);
+            for (int tXindex = 0; tXindex < tTextureSize; tXindex++)
             {
-                for (int tYindex = 0; tYindex < tIbordureSize; tYindex++)
+                for (int tYindex = 0; tYindex < tTextureSize; tYindex++)
                 {
-                    // Only pixels within tBaseSize of an edge are opaque and the interior is fully
-                    // transparent. The pattern is symmetric, so swapping x and y in the index does
-                    // not change the texture.
-                    tTransparentPixel.a = (tXindex > tBaseSize - 1 && tXindex < tIbordureSize - tBaseSize && tYindex > tBaseSize - 1 && tYindex < tIbordureSize - tBaseSize) ? 0 : 1.0f;
-                    tColor[tIbordureSize * tXindex + tYindex] = tTransparentPixel;
+                    // Only pixels within tBorderSize of an edge are opaque and the interior is
+                    // fully transparent. The pattern is symmetric, so swapping x and y in the index
+                    // does not change the texture.
+                    tTransparentPixel.a = (tXindex > tBorderSize - 1 && tXindex < tTextureSize - tBorderSize && tYindex > tBorderSize - 1 && tYindex < tTextureSize - tBorderSize) ? 0 : 1.0f;
+                    tPixels[tTextureSize * tXindex + tYindex] = tTransparentPixel;
                 }
             }
 
-            var texture = new Texture2D(tIbordureSize, tIbordureSize, TextureFormat.RGBA32, false);
-            texture.SetPixels(0, 0, tIbordureSize, tIbordureSize, tColor, 0);
+            var texture = new Texture2D(tTextureSize, tTextureSize, TextureFormat.RGBA32, false);
+            texture.SetPixels(0, 0, tTextureSize, tTextureSize, tPixels, 0);
             texture.Apply();
 
             // Slice borders are one pixel wider than the opaque band, so the frame edge never
             // stretches when the image is sliced.
-            tBaseSize += 1;
-            Sprite tTransparentSprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, tIbordureSize, tIbordureSize), Vector2.zero, 100f, 0, SpriteMeshType.FullRect, new Vector4(tBaseSize, tBaseSize, tBaseSize, tBaseSize));
+            tBorderSize += 1;
+            Sprite tTransparentSprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, tTextureSize, tTextureSize), Vector2.zero, 100f, 0, SpriteMeshType.FullRect, new Vector4(tBorderSize, tBorderSize, tBorderSize, tBorderSize));
             m_SelectionImage = UGuiFactory.CreateImage2D("Selection", m_Canvas, tTransparentSprite, m_MainMaterial);
             m_SelectionImage.type = Image.Type.Sliced;
             m_SelectionImageRectTransform = m_SelectionImage.GetComponent<RectTransform>();
