@@ -134,8 +134,6 @@ namespace BelmeZa
         /// </summary>
         bool Completed(IDelayedAction[] aObject)
         {
-            bool retVal = true;
-
             if (aObject != null)
             {
                 foreach (var curObj in aObject)
@@ -154,7 +152,7 @@ namespace BelmeZa
                 }
             }
 
-            return retVal;
+            return true;
         }
     }
 
