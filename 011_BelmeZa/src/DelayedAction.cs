@@ -132,20 +132,20 @@ namespace BelmeZa
         /// An action that reports ErrorFound counts as done so a failed component cannot stall
         /// loading; null actions are ignored too.
         /// </summary>
-        bool Completed(IDelayedAction[] aObject)
+        bool Completed(IDelayedAction[] aActions)
         {
-            if (aObject != null)
+            if (aActions != null)
             {
-                foreach (var curObj in aObject)
+                foreach (var curAction in aActions)
                 {
-                    if (curObj == null)
+                    if (curAction == null)
                         continue;
 
-                    if (curObj.ErrorFound)
+                    if (curAction.ErrorFound)
                         continue;
 
                     //arret de propagation de la valeur false!
-                    if (!curObj.IsCompleted)
+                    if (!curAction.IsCompleted)
                     {
                         return false;
                     }
