@@ -98,21 +98,21 @@ namespace BelmeZa
                 if (m_CurIndex >= m_Objects.Count)
                     break;
 
-                var obj = m_Objects[m_CurIndex];
-                if (obj == null)
+                var target = m_Objects[m_CurIndex];
+                if (target == null)
                     continue;
 
-                m_CurDelayedObject = m_IntantiateFunc(obj);
+                m_CurDelayedObject = m_IntantiateFunc(target);
 
                 // OnTargetLoaded fires here only when the object is already complete on creation;
                 // an object that needs more frames raises it on the frame it completes.
                 if (Completed(m_CurDelayedObject))
                 {
                     if (OnTargetLoaded != null)
-                        OnTargetLoaded(obj);
+                        OnTargetLoaded(target);
                 }
                 else
-                    m_CurPendingObject = obj;
+                    m_CurPendingObject = target;
 
                 // With m_ForceDelayed even an object that finished immediately yields one frame,
                 // so at most one object is created per frame.
