@@ -276,9 +276,7 @@ namespace BelmeZa
 
             if (m_PreLoader != null)
             {
-                var r = m_PreLoader.MoveNext();
-
-                if (r)
+                if (m_PreLoader.MoveNext())
                     return;
             }
 
@@ -324,8 +322,7 @@ namespace BelmeZa
 
             if (m_PostLoader != null)
             {
-                var r = m_PostLoader.MoveNext();
-                if (r)
+                if (m_PostLoader.MoveNext())
                     return;
             }
 
