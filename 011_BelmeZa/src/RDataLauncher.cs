@@ -87,10 +87,10 @@ namespace BelmeZa
 
         protected override IDelayedAction[] InstantiateObject(object aPrefab)
         {
-            var obj = aPrefab as Object;
-            MyDebug.Log(string.Format("RDataLauncher - instantiating {0}", obj.name), this);
+            var prefab = aPrefab as Object;
+            MyDebug.Log(string.Format("RDataLauncher - instantiating {0}", prefab.name), this);
             var result = base.InstantiateObject(aPrefab);
-            MyDebug.Log(string.Format("RDataLauncher - instantiating {0} Complete!", obj.name), this);
+            MyDebug.Log(string.Format("RDataLauncher - instantiating {0} Complete!", prefab.name), this);
             return result;
         }
     }
