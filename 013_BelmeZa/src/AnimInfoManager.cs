@@ -47,9 +47,9 @@ internal class AnimInfoManager
     /// </summary>
     public void Reset()
     {
-        foreach (var _animInfo in m_AnimInfos)
+        foreach (var _entry in m_AnimInfos)
         {
-            _animInfo.Value.m_AnimInfo.Unload();
+            _entry.Value.m_AnimInfo.Unload();
         }
 
         m_AnimInfos.Clear();
@@ -159,11 +159,11 @@ internal class AnimInfoManager
     /// </summary>
     public void ReleaseAnimInfo(AnimInfo aAnimInfo)
     {
-        foreach (var _count in m_AnimInfos)
+        foreach (var _entry in m_AnimInfos)
         {
-            if (_count.Value.m_AnimInfo == aAnimInfo)
+            if (_entry.Value.m_AnimInfo == aAnimInfo)
             {
-                ReleaseAnimInfo(_count.Key);
+                ReleaseAnimInfo(_entry.Key);
                 return;
             }
         }
