@@ -251,20 +251,20 @@ public class AnimationController
             }
             else
             {
-                for (var _animRun = 0; _animRun < m_AnimRun.Length; ++_animRun)
+                for (var _curveIdx = 0; _curveIdx < m_AnimRun.Length; ++_curveIdx)
                 {
-                    var _previousKey = m_AnimRun[_animRun].m_CurrentFrame;
+                    var _previousKey = m_AnimRun[_curveIdx].m_CurrentFrame;
 
                     // Runs past every key already reached, then steps back one, so a large
                     // deltaTime skips straight to the last key reached.
-                    while (m_AnimRun[_animRun].m_CurrentFrame != AnimInfo.NULL_KEY &&
-                           m_AnimPosition >= m_AnimInfo.m_FramePool[m_AnimRun[_animRun].m_CurrentFrame].m_Time)
+                    while (m_AnimRun[_curveIdx].m_CurrentFrame != AnimInfo.NULL_KEY &&
+                           m_AnimPosition >= m_AnimInfo.m_FramePool[m_AnimRun[_curveIdx].m_CurrentFrame].m_Time)
                     {
-                        _previousKey = m_AnimRun[_animRun].m_CurrentFrame;
-                        m_AnimRun[_animRun].m_CurrentFrame = m_AnimInfo.m_FramePool[m_AnimRun[_animRun].m_CurrentFrame].m_KeyRight;
+                        _previousKey = m_AnimRun[_curveIdx].m_CurrentFrame;
+                        m_AnimRun[_curveIdx].m_CurrentFrame = m_AnimInfo.m_FramePool[m_AnimRun[_curveIdx].m_CurrentFrame].m_KeyRight;
                         changed = true;
                     }
-                    m_AnimRun[_animRun].m_CurrentFrame = _previousKey;
+                    m_AnimRun[_curveIdx].m_CurrentFrame = _previousKey;
                 }
             }
         }
@@ -280,18 +280,18 @@ public class AnimationController
             }
             else
             {
-                for (var _animRun = 0; _animRun < m_AnimRun.Length; ++_animRun)
+                for (var _curveIdx = 0; _curveIdx < m_AnimRun.Length; ++_curveIdx)
                 {
-                    var _previousKey = m_AnimRun[_animRun].m_CurrentFrame;
+                    var _previousKey = m_AnimRun[_curveIdx].m_CurrentFrame;
 
-                    while (m_AnimRun[_animRun].m_CurrentFrame != AnimInfo.NULL_KEY &&
-                           m_AnimPosition < m_AnimInfo.m_FramePool[m_AnimRun[_animRun].m_CurrentFrame].m_Time)
+                    while (m_AnimRun[_curveIdx].m_CurrentFrame != AnimInfo.NULL_KEY &&
+                           m_AnimPosition < m_AnimInfo.m_FramePool[m_AnimRun[_curveIdx].m_CurrentFrame].m_Time)
                     {
-                        _previousKey = m_AnimRun[_animRun].m_CurrentFrame;
-                        m_AnimRun[_animRun].m_CurrentFrame = m_AnimInfo.m_FramePool[m_AnimRun[_animRun].m_CurrentFrame].m_KeyLeft;
+                        _previousKey = m_AnimRun[_curveIdx].m_CurrentFrame;
+                        m_AnimRun[_curveIdx].m_CurrentFrame = m_AnimInfo.m_FramePool[m_AnimRun[_curveIdx].m_CurrentFrame].m_KeyLeft;
                         changed = true;
                     }
-                    m_AnimRun[_animRun].m_CurrentFrame = _previousKey;
+                    m_AnimRun[_curveIdx].m_CurrentFrame = _previousKey;
                 }
             }
         }
