@@ -354,13 +354,13 @@ public class AnimationController
 
         foreach (var _currentCurveInfo in m_AnimInfo.m_AnimCurves)
         {
-            var _currentCurrentFrame = _currentCurveInfo.m_KeyFrameHorizontalHead;
-            var _previousCurrentFrame = AnimInfo.NULL_KEY;
+            var _key = _currentCurveInfo.m_KeyFrameHorizontalHead;
+            var _lastKey = AnimInfo.NULL_KEY;
 
-            while (_currentCurrentFrame != AnimInfo.NULL_KEY)
+            while (_key != AnimInfo.NULL_KEY)
             {
-                _previousCurrentFrame = _currentCurrentFrame;
-                _currentCurrentFrame = m_AnimInfo.m_FramePool[_currentCurrentFrame].m_KeyRight;
+                _lastKey = _key;
+                _key = m_AnimInfo.m_FramePool[_key].m_KeyRight;
             }
 
             if (_currentCurve >= m_AnimRun.Length)
@@ -372,9 +372,9 @@ public class AnimationController
 
             // A curve with no keys leaves NULL_KEY, which is 65535 and fails the pool-count check,
             // so nothing is sent for it.
-            if (m_AnimRun[_currentCurve].m_Trigger && _previousCurrentFrame < m_AnimInfo.m_FramePool.Count)
+            if (m_AnimRun[_currentCurve].m_Trigger && _lastKey < m_AnimInfo.m_FramePool.Count)
             {
-                m_MultiSprite.SetFrame((ushort)m_AnimInfo.m_FramePool[_previousCurrentFrame].m_Data.m_Index);
+                m_MultiSprite.SetFrame((ushort)m_AnimInfo.m_FramePool[_lastKey].m_Data.m_Index);
             }
             _currentCurve++;
         }
