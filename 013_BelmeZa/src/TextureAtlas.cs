@@ -103,8 +103,7 @@ namespace BelmeZa {
 					// Sums the per-page counts. Only single-page files get past the check above,
 					// so this is that page's count.
 					for (int i = 0 ; i < m_FileHeader.m_PageCount ; ++ i) {
-						UInt16 count = atlasReader.ReadUInt16();
-						m_CellCount += count;
+						m_CellCount += atlasReader.ReadUInt16();
 					}
 
 					m_Cells = new Cell[m_CellCount];
@@ -166,8 +165,7 @@ namespace BelmeZa {
 		}
 
 		public void SetShader(string aShaderPath) {
-			Shader shader = Resources.Load<Shader>(aShaderPath);
-			SetShader(shader);
+			SetShader(Resources.Load<Shader>(aShaderPath));
 		}
 
 		/// <summary>
