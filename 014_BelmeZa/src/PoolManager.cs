@@ -110,8 +110,7 @@ namespace BelmeZa
             {
                 CreateNewPoolGroup(aPoolGroupName);
             }
-            var lPoolGroup = m_PoolGroups[aPoolGroupName];
-            return lPoolGroup;
+            return m_PoolGroups[aPoolGroupName];
         }
 
         public bool HasPoolGroup(string aPoolGroupName)
