@@ -344,9 +344,9 @@ namespace BelmeZa
 
       string[] lProfiles = m_LogicInitArguments.m_DirectoryWrapper.GetDirectories(lFolder);
 
-      foreach (string e in lProfiles)
+      foreach (string lDirectory in lProfiles)
       {
-        string lProfileName = m_LogicInitArguments.m_DirectoryWrapper.GetFileName(e);
+        string lProfileName = m_LogicInitArguments.m_DirectoryWrapper.GetFileName(lDirectory);
         // Names already in the list are skipped, so repeated calls add no duplicates.
         if (!m_Profiles.Contains(lProfileName))
         {
