@@ -939,19 +939,19 @@ else
 
 				for (int iConfig = 0; iConfig < aNewConfig.m_AssetBundleInfos.Count; iConfig++)
 				{
-					BundleInfos localBundle = aNewConfig.m_AssetBundleInfos[iConfig];
-					string key = localBundle.GetKeyName();
+					BundleInfos newBundle = aNewConfig.m_AssetBundleInfos[iConfig];
+					string key = newBundle.GetKeyName();
 
 					bool shouldWeGetIt = ShouldWeGetThisBundle(key);
-					if (shouldWeGetIt && ShouldWeUpdateThisBundle(key, localBundle))
+					if (shouldWeGetIt && ShouldWeUpdateThisBundle(key, newBundle))
 					{
 						if (aAddToUpdate)
 						{
-							AddBundleToUpdate(key, localBundle);
+							AddBundleToUpdate(key, newBundle);
 						}
 						else
 						{
-							UpdateBundleInfos(key, localBundle);
+							UpdateBundleInfos(key, newBundle);
 						}
 					}
 
@@ -1550,33 +1550,33 @@ else
 				{
 					AssetBundleData data = AssetBundleData.FromBytes(www.bytes);
 
-					foreach (BundleInfos localBundle in data.m_AssetBundleInfos)
+					foreach (BundleInfos serverBundle in data.m_AssetBundleInfos)
 					{
-						string key = localBundle.GetKeyName();
+						string key = serverBundle.GetKeyName();
 						
 						bool shouldWeGetIt = ShouldWeGetThisBundle(key);
 						if (shouldWeGetIt)
 						{
 							string localPath;
 							if (!Application.isWebPlayer && 
-							    m_BundlesInfo[key].m_Version  == localBundle.m_Version && 
-							    !string.IsNullOrEmpty(localBundle.m_MD5))
+							    m_BundlesInfo[key].m_Version  == serverBundle.m_Version && 
+							    !string.IsNullOrEmpty(serverBundle.m_MD5))
 							{
-								localPath = m_DirectoryOutput + "/" + localBundle.m_Path.Replace("/", "_");
+								localPath = m_DirectoryOutput + "/" + serverBundle.m_Path.Replace("/", "_");
 							
-								if (!ObreVik.MD5Hash.CompareHashToFile(localBundle.m_MD5, localPath))
+								if (!ObreVik.MD5Hash.CompareHashToFile(serverBundle.m_MD5, localPath))
 								{
-									aList.Add(localBundle);
+									aList.Add(serverBundle);
 								}
 							}
 							
-							if (localBundle.m_LinkedToStreamedScene && !Application.isWebPlayer)
+							if (serverBundle.m_LinkedToStreamedScene && !Application.isWebPlayer)
 							{
-								localPath = m_DirectoryOutput + "/" + localBundle.m_Path.Replace("/", "_").Replace(".assetbundle", ".unity3d");
+								localPath = m_DirectoryOutput + "/" + serverBundle.m_Path.Replace("/", "_").Replace(".assetbundle", ".unity3d");
 							
-								if (!ObreVik.MD5Hash.CompareHashToFile(localBundle.m_SceneMD5, localPath))
+								if (!ObreVik.MD5Hash.CompareHashToFile(serverBundle.m_SceneMD5, localPath))
 								{
-									aList.Add(localBundle);
+									aList.Add(serverBundle);
 								}
 							}
 						}
