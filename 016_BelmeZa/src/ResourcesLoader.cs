@@ -942,8 +942,7 @@ else
 					BundleInfos newBundle = aNewConfig.m_AssetBundleInfos[iConfig];
 					string key = newBundle.GetKeyName();
 
-					bool shouldWeGetIt = ShouldWeGetThisBundle(key);
-					if (shouldWeGetIt && ShouldWeUpdateThisBundle(key, newBundle))
+					if (ShouldWeGetThisBundle(key) && ShouldWeUpdateThisBundle(key, newBundle))
 					{
 						if (aAddToUpdate)
 						{
@@ -1537,8 +1536,7 @@ else
 
 		public Coroutine<List<BundleInfos>> CheckFileIntegrity()
 		{
-			List<BundleInfos> list = new List<BundleInfos>();
-			return this.StartCoroutine<List<BundleInfos>>(CheckFileIntegrity_Internal(list));
+			return this.StartCoroutine<List<BundleInfos>>(CheckFileIntegrity_Internal(new List<BundleInfos>()));
 		}
 
 		private IEnumerator CheckFileIntegrity_Internal(ICollection<BundleInfos> aList)
@@ -1554,8 +1552,7 @@ else
 					{
 						string key = serverBundle.GetKeyName();
 						
-						bool shouldWeGetIt = ShouldWeGetThisBundle(key);
-						if (shouldWeGetIt)
+						if (ShouldWeGetThisBundle(key))
 						{
 							string localPath;
 							if (!Application.isWebPlayer && 
