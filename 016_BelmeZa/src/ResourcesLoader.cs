@@ -1902,8 +1902,8 @@ else
 				OpenedBundle bundle = m_OpenedBundles[aBundleKey];
 				// The count is decremented and then clamped to zero below, so extra CloseBundle
 				// calls leave it at zero.
-				int @int = --bundle.m_Request; // unity 5.1.2 bug
-				if (@int <= 0)
+				int remainingRequests = --bundle.m_Request; // unity 5.1.2 bug
+				if (remainingRequests <= 0)
 				{
 					m_OpenedBundles[aBundleKey].m_Request = 0;
 
