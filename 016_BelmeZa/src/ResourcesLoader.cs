@@ -822,12 +822,12 @@ else
 								{
 									downloadProgress = aAssetbundleUpdate.m_DownloadProgress;
 									
-									ParallelDownload stremedScene = new ParallelDownload();
-									stremedScene.m_WWWRequest = CreateUnityWebRequest(bundleUrl, fullPath);
-									stremedScene.m_FullPath = fullPath;
-									stremedScene.m_BundleInfos = bundle.Value;
-									stremedScene.m_AssetbundleUpdate = aAssetbundleUpdate;
-									m_ParallelDownloads.Add(stremedScene);
+									ParallelDownload sceneDownload = new ParallelDownload();
+									sceneDownload.m_WWWRequest = CreateUnityWebRequest(bundleUrl, fullPath);
+									sceneDownload.m_FullPath = fullPath;
+									sceneDownload.m_BundleInfos = bundle.Value;
+									sceneDownload.m_AssetbundleUpdate = aAssetbundleUpdate;
+									m_ParallelDownloads.Add(sceneDownload);
 								}
 							}							
 						}
@@ -1667,7 +1667,7 @@ else
 							{
 								// Reading assetBundle forces the data to be parsed. An exception
 								// marks the download as failed.
-								AssetBundle xx = download.assetBundle;
+								AssetBundle parsedBundle = download.assetBundle;
 							}
 							catch (Exception ex)
 							{
