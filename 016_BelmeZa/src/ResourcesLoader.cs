@@ -773,7 +773,6 @@ else
 					   (bundle.Value.m_LinkedToStreamedScene && (!m_BundlesInfo.ContainsKey(bundle.Key+STREAMED_SCENE_TAG) || !m_BundlesInfo[bundle.Key+STREAMED_SCENE_TAG].Valid)))
 					{
 						string fullPath = GetAssetBundleTempDiskPosition(bundle.Value.m_Path);
-						int downloadProgress = aAssetbundleUpdate.m_DownloadProgress;
 						// A temp file whose MD5 already matches is reused instead of downloaded
 						// again. The web player always downloads.
 						if (Application.isWebPlayer || !ObreVik.IO.File.Exists(fullPath) || !ObreVik.MD5Hash.CompareHashToFile(bundle.Value.m_MD5, fullPath))
@@ -820,8 +819,6 @@ else
 								bundleUrl = m_CurrentSettings.m_AssetsBundleRoot + "../V" + bundle.Value.m_Version + "/" + bundle.Value.m_Path.Replace(".assetbundle", ".unity3d");
 								if (Application.isWebPlayer || !ObreVik.IO.File.Exists(fullPath) || !ObreVik.MD5Hash.CompareHashToFile(bundle.Value.m_MD5, fullPath))
 								{
-									downloadProgress = aAssetbundleUpdate.m_DownloadProgress;
-									
 									ParallelDownload sceneDownload = new ParallelDownload();
 									sceneDownload.m_WWWRequest = CreateUnityWebRequest(bundleUrl, fullPath);
 									sceneDownload.m_FullPath = fullPath;
