@@ -785,9 +785,9 @@ namespace BelmeZa
                 yield return MultiRoutine.StartCoroutines(this, hideRoutine.ToArray());
                 yield return showRoutine.Value;
                 
-                foreach (ScreenInfos screens in oldScreens)
+                foreach (ScreenInfos oldScreenInfo in oldScreens)
                 {
-                    DestroyScreen(screens);
+                    DestroyScreen(oldScreenInfo);
                 }
             }
             else
@@ -802,9 +802,9 @@ namespace BelmeZa
 
             if (!aInOutCombo)
             {
-                foreach (ScreenInfos screens in oldScreens)
+                foreach (ScreenInfos oldScreenInfo in oldScreens)
                 {
-                    DestroyScreen(screens);
+                    DestroyScreen(oldScreenInfo);
                 }
 
                 Coroutine<UIScreen> showRoutine = this.StartCoroutine<UIScreen>(ShowScreen_Internal(screen, false));
