@@ -1877,10 +1877,10 @@ namespace BelmeZa
                 {
                     if(Instance.m_Layer != null)
                     {
-                        LayerInfos temp = Instance.m_Layer.Find(aL => aL.LayerId == m_LayerID);
-                        if(temp != null)
+                        LayerInfos layerInfos = Instance.m_Layer.Find(aL => aL.LayerId == m_LayerID);
+                        if(layerInfos != null)
                         {
-                            toString += ";" + temp.m_LayerName;
+                            toString += ";" + layerInfos.m_LayerName;
                         }
                         else
                         {
