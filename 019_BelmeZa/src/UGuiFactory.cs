@@ -69,11 +69,11 @@ namespace BelmeZa
         public static RectTransform CreateGuide(string aGuideName, Transform aParent)
         {
             // Here we handle the layout for UI widgets.
-            var guideRawComponent = new GameObject(aGuideName);
+            var goGuide = new GameObject(aGuideName);
 
             // Adding a RectTransform replaces the plain Transform, so the guide can be laid out as
             // UI.
-            var rectTransform = guideRawComponent.AddComponent<RectTransform>();
+            var rectTransform = goGuide.AddComponent<RectTransform>();
             rectTransform.SetParent(aParent);
 
             return rectTransform;
@@ -84,11 +84,11 @@ namespace BelmeZa
         /// </summary>
         public static Image CreateImage2D(string aObjectName, Transform aParent, Sprite aSprite, Material aMaterial)
         {
-            var goComponent = new GameObject(aObjectName);
+            var goImage = new GameObject(aObjectName);
             // The layer is set while the object has no children yet.
-            goComponent.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
-            goComponent.transform.SetParent(aParent);
-            var image = goComponent.AddComponent<Image>();
+            goImage.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
+            goImage.transform.SetParent(aParent);
+            var image = goImage.AddComponent<Image>();
             image.sprite = aSprite;
             image.material = aMaterial;
 
@@ -97,10 +97,10 @@ namespace BelmeZa
 
         public static SimpleDraggable CreateSimpleDraggable(string aObjectName, Transform aParent, Sprite aSprite, Material aMaterial)
         {
-            var goComponent = new GameObject(aObjectName);
-            goComponent.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
-            goComponent.transform.SetParent(aParent);
-            var draggable = goComponent.AddComponent<SimpleDraggable>();
+            var goDraggable = new GameObject(aObjectName);
+            goDraggable.SetLayerOnChildren(LayerMask.NameToLayer("UI"), true);
+            goDraggable.transform.SetParent(aParent);
+            var draggable = goDraggable.AddComponent<SimpleDraggable>();
             draggable.sprite = aSprite;
             draggable.material = aMaterial;
 
