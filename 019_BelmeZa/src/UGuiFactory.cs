@@ -251,21 +251,21 @@ namespace BelmeZa
             scrollbar.direction = aDirection;
 
             var goSlidingArea = new GameObject("SlidingArea");
-            var slidingAreArectTransform = goSlidingArea.AddComponent<RectTransform>();
-            slidingAreArectTransform.SetParent(goScrollbar.transform);
+            var slidingAreaRectTransform = goSlidingArea.AddComponent<RectTransform>();
+            slidingAreaRectTransform.SetParent(goScrollbar.transform);
             // The sliding area and handle start full size. The Scrollbar then drives the handle's
             // anchors from its size and value.
-            slidingAreArectTransform.anchorMin = new Vector2(0,0);
-            slidingAreArectTransform.anchorMax = new Vector2(1,1);
-            slidingAreArectTransform.offsetMin = Vector2.zero;
-            slidingAreArectTransform.offsetMax = Vector2.zero;
+            slidingAreaRectTransform.anchorMin = new Vector2(0,0);
+            slidingAreaRectTransform.anchorMax = new Vector2(1,1);
+            slidingAreaRectTransform.offsetMin = Vector2.zero;
+            slidingAreaRectTransform.offsetMax = Vector2.zero;
 
             // The handle gets the same name as the scrollbar.
             var goHandle = new GameObject(aScrollbarName);
             var handleImage = goHandle.AddComponent<Image>();
             handleImage.material = aMaterial;
             var handleRectTransform = goHandle.GetComponent<RectTransform>();
-            handleRectTransform.SetParent(slidingAreArectTransform);
+            handleRectTransform.SetParent(slidingAreaRectTransform);
             handleRectTransform.anchorMin = new Vector2(0,0);
             handleRectTransform.anchorMax = new Vector2(1,1);
             handleRectTransform.offsetMin = Vector2.zero;
@@ -324,26 +324,26 @@ namespace BelmeZa
             var goBackground = new GameObject("Background");
             var backgroundImage = goBackground.AddComponent<Image>();
             backgroundImage.material = aMaterial;
-            var backGroundrectTransform = backgroundImage.GetComponent<RectTransform>();
-            backGroundrectTransform.SetParent(goToggle.transform);
-            backGroundrectTransform.anchorMin = new Vector2(0, 0);
-            backGroundrectTransform.anchorMax = new Vector2(1, 1);
-            backGroundrectTransform.offsetMin = Vector2.zero;
-            backGroundrectTransform.offsetMax = Vector2.zero;
+            var backgroundRectTransform = backgroundImage.GetComponent<RectTransform>();
+            backgroundRectTransform.SetParent(goToggle.transform);
+            backgroundRectTransform.anchorMin = new Vector2(0, 0);
+            backgroundRectTransform.anchorMax = new Vector2(1, 1);
+            backgroundRectTransform.offsetMin = Vector2.zero;
+            backgroundRectTransform.offsetMax = Vector2.zero;
             backgroundImage.sprite = aSprite;
 
             // create check mark with Image component 
             var goCheckMark = new GameObject("CheckMark");
             var checkmarkImage = goCheckMark.AddComponent<Image>();
             checkmarkImage.material = aMaterial;
-            var checkMarkrectTransform = checkmarkImage.GetComponent<RectTransform>();
-            checkMarkrectTransform.SetParent(backGroundrectTransform);
+            var checkMarkRectTransform = checkmarkImage.GetComponent<RectTransform>();
+            checkMarkRectTransform.SetParent(backgroundRectTransform);
             // Check mark inset 20% into the background. The Toggle shows or hides it as the
             // graphic.
-            checkMarkrectTransform.anchorMin = new Vector2(0.2f, 0.2f);
-            checkMarkrectTransform.anchorMax = new Vector2(0.8f, 0.8f);
-            checkMarkrectTransform.offsetMin = Vector2.zero;
-            checkMarkrectTransform.offsetMax = Vector2.zero;
+            checkMarkRectTransform.anchorMin = new Vector2(0.2f, 0.2f);
+            checkMarkRectTransform.anchorMax = new Vector2(0.8f, 0.8f);
+            checkMarkRectTransform.offsetMin = Vector2.zero;
+            checkMarkRectTransform.offsetMax = Vector2.zero;
             checkmarkImage.sprite = aSprite;
             checkmarkImage.color = Color.black;
 
