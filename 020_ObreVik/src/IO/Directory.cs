@@ -73,10 +73,10 @@ namespace ObreVik.IO
             // Get the files in the directory and copy them to the new location.
             foreach (var file in dir.GetFiles())
             {
-                string temppath = Path.Combine(aDestDirName, file.Name);
+                string destPath = Path.Combine(aDestDirName, file.Name);
                 // Overwrite is false, so an existing file at the destination throws IOException
                 // and stops the copy part way.
-                file.CopyTo(temppath, false);
+                file.CopyTo(destPath, false);
             }
 
             // If copying subdirectories, copy them and their contents to new location. 
@@ -84,10 +84,10 @@ namespace ObreVik.IO
             {
                 foreach (var subdir in dirs)
                 {
-                    string temppath = Path.Combine(aDestDirName, subdir.Name);
+                    string destPath = Path.Combine(aDestDirName, subdir.Name);
                     // Recursion always passes true, so the whole tree below is copied; very deep
                     // trees deepen the call stack.
-                    Copy(subdir.FullName, temppath, true);
+                    Copy(subdir.FullName, destPath, true);
                 }
             }
         }
