@@ -54,9 +54,6 @@ namespace ObreVik
 		/// <returns>The first matching type, or null.</returns>
 		public static Type FindFirstMatchingType(Assembly aAssembly, Predicate<Type> aTypeValidator)
 		{
-			Type[] lAssemblyTypes;
-			Exception[] lLoaderExceptions;
-			SafeGetTypes(aAssembly, out lAssemblyTypes, out lLoaderExceptions);
 			foreach (var lTypeItem in AvailableTypes(aAssembly)) {
 				// Entries holding only a loader exception have no type, so they never reach the
 				// validator.
