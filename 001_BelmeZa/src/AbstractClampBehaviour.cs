@@ -204,9 +204,9 @@ namespace BelmeZa
         /// </summary>
         public virtual bool ClampIfRequired(ref Vector3 aValue)
         {
-            Vector3 lTmp = Clamp(aValue);
-            bool lChanged = lTmp != aValue;
-            aValue = lTmp;
+            Vector3 lClamped = Clamp(aValue);
+            bool lChanged = lClamped != aValue;
+            aValue = lClamped;
             return lChanged;
         }
         #endregion // protected
