@@ -142,9 +142,9 @@ namespace BelmeZa
                    
                     // Reached only while the timer is under the limit or pinned, which needs
                     // Update to have moved the index to at least 0.
-                    foreach (var aLogLine in LogMessageUtils.Crop( mLogs[m_CurrentLogDisplay]))
+                    foreach (var theLogLine in LogMessageUtils.Crop( mLogs[m_CurrentLogDisplay]))
                     {
-                        GUILayout.Label(aLogLine, theLabelLogCounterStyle);
+                        GUILayout.Label(theLogLine, theLabelLogCounterStyle);
                     }
 
                     GUILayout.EndScrollView();
