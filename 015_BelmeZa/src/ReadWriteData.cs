@@ -456,10 +456,10 @@ namespace BelmeZa
     private static int GetSizeRequired(Dictionary<string, byte[]> aDicToSave)
     {
       int result = 0;
-      foreach(KeyValuePair<string, byte[]> aData in aDicToSave)
+      foreach(KeyValuePair<string, byte[]> entry in aDicToSave)
       {
-        result += System.Text.Encoding.UTF8.GetByteCount(aData.Key);
-        result += aData.Value.Length;
+        result += System.Text.Encoding.UTF8.GetByteCount(entry.Key);
+        result += entry.Value.Length;
       }
 
       return result;
