@@ -102,11 +102,11 @@ namespace BelmeZa
             if ((null == m_ResolutionData) || m_ResolutionData.Count == 0)
                 return false;
 
-            foreach (ResolutionData aData in m_ResolutionData)
+            foreach (ResolutionData iResData in m_ResolutionData)
             {
                 // A zero reference height would make the ratio divide by zero, so any such tier
                 // invalidates the whole set.
-                if (aData.m_ReferenceHeight == 0)
+                if (iResData.m_ReferenceHeight == 0)
                     return false;
             }
             return true;
