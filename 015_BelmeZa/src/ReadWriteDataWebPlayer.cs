@@ -58,10 +58,10 @@ namespace BelmeZa
         // saves stay listed even if their manager no longer saves.
         UpdatePlayerPrefsIndex(aPath, lDictionary);
       }
-      catch (Exception aE)
+      catch (Exception lException)
       {
          // Any failure, including a callback throwing, is reported as FileNotFound.
-         m_Logger.LogFormat(LogType.Error, "[ProfileManager] File {0} doesn't exist. Exception : {1}", aPath, aE);
+         m_Logger.LogFormat(LogType.Error, "[ProfileManager] File {0} doesn't exist. Exception : {1}", aPath, lException);
          return ESaveResult.FileNotFound;
       }
       return ESaveResult.Success;
@@ -102,9 +102,9 @@ namespace BelmeZa
             byte[] lByteArr = Convert.FromBase64String(lString);
             lDictionary.Add(lRegInfo.m_ManagerId,lByteArr);
           }
-          catch (Exception aE)
+          catch (Exception lException)
           {
-            m_Logger.LogFormat(LogType.Error, "[ProfileManager] Error reading file {0}. Exception : {1}", aPath, aE);
+            m_Logger.LogFormat(LogType.Error, "[ProfileManager] Error reading file {0}. Exception : {1}", aPath, lException);
             m_LastLoadResult = ELoadResult.ReadFileError;
             // Stops before any load or reset callback has run.
             yield break;
@@ -131,9 +131,9 @@ namespace BelmeZa
                 lRegInfo.InvokeLoad(lBinRead, lDataVersion);
 
               }
-              catch (Exception aE)
+              catch (Exception lException)
               {
-                m_Logger.LogFormat(LogType.Error, "[ProfileManager] Error reading data file section for '{0}', file : {1}  Exception : {2}", lRegInfo.m_ManagerId, aPath, aE);
+                m_Logger.LogFormat(LogType.Error, "[ProfileManager] Error reading data file section for '{0}', file : {1}  Exception : {2}", lRegInfo.m_ManagerId, aPath, lException);
                 m_LastLoadResult = ELoadResult.ReadFileError;
                 // Callbacks earlier in the list have already loaded; later ones neither load nor
                 // reset.
