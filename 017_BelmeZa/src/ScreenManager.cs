@@ -178,9 +178,9 @@ namespace BelmeZa
                 m_Layer = layers.m_Layers;
                 for (int i = 0; i < m_Layer.Count; i++)
                 {
-                    Transform t = new GameObject(string.Format("{0} - {1}", i, m_Layer[i].m_LayerName)).transform;
-                    t.ChangeParent(transform, true);
-                    m_LayerObjects.Add(m_Layer[i].LayerId, t);
+                    Transform layerObject = new GameObject(string.Format("{0} - {1}", i, m_Layer[i].m_LayerName)).transform;
+                    layerObject.ChangeParent(transform, true);
+                    m_LayerObjects.Add(m_Layer[i].LayerId, layerObject);
                 }
 
                 s_Logger.Log ( "Layers Ready" );
@@ -1161,9 +1161,9 @@ namespace BelmeZa
                 {
                     s_Logger.LogFormat(LogType.Warning,"InsertScreen - The layer {0} isn't created in the manager. Verify that this Layer is part of the initial configuration.", aScreen.m_Layer);
 
-                    Transform t = new GameObject(string.Format("{0} - {1}", m_LayerObjects.Count, aScreen.m_Layer.m_LayerID)).transform;
-                    t.ChangeParent(transform, true);
-                    m_LayerObjects.Add(aScreen.m_Layer.m_LayerID, t);
+                    Transform layerObject = new GameObject(string.Format("{0} - {1}", m_LayerObjects.Count, aScreen.m_Layer.m_LayerID)).transform;
+                    layerObject.ChangeParent(transform, true);
+                    m_LayerObjects.Add(aScreen.m_Layer.m_LayerID, layerObject);
                 }
 
                 aScreen.m_UIScreen.transform.ChangeParent(m_LayerObjects[aScreen.m_Layer.m_LayerID], true);
