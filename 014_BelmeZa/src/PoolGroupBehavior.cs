@@ -151,19 +151,19 @@ namespace BelmeZa
         /// <summary>
         /// Gets the instance.
         /// </summary>
-        /// <param name='aType'>
-        /// A type.
+        /// <param name='aPrefab'>
+        /// A prefab.
         /// </param>
-        public GameObject GetInstance(RData aType, Transform aParent = null)
+        public GameObject GetInstance(RData aPrefab, Transform aParent = null)
         {
-            return GetInstance(aType, Vector3.zero, Quaternion.identity, Vector3.zero, aParent);
+            return GetInstance(aPrefab, Vector3.zero, Quaternion.identity, Vector3.zero, aParent);
         }
 
         /// <summary>
         /// Gets the instance.
         /// </summary>
-        /// <param name='aType'>
-        /// A type.
+        /// <param name='aPrefab'>
+        /// A prefab.
         /// </param>
         /// <param name='aPosition'>
         /// A position.
@@ -171,16 +171,16 @@ namespace BelmeZa
         /// <param name='aRotation'>
         /// A rotation.
         /// </param>
-        public GameObject GetInstance(RData aType, Vector3 aPosition, Quaternion aRotation, Transform aParent = null)
+        public GameObject GetInstance(RData aPrefab, Vector3 aPosition, Quaternion aRotation, Transform aParent = null)
         {
-            return GetInstance(aType, aPosition, aRotation, Vector3.zero, aParent);
+            return GetInstance(aPrefab, aPosition, aRotation, Vector3.zero, aParent);
         }
 
         /// <summary>
         /// Gets the instance.
         /// </summary>
-        /// <param name='aType'>
-        /// A type.
+        /// <param name='aPrefab'>
+        /// A prefab.
         /// </param>
         /// <param name='aPosition'>
         /// A position.
@@ -191,10 +191,10 @@ namespace BelmeZa
         /// <param name='aScale'>
         /// A scale.
         /// </param>
-        public GameObject GetInstance(RData aType, Vector3 aPosition, Quaternion aRotation, Vector3 aScale, Transform aParent = null)
+        public GameObject GetInstance(RData aPrefab, Vector3 aPosition, Quaternion aRotation, Vector3 aScale, Transform aParent = null)
         {
             // Uses the prefab data as the pool id, matching the id used by AddPool(RData).
-            return m_PoolGroup.GetInstance(aType, aPosition, aRotation, aScale, aParent);
+            return m_PoolGroup.GetInstance(aPrefab, aPosition, aRotation, aScale, aParent);
         }
 
         /// <summary>
@@ -211,15 +211,15 @@ namespace BelmeZa
         /// <summary>
         /// Releases the instance.
         /// </summary>
-        /// <param name='aType'>
-        /// A type.
+        /// <param name='aPrefab'>
+        /// A prefab.
         /// </param>
         /// <param name='aInstance'>
         /// A instance.
         /// </param>
-        public void ReleaseInstance(RData aType, GameObject aInstance)
+        public void ReleaseInstance(RData aPrefab, GameObject aInstance)
         {
-            m_PoolGroup.ReleaseInstance(aType, aInstance);
+            m_PoolGroup.ReleaseInstance(aPrefab, aInstance);
         }
 
         /// <summary>
