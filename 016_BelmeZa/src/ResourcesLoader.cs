@@ -1483,11 +1483,11 @@ else
 		/// <summary>
 		/// Arg the name if a streamed level.
 		/// </summary>
-		private IEnumerator LoadStreamedLevel(RData aStreamedName)
+		private IEnumerator LoadStreamedLevel(RData aStreamedLevel)
 		{
 			// The streamed scene is opened under its tagged key, with the version taken from the
 			// main bundle entry.
-			WWW www = OpenBundle(m_ResourcesInfos[aStreamedName] + STREAMED_SCENE_TAG, m_BundlesInfo[m_ResourcesInfos[aStreamedName]].m_Version);
+			WWW www = OpenBundle(m_ResourcesInfos[aStreamedLevel] + STREAMED_SCENE_TAG, m_BundlesInfo[m_ResourcesInfos[aStreamedLevel]].m_Version);
 			yield return www;
 			if (!string.IsNullOrEmpty(www.error) || !www.isDone)
 			{
@@ -1497,9 +1497,9 @@ else
 
 			AssetBundle streamedBundle = www.assetBundle;
 			
-			yield return SceneManager.LoadSceneAsync(aStreamedName.name);
+			yield return SceneManager.LoadSceneAsync(aStreamedLevel.name);
 
-			CloseBundle(m_ResourcesInfos[aStreamedName] + STREAMED_SCENE_TAG);
+			CloseBundle(m_ResourcesInfos[aStreamedLevel] + STREAMED_SCENE_TAG);
 		}
 
 		/// <summary>
