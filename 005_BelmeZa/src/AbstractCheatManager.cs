@@ -490,11 +490,11 @@ namespace BelmeZa
         /// <returns>Return true if it's a valid property</returns>
         protected virtual bool PropertyCheatValidity(MethodCheat aPropertyCheat)
         {
-            var methode = aPropertyCheat.m_Get;
+            var getter = aPropertyCheat.m_Get;
 
-            if (!ParameterIsTypeOf(methode.ReturnType))
+            if (!ParameterIsTypeOf(getter.ReturnType))
             {
-                MyDebug.LogWarning(string.Concat(methode.Name, " has type invalid ", methode.ReturnType, ", int, float or string can be supported"));
+                MyDebug.LogWarning(string.Concat(getter.Name, " has type invalid ", getter.ReturnType, ", int, float or string can be supported"));
                 return false;    
             }
 
