@@ -296,14 +296,14 @@ internal class SaveManager : MonoSingleton<SaveManager>
                         {
                             // On any other cloud error, the local save is read with an empty key
                             // and the local storage's own user name is kept.
-                            string text = this.m_LocalStorage.m_LegoIDUserName;
+                            string localUserName = this.m_LocalStorage.m_LegoIDUserName;
                             localData = this.m_LocalStorage.ReadSync(string.Empty);
                             if (localData == null)
                             {
                                 localData = this.m_LocalStorage.ReadSync(LocalStorage.GUEST_SAVE_ID);
-                                text = LocalStorage.GUEST_SAVE_ID;
+                                localUserName = LocalStorage.GUEST_SAVE_ID;
                             }
-                            loadedSaveGameData = this.LoadLocalSaveGame(localData, text);
+                            loadedSaveGameData = this.LoadLocalSaveGame(localData, localUserName);
                         }
                         // The guest save is removed only when no account-bound local save exists
                         // yet; the save that follows the load writes the merged data back locally.
@@ -496,17 +496,17 @@ internal class SaveManager : MonoSingleton<SaveManager>
     /// </summary>
     private void Update2016SaveData(SaveGameData aSaveGameData)
     {
-        int num = 0;
+        int highestCompletedMissionOrder = 0;
         if (aSaveGameData.m_ProgressionData.m_UnlockCharacter.Contains(EKnightType.Axl))
         {
-            num = 3;
+            highestCompletedMissionOrder = 3;
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 34;
             aSaveGameData.m_WorldMapFortrexPosition = this.m_Fortrex_Mission_1_3_Pos;
             OnboardingManager.Instance.m_ShowPopupTransitionKnighton = true;
         }
         else if (aSaveGameData.m_ProgressionData.m_CompletedMissionIdList.Contains(6))
         {
-            num = 1;
+            highestCompletedMissionOrder = 1;
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 24;
             aSaveGameData.m_WorldMapFortrexPosition = this.m_Fortrex_Mission_1_2_Pos;
             OnboardingManager.Instance.m_ShowPopupTransitionAxl = true;
@@ -516,7 +516,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
             aSaveGameData.m_WorldMapFortrexPosition = this.m_Fortrex_Mission_1_0_Pos;
         }
         AnalyticsManager.OncePerSessionAnalytics.Log2016VersionPlayedTime();
-        aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = num;
+        aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = highestCompletedMissionOrder;
         aSaveGameData.m_ProgressionData.m_ChallengeSaveList.Clear();
         aSaveGameData.m_ProgressionData.m_CompletedMissionIdList.Clear();
         aSaveGameData.m_ProgressionData.m_ChallengeRewardCompletionSaveList.Clear();
@@ -539,10 +539,10 @@ internal class SaveManager : MonoSingleton<SaveManager>
             ShopProgressionData shopProgressionData = new ShopProgressionData();
             shopProgressionData.m_HaveNewInventory = true;
             MechShopData mechShopData = (eShopDataMapper.GetValue(EShopType.MechBlueprintShop).target as MechShopData);
-            int num2 = mechShopData.m_MechShopItemData.Length;
+            int mechItemCount = mechShopData.m_MechShopItemData.Length;
             for (int j = 0; j < shopProgressionData.m_ItemsProgression.Count; j++)
             {
-                shopProgressionData.m_ItemsProgression[j].m_ItemIndex = UnityEngine.Random.Range(0, num2 - 1);
+                shopProgressionData.m_ItemsProgression[j].m_ItemIndex = UnityEngine.Random.Range(0, mechItemCount - 1);
                 shopProgressionData.m_ItemsProgression[j].m_Owned = false;
             }
             aSaveGameData.m_ShopProgressionData[3] = shopProgressionData;
@@ -595,14 +595,14 @@ internal class SaveManager : MonoSingleton<SaveManager>
             List<EquipmentData> equipmentData = equipmentKnightData[i].m_EquipmentData;
             for (int j = 0; j < equipmentData.Count; j++)
             {
-                bool flag = equipmentKnightData[i].m_KnightType >= 6;
+                bool isMech = equipmentKnightData[i].m_KnightType >= 6;
                 int level = equipmentData[j].m_Level;
-                int num = (!flag) ? Mathf.CeilToInt(level / 5f) : Mathf.CeilToInt(level / 6f);
-                equipmentData[j].m_Level = num;
-                int num2 = (!flag) ? ((level - 1) % 5) : ((level - 1) % 6);
-                if (num2 > 0)
+                int tier = (!isMech) ? Mathf.CeilToInt(level / 5f) : Mathf.CeilToInt(level / 6f);
+                equipmentData[j].m_Level = tier;
+                int leftover = (!isMech) ? ((level - 1) % 5) : ((level - 1) % 6);
+                if (leftover > 0)
                 {
-                    this.GiveSpecificEquipmentLevelProgression(num2, level, (EKnightType)equipmentKnightData[i].m_KnightType, (EBlueprintEquipmentSlotType)j, aSaveData);
+                    this.GiveSpecificEquipmentLevelProgression(leftover, level, (EKnightType)equipmentKnightData[i].m_KnightType, (EBlueprintEquipmentSlotType)j, aSaveData);
                 }
             }
         }
@@ -707,19 +707,19 @@ internal class SaveManager : MonoSingleton<SaveManager>
             aSaveGameData.m_ProgressionData.m_UnlockCharacter.Add(aKnightType);
             if (aSaveGameData.m_ProgressionData.m_EquipmentProgression.m_EquipmentKnightData.FindIndex((EquipmentProgressionKnightData knightEquipementData) => knightEquipementData.m_KnightType == (int)aKnightType) == -1)
             {
-                EquipmentProgressionKnightData item = new EquipmentProgressionKnightData
+                EquipmentProgressionKnightData newEquipmentKnightData = new EquipmentProgressionKnightData
                 {
                     m_KnightType = (int)aKnightType
                 };
-                aSaveGameData.m_ProgressionData.m_EquipmentProgression.m_EquipmentKnightData.Add(item);
+                aSaveGameData.m_ProgressionData.m_EquipmentProgression.m_EquipmentKnightData.Add(newEquipmentKnightData);
             }
             if (aSaveGameData.m_ProgressionData.m_GarageProgression.m_VehicleProgression.FindIndex((VehicleProgressionSaveData vehiculeData) => vehiculeData.m_Knight == aKnightType) == -1)
             {
-                VehicleProgressionSaveData item2 = new VehicleProgressionSaveData
+                VehicleProgressionSaveData newVehicleProgression = new VehicleProgressionSaveData
                 {
                     m_Knight = aKnightType
                 };
-                aSaveGameData.m_ProgressionData.m_GarageProgression.m_VehicleProgression.Add(item2);
+                aSaveGameData.m_ProgressionData.m_GarageProgression.m_VehicleProgression.Add(newVehicleProgression);
             }
         }
     }
@@ -731,33 +731,33 @@ internal class SaveManager : MonoSingleton<SaveManager>
     /// </summary>
     private void GiveSpecificEquipmentLevelProgression(int aLeftover, int aSavedLevel, EKnightType aKnightType, EBlueprintEquipmentSlotType aSlotType, SaveGameData aSaveData)
     {
-        bool flag = (int)aKnightType >= 6;
-        float num = aLeftover / ((!flag) ? 4f : 5f);
-        int num2 = Mathf.CeilToInt(aSavedLevel / ((!flag) ? 5f : 6f));
-        num2 = ((!flag) ? Math.Min(6, num2) : Math.Min(3, num2));
+        bool isMech = (int)aKnightType >= 6;
+        float refundRatio = aLeftover / ((!isMech) ? 4f : 5f);
+        int tier = Mathf.CeilToInt(aSavedLevel / ((!isMech) ? 5f : 6f));
+        tier = ((!isMech) ? Math.Min(6, tier) : Math.Min(3, tier));
         EquipmentProgressionTable progressionTableBySlotType = ProgressionManager.EquipmentProgressionManager.GetProgressionTableBySlotType(aSlotType, aKnightType);
-        ItemProgressionEntry itemProgressionEntry = progressionTableBySlotType[num2];
+        ItemProgressionEntry itemProgressionEntry = progressionTableBySlotType[tier];
         int blueprintCost = itemProgressionEntry.BlueprintCost;
-        int num3 = Mathf.CeilToInt(num * blueprintCost);
-        num3 = Math.Min(num3, blueprintCost);
+        int blueprintCount = Mathf.CeilToInt(refundRatio * blueprintCost);
+        blueprintCount = Math.Min(blueprintCount, blueprintCost);
         // The mech table is searched after the knight table, so a match in the mech table wins.
-        string text = this.FindBlueprintIDToGive(aKnightType, aSlotType);
+        string blueprintId = this.FindBlueprintIDToGive(aKnightType, aSlotType);
         List<BlueprintData> earnedBlueprintList = aSaveData.m_InventoryData.m_EarnedBlueprintList;
-        bool flag2 = false;
+        bool isBlueprintFound = false;
         for (int i = 0; i < earnedBlueprintList.Count; i++)
         {
-            if (earnedBlueprintList[i].m_BlueprintId == text)
+            if (earnedBlueprintList[i].m_BlueprintId == blueprintId)
             {
-                aSaveData.m_InventoryData.m_EarnedBlueprintList[i].m_StackCount += (uint)num3;
-                flag2 = true;
+                aSaveData.m_InventoryData.m_EarnedBlueprintList[i].m_StackCount += (uint)blueprintCount;
+                isBlueprintFound = true;
                 break;
             }
         }
-        if (!flag2)
+        if (!isBlueprintFound)
         {
             BlueprintData blueprintData = new BlueprintData();
-            blueprintData.m_BlueprintId = text;
-            blueprintData.m_StackCount = (uint)num3;
+            blueprintData.m_BlueprintId = blueprintId;
+            blueprintData.m_StackCount = (uint)blueprintCount;
             aSaveData.m_InventoryData.m_EarnedBlueprintList.Add(blueprintData);
         }
     }
