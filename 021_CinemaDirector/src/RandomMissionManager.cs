@@ -74,16 +74,16 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 		// Picks the zone whose spawn point lies nearest to the Fortrex. Squared distance keeps the
 		// ordering without a square root. With no spawn points the result stays Knightonia.
 		Vector3 position = MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position;
-		float num = float.PositiveInfinity;
+		float nearestSqrDistance = float.PositiveInfinity;
 		EZone result = EZone.Knightonia;
 		for (int i = 0; i < m_RandomSpawns.Length; i++)
 		{
 			for (int j = 0; j < m_RandomSpawns[i].spawnpoint.Length; j++)
 			{
-				float num2 = Vector3.SqrMagnitude(position - m_RandomSpawns[i].spawnpoint[j].position);
-				if (num2 < num)
+				float sqrDistance = Vector3.SqrMagnitude(position - m_RandomSpawns[i].spawnpoint[j].position);
+				if (sqrDistance < nearestSqrDistance)
 				{
-					num = num2;
+					nearestSqrDistance = sqrDistance;
 					result = m_RandomSpawns[i].zone;
 				}
 			}
@@ -153,27 +153,27 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 
 	private EBattleType ConvertBattleType(ERandomMissionDifficulty aType)
 	{
-		EBattleType bronze = EBattleType.EASY;
+		EBattleType battleType = EBattleType.EASY;
 		switch (aType)
 		{
 		case ERandomMissionDifficulty.Bronze:
-			bronze = EBattleType.EASY;
+			battleType = EBattleType.EASY;
 			m_Challenge.m_Rarity = EChallengeRarity.BRONZE;
 			break;
 		case ERandomMissionDifficulty.Silver:
-			bronze = EBattleType.REGULAR;
+			battleType = EBattleType.REGULAR;
 			m_Challenge.m_Rarity = EChallengeRarity.SILVER;
 			break;
 		case ERandomMissionDifficulty.Gold:
-			bronze = EBattleType.HARD;
+			battleType = EBattleType.HARD;
 			m_Challenge.m_Rarity = EChallengeRarity.GOLD;
 			break;
 		default:
-			bronze = EBattleType.EASY;
+			battleType = EBattleType.EASY;
 			m_Challenge.m_Rarity = EChallengeRarity.BRONZE;
 			break;
 		}
-		return bronze;
+		return battleType;
 	}
 
 	private Transform GetRandomSpawnPoint(EZone aZone, ref int aIndex)
@@ -183,9 +183,9 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 			if (m_RandomSpawns[i].zone == aZone)
 			{
 				// Records which spawn point was drawn so GetSpawnPoint can find it again by index.
-				int num = UnityEngine.Random.Range(0, m_RandomSpawns[i].spawnpoint.Length);
-				aIndex = num;
-				return m_RandomSpawns[i].spawnpoint[num];
+				int spawnPointIndex = UnityEngine.Random.Range(0, m_RandomSpawns[i].spawnpoint.Length);
+				aIndex = spawnPointIndex;
+				return m_RandomSpawns[i].spawnpoint[spawnPointIndex];
 			}
 		}
 		return null;
@@ -295,80 +295,80 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 	private List<CombatZoneConfig> GenerateCombatZoneConfig(RandomBattleData aRandomBattle)
 	{
 		List<EnemySpawn> listOfAvailableEnemies = GetListOfAvailableEnemies(aRandomBattle);
-		List<CombatZoneConfig> list = new List<CombatZoneConfig>();
+		List<CombatZoneConfig> combatZoneConfigList = new List<CombatZoneConfig>();
 		// Unity's int Random.Range excludes Max, so the zone count runs from Min to Max-1. With
 		// Min 2 and Max 4 this gives 2 or 3 zones. If Max equals Min, the result is Min. A count
 		// of 0 makes GetMiniBossEnemy index an empty list.
-		int num = UnityEngine.Random.Range((int)aRandomBattle.CombatZonesCount.Min, (int)aRandomBattle.CombatZonesCount.Max);
-		for (int i = 0; i < num; i++)
+		int combatZoneCount = UnityEngine.Random.Range((int)aRandomBattle.CombatZonesCount.Min, (int)aRandomBattle.CombatZonesCount.Max);
+		for (int i = 0; i < combatZoneCount; i++)
 		{
-			if (i == num - 1)
+			if (i == combatZoneCount - 1)
 			{
-				list.Add(GenerateCombatTileConfig(aRandomBattle, listOfAvailableEnemies, true));
+				combatZoneConfigList.Add(GenerateCombatTileConfig(aRandomBattle, listOfAvailableEnemies, true));
 			}
 			else
 			{
-				list.Add(GenerateCombatTileConfig(aRandomBattle, listOfAvailableEnemies));
+				combatZoneConfigList.Add(GenerateCombatTileConfig(aRandomBattle, listOfAvailableEnemies));
 			}
-			CombatZoneConfig combatZoneConfig = list[list.Count - 1];
+			CombatZoneConfig combatZoneConfig = combatZoneConfigList[combatZoneConfigList.Count - 1];
 			combatZoneConfig.m_MusicToPlay = aRandomBattle.m_CommonRandomBattleData.m_MusicToPlayDuringBattle;
 			combatZoneConfig.m_MusicToPlayBetweenBattle = aRandomBattle.m_CommonRandomBattleData.m_MusicToPlayBetweenBattle;
 		}
-		return list;
+		return combatZoneConfigList;
 	}
 
 	private List<EnemySpawn> GetListOfAvailableEnemies(RandomBattleData aRandomBattle)
 	{
-		List<EnemySpawn> list = new List<EnemySpawn>(6);
+		List<EnemySpawn> availableEnemies = new List<EnemySpawn>(6);
 		List<EnemySpawn> enemyAvailableSpawnAroundPlayer = GetEnemyAvailableSpawnAroundPlayer(aRandomBattle.m_CommonRandomBattleData.m_EnemyAvailableForFight);
 		List<EnemySpawn> enemyAvailableSpawnInSpawnPoint = GetEnemyAvailableSpawnInSpawnPoint(aRandomBattle.m_CommonRandomBattleData.m_EnemyAvailableForFight);
 		// Stops at 6 enemies or when both pools are empty. Each pass draws from both pools. An
 		// enemy drawn from one pool is removed from both, so no enemy appears twice. A single pass
 		// can add two entries, so the list can reach 7.
-		while (list.Count < 6 && (enemyAvailableSpawnAroundPlayer.Count > 0 || enemyAvailableSpawnInSpawnPoint.Count > 0))
+		while (availableEnemies.Count < 6 && (enemyAvailableSpawnAroundPlayer.Count > 0 || enemyAvailableSpawnInSpawnPoint.Count > 0))
 		{
 			EnemySpawn randomEnemy = GetRandomEnemy(enemyAvailableSpawnAroundPlayer);
 			if (randomEnemy != null)
 			{
 				enemyAvailableSpawnAroundPlayer.Remove(randomEnemy);
 				enemyAvailableSpawnInSpawnPoint.Remove(randomEnemy);
-				list.Add(randomEnemy);
+				availableEnemies.Add(randomEnemy);
 			}
 			randomEnemy = GetRandomEnemy(enemyAvailableSpawnInSpawnPoint);
 			if (randomEnemy != null)
 			{
 				enemyAvailableSpawnAroundPlayer.Remove(randomEnemy);
 				enemyAvailableSpawnInSpawnPoint.Remove(randomEnemy);
-				list.Add(randomEnemy);
+				availableEnemies.Add(randomEnemy);
 			}
 		}
-		return list;
+		return availableEnemies;
 	}
 
 	private List<EnemySpawn> GetEnemyAvailableSpawnAroundPlayer(List<EnemySpawn> aEnemyList)
 	{
-		List<EnemySpawn> list = new List<EnemySpawn>();
+		List<EnemySpawn> enemiesAroundPlayer = new List<EnemySpawn>();
 		for (int i = 0; i < aEnemyList.Count; i++)
 		{
 			if (aEnemyList[i].CanSpawnArroundPlayer)
 			{
-				list.Add(aEnemyList[i]);
+				enemiesAroundPlayer.Add(aEnemyList[i]);
 			}
 		}
-		return list;
+		return enemiesAroundPlayer;
 	}
 
 	private List<EnemySpawn> GetEnemyAvailableSpawnInSpawnPoint(List<EnemySpawn> aEnemyList)
 	{
-		List<EnemySpawn> list = new List<EnemySpawn>();
+		List<EnemySpawn> enemiesInSpawnPoint = new List<EnemySpawn>();
 		for (int i = 0; i < aEnemyList.Count; i++)
 		{
 			if (aEnemyList[i].CanSpawnInSpawnPoint)
 			{
-				list.Add(aEnemyList[i]);
+				enemiesInSpawnPoint.Add(aEnemyList[i]);
 			}
 		}
-		return list;
+		return enemiesInSpawnPoint;
 	}
 
 	/// <summary>
@@ -378,19 +378,19 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 	/// </summary>
 	private EnemySpawn GetRandomEnemy(List<EnemySpawn> aEnemyList)
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float totalProbability = 0f;
+		float cumulativeProbability = 0f;
 		for (int i = 0; i < aEnemyList.Count; i++)
 		{
-			num += aEnemyList[i].Probability;
+			totalProbability += aEnemyList[i].Probability;
 		}
 		// The float Range can return the total itself. The >= test on the last running sum still
 		// catches it.
-		float num3 = UnityEngine.Random.Range(0f, num);
+		float roll = UnityEngine.Random.Range(0f, totalProbability);
 		for (int i = 0; i < aEnemyList.Count; i++)
 		{
-			num2 += aEnemyList[i].Probability;
-			if (num2 >= num3)
+			cumulativeProbability += aEnemyList[i].Probability;
+			if (cumulativeProbability >= roll)
 			{
 				return aEnemyList[i];
 			}
@@ -401,7 +401,7 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 	/// <summary>
 	/// Reads the enemy the last zone ends on. That is the first entry of its last wave when the
 	/// wave uses spawn points, the first around-player enemy otherwise, or the first initial enemy
-	/// when the zone has no waves. For the elite wave, this is the mini-boss chosen at line 424.
+	/// when the zone has no waves. For the elite wave, this is the mini-boss chosen in GenerateEliteEnemyWave.
 	/// </summary>
 	private EEnemy GetMiniBossEnemy(List<CombatZoneConfig> aCombatZoneConfig)
 	{
@@ -424,14 +424,14 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 	{
 		CombatZoneConfig combatZoneConfig = new CombatZoneConfig();
 		GenerateInitialEnemySpawn(aRandomBattle, aAvailableEnemyList, combatZoneConfig);
-		// Integer Range excludes Max, so a zone gets Min to Max-1 waves. Line 397 needs at least
-		// one wave, or it indexes an empty list.
-		int num = UnityEngine.Random.Range((int)aRandomBattle.EnemyWaveSpawn.Min, (int)aRandomBattle.EnemyWaveSpawn.Max);
-		for (int i = 0; i < num; i++)
+		// Integer Range excludes Max, so a zone gets Min to Max-1 waves. The last-wave line below
+		// needs at least one wave, or it indexes an empty list.
+		int waveCount = UnityEngine.Random.Range((int)aRandomBattle.EnemyWaveSpawn.Min, (int)aRandomBattle.EnemyWaveSpawn.Max);
+		for (int i = 0; i < waveCount; i++)
 		{
 			// The elite wave replaces only the final wave of the final zone, and only when
 			// mini-bosses are configured. Otherwise that slot stays a normal wave.
-			if (i == num - 1 && aRandomBattle.MiniBossEnemy.Count > 0 && aEnd)
+			if (i == waveCount - 1 && aRandomBattle.MiniBossEnemy.Count > 0 && aEnd)
 			{
 				combatZoneConfig.m_EnemyWaveList.Add(GenerateEliteEnemyWave(aRandomBattle, aAvailableEnemyList, combatZoneConfig));
 			}
@@ -450,9 +450,9 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 	{
 		// Integer Range excludes Max. Every initial enemy is drawn from the full available list.
 		// An empty list yields EEnemy.NONE entries.
-		int num = UnityEngine.Random.Range((int)aRandomBattle.InitialEnemySpawn.Min, (int)aRandomBattle.InitialEnemySpawn.Max);
-		aCombatTile.m_InitialEnemyList = new List<EEnemy>(num);
-		for (int i = 0; i < num; i++)
+		int initialEnemyCount = UnityEngine.Random.Range((int)aRandomBattle.InitialEnemySpawn.Min, (int)aRandomBattle.InitialEnemySpawn.Max);
+		aCombatTile.m_InitialEnemyList = new List<EEnemy>(initialEnemyCount);
+		for (int i = 0; i < initialEnemyCount; i++)
 		{
 			EEnemy randomEnemyToSpawn = GetRandomEnemyToSpawn(aEnemyAvailableForFight);
 			aCombatTile.m_InitialEnemyList.Add(randomEnemyToSpawn);
@@ -474,14 +474,14 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 		EnemySpawnData enemySpawnData = enemyWave.EnemyInfo[0];
 		enemySpawnData.IsElite = true;
 		enemySpawnData.Enemy = GetRandomMinibossEnemy(aRandomBattle.MiniBossEnemy);
-		Range miniBossEliteHealthBonusPercent = MonoSingleton<EnemyConfigManager>.Instance.MiniBossEliteHealthBonusPercent;
+		Range eliteBonusPercentRange = MonoSingleton<EnemyConfigManager>.Instance.MiniBossEliteHealthBonusPercent;
 		// The float Range includes both ends. Each elite bonus is drawn on its own from the
 		// EnemyConfigManager ranges.
-		enemySpawnData.EliteHealthBonusPercent = UnityEngine.Random.Range(miniBossEliteHealthBonusPercent.Min, miniBossEliteHealthBonusPercent.Max);
-		miniBossEliteHealthBonusPercent = MonoSingleton<EnemyConfigManager>.Instance.MiniBossEliteAttackBonusPercent;
-		enemySpawnData.EliteAttackBonusPercent = UnityEngine.Random.Range(miniBossEliteHealthBonusPercent.Min, miniBossEliteHealthBonusPercent.Max);
-		miniBossEliteHealthBonusPercent = MonoSingleton<EnemyConfigManager>.Instance.MiniBossEliteSizeBonusPercent;
-		enemySpawnData.EliteSizeBonusPercent = UnityEngine.Random.Range(miniBossEliteHealthBonusPercent.Min, miniBossEliteHealthBonusPercent.Max);
+		enemySpawnData.EliteHealthBonusPercent = UnityEngine.Random.Range(eliteBonusPercentRange.Min, eliteBonusPercentRange.Max);
+		eliteBonusPercentRange = MonoSingleton<EnemyConfigManager>.Instance.MiniBossEliteAttackBonusPercent;
+		enemySpawnData.EliteAttackBonusPercent = UnityEngine.Random.Range(eliteBonusPercentRange.Min, eliteBonusPercentRange.Max);
+		eliteBonusPercentRange = MonoSingleton<EnemyConfigManager>.Instance.MiniBossEliteSizeBonusPercent;
+		enemySpawnData.EliteSizeBonusPercent = UnityEngine.Random.Range(eliteBonusPercentRange.Min, eliteBonusPercentRange.Max);
 		return enemyWave;
 	}
 
@@ -520,21 +520,21 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 
 	private void GenerateSpawnInSpawnPointWave(RandomBattleData aRandomBattle, EnemyWave aWave, CombatZoneConfig aCombatTile, List<EnemySpawn> aEnemyAvailable)
 	{
-		List<EnemySpawn> list = new List<EnemySpawn>(aEnemyAvailable);
-		int num = UnityEngine.Random.Range((int)aRandomBattle.EnemyQuantityToSpawn.Min, (int)aRandomBattle.EnemyQuantityToSpawn.Max);
-		aWave.QuantityToSpawn = num;
-		// Spawn point indices come from 0..num-1 with no repeats. Each one drawn is removed, so
-		// every enemy in the wave gets a distinct index. With num 3 the indices are a shuffle of
-		// 0, 1 and 2.
-		List<int> list2 = Enumerable.Range(0, num).ToList();
-		for (int i = 0; i < num; i++)
+		List<EnemySpawn> enemyPool = new List<EnemySpawn>(aEnemyAvailable);
+		int quantityToSpawn = UnityEngine.Random.Range((int)aRandomBattle.EnemyQuantityToSpawn.Min, (int)aRandomBattle.EnemyQuantityToSpawn.Max);
+		aWave.QuantityToSpawn = quantityToSpawn;
+		// Spawn point indices come from 0..quantityToSpawn-1 with no repeats. Each one drawn is
+		// removed, so every enemy in the wave gets a distinct index. With quantityToSpawn 3 the
+		// indices are a shuffle of 0, 1 and 2.
+		List<int> freeSpawnPointIndices = Enumerable.Range(0, quantityToSpawn).ToList();
+		for (int i = 0; i < quantityToSpawn; i++)
 		{
-			EEnemy randomEnemyToSpawn = GetRandomEnemyToSpawn(list);
+			EEnemy randomEnemyToSpawn = GetRandomEnemyToSpawn(enemyPool);
 			EnemySpawnData enemySpawnData = new EnemySpawnData();
 			enemySpawnData.Enemy = randomEnemyToSpawn;
-			enemySpawnData.SpawnPointToUse = list2[UnityEngine.Random.Range(0, list2.Count)];
+			enemySpawnData.SpawnPointToUse = freeSpawnPointIndices[UnityEngine.Random.Range(0, freeSpawnPointIndices.Count)];
 			aWave.EnemyInfo.Add(enemySpawnData);
-			list2.Remove(enemySpawnData.SpawnPointToUse);
+			freeSpawnPointIndices.Remove(enemySpawnData.SpawnPointToUse);
 		}
 	}
 
@@ -551,15 +551,15 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 
 	private void GenerateSpawnAroundPlayerWave(RandomBattleData aRandomBattle, EnemyWave aWave, List<EnemySpawn> aEnemyAvailable)
 	{
-		List<EnemySpawn> list = new List<EnemySpawn>(aEnemyAvailable);
-		int num = UnityEngine.Random.Range((int)aRandomBattle.EnemyQuantityToSpawn.Min, (int)aRandomBattle.EnemyQuantityToSpawn.Max);
+		List<EnemySpawn> enemyPool = new List<EnemySpawn>(aEnemyAvailable);
+		int quantityToSpawn = UnityEngine.Random.Range((int)aRandomBattle.EnemyQuantityToSpawn.Min, (int)aRandomBattle.EnemyQuantityToSpawn.Max);
 		// Both radius bounds are cast to int before the draw, so the radius is a whole number
 		// below Max.
 		aWave.SpawnRadius = UnityEngine.Random.Range((int)aRandomBattle.EnemySpawnRadius.Min, (int)aRandomBattle.EnemySpawnRadius.Max);
 		aWave.EnemyToSpawnAroundPlayer = new List<EEnemy>();
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < quantityToSpawn; i++)
 		{
-			EEnemy randomEnemyToSpawn = GetRandomEnemyToSpawn(list);
+			EEnemy randomEnemyToSpawn = GetRandomEnemyToSpawn(enemyPool);
 			aWave.EnemyToSpawnAroundPlayer.Add(randomEnemyToSpawn);
 		}
 	}
