@@ -65,7 +65,7 @@ public class QuicksandPower : Power
 
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_LoopSFX = null;
             });

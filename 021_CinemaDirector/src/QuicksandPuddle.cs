@@ -46,7 +46,7 @@ public class QuicksandPuddle : MonoBehaviour, IPoolableObject
         {
             // Clearing the field when the sound ends keeps Uninit from stopping or fading an audio
             // object that has finished.
-            m_SpawnSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_SpawnSFX = null; });
+            m_SpawnSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_SpawnSFX = null; });
         }
     }
 

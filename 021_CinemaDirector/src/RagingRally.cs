@@ -128,7 +128,7 @@ public class RagingRallyHealingParticules : UnityBehaviour, IPoolableObject
 
         // Play Sound on hit
         m_AudioObj = GameAudioManager.Instance.Play3DSoundWithParent(m_SFXToPlay, transform, 1f, 0f);
-        if (m_AudioObj != null) { m_AudioObj.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_AudioObj = null; }); }
+        if (m_AudioObj != null) { m_AudioObj.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_AudioObj = null; }); }
 
         if (OnMoveEnd != null)
         {

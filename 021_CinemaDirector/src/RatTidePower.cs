@@ -172,7 +172,7 @@ public class RatTidePower : Power
         if (Time.time >= m_LastTimeSqueakSFXPlayed + m_TypedPowerData.m_MinTimeBetweenSqueakSFX)
         {
             AudioObject audioObj = GameAudioManager.Instance.Play3DSoundWithParent(POWER_SQUEAK_SFX, aGO.transform);
-            audioObj.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            audioObj.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 audioObj = null;
             });

@@ -162,7 +162,7 @@ public class RavagingRotPower : Power
 		{
 			// The reference is cleared when the loop sound finishes, so ManagePowerDone does not
 			// stop a finished sound.
-			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+			m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
 		}
 
 		int l_AppleNum = 0;

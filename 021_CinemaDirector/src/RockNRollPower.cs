@@ -65,7 +65,7 @@ public class RockNRollPower : Power {
 		if(m_LoopSFX != null) {
 			// The reference is cleared when the solo ends on its own, so ManagePowerDone does not
 			// stop a finished sound.
-			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) {
+			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) {
 				m_LoopSFX = null;
 			});
 		}

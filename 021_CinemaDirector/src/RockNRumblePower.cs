@@ -39,7 +39,7 @@ public class RockNRumblePower : Power {
 		MonoSingleton<GameAudioManager>.Instance.Play3DSound(m_TypedPowerData.m_AppearSFX, m_ActivateFX.transform.position);
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_TypedPowerData.m_LoopSFX, mCaster.transform, 1.0f, 0.0f);
 		if(m_LoopSFX != null) {
-			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) {
+			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) {
 				m_LoopSFX = null;
 			});
 		}

@@ -29,7 +29,7 @@ public class RockTwisterPower : Power
 		// a finished sound.
 		if (mLoopSFX)
 		{
-			mLoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) => 
+			mLoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) => 
 				{
 					mLoopSFX = null;
 				});

@@ -186,7 +186,7 @@ public class RollingHedgehogPower : Power
             Play3DSoundWithParent(LOOP_SFX, mCaster.transform);
 
         if (m_LoopSFX != null)
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_LoopSFX = null;
             });

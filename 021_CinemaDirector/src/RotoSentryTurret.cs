@@ -171,7 +171,7 @@ public class RotoSentryTurret : MonoBehaviour, IPoolableObject
 
         // Set To Null because Play3DSoundWithParent can return null!!!
         if (m_GatlingSFX != null)
-            m_GatlingSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_GatlingSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_GatlingSFX = null;
             });

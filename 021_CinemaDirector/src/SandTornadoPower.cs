@@ -51,7 +51,7 @@ public class SandTornadoPower : Power
         {
             // Clears the field once the sound finishes, so ManagePowerDone never stops a finished
             // sound.
-            m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject)
+            m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject)
             {
                 m_LoopSFX = null;
             });

@@ -68,7 +68,7 @@ public class ScreamingShatterPower : Power
 
         if (m_LaughLoopSFX != null)
         {
-            m_LaughLoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_LaughLoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_LaughLoopSFX = null;
             });
@@ -150,7 +150,7 @@ public class ScreamingShatterPower : Power
 
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_LoopSFX = null;
             });

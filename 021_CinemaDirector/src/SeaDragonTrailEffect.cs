@@ -138,7 +138,7 @@ public class SeaDragonTrailEffect : TrailEffect
     {
         m_StepSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("SeaDragon_Footstep_SFX", transform, 1, 0);
         if (m_StepSFX != null)
-            m_StepSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject) { m_StepSFX = null; });
+            m_StepSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject) { m_StepSFX = null; });
         // Dictionary.Add throws on a duplicate key, so the same collider or FX must not be linked
         // twice.
         m_FXLinkedToTrailCollider.Add(aCollider, m_LastCreatedSingleFX);

@@ -41,7 +41,7 @@ public class SeaDragonWave : MonoBehaviour
 
         if (m_WaveSFX != null)
         {
-            m_WaveSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_WaveSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_WaveSFX = null;
             });

@@ -51,7 +51,7 @@ public class SharkAttackPower : Power
         {
             // Clears the field when the loop ends by itself, so later Stop calls skip a finished
             // sound.
-            m_LoopingSfx.SetPlayingCompleteCallback(delegate(BelmeZa.IAudioObject IAudioObject) { m_LoopingSfx = null; });
+            m_LoopingSfx.SetPlayingCompleteCallback(delegate(BelmeZa.IAudioObject aAudioObject) { m_LoopingSfx = null; });
         }
 
         m_Hitzone = m_ActivateFx.gameObject.GetComponent<SharkAttackHitzone>();

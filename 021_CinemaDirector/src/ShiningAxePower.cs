@@ -37,7 +37,7 @@ public class ShiningAxePower : Power
         m_LoopSFX = GameAudioManager.Instance.Play3DSoundWithParent(LOOP_SFX, mCaster.transform, 1f, 0f);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback(delegate(BelmeZa.IAudioObject IAudioObject) { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback(delegate(BelmeZa.IAudioObject aAudioObject) { m_LoopSFX = null; });
         }
 
         PlayingFX aura = PlayPowerFX(m_PowerData.m_AuraFX, mCaster.Position, Vector3.zero, GetDuration() + m_PowerData.m_WaitingTimeFadeParticules, GetDuration());

@@ -265,7 +265,7 @@ public class SidekickPower : Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(POWER_LOOP_SFX, 1.0f, GetDuration() - m_TypedPowerData.m_DelayBeforeSpawn - m_TypedPowerData.m_UnspawnTime + 1.0f);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_LoopSFX = null;
             });

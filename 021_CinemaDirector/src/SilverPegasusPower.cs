@@ -77,7 +77,7 @@ public class SilverPegasusPower : Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_TypedPowerData.m_LoopSFX, mCaster.transform);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_LoopSFX = null;
             });

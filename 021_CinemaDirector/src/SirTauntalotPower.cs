@@ -116,7 +116,7 @@ public class SirTauntalotPower : Power
         m_LoopSfx = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent( m_TypedPowerData.m_LoopSfx, m_Bot.transform, 1f );
         if( m_LoopSfx != null )
         {
-            m_LoopSfx.SetPlayingCompleteCallback( delegate( IAudioObject IAudioObject )
+            m_LoopSfx.SetPlayingCompleteCallback( delegate( IAudioObject aAudioObject )
             {
                 m_LoopSfx = null;
             } );

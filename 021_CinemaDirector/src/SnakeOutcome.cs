@@ -101,7 +101,7 @@ public class SnakeOutcome : ComboPowerOutcome
 		if (m_LoopSfx != null)
 		{
 			// The handle is cleared when the sound finishes, so later Stop calls are skipped.
-			m_LoopSfx.SetPlayingCompleteCallback(IAudioObject => m_LoopSfx = null);
+			m_LoopSfx.SetPlayingCompleteCallback(aAudioObject => m_LoopSfx = null);
 		}
 	}
 

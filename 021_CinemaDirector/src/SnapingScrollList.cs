@@ -173,7 +173,7 @@ public class SnapingScrollList : MonoBehaviour, IEndDragHandler, IBeginDragHandl
 
         if (m_ElementChangeSFX != null)
         {
-            m_ElementChangeSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) => {
+            m_ElementChangeSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) => {
                 m_ElementChangeSFX = null;
             });
         }

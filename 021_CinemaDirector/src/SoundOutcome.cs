@@ -42,7 +42,7 @@ public class SoundOutcome : ComboPowerOutcome
 			// The callback clears the reference when the sound finishes on its own, so
 			// ManagePhaseDone does not stop an object that has already ended.
 			m_LoopSfx.SetPlayingCompleteCallback(
-				(BelmeZa.IAudioObject IAudioObject) => 
+				(BelmeZa.IAudioObject aAudioObject) => 
 				{ 
 					m_LoopSfx = null;
 				}

@@ -48,7 +48,7 @@ public class SparrowTornadoPower : Power {
         m_LoopingSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(mTypedPowerData.m_LoopingSFX, m_SparrowTornadoFX.transform); 
         if (m_LoopingSFX != null)
         {
-            m_LoopingSFX.SetPlayingCompleteCallback(delegate (BelmeZa.IAudioObject IAudioObject) {
+            m_LoopingSFX.SetPlayingCompleteCallback(delegate (BelmeZa.IAudioObject aAudioObject) {
                 // Clears the reference once the loop finishes, so later code does not hold a
                 // finished sound.
                 m_LoopingSFX = null;

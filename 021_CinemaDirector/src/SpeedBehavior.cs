@@ -119,7 +119,7 @@ public class SpeedBehavior : ComboPowerBehavior
         {
             // The handle is cleared when the sound ends by itself, so ManagePhaseDone does not
             // stop a finished sound.
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) =>
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_LoopSfx = null;
             });

@@ -67,7 +67,7 @@ public class SpeedElixirPower : Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(LOOP_SFX, mCaster.transform);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (BelmeZa.IAudioObject IAudioObject) {
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (BelmeZa.IAudioObject aAudioObject) {
                 m_LoopSFX = null;
             });
         }

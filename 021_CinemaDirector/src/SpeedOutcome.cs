@@ -52,7 +52,7 @@ public class SpeedOutcome : ComboPowerOutcome
 
         if (m_LoopSfx != null)
         {
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) =>
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_LoopSfx = null;
             });

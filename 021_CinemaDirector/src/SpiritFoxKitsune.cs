@@ -143,7 +143,7 @@ public class SpiritFoxKitsune : UnityBehaviour, IPoolableObject
             {
                 m_HowlSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSound(ATT_SFX, transform.position, 0);
                 if (m_HowlSFX != null)
-                    m_HowlSFX.SetPlayingCompleteCallback(IAudioObject => { m_HowlSFX = null;});
+                    m_HowlSFX.SetPlayingCompleteCallback(aAudioObject => { m_HowlSFX = null;});
             }
             
             float distanceToTarget = Vector3.SqrMagnitude(transform.position - m_CurrentTarget.Position);

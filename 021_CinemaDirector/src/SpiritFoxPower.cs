@@ -46,7 +46,7 @@ public class SpiritFoxPower : Power
         // Clears the reference when the loop ends by itself, so ManagePowerDone won't stop a
         // finished sound.
         if (m_LoopSFX)
-            m_LoopSFX.SetPlayingCompleteCallback(IAudioObject => { m_LoopSFX = null;});
+            m_LoopSFX.SetPlayingCompleteCallback(aAudioObject => { m_LoopSFX = null;});
     }
 
     protected override void ManagePowerDone(bool a_IsPowerCanceled)

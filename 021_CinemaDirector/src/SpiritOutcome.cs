@@ -64,11 +64,11 @@ public class SpiritOutcome : ComboPowerOutcome
         
         if (mLoopSfx)
         {
-            mLoopSfx.SetPlayingCompleteCallback(delegate (IAudioObject AudioObject)
+            mLoopSfx.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 // Assigning the parameter changes only the local copy; mLoopSfx keeps its
                 // reference.
-                AudioObject = null;
+                aAudioObject = null;
             });
         }
 

@@ -64,7 +64,7 @@ public class SqueezeWrenchPower: Power
         {
             // Clears the handle once the loop finishes by itself, so ManagePowerDone does not stop
             // a sound that is already over.
-            m_LoopSFX.SetPlayingCompleteCallback( (IAudioObject IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback( (IAudioObject aAudioObject) =>
             {
                 m_LoopSFX = null;
             }); 

@@ -54,7 +54,7 @@ public class StrongholdOfResolutionPower : Power
         {
             // The reference is cleared when the sound finishes, so ManagePowerDone will not fade a
             // sound that has already ended.
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_LoopSFX = null;
             });

@@ -38,7 +38,7 @@ public class StunningShowmanshipPower : Power {
 		if(m_LoopSFX) {
 			// The field is cleared when the loop ends so ManagePowerDone does not stop a finished
 			// sound.
-			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => {
+			m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => {
 				m_LoopSFX = null;
 			});
 		}

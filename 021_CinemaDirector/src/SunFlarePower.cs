@@ -92,7 +92,7 @@ public class SunFlarePower : Power {
         if (mBurningEnemies.Count > 0) {
             mLoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(LOOP_SFX, 1f, 0f);
             if (mLoopSFX) {
-                mLoopSFX.SetPlayingCompleteCallback((IAudioObject) => {
+                mLoopSFX.SetPlayingCompleteCallback((aAudioObject) => {
                     mLoopSFX = null;
                 });
             }

@@ -60,7 +60,7 @@ public class SuperHeroBodyslamPower : Power
 
         // We need to remove reference to LoopSFX if it is stopped but power not ended
         if (m_LoopSFX != null)
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_LoopSFX = null;
             });

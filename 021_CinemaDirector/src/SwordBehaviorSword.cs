@@ -94,7 +94,7 @@ public class SwordBehaviorSword : MonoBehaviour, IPoolableObject
         m_LoopSFX = GameAudioManager.Instance.Play3DSound(LOOP_SFX, this.transform.position);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 this.m_LoopSFX = null;
             });

@@ -78,7 +78,7 @@ public class SwordOfStrengthAndSupremacyPower : Power
 		// Set Playing Complete Callback
 		if (m_SwordLoopingSound != null)
 		{
-			m_SwordLoopingSound.SetPlayingCompleteCallback((IAudioObject) => {
+			m_SwordLoopingSound.SetPlayingCompleteCallback((aAudioObject) => {
 				m_SwordLoopingSound = null;
 			});
 		}

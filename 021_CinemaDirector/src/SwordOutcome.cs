@@ -45,7 +45,7 @@ public class SwordOutcome : ComboPowerOutcome
         m_LoopSFX = GameAudioManager.Instance.Play3DSoundWithParent(LOOP_SFX, m_Caster.transform, 1f);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject) 
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject) 
             { 
                 m_LoopSFX = null; 
             });
