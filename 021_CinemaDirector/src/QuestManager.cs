@@ -172,16 +172,16 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 	/// </summary>
 	List<QuestData> GetAvailableQuestDataList<T>(T[] childList, bool aFilterOwnedQuest) where T : QuestData
 	{
-		List<QuestData> list = new List<QuestData>();
+		List<QuestData> availableQuests = new List<QuestData>();
 		for (int i = 0; i < childList.Length; i++)
 		{
 			QuestData data = childList[i];
 			if (!data.m_IsOwned || !aFilterOwnedQuest)
 			{
-				list.Add(data);
+				availableQuests.Add(data);
 			}
 		}
-		return list;
+		return availableQuests;
 	}
 
 	public void RefreshToastSystem()
@@ -347,16 +347,16 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 		int newIndex;
 		// The unfiltered list keeps indices stable for the tier remap; owned quests are skipped in
 		// the loop below.
-		List<QuestData> list = GetQuestDataListByType(aQuestType, false);
+		List<QuestData> questDataList = GetQuestDataListByType(aQuestType, false);
 		bool sortByTier = aQuestType == EQuestType.Master || aQuestType == EQuestType.Share;
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < questDataList.Count; i++)
 		{
 			newIndex = i;
 			if (sortByTier)
 			{
 				newIndex = GetNewIndexSortedByTier(aQuestType, i);
 			}
-			QuestData quest = list[newIndex];
+			QuestData quest = questDataList[newIndex];
 			// Collect may return an already displayed quest, because its display is decided by
 			// sort order.
 			if (quest.m_IsOwned || (quest.m_IsDisplayed && aQuestType != EQuestType.Collect))
@@ -498,7 +498,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 	void ApplyFromSaveGameDataByType(SaveGameData aSaveData, EQuestType aQuestType)
 	{
 		List<OwnedQuestData> listOwnedQuestData = GetOwnedQuestListByType(aSaveData, aQuestType);
-		List<QuestData> list = GetQuestDataListByType(aQuestType, false);
+		List<QuestData> questDataList = GetQuestDataListByType(aQuestType, false);
 		if (listOwnedQuestData != null)
 		{
 			for (int i = 0; i < listOwnedQuestData.Count; i++)
@@ -508,7 +508,7 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 				{
 					// Saved indices refer to the unfiltered per-type list, so reordering the
 					// designer arrays would change which quest receives the saved state.
-					QuestData quest = list[data.m_Index];
+					QuestData quest = questDataList[data.m_Index];
 					quest.m_IsOwned = data.m_IsOwned;
 					quest.m_IsDisplayed = data.m_IsDisplayed;
 					quest.m_HasShownToast = data.m_HasShownToast;
@@ -579,10 +579,10 @@ public class QuestManager : MonoSingleton<QuestManager>, ISavedGameDataApplicato
 	List<OwnedQuestData> SetSaveDataByQuestType(EQuestType aQuestType)
 	{
 		List<OwnedQuestData> listOwnedData = new List<OwnedQuestData>();
-		List<QuestData> list = GetQuestDataListByType(aQuestType, false);
-		for (int i = 0; i < list.Count; i++)
+		List<QuestData> questDataList = GetQuestDataListByType(aQuestType, false);
+		for (int i = 0; i < questDataList.Count; i++)
 		{
-			QuestData quest = list[i];
+			QuestData quest = questDataList[i];
 			// Only owned or displayed quests are written; any quest left out loads with its
 			// defaults.
 			if (!quest.m_IsOwned && !quest.m_IsDisplayed)

@@ -929,8 +929,8 @@ public class ScanScreensController : MonoBehaviour
                 AnalyticsManager.Instance.LogEvent(AnalyticsEvent.DisabledCamera);
 
                 // The number 9 fills the first placeholder of the localized message.
-                string text = string.Format(m_Scanner.m_InvalidCamera_Desc.Text, 9);
-                PopupManagerGame.Instance.ShowInfoPopup(m_Scanner.m_InvalidCamera_Title.Text, text, OnUnAuthorizedCameraPopupClosed);
+                string description = string.Format(m_Scanner.m_InvalidCamera_Desc.Text, 9);
+                PopupManagerGame.Instance.ShowInfoPopup(m_Scanner.m_InvalidCamera_Title.Text, description, OnUnAuthorizedCameraPopupClosed);
             }
         }
         else

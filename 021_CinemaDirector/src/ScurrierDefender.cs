@@ -74,8 +74,8 @@ public class ScurrierDefender : EnemyController
         }
         else
         {
-            float num = Vector3.Distance(this.transform.position, this.m_Target.transform.position);
-            if (num > this.m_Data.m_PiercingAttackRange)
+            float distanceToTarget = Vector3.Distance(this.transform.position, this.m_Target.transform.position);
+            if (distanceToTarget > this.m_Data.m_PiercingAttackRange)
                 this.ChangeState(CHARACTER_STATE.MOVE);
         }
     }
@@ -85,10 +85,10 @@ public class ScurrierDefender : EnemyController
         base.OnUpdateMoving();
         if (this.m_Target == null)
             return;
-        float num = Vector3.Distance(this.transform.position, this.m_Target.transform.position);
+        float distanceToTarget = Vector3.Distance(this.transform.position, this.m_Target.transform.position);
         // Moving stops once the target is in range or an attack is ready, and idle then decides
         // whether to strike.
-        if (this.CanStartPiercingAttack() || num < this.m_Data.m_PiercingAttackRange)
+        if (this.CanStartPiercingAttack() || distanceToTarget < this.m_Data.m_PiercingAttackRange)
             this.ChangeState(CHARACTER_STATE.IDLE);
     }
 

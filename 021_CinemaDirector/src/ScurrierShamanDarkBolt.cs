@@ -59,11 +59,11 @@ public class ScurrierShamanDarkBolt : Projectile
     /// </summary>
     public override void Kill()
     {
-        PlayingFX component = this.GetComponent<PlayingFX>();
-        if (component != null)
+        PlayingFX playingFX = this.GetComponent<PlayingFX>();
+        if (playingFX != null)
         {
-            component.AddToPool();
-            component = null;
+            playingFX.AddToPool();
+            playingFX = null;
         }
     }
 
@@ -77,11 +77,11 @@ public class ScurrierShamanDarkBolt : Projectile
 
     protected override void OnHit(Collider aOther)
     {
-        HitableObject component = aOther.gameObject.GetComponent<HitableObject>();
-        if (component != null)
+        HitableObject hitableObject = aOther.gameObject.GetComponent<HitableObject>();
+        if (hitableObject != null)
         {
-            component.ReceiveHit(new HitData(m_Damage, m_Thrower));
-            ApplySlowingEffect(component);
+            hitableObject.ReceiveHit(new HitData(m_Damage, m_Thrower));
+            ApplySlowingEffect(hitableObject);
         }
         // The explosion and kill happen whatever was hit, even if it was not a HitableObject.
         Explode();

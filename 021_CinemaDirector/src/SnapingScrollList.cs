@@ -385,13 +385,13 @@ public class SnapingScrollList : MonoBehaviour, IEndDragHandler, IBeginDragHandl
     {
         for (int i = m_Controller.childCount - 1; i >= 0; i--)
         {
-            GameObject obj = m_Controller.GetChild(i).gameObject;
+            GameObject child = m_Controller.GetChild(i).gameObject;
 
-            if (obj.name == PADDING_NAME)
+            if (child.name == PADDING_NAME)
             {
                 // Destroyed immediately so the child count is right when the list is filled again
                 // in the same frame.
-                GameObject.DestroyImmediate(obj);
+                GameObject.DestroyImmediate(child);
             }
         }
 
