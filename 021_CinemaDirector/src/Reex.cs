@@ -332,7 +332,7 @@ public class Reex : ForbiddenBoss
         float distance = m_Data.m_BamBamDistance;
         // Only layer 20 colliders shorten the charge; as in OnCollisionStart, this layer is used
         // for bouncing off.
-        int mask = 1 << 20;
+        int mask = 1 << LayerConstants.ARENA_LIMIT;
 
         RaycastHit terrainHit;
 
@@ -541,7 +541,7 @@ public class Reex : ForbiddenBoss
 
             // Layer 15 is checked as the hero layer; while still pathing to Roog the hero only
             // gets pushed, not damaged.
-            if ((1 << aGameObject.layer & 1 << 15) != 0) {
+            if ((1 << aGameObject.layer & 1 << LayerConstants.KNIGHT) != 0) {
 
                 KnightController knight = aGameObject.GetComponent<KnightController>();
 
@@ -558,13 +558,13 @@ public class Reex : ForbiddenBoss
                 knight.KnockBack((m_Target.transform.position - transform.position).normalized, m_Data.m_BrotherFootballKnockbackStrenght);
             }
             // Hitting a layer-20 collider ends the outward roll.
-            if ((1 << aGameObject.layer & 1 << 20) != 0) {
+            if ((1 << aGameObject.layer & 1 << LayerConstants.ARENA_LIMIT) != 0) {
 
                 Bounce();
             }
         }
 
-        if (m_VisualReference.m_BambamCollider.enabled && (1 << aGameObject.layer & 1 << 15) != 0) {
+        if (m_VisualReference.m_BambamCollider.enabled && (1 << aGameObject.layer & 1 << LayerConstants.KNIGHT) != 0) {
 
             KnightController knight = aGameObject.GetComponent<KnightController>();
             // A charge that hits repeatedly deals base damage once, then base times
@@ -810,7 +810,7 @@ public class Reex : ForbiddenBoss
     {
         // Layer 15 within 3 units; the boss's own controller is skipped so the melee never hits
         // itself.
-        var colliders = Physics.OverlapSphere(transform.position, 3f, 1 << 15);
+        var colliders = Physics.OverlapSphere(transform.position, 3f, 1 << LayerConstants.KNIGHT);
         for (int i = 0; i < colliders.Length; i++) {
             CharacterController characterController = colliders[i].GetComponent<CharacterController>();
             if (characterController != null && characterController != GetComponent<CharacterController>()) {

@@ -393,7 +393,7 @@ public class Rogul : ForbiddenBoss
 		RaycastHit hitInfo;
 		// Both the destination and the path length use the same layer-20 raycast, so the path
 		// segments end where the boss emerges.
-		int mask = 1 << 20;
+		int mask = 1 << LayerConstants.ARENA_LIMIT;
 		if(Physics.Raycast(transform.position, aDirection, out hitInfo, m_Data.m_StonePathMaxLength, mask))
 		{
 			distance = hitInfo.distance;
@@ -404,7 +404,7 @@ public class Rogul : ForbiddenBoss
 	private IEnumerator CreateStonePath(Vector3 aLaunchPosition, Vector3 aDirection, int aDamage)
 	{
 		float maxDistance = m_Data.m_StonePathMaxLength;
-		int groundMask = 1 << 20;
+		int groundMask = 1 << LayerConstants.ARENA_LIMIT;
 		RaycastHit hitInfo;
 		if(Physics.Raycast(transform.position, aDirection, out hitInfo, m_Data.m_StonePathMaxLength, groundMask))
 		{
@@ -629,7 +629,7 @@ public class Rogul : ForbiddenBoss
 		{
 			// Layer 15 is searched here, and only colliders with a KnightController take the hit
 			// and the stun.
-			Collider[] enemies = Physics.OverlapSphere(transform.position, m_Data.m_StoneCocoonShockwaveRadius, 1 << 15);
+			Collider[] enemies = Physics.OverlapSphere(transform.position, m_Data.m_StoneCocoonShockwaveRadius, 1 << LayerConstants.KNIGHT);
 			for (int i = 0; i < enemies.Length; i++)
 			{
 				KnightController mech = enemies[i].GetComponent<KnightController>();

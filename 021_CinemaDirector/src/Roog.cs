@@ -730,7 +730,7 @@ public class Roog : ForbiddenBoss
 
     private void JumpAreaDamage()
     {
-        Collider[] colliders = Physics.OverlapSphere(transform.position, m_Data.m_DeathFromAboveRadius, (1 << 15) | (1 << 16));
+        Collider[] colliders = Physics.OverlapSphere(transform.position, m_Data.m_DeathFromAboveRadius, (1 << LayerConstants.KNIGHT) | (1 << LayerConstants.ENEMY));
         for (int i = 0; i < colliders.Length; i++)
         {
             KnightController kn = colliders[i].GetComponent<KnightController>();
@@ -770,7 +770,7 @@ public class Roog : ForbiddenBoss
     private void OnCollisionStart(GameObject aGameObject)
     {
         // Knocks back players bumped on layer 15 while running to the sibling.
-        if (m_IsPathingToBrother && ((1 << aGameObject.layer) & (1 << 15)) != 0)
+        if (m_IsPathingToBrother && ((1 << aGameObject.layer) & (1 << LayerConstants.KNIGHT)) != 0)
         {
             KnightController knight = aGameObject.GetComponent<KnightController>();
             knight.KnockBack((knight.Position - transform.position).normalized, m_Data.m_PathKnockbackStrength);

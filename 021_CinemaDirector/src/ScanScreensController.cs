@@ -746,7 +746,7 @@ public class ScanScreensController : MonoBehaviour
             }
 
             // Do not spawn enemy if there is a collision on position
-            var cols = Physics.OverlapSphere(spawnPos, 1.0f, 1 << 16);
+            var cols = Physics.OverlapSphere(spawnPos, 1.0f, 1 << LayerConstants.ENEMY);
             if (cols.Length > 0)
             {
                 indexToSpawn++;

@@ -73,7 +73,7 @@ public class SpaceOutcome : ComboPowerOutcome
 		FXStartColor lStartColor = lFx.GetComponent<FXReference>().ChildFx.GetComponent<FXStartColor>();
 		lStartColor.SetColor(m_TypedData.m_ExplosionFxColorArray);
 		// Every enemy in range is hit; layer 16 is the mask used here.
-		CharacterController[] lAliveList = CombatEnemyUtil.GetEnemiesInRange(a_Position, m_TypedData.m_ProjectileHitZoneRadius, null, 1 << 16).ToArray();
+		CharacterController[] lAliveList = CombatEnemyUtil.GetEnemiesInRange(a_Position, m_TypedData.m_ProjectileHitZoneRadius, null, 1 << LayerConstants.ENEMY).ToArray();
 		
 		for (int lEnemyI = 0; lEnemyI < lAliveList.Length; lEnemyI++)
 		{

@@ -26,7 +26,7 @@ public class SpaceOutcomeProjectile : UnityBehaviour, IPoolableObject
 		// Casts from the child FX toward the root, along the fall line.
 		Vector3 lDirection = (transform.position - m_FxReference.ChildFx.transform.position).normalized;
 		RaycastHit lRaycastHit;
-		bool lLanded = Physics.Raycast(m_FxReference.ChildFx.transform.position, lDirection, out lRaycastHit, RAYCAST_MAX_DISTANCE, 1 << 16);
+		bool lLanded = Physics.Raycast(m_FxReference.ChildFx.transform.position, lDirection, out lRaycastHit, RAYCAST_MAX_DISTANCE, 1 << LayerConstants.ENEMY);
 		// The crack child is shown only when the raycast finds nothing.
 		m_FxReference.GetSpecificChild(m_CrackIndex).SetActive(!lLanded);
 		

@@ -372,7 +372,7 @@ public class SparkkCharge : MonoBehaviour
             return;
         }
         //after a delay check for obstacle collisions
-        List<GameObject> collisions = m_WallCollisionSampler.GetCollisions(1048576);
+        List<GameObject> collisions = m_WallCollisionSampler.GetCollisions(LayerMaskConstants.ARENA_LIMIT);
         if (collisions.Count > 0)
         {
             m_WallCollisionCheckTimer = 0f;

@@ -141,7 +141,7 @@ public class SpiderGuard : EnemyController
 
         Vector3 vSplashPosition = Vector3.zero;
 
-        if(Physics.Raycast(vRay, out vHitInfo, Mathf.Infinity, 1 << 10))
+        if(Physics.Raycast(vRay, out vHitInfo, Mathf.Infinity, 1 << LayerConstants.GROUND))
         {
             vSplashPosition = vHitInfo.point;
             vSplashPosition.y += 0.1f;

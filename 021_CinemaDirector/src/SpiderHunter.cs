@@ -45,7 +45,7 @@ public class SpiderHunter : SpiderFighter
 
         // A strong hit goes to every HitableObject on layer 15 within the explosion radius.
         // Colliders without one are skipped.
-        Collider[] vHits = Physics.OverlapSphere(transform.position, m_Data.m_ExplosionRadius, 1 << 15);
+        Collider[] vHits = Physics.OverlapSphere(transform.position, m_Data.m_ExplosionRadius, 1 << LayerConstants.KNIGHT);
 
         for (int i = 0; i < vHits.Length; i++)
         {

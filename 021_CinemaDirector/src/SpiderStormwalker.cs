@@ -32,7 +32,7 @@ public class SpiderStormwalker : SpiderFlamewalker
         vReceivedHit.HitStrength = EHitStrength.STRONG;
 
         // Only HitableObjects on layer 15 within the explosion radius take the strong hit.
-        Collider[] vHits = Physics.OverlapSphere(transform.position, m_Data.m_ExplosionRadius, 1 << 15);
+        Collider[] vHits = Physics.OverlapSphere(transform.position, m_Data.m_ExplosionRadius, 1 << LayerConstants.KNIGHT);
 
         for (int i = 0; i < vHits.Length; i++)
         {

@@ -58,7 +58,7 @@ public class StomperProtector : LavaGuardian
         StartCoroutine("KillShatter");
 
         // check if hit the knights
-        Collider[] hits = Physics.OverlapSphere(transform.position, m_Data.m_ShatterStrikeRange, 1 << 15);
+        Collider[] hits = Physics.OverlapSphere(transform.position, m_Data.m_ShatterStrikeRange, 1 << LayerConstants.KNIGHT);
         // Only colliders with a KnightController take the shatter damage and an outward knockback.
         for (int i = 0; i < hits.Length; i++)
         {

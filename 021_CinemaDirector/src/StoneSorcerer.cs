@@ -658,7 +658,7 @@ public class StoneSorcerer : EnemyController
 		// if the teleport target position is obstructed, move the stone sorcerer close to it
 		RaycastHit hit;
 		// Only layer 20 blocks the teleport. The destination is cut short at the first hit.
-		int layerMask = 1 << 20;
+		int layerMask = 1 << LayerConstants.ARENA_LIMIT;
 		if (Physics.Raycast(transform.position, aDirection, out hit, distance, layerMask))
 		{
 			distance = hit.distance;
