@@ -233,11 +233,11 @@ internal class SaveManager : MonoSingleton<SaveManager>
                             // save, falling back to the guest save so progress made before signing
                             // in is merged into the account.
                             localData = this.m_LocalStorage.ReadSync(cloudSaveGameData.m_UserName);
-                            string aLocalUserName = cloudSaveGameData.m_UserName;
+                            string localUserName = cloudSaveGameData.m_UserName;
                             if (localData == null)
                             {
                                 localData = this.m_LocalStorage.ReadSync(LocalStorage.GUEST_SAVE_ID);
-                                aLocalUserName = LocalStorage.GUEST_SAVE_ID;
+                                localUserName = LocalStorage.GUEST_SAVE_ID;
                             }
                             if (cloudSaveGameData.m_Initialized)
                             {
@@ -253,17 +253,17 @@ internal class SaveManager : MonoSingleton<SaveManager>
                                     {
                                         string titleText = LocalizationManager.GetTermTranslation("LogInPopup/Title", false, 0);
                                         string content = LocalizationManager.GetTermTranslation("LogInPopup/Desc", false, 0);
-                                        string buttonText = LocalizationManager.GetTermTranslation("LogInPopup/Button01", false, 0);
-                                        string buttonText2 = LocalizationManager.GetTermTranslation("LogInPopup/Button02", false, 0);
+                                        string updateButtonText = LocalizationManager.GetTermTranslation("LogInPopup/Button01", false, 0);
+                                        string offlineButtonText = LocalizationManager.GetTermTranslation("LogInPopup/Button02", false, 0);
                                         // Kept for OnContinueOffline, which reads this local data
                                         // after logging out instead of using the cloud copy.
                                         this.mOfflineData = localData;
-                                        this.mOfflineUserName = aLocalUserName;
+                                        this.mOfflineUserName = localUserName;
                                         this.mOfflineCompleteHandler = aCompleteHandler;
-                                        PopupManagerGame.Instance.ShowInfoPopup(titleText, content, new Action(this.OnUpdateApp), new Action(this.OnContinueOffline), buttonText, buttonText2);
+                                        PopupManagerGame.Instance.ShowInfoPopup(titleText, content, new Action(this.OnUpdateApp), new Action(this.OnContinueOffline), updateButtonText, offlineButtonText);
                                         return;
                                     }
-                                    localSaveGameData = this.ReadSaveData(localData, aLocalUserName);
+                                    localSaveGameData = this.ReadSaveData(localData, localUserName);
                                     this.UpdateSaveDataFromOlderVersions(localSaveGameData);
                                     // Merge only after both sides were upgraded to the current
                                     // save version, so the managers compare data of the same
@@ -278,7 +278,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
                             }
                             else
                             {
-                                loadedSaveGameData = this.LoadLocalSaveGame(localData, aLocalUserName);
+                                loadedSaveGameData = this.LoadLocalSaveGame(localData, localUserName);
                             }
                         }
                         else if (aCloudResult == EAsyncResult.FILE_NOT_FOUND)
@@ -339,9 +339,9 @@ internal class SaveManager : MonoSingleton<SaveManager>
                 catch (Exception)
                 {
                     this.m_LoadSaveGameHandler = aCompleteHandler;
-                    string titleText2 = LocalizationManager.GetTermTranslation("LoadGameErrorPopup/Title", false, 0);
-                    string content2 = LocalizationManager.GetTermTranslation("LoadGameErrorPopup/Desc", false, 0);
-                    PopupManagerGame.Instance.ShowInfoPopup(titleText2, content2, new Action(this.OnLoadSaveGamePopupClosed));
+                    string titleText = LocalizationManager.GetTermTranslation("LoadGameErrorPopup/Title", false, 0);
+                    string content = LocalizationManager.GetTermTranslation("LoadGameErrorPopup/Desc", false, 0);
+                    PopupManagerGame.Instance.ShowInfoPopup(titleText, content, new Action(this.OnLoadSaveGamePopupClosed));
                     this.m_IsLoading = false;
                 }
             }
