@@ -249,7 +249,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
                                     // and playing offline, and the load stays pending until that
                                     // choice, so m_IsLoading remains true and no completion runs
                                     // on this path.
-                                    if (cloudSaveGameData.m_SaveVersion > 12 || cloudSaveGameData.m_LastPlayedVersion > ApplicationManager.VersionData.CompleteVersionDigit)
+                                    if (cloudSaveGameData.m_SaveVersion > SAVE_VERSION_3_0 || cloudSaveGameData.m_LastPlayedVersion > ApplicationManager.VersionData.CompleteVersionDigit)
                                     {
                                         string titleText = LocalizationManager.GetTermTranslation("LogInPopup/Title", false, 0);
                                         string content = LocalizationManager.GetTermTranslation("LogInPopup/Desc", false, 0);
@@ -475,15 +475,15 @@ internal class SaveManager : MonoSingleton<SaveManager>
     /// </summary>
     private void UpdateSaveDataFromOlderVersions(SaveGameData aSaveGameData)
     {
-        if (aSaveGameData.m_Initialized && aSaveGameData.m_SaveVersion < 10)
+        if (aSaveGameData.m_Initialized && aSaveGameData.m_SaveVersion < SAVE_VERSION_2017)
         {
             this.Update2016SaveData(aSaveGameData);
         }
-        if (aSaveGameData.m_Initialized && aSaveGameData.m_SaveVersion < 11)
+        if (aSaveGameData.m_Initialized && aSaveGameData.m_SaveVersion < SAVE_VERSION_2_2)
         {
             this.Update_2_2_SaveData(aSaveGameData);
         }
-        if (aSaveGameData.m_Initialized && aSaveGameData.m_SaveVersion < 12)
+        if (aSaveGameData.m_Initialized && aSaveGameData.m_SaveVersion < SAVE_VERSION_3_0)
         {
             this.Update_3_0_SaveData(aSaveGameData);
         }
@@ -504,7 +504,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
             aSaveGameData.m_WorldMapFortrexPosition = this.m_Fortrex_Mission_1_3_Pos;
             OnboardingManager.Instance.m_ShowPopupTransitionKnighton = true;
         }
-        else if (aSaveGameData.m_ProgressionData.m_CompletedMissionIdList.Contains(6))
+        else if (aSaveGameData.m_ProgressionData.m_CompletedMissionIdList.Contains(JESTRO_2016_MISSION_ID))
         {
             highestCompletedMissionOrder = 1;
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 24;
@@ -534,7 +534,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
         this.AdjustEPowerOffsetForNEX16(aSaveGameData);
         // Shop slot 3 is rebuilt with random items and nothing owned. Random.Range with int bounds
         // excludes the maximum, so the last mech item is never picked.
-        if (aSaveGameData.m_ShopProgressionData != null && aSaveGameData.m_ShopProgressionData.Count > 3)
+        if (aSaveGameData.m_ShopProgressionData != null && aSaveGameData.m_ShopProgressionData.Count > (int)EShopType.MechBlueprintShop)
         {
             ShopProgressionData shopProgressionData = new ShopProgressionData();
             shopProgressionData.m_HaveNewInventory = true;
@@ -545,7 +545,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
                 shopProgressionData.m_ItemsProgression[j].m_ItemIndex = UnityEngine.Random.Range(0, mechItemCount - 1);
                 shopProgressionData.m_ItemsProgression[j].m_Owned = false;
             }
-            aSaveGameData.m_ShopProgressionData[3] = shopProgressionData;
+            aSaveGameData.m_ShopProgressionData[(int)EShopType.MechBlueprintShop] = shopProgressionData;
         }
         this.ClearChangesInAnalytics(aSaveGameData);
         // Unequips all gems; -1 means no slot.
@@ -595,11 +595,11 @@ internal class SaveManager : MonoSingleton<SaveManager>
             List<EquipmentData> equipmentData = equipmentKnightData[i].m_EquipmentData;
             for (int j = 0; j < equipmentData.Count; j++)
             {
-                bool isMech = equipmentKnightData[i].m_KnightType >= 6;
+                bool isMech = equipmentKnightData[i].m_KnightType >= (int)EKnightType.AxlMech;
                 int level = equipmentData[j].m_Level;
-                int tier = (!isMech) ? Mathf.CeilToInt(level / 5f) : Mathf.CeilToInt(level / 6f);
+                int tier = (!isMech) ? Mathf.CeilToInt(level / (float)NOTCHES_PER_KNIGHT_LEVEL_2017) : Mathf.CeilToInt(level / (float)NOTCHES_PER_MECH_LEVEL_2017);
                 equipmentData[j].m_Level = tier;
-                int leftover = (!isMech) ? ((level - 1) % 5) : ((level - 1) % 6);
+                int leftover = (!isMech) ? ((level - 1) % NOTCHES_PER_KNIGHT_LEVEL_2017) : ((level - 1) % NOTCHES_PER_MECH_LEVEL_2017);
                 if (leftover > 0)
                 {
                     this.GiveSpecificEquipmentLevelProgression(leftover, level, (EKnightType)equipmentKnightData[i].m_KnightType, (EBlueprintEquipmentSlotType)j, aSaveData);
@@ -632,64 +632,64 @@ internal class SaveManager : MonoSingleton<SaveManager>
     /// </summary>
     private void Manage_3_0_Onboarding(SaveGameData aSaveGameData)
     {
-        if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep >= 38)
+        if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep >= BEATEN_JESTRO_ONBOARDING)
         {
             aSaveGameData.m_NeedsToSeeWhatsNewPopup = true;
             aSaveGameData.m_TutorialData.m_CompletedSingleOnboardingStep.Add(ESingleOnboardingStep.ArenaUnlockedWhatsNewSeen);
         }
-        if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep >= 68)
+        if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep >= DONE_CRAFTING_ONBOARDING)
         {
             aSaveGameData.m_TutorialData.m_CompletedSingleOnboardingStep.Add(ESingleOnboardingStep.AcquiredFirstGem);
             aSaveGameData.m_TutorialData.m_CompletedSingleOnboardingStep.Add(ESingleOnboardingStep.DoneCraftingTutorial);
             aSaveGameData.m_TutorialData.m_CompletedSingleOnboardingStep.Add(ESingleOnboardingStep.DoneEquipGemTutorial);
         }
-        if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 38)
+        if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < BEATEN_JESTRO_ONBOARDING)
         {
             aSaveGameData.m_ProgressionData.m_CompletedMissionIdList.Clear();
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 0;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 0;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 40)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < ARROW_ON_2_2)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 34;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 3;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 51)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < ARROW_ON_2_3)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 36;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 4;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 53)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < ARROW_ON_2_4)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 47;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 5;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 59)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < START_2_5)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 49;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 6;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 67)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < START_2_6)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 55;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 7;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 72)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < START_2_7)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 57;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 8;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 73)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < START_2_9)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 60;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 10;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 75)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < START_2_11)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 61;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 12;
         }
-        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < 77)
+        else if (aSaveGameData.m_TutorialData.m_CurrentOnboardingStep < START_3_1)
         {
             aSaveGameData.m_TutorialData.m_CurrentOnboardingStep = 63;
             aSaveGameData.m_ProgressionData.m_HighestCompletedMissionOrder = 13;
@@ -731,10 +731,10 @@ internal class SaveManager : MonoSingleton<SaveManager>
     /// </summary>
     private void GiveSpecificEquipmentLevelProgression(int aLeftover, int aSavedLevel, EKnightType aKnightType, EBlueprintEquipmentSlotType aSlotType, SaveGameData aSaveData)
     {
-        bool isMech = (int)aKnightType >= 6;
-        float refundRatio = aLeftover / ((!isMech) ? 4f : 5f);
-        int tier = Mathf.CeilToInt(aSavedLevel / ((!isMech) ? 5f : 6f));
-        tier = ((!isMech) ? Math.Min(6, tier) : Math.Min(3, tier));
+        bool isMech = (int)aKnightType >= (int)EKnightType.AxlMech;
+        float refundRatio = aLeftover / ((!isMech) ? (float)LEVELS_INSIDE_KNIGHT_TIER_2017 : (float)LEVELS_INSIDE_MECH_TIER_2017);
+        int tier = Mathf.CeilToInt(aSavedLevel / ((!isMech) ? (float)NOTCHES_PER_KNIGHT_LEVEL_2017 : (float)NOTCHES_PER_MECH_LEVEL_2017));
+        tier = ((!isMech) ? Math.Min(MAX_KNIGHT_EQUIPMENT_TIER, tier) : Math.Min(MAX_MECH_EQUIPMENT_TIER, tier));
         EquipmentProgressionTable progressionTableBySlotType = ProgressionManager.EquipmentProgressionManager.GetProgressionTableBySlotType(aSlotType, aKnightType);
         ItemProgressionEntry itemProgressionEntry = progressionTableBySlotType[tier];
         int blueprintCost = itemProgressionEntry.BlueprintCost;
@@ -784,7 +784,7 @@ internal class SaveManager : MonoSingleton<SaveManager>
         {
             for (int j = 0; j < aSaveData.m_ShopProgressionData[i].m_ItemsProgression.Count; j++)
             {
-                if (aSaveData.m_ShopProgressionData[i].m_ItemsProgression[j].m_ItemIndex >= 12)
+                if (aSaveData.m_ShopProgressionData[i].m_ItemsProgression[j].m_ItemIndex >= MAX_SHOP_INDEX)
                 {
                     aSaveData.m_ShopProgressionData[i].m_ItemsProgression[j].m_ItemIndex = UnityEngine.Random.Range(0, 11);
                     aSaveData.m_ShopProgressionData[i].m_ItemsProgression[j].m_Owned = false;
