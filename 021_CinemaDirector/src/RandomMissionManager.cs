@@ -73,14 +73,14 @@ public class RandomMissionManager : MonoSingleton<RandomMissionManager>
 	{
 		// Picks the zone whose spawn point lies nearest to the Fortrex. Squared distance keeps the
 		// ordering without a square root. With no spawn points the result stays Knightonia.
-		Vector3 position = MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position;
+		Vector3 fortrexPosition = MonoSingleton<WorldMapManager>.Instance.m_Fortrex.transform.position;
 		float nearestSqrDistance = float.PositiveInfinity;
 		EZone result = EZone.Knightonia;
 		for (int i = 0; i < m_RandomSpawns.Length; i++)
 		{
 			for (int j = 0; j < m_RandomSpawns[i].spawnpoint.Length; j++)
 			{
-				float sqrDistance = Vector3.SqrMagnitude(position - m_RandomSpawns[i].spawnpoint[j].position);
+				float sqrDistance = Vector3.SqrMagnitude(fortrexPosition - m_RandomSpawns[i].spawnpoint[j].position);
 				if (sqrDistance < nearestSqrDistance)
 				{
 					nearestSqrDistance = sqrDistance;

@@ -32,13 +32,13 @@ public class SpinEffect : CrowdControlEffect
             // total.
             float currentSpeed = 1440f * (1f - percent);
 
-            Vector3 rotation = -visualReference.m_VisualParent.transform.up; 
+            Vector3 rotationAxis = -visualReference.m_VisualParent.transform.up; 
             if(aClockwise)
             {
-                rotation = -rotation;
+                rotationAxis = -rotationAxis;
             }
 
-            visualReference.transform.Rotate(rotation, currentSpeed * Time.fixedDeltaTime);
+            visualReference.transform.Rotate(rotationAxis, currentSpeed * Time.fixedDeltaTime);
             timer += Time.fixedDeltaTime;
 
             yield return new WaitForFixedUpdate();
