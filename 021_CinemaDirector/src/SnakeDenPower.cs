@@ -31,9 +31,9 @@ public class SnakeDenPower : Power
         m_ActivateFX = PlayPowerFX(m_TypedPowerData.m_FX_Activate, mCaster.gameObject.transform.position, Vector3.zero, GetDuration() + m_TypedPowerData.m_WaitingTimeFadeParticules, GetDuration());
 		m_GroundStrikeFX = PlayPowerFX(m_TypedPowerData.m_Generic_GroundStrike_FX, mCaster.gameObject.transform.position, Vector3.zero, GetDuration() + m_TypedPowerData.m_WaitingTimeFadeParticules, GetDuration());
 
-		FXStartColor FXStartColor = m_GroundStrikeFX.GetComponent<FXStartColor>();
-	    if(FXStartColor != null) {
-		    FXStartColor.SetColor(m_TypedPowerData.m_Generic_GroundStrike_Color);
+		FXStartColor fxStartColor = m_GroundStrikeFX.GetComponent<FXStartColor>();
+	    if(fxStartColor != null) {
+		    fxStartColor.SetColor(m_TypedPowerData.m_Generic_GroundStrike_Color);
 	    }
 
 		Vector3 spawnFrom = mCaster.transform.position;
