@@ -252,9 +252,9 @@ public class ShopUIScreen : UIScreen
 
 			//Check if number of callback is same as number of items
 			int lItemCount = GetPanelVisibleCount();
-			bool lCretitu = lItemCount == m_ExternalRefreshCallbackCount;
+			bool lAllItemsCalledBack = lItemCount == m_ExternalRefreshCallbackCount;
 
-			lHideCompletionPanel = lHideCompletionPanel || !lCretitu;
+			lHideCompletionPanel = lHideCompletionPanel || !lAllItemsCalledBack;
 
 			//Do lofic only if completion panel must be shown
 			if( !lHideCompletionPanel )
