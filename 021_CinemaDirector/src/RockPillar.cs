@@ -66,7 +66,7 @@ public class RockPillar : DestructableGPI
 
         m_Animator.SetTrigger("Crumble");
         // Moving to layer 0 takes the pillar off its combat layer after it crumbles.
-        gameObject.layer = 0;
+        gameObject.layer = LayerConstants.DEFAULT;
         PlayPillarBreakSFX();
         PlayPillarBreakFX();
     }

@@ -24,7 +24,7 @@ public class RockWall : DestructableGPI
 
             m_Animator.SetTrigger("Crumble");
             // Layer 0 drops the wall out of its combat layer once broken.
-            gameObject.layer = 0;
+            gameObject.layer = LayerConstants.DEFAULT;
             AudioManager.Instance.PlaySound("WallDestroyed_SFX", transform);
         }
     }
