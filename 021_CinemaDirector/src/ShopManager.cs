@@ -25,7 +25,7 @@ public class ShopManager : MonoSingleton<ShopManager>, ISavedGameDataApplicator
 	public event Action OnShopRefresh;
 
 	private int[] m_StudsBoughtByType = new int[8];
-	private int[] m_ShopItemBoughtByShopType = new int[4];
+	private int[] m_ShopItemBoughtByShopType = new int[(int)EShopType.Count];
 
 	protected override void Init()
 	{
@@ -38,9 +38,9 @@ public class ShopManager : MonoSingleton<ShopManager>, ISavedGameDataApplicator
 
 		// Init Shop
 
-		m_Shops = new Shop[4];
+		m_Shops = new Shop[(int)EShopType.Count];
 
-		for (int i = 0; i < 4;i++ )
+		for (int i = 0; i < (int)EShopType.Count;i++ )
 		{
 			m_Shops[i] = new Shop();
 			m_Shops[i].Init((EShopType)i);
@@ -255,7 +255,7 @@ public class ShopManager : MonoSingleton<ShopManager>, ISavedGameDataApplicator
 	{
 		int res = 0;
 
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < (int)EShopType.Count; i++)
 		{
 			res += GetShopItemBought((EShopType)i);
 		}
@@ -500,10 +500,10 @@ public class ShopManager : MonoSingleton<ShopManager>, ISavedGameDataApplicator
 
 		//Merge Item Bought by Shop.
 
-		isLocalBufferOk = aLocalSaveData.m_ShopItemBoughtByShopType != null && aLocalSaveData.m_ShopItemBoughtByShopType.Length >= 4;
-		isRemoteBufferOk = aCloudSaveData.m_ShopItemBoughtByShopType != null && aCloudSaveData.m_ShopItemBoughtByShopType.Length >= 4;
+		isLocalBufferOk = aLocalSaveData.m_ShopItemBoughtByShopType != null && aLocalSaveData.m_ShopItemBoughtByShopType.Length >= (int)EShopType.Count;
+		isRemoteBufferOk = aCloudSaveData.m_ShopItemBoughtByShopType != null && aCloudSaveData.m_ShopItemBoughtByShopType.Length >= (int)EShopType.Count;
 
-		aMergedSaveData.m_ShopItemBoughtByShopType = new int[4];
+		aMergedSaveData.m_ShopItemBoughtByShopType = new int[(int)EShopType.Count];
 
 		if (isLocalBufferOk && isRemoteBufferOk)
 		{
