@@ -35,23 +35,23 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
 	{
 		get
 		{
-			int num = 0;
-			for (num = 0; num < m_LevelList.Length; num++)
+			int levelIndex = 0;
+			for (levelIndex = 0; levelIndex < m_LevelList.Length; levelIndex++)
 			{
-				// Stops at the last entry so the lookahead at num + 1 never runs past the table.
-				if (num + 1 >= m_LevelList.Length)
+				// Stops at the last entry so the lookahead at levelIndex + 1 never runs past the table.
+				if (levelIndex + 1 >= m_LevelList.Length)
 				{
 					break;
 				}
 				// Without a ProgressionManager the loop never breaks early and the result is the
 				// top level.
-				if (MonoSingleton<ProgressionManager>.IsInstantiated && MonoSingleton<ProgressionManager>.Instance.EarnedXP < m_LevelList[num + 1].XPRequired)
+				if (MonoSingleton<ProgressionManager>.IsInstantiated && MonoSingleton<ProgressionManager>.Instance.EarnedXP < m_LevelList[levelIndex + 1].XPRequired)
 				{
 					break;
 				}
 			}
 			// Example: with thresholds 0, 100, 250 and 120 earned XP, the index is 1.
-			return Mathf.Min(num, m_LevelList.Length - 1);
+			return Mathf.Min(levelIndex, m_LevelList.Length - 1);
 		}
 	}
 
@@ -66,31 +66,31 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
 	public int GetEndBattleXP(EMissionDifficulty aMissionDifficulty, int aMissionId, bool aBattleWon)
 	{
 		// Any active challenge or a repeat clear of the mission uses the reduced challenge rate.
-		bool flag = MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId != EChallenge.NONE || MonoSingleton<ProgressionManager>.Instance.IsMissionCompletedMoreThanOnce(aMissionId);
-		float num = 0f;
-		int levelXPRequired = GetLevelXPRequired(CharacterLevelIndex);
-		int levelXPRequired2 = GetLevelXPRequired(CharacterLevelIndex + 1);
-		int num2 = 0;
-		float num3 = 0f;
-		if (flag)
+		bool useChallengeRate = MonoSingleton<ChallengeManager>.Instance.CurrentChallengeId != EChallenge.NONE || MonoSingleton<ProgressionManager>.Instance.IsMissionCompletedMoreThanOnce(aMissionId);
+		float xp = 0f;
+		int currentLevelXPRequired = GetLevelXPRequired(CharacterLevelIndex);
+		int nextLevelXPRequired = GetLevelXPRequired(CharacterLevelIndex + 1);
+		int fightIndex = 0;
+		float xpRate = 0f;
+		if (useChallengeRate)
 		{
-			num3 = m_XPGainForMissionByLevel[(int)aMissionDifficulty].m_ChallengeCompleted;
+			xpRate = m_XPGainForMissionByLevel[(int)aMissionDifficulty].m_ChallengeCompleted;
 		}
 		else
 		{
-			num3 = m_XPGainForMissionByLevel[(int)aMissionDifficulty].m_MissionCompleted;
+			xpRate = m_XPGainForMissionByLevel[(int)aMissionDifficulty].m_MissionCompleted;
 		}
 		// Experience is a fraction of the current level's span, e.g. span 150 at rate 0.2 gives
 		// 30.
-		num = (levelXPRequired2 - (float)levelXPRequired) * num3;
+		xp = (nextLevelXPRequired - (float)currentLevelXPRequired) * xpRate;
 		if (!aBattleWon)
 		{
 			// A negative fight index is clamped to 0 so it can index the per-chest table.
-			num2 = Mathf.Max(0, MonoSingleton<EnemySpawnManager>.Instance.GetNextFightIndex(true));
-			num *= m_XPPercentPerChest[num2];
+			fightIndex = Mathf.Max(0, MonoSingleton<EnemySpawnManager>.Instance.GetNextFightIndex(true));
+			xp *= m_XPPercentPerChest[fightIndex];
 		}
 		// The cast truncates toward zero, so 29.9 becomes 29.
-		return (int)num;
+		return (int)xp;
 	}
 
 	private int GetLevelXPRequired(int aLevel)
@@ -108,12 +108,12 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
 	{
 		get
 		{
-			int num = 0;
+			int highestKnightLevels = 0;
 			// This takes the highest per-knight total, not the sum across knights.
-			num = Mathf.Max(EquipmentLevelsByKnight(EKnightType.Aaron), EquipmentLevelsByKnight(EKnightType.Axl));
-			num = Mathf.Max(num, EquipmentLevelsByKnight(EKnightType.Clay));
-			num = Mathf.Max(num, EquipmentLevelsByKnight(EKnightType.Lance));
-			return Mathf.Max(num, EquipmentLevelsByKnight(EKnightType.Macy));
+			highestKnightLevels = Mathf.Max(EquipmentLevelsByKnight(EKnightType.Aaron), EquipmentLevelsByKnight(EKnightType.Axl));
+			highestKnightLevels = Mathf.Max(highestKnightLevels, EquipmentLevelsByKnight(EKnightType.Clay));
+			highestKnightLevels = Mathf.Max(highestKnightLevels, EquipmentLevelsByKnight(EKnightType.Lance));
+			return Mathf.Max(highestKnightLevels, EquipmentLevelsByKnight(EKnightType.Macy));
 		}
 	}
 
@@ -155,10 +155,10 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
 
 	private int EquipmentLevelsByKnight(EKnightType aKnightType)
 	{
-		int num = MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetCurrentEquipmentSlotLevelForKnight(EBlueprintEquipmentSlotType.Armor, aKnightType);
-		num += MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetCurrentEquipmentSlotLevelForKnight(EBlueprintEquipmentSlotType.Helmet, aKnightType);
-		num += MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetCurrentEquipmentSlotLevelForKnight(EBlueprintEquipmentSlotType.ShoulderPads, aKnightType);
-		return num + MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetCurrentEquipmentSlotLevelForKnight(EBlueprintEquipmentSlotType.Weapon, aKnightType);
+		int knightLevels = MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetCurrentEquipmentSlotLevelForKnight(EBlueprintEquipmentSlotType.Armor, aKnightType);
+		knightLevels += MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetCurrentEquipmentSlotLevelForKnight(EBlueprintEquipmentSlotType.Helmet, aKnightType);
+		knightLevels += MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetCurrentEquipmentSlotLevelForKnight(EBlueprintEquipmentSlotType.ShoulderPads, aKnightType);
+		return knightLevels + MonoSingleton<ProgressionManager>.Instance.EquipmentProgression.GetCurrentEquipmentSlotLevelForKnight(EBlueprintEquipmentSlotType.Weapon, aKnightType);
 	}
 
 	public float GetExperienceBarFillAmount(int aExperienceToAdd = 0)
@@ -167,18 +167,18 @@ public class CharacterLevelManager : MonoSingleton<CharacterLevelManager>
 		{
 			return 1f;
 		}
-		float num = NextLevel.XPRequired;
-		float num2 = CurrentLevel.XPRequired;
-		float num3 = MonoSingleton<ProgressionManager>.Instance.EarnedXP;
-		float num4 = num3 - num2;
-		float num5 = num - num2;
+		float nextLevelXP = NextLevel.XPRequired;
+		float currentLevelXP = CurrentLevel.XPRequired;
+		float earnedXP = MonoSingleton<ProgressionManager>.Instance.EarnedXP;
+		float xpIntoLevel = earnedXP - currentLevelXP;
+		float levelSpan = nextLevelXP - currentLevelXP;
 		float result = 0f;
 		// A zero span would divide by zero, so the bar stays empty.
-		if (num5 != 0f)
+		if (levelSpan != 0f)
 		{
 			// Adding preview experience lets the bar show a gain before it is recorded; the result
 			// is capped at full but may be negative.
-			result = (num4 + aExperienceToAdd) / num5;
+			result = (xpIntoLevel + aExperienceToAdd) / levelSpan;
 			if (result > 1f)
 			{
 				result = 1f;
