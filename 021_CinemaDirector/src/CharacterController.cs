@@ -15,20 +15,20 @@ public abstract class CharacterController : HitableObject , IPoolableObject
 
     /// <summary>
     /// DELEGATE FUNCTION
-    /// Highest parameter: CharacterController - The character received the hit
-    /// Highest parameter: float - number between 0 and 1 representing the percentage of damage taken
+    /// First parameter: CharacterController - The character received the hit
+    /// Second parameter: float - number between 0 and 1 representing the percentage of damage taken
     /// </summary>
     public event System.Action<CharacterController, float> HitReceived;
     
     /// <summary>
     /// DELEGATE FUNCTION
-    /// Highest parameter: CharacterController - The character which died
+    /// First parameter: CharacterController - The character which died
     /// </summary>
     public event System.Action<CharacterController> DeathReached;
 
     /// <summary>
     /// DELEGATE FUNCTION
-    /// Highest parameter: CharacterController - The character which was added to pool
+    /// First parameter: CharacterController - The character which was added to pool
     /// </summary>
     public event System.Action<CharacterController> OnAddedToPool;
 
@@ -41,8 +41,8 @@ public abstract class CharacterController : HitableObject , IPoolableObject
     #region crowd control
     /// <summary>
     /// DELEGATE FUNCTION
-    /// Highest parameter: CharacterController - The character from which the behaviour is finished
-    /// Highest parameter: string - The ID of the crowd control which just finished
+    /// First parameter: CharacterController - The character from which the behaviour is finished
+    /// Second parameter: string - The ID of the crowd control which just finished
     /// </summary>
     public event System.Action<CharacterController, string> CrowdControlledBehaviorDone;
     #endregion
@@ -804,9 +804,9 @@ public abstract class CharacterController : HitableObject , IPoolableObject
         }
 
         CrowdControledBehaviour[] behaviors = GetComponents<CrowdControledBehaviour>();
-        foreach(CrowdControledBehaviour item in behaviors)
+        foreach(CrowdControledBehaviour behavior in behaviors)
         {
-            Destroy(item);
+            Destroy(behavior);
         }
         mIsReleasingAllCrowdControls = false;
     }
@@ -1028,8 +1028,8 @@ public abstract class CharacterController : HitableObject , IPoolableObject
 
     public void DirectHeal(int aHealAmount)
     {
-        Transform obj = MonoSingleton<FXManager>.Instance.PlayFX(EFX.KNIGHT_HEAL, transform.position, Vector3.forward, 3, "CombatGeneric").transform;
-        obj.parent = transform;
+        Transform healFX = MonoSingleton<FXManager>.Instance.PlayFX(EFX.KNIGHT_HEAL, transform.position, Vector3.forward, 3, "CombatGeneric").transform;
+        healFX.parent = transform;
         MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound("Heal_SFX", transform);
 
         if (MonoSingleton<CombatManager>.Instance.MissionData.BattleType != EBattleType.ARENA)
@@ -1050,8 +1050,8 @@ public abstract class CharacterController : HitableObject , IPoolableObject
 
     public void DirectHeal(float aHealPercent)
     {
-        Transform obj = MonoSingleton<FXManager>.Instance.PlayFX(EFX.KNIGHT_HEAL, transform.position, Vector3.forward, 3, "CombatGeneric").transform;
-        obj.parent = transform;
+        Transform healFX = MonoSingleton<FXManager>.Instance.PlayFX(EFX.KNIGHT_HEAL, transform.position, Vector3.forward, 3, "CombatGeneric").transform;
+        healFX.parent = transform;
         MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound("Heal_SFX", transform);
 
         // The amount rounds up. 10% of 95 MaxHP gives a heal of 10. The callbacks receive this
@@ -1085,10 +1085,10 @@ public abstract class CharacterController : HitableObject , IPoolableObject
     public bool IsCrowdControlled()
     {
         bool isFearEffect = false;
-        StatusEffect[] component = GetComponents<StatusEffect>();
-        for (int i = 0; i < component.Length; i++)
+        StatusEffect[] statusEffects = GetComponents<StatusEffect>();
+        for (int i = 0; i < statusEffects.Length; i++)
         {
-            if (component[i] is FearEffect)
+            if (statusEffects[i] is FearEffect)
                 isFearEffect = true;
         }
 
