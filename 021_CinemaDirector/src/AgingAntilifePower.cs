@@ -101,7 +101,7 @@ public class AgingAntilifePower : Power
 
         m_LoopSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_LoopSfx);
         if (m_LoopSfx != null)
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) => m_LoopSfx = null);
+            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) => m_LoopSfx = null);
 
         CreateTargetHelper();
     }

@@ -350,7 +350,7 @@ public class AlphaDrillPower : Power
         if (m_LoopSfx != null)
         {
             // Cleared on completion so ManagePowerDone never stops a sound that already ended.
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) =>
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_LoopSfx = null;
             });

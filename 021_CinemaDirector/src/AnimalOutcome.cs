@@ -54,7 +54,7 @@ public class AnimalOutcome : ComboPowerOutcome
 
         // Clears the field once the loop ends by itself so ManagePhaseDone doesn't stop a finished
         // sound.
-        mLoopSoundFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { mLoopSoundFX = null; });
+        mLoopSoundFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { mLoopSoundFX = null; });
 
         // Fades one second before the end and follows the caster.
         PlayingFX wolvesFX = PlayComboFX(mData.m_IconFX, m_Caster.Position, Vector3.zero, m_Duration, m_Duration - 1f);

@@ -30,7 +30,7 @@ public class ArmadilloShelterPower : Power
         m_LoopSFX = GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_LoopSFX, 1f, 0);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_LoopSFX = null;
             });

@@ -118,7 +118,7 @@ public class ArticBreathPower : Power
         {
             // Clearing the reference once the loop ends stops ManagePowerDone from stopping a
             // finished sound.
-            mLoopSFX.SetPlayingCompleteCallback(IAudioObject =>
+            mLoopSFX.SetPlayingCompleteCallback(aAudioObject =>
             {
                 mLoopSFX = null;
             });

@@ -95,7 +95,7 @@ public class BeardedBallerinaPower : Power
         m_LoopSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_LoopSfx);
         if (m_LoopSfx != null)
         {
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSfx = null; });
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSfx = null; });
         }
 	}
 

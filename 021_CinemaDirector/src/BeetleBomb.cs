@@ -286,7 +286,7 @@ public class BeetleBomb : MonoBehaviour
 		m_FallSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(FALL_SOUND); 
 		if(m_FallSFX != null)
 		{
-			m_FallSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject)=>
+			m_FallSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject)=>
 			{
 				m_FallSFX = null;
 			});

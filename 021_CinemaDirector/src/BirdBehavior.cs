@@ -57,7 +57,7 @@ public class BirdBehavior : ComboPowerBehavior
         m_LoopSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedData.m_LoopSFX, 1, 0);
         if (m_LoopSfx != null)
         {
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_LoopSfx = null; });
+            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_LoopSfx = null; });
         }
 
         m_AoeFX = PlayComboFX(m_TypedData.m_AoeFX, m_SpawnPosition, Vector3.zero, m_TypedData.m_Duration, m_TypedData.m_Duration - m_TypedData.m_AoeFXFade);

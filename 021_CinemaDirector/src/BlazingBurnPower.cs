@@ -103,7 +103,7 @@ public class BlazingBurnPower : Power {
         if (m_LoopSFX) {
             // Clears the reference once the loop finishes, so ManagePowerDone does not fade a
             // sound that has already completed.
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) => {
+            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) => {
                 m_LoopSFX = null;
             });
         }

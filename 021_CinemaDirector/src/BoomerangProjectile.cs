@@ -36,7 +36,7 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
         this.m_AudioObj = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("Power_Boomerang", this.gameObject.transform, 1f, 0.0f);
         if (this.m_AudioObj != null)
         {
-            this.m_AudioObj.SetPlayingCompleteCallback((IAudioObject => this.m_AudioObj = null));
+            this.m_AudioObj.SetPlayingCompleteCallback((aAudioObject => this.m_AudioObj = null));
         }
         // The loop is flown at the spawn height, and the return target adds the same height to the
         // caster so the projectile homes at that level.

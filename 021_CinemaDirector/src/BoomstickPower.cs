@@ -52,7 +52,7 @@ public class BoomstickPower : Power
         MonoSingleton<GameAudioManager>.Instance.Play2DSound("Boomstick_Appear", 1f, 0.0f);
         this.m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("Boomstick_Loop", this.mCaster.transform, 1f, 0.0f);
         if (this.m_LoopSFX != null)
-            this.m_LoopSFX.SetPlayingCompleteCallback((IAudioObject => this.m_LoopSFX = null));
+            this.m_LoopSFX.SetPlayingCompleteCallback((aAudioObject => this.m_LoopSFX = null));
         // The aura outlives the power by the fade time so its particles can fade out.
         PlayingFX playingFx = this.PlayPowerFX(this.m_PowerData.m_AuraFX, this.mCaster.Position, Vector3.zero, this.GetDuration() + this.m_PowerData.m_WaitingTimeFadeParticules, this.GetDuration(), false);
         playingFx.SetParent(this.mCaster.transform);

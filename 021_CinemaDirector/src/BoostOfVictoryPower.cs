@@ -43,7 +43,7 @@ public class BoostOfVictoryPower : Power
         this.m_AaronController = this.mCaster as AaronCharacterController;
         this.m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(this.m_TypedPowerData.m_LoopSFX, this.mCaster.transform, 1f, 0.0f);
         if (this.m_LoopSFX != null)
-            this.m_LoopSFX.SetPlayingCompleteCallback((IAudioObject => this.m_LoopSFX = null));
+            this.m_LoopSFX.SetPlayingCompleteCallback((aAudioObject => this.m_LoopSFX = null));
         MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(this.m_TypedPowerData.m_AppearSFX, this.mCaster.transform, 1f, 0.0f);
         this.m_IsNotGlowed = true;
         this.m_InitialShieldMatColor = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[0].color;
@@ -125,7 +125,7 @@ public class BoostOfVictoryPower : Power
         this.m_GrowSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(this.m_TypedPowerData.m_GrowSFX, this.mCaster.transform, 1f, 0.0f);
         if (!(this.m_GrowSFX != null))
             return;
-        this.m_GrowSFX.SetPlayingCompleteCallback((IAudioObject => this.m_GrowSFX = null));
+        this.m_GrowSFX.SetPlayingCompleteCallback((aAudioObject => this.m_GrowSFX = null));
     }
 
     private void AddGiantGrowthEffect()

@@ -45,7 +45,7 @@ public class BowlingCyclonePower : Power
 		{
 			// The callback clears the field once the loop ends by itself, so ManagePowerDone won't
 			// stop a finished sound.
-			mTornadoLoopSFX.SetPlayingCompleteCallback( (IAudioObject) => { mTornadoLoopSFX = null; } );
+			mTornadoLoopSFX.SetPlayingCompleteCallback( (aAudioObject) => { mTornadoLoopSFX = null; } );
 		}
 		
 	}

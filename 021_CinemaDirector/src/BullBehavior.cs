@@ -55,7 +55,7 @@ public class BullBehavior : ComboPowerBehavior
         {
             // Drops the reference once the sound ends, so no later Stop is called on a finished
             // sound.
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) =>
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) =>
             {
                m_LoopSfx = null;
                 return;

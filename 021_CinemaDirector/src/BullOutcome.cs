@@ -28,7 +28,7 @@ public class BullOutcome : ComboPowerOutcome
         m_LoopSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedData.m_LoopSfx, 1, 0);
         if (m_LoopSfx != null)
         {
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) =>
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_LoopSfx = null;
                 return;

@@ -67,7 +67,7 @@ public class BurntHotDogPower : Power
         {
             // Clears the reference when the loop ends on its own, so that ManagePowerDone does not
             // stop a finished sound.
-            m_LoopSFX.SetPlayingCompleteCallback( (IAudioObject IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback( (IAudioObject aAudioObject) =>
             {
                 m_LoopSFX = null;
             });

@@ -68,7 +68,7 @@ public class CandyFlossPower : Power
         if (mLoopSFX)
         {
             mLoopSFX.SetPlayingCompleteCallback(
-                (IAudioObject IAudioObject) =>
+                (IAudioObject aAudioObject) =>
                 {
                     mLoopSFX = null;
                 }

@@ -63,7 +63,7 @@ public class ChampionOfChivalryPower : Power
         m_LoopingSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(POWER_SOUND, this.mCaster.transform, 1.0f);
         if (m_LoopingSFX != null)
         {
-            m_LoopingSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_LoopingSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_LoopingSFX = null;
             });

@@ -28,7 +28,7 @@ public class ChickenBehavior : ComboPowerBehavior
         mLoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_Data.m_AuraSFX, m_AOEFX.transform, 1, m_Duration - SFX_FADEOUT);
         if (mLoopSFX != null)
         {
-            mLoopSFX.SetPlayingCompleteCallback((IAudioObject) =>
+            mLoopSFX.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 mLoopSFX = null;
                 return;

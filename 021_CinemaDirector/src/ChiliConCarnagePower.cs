@@ -55,7 +55,7 @@ public class ChiliConCarnagePower : Power
         {
             // Clears the field when the sound finishes so ManagePowerDone never fades an audio
             // object that has already completed.
-            m_LoopSFX.SetPlayingCompleteCallback((_IAudioObject) => 
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => 
             {
                 m_LoopSFX = null;
             });

@@ -41,7 +41,7 @@ public class ChimeraOfCourtesyPower : Power
 
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(LOOP_SFX, mCaster.transform);
         // Unlike the pepper power, this assumes the loop sound always starts and is never null.
-        m_LoopSFX.SetPlayingCompleteCallback((_IAudioObject) => 
+        m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => 
 		{
 			m_LoopSFX = null;
 		});

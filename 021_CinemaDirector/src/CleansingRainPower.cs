@@ -59,7 +59,7 @@ public class CleansingRainPower : Power
         {
             // Clears the reference once the loop ends so ManagePowerDone won't fade a finished
             // sound.
-            m_LoopSFX.SetPlayingCompleteCallback(IAudioObject =>
+            m_LoopSFX.SetPlayingCompleteCallback(aAudioObject =>
             {
                 m_LoopSFX = null;
             });

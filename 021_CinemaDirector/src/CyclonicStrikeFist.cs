@@ -139,7 +139,7 @@ public class CyclonicStrikeFist : CyclonicStrikePower
         {
             // This callback only clears the local captured variable. The entry added to
             // m_PunchSfxList stays in the list.
-            punchSfx.SetPlayingCompleteCallback((IAudioObject) => { punchSfx = null; });
+            punchSfx.SetPlayingCompleteCallback((aAudioObject) => { punchSfx = null; });
             m_PunchSfxList.Add(punchSfx);
         }
     }

@@ -35,7 +35,7 @@ public class CyclonicStrikePower : Power
 		m_LoopingSFX = BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("CyclonicStrike_FistLoop_SFX", mCaster.transform);
 		if(m_LoopingSFX != null)
 		{
-			m_LoopingSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopingSFX = null; });
+			m_LoopingSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopingSFX = null; });
 		}
 	}
 
