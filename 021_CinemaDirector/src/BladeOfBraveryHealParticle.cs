@@ -102,7 +102,7 @@ public class BladeOfBraveryHealParticle : MonoBehaviour
 
 		if (m_AudioObj != null)
 		{
-			m_AudioObj.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject) {
+			m_AudioObj.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject) {
 				m_AudioObj = null;
 			});
 		}

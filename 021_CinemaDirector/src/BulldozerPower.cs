@@ -152,7 +152,7 @@ public class BulldozerPower : Power
 
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (BelmeZa.IAudioObject IAudioObject)
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (BelmeZa.IAudioObject aAudioObject)
               {
                   m_LoopSFX = null;//Clearing the reference because it was destructed by the audio system
               }

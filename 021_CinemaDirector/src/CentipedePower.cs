@@ -64,7 +64,7 @@ public class CentipedePower : Power {
 
         this.m_LoopSFX = GameAudioManager.Instance.Play2DSound(MUSIC);
         if ((bool)m_LoopSFX) {
-            this.m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject) {
+            this.m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject) {
                 m_LoopSFX = null;
             });
         }
