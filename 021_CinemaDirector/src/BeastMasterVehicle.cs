@@ -128,13 +128,13 @@ public class BeastMasterVehicle : BossController
         m_RightFireBeam.SetHitCallback(OnFireBeamHitKnight);
         m_LeftFireBreath.SetHitCallback(OnFireBreathHitKnight);
         m_RightFireBreath.SetHitCallback(OnFireBreathHitKnight);
-        Collider a = GetComponent<Collider>();
-        Collider[] b = MonoSingleton<CombatManager>.Instance.m_WallCollider.GetComponentsInChildren<Collider>();
+        Collider vehicleCollider = GetComponent<Collider>();
+        Collider[] wallColliders = MonoSingleton<CombatManager>.Instance.m_WallCollider.GetComponentsInChildren<Collider>();
         // The vehicle ignores every arena wall collider, so its body is never blocked by the
         // walls.
-        for(int i = 0; i <b.Length; ++i)
+        for(int i = 0; i <wallColliders.Length; ++i)
         {
-            Physics.IgnoreCollision(a, b[i], true);
+            Physics.IgnoreCollision(vehicleCollider, wallColliders[i], true);
         }
     }
 
@@ -250,8 +250,8 @@ public class BeastMasterVehicle : BossController
         mEliteFX.transform.localPosition = new Vector3(0f, 0.1f, 0f);
         // A bonus of 0 or less counts as 1, so the circle is scaled by 2.5 at minimum. A bonus of
         // 1.2 gives 3.0.
-        float num = 2.5f * ((EliteSizeBonusPercent <= 0f) ? 1f : EliteSizeBonusPercent);
-        MonoSingleton<FXManager>.Instance.ScaleParticlesFX(mEliteFX.gameObject, num);
+        float circleScale = 2.5f * ((EliteSizeBonusPercent <= 0f) ? 1f : EliteSizeBonusPercent);
+        MonoSingleton<FXManager>.Instance.ScaleParticlesFX(mEliteFX.gameObject, circleScale);
     }
 
     protected override void Update()
