@@ -33,7 +33,7 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
         this.m_Body = this.GetComponent<Rigidbody>();
         // The reference is cleared when the sound finishes so later Stop calls never touch a
         // finished audio object.
-        this.m_AudioObj = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("Power_Boomerang", this.gameObject.transform, 1f, 0.0f);
+        this.m_AudioObj = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(FLY_SOUND, this.gameObject.transform, 1f, 0.0f);
         if (this.m_AudioObj != null)
         {
             this.m_AudioObj.SetPlayingCompleteCallback((aAudioObject => this.m_AudioObj = null));
@@ -53,13 +53,13 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
             this.ReturnToKnight();
         // Cleanup runs only when both arrived and closer than 1.5 units, so the projectile
         // starting next to the caster does not end the power at once.
-        if ((double) Vector3.Distance(this.m_Body.position, this.m_Caster.transform.position) >= 1.5 || !this.m_Arrived)
+        if ((double) Vector3.Distance(this.m_Body.position, this.m_Caster.transform.position) >= MIN_DISTANCE || !this.m_Arrived)
             return;
         if (this.m_AudioObj != null)
             this.m_AudioObj.Stop();
-        PlayingFX component = this.GetComponent<PlayingFX>();
-        if (component != null)
-            component.AddToPool();
+        PlayingFX playingFX = this.GetComponent<PlayingFX>();
+        if (playingFX != null)
+            playingFX.AddToPool();
         // Ending the power here is the only exit shown; if the caster is never reached the power
         // runs until ended elsewhere.
         MonoSingleton<PowerActivationManager>.Instance.ForcePowerDone(EPower.BOOMERANG);
@@ -74,19 +74,19 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
         // contact can damage a group; the list is rebuilt on every trigger.
         this.m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(this.transform.position, this.m_Data.m_BoomerangRadius, null, 65536);
         this.ApplyDamageToAllEnemies();
-        MonoSingleton<AudioManager>.Instance.PlaySound("Boomerang_Hit", 1f, 0.0f, 0.0f);
+        MonoSingleton<AudioManager>.Instance.PlaySound(HIT_SOUND, 1f, 0.0f, 0.0f);
     }
 
     private void ApplyDamageToAllEnemies()
     {
-        HitData aHit = new HitData(this.m_Data.m_FlatDamage, this.m_Caster, this.m_Data.GenericData.m_PowerElement);
-        aHit.AttackPowerPercent = this.m_Data.m_AttackPowerPercent;
-        aHit.PowerColor = this.m_Data.GenericData.PowerColor;
+        HitData hitData = new HitData(this.m_Data.m_FlatDamage, this.m_Caster, this.m_Data.GenericData.m_PowerElement);
+        hitData.AttackPowerPercent = this.m_Data.m_AttackPowerPercent;
+        hitData.PowerColor = this.m_Data.GenericData.PowerColor;
         for (int index = 0; index < this.m_EnemiesToHit.Count; ++index)
         {
             // The same HitData is shared by every enemy hit by this contact.
             MonoSingleton<FXManager>.Instance.PlayFX(this.m_Data.m_ImpactFX, this.m_EnemiesToHit[index].Position, Vector3.zero, 0.5f, "Power", -1f, false, false);
-            this.m_EnemiesToHit[index].ReceiveHit(aHit);
+            this.m_EnemiesToHit[index].ReceiveHit(hitData);
         }
     }
 
@@ -103,9 +103,9 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
                 this.m_Arrived = true;
             // The angle starts at -pi/2, so at timer 0 the point is (0, -dist) and z + dist puts
             // it at the spawn point; at half time it is at 2*dist straight ahead.
-            float f = 6.2831855f * timer / time - 1.5707964f;
-            float x = width * Mathf.Cos(f);
-            float z = dist * Mathf.Sin(f);
+            float angle = 6.2831855f * timer / time - 1.5707964f;
+            float x = width * Mathf.Cos(angle);
+            float z = dist * Mathf.Sin(angle);
             this.m_ElipsePos.Set(x, 0.0f, z + dist);
             // The local ellipse is rotated from forward into the throw direction and added to the
             // start position.
