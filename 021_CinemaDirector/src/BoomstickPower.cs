@@ -49,8 +49,8 @@ public class BoomstickPower : Power
         this.m_HitFXEffect = this.mCaster.AddStatusEffect<MeleeHitVisualModifier>(this.mPowerData.PowerColor, true);
         if (this.m_HitFXEffect != null)
             this.m_HitFXEffect.Init(this.m_HitFXData);
-        MonoSingleton<GameAudioManager>.Instance.Play2DSound("Boomstick_Appear", 1f, 0.0f);
-        this.m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("Boomstick_Loop", this.mCaster.transform, 1f, 0.0f);
+        MonoSingleton<GameAudioManager>.Instance.Play2DSound(APPEAR_SFX, 1f, 0.0f);
+        this.m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(LOOP_SFX, this.mCaster.transform, 1f, 0.0f);
         if (this.m_LoopSFX != null)
             this.m_LoopSFX.SetPlayingCompleteCallback((aAudioObject => this.m_LoopSFX = null));
         // The aura outlives the power by the fade time so its particles can fade out.
@@ -115,7 +115,7 @@ public class BoomstickPower : Power
     /// </summary>
     private void MakeBoom(bool aIsAaron)
     {
-        MonoSingleton<GameAudioManager>.Instance.Play3DSound("Boomstick_Boom", this.mCaster.Position, 0.0f, 500f);
+        MonoSingleton<GameAudioManager>.Instance.Play3DSound(BOOM_SFX, this.mCaster.Position, 0.0f, 500f);
         if (aIsAaron)
         {
             this.PlayPowerFX(this.m_PowerData.m_ShotGunFX, this.mCaster.GetWeaponBone().transform.position, this.mCaster.transform.forward, 1f, -1f, false);
@@ -148,26 +148,26 @@ public class BoomstickPower : Power
     {
         if (aToStick)
         {
-            RData aObject = null;
+            RData stickFX = null;
             switch (this.mCaster.GetKnightType())
             {
                 case EKnightType.Clay:
-                    aObject = this.m_PowerData.m_SticksFX[0];
+                    stickFX = this.m_PowerData.m_SticksFX[0];
                     break;
                 case EKnightType.Aaron:
-                    aObject = this.m_PowerData.m_SticksFX[1];
+                    stickFX = this.m_PowerData.m_SticksFX[1];
                     break;
                 case EKnightType.Axl:
-                    aObject = this.m_PowerData.m_SticksFX[2];
+                    stickFX = this.m_PowerData.m_SticksFX[2];
                     break;
                 case EKnightType.Lance:
-                    aObject = this.m_PowerData.m_SticksFX[3];
+                    stickFX = this.m_PowerData.m_SticksFX[3];
                     break;
                 case EKnightType.Macy:
-                    aObject = this.m_PowerData.m_SticksFX[0];
+                    stickFX = this.m_PowerData.m_SticksFX[0];
                     break;
             }
-            this.m_BoomstckFX = this.PlayPowerFX(aObject, this.mCaster.GetWeaponBone().position, this.mCaster.GetWeaponBone().up, this.GetDuration(), -1f, false);
+            this.m_BoomstckFX = this.PlayPowerFX(stickFX, this.mCaster.GetWeaponBone().position, this.mCaster.GetWeaponBone().up, this.GetDuration(), -1f, false);
             // Parenting and zeroing the local transform make the stick follow the weapon bone
             // exactly.
             this.m_BoomstckFX.transform.SetParent(this.mCaster.GetWeaponBone());
@@ -195,9 +195,9 @@ public class BoomstickPower : Power
             this.m_BaseHitColldierScale = this.m_LanceRef.m_HitEnemiesCollision.transform.localScale;
             this.m_BaseCanAttackRadius = this.m_CanAttackCollider.radius;
             // Only the Y scale is lengthened; X and Z keep the saved values.
-            Vector3 vector3 = new Vector3(this.m_BaseHitColldierScale.x, this.m_PowerData.m_HitCollisionLength, this.m_BaseHitColldierScale.z);
-            this.m_LanceRef.m_HitEnemiesCollision.transform.localScale = vector3;
-            this.m_LanceRef.m_ChargeHitEnemiesCollision.transform.localScale = vector3;
+            Vector3 hitCollisionScale = new Vector3(this.m_BaseHitColldierScale.x, this.m_PowerData.m_HitCollisionLength, this.m_BaseHitColldierScale.z);
+            this.m_LanceRef.m_HitEnemiesCollision.transform.localScale = hitCollisionScale;
+            this.m_LanceRef.m_ChargeHitEnemiesCollision.transform.localScale = hitCollisionScale;
             this.m_CanAttackCollider.radius = this.m_PowerData.m_CanAttackSphereRadius;
             this.m_LanceTrail.enabled = false;
         }
