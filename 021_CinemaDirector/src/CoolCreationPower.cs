@@ -38,7 +38,7 @@ public class CoolCreationPower : Power
 		// The sound plays at the raw spawn point, before the point is clamped into the arena
 		// below.
 		m_SpawnPosition = GetSpawnPosition();
-		MonoSingleton<GameAudioManager>.Instance.Play3DSound("Falling_SFX", m_SpawnPosition);
+		MonoSingleton<GameAudioManager>.Instance.Play3DSound(FALLING_SFX, m_SpawnPosition);
 		m_TowerFX = PlayPowerFX(m_TypedPowerData.m_TowerFX, m_SpawnPosition, Vector3.zero, GetDuration());
 		// The tower's collider is needed to clamp, so the FX must already be spawned; the clamped
 		// point is also reused as the explosion origin.
@@ -50,34 +50,33 @@ public class CoolCreationPower : Power
 
 	private Vector3 GetSpawnPosition()
 	{
-		Vector3 vector = base.mCaster.transform.position + base.mCaster.transform.forward * m_TypedPowerData.m_SpawnDistance;
+		Vector3 spawnPosition = base.mCaster.transform.position + base.mCaster.transform.forward * m_TypedPowerData.m_SpawnDistance;
 		// During a fight the tower always lands at the combat zone center, ignoring the caster's
 		// facing and spawn distance.
 		if (MonoSingleton<EnemySpawnManager>.Instance.IsFightOngoing)
 		{
-			vector = MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone().m_Center.position;
+			spawnPosition = MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone().m_Center.position;
 		}
-		vector.y = 0f;
-		return vector;
+		spawnPosition.y = 0f;
+		return spawnPosition;
 	}
 
 	private void Explode()
 	{
 		// Raises the explosion point by the 2.5 Y offset, so a tower at y 0 explodes at y 2.5.
-		m_SpawnPosition.y += 2.5f;
-		MonoSingleton<GameAudioManager>.Instance.Play3DSound("Explosion_SFX", m_SpawnPosition);
-		PlayPowerFX(m_TypedPowerData.m_ExplosionFX, m_SpawnPosition, m_TowerFX.transform.forward, 3f, 2f);
+		m_SpawnPosition.y += Y_OFFSET;
+		MonoSingleton<GameAudioManager>.Instance.Play3DSound(EXPLOSION_SFX, m_SpawnPosition);
+		PlayPowerFX(m_TypedPowerData.m_ExplosionFX, m_SpawnPosition, m_TowerFX.transform.forward, EXPLOSION_LIFETIME, EXPLOSION_FADETIME);
 		HitData hitData = new HitData(m_TypedPowerData.m_FlatBaseDmg, base.mCaster, base.mPowerData.m_PowerElement);
 		hitData.AttackPowerPercent = m_TypedPowerData.m_PowerAttackPercent;
 		hitData.PowerColor = base.mPowerData.PowerColor;
 		hitData.HitFX = m_TypedPowerData.m_ImpactFX;
 		hitData.FxPoolName = "Power";
 		hitData.HitStrength = EHitStrength.STRONG;
-		HitData aHitData = hitData;
 		// Range is measured from the tower transform, not the raised explosion point.
-		foreach (CharacterController item in CombatEnemyUtil.GetEnemiesInRange(m_TowerFX.gameObject.transform.position, m_TypedPowerData.m_DamageDiameter))
+		foreach (CharacterController enemy in CombatEnemyUtil.GetEnemiesInRange(m_TowerFX.gameObject.transform.position, m_TypedPowerData.m_DamageDiameter))
 		{
-			item.ReceiveHit(aHitData);
+			enemy.ReceiveHit(hitData);
 		}
 		if (m_TowerFX != null)
 		{
@@ -94,9 +93,7 @@ public class CoolCreationPower : Power
 
 	private Vector3 GetNearestEnemyDirection()
 	{
-		Vector3 result = Vector3.zero;
-		result = CombatEnemyUtil.GetClosestTargetDirection(m_TowerFX.gameObject.transform);
-		return result;
+		return CombatEnemyUtil.GetClosestTargetDirection(m_TowerFX.gameObject.transform);
 	}
 
 	protected override void ManagePowerDone(bool a_IsPowerCanceled)
