@@ -57,10 +57,10 @@ public class CoolMovesPower : Power
 		m_EffectData.m_StatusClass = typeof(ParalyzedEffect);
 		m_EffectData.m_PowerColor = base.mPowerData.PowerColor;
 		m_EffectData.m_PowerElement = base.mPowerData.m_PowerElement;
-		MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("CoolMoves_Activation_SFX", base.mCaster.transform);
+		MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(ACTIVATION_SFX, base.mCaster.transform);
 		// The nova FX lives 3 seconds plus the particle fade time, so its particles can fade out
 		// before pooling.
-		PlayPowerFX(m_PowerData.m_FrostNovaFX, base.mCaster.transform.position, Vector3.zero, 3f + m_PowerData.m_WaitingTimeFadeParticules, 3f);
+		PlayPowerFX(m_PowerData.m_FrostNovaFX, base.mCaster.transform.position, Vector3.zero, NOVA_LIFETIME + m_PowerData.m_WaitingTimeFadeParticules, NOVA_LIFETIME);
 		SetWeaponFX();
 		SetWeaponFXColor();
 		// Started by name so StopAllCoroutines in ManagePowerDone can end it.
@@ -78,7 +78,7 @@ public class CoolMovesPower : Power
 
 	private IEnumerator WaitAndFreezeEnemies()
 	{
-		yield return new WaitForSeconds(0.5f);
+		yield return new WaitForSeconds(DELAY_BEFORE_FREEZE);
 		m_Enemies = CombatEnemyUtil.GetTargetableEnemyList();
 		// With no targets the power ends at once; a null list leaves the power running until it
 		// ends by other means.
@@ -94,11 +94,11 @@ public class CoolMovesPower : Power
 			}
 			for (int i = 0; i < m_Enemies.Count; i++)
 			{
-				CharacterController characterController = m_Enemies[i];
+				CharacterController enemy = m_Enemies[i];
 				// Subscribed before the hit so an enemy killed by the nova itself still bursts.
-				characterController.DeathReached += OnEnemyKilled;
-				characterController.ReceiveHit(m_NovaHitData);
-				ApplyFreeze(characterController);
+				enemy.DeathReached += OnEnemyKilled;
+				enemy.ReceiveHit(m_NovaHitData);
+				ApplyFreeze(enemy);
 			}
 		}
 	}
@@ -107,8 +107,8 @@ public class CoolMovesPower : Power
 	{
 		// Unsubscribed first so a second death event for the same enemy cannot burst twice.
 		aEnemy.DeathReached -= OnEnemyKilled;
-		MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("CoolMoves_Explosion_SFX", aEnemy.transform);
-		PlayPowerFX(m_PowerData.m_ExplosionFX, aEnemy.transform.position, Vector3.zero, 2f + m_PowerData.m_WaitingTimeFadeParticules, 2f);
+		MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(EXPLOSION_SFX, aEnemy.transform);
+		PlayPowerFX(m_PowerData.m_ExplosionFX, aEnemy.transform.position, Vector3.zero, EXPLOSION_LIFETIME + m_PowerData.m_WaitingTimeFadeParticules, EXPLOSION_LIFETIME);
 		// The burst range is centered on the caster, not on the dying enemy.
 		List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(base.mCaster.transform.position, m_PowerData.m_ExplosionRadius);
 		for (int i = 0; i < enemiesInRange.Count; i++)
@@ -149,19 +149,19 @@ public class CoolMovesPower : Power
 
 	private void SetWeaponFXColor()
 	{
-		GameObject gameObject = m_WeaponFXGO.gameObject;
-		m_ParticleSystems = gameObject.GetComponentsInChildren<ParticleSystem>();
+		GameObject weaponFX = m_WeaponFXGO.gameObject;
+		m_ParticleSystems = weaponFX.GetComponentsInChildren<ParticleSystem>();
 		if (base.mCaster.GetKnightType() != EKnightType.Aaron)
 		{
-			MeleeWeaponTrail component = gameObject.GetComponent<MeleeWeaponTrail>();
+			MeleeWeaponTrail weaponTrail = weaponFX.GetComponent<MeleeWeaponTrail>();
 			// The colors are copied back after editing so the trail picks them up even if its
 			// property returns a copy.
-			Color[] colors = component._colors;
+			Color[] colors = weaponTrail._colors;
 			for (int i = 0; i < colors.Length; i++)
 			{
 				colors[i] = m_PowerData.m_WeaponFXColor;
 			}
-			component._colors = colors;
+			weaponTrail._colors = colors;
 		}
 		for (int j = 0; j < m_ParticleSystems.Length; j++)
 		{
@@ -183,13 +183,13 @@ public class CoolMovesPower : Power
 		{
 			for (int i = 0; i < m_Enemies.Count; i++)
 			{
-				CharacterController characterController = m_Enemies[i];
-				if (characterController != null)
+				CharacterController enemy = m_Enemies[i];
+				if (enemy != null)
 				{
-					ParalyzedEffect component = characterController.GetComponent<ParalyzedEffect>();
-					if (component != null)
+					ParalyzedEffect paralyzedEffect = enemy.GetComponent<ParalyzedEffect>();
+					if (paralyzedEffect != null)
 					{
-						component.EndEffect();
+						paralyzedEffect.EndEffect();
 					}
 				}
 			}
@@ -202,10 +202,10 @@ public class CoolMovesPower : Power
 		}
 		for (int j = 0; j < m_Enemies.Count; j++)
 		{
-			CharacterController characterController2 = m_Enemies[j];
-			if (characterController2 != null)
+			CharacterController enemy = m_Enemies[j];
+			if (enemy != null)
 			{
-				characterController2.DeathReached -= OnEnemyKilled;
+				enemy.DeathReached -= OnEnemyKilled;
 			}
 		}
 		m_Enemies.Clear();
