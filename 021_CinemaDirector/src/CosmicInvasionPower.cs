@@ -43,17 +43,17 @@ public class CosmicInvasionPower : Power
 		base.UnleashPower();
 		// The first second is the intro before aliens attack, so damage spans the rest of the
 		// duration.
-		float num = GetDuration() - 1f;
+		float damageDuration = GetDuration() - INTRO_DURATION;
 		m_HitData = new HitData(0, base.mCaster, base.mPowerData.m_PowerElement);
 		// Example: total 12 over a 5 second power at 2 attacks per second gives 12 / 4 / 2 = 1.5
 		// per hit.
-		m_HitData.AttackPowerPercent = m_TypedPowerData.m_TotalAP / num / m_TypedPowerData.m_AttackPerSec;
+		m_HitData.AttackPowerPercent = m_TypedPowerData.m_TotalAP / damageDuration / m_TypedPowerData.m_AttackPerSec;
 		m_HitData.PowerColor = base.mPowerData.PowerColor;
 		m_HitData.IsCrit = true;
 		m_DotData = new DamageOverTimeData
 		{
 			m_HitData = m_HitData,
-			m_Duration = num,
+			m_Duration = damageDuration,
 			HitFrequency = 1f / m_TypedPowerData.m_AttackPerSec,
 			m_Caster = base.mCaster,
 			m_PowerColor = base.mPowerData.PowerColor,
@@ -78,23 +78,23 @@ public class CosmicInvasionPower : Power
 			// on.
 			yield return null;
 			// Enemies already attacked are excluded so each enemy gets only one alien.
-			List<CharacterController> enemyAliveListExcept = CombatEnemyUtil.GetEnemyAliveListExcept(m_AttackedEnemies);
-			int count = enemyAliveListExcept.Count;
+			List<CharacterController> unattackedEnemies = CombatEnemyUtil.GetEnemyAliveListExcept(m_AttackedEnemies);
+			int count = unattackedEnemies.Count;
 			for (int i = 0; i < count; i++)
 			{
-				PlayingFX playingFX = PlayPowerFX(m_TypedPowerData.m_AlienFX, enemyAliveListExcept[i].Position, Vector3.zero, GetDuration(), GetDuration() - m_TypedPowerData.m_WaitingTimeFadeParticules);
+				PlayingFX playingFX = PlayPowerFX(m_TypedPowerData.m_AlienFX, unattackedEnemies[i].Position, Vector3.zero, GetDuration(), GetDuration() - m_TypedPowerData.m_WaitingTimeFadeParticules);
 				playingFX.OnAddedToPool += OnAlienAddedToPool;
-				playingFX.GetComponent<CosmicInvasionAlien>().Init(enemyAliveListExcept[i], m_TypedPowerData, 1f);
+				playingFX.GetComponent<CosmicInvasionAlien>().Init(unattackedEnemies[i], m_TypedPowerData, INTRO_DURATION);
 				m_AliensFX.Add(playingFX);
-				m_AttackedEnemies.Add(enemyAliveListExcept[i]);
-				enemyAliveListExcept[i].DeathReached += OnDeathReached;
+				m_AttackedEnemies.Add(unattackedEnemies[i]);
+				unattackedEnemies[i].DeathReached += OnDeathReached;
 			}
 			yield return new WaitForSeconds(1f);
 			// The alien list and attacked enemy list are kept at the same indexes, so one index
 			// walks both.
-			for (int num = m_AliensFX.Count - 1; num >= 0; num--)
+			for (int i = m_AliensFX.Count - 1; i >= 0; i--)
 			{
-				ApplyDamageOverTime(m_AttackedEnemies[num]);
+				ApplyDamageOverTime(m_AttackedEnemies[i]);
 			}
 			if (!m_IsFireLoopPlaying && m_AliensFX.Count > 0)
 			{
@@ -143,7 +143,7 @@ public class CosmicInvasionPower : Power
 			if ((bool)m_LoopSFX)
 			{
 				// A cancel cuts the loop at once; a normal end fades it over 2 seconds.
-				m_LoopSFX.Stop(isCancelled ? 0f : 2f);
+				m_LoopSFX.Stop(isCancelled ? 0f : FADE_OUT);
 				m_LoopSFX = null;
 			}
 		}
@@ -153,12 +153,12 @@ public class CosmicInvasionPower : Power
 	{
 		// The index is looked up before removal so the matching alien entry can be removed from
 		// the parallel list.
-		int num = m_AttackedEnemies.uFindIndex(aEnemy);
+		int alienIndex = m_AttackedEnemies.uFindIndex(aEnemy);
 		aEnemy.DeathReached -= OnDeathReached;
 		m_AttackedEnemies.Remove(aEnemy);
-		if (num != -1)
+		if (alienIndex != -1)
 		{
-			m_AliensFX.RemoveAt(num);
+			m_AliensFX.RemoveAt(alienIndex);
 			if (m_AliensFX.Count == 0)
 			{
 				PlayFireSFX(aToPlay: false);
@@ -201,10 +201,10 @@ public class CosmicInvasionPower : Power
 				if (m_AttackedEnemies[i] != null)
 				{
 					m_AttackedEnemies[i].DeathReached -= OnDeathReached;
-					DamageOverTimeEffect component = m_AttackedEnemies[i].GetComponent<DamageOverTimeEffect>();
-					if (component != null)
+					DamageOverTimeEffect damageOverTimeEffect = m_AttackedEnemies[i].GetComponent<DamageOverTimeEffect>();
+					if (damageOverTimeEffect != null)
 					{
-						component.EndEffect();
+						damageOverTimeEffect.EndEffect();
 					}
 				}
 			}
