@@ -155,20 +155,15 @@ public class AndroidPermissionGranter : MonoSingleton<AndroidPermissionGranter> 
 	public EAndroidPermissionStatus GetSpecificPermissionStatus (EAndroidPermission aPermission) {
 		// BLOCKED_OR_FIRST cannot tell "never asked" from "don't ask again", so callers should
 		// wait for FirstRequestWasAnswered.
-		EAndroidPermissionStatus result = (EAndroidPermissionStatus)m_AndroidPermissionGranterClass.CallStatic<int> ("GetSpecificPermissionStatus", m_Activity, (int)aPermission);
-		return result;
+		return (EAndroidPermissionStatus)m_AndroidPermissionGranterClass.CallStatic<int> ("GetSpecificPermissionStatus", m_Activity, (int)aPermission);
 	}
 
 	public string GetInternalStoragePath () {
-		string result = string.Empty;
-		result = m_AndroidPermissionGranterClass.CallStatic<string> ("GetInternalStoragePath", m_Activity);
-		return result;
+		return m_AndroidPermissionGranterClass.CallStatic<string> ("GetInternalStoragePath", m_Activity);
 	}
 
 	public string GetExternalStoragePath () {
-		string result = string.Empty;
-		result = m_AndroidPermissionGranterClass.CallStatic<string> ("GetExternalStoragePath", m_Activity);
-		return result;
+		return m_AndroidPermissionGranterClass.CallStatic<string> ("GetExternalStoragePath", m_Activity);
 	}
 
 	/// <summary>
