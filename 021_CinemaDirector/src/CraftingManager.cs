@@ -438,16 +438,14 @@ public class CraftingManager : MonoSingleton<CraftingManager>, ISavedGameDataApp
 			if (gem.m_Color != sourceColor) {
 				continue;
 			}
-			Transform transform = GemTransform[(int) gem.m_EquippedSlot];
-			if (transform == null) {
+			Transform gemTransform = GemTransform[(int) gem.m_EquippedSlot];
+			if (gemTransform == null) {
 				continue;
 			}
 			Color color = MonoSingleton<ChallengeManager>.Instance.GetStudColor(sourceColor, true);
-			Color tempColor = color;
 			// Color channels are floats in the 0 to 1 range, so 255 is far above full alpha.
-			tempColor.a = 255f;
-			color = tempColor;
-			GemObject gemObj = transform.GetComponent<GemObject>();
+			color.a = 255f;
+			GemObject gemObj = gemTransform.GetComponent<GemObject>();
 			if (gemObj.HasFeedback()) {
 				gemObj.PlayGemFeedback(color);
 			}
