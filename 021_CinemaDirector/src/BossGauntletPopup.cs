@@ -208,11 +208,11 @@ public class BossGauntletPopup : UIScreen
 		// mm:ss:cc. For example, 83456 ms is shown as "01:23:45".
 		for (int i = 0; i < 8; i++)
 		{
-			int num = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.m_GauntletTimes[i];
-			if (num != 0)
+			int gauntletTime = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.m_GauntletTimes[i];
+			if (gauntletTime != 0)
 			{
 				m_BossTimeLabels[i].gameObject.transform.parent.gameObject.SetActive(true);
-				TimeSpan timeSpan = TimeSpan.FromMilliseconds(num);
+				TimeSpan timeSpan = TimeSpan.FromMilliseconds(gauntletTime);
 				// TimeSpan.Minutes wraps at 60, so the hours part is dropped from the display.
 				m_BossTimeLabels[i].text = string.Format("{0}:{1}:{2}", timeSpan.Minutes.ToString("00"), timeSpan.Seconds.ToString("00"), (timeSpan.Milliseconds / 10).ToString("00"));
 			}
@@ -225,8 +225,8 @@ public class BossGauntletPopup : UIScreen
 		// The total panel is only ever switched on here and never hidden again.
 		if (totalGauntletTime > 0)
 		{
-			TimeSpan timeSpan2 = TimeSpan.FromMilliseconds(totalGauntletTime);
-			m_TotalTimeLabel.text = string.Format("{0}:{1}:{2}", timeSpan2.Minutes.ToString("00"), timeSpan2.Seconds.ToString("00"), (timeSpan2.Milliseconds / 10).ToString("00"));
+			TimeSpan totalTimeSpan = TimeSpan.FromMilliseconds(totalGauntletTime);
+			m_TotalTimeLabel.text = string.Format("{0}:{1}:{2}", totalTimeSpan.Minutes.ToString("00"), totalTimeSpan.Seconds.ToString("00"), (totalTimeSpan.Milliseconds / 10).ToString("00"));
 			m_TotalTimePanel.SetActive(true);
 		}
 	}
