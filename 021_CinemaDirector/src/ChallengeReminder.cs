@@ -12,14 +12,14 @@ public class ChallengeReminder : MonoBehaviour
 	public void Init()
 	{
 		m_Text.text = MonoSingleton<ChallengeManager>.Instance.GetCurrentChallengeDescription();
-		string text = MonoSingleton<ChallengeManager>.Instance.CurrentChallengeLinkageTexture;
+		string linkageTexture = MonoSingleton<ChallengeManager>.Instance.CurrentChallengeLinkageTexture;
 		// The texture reference held from any earlier Init is released before a new one is taken,
 		// so reference counts stay balanced.
 		if (m_Icon.texture != null)
 		{
 			MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.DeleteReference(m_Icon.texture);
 		}
-		m_Texture = MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.AddTextureReference(text);
+		m_Texture = MonoSingleton<SpriteResourcesManager>.InstanceOrCreate.AddTextureReference(linkageTexture);
 		m_Icon.texture = m_Texture;
 	}
 	
