@@ -71,7 +71,7 @@ public class BoostOfVictoryPower : Power
                 yield return null;
             }
             else
-                yield return new WaitForSeconds(3f);
+                yield return new WaitForSeconds(CHECK_ENEMIES_FREQUENCE);
         }
     }
 
@@ -86,9 +86,9 @@ public class BoostOfVictoryPower : Power
 
     private void PlayStartFX()
     {
-        this.m_ActivateFX = this.PlayPowerFX(this.m_TypedPowerData.m_ActivateFX, this.mCaster.Position, Vector3.zero, 5f, -1f, false);
+        this.m_ActivateFX = this.PlayPowerFX(this.m_TypedPowerData.m_ActivateFX, this.mCaster.Position, Vector3.zero, ACTIVATE_DURATION, -1f, false);
         this.m_ActivateFX.transform.SetParent(this.mCaster.transform);
-        this.m_CastingFX = this.PlayPowerFX(this.m_TypedPowerData.m_GenericFX, this.mCaster.Position, Vector3.zero, 4f, 4f - this.m_TypedPowerData.m_WaitingTimeFadeParticules, false);
+        this.m_CastingFX = this.PlayPowerFX(this.m_TypedPowerData.m_GenericFX, this.mCaster.Position, Vector3.zero, CASTING_DURATION, CASTING_DURATION - this.m_TypedPowerData.m_WaitingTimeFadeParticules, false);
         this.m_CastingFX.transform.SetParent(this.mCaster.transform);
         this.m_CastingFX.GetComponent<FXStartColor>().SetColor(this.m_TypedPowerData.m_GenericCasting_Color);
         this.m_AuraFX = this.PlayPowerFX(this.m_TypedPowerData.m_AuraFX, this.mCaster.Position, Vector3.zero, this.GetDuration(), -1f, false);
@@ -104,9 +104,9 @@ public class BoostOfVictoryPower : Power
         // A new kill replaces the previous grow effect instead of stacking them.
         if (this.m_GrowFX != null)
             this.m_GrowFX.AddToPool();
-        this.m_GrowFX = this.PlayPowerFX(this.m_TypedPowerData.m_GrowFX, this.mCaster.Position, Vector3.zero, 1.5f, -1f, false);
-        PlayingFX playingFx = this.PlayPowerFX(this.m_TypedPowerData.m_ImpactFX, aEnemy.transform.position, Vector3.zero, 1f, -1f, false);
-        playingFx.GetComponent<FXStartColor>().SetColor(this.m_TypedPowerData.m_GenericCasting_Color);
+        this.m_GrowFX = this.PlayPowerFX(this.m_TypedPowerData.m_GrowFX, this.mCaster.Position, Vector3.zero, GROW_DURATION, -1f, false);
+        PlayingFX impactFX = this.PlayPowerFX(this.m_TypedPowerData.m_ImpactFX, aEnemy.transform.position, Vector3.zero, IMPACT_DURATION, -1f, false);
+        impactFX.GetComponent<FXStartColor>().SetColor(this.m_TypedPowerData.m_GenericCasting_Color);
         this.m_GrowFX.transform.SetParent(this.mCaster.transform);
         this.m_Enemies.Remove(aEnemy);
         this.UpdateStack();
@@ -130,9 +130,9 @@ public class BoostOfVictoryPower : Power
 
     private void AddGiantGrowthEffect()
     {
-        GiantGrowthEffect component = this.mCaster.GetComponent<GiantGrowthEffect>();
+        GiantGrowthEffect existingGrowthEffect = this.mCaster.GetComponent<GiantGrowthEffect>();
         // An existing growth effect is kept as is, so a repeated cast does not reset its scale.
-        if (component != null)
+        if (existingGrowthEffect != null)
             return;
         GiantGrowthEffect giantGrowthEffect = this.mCaster.AddStatusEffect<GiantGrowthEffect>(this.m_TypedPowerData.GenericData.PowerColor, true);
         if (giantGrowthEffect != null)
@@ -159,11 +159,11 @@ public class BoostOfVictoryPower : Power
 
     private void UpdateGiantEffect()
     {
-        GiantGrowthEffect component = this.mCaster.GetComponent<GiantGrowthEffect>();
-        if (component != null)
+        GiantGrowthEffect giantGrowthEffect = this.mCaster.GetComponent<GiantGrowthEffect>();
+        if (giantGrowthEffect != null)
         {
-            component.UpdateScale(this.m_TypedPowerData.m_StackBiggerRatio);
-            component.UpdateDamageMultiplier(this.m_TypedPowerData.m_StackDamageRatio);
+            giantGrowthEffect.UpdateScale(this.m_TypedPowerData.m_StackBiggerRatio);
+            giantGrowthEffect.UpdateDamageMultiplier(this.m_TypedPowerData.m_StackDamageRatio);
             ++this.m_Stacks;
         }
         // From the fifth stack on, Aaron's shooting offset is turned off; ManagePowerDone turns it
@@ -177,21 +177,21 @@ public class BoostOfVictoryPower : Power
     {
         // Restores colors and fresnel set by the glow; materials[1] requires the shield renderer
         // to have two materials.
-        Material material1 = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material material2 = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[1];
-        Material material3 = this.mCaster.KnightVisualRef.m_HelmetPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material material4 = this.mCaster.KnightVisualRef.ChestPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material material5 = this.mCaster.KnightVisualRef.m_BasePart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material material6 = this.mCaster.KnightVisualRef.WeaponPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material shieldMaterial = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material shieldSecondMaterial = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[1];
+        Material helmetMaterial = this.mCaster.KnightVisualRef.m_HelmetPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material chestMaterial = this.mCaster.KnightVisualRef.ChestPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material baseMaterial = this.mCaster.KnightVisualRef.m_BasePart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material weaponMaterial = this.mCaster.KnightVisualRef.WeaponPart.GetComponent<SkinnedMeshRenderer>().materials[0];
         Color color = this.m_InitialShieldMatColor;
         color.a = 1f;
-        material1.SetColor("_Color", color);
-        material2.SetColor("_Color", color);
-        material3.SetFloat("_PermaFresnel", 0.0f);
-        material4.SetFloat("_PermaFresnel", 0.0f);
-        material5.SetFloat("_PermaFresnel", 0.0f);
-        material6.SetFloat("_PermaFresnel", 0.0f);
-        material6.SetColor("_GlowColor", this.m_InitialWeaponMatColor);
+        shieldMaterial.SetColor("_Color", color);
+        shieldSecondMaterial.SetColor("_Color", color);
+        helmetMaterial.SetFloat("_PermaFresnel", 0.0f);
+        chestMaterial.SetFloat("_PermaFresnel", 0.0f);
+        baseMaterial.SetFloat("_PermaFresnel", 0.0f);
+        weaponMaterial.SetFloat("_PermaFresnel", 0.0f);
+        weaponMaterial.SetColor("_GlowColor", this.m_InitialWeaponMatColor);
     }
 
     /// <summary>
@@ -215,10 +215,10 @@ public class BoostOfVictoryPower : Power
                 this.m_AuraFX.AddToPool();
             if (this.mCaster != null)
             {
-                GiantGrowthEffect component = this.mCaster.GetComponent<GiantGrowthEffect>();
-                if (component != null)
+                GiantGrowthEffect giantGrowthEffect = this.mCaster.GetComponent<GiantGrowthEffect>();
+                if (giantGrowthEffect != null)
                 {
-                    component.EndEffect();
+                    giantGrowthEffect.EndEffect();
                     this.mCaster.m_PowerElement = null;
                 }
             }
@@ -236,6 +236,6 @@ public class BoostOfVictoryPower : Power
         }
         if (!(this.m_LoopSFX != null))
             return;
-        this.m_LoopSFX.FadeOut(2f);
+        this.m_LoopSFX.FadeOut(FADE_OUT_LOOP);
     }
 }
