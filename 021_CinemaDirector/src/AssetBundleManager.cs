@@ -463,13 +463,13 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
         }
     }
 
-    private void HandleLateError(ResourcesLoader.AssetBundleError arg1, string arg2, string arg3)
+    private void HandleLateError(ResourcesLoader.AssetBundleError aErrorType, string aFile, string aMessage)
     {
-        string errorTrace = arg1.ToString() + " on file : " + arg2 + ", error : " + arg3;
+        string errorTrace = aErrorType.ToString() + " on file : " + aFile + ", error : " + aMessage;
         Debug.Log(errorTrace);
         if(!m_HadLateError)
         {
-            CheckAssetBundleUpdateDone(aSuccess: false, aError: arg1);
+            CheckAssetBundleUpdateDone(aSuccess: false, aError: aErrorType);
             m_HadLateError = true;
         }
     }
@@ -518,13 +518,13 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
         ResourcesLoader.OnCheckForUpdatesDone -= OnUpdateAssetBundleDone;
     }
 
-    private void HandleOnAssetBundleLoadError(ResourcesLoader.AssetBundleError arg1, string arg2, string arg3)
+    private void HandleOnAssetBundleLoadError(ResourcesLoader.AssetBundleError aErrorType, string aFile, string aMessage)
     {
-        string errorTrace = arg1.ToString() + " on file : " + arg2 + ", error : " + arg3;
+        string errorTrace = aErrorType.ToString() + " on file : " + aFile + ", error : " + aMessage;
         Debug.Log(errorTrace);
         if (!m_HasAssetBundleError)
         {
-            CheckAssetBundleUpdateDone(aSuccess: false, aError: arg1);
+            CheckAssetBundleUpdateDone(aSuccess: false, aError: aErrorType);
             m_HasAssetBundleError = true;
         }
     }
