@@ -55,7 +55,7 @@ public class BattlePlayStarterVideo : BattleTutorialSubStep
         }
     }
 
-    private void OnVideoCompleted(string obj)
+    private void OnVideoCompleted(string aVideoPath)
     {
         VideoPlaybackManager videoPlayer = MonoSingleton<VideoPlaybackManager>.Instance;
         // Unsubscribe both events before completing, since the manager is a singleton and would
@@ -67,9 +67,9 @@ public class BattlePlayStarterVideo : BattleTutorialSubStep
         Complete();
     }
 
-    private void OnVideoCompleted(string obj, int aStopPercent)
+    private void OnVideoCompleted(string aVideoPath, int aStopPercent)
     {
-        OnVideoCompleted(obj);
+        OnVideoCompleted(aVideoPath);
     }
 
     private void OnVideoSeekPositionReached(int aPercentValue)

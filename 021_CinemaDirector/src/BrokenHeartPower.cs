@@ -47,7 +47,7 @@ public class BrokenHeartPower : Power
     }
 
     //callback for making sure the animator is correctly reset between uses
-    void OnAddedToPool(PlayingFX obj)
+    void OnAddedToPool(PlayingFX aFX)
     {
         m_Animator.ResetTrigger("Break");
         m_ActivateFX.OnAddedToPool -= OnAddedToPool;
