@@ -241,10 +241,10 @@ public class Compass : MonoBehaviour {
             {
                 // A zero-size bounds at the target's position acts as a point test: the arrow
                 // shows only when the target is off-screen.
-                Plane[] m_CameraPlaneArray = GeometryUtility.CalculateFrustumPlanes(Camera.main);
+                Plane[] cameraPlanes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
 
                 Bounds bounds = new Bounds(mTarget.transform.position, Vector3.zero);
-                bool isVisible = GeometryUtility.TestPlanesAABB(m_CameraPlaneArray, bounds);
+                bool isVisible = GeometryUtility.TestPlanesAABB(cameraPlanes, bounds);
                 if(!isVisible)
                 {
                     bool isChallengeUnlocked = true;
@@ -281,12 +281,12 @@ public class Compass : MonoBehaviour {
                 }
             }
 
-            Vector3 vDicred = mTarget.position;
+            Vector3 vLoot = mTarget.position;
             Vector3 vFortrex = mFortrex.position;
 
             Vector3 vScreenCenter = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0.0f);
             //1. shift direction towards Fortrex so that point is at ground level
-            Vector3 fortrexToLoot = vDicred - vFortrex;
+            Vector3 fortrexToLoot = vLoot - vFortrex;
             // Projecting a point one unit from the Fortrex, instead of a possibly distant target,
             // keeps the screen direction stable near the Fortrex.
             fortrexToLoot.Normalize();
@@ -306,9 +306,9 @@ public class Compass : MonoBehaviour {
             lootScreenPos = vScreenCenter + screenLootDirection * Screen.height * 0.3f;
 
             float angleX = Mathf.Atan2(lootScreenPos.y - vScreenCenter.y, lootScreenPos.x - vScreenCenter.x);
-            // 57.29578 converts radians to degrees. Negating the Euler angles on the icon keeps it
+            // Rad2Deg converts radians to degrees. Negating the Euler angles on the icon keeps it
             // upright while the arrow rotates.
-            transform.rotation = Quaternion.Euler(new Vector3(0, 0, angleX * 57.29578f));
+            transform.rotation = Quaternion.Euler(new Vector3(0, 0, angleX * Mathf.Rad2Deg));
             m_IconRectTransform.localRotation = Quaternion.Euler(transform.rotation.eulerAngles * -1);
 
             // Uses mScreenCamera, which must be set through SetCamera, not Camera.main. The +1 on
