@@ -60,12 +60,12 @@ public class BearClawsPower : Power
     {
         // The enemy list is taken once, so enemies that appear later are not hit. If the list is
         // empty, the power ends after two frames.
-        List<CharacterController> m_Enemies = CombatEnemyUtil.GetTargetableEnemyList();
-        for (int i = 0; i < m_Enemies.Count; i++)
+        List<CharacterController> enemies = CombatEnemyUtil.GetTargetableEnemyList();
+        for (int i = 0; i < enemies.Count; i++)
         {
             // delay between each claw
             float time = 0f;
-            CharacterController enemy = m_Enemies[i];
+            CharacterController enemy = enemies[i];
             // The delay comes before every claw, the first one included. With m_HitRate 0.2 and 3
             // enemies, the last claw lands at about 0.6 seconds.
             while (time < m_TypedPowerData.m_HitRate)

@@ -198,14 +198,14 @@ public class BulldozerPower : Power
     private Vector3 GetSpawnPosition()
     {
         // True when the caster is right of or level with the camera centre.
-        bool mIsCharacterInLeftScreen = mCaster.transform.position.x >=
-                                        BelmeZa.MonoSingleton<CombatManager>.Instance.GetCamera.transform.position.x;
+        bool isCharacterInLeftScreen = mCaster.transform.position.x >=
+                                       BelmeZa.MonoSingleton<CombatManager>.Instance.GetCamera.transform.position.x;
 
-        float xPos = (mIsCharacterInLeftScreen) ? m_PowerData.m_LeftStartingPoint : m_PowerData.m_RightStartingPoint;
+        float xPos = (isCharacterInLeftScreen) ? m_PowerData.m_LeftStartingPoint : m_PowerData.m_RightStartingPoint;
 
         Vector3 aPos = GetWorldPositionByRatio(new Vector2(xPos, RAYCAST_Y_RATIO));
 
-        m_Rotation = (mIsCharacterInLeftScreen) ? Vector3.forward : Vector3.back;
+        m_Rotation = (isCharacterInLeftScreen) ? Vector3.forward : Vector3.back;
 
         return aPos;
     }
