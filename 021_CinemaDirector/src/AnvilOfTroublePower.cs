@@ -121,9 +121,9 @@ public class AnvilOfTroublePower : Power
         Ray ray = new Ray(anvilFXPos + Vector3.up, -Vector3.up);
         RaycastHit hit;
 
-        // Casts 2 units down from 1 unit above the point, on layer mask 1024 (layer 10 only). On a
-        // miss, hit.point is zero, so the anvil lands at height 0.1.
-        Physics.Raycast(ray, out hit, 2, 1024);
+        // Casts 2 units down from 1 unit above the point, on the ground layer mask (layer 10 only).
+        // On a miss, hit.point is zero, so the anvil lands at height 0.1.
+        Physics.Raycast(ray, out hit, 2, Layers.TERRAIN);
         anvilFXPos.y = (hit.point.y + ELEVATION_RAYCAST);
         fallPos.y = (hit.point.y + ELEVATION_RAYCAST);
 

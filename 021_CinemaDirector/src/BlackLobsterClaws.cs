@@ -178,8 +178,8 @@ public class BlackLobsterClawsPower : Power
 		// nulled after the first hit.
 		if(!isSecondHit || mEnemyList == null)
 		{
-        	// 65536 is passed directly as the layer mask to GetEnemiesInRange.
-        	mEnemyList = CombatEnemyUtil.GetEnemiesInRange(aTarget, m_Data.m_ImpactRange, null, 65536);
+        	// The enemy layer mask is passed directly to GetEnemiesInRange.
+        	mEnemyList = CombatEnemyUtil.GetEnemiesInRange(aTarget, m_Data.m_ImpactRange, null, GameConstants.ENEMY_LAYER_MASK);
 		}
         if (mEnemyList != null)
         {

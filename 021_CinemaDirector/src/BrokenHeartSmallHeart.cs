@@ -57,9 +57,9 @@ public class BrokenHeartSmallHeart : UnityBehaviour
 
     private void OnTriggerEnter(Collider aCol)
     {
-        // Bit mask test on the layer: only a collider whose layer bit is set in 32768 counts as a
-        // pickup.
-        if ((1 << aCol.gameObject.layer & 32768) != 0)
+        // Bit mask test on the layer: only a collider whose layer bit is set in the knight layer mask
+        // counts as a pickup.
+        if ((1 << aCol.gameObject.layer & GameConstants.ALLY_LAYER_MASK) != 0)
         {
             AddHealEffect(m_Caster);
             PlayingFX component = base.GetComponent<PlayingFX>();

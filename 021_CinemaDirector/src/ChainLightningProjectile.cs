@@ -35,8 +35,8 @@ public class ChainLightningProjectile : MonoBehaviour
 
     private void SeekNextTarget()
     {
-        int lLayerMask = (1 << 15) |
-                         (1 << 16);
+        int lLayerMask = (1 << LayerConstants.KNIGHT) |
+                         (1 << LayerConstants.ENEMY);
 
         Collider[] rCharacters = Physics.OverlapSphere(transform.position, m_Range, lLayerMask);
 

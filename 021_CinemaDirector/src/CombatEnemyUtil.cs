@@ -239,12 +239,11 @@ public class CombatEnemyUtil
 
     public static CharacterController GetRandomEnemyInRange(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedEnemies = null)
     {
-        // The layer mask 65536 is bit 16, the same enemy mask used by the other range helpers
-        // below.
-        return GetRandomCharacterInRange(aOriginPosition, aRange, 65536, aExceptedEnemies);
+        // The enemy layer mask is the same one used by the other range helpers below.
+        return GetRandomCharacterInRange(aOriginPosition, aRange, GameConstants.ENEMY_LAYER_MASK, aExceptedEnemies);
     }
 
-    public static CharacterController GetRandomCharacterInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = 65536, List<CharacterController> aExceptedEnemies = null)
+    public static CharacterController GetRandomCharacterInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = GameConstants.ENEMY_LAYER_MASK, List<CharacterController> aExceptedEnemies = null)
     {
         return PickInListRandomCharacter(GetCharactersInRange(aOriginPosition, aRange, aLayerMask), aExceptedEnemies);
     }
@@ -280,15 +279,15 @@ public class CombatEnemyUtil
 
     public static List<CharacterController> GetEnemiesInRangeExcept(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedEnnemies = null)
     {
-        return GetCharactersInRange(aOriginPosition, aRange, 65536, aExceptedEnnemies);
+        return GetCharactersInRange(aOriginPosition, aRange, GameConstants.ENEMY_LAYER_MASK, aExceptedEnnemies);
     }
 
-    public static List<CharacterController> GetEnemiesInRange(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedCharacter = null, int aLayerMask = 65536)
+    public static List<CharacterController> GetEnemiesInRange(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedCharacter = null, int aLayerMask = GameConstants.ENEMY_LAYER_MASK)
     {
         return GetCharactersInRange(aOriginPosition, aRange, aLayerMask, aExceptedCharacter);
     }
 
-    public static List<DestructableGPI> GetDestructiblesInRange(Vector3 aOriginPosition, float aRange, List<DestructableGPI> aExceptedGPI = null, int aLayerMask = 65536)
+    public static List<DestructableGPI> GetDestructiblesInRange(Vector3 aOriginPosition, float aRange, List<DestructableGPI> aExceptedGPI = null, int aLayerMask = GameConstants.ENEMY_LAYER_MASK)
     {
         Collider[] col = Physics.OverlapSphere(aOriginPosition, aRange, aLayerMask);
         List<DestructableGPI> destructibles = new List<DestructableGPI>();
@@ -312,7 +311,7 @@ public class CombatEnemyUtil
         return destructibles;
     }
 
-    public static List<CharacterController> GetCharactersInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = 65536, List<CharacterController> aExceptedCharacter = null)
+    public static List<CharacterController> GetCharactersInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = GameConstants.ENEMY_LAYER_MASK, List<CharacterController> aExceptedCharacter = null)
     {
         // OverlapSphere tests colliders, so a character whose collider only touches the sphere is
         // included. One character with several colliders can appear more than once.
@@ -386,7 +385,7 @@ public class CombatEnemyUtil
         return result;
     }
 
-    public static Vector3 GetRandomZoneTarget(CharacterController aFrom, float aRadius, int aLayerMask = 65536, float aYOffset = 0)
+    public static Vector3 GetRandomZoneTarget(CharacterController aFrom, float aRadius, int aLayerMask = GameConstants.ENEMY_LAYER_MASK, float aYOffset = 0)
     {
         Vector3 result = Vector3.zero;
         CharacterController lRandomEnnemy = GetRandomCharacterInRange(aFrom.transform.position, aRadius, aLayerMask);
@@ -602,10 +601,10 @@ public class CombatEnemyUtil
     public static float GetDistanceWithGround(Vector3 aPosition)
     {
         RaycastHit lRayhit;
-        // The cast starts one unit above the position and goes down up to 50 units on mask 1024.
-        // The result includes that extra unit. For example, ground 2 below gives 3. A miss returns
-        // 0.
-        if (Physics.Raycast((aPosition + Vector3.up), -Vector3.up, out lRayhit, 50, 1024))
+        // The cast starts one unit above the position and goes down up to 50 units on the ground
+        // layer mask. The result includes that extra unit. For example, ground 2 below gives 3. A
+        // miss returns 0.
+        if (Physics.Raycast((aPosition + Vector3.up), -Vector3.up, out lRayhit, 50, Layers.TERRAIN))
         {
             return Vector3.Magnitude((aPosition + Vector3.up) - lRayhit.point);
         }
@@ -683,7 +682,7 @@ public class CombatEnemyUtil
         // The return value is ignored. On a miss lHit is still default and the point is
         // Vector3.zero. The pixel size comes from the HUD camera, but the ray comes from the
         // combat camera.
-        Physics.Raycast(lArenaCenterRay, out lHit, a_RaycastDistance, 1024);
+        Physics.Raycast(lArenaCenterRay, out lHit, a_RaycastDistance, Layers.TERRAIN);
 
         return lHit.point;
     }
@@ -702,7 +701,7 @@ public class CombatEnemyUtil
 
         Ray lRay = new Ray(aEnemyPos, Vector3.right * lDirection);
 
-        if (Physics.Raycast(lRay, out lRayHit, 60f, 1048576))
+        if (Physics.Raycast(lRay, out lRayHit, 60f, (int)LayerMaskConstants.ARENA_LIMIT))
         {
             return lRayHit.point + OUT_OF_SCREEN_OFFSET * lDirection;
         }
@@ -727,7 +726,7 @@ public class CombatEnemyUtil
 
         Ray lRay = new Ray(aCombatCenter, Vector3.right * lDirection);
 
-        if (Physics.Raycast(lRay, out lRayHit, 30f, 1048576))
+        if (Physics.Raycast(lRay, out lRayHit, 30f, (int)LayerMaskConstants.ARENA_LIMIT))
         {
             // The offset is applied toward the center, so the result lands 10 units inside the hit
             // point.
