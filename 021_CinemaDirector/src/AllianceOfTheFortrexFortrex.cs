@@ -247,13 +247,13 @@ public class AllianceOfTheFortrexFortrex : MonoBehaviour, IPoolableObject
 
     IEnumerator RotateToBaseRotation()
     {
-        Quaternion temp = Quaternion.LookRotation(Vector3.forward);
+        Quaternion baseRotation = Quaternion.LookRotation(Vector3.forward);
 
         // Runs until the object is disabled, easing the bones back each frame.
         while (true)
         {
-            m_RightCanonBone.localRotation = Quaternion.Lerp(m_RightCanonBone.localRotation, temp, Time.deltaTime * (TIME_TO_BACK_OFF));
-            m_LeftCanonBone.localRotation = Quaternion.Lerp(m_LeftCanonBone.localRotation, temp, Time.deltaTime * (TIME_TO_BACK_OFF));
+            m_RightCanonBone.localRotation = Quaternion.Lerp(m_RightCanonBone.localRotation, baseRotation, Time.deltaTime * (TIME_TO_BACK_OFF));
+            m_LeftCanonBone.localRotation = Quaternion.Lerp(m_LeftCanonBone.localRotation, baseRotation, Time.deltaTime * (TIME_TO_BACK_OFF));
 
             yield return null;
         }

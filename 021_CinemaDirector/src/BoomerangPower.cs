@@ -124,13 +124,13 @@ public class BoomerangPower : Power
 			// Set here too so Update cannot force the power done again while the return FX plays.
 			m_CoroutineStarted = true;
 	
-			PlayingFX temp = PlayPowerFX(
+			PlayingFX returnFX = PlayPowerFX(
 				m_TypedPowerData.m_ReturnFX,
 				mCaster.transform.position,
 				UnityEngine.Vector3.zero,
 				RETURN_TIME);
 			
-			temp.transform.parent = mCaster.transform;
+			returnFX.transform.parent = mCaster.transform;
 			yield return new UnityEngine.WaitForSeconds(RETURN_TIME);
 		}
 	}

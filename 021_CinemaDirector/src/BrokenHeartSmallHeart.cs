@@ -62,11 +62,11 @@ public class BrokenHeartSmallHeart : UnityBehaviour
         if ((1 << aCol.gameObject.layer & GameConstants.ALLY_LAYER_MASK) != 0)
         {
             AddHealEffect(m_Caster);
-            PlayingFX component = base.GetComponent<PlayingFX>();
-            if (component != null)
+            PlayingFX playingFX = base.GetComponent<PlayingFX>();
+            if (playingFX != null)
             {
-                component.AddToPool();
-                component = null;
+                playingFX.AddToPool();
+                playingFX = null;
             }
         }
     }

@@ -47,13 +47,13 @@ public class ChickenBehaviorFallingEgg : UnityBehaviour, IPoolableObject
             {
                 return;
             }
-            EnemyController component = aCrashSurface.GetComponent<EnemyController>();
+            EnemyController enemy = aCrashSurface.GetComponent<EnemyController>();
             m_Body.isKinematic = true;
             // Damage comes 0.5 seconds (m_EggHitTime) after contact, and only for a targetable
             // enemy.
-            if (component != null && component.IsTargetable())
+            if (enemy != null && enemy.IsTargetable())
             {
-                StartCoroutine(WaitUntilEnemyIsHit(component));
+                StartCoroutine(WaitUntilEnemyIsHit(enemy));
             }
         }
     }

@@ -48,16 +48,16 @@ public class ChickenOutcomeProjectileChicken : Projectile
     {
         if (aHitObject.gameObject.layer == LayerConstants.ENEMY)
         {
-            EnemyController componentInChildren = aHitObject.GetComponentInChildren<EnemyController>();
+            EnemyController enemy = aHitObject.GetComponentInChildren<EnemyController>();
             // The sound plays before the targetable check, so it also plays on enemies that cannot
             // be hit.
-            if (componentInChildren)
-                MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_Data.m_ExplodeSFX, componentInChildren.transform, 1f, 0.0f);
-            if (componentInChildren && componentInChildren.IsTargetable())
+            if (enemy)
+                MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_Data.m_ExplodeSFX, enemy.transform, 1f, 0.0f);
+            if (enemy && enemy.IsTargetable())
             {
                 m_Body.isKinematic = true;
-                componentInChildren.ReceiveHit(m_DamageData);
-                SpawnHealItem(componentInChildren, true);
+                enemy.ReceiveHit(m_DamageData);
+                SpawnHealItem(enemy, true);
             }
         }
         if (aHitObject.gameObject.layer == LayerConstants.GROUND)
@@ -106,10 +106,10 @@ public class ChickenOutcomeProjectileChicken : Projectile
     public override void Kill()
     {
         ResetBody();
-        PlayingFX component = GetComponent<PlayingFX>();
-        if (component != null)
+        PlayingFX playingFX = GetComponent<PlayingFX>();
+        if (playingFX != null)
         {
-            component.AddToPool();
+            playingFX.AddToPool();
         }
     }
 }

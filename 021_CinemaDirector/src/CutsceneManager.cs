@@ -138,8 +138,8 @@ public class CutsceneManager : MonoSingleton<CutsceneManager>
         
 		// Walks every enum value, not only the keys present; unloading an absent id does nothing
 		// apart from hiding the skip button.
-		foreach (ECutscene val in Enum.GetValues(typeof(ECutscene)))
-			UnloadAndRemoveCutsceneFromDictionary(val);
+		foreach (ECutscene cutsceneId in Enum.GetValues(typeof(ECutscene)))
+			UnloadAndRemoveCutsceneFromDictionary(cutsceneId);
 
 		m_CutsceneDictionary.Clear();
 		m_CutsceneDictionary = null;
