@@ -1131,10 +1131,10 @@ public class CombatManager : MonoSingleton<CombatManager>
 		
 		// True when the current character is not a mech. Only then is it returned to the pool; a
 		// mech stays in the scene.
-		bool isCurrentKnightTypeMech = !MechUtil.IsMech(currenKnight.GetKnightType());
+		bool isCurrentKnightNotMech = !MechUtil.IsMech(currenKnight.GetKnightType());
 
 		//DeSpawn
-		if (isCurrentKnightTypeMech)
+		if (isCurrentKnightNotMech)
 		{
 			DespawnKnight();
 		}
