@@ -64,7 +64,6 @@ public class AdobeWrapper : IAdobeWrapper
     /// </summary>
     public bool TrackingTimedActionExists(String action)
     {
-        bool output = ADBMobile.TrackingTimedActionExists(action);
-        return output;
+        return ADBMobile.TrackingTimedActionExists(action);
     }
 }
