@@ -118,7 +118,7 @@ public class BossGauntletPopup : UIScreen
 	{
 		// Bosses before the state show as completed and bosses after it show as locked. The boss
 		// equal to the state gets no trigger here; SetCurrentBossAnim below gives it one.
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < (int)BossProgressionManager.EGauntletState.ALL_BOSSES_DONE; i++)
 		{
 			if (i < aGauntletState)
 			{
@@ -206,7 +206,7 @@ public class BossGauntletPopup : UIScreen
 	{
 		// A stored time of 0 hides that boss's time row. Times are in milliseconds and shown as
 		// mm:ss:cc. For example, 83456 ms is shown as "01:23:45".
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < (int)BossProgressionManager.EGauntletState.ALL_BOSSES_DONE; i++)
 		{
 			int gauntletTime = MonoSingleton<ProgressionManager>.Instance.BossProgressionManager.m_GauntletTimes[i];
 			if (gauntletTime != 0)
