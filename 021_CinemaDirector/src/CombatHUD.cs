@@ -507,7 +507,7 @@ public class CombatHUD : UIScreen
 		}
 	}
 
-	private void OnReachNewBattleZone(int atileIndex)
+	private void OnReachNewBattleZone(int aTileIndex)
 	{
 		SetKnightsSwitchable(false);
 		
