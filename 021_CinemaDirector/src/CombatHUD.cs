@@ -429,7 +429,7 @@ public class CombatHUD : UIScreen
 		StartCoroutine(mKnightTypeBySlot[aCurrentlySelected.GetKnightType()].SetCharacter(aPreviouslySelected));
 		// The reserve bar that showed the newly selected knight now belongs to the previous
 		// knight's type, and the main bar belongs to the new one. Keep the right-hand side read
-		// before line 395 overwrites it.
+		// before the next line overwrites it.
 		mKnightTypeBySlot[aPreviouslySelected.GetKnightType()] = mKnightTypeBySlot[aCurrentlySelected.GetKnightType()];
 		mKnightTypeBySlot[aCurrentlySelected.GetKnightType()] = CurrentKnightLifeBar;
         
