@@ -46,7 +46,7 @@ public class HastePower: Power
         {
             // The callback clears the handle when the loop finishes by itself, so ManagePowerDone
             // never stops an object that has already completed.
-            m_MagicLoopSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_MagicLoopSfx = null;  });
+            m_MagicLoopSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_MagicLoopSfx = null;  });
         }
 
         MonoSingleton<AudioManager>.Instance.PlaySound("Power_Haste");

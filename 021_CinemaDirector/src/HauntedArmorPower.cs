@@ -68,7 +68,7 @@ public class HauntedArmorPower: Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_HauntedLoopSFX, 1.0f, 0.0f);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_LoopSFX = null; });
         }
 
 

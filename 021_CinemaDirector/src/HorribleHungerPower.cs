@@ -124,7 +124,7 @@ public class HorribleHungerPower : Power
 		{
 			// The callback clears the field so ManagePowerDone does not stop a sound that has
 			// already finished.
-			m_LoopSFX.SetPlayingCompleteCallback(IAudioObject => { m_LoopSFX = null; });
+			m_LoopSFX.SetPlayingCompleteCallback(aAudioObject => { m_LoopSFX = null; });
 		}
 
 		PlayZoneFX(m_PowerData.m_ZoneFX, m_PowerData.m_AuraColors, m_AuraSpawnPos, null);

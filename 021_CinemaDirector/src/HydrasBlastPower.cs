@@ -88,7 +88,7 @@ public class HydrasBlastPower : Power
 
         if (mLoopSFX)
         {
-            mLoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            mLoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 mLoopSFX = null;
             });

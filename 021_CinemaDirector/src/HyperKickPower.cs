@@ -53,7 +53,7 @@ public class HyperKickPower : Power
         {
             // Clears the reference once the sound ends by itself, so ManagePowerDone does not stop
             // an object that already finished.
-            m_LoopingSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject)
+            m_LoopingSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject)
             {
                 m_LoopingSFX = null;
             });

@@ -44,7 +44,7 @@ public class IceBehavior : ComboPowerBehavior
 
         if (mLoopSfx)
         {
-            mLoopSfx.SetPlayingCompleteCallback((BelmeZa.IAudioObject IAudioObject) => {
+            mLoopSfx.SetPlayingCompleteCallback((BelmeZa.IAudioObject aAudioObject) => {
                 mLoopSfx = null;
             });
         }

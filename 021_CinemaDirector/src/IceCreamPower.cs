@@ -80,7 +80,7 @@ using UnityEngine;
 
             if (m_LoopSFX)
             {
-                m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+                m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
             }
 
             SwapWeapon(true);

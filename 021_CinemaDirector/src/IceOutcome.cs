@@ -34,7 +34,7 @@ public class IceOutcome : ComboPowerOutcome
 
         if (mLoopSound)
         {
-            mLoopSound.SetPlayingCompleteCallback((BelmeZa.IAudioObject IAudioObject) => {
+            mLoopSound.SetPlayingCompleteCallback((BelmeZa.IAudioObject aAudioObject) => {
                 mLoopSound = null;
             });
         }

@@ -68,7 +68,7 @@ public class KingsRosePower : Power {
 		m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(LOOP_SFX, 1f);
 		// Clearing the reference when the sound completes keeps ManagePowerDone from stopping a
 		// finished audio object.
-		if (m_LoopSFX) m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+		if (m_LoopSFX) m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
 		MonoSingleton<GameAudioManager>.Instance.Play3DSound(APP_SFX, mCaster.Position);
 
 		// Only one handler is subscribed at a time; OnHitReceived unsubscribes itself and

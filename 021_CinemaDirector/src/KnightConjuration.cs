@@ -35,7 +35,7 @@ public class KnightConjuration : ComboPowerConjuration
 
         if (m_MagicSfxLoop != null)
         {
-            m_MagicSfxLoop.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_MagicSfxLoop.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 // Dropping the reference once the loop finishes keeps ManagePhaseDone from
                 // stopping a finished sound.

@@ -39,7 +39,7 @@ public class KnightOutcome : ComboPowerOutcome
         m_MagicSfxLoop = GameAudioManager.Instance.Play2DSound(m_TypedData.m_MagicLoopSfx);
         if (m_MagicSfxLoop != null)
         {
-            m_MagicSfxLoop.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_MagicSfxLoop.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
                 {
                     m_MagicSfxLoop = null;
                 });

@@ -687,7 +687,7 @@ public class LavariaUltimate : BossController
         m_MeleeSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(MELEE_SOUND);
         if (m_MeleeSFX != null)
         {
-            m_MeleeSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_MeleeSFX = null; });
+            m_MeleeSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_MeleeSFX = null; });
         }
 
         AddWeaponTrail();
@@ -755,7 +755,7 @@ public class LavariaUltimate : BossController
         m_ChargeSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(CHARGE_SOUND);
         if (m_ChargeSFX != null)
         {
-            m_ChargeSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_ChargeSFX = null; });
+            m_ChargeSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_ChargeSFX = null; });
         }
 
         AddWeaponTrail();
@@ -813,7 +813,7 @@ public class LavariaUltimate : BossController
         m_TrowWeaponSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(TROW_WEAPON_SOUND);
         if (m_TrowWeaponSFX != null)
         {
-            m_TrowWeaponSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_TrowWeaponSFX = null; });
+            m_TrowWeaponSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_TrowWeaponSFX = null; });
         }
     }
 
@@ -997,7 +997,7 @@ public class LavariaUltimate : BossController
         m_ScreamSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(SCREAM_SOUND);
         if (m_ScreamSFX != null)
         {
-            m_ScreamSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_ScreamSFX = null; });
+            m_ScreamSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_ScreamSFX = null; });
         }
 
         m_CommonRainAttackVortex.Add(vortexObj);
@@ -1137,7 +1137,7 @@ public class LavariaUltimate : BossController
         m_JumpSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(JUMP_SOUND);
         if (m_JumpSFX != null)
         {
-            m_JumpSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_JumpSFX = null; });
+            m_JumpSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_JumpSFX = null; });
         }
     }
 
@@ -1284,7 +1284,7 @@ public class LavariaUltimate : BossController
         m_FallSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(FALL_SOUND);
         if (m_FallSFX != null)
         {
-            m_FallSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_FallSFX = null; });
+            m_FallSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_FallSFX = null; });
         }
     }
     
@@ -1400,7 +1400,7 @@ public class LavariaUltimate : BossController
         m_PowerActivationSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(POWERACTIVATION_SOUND);
         if (m_PowerActivationSFX != null)
         {
-            m_PowerActivationSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_PowerActivationSFX = null; });
+            m_PowerActivationSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_PowerActivationSFX = null; });
         }
     }
 

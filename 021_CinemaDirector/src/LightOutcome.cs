@@ -39,7 +39,7 @@ public class LightOutcome : ComboPowerOutcome
 			// The reference is cleared when the sound ends, so ManagePhaseDone never stops a
 			// finished sound.
 			m_MagicLoopSfx.SetPlayingCompleteCallback(
-				(IAudioObject) =>
+				(aAudioObject) =>
 				{
 					m_MagicLoopSfx = null;
 				}

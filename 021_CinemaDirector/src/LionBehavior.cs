@@ -39,7 +39,7 @@ public class LionBehavior : ComboPowerBehavior
 		if ( m_MagicLoopSfx != null )
 		{
 			m_MagicLoopSfx.SetPlayingCompleteCallback(
-				(IAudioObject) =>
+				(aAudioObject) =>
 				{
 					m_MagicLoopSfx = null;
 				}

@@ -42,7 +42,7 @@ public class LionOfBraveryPower : Power
 			GetDuration()).GetComponent<FXStartColor>();
 		genericCast.SetColor(mTypedPowerData.m_GenericRiseUpCastingColor);
 		m_AudioObj = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("Power_LionOfBravery", lion.transform);
-		if (m_AudioObj) m_AudioObj.SetPlayingCompleteCallback((IAudioObject) => {m_AudioObj = null; });
+		if (m_AudioObj) m_AudioObj.SetPlayingCompleteCallback((aAudioObject) => {m_AudioObj = null; });
 		// Parenting to the caster keeps the lion and cast FX moving with the knight.
 		lion.transform.parent = mCaster.transform;
 		genericCast.transform.parent = mCaster.transform;

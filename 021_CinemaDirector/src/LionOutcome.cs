@@ -30,7 +30,7 @@ public class LionOutcome : ComboPowerOutcome
 		if ( m_MagicLoopSfx != null )
 		{
 			m_MagicLoopSfx.SetPlayingCompleteCallback(
-				(IAudioObject) =>
+				(aAudioObject) =>
 				{
 					m_MagicLoopSfx = null;
 				}

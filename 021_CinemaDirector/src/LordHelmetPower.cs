@@ -46,7 +46,7 @@ public class LordHelmetPower : Power
 		// The callback nulls the reference when the loop finishes so a finished sound is not faded
 		// later.
 		if(m_LoopSFX != null)
-			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_LoopSFX = null; });
+			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_LoopSFX = null; });
 
 		// Generic Casting FX positioned on the caster and parented
 		m_GenericCastingFX = PlayPowerFX(m_TypedPowerData.m_GenericCastingFX, mCaster.transform.position, Vector3.zero, GetDuration() + m_TypedPowerData.m_WaitingTimeFadeParticules, GetDuration(), false);

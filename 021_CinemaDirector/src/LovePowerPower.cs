@@ -225,7 +225,7 @@ public class LovePowerPower : Power
             // Only clears the local copy; the list entry stays, which is why ManagePowerDone
             // checks each entry for null.
             loopSfx.SetPlayingCompleteCallback( /*Mark as played*/
-                (IAudioObject IAudioObject) =>
+                (IAudioObject aAudioObject) =>
                 {
                     loopSfx = null;
                 });

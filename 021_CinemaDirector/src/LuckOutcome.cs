@@ -29,7 +29,7 @@ public class LuckOutcome : ComboPowerOutcome
 			// Clears the field when the sound finishes, so ManagePhaseDone does not stop an audio
 			// object that has already completed.
 			m_LoopSfx.SetPlayingCompleteCallback(
-				delegate(IAudioObject IAudioObject)
+				delegate(IAudioObject aAudioObject)
 				{
 					m_LoopSfx = null;
 				});

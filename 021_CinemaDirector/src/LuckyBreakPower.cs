@@ -43,7 +43,7 @@ public class LuckyBreakPower : Power
         if (m_LoopSfx != null)
         {
             m_LoopSfx.SetPlayingCompleteCallback( /*Mark as played*/
-                (IAudioObject IAudioObject) =>
+                (IAudioObject aAudioObject) =>
                 {
                     m_LoopSfx = null;
                 });

@@ -79,7 +79,7 @@ public class MagicAntiEvilUltraArmorUpgradePower : Power
 			{
 				// Clears the field when the loop ends by itself, so ManagePowerDone does not stop
 				// a finished sound.
-				m_AuraSFX.SetPlayingCompleteCallback (delegate(IAudioObject IAudioObject)
+				m_AuraSFX.SetPlayingCompleteCallback (delegate(IAudioObject aAudioObject)
 		        {
 					m_AuraSFX = null;
 		        });

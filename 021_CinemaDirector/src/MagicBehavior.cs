@@ -34,7 +34,7 @@ public class MagicBehavior : ComboPowerBehavior
 		if(mLoopSFX != null)
 		{
 			mLoopSFX.SetPlayingCompleteCallback(
-				delegate(IAudioObject IAudioObject)
+				delegate(IAudioObject aAudioObject)
 				{
 					mLoopSFX = null;
 				});

@@ -51,7 +51,7 @@ public class MagicBlastPower : Power
         if(m_LoopSFX != null)
 			{
 			m_LoopSFX.SetPlayingCompleteCallback(
-		        delegate(IAudioObject IAudioObject)
+		        delegate(IAudioObject aAudioObject)
 		        {
 					m_LoopSFX = null;
 		        }

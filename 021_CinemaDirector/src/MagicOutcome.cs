@@ -43,7 +43,7 @@ public class MagicOutcome : ComboPowerOutcome
 		{
 			// Clearing the field on completion keeps ManagePhaseDone from stopping or fading a
 			// sound that has already ended.
-			m_LoopSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+			m_LoopSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
 			{
 				m_LoopSfx = null;
 			});

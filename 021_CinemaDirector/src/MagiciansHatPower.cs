@@ -55,7 +55,7 @@ public class MagiciansHatPower : Power
         if (m_MusicSFX != null)
         {
             m_MusicSFX.SetPlayingCompleteCallback(
-            delegate (IAudioObject IAudioObject)
+            delegate (IAudioObject aAudioObject)
             {
                 m_MusicSFX = null;
             }

@@ -53,7 +53,7 @@ public class MaxPowerPower : Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(LOOP_SFX, 1f, 0f);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_LoopSFX = null;
             });

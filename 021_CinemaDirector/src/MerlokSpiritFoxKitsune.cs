@@ -147,7 +147,7 @@ public class MerlokSpiritFoxKitsune : UnityBehaviour
 				m_HowlSFX = GameAudioManager.Instance.Play3DSound(m_Data.m_AttackSfx, transform.position, 0f, 500f);
 				if(m_HowlSFX != null)
 				{
-					m_HowlSFX.SetPlayingCompleteCallback((IAudioObject) =>
+					m_HowlSFX.SetPlayingCompleteCallback((aAudioObject) =>
 					{
 						m_HowlSFX = null;
 					});

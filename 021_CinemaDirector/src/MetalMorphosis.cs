@@ -93,12 +93,12 @@ public class MetalMorphosisPower : Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_PowerData.m_LoopSFX, 1f);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
         }
         m_LaughSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_PowerData.m_LaughSFX, 1f);
         if (m_LaughSFX != null)
         {
-            m_LaughSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LaughSFX = null; });
+            m_LaughSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LaughSFX = null; });
         }
 
         m_SpawnPos = GetRandomPositionAroundCenter(0f, 0f, null, 0.2f);

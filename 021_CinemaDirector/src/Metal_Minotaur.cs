@@ -206,7 +206,7 @@ public class MetalMinotaurPower : Power
 
         if (m_LoopSFX)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
         }
 
         m_GiantGrowthEffect = mCaster.AddStatusEffect<GiantGrowthEffect>(mPowerData.PowerColor);

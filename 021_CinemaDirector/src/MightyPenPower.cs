@@ -47,7 +47,7 @@ public class MightyPenPower : Power
         if (m_AppearSfx != null) {
             // Clears the reference when playback ends, so the stop at power end skips a sound that
             // has already finished.
-            m_AppearSfx.SetPlayingCompleteCallback((IAudioObject) => m_AppearSfx = null);
+            m_AppearSfx.SetPlayingCompleteCallback((aAudioObject) => m_AppearSfx = null);
         }
     }
     void SpawnPens()

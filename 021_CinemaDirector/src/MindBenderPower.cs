@@ -39,7 +39,7 @@ public class MindBenderPower : Power
         BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play3DSound(APPEAR_SFX, mCaster.transform.position, 0f, 500f);
         m_LoopSFX = BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(LOOP_SFX,mCaster.transform, 1f, 0f);
         if (m_LoopSFX != null) {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => m_LoopSFX = null);
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => m_LoopSFX = null);
         }
         
         mTauntParameters = new TauntParams()

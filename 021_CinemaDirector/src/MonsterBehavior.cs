@@ -56,7 +56,7 @@ public class MonsterBehavior : ComboPowerBehavior
         // object exists.
         if(m_TentacleLoopSfx != null)
         {
-            m_TentacleLoopSfx.SetPlayingCompleteCallback((IAudioObject) => {
+            m_TentacleLoopSfx.SetPlayingCompleteCallback((aAudioObject) => {
                 // Clearing the field on completion keeps ManagePhaseDone from stopping a sound
                 // object that has already finished.
                 m_TentacleLoopSfx = null;

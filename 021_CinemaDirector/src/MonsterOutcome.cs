@@ -56,7 +56,7 @@ public class MonsterOutcome : ComboPowerOutcome
         // Stop is never called on it afterward.
         if(m_LoopSfx != null)
         {
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) => {
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) => {
                 m_LoopSfx = null;
             });
         }

@@ -108,7 +108,7 @@ public class NinjaStrikePower : Power
         GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_AppearSfx);
         m_LoopSfx = GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_ActivateSfx);
         if (m_LoopSfx != null) {
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSfx = null; });
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSfx = null; });
         }
         CasterEnabled(false);
         List<FXColor> colorList = new List<FXColor>();
@@ -134,7 +134,7 @@ public class NinjaStrikePower : Power
         yield return m_WaitForEndOfFrame;
         m_SpinLoopSfx = GameAudioManager.Instance.Play2DSound(m_TypedPowerData.m_ActivateSfx);
         if (m_SpinLoopSfx != null) {
-            m_SpinLoopSfx.SetPlayingCompleteCallback((IAudioObject) => { m_SpinLoopSfx = null; });
+            m_SpinLoopSfx.SetPlayingCompleteCallback((aAudioObject) => { m_SpinLoopSfx = null; });
         }
 
         TransformAllEnemy();

@@ -176,7 +176,7 @@ public class OutOfSoapPower : Power
         {
             // Clears the reference when the loop ends on its own, so ManagePowerDone never stops a
             // finished sound.
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => m_LoopSFX = null);
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => m_LoopSFX = null);
         }
 
         PlayingFX aura = PlayPowerFX(m_PowerData.m_SmokeAuraFX, mCaster.transform.position, Vector3.zero, GetDuration(), -1f);

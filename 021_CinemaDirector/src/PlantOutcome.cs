@@ -41,7 +41,7 @@ public class PlantOutcome : ComboPowerOutcome
         {
                     // Clearing the field when the sound ends keeps ManagePhaseDone from stopping a
                     // finished sound.
-                    mLoopSFX.SetPlayingCompleteCallback (delegate(IAudioObject AudioObject) 
+                    mLoopSFX.SetPlayingCompleteCallback (delegate(IAudioObject aAudioObject) 
                                                         { 
                                                             mLoopSFX = null;
                                                         });

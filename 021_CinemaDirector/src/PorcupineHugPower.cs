@@ -128,7 +128,7 @@ public class PorcupineHugPower : Power
 		if( m_LoopSFX != null ) {
 			// Clears the reference when the loop ends so ManagePowerDone does not fade a sound
 			// that has already finished.
-			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) {
+			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) {
 				m_LoopSFX = null;
 			});
 		}

@@ -33,7 +33,7 @@ public class PotentPepperyPowerAxePower : Power
 		{
             // Clears the reference once playback ends, so the fade and stop steps skip a finished
             // sound.
-            m_AudioObj.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) {
+            m_AudioObj.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) {
 				m_AudioObj = null;
 			});
 		}

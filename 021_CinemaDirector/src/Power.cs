@@ -448,21 +448,21 @@ public abstract class Power : UnityBehaviour
 		AudioObject aLoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(aSfxID);
 		// The completion callback only nulls the local copy; the list entry stays until
 		// ClearSFXList.
-		aLoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { aLoopSFX = null; });
+		aLoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { aLoopSFX = null; });
 		m_PowerLoopSFXList.Add(aLoopSFX);
 	}
 	
 	protected void PlayLoopSFX(string aSfxID, Vector3 aPosition)
 	{
 		AudioObject aLoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSound(aSfxID, aPosition);
-		aLoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { aLoopSFX = null; });
+		aLoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { aLoopSFX = null; });
 		m_PowerLoopSFXList.Add(aLoopSFX);
 	}
 	
 	protected void PlayLoopSFX(string aSfxID, Transform aParent)
 	{
 		AudioObject aLoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(aSfxID, aParent);
-		aLoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { aLoopSFX = null; });
+		aLoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { aLoopSFX = null; });
 		m_PowerLoopSFXList.Add(aLoopSFX);
 	}
 	

@@ -88,7 +88,7 @@ public class PowerGluePower : Power
 		m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedPowerData.m_LoopSFX);
 		if (m_LoopSFX != null)
 		{
-			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject) { m_LoopSFX = null; });
+			m_LoopSFX.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject) { m_LoopSFX = null; });
 		}
 		MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_TypedPowerData.m_GlueSFX, m_PowerGlueFX.transform);
 	}

@@ -98,7 +98,7 @@ public class PowerOfSquirrelPower : Power
 		// ManagePowerDone won't call Stop on a finished sound.
 		if(m_LoopSfx != null)
 		{
-			m_LoopSfx.SetPlayingCompleteCallback ((BelmeZa.IAudioObject IAudioObject) => {
+			m_LoopSfx.SetPlayingCompleteCallback ((BelmeZa.IAudioObject aAudioObject) => {
 				m_LoopSfx = null;
 			});
 		}

@@ -37,7 +37,7 @@ public class ProtectionOutcome : ComboPowerOutcome
     {
         m_LoopSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedData.m_LoopSfx);
         if (m_LoopSfx != null)
-            m_LoopSfx.SetPlayingCompleteCallback(IAudioObject => { m_LoopSfx = null; });
+            m_LoopSfx.SetPlayingCompleteCallback(aAudioObject => { m_LoopSfx = null; });
     }
 
     private void AddActivateFx(Transform a_Transform)

@@ -60,7 +60,7 @@ public class PruneJuicePower : Power
         {
             // Clear the reference once playback ends so ManagePowerDone never fades a finished
             // sound.
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_LoopSFX = null;
             });
