@@ -154,10 +154,8 @@ public abstract class KnightController : CharacterController
 
         Stats.Level = m_KnightBaseStats.Level;
         Stats.CriticalChance = m_KnightBaseStats.CriticalChance + critChanceBonus;
-        int AttackPower = m_KnightBaseStats.AttackPower + attackBonus;
-        Stats.AttackPower = AttackPower;
-        int Defense = m_KnightBaseStats.Defense + defenseBonus;
-        Stats.Defense = Defense;
+        Stats.AttackPower = m_KnightBaseStats.AttackPower + attackBonus;
+        Stats.Defense = m_KnightBaseStats.Defense + defenseBonus;
         Stats.MaxHP = m_KnightBaseStats.MaxHP + hpBonus;
         Stats.Speed = m_KnightBaseStats.Speed;
 
@@ -660,8 +658,8 @@ public abstract class KnightController : CharacterController
 
     protected override Vector3 ComputeNextVelocity(Vector3 aNormalizedDirection)
     {
-        Vector3 vector = aNormalizedDirection * GetKnightData().MoveForce * GetMoveSpeed() * Time.fixedDeltaTime;
-        vector.y = m_RigidBody.velocity.y;
+        Vector3 velocity = aNormalizedDirection * GetKnightData().MoveForce * GetMoveSpeed() * Time.fixedDeltaTime;
+        velocity.y = m_RigidBody.velocity.y;
 
         // Sliding pushes the body along its current velocity and caps the speed at the normal
         // walking speed, giving ice-like movement. The animation also plays at double speed.
@@ -675,7 +673,7 @@ public abstract class KnightController : CharacterController
         else
         {
             mAnimator.speed = 1f;
-            return vector;
+            return velocity;
         }
     }
 
@@ -1017,11 +1015,11 @@ public abstract class KnightController : CharacterController
 		activatePower.OnPowerActivationDone += PowerActivationDone;
 		PowerActivationManager.Instance.PowerCanceled += PowerCanceled;
 
-        Power aIpower = GetComponent<Power>();
+        Power power = GetComponent<Power>();
 
-        if (aIpower != null)
+        if (power != null)
         {
-            m_CurrentPower = aIpower.GetPowerData();
+            m_CurrentPower = power.GetPowerData();
         }
     }
 
