@@ -376,10 +376,10 @@ public class KnightVisualController : MonoBehaviour
 		{
 			// A partial upgrade, or one for another knight, only plays the armour-switch
 			// animation.
-			Animator component = GetComponent<Animator>();
-			if (component)
+			Animator animator = GetComponent<Animator>();
+			if (animator)
 			{
-				component.SetTrigger("ArmorSwitch");
+				animator.SetTrigger("ArmorSwitch");
 			}
 		}
 	}
@@ -460,8 +460,7 @@ public class KnightVisualController : MonoBehaviour
 		// The search includes inactive children and returns the first name match, in hierarchy
 		// order, or null.
 		Component[] children = t.GetComponentsInChildren(typeof(Transform), true);
-		Component[] array = children;
-		foreach (Component c in array)
+		foreach (Component c in children)
 		{
 			if (c.gameObject.name == name)
 			{
@@ -476,20 +475,20 @@ public class KnightVisualController : MonoBehaviour
 		// Shield art lives in material slot 1. The ColorModifier's stored previous material at
 		// index 1 is updated too, so restoring it keeps the new art.
 		m_KnightVisualReference.m_ShieldPart.materials[1].mainTexture = aNewTexture;
-		ColorModifier component = GetComponent<ColorModifier>();
-		if (component != null && component.ShieldFXRendererIndexes != null)
+		ColorModifier colorModifier = GetComponent<ColorModifier>();
+		if (colorModifier != null && colorModifier.ShieldFXRendererIndexes != null)
 		{
-			component.ShieldFXRendererIndexes[1].GetPreviousMaterial().mainTexture = aNewTexture;
+			colorModifier.ShieldFXRendererIndexes[1].GetPreviousMaterial().mainTexture = aNewTexture;
 		}
 	}
 
 	public void ChangeShieldTextureBackToDefault()
 	{
 		m_KnightVisualReference.m_ShieldPart.materials[1].mainTexture = m_ShieldDefaultTexture;
-		ColorModifier component = GetComponent<ColorModifier>();
-		if (component != null && component.ShieldFXRendererIndexes != null)
+		ColorModifier colorModifier = GetComponent<ColorModifier>();
+		if (colorModifier != null && colorModifier.ShieldFXRendererIndexes != null)
 		{
-			component.ShieldFXRendererIndexes[1].GetPreviousMaterial().mainTexture = m_ShieldDefaultTexture;
+			colorModifier.ShieldFXRendererIndexes[1].GetPreviousMaterial().mainTexture = m_ShieldDefaultTexture;
 		}
 	}
 
@@ -581,16 +580,16 @@ public class KnightVisualController : MonoBehaviour
 		int gemParentCount = m_KnightVisualReference.m_GemParent.Count;
 		for (int i = 0; i < gemParentCount; i++)
 		{
-			Transform transform = m_KnightVisualReference.m_GemParent[i];
-			Renderer[] componentsInChildren = transform.GetComponentsInChildren<Renderer>();
-			if (componentsInChildren == null)
+			Transform gemParent = m_KnightVisualReference.m_GemParent[i];
+			Renderer[] renderers = gemParent.GetComponentsInChildren<Renderer>();
+			if (renderers == null)
 			{
 				continue;
 			}
-			int num = componentsInChildren.Length;
-			for (int j = 0; j < num; j++)
+			int rendererCount = renderers.Length;
+			for (int j = 0; j < rendererCount; j++)
 			{
-				componentsInChildren[j].gameObject.layer = aLayer;
+				renderers[j].gameObject.layer = aLayer;
 			}
 		}
 	}
