@@ -126,20 +126,20 @@ public class KnightLifeBar : NexProgressBar
 	/// </summary>
 	public void SetKnightsSwitchable(bool aValue, bool a_SecondKnightForced = false)
 	{
-		bool flag = MonoSingleton<ProgressionManager>.Instance.GetPartyCount() <= 1 || MechUtil.IsMechMission(MonoSingleton<CombatManager>.Instance.MissionData);
-		if ((aValue && flag) || this.m_IsPowerActive)
+		bool switchImpossible = MonoSingleton<ProgressionManager>.Instance.GetPartyCount() <= 1 || MechUtil.IsMechMission(MonoSingleton<CombatManager>.Instance.MissionData);
+		if ((aValue && switchImpossible) || this.m_IsPowerActive)
 		{
 			aValue = false;
 		}
 		this.KnightSwitchButton.SetActive(aValue);
 		this.KnightSwitchArrow.SetActive(aValue);
-		if (a_SecondKnightForced && !flag)
+		if (a_SecondKnightForced && !switchImpossible)
 		{
 			this.SecondKnightImage.gameObject.SetActive(true);
 		}
 		else
 		{
-			this.SecondKnightImage.gameObject.SetActive(!flag && aValue);
+			this.SecondKnightImage.gameObject.SetActive(!switchImpossible && aValue);
 		}
 		this.m_SwapButton.interactable = aValue;
 		this.m_SecondKnightTweenScale.enabled = aValue;
