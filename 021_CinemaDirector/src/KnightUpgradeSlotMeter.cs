@@ -119,15 +119,15 @@ public class KnightUpgradeSlotMeter : MonoBehaviour
             // the animation; 0.45 of 10 shows 4.
             int blueprintDisplayed = Mathf.FloorToInt(ProgressBar.fillAmount * blueprintCost);
 
-            string text = string.Empty;
+            string labelText = string.Empty;
             // The count is red until it reaches the cost, then green; the cost part is always
             // white.
             if (blueprintDisplayed < blueprintCost)
-                text = "<color=" + ColorUtil.ColorToHex(Color.red) + ">" + blueprintDisplayed.ToString() + "</color>" + "<color=" + ColorUtil.ColorToHex(Color.white) + ">/" + blueprintCost + "</color>";
+                labelText = "<color=" + ColorUtil.ColorToHex(Color.red) + ">" + blueprintDisplayed.ToString() + "</color>" + "<color=" + ColorUtil.ColorToHex(Color.white) + ">/" + blueprintCost + "</color>";
             else
-                text = "<color=" + ColorUtil.ColorToHex(Color.green) + ">" + blueprintDisplayed.ToString() + "</color>" + "<color=" + ColorUtil.ColorToHex(Color.white) + ">/" + blueprintCost + "</color>";
+                labelText = "<color=" + ColorUtil.ColorToHex(Color.green) + ">" + blueprintDisplayed.ToString() + "</color>" + "<color=" + ColorUtil.ColorToHex(Color.white) + ">/" + blueprintCost + "</color>";
 
-            m_BlueprintLabel.text = text;
+            m_BlueprintLabel.text = labelText;
         }
     }
 	
