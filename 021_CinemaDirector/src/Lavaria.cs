@@ -280,35 +280,35 @@ public class Lavaria : BossController
 			return;
 		}
 		m_FireBreathLoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSound(FLAMEBREATH_SFX, base.transform.position, 0f, 500f);
-		List<Transform> list = new List<Transform>();
+		List<Transform> beamBones = new List<Transform>();
 		RData aFX = null;
 		// m_RotSpeed is only set here (and for the wheel in FireWheelShieldFX). While charging in
 		// FIREBREATHIN, the boss turns at whatever speed the last attack left.
 		switch (m_NextAttack)
 		{
 		case LavariaAttack.FireBreathSingle:
-			list.Add(m_VisualReference.m_FireBreathBoneFront);
+			beamBones.Add(m_VisualReference.m_FireBreathBoneFront);
 			m_RotSpeed = m_Data.m_FireBreathSingleRotSpeed;
 			aFX = m_Data.m_FXFireBreathBeam;
 			break;
 		case LavariaAttack.FireBreathTriple:
-			list.Add(m_VisualReference.m_FireBreathBoneFront);
-			list.Add(m_VisualReference.m_FireBreathBoneFrontLeft);
-			list.Add(m_VisualReference.m_FireBreathBoneFrontRight);
+			beamBones.Add(m_VisualReference.m_FireBreathBoneFront);
+			beamBones.Add(m_VisualReference.m_FireBreathBoneFrontLeft);
+			beamBones.Add(m_VisualReference.m_FireBreathBoneFrontRight);
 			aFX = m_Data.m_FXFireBreathBeam;
 			m_RotSpeed = m_Data.m_FireBreathTripleRotSpeed;
 			break;
 		case LavariaAttack.FireWheel:
-			list.Add(m_VisualReference.m_FireWheelBackLeft);
-			list.Add(m_VisualReference.m_FireWheelBackRight);
-			list.Add(m_VisualReference.m_FireWheelFront);
+			beamBones.Add(m_VisualReference.m_FireWheelBackLeft);
+			beamBones.Add(m_VisualReference.m_FireWheelBackRight);
+			beamBones.Add(m_VisualReference.m_FireWheelFront);
 			aFX = m_Data.m_FXFireWheelBeam;
 			m_RotSpeed = m_Data.m_FireWheelRotSpeed;
 			break;
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < beamBones.Count; i++)
 		{
-			PlayFireBreathLoopFX(aFX, list[i]);
+			PlayFireBreathLoopFX(aFX, beamBones[i]);
 		}
 	}
 
@@ -324,7 +324,7 @@ public class Lavaria : BossController
 		PlayingFX playingFX = MonoSingleton<FXManager>.Instance.PlayFX(aFX, Vector3.zero, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 		playingFX.transform.SetParent(aParent, false);
 		m_FireBreathLoop.Add(playingFX);
-		EffectZone component = playingFX.GetComponent<EffectZone>();
+		EffectZone effectZone = playingFX.GetComponent<EffectZone>();
 		// Each beam carries its own damage-over-time zone that ticks every 0.5 s. The triple
 		// breath and the wheel therefore put down three overlapping zones.
 		HitData aDamageData = new HitData(GetEnemyStat("FireBreathDmg"), this, null);
@@ -337,7 +337,7 @@ public class Lavaria : BossController
 			m_Caster = this,
 			m_StatusClass = typeof(DamageOverTimeEffect)
 		};
-		component.AddStatus(statusData);
+		effectZone.AddStatus(statusData);
 	}
 
 	/// <summary>
@@ -511,11 +511,11 @@ public class Lavaria : BossController
 
 	private void PreSummonEnemy()
 	{
-		int num = ((m_NextAttack == LavariaAttack.SummonSpider1) ? m_Data.m_SummonSpider1MinCount : m_Data.m_SummonSpider2MinCount);
-		int num2 = ((m_NextAttack == LavariaAttack.SummonSpider1) ? m_Data.m_SummonSpider1MaxCount : m_Data.m_SummonSpider2MaxCount);
+		int minCount = ((m_NextAttack == LavariaAttack.SummonSpider1) ? m_Data.m_SummonSpider1MinCount : m_Data.m_SummonSpider2MinCount);
+		int maxCount = ((m_NextAttack == LavariaAttack.SummonSpider1) ? m_Data.m_SummonSpider1MaxCount : m_Data.m_SummonSpider2MaxCount);
 		// Random.Range with ints excludes the upper bound, so the +1 makes the configured max
 		// count reachable. With min 2 and max 4 the result is 2, 3 or 4.
-		SetRandomArenaPos(UnityEngine.Random.Range(num, num2 + 1), true, 0f, 0f);
+		SetRandomArenaPos(UnityEngine.Random.Range(minCount, maxCount + 1), true, 0f, 0f);
 		for (int i = 0; i < m_RandomArenaPos.Count; i++)
 		{
 			PlayingFX playingFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXSummonEnemyAura, m_RandomArenaPos[i], m_RandomArenaPos[i] + Vector3.forward, 7f, "CombatSpecific");
@@ -703,10 +703,10 @@ public class Lavaria : BossController
 		m_FireWheelShield = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXFireWheelShield, base.transform.position, base.transform.position + Vector3.forward, 0f, "CombatSpecific");
 		m_FireWheelShield.transform.SetParent(base.transform, true);
 		m_FireShieldSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSound(FIRE_SHIELD_SFX, base.transform.position, 0f, 500f);
-		SphereCollider component = m_FireWheelShield.GetComponent<SphereCollider>();
-		component.enabled = true;
+		SphereCollider shieldCollider = m_FireWheelShield.GetComponent<SphereCollider>();
+		shieldCollider.enabled = true;
 		// Keeps the shield's sphere from colliding with the boss's own capsule.
-		Physics.IgnoreCollision(component, GetComponent<CapsuleCollider>());
+		Physics.IgnoreCollision(shieldCollider, GetComponent<CapsuleCollider>());
 	}
 
 	private void SpawnGoo()
@@ -720,10 +720,10 @@ public class Lavaria : BossController
 			PlayingFX playingFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXVenomBall, m_RandomArenaPos[i] + new Vector3(0f, 50f, 0f), Quaternion.identity.eulerAngles, 10f, "CombatSpecific");
 			playingFX.OnAddedToPool += OnVenomBallReturnedToPool;
 			m_VenomBall.Add(playingFX);
-			VenomBall component = playingFX.GetComponent<VenomBall>();
+			VenomBall venomBall = playingFX.GetComponent<VenomBall>();
 			// Both hit datas carry 0 damage.
-			component.Init(m_Data.m_VenomBallData, new HitData(0, this, null), new HitData(0, this, null), this, "CombatGeneric");
-			component.GetComponent<CollisionSampler>().m_LayerMask = 1 << LayerConstants.GROUND;
+			venomBall.Init(m_Data.m_VenomBallData, new HitData(0, this, null), new HitData(0, this, null), this, "CombatGeneric");
+			venomBall.GetComponent<CollisionSampler>().m_LayerMask = 1 << LayerConstants.GROUND;
 		}
 	}
 
@@ -748,15 +748,15 @@ public class Lavaria : BossController
 	private void SetRandomArenaPos(int aPosCount, bool aSortByDistance, float aOffsetMin, float aOffsetMax)
 	{
 		m_RandomArenaPos.Clear();
-		Vector3 vector = base.transform.forward * 7f;
+		Vector3 offset = base.transform.forward * 7f;
 		for (int i = 0; i < 8; i++)
 		{
-			vector = Quaternion.Euler(new Vector3(0f, 45f, 0f)) * vector;
-			Vector2 vector2 = UnityEngine.Random.insideUnitCircle * UnityEngine.Random.Range(aOffsetMin, aOffsetMax);
-			Vector3 vector3 = base.transform.position + vector + new Vector3(vector2.x, 0f, vector2.y);
-			if (!Physics.Raycast(base.transform.position, vector3 - base.transform.position, vector.magnitude, 1048576))
+			offset = Quaternion.Euler(new Vector3(0f, 45f, 0f)) * offset;
+			Vector2 randomRange = UnityEngine.Random.insideUnitCircle * UnityEngine.Random.Range(aOffsetMin, aOffsetMax);
+			Vector3 pos = base.transform.position + offset + new Vector3(randomRange.x, 0f, randomRange.y);
+			if (!Physics.Raycast(base.transform.position, pos - base.transform.position, offset.magnitude, 1048576))
 			{
-				m_RandomArenaPos.Add(vector3);
+				m_RandomArenaPos.Add(pos);
 			}
 		}
 		if (aSortByDistance)
@@ -783,20 +783,20 @@ public class Lavaria : BossController
 	}
 
 	/// <summary>
-	/// Fisher–Yates shuffle. The modulo is a no-op because Next(0, num) already returns a value
-	/// below num.
+	/// Fisher–Yates shuffle. The modulo is a no-op because Next(0, count) already returns a value
+	/// below count.
 	/// </summary>
 	private void Shuffle(IList<Vector3> list)
 	{
-		int num = list.Count;
+		int count = list.Count;
 		System.Random random = new System.Random();
-		while (num > 1)
+		while (count > 1)
 		{
-			int index = random.Next(0, num) % num;
-			num--;
+			int index = random.Next(0, count) % count;
+			count--;
 			Vector3 value = list[index];
-			list[index] = list[num];
-			list[num] = value;
+			list[index] = list[count];
+			list[count] = value;
 		}
 	}
 
@@ -826,24 +826,24 @@ public class Lavaria : BossController
 	private LavariaAttack ChooseNextAttack()
 	{
 		LavariaAttack result = LavariaAttack.None;
-		float num = 0f;
-		List<LavariaAttack> list = m_Data.m_LavariaPhase[m_CurPhase].m_Attack.ToList();
+		float longestCooldown = 0f;
+		List<LavariaAttack> attacks = m_Data.m_LavariaPhase[m_CurPhase].m_Attack.ToList();
 		// While any summoned minion is still alive, both summon attacks are left out, so only one
 		// wave exists at a time.
 		if (m_SpawnedEnemyAlive.Count > 0)
 		{
-			list.Remove(LavariaAttack.SummonSpider1);
-			list.Remove(LavariaAttack.SummonSpider2);
+			attacks.Remove(LavariaAttack.SummonSpider1);
+			attacks.Remove(LavariaAttack.SummonSpider2);
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < attacks.Count; i++)
 		{
-			LavariaAttack lavariaAttack = list[i];
+			LavariaAttack lavariaAttack = attacks[i];
 			if (!(m_Cooldown[(int)lavariaAttack] > 0f))
 			{
 				float cooldown = m_Data.m_AttackLavaria[(int)lavariaAttack].m_CoolDown;
-				if (!(cooldown < num))
+				if (!(cooldown < longestCooldown))
 				{
-					num = cooldown;
+					longestCooldown = cooldown;
 					result = lavariaAttack;
 				}
 			}
