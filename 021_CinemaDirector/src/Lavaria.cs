@@ -754,7 +754,7 @@ public class Lavaria : BossController
 			offset = Quaternion.Euler(new Vector3(0f, 45f, 0f)) * offset;
 			Vector2 randomRange = UnityEngine.Random.insideUnitCircle * UnityEngine.Random.Range(aOffsetMin, aOffsetMax);
 			Vector3 pos = base.transform.position + offset + new Vector3(randomRange.x, 0f, randomRange.y);
-			if (!Physics.Raycast(base.transform.position, pos - base.transform.position, offset.magnitude, 1048576))
+			if (!Physics.Raycast(base.transform.position, pos - base.transform.position, offset.magnitude, (int)LayerMaskConstants.ARENA_LIMIT))
 			{
 				m_RandomArenaPos.Add(pos);
 			}

@@ -1810,7 +1810,7 @@ public class LavariaUltimate : BossController
 
             // A blocked ray retries the same index with new jitter, but the offset has already
             // rotated another 45 degrees. If every direction is blocked, this loop does not end.
-            if (Physics.Raycast(this.transform.position, pos - this.transform.position, offset.magnitude, 1048576))
+            if (Physics.Raycast(this.transform.position, pos - this.transform.position, offset.magnitude, (int)LayerMaskConstants.ARENA_LIMIT))
             {
                 i--;
             }
