@@ -223,23 +223,23 @@ public class Monstrox : ForbiddenBoss
 	{
 		if (m_Target != null)
 		{
-			Vector3 vector = m_Target.transform.position - base.transform.position;
-			vector.y = 0f;
+			Vector3 toTarget = m_Target.transform.position - base.transform.position;
+			toTarget.y = 0f;
 			Vector3 forward = VisualTransform.forward;
 			forward.y = 0f;
 			// Turns at most 360 degrees per second. The step is clamped to the remaining angle so
 			// the boss stops facing the target instead of overshooting.
-			float num = 360f * Time.deltaTime;
-			float num2 = Vector3.Angle(forward, vector);
-			if (num > num2)
+			float step = 360f * Time.deltaTime;
+			float angleToTarget = Vector3.Angle(forward, toTarget);
+			if (step > angleToTarget)
 			{
-				num = num2;
+				step = angleToTarget;
 			}
-			Vector3 rhs = Vector3.Cross(forward, vector);
+			Vector3 rhs = Vector3.Cross(forward, toTarget);
 			// The sign of the cross product's vertical component chooses between turning left and
 			// turning right.
-			float num3 = Mathf.Sign(Vector3.Dot(rhs, Vector3.up));
-			base.transform.Rotate(0f, num3 * num, 0f);
+			float turnSign = Mathf.Sign(Vector3.Dot(rhs, Vector3.up));
+			base.transform.Rotate(0f, turnSign * step, 0f);
 		}
 	}
 
@@ -269,10 +269,10 @@ public class Monstrox : ForbiddenBoss
 		// The attack states run consecutively from LIGHTNING_BALL = 13, so subtracting 13 indexes
 		// m_AttackCooldown in the same order. For example, FOG_CLONES (16) gives index 3, the fog
 		// clones wait time. Any state outside 13..18 falls back to a 1 second cooldown.
-		int num = (int)(nextAttack - 13);
+		int cooldownIndex = (int)(nextAttack - MONSTROX_STATE.LIGHTNING_BALL);
 		// The cooldown is set before the authorization check, so a skipped attack's cooldown is
 		// overwritten by the next one tried.
-		m_Cooldown = ((num >= 0 && num < m_AttackCooldown.Length) ? m_AttackCooldown[num] : 1f);
+		m_Cooldown = ((cooldownIndex >= 0 && cooldownIndex < m_AttackCooldown.Length) ? m_AttackCooldown[cooldownIndex] : 1f);
 		if (IsAttackAuthorized(nextAttack))
 		{
 			ChangeState(nextAttack);
@@ -487,10 +487,10 @@ public class Monstrox : ForbiddenBoss
 
 	private void ShowMonstrox(bool aShow)
 	{
-		Renderer[] componentsInChildren = GetComponentsInChildren<Renderer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Renderer[] renderers = GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			componentsInChildren[i].enabled = aShow;
+			renderers[i].enabled = aShow;
 		}
 	}
 
@@ -601,35 +601,35 @@ public class Monstrox : ForbiddenBoss
 		}
 		PlayEnemyFX(m_Data.m_FXLightningExplosion, aPosition, Vector3.forward, 2f);
 		AreaDamage(m_BigLightningBallExplosionDamage, aPosition, m_Data.m_LightningExplositionRadius, LayerMaskConstants.KNIGHT);
-		List<Vector3> list = new List<Vector3>();
+		List<Vector3> splitOffsets = new List<Vector3>();
 		// Phase one splits into 2 orbs, phase two into 4, phase three into 8 including diagonals.
 		// The checks accumulate because each phase value also passes the lower thresholds.
 		if ((int)m_CurrentBossPhase >= 0)
 		{
-			list.Add(Vector3.forward);
-			list.Add(Vector3.back);
+			splitOffsets.Add(Vector3.forward);
+			splitOffsets.Add(Vector3.back);
 		}
 		if ((int)m_CurrentBossPhase >= 1)
 		{
-			list.Add(Vector3.right);
-			list.Add(Vector3.left);
+			splitOffsets.Add(Vector3.right);
+			splitOffsets.Add(Vector3.left);
 		}
 		if ((int)m_CurrentBossPhase >= 2)
 		{
-			list.Add(Vector3.left + Vector3.forward);
-			list.Add(Vector3.left + Vector3.back);
-			list.Add(Vector3.right + Vector3.forward);
-			list.Add(Vector3.right + Vector3.back);
+			splitOffsets.Add(Vector3.left + Vector3.forward);
+			splitOffsets.Add(Vector3.left + Vector3.back);
+			splitOffsets.Add(Vector3.right + Vector3.forward);
+			splitOffsets.Add(Vector3.right + Vector3.back);
 		}
 		PlayEnemyFX(m_Data.m_FXLightningSplit, aPosition, base.transform.forward, 2f);
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < splitOffsets.Count; i++)
 		{
 			// Small orbs spawn m_LightningSplitDistance away from the explosion and fly outward
 			// along the same offset. Diagonal offsets are unnormalized, so they spawn about 1.41
 			// times farther out.
-			Vector3 vector = aPosition + list[i] * m_Data.m_LightningSplitDistance;
-			Vector3 aDirection = vector - aPosition;
-			ShootLightning(m_Data.m_FXLightningSmallOrb, vector, aDirection, m_Data.m_SmallLightningBallSpeed, m_SmallLightningBallContactDamage);
+			Vector3 spawnPosition = aPosition + splitOffsets[i] * m_Data.m_LightningSplitDistance;
+			Vector3 aDirection = spawnPosition - aPosition;
+			ShootLightning(m_Data.m_FXLightningSmallOrb, spawnPosition, aDirection, m_Data.m_SmallLightningBallSpeed, m_SmallLightningBallContactDamage);
 		}
 		PlaySFX("Monstrox_Lightning_Explode_SFX");
 		StopLoop("Monstrox_Lightning_MoveLoop_SFX");
@@ -637,16 +637,16 @@ public class Monstrox : ForbiddenBoss
 
 	private bool AreaDamage(int aDamage, Vector3 aPosition, float aRadius, LayerMaskConstants aMask)
 	{
-		Collider[] array = Physics.OverlapSphere(aPosition, aRadius, (int)aMask);
-		for (int i = 0; i < array.Length; i++)
+		Collider[] colliders = Physics.OverlapSphere(aPosition, aRadius, (int)aMask);
+		for (int i = 0; i < colliders.Length; i++)
 		{
-			CharacterController component = array[i].GetComponent<CharacterController>();
-			if (component != null && component != GetComponent<CharacterController>() && !component.IsDead())
+			CharacterController character = colliders[i].GetComponent<CharacterController>();
+			if (character != null && character != GetComponent<CharacterController>() && !character.IsDead())
 			{
 				HitData hitData = new HitData(aDamage, null);
 				hitData.HitFX = null;
 				hitData.FxPoolName = "CombatSpecific";
-				component.ReceiveHit(hitData);
+				character.ReceiveHit(hitData);
 				return true;
 			}
 		}
@@ -789,13 +789,13 @@ public class Monstrox : ForbiddenBoss
 			PlaySFX("Monstrox_HeedMyCall_SFX");
 			float value = UnityEngine.Random.value;
 			EEnemy aEnemyToSpawn = EEnemy.NONE;
-			int num = 0;
+			int spawnCount = 0;
 			if (value <= 0.3f)
 			{
 				if (m_Data.EnemiesToPreload[0] != null)
 				{
 					aEnemyToSpawn = m_Data.EnemiesToPreload[0].Enemy;
-					num = m_Data.EnemiesToPreload[0].Quantity;
+					spawnCount = m_Data.EnemiesToPreload[0].Quantity;
 				}
 			}
 			else if (value > 0.3f && value <= 0.5f)
@@ -803,15 +803,15 @@ public class Monstrox : ForbiddenBoss
 				if (m_Data.EnemiesToPreload[1] != null)
 				{
 					aEnemyToSpawn = m_Data.EnemiesToPreload[1].Enemy;
-					num = m_Data.EnemiesToPreload[1].Quantity;
+					spawnCount = m_Data.EnemiesToPreload[1].Quantity;
 				}
 			}
 			else if (m_Data.EnemiesToPreload[2] != null)
 			{
 				aEnemyToSpawn = m_Data.EnemiesToPreload[2].Enemy;
-				num = m_Data.EnemiesToPreload[2].Quantity;
+				spawnCount = m_Data.EnemiesToPreload[2].Quantity;
 			}
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < spawnCount; i++)
 			{
 				SpawnEnemy(aEnemyToSpawn);
 			}
@@ -835,11 +835,11 @@ public class Monstrox : ForbiddenBoss
 	{
 		if (m_SpawnedEnemies != null)
 		{
-			for (int num = m_SpawnedEnemies.Count - 1; num >= 0; num--)
+			for (int i = m_SpawnedEnemies.Count - 1; i >= 0; i--)
 			{
-				if (m_SpawnedEnemies[num].IsDead())
+				if (m_SpawnedEnemies[i].IsDead())
 				{
-					m_SpawnedEnemies.RemoveAt(num);
+					m_SpawnedEnemies.RemoveAt(i);
 				}
 			}
 		}
@@ -1039,25 +1039,25 @@ public class Monstrox : ForbiddenBoss
 	{
 		for (int i = 0; i < aPosition.Length; i++)
 		{
-			Vector3 vector = aPosition[i];
-			int num = UnityEngine.Random.Range(i, aPosition.Length);
-			aPosition[i] = aPosition[num];
-			aPosition[num] = vector;
+			Vector3 current = aPosition[i];
+			int swapIndex = UnityEngine.Random.Range(i, aPosition.Length);
+			aPosition[i] = aPosition[swapIndex];
+			aPosition[swapIndex] = current;
 		}
 	}
 
 	private void FogClonesTornadoAttack()
 	{
-		int num = m_Data.m_PhaseAttackingClones[(int)m_CurrentBossPhase];
-		EnemyController[] array = ClosestMonstroxes(num);
+		int attackingCloneCount = m_Data.m_PhaseAttackingClones[(int)m_CurrentBossPhase];
+		EnemyController[] closestMonstroxes = ClosestMonstroxes(attackingCloneCount);
 		PlaySFX("Monstrox_FogClones_Tornado_SFX");
-		// Uses the num nearest of boss plus clones. num must stay at or below 4, the size of the
-		// returned array.
-		for (int i = 0; i < num; i++)
+		// Uses the attackingCloneCount nearest of boss plus clones. That count must stay at or
+		// below 4, the size of the returned array.
+		for (int i = 0; i < attackingCloneCount; i++)
 		{
-			if (array[i].GetComponent<Monstrox_FogClone>() != null)
+			if (closestMonstroxes[i].GetComponent<Monstrox_FogClone>() != null)
 			{
-				array[i].GetComponent<Monstrox_FogClone>().SetAnimatorTrigger("FogClonesTornado");
+				closestMonstroxes[i].GetComponent<Monstrox_FogClone>().SetAnimatorTrigger("FogClonesTornado");
 			}
 			else
 			{
@@ -1073,18 +1073,18 @@ public class Monstrox : ForbiddenBoss
 
 	private EnemyController[] ClosestMonstroxes(int aNumberOfMonstroxes)
 	{
-		float[] array = new float[4];
-		EnemyController[] array2 = new EnemyController[4];
-		array2[0] = this;
-		array[0] = Vector3.SqrMagnitude(base.transform.position - m_Target.transform.position);
+		float[] sqrDistances = new float[4];
+		EnemyController[] monstroxes = new EnemyController[4];
+		monstroxes[0] = this;
+		sqrDistances[0] = Vector3.SqrMagnitude(base.transform.position - m_Target.transform.position);
 		for (int i = 0; i < m_SpawnedClones.Count; i++)
 		{
-			array2[i + 1] = m_SpawnedClones[i];
-			array[i + 1] = Vector3.SqrMagnitude(m_SpawnedClones[i].transform.position - m_Target.transform.position);
+			monstroxes[i + 1] = m_SpawnedClones[i];
+			sqrDistances[i + 1] = Vector3.SqrMagnitude(m_SpawnedClones[i].transform.position - m_Target.transform.position);
 		}
 		// Sorts the controllers by squared distance to the target, so the nearest one comes first.
-		Array.Sort(array, array2);
-		return array2;
+		Array.Sort(sqrDistances, monstroxes);
+		return monstroxes;
 	}
 
 	private void SpawnTornado(Vector3 aPosition)
@@ -1186,11 +1186,11 @@ public class Monstrox : ForbiddenBoss
 	private void InhaleTarget()
 	{
 		mAnimator.SetTrigger("EngulfEat");
-		CharacterController component = m_Target.GetComponent<CharacterController>();
-		if ((bool)component)
+		CharacterController targetCharacter = m_Target.GetComponent<CharacterController>();
+		if ((bool)targetCharacter)
 		{
-			component.SetPaused(true);
-			StartCoroutine(ScaleTarget(component, m_VisualReference.m_ProjectileHandle.position));
+			targetCharacter.SetPaused(true);
+			StartCoroutine(ScaleTarget(targetCharacter, m_VisualReference.m_ProjectileHandle.position));
 		}
 	}
 
@@ -1242,13 +1242,13 @@ public class Monstrox : ForbiddenBoss
 			Vector3 position = currentCombatZone.m_Center.position;
 			// Points 75% of the way to the left and right limits at the center depth. The nearer
 			// one is chosen, and with no zone the boss stays in place.
-			Vector3 result = new Vector3(position.x - currentCombatZone.m_CollisionLimits.m_Left * 0.75f, 0f, position.z);
-			Vector3 result2 = new Vector3(position.x + currentCombatZone.m_CollisionLimits.m_Right * 0.75f, 0f, position.z);
-			if ((base.transform.position - result).sqrMagnitude > (base.transform.position - result2).sqrMagnitude)
+			Vector3 leftEdge = new Vector3(position.x - currentCombatZone.m_CollisionLimits.m_Left * 0.75f, 0f, position.z);
+			Vector3 rightEdge = new Vector3(position.x + currentCombatZone.m_CollisionLimits.m_Right * 0.75f, 0f, position.z);
+			if ((base.transform.position - leftEdge).sqrMagnitude > (base.transform.position - rightEdge).sqrMagnitude)
 			{
-				return result2;
+				return rightEdge;
 			}
-			return result;
+			return leftEdge;
 		}
 		return base.transform.position;
 	}
@@ -1322,18 +1322,18 @@ public class Monstrox : ForbiddenBoss
 	private void SpawnRagingTornado(Vector3 aPosition)
 	{
 		PlayingFX playingFX = PlayEnemyFX(m_Data.m_FXRagningTornado, aPosition, Vector3.forward, m_Data.m_RagingTornadoDuration);
-		MonstroxRagingTornadoProjectile component = playingFX.GetComponent<MonstroxRagingTornadoProjectile>();
-		component.Init(m_RagingTornadoDamage, m_Data.m_RagingTornadoSpeed, m_Data.m_RagingTornadoDuration, this);
+		MonstroxRagingTornadoProjectile tornado = playingFX.GetComponent<MonstroxRagingTornadoProjectile>();
+		tornado.Init(m_RagingTornadoDamage, m_Data.m_RagingTornadoSpeed, m_Data.m_RagingTornadoDuration, this);
 	}
 
 	private void SetVisible(bool aVisible)
 	{
-		Renderer[] componentsInChildren = GetComponentsInChildren<Renderer>(includeInactive: true);
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Renderer[] renderers = GetComponentsInChildren<Renderer>(includeInactive: true);
+		for (int i = 0; i < renderers.Length; i++)
 		{
 			// Deactivates whole renderer GameObjects, unlike ShowMonstrox, which only toggles
 			// renderer.enabled.
-			componentsInChildren[i].gameObject.SetActive(aVisible);
+			renderers[i].gameObject.SetActive(aVisible);
 		}
 	}
 
@@ -1387,11 +1387,11 @@ public class Monstrox : ForbiddenBoss
 	private void StopAllLoops()
 	{
 		// Copies the keys first because StopLoopNow removes entries while the loop runs.
-		List<string> list = new List<string>(m_LoopingSFXs.Keys);
-		int count = list.Count;
+		List<string> sfxNames = new List<string>(m_LoopingSFXs.Keys);
+		int count = sfxNames.Count;
 		for (int i = 0; i < count; i++)
 		{
-			StopLoopNow(list[i]);
+			StopLoopNow(sfxNames[i]);
 		}
 	}
 
