@@ -131,18 +131,18 @@ public class NewCutsceneController : MonoBehaviour
 	private void ShowCutsceneSkipButton()
 	{
 		// The cheat flag shows the skip button whatever the mission progress.
-		bool flag = ((!MonoSingleton<CheatManagerNex>.IsInstantiated) ? false : MonoSingleton<CheatManagerNex>.Instance.m_CanSkipCustscene);
+		bool cheatAllowsSkip = ((!MonoSingleton<CheatManagerNex>.IsInstantiated) ? false : MonoSingleton<CheatManagerNex>.Instance.m_CanSkipCustscene);
 		if (m_IsCutsceneScene)
 		{
 			// Cutscene scenes need the mission completed more than once before they can be
 			// skipped; other cutscenes need it completed once.
-			if (MonoSingleton<ProgressionManager>.Instance.IsMissionCompletedMoreThanOnce(MonoSingleton<CombatManager>.Instance.MissionData.Id) || flag)
+			if (MonoSingleton<ProgressionManager>.Instance.IsMissionCompletedMoreThanOnce(MonoSingleton<CombatManager>.Instance.MissionData.Id) || cheatAllowsSkip)
 			{
 				Action aAction = EndCutscene;
 				MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.CutsceneSkipButton, aAction);
 			}
 		}
-		else if (MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(MonoSingleton<CombatManager>.Instance.MissionData.Id) || flag)
+		else if (MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(MonoSingleton<CombatManager>.Instance.MissionData.Id) || cheatAllowsSkip)
 		{
 			Action aAction2 = EndCutscene;
 			MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.CutsceneSkipButton, aAction2);
@@ -322,12 +322,12 @@ public class NewCutsceneController : MonoBehaviour
 	{
 		for (int i = 0; i < m_Events[0].m_Dialog.Count; i++)
 		{
-			string text = m_Events[0].m_Dialog[i].m_LocID.m_TextID;
+			string textId = m_Events[0].m_Dialog[i].m_LocID.m_TextID;
 			// Example: "SimpleDialogue/Chapter05/Intro_01" becomes "05/Intro_01", Substring(3)
 			// leaves "Intro_01", and with chapter "5" the audio name is "Chapter_5_Intro_01".
-			text = text.Replace("SimpleDialogue/Chapter", string.Empty);
-			text = text.Substring(3);
-			m_Events[0].m_Dialog[i].AudioToPlay = "Chapter_" + m_ChapterNumber + "_" + text;
+			textId = textId.Replace("SimpleDialogue/Chapter", string.Empty);
+			textId = textId.Substring(3);
+			m_Events[0].m_Dialog[i].AudioToPlay = "Chapter_" + m_ChapterNumber + "_" + textId;
 		}
 	}
 
