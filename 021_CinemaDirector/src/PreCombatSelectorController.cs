@@ -149,10 +149,9 @@ public class PreCombatSelectorController : MonoBehaviour
 		// The dissolve value falls from 1 to 0 at TRANSITION_SPEED per second, so covering the
 		// screen takes about one second.
 		m_TransitionShaderAdditif = Time.deltaTime * 1f * -1f;
-		float num = UpdateTransitionShader();
 		// An exact compare against zero works here because UpdateTransitionShader clamps the
 		// value, so it lands on 0 exactly.
-		if (num == 0f)
+		if (UpdateTransitionShader() == 0f)
 		{
 			m_TransitionStateMachine.SetState(ETransitionState.IN_TRANSITION_DOWN);
 		}
@@ -189,8 +188,7 @@ public class PreCombatSelectorController : MonoBehaviour
 		// The dissolve value rises back toward 1 to uncover the screen. The clamp makes the
 		// compare against 1 exact.
 		m_TransitionShaderAdditif = Time.deltaTime * 1f * 1f;
-		float num = UpdateTransitionShader();
-		if (num == 1f)
+		if (UpdateTransitionShader() == 1f)
 		{
 			// On a back transition, the previous screen is restored only once the dissolve has
 			// fully cleared.
@@ -336,17 +334,17 @@ public class PreCombatSelectorController : MonoBehaviour
 		data.ProgressionTable = data.m_ProgressionTableData.target as EnemyProgressionTable;
 		data.m_ProgressionTableData.Dispose();
 		MonoSingleton<FXManager>.Instance.AddCombatSpecificPool(data.VisualReference, 1);
-		Dictionary<RData, int> dictionary = new Dictionary<RData, int>();
+		Dictionary<RData, int> quantityByObject = new Dictionary<RData, int>();
 		List<PreloadingData> toPreload = data.ToPreload;
 		for (int i = 0; i < toPreload.Count; i++)
 		{
 			// A preload quantity of zero or less is raised to 1, so every listed object gets at
 			// least one pooled instance. Duplicates keep only the first entry's quantity.
-			int num = Mathf.Max(toPreload[i].Quantity, 1);
-			if (!dictionary.ContainsKey(toPreload[i].Object))
+			int quantity = Mathf.Max(toPreload[i].Quantity, 1);
+			if (!quantityByObject.ContainsKey(toPreload[i].Object))
 			{
-				dictionary.Add(toPreload[i].Object, num);
-				MonoSingleton<FXManager>.Instance.AddCombatSpecificPool(toPreload[i].Object, num);
+				quantityByObject.Add(toPreload[i].Object, quantity);
+				MonoSingleton<FXManager>.Instance.AddCombatSpecificPool(toPreload[i].Object, quantity);
 			}
 		}
 	}
@@ -355,15 +353,15 @@ public class PreCombatSelectorController : MonoBehaviour
 	{
 		KnightData knightData = EKnightMap.GetKnightData(ProgressionManager.Instance.GetLastFirstUsedKnight());
 		MonoSingleton<FXManager>.Instance.AddCombatSpecificPool(knightData.m_VisualReference, 1);
-		Dictionary<RData, int> dictionary = new Dictionary<RData, int>();
+		Dictionary<RData, int> quantityByObject = new Dictionary<RData, int>();
 		List<PreloadingData> toPreload = knightData.ToPreload;
 		for (int i = 0; i < toPreload.Count; i++)
 		{
 			// Duplicate entries are skipped, keeping the first quantity. Unlike LoadEnemy,
 			// quantities are not clamped to at least 1 here.
-			if (!dictionary.ContainsKey(toPreload[i].Object))
+			if (!quantityByObject.ContainsKey(toPreload[i].Object))
 			{
-				dictionary.Add(toPreload[i].Object, toPreload[i].Quantity);
+				quantityByObject.Add(toPreload[i].Object, toPreload[i].Quantity);
 				MonoSingleton<FXManager>.Instance.AddCombatSpecificPool(toPreload[i].Object, toPreload[i].Quantity);
 			}
 		}
@@ -377,11 +375,11 @@ public class PreCombatSelectorController : MonoBehaviour
 		m_KnightGO.transform.localScale = Vector3.one * 0.8f;
 		m_KnightGO.transform.LookAt(m_KnightGO.transform.position + Vector3.back, Vector3.up);
 		m_Knight = m_KnightGO.AddComponent(EKnightMap.GetKnightData(ProgressionManager.Instance.GetLastFirstUsedKnight()).CharacterScriptClass) as KnightController;
-		KnightVisualReference component = m_KnightGO.GetComponent<KnightVisualReference>();
+		KnightVisualReference visualReference = m_KnightGO.GetComponent<KnightVisualReference>();
 		m_KnightGO.GetComponent<KnightVisualController>().InitVisualController(ProgressionManager.Instance.GetLastFirstUsedKnight());
 		if (ProgressionManager.Instance.GetLastFirstUsedKnight() != EKnightType.Aaron)
 		{
-			component.m_WeaponTrail.SetActive(false);
+			visualReference.m_WeaponTrail.SetActive(false);
 		}
 		// The pooled knight's blob shadow object is destroyed, so this instance does not show it
 		// on the podium.
@@ -499,26 +497,26 @@ public class PreCombatSelectorController : MonoBehaviour
 	{
 		if (mKnightSelector != null)
 		{
-			PreCombatScreen component = mKnightSelector.GetComponent<PreCombatScreen>();
+			PreCombatScreen knightScreen = mKnightSelector.GetComponent<PreCombatScreen>();
 			// Knight, power and weakness show Next when another screen follows them in
 			// m_ScreenOrder. Equip checks against 5, so it never shows Next, because craft is
 			// reached through its own button, not through Next.
-			component.SetNextButton(m_ScreenOrder.Count > 1);
+			knightScreen.SetNextButton(m_ScreenOrder.Count > 1);
 		}
 		if (mPowerSelector != null)
 		{
-			PreCombatScreen component2 = mPowerSelector.GetComponent<PreCombatScreen>();
-			component2.SetNextButton(m_ScreenOrder.Count > m_ScreenOrder.IndexOf(EScreen.PowerSelectorCollection) + 1);
+			PreCombatScreen powerScreen = mPowerSelector.GetComponent<PreCombatScreen>();
+			powerScreen.SetNextButton(m_ScreenOrder.Count > m_ScreenOrder.IndexOf(EScreen.PowerSelectorCollection) + 1);
 		}
 		if (m_WeaknessEvaluationScreen != null)
 		{
-			PreCombatScreen component3 = m_WeaknessEvaluationScreen.GetComponent<PreCombatScreen>();
-			component3.SetNextButton(m_ScreenOrder.Count > m_ScreenOrder.IndexOf(EScreen.WeaknessEvaluation) + 1);
+			PreCombatScreen weaknessScreen = m_WeaknessEvaluationScreen.GetComponent<PreCombatScreen>();
+			weaknessScreen.SetNextButton(m_ScreenOrder.Count > m_ScreenOrder.IndexOf(EScreen.WeaknessEvaluation) + 1);
 		}
 		if (m_EquipGemScreen != null)
 		{
-			PreCombatScreen component4 = m_EquipGemScreen.GetComponent<PreCombatScreen>();
-			component4.SetNextButton(m_ScreenOrder.Count > 5);
+			PreCombatScreen equipGemScreen = m_EquipGemScreen.GetComponent<PreCombatScreen>();
+			equipGemScreen.SetNextButton(m_ScreenOrder.Count > 5);
 		}
 	}
 
