@@ -53,22 +53,22 @@ public class PoisonBurstPower : Power
 	{
 		// Angle step between pulses in radians: with 4 pulses, 2π/4 ≈ 1.571, so pulses sit 90°
 		// apart. m_NbPulses of zero gives an infinite step and spawns nothing.
-		float num = 6.28318548f / (m_TypedPowerData.m_NbPulses);
+		float angleStep = 6.28318548f / (m_TypedPowerData.m_NbPulses);
 		// A random offset within one step rotates the whole ring, so the pattern differs per cast
 		// while the spacing stays even.
-		float axis = UnityEngine.Random.Range(0f, num);
+		float axis = UnityEngine.Random.Range(0f, angleStep);
 
 		MonoSingleton<GameAudioManager>.Instance.Play2DSound("SpawnPulse", 1f, 0f);
 		for (int i = 0; i < m_TypedPowerData.m_NbPulses; i++)
 		{
 			// Point on the unit circle in the XZ plane; the Y of 0 keeps pulses level with the
 			// caster before the radius and position are applied.
-			Vector3 vector = new Vector3(Mathf.Cos(num * i + axis), 0f, Mathf.Sin(num * i + axis));
-			vector *= m_TypedPowerData.m_PulseRadius;
-			vector += mCaster.transform.position;
+			Vector3 pulsePosition = new Vector3(Mathf.Cos(angleStep * i + axis), 0f, Mathf.Sin(angleStep * i + axis));
+			pulsePosition *= m_TypedPowerData.m_PulseRadius;
+			pulsePosition += mCaster.transform.position;
 
-			m_FxPulseList.Add(PlayPowerFX(m_TypedPowerData.m_FXPulse, vector, Vector3.zero, 5f, -1f, false));
-			m_CoroutineList.Add(StartCoroutine(SpawnSplash(vector)));
+			m_FxPulseList.Add(PlayPowerFX(m_TypedPowerData.m_FXPulse, pulsePosition, Vector3.zero, 5f, -1f, false));
+			m_CoroutineList.Add(StartCoroutine(SpawnSplash(pulsePosition)));
 		}
 	}
 	
