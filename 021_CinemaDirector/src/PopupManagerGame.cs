@@ -552,16 +552,16 @@ public class PopupManagerGame : MonoSingleton<PopupManagerGame>
 		// Inserts before the first entry of strictly lower priority, so equal priorities keep
 		// arrival order; with priorities [HIGH, NORMAL], a new HIGH lands at index 1.
 		int count = m_PendingPopupList.Count;
-		int num = count;
+		int insertIndex = count;
 		for (int i = 0; i < count; i++)
 		{
 			if (aPopupData.Priority > m_PendingPopupList[i].Priority)
 			{
-				num = i;
+				insertIndex = i;
 				break;
 			}
 		}
-		m_PendingPopupList.Insert(num, aPopupData);
+		m_PendingPopupList.Insert(insertIndex, aPopupData);
 	}
 
 	private void ProcessPendingPopupList()
