@@ -139,7 +139,7 @@ public class PowerGridTab : MonoBehaviour
 
     private bool ContainsNotifIcon(List<EPower> aPowerList)
     {
-        bool flag = false;
+        bool hasNotification = false;
         PowerProgressionManager powerProgressionManager = ProgressionManager.PowerProgressionManager;
         for (int index = 0; index < aPowerList.Count; ++index)
         {
@@ -148,11 +148,11 @@ public class PowerGridTab : MonoBehaviour
             // at the first power with a notification.
             if (progression != null && progression.HasNotification(!m_ParentGrid.IsPowerSelector))
             {
-                flag = true;
+                hasNotification = true;
                 break;
             }
         }
-        return flag;
+        return hasNotification;
     }
 
     /// <summary>
