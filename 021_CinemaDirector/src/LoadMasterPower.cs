@@ -37,10 +37,10 @@ public class LoadMasterPower : Power
 		// Each jump is taken to last about 2 seconds plus the interval, which sets how long the
 		// effects stay.
 		m_Data.Duration = m_Data.m_MinNumberOfJumps * (m_Data.m_JumpInterval + 2f);
-		Vector3 vector = mCaster.Position + mCaster.transform.forward * 4f;
-		m_SquireBotFX = PlayPowerFX(m_Data.m_SquireBotFX, vector, Vector3.zero, m_Data.Duration);
+		Vector3 botPosition = mCaster.Position + mCaster.transform.forward * 4f;
+		m_SquireBotFX = PlayPowerFX(m_Data.m_SquireBotFX, botPosition, Vector3.zero, m_Data.Duration);
 		m_Bot = m_SquireBotFX.GetComponentInChildren<LoadMasterBot>();
-		m_Bot.Init(m_Data, mCaster, vector);
+		m_Bot.Init(m_Data, mCaster, botPosition);
 		m_Bot.m_OnBotSequenceDone += OnBotDoneJumping;
 		PlayPowerFX(m_Data.m_AuraFX, mCaster.Position, Vector3.zero, 2f).SetParent(m_SquireBotFX.transform);
 		m_TrailFX = PlayPowerFX(m_Data.m_TrailFX, mCaster.Position, Vector3.zero, m_Data.Duration);
