@@ -885,10 +885,10 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
     {
 		this.m_ConnectionInfo = default(ConnectionInfo);
 		this.m_ConnectionInfo.init();
-		bool flag = this.m_ConnectionInfo.success && this.m_ConnectionInfo.data.authenticated;
+		bool isAuthenticated = this.m_ConnectionInfo.success && this.m_ConnectionInfo.data.authenticated;
 		if (!this.IsTokenRetrieved)
 		{
-			if (flag)
+			if (isAuthenticated)
 			{
 				// This is a one-shot subscription. OnLoginCompleted removes itself, so OnLoggedIn
 				// fires once per token fetch.
