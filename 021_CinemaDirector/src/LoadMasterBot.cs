@@ -140,44 +140,44 @@ public class LoadMasterBot : Projectile
 		{
 			m_Cam.AddCameraShake(m_Data.m_ImpactCamShake);
 		}
-		global::System.Collections.Generic.List<CharacterController> list = CombatEnemyUtil.GetEnemiesInRange(base.transform.position, m_Data.m_ImpactRange);
+		global::System.Collections.Generic.List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(base.transform.position, m_Data.m_ImpactRange);
 		CharacterController characterController = null;
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < enemiesInRange.Count; i++)
 		{
-			characterController = list[i];
+			characterController = enemiesInRange[i];
 			characterController.ReceiveHit(m_HitData);
 			// Hit first; dead enemies get no stun or squash.
 			if (characterController.IsDead())
 			{
 				continue;
 			}
-			StunnedEffect component = characterController.GetComponent<StunnedEffect>();
-			if (!component)
+			StunnedEffect stunnedEffect = characterController.GetComponent<StunnedEffect>();
+			if (!stunnedEffect)
 			{
-				component = characterController.AddStatusEffect<StunnedEffect>(m_Data.GenericData.PowerColor);
-				if ((bool)component)
+				stunnedEffect = characterController.AddStatusEffect<StunnedEffect>(m_Data.GenericData.PowerColor);
+				if ((bool)stunnedEffect)
 				{
-					component.Init(m_StunData);
+					stunnedEffect.Init(m_StunData);
 				}
 			}
-			SquishedEffect component2 = characterController.GetComponent<SquishedEffect>();
-			if (!component2)
+			SquishedEffect squishedEffect = characterController.GetComponent<SquishedEffect>();
+			if (!squishedEffect)
 			{
-				component2 = characterController.AddStatusEffect<SquishedEffect>(m_Data.GenericData.PowerColor);
-				if ((bool)component2)
+				squishedEffect = characterController.AddStatusEffect<SquishedEffect>(m_Data.GenericData.PowerColor);
+				if ((bool)squishedEffect)
 				{
-					component2.Init(m_SquishData);
+					squishedEffect.Init(m_SquishData);
 				}
 			}
 			else
 			{
 				// An enemy already squashed has its squash restarted instead of a second one
 				// stacked on it.
-				component2.Reset();
+				squishedEffect.Reset();
 			}
 		}
-		list.Clear();
-		list = null;
+		enemiesInRange.Clear();
+		enemiesInRange = null;
 	}
 
 	private IEnumerator InitiateJumpingSequence()
@@ -231,10 +231,10 @@ public class LoadMasterBot : Projectile
 		global::System.Collections.Generic.List<CharacterController> targetableEnemyList = CombatEnemyUtil.GetTargetableEnemyList();
 		for (int i = 0; i < targetableEnemyList.Count; i++)
 		{
-			StunnedEffect component = targetableEnemyList[i].GetComponent<StunnedEffect>();
-			if ((bool)component)
+			StunnedEffect stunnedEffect = targetableEnemyList[i].GetComponent<StunnedEffect>();
+			if ((bool)stunnedEffect)
 			{
-				component.EndEffect();
+				stunnedEffect.EndEffect();
 			}
 		}
 		targetableEnemyList.Clear();
