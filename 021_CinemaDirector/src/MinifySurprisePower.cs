@@ -72,8 +72,8 @@ public class MinifySurprisePower : Power
 		// here.
 		if (a_IsPowerCanceled && mCaster != null)
 		{
-			ShrinkEffect component = mCaster.GetComponent<ShrinkEffect>();
-			if (component != null)
+			ShrinkEffect shrinkEffect = mCaster.GetComponent<ShrinkEffect>();
+			if (shrinkEffect != null)
 			{
 				mCaster.GetComponent<ShrinkEffect>().EndEffect();
 			}
