@@ -143,8 +143,7 @@ public class MirrorMeClone : MonoBehaviour, IPoolableObject, IArcher
 			List<GameObject> collisions = m_HitCollider.GetCollisions(LayerMaskConstants.ENEMY);
 			for (int i = 0; i < collisions.Count; i++)
 			{
-				HitableObject component = collisions[i].GetComponent<HitableObject>();
-				component.ReceiveHit(m_HitData);
+				collisions[i].GetComponent<HitableObject>().ReceiveHit(m_HitData);
 			}
 		}
 	}
@@ -169,11 +168,11 @@ public class MirrorMeClone : MonoBehaviour, IPoolableObject, IArcher
 	private void FireArrow()
 	{
 		AaronData aaronData = m_Caster.GetData() as AaronData;
-		AaronVisualReference component = GetComponent<AaronVisualReference>();
-		AaronArrow component2 = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_AaronArrow, 0f, "Power", -1f, false, false).GetComponent<AaronArrow>();
+		AaronVisualReference visualReference = GetComponent<AaronVisualReference>();
+		AaronArrow arrow = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_AaronArrow, 0f, "Power", -1f, false, false).GetComponent<AaronArrow>();
 		// Only the arrow's hit logic is used; its visual stays hidden.
-		component2.m_ArrowVisual.SetActive(false);
-		component2.Fire(this, component.m_ArrowSpawnReference.position, base.transform.forward, aaronData.m_ArrowSpeedInMeterPerSecond, false);
+		arrow.m_ArrowVisual.SetActive(false);
+		arrow.Fire(this, visualReference.m_ArrowSpawnReference.position, base.transform.forward, aaronData.m_ArrowSpeedInMeterPerSecond, false);
 	}
 
 	public void OnArrowHit(Arrow aArrow, List<GameObject> aEnemyList)
