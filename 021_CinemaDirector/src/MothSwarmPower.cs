@@ -120,12 +120,12 @@ public class MothSwarmPower : Power
 
 	private void OnHitEnemy(GameObject aEnemy, HitData aDamage)
 	{
-		CharacterController component = aEnemy.GetComponent<EnemyController>();
+		CharacterController enemy = aEnemy.GetComponent<EnemyController>();
 		// Kills are tracked only through the caster's hits, so the list empties as those enemies
 		// die.
-		if (component.IsDead())
+		if (enemy.IsDead())
 		{
-			m_EnemiesOnScreen.Remove(component);
+			m_EnemiesOnScreen.Remove(enemy);
 			if (m_EnemiesOnScreen.Count == 0)
 			{
 				MonoSingleton<PowerActivationManager>.Instance.ForcePowerDone(mPowerData.PowerID);
@@ -148,10 +148,10 @@ public class MothSwarmPower : Power
 			{
 				for (int i = 0; i < m_EnemiesOnScreen.Count; i++)
 				{
-					ReceivedDamageModifierEffect component = m_EnemiesOnScreen[i].GetComponent<ReceivedDamageModifierEffect>();
-					if (component != null)
+					ReceivedDamageModifierEffect damageModifier = m_EnemiesOnScreen[i].GetComponent<ReceivedDamageModifierEffect>();
+					if (damageModifier != null)
 					{
-						component.EndEffect();
+						damageModifier.EndEffect();
 					}
 				}
 			}
