@@ -50,9 +50,9 @@ public class KnightOutcome : ComboPowerOutcome
     {
         // The activate FX lives one second beyond the remaining time, fading from the moment the
         // phase would end.
-        Transform transform = PlayComboFX(m_TypedData.m_ActivateFx, m_Caster.VisualTransform.position, Vector3.zero, m_RemainingTime + ACTIVATE_FX_FADING_TIME, m_RemainingTime).transform;
+        Transform activateFx = PlayComboFX(m_TypedData.m_ActivateFx, m_Caster.VisualTransform.position, Vector3.zero, m_RemainingTime + ACTIVATE_FX_FADING_TIME, m_RemainingTime).transform;
 
-        transform.SetParent( m_Caster.VisualTransform, true);
+        activateFx.SetParent( m_Caster.VisualTransform, true);
     }
 
     private void SetWeaponTrail()
@@ -115,16 +115,16 @@ public class KnightOutcome : ComboPowerOutcome
 
     private void AddHealFx(Transform a_Transform)
     {
-        PlayingFX transform = PlayComboFX(m_TypedData.m_HealFx, a_Transform.position, Vector3.zero, m_Duration, m_Duration + 3);
-        transform.transform.SetParent(a_Transform, true);
+        PlayingFX healFx = PlayComboFX(m_TypedData.m_HealFx, a_Transform.position, Vector3.zero, m_Duration, m_Duration + 3);
+        healFx.transform.SetParent(a_Transform, true);
     }
 
     private void AddCastingFx(Transform a_Transform)
     {
-        PlayingFX go = PlayComboFX(m_TypedData.m_CastingFx, a_Transform.position, Vector3.zero, m_Duration, m_Duration + 3);
-        go.transform.SetParent(a_Transform, true);
+        PlayingFX castingFx = PlayComboFX(m_TypedData.m_CastingFx, a_Transform.position, Vector3.zero, m_Duration, m_Duration + 3);
+        castingFx.transform.SetParent(a_Transform, true);
 
-        GameObject child = go.gameObject.GetComponent<FXReference>().ChildFx;
+        GameObject child = castingFx.gameObject.GetComponent<FXReference>().ChildFx;
         FXStartColor color = child.GetComponent<FXStartColor>();
         color.SetColor(m_TypedData.m_CastingFxColorArray);
     }
