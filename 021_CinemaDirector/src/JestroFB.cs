@@ -144,15 +144,15 @@ public class JestroFB : ForbiddenBoss
 
         if (BelmeZa.MonoSingleton<CombatManager>.Instance != null)
         {
-            IList<CharacterController> list = BelmeZa.MonoSingleton<CombatManager>.Instance.GetEnemyList();
-            foreach(CharacterController go in list)
+            IList<CharacterController> enemies = BelmeZa.MonoSingleton<CombatManager>.Instance.GetEnemyList();
+            foreach(CharacterController enemy in enemies)
             {
-                if(go != this)
+                if(enemy != this)
                 {
-                    if(go is EnemyController)
+                    if(enemy is EnemyController)
                     {
-                        (go as EnemyController).RemoveFromPillar();
-                        go.GoKO();
+                        (enemy as EnemyController).RemoveFromPillar();
+                        enemy.GoKO();
                     }
                 }
             }
