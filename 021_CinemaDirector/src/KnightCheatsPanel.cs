@@ -52,10 +52,10 @@ public class KnightCheatsPanel : CheatSectionPanel
 
 	public void OnToggleAutoRunBot()
 	{
-		var gameObject = MonoSingleton<CombatManager>.Instance.m_AutoRunBot;
+		var autoRunBot = MonoSingleton<CombatManager>.Instance.m_AutoRunBot;
 		// Flips the bot based on activeInHierarchy, so if a parent object is inactive this always
 		// activates it.
-		gameObject.SetActive(!gameObject.activeInHierarchy);
+		autoRunBot.SetActive(!autoRunBot.activeInHierarchy);
 	}
 
 	/// <summary>
