@@ -90,16 +90,16 @@ public class MechController : KnightController
     }
     private void UpdateExplainGPI()
     {
-        List<DestructableGPI> list = CombatEnemyUtil.GetDestructiblesInRange(transform.position, GetMechData().m_ShockWaveRange, null, 65536);
+        List<DestructableGPI> destructiblesInRange = CombatEnemyUtil.GetDestructiblesInRange(transform.position, GetMechData().m_ShockWaveRange, null, 65536);
 
         // Walks backward so RemoveAt does not shift elements that have not been checked yet.
         // Pillars that cannot be damaged right now are left out, so no hint is shown for them.
-        for (int i = list.Count - 1; i >= 0; i--)
+        for (int i = destructiblesInRange.Count - 1; i >= 0; i--)
         {
-            if (list[i] is GeneralGargPillar && !((GeneralGargPillar)list[i]).IsPillarVulnerable
-                || list[i] is JestroFBPillar && ((JestroFBPillar)list[i]).m_IsInvulnerable)
+            if (destructiblesInRange[i] is GeneralGargPillar && !((GeneralGargPillar)destructiblesInRange[i]).IsPillarVulnerable
+                || destructiblesInRange[i] is JestroFBPillar && ((JestroFBPillar)destructiblesInRange[i]).m_IsInvulnerable)
             {
-                    list.RemoveAt(i);
+                    destructiblesInRange.RemoveAt(i);
             }
         }
 
@@ -110,9 +110,9 @@ public class MechController : KnightController
 
         DestructableGPI gemRockRef = null;
 
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < destructiblesInRange.Count; i++)
         {
-            gemRockRef = list[i];
+            gemRockRef = destructiblesInRange[i];
 
             // An obstacle type whose onboarding step is not done takes priority and stops the
             // scan. Its hint shows right away, without the proximity wait.
@@ -134,7 +134,7 @@ public class MechController : KnightController
                 CheckProximityTime = true;
             }
         }
-        if (list.Count > 0)
+        if (destructiblesInRange.Count > 0)
         {
             if (CheckProximityTime)
             {
@@ -214,7 +214,7 @@ public class MechController : KnightController
             }
         }
         // To clear popup.
-        if(tpcPopup != null && OnboardingManager.Instance.CurrentOnboardingStep != EOnboardingStep.WinMission_2_2 && OnboardingManager.Instance.CurrentOnboardingStep != EOnboardingStep.ExplainDashGPI && list.Count == 0 && !stoneArmorEnemyInRange && !squirebotInRange)
+        if(tpcPopup != null && OnboardingManager.Instance.CurrentOnboardingStep != EOnboardingStep.WinMission_2_2 && OnboardingManager.Instance.CurrentOnboardingStep != EOnboardingStep.ExplainDashGPI && destructiblesInRange.Count == 0 && !stoneArmorEnemyInRange && !squirebotInRange)
             tpcPopup.Hide();
     }
 
