@@ -654,10 +654,10 @@ public class MissionConfirm : UIScreen
 				break;
 		}
 
-		List<Color> list = new List<Color>();
-		list.Add(buttonColor);
-		list.Add(iconColor);
-		return list;
+		List<Color> colors = new List<Color>();
+		colors.Add(buttonColor);
+		colors.Add(iconColor);
+		return colors;
 	}
 
 	public void OnChallengeClicked(int a_Index)
