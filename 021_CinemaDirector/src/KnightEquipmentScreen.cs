@@ -101,13 +101,13 @@ public class KnightEquipmentScreen : BelmeZa.UIScreen
 		// A single tutorial is not started during these mandatory main tutorial steps, nor when it
 		// is already the running single tutorial.
 		if (BelmeZa.MonoSingleton<TutorialManager>.Instance.IsTutorialActive
-			// BUG #1370 Should not start a singletuto during certain mandatory specific mission tutorial
+			// Should not start a singletuto during certain mandatory specific mission tutorial
 			&& tutoStep != ETutorialStep.EquipmentImprovement
 			&& tutoStep != ETutorialStep.EquipmentUpgrade
 			&& tutoStep != ETutorialStep.ToMission7
 			&& tutoStep != ETutorialStep.TutorialMission7
 			&& tutoStep != ETutorialStep.PowerScan3					
-			// BUG #1210 Should not start a singletuto if singletuto already running
+			// Should not start a singletuto if singletuto already running
 			&& singleTutoStep != ETutorialStep.MacyEquipmentUpgradeSingleTuto)
 		{
 			BelmeZa.MonoSingleton<TutorialManager>.Instance.StartSingleTutorialStep(ETutorialStep.MacyEquipmentUpgradeSingleTuto);
