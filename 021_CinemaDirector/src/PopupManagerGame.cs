@@ -185,7 +185,7 @@ public class PopupManagerGame : MonoSingleton<PopupManagerGame>
 
 	public void ShowInfoPopup(string aTitle, string aDescription, Action aCallback, Action aCloseCallback, string aUpdateBtnText, string aLogoutBtnText)
 	{
-		GenericPopupInfo.EButtonId[] a = new GenericPopupInfo.EButtonId[2]
+		GenericPopupInfo.EButtonId[] buttonIds = new GenericPopupInfo.EButtonId[2]
 		{
 			GenericPopupInfo.EButtonId.UPDATE,
 			GenericPopupInfo.EButtonId.LOGOUT
@@ -197,7 +197,7 @@ public class PopupManagerGame : MonoSingleton<PopupManagerGame>
 			aTitle,
 			aDescription,
 			aCallback,
-			a,
+			buttonIds,
 			GenericPopupInfo.EButtonId.LOGOUT,
 			aCloseCallback,
 			aUpdateBtnText,
@@ -316,20 +316,20 @@ public class PopupManagerGame : MonoSingleton<PopupManagerGame>
 
 	public void ShowMechUnlockPopup(EKnightType aKnightType, Action aCallback = null)
 	{
-		EKnightType mechTypeByKnightType = MechUtil.GetMechTypeByKnightType(aKnightType);
-		if (mechTypeByKnightType == EKnightType.AaronMech || mechTypeByKnightType == EKnightType.MacyMech)
+		EKnightType mechType = MechUtil.GetMechTypeByKnightType(aKnightType);
+		if (mechType == EKnightType.AaronMech || mechType == EKnightType.MacyMech)
 		{
 			UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PopupMechUnlockMacyAaron, new object[2]
 			{
-				mechTypeByKnightType,
+				mechType,
 				aCallback
 			});
 		}
-		else if (mechTypeByKnightType == EKnightType.AxlMech || mechTypeByKnightType == EKnightType.LanceMech)
+		else if (mechType == EKnightType.AxlMech || mechType == EKnightType.LanceMech)
 		{
 			UnityScreenManagerGame.Instance.ShowWidgetScreen(EScreen.PopupMechUnlockLanceAxl, new object[2]
 			{
-				mechTypeByKnightType,
+				mechType,
 				aCallback
 			});
 		}
