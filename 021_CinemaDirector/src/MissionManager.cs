@@ -70,38 +70,32 @@ public class MissionManager : MonoSingleton<MissionManager>
 		{
 		case EZone.Knightonia:
 		{
-			GameObject original = m_KnightoniaRData.target as GameObject;
-			m_CurrentZoneElements = UnityEngine.Object.Instantiate(original).GetComponent<ZoneElements>();
+			m_CurrentZoneElements = UnityEngine.Object.Instantiate(m_KnightoniaRData.target as GameObject).GetComponent<ZoneElements>();
 			break;
 		}
 		case EZone.Aurumville:
 		{
-			GameObject original = m_AurumvilleRData.target as GameObject;
-			m_CurrentZoneElements = UnityEngine.Object.Instantiate(original).GetComponent<ZoneElements>();
+			m_CurrentZoneElements = UnityEngine.Object.Instantiate(m_AurumvilleRData.target as GameObject).GetComponent<ZoneElements>();
 			break;
 		}
 		case EZone.Wasteland:
 		{
-			GameObject original = m_WastelandRData.target as GameObject;
-			m_CurrentZoneElements = UnityEngine.Object.Instantiate(original).GetComponent<ZoneElements>();
+			m_CurrentZoneElements = UnityEngine.Object.Instantiate(m_WastelandRData.target as GameObject).GetComponent<ZoneElements>();
 			break;
 		}
 		case EZone.Rockland:
 		{
-			GameObject original = m_RocklandRData.target as GameObject;
-			m_CurrentZoneElements = UnityEngine.Object.Instantiate(original).GetComponent<ZoneElements>();
+			m_CurrentZoneElements = UnityEngine.Object.Instantiate(m_RocklandRData.target as GameObject).GetComponent<ZoneElements>();
 			break;
 		}
 		case EZone.Lavaland:
 		{
-			GameObject original = m_LavalandRData.target as GameObject;
-			m_CurrentZoneElements = UnityEngine.Object.Instantiate(original).GetComponent<ZoneElements>();
+			m_CurrentZoneElements = UnityEngine.Object.Instantiate(m_LavalandRData.target as GameObject).GetComponent<ZoneElements>();
 			break;
 		}
 		default:
 		{
-			GameObject original = m_KnightoniaRData.target as GameObject;
-			m_CurrentZoneElements = UnityEngine.Object.Instantiate(original).GetComponent<ZoneElements>();
+			m_CurrentZoneElements = UnityEngine.Object.Instantiate(m_KnightoniaRData.target as GameObject).GetComponent<ZoneElements>();
 			break;
 		}
 		}
