@@ -121,12 +121,12 @@ public abstract class Power : UnityBehaviour
 	{
 		for (int i = 0; i < m_PowerLoopSFXList.Count; i++)
 		{
-			AudioObject item = m_PowerLoopSFXList[i];
-			if (item != null)
+			AudioObject loopSfx = m_PowerLoopSFXList[i];
+			if (loopSfx != null)
 			{
 				// Cancelled powers cut their loops at once; a normal end fades them over one
 				// second.
-				item.Stop(aIsPowerCanceled ? 0 : 1f);
+				loopSfx.Stop(aIsPowerCanceled ? 0 : 1f);
 			}
 		}
 
