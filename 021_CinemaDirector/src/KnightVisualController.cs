@@ -519,8 +519,7 @@ public class KnightVisualController : MonoBehaviour
 		EquipmentTextureInfo[] textureListForEquipmentSlot = GetTextureListForEquipmentSlot(aEquipmentSlot);
 		// The tier indexes the array directly, so each knight's texture arrays must have at least
 		// six entries, for tiers 0 to 5.
-		EquipmentTextureInfo result = textureListForEquipmentSlot[aTierNumber];
-		return result;
+		return textureListForEquipmentSlot[aTierNumber];
 	}
 
 	protected virtual EquipmentTextureInfo[] GetTextureListForEquipmentSlot(EBlueprintEquipmentSlotType aEquipmentSlot)
