@@ -519,10 +519,10 @@ public class Jestro : BossController
 		// Caps the list at four clones, matching the four positions from SpawnClones.
 		if(mCloneList.Count < 4)
 		{
-			JestroClone instance = MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(EEnemy.JESTRO_CLONE, aSpawnPos) as JestroClone;
-			instance.Init(shootCooldown, hitToVanish, mCloneDamage, vanishTimer, mJestroData.m_ProjectileRange);
-			instance.OnDisabled += OnCloneDisabled;
-			mCloneList.Add(instance);
+			JestroClone clone = MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(EEnemy.JESTRO_CLONE, aSpawnPos) as JestroClone;
+			clone.Init(shootCooldown, hitToVanish, mCloneDamage, vanishTimer, mJestroData.m_ProjectileRange);
+			clone.OnDisabled += OnCloneDisabled;
+			mCloneList.Add(clone);
 		}
 	}
 
@@ -530,9 +530,9 @@ public class Jestro : BossController
 	{
 		// The handler is unsubscribed before removal so a pooled clone reused later does not call
 		// back into this boss.
-		JestroClone instance = aClone.GetComponent<JestroClone>();
-		instance.OnDisabled -= OnCloneDisabled;
-		mCloneList.Remove(instance);
+		JestroClone clone = aClone.GetComponent<JestroClone>();
+		clone.OnDisabled -= OnCloneDisabled;
+		mCloneList.Remove(clone);
 	}
 
 	protected virtual void OnEnterSummonEnemies()
