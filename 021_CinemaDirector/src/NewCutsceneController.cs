@@ -67,10 +67,10 @@ public class NewCutsceneController : MonoBehaviour
 		}
 		if (!m_EndCutsceneCalled)
 		{
-			GameObject @object = m_Events[aId].m_Object;
+			GameObject eventObject = m_Events[aId].m_Object;
 			if (m_Events[aId].m_AnimName != string.Empty)
 			{
-				@object.GetComponent<Animator>().Play(m_Events[aId].m_AnimName);
+				eventObject.GetComponent<Animator>().Play(m_Events[aId].m_AnimName);
 			}
 			if (m_Events[aId].m_Dialog.Count > 0)
 			{
@@ -138,14 +138,14 @@ public class NewCutsceneController : MonoBehaviour
 			// skipped; other cutscenes need it completed once.
 			if (MonoSingleton<ProgressionManager>.Instance.IsMissionCompletedMoreThanOnce(MonoSingleton<CombatManager>.Instance.MissionData.Id) || cheatAllowsSkip)
 			{
-				Action aAction = EndCutscene;
-				MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.CutsceneSkipButton, aAction);
+				Action skipAction = EndCutscene;
+				MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.CutsceneSkipButton, skipAction);
 			}
 		}
 		else if (MonoSingleton<ProgressionManager>.Instance.IsMissionCompleted(MonoSingleton<CombatManager>.Instance.MissionData.Id) || cheatAllowsSkip)
 		{
-			Action aAction2 = EndCutscene;
-			MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.CutsceneSkipButton, aAction2);
+			Action skipAction = EndCutscene;
+			MonoSingleton<UnityScreenManagerGame>.Instance.ShowWidgetScreen(EScreen.CutsceneSkipButton, skipAction);
 		}
 	}
 
