@@ -847,8 +847,8 @@ public class Monstrox : ForbiddenBoss
 
 	private Vector3 GetEnemyPosition()
 	{
-		Vector3 randomPositionAroundPosition = CombatEnemyUtil.GetRandomPositionAroundPosition(MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone().m_Center.transform.position, 10f, 0f, 0f);
-		return CombatEnemyUtil.GetOppositeOutScreenPos(randomPositionAroundPosition, MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone().m_Center.transform.position);
+		Vector3 randomPosition = CombatEnemyUtil.GetRandomPositionAroundPosition(MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone().m_Center.transform.position, 10f, 0f, 0f);
+		return CombatEnemyUtil.GetOppositeOutScreenPos(randomPosition, MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone().m_Center.transform.position);
 	}
 
 	private void OnEnterFogClones()
