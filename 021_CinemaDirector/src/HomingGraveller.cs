@@ -15,7 +15,7 @@ public class HomingGraveller : KamikazeGoblin
 
         HitData explosionHit = new HitData(m_ExplosionDamage, this);
         explosionHit.HitStrength = EHitStrength.STRONG;
-        int boxCastLayer = IsAlly() ? 65536 : 32768;
+        int boxCastLayer = (int)(IsAlly() ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT);
         List<CharacterController> hitArea = CombatEnemyUtil.GetCharactersInRange(transform.position, m_ExplosionRadius, boxCastLayer);
         for (int i = 0; i < hitArea.Count; i++)
         {

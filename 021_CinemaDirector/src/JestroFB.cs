@@ -548,9 +548,9 @@ public class JestroFB : ForbiddenBoss
 
         yield return new WaitForSeconds(LIGHTNING_ANIM_DELAY);
 
-        // Only colliders on layer 15 (mask 32768) are checked, and only those holding a
+        // Only colliders on the knight layer are checked, and only those holding a
         // KnightController are hit.
-        Collider[] characters = Physics.OverlapSphere(zonePos, 1.5f, 32768);
+        Collider[] characters = Physics.OverlapSphere(zonePos, 1.5f, (int)LayerMaskConstants.KNIGHT);
         bool lightninHit = false;
         for (int i = 0; i < characters.Length; i++)
         {
@@ -1101,7 +1101,7 @@ public class JestroFB : ForbiddenBoss
 
     private void CheckPillarHitAt(Vector3 aPillarPosition, HitData aDamage)
     {
-        Collider[] characters = Physics.OverlapSphere(aPillarPosition, 3f, 32768);
+        Collider[] characters = Physics.OverlapSphere(aPillarPosition, 3f, (int)LayerMaskConstants.KNIGHT);
 
         for(int i = 0; i < characters.Length; i++)
         {

@@ -158,9 +158,8 @@ public class LavaGuardian : EnemyController
         // by name.
         StartCoroutine("KillShatter");
 
-        // Layer mask 32768 is bit 15 (1 << 15); only colliders carrying a KnightController are
-        // hurt.
-        Collider[] enemyCollided = Physics.OverlapSphere(transform.position, m_Data.m_ShatterStrikeRange, 32768);
+        // Only colliders carrying a KnightController are hurt.
+        Collider[] enemyCollided = Physics.OverlapSphere(transform.position, m_Data.m_ShatterStrikeRange, (int)LayerMaskConstants.KNIGHT);
         for (int i = 0; i < enemyCollided.Length; ++i)
         {
             KnightController enemy = enemyCollided[i].GetComponent<KnightController>();

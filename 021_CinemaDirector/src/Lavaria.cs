@@ -453,7 +453,7 @@ public class Lavaria : BossController
 	private void BackStabScreamStun()
 	{
 		int nextState = 0;
-		m_CurKnight = CombatEnemyUtil.GetClosestCharacterInRange(base.transform.position, m_Data.m_BackStabRadius, 32768);
+		m_CurKnight = CombatEnemyUtil.GetClosestCharacterInRange(base.transform.position, m_Data.m_BackStabRadius, (int)LayerMaskConstants.KNIGHT);
 		if (m_CurKnight != null && m_CurKnight.IsTargetable() && m_CurKnight.GoStun(m_Data.m_StunDuration))
 		{
 			nextState = (int)LAVARIA_STATE.BACKSTABLOOP;

@@ -716,8 +716,8 @@ public class LavariaUltimate : BossController
     {
         StopSpinAttackFX(true);
 
-        // The hit radius is the collider's diameter. The mask number comes from the shown code.
-        List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_LavariaCollider.radius * 2, null, 32768);
+        // The hit radius is the collider's diameter.
+        List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_LavariaCollider.radius * 2, null, (int)LayerMaskConstants.KNIGHT);
 
         for (int i = 0; i < enemiesInRange.Count; i++)
         {
@@ -1322,7 +1322,7 @@ public class LavariaUltimate : BossController
                 float impactDist = Vector3.Distance(aCol.gameObject.transform.position, transform.position);
                 // The overlap radius is the distance to the knight that was struck, so the knight
                 // is inside it.
-                Collider[] hitlist = Physics.OverlapSphere(transform.position, impactDist, 32768);
+                Collider[] hitlist = Physics.OverlapSphere(transform.position, impactDist, (int)LayerMaskConstants.KNIGHT);
                 for (int i = 0; i < hitlist.Length; i++)
                 {
                     KnightController knight = hitlist[i].GetComponent<KnightController>();
@@ -1441,7 +1441,7 @@ public class LavariaUltimate : BossController
         m_RandomPosition = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject
             (
                 m_LavariaCollider,
-                CombatEnemyUtil.GetRandomZoneTarget(this, m_PatrolModeData.m_RandomPosPatrolRange, 1024, 0f) + m_PatrolModeData.m_MinDistanceOfKnightDuringPatrol * new Vector3(1, 0, 1),
+                CombatEnemyUtil.GetRandomZoneTarget(this, m_PatrolModeData.m_RandomPosPatrolRange, (int)LayerMaskConstants.GROUND, 0f) + m_PatrolModeData.m_MinDistanceOfKnightDuringPatrol * new Vector3(1, 0, 1),
                 m_LavariaCollider.radius
             );
     }

@@ -761,9 +761,9 @@ public class Moldron : BossController {
     }
 
     void CreateExplosion(Vector3 aPosition, int aDamage, float aRadius, float aKnockback) {
-        // 32768 is the layer mask bit 15; only colliders on that layer are tested, and of those
-        // only KnightController hits deal damage.
-        Collider[] cols = Physics.OverlapSphere(aPosition, aRadius, 32768);
+        // Only colliders on the knight layer are tested, and of those only KnightController hits
+        // deal damage.
+        Collider[] cols = Physics.OverlapSphere(aPosition, aRadius, (int)LayerMaskConstants.KNIGHT);
         for (int i = 0; i < cols.Length; ++i) {
             KnightController knight = cols[i].GetComponent<KnightController>();
             if (knight != null) {

@@ -1128,7 +1128,7 @@ public class MoldronVehicle : BossController
     {
         // The overlap uses a fixed layer mask. Only colliders carrying a KnightController are hit,
         // and each one is knocked away from the boss's center, not from the blast point.
-        Collider[] colliders = Physics.OverlapSphere(aPosition, aRadius, 32768);
+        Collider[] colliders = Physics.OverlapSphere(aPosition, aRadius, (int)LayerMaskConstants.KNIGHT);
 
         for (int i = 0; i < colliders.Length; i++)
         {

@@ -257,7 +257,7 @@ public class MoldronVehicleMine : Projectile
 
         // The ray starts 10 units above the mine so the ground is still found if the mine sank
         // into it; if nothing is hit, 0.05 is used.
-        if (Physics.Raycast(aCheckPosition, -Vector3.up, out aHit, Mathf.Infinity, 1024))
+        if (Physics.Raycast(aCheckPosition, -Vector3.up, out aHit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
         {
             // The 0.05 offset lifts the impact visual slightly above the ground surface.
             return (aHit.point.y + 0.05f);
