@@ -90,7 +90,7 @@ public class MechController : KnightController
     }
     private void UpdateExplainGPI()
     {
-        List<DestructableGPI> destructiblesInRange = CombatEnemyUtil.GetDestructiblesInRange(transform.position, GetMechData().m_ShockWaveRange, null, 65536);
+        List<DestructableGPI> destructiblesInRange = CombatEnemyUtil.GetDestructiblesInRange(transform.position, GetMechData().m_ShockWaveRange, null, (int)LayerMaskConstants.ENEMY);
 
         // Walks backward so RemoveAt does not shift elements that have not been checked yet.
         // Pillars that cannot be damaged right now are left out, so no hint is shown for them.
@@ -181,7 +181,7 @@ public class MechController : KnightController
         bool stoneArmorEnemyInRange = false;
         bool squirebotInRange = false;
 
-        List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(transform.position, GetMechData().m_ShockWaveRange, null, 65536);
+        List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(transform.position, GetMechData().m_ShockWaveRange, null, (int)LayerMaskConstants.ENEMY);
 
         for (int i = 0; i < enemiesInRange.Count; i++)
         {
@@ -245,7 +245,7 @@ public class MechController : KnightController
 
     private void UpdateDashDamage()
     {
-        List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(transform.position, GetMechData().m_DashPushRange, null, 65536);
+        List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(transform.position, GetMechData().m_DashPushRange, null, (int)LayerMaskConstants.ENEMY);
 
         for (int i = 0; i < enemiesInRange.Count; i++)
         {
@@ -286,7 +286,7 @@ public class MechController : KnightController
     private void UpdateDashPush()
     {
         // Pushing uses the shockwave range, not the dash push range used for enemy damage.
-        List<DestructableGPI> PushablesInRange = CombatEnemyUtil.GetDestructiblesInRange(transform.position, GetMechData().m_ShockWaveRange, null, 65536);
+        List<DestructableGPI> PushablesInRange = CombatEnemyUtil.GetDestructiblesInRange(transform.position, GetMechData().m_ShockWaveRange, null, (int)LayerMaskConstants.ENEMY);
 
         for (int i = 0; i < PushablesInRange.Count; i++)
         {
@@ -482,7 +482,7 @@ public class MechController : KnightController
 
         CombatManager.Instance.AddCameraShake(new CamShake(1.5f, 85f, 0.955f));
 
-        List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(transform.position, GetMechData().m_ShockWaveRange, null, 65536);
+        List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(transform.position, GetMechData().m_ShockWaveRange, null, (int)LayerMaskConstants.ENEMY);
 
         // Obstacles break before enemies are processed. Breaking also completes each obstacle
         // type's onboarding step, which stops its hint.
@@ -520,7 +520,7 @@ public class MechController : KnightController
 
     public void BreakGPIs()
     {
-        List<DestructableGPI> breakablesInRange = CombatEnemyUtil.GetDestructiblesInRange(transform.position, GetMechData().m_ShockWaveRange,null, 65536);
+        List<DestructableGPI> breakablesInRange = CombatEnemyUtil.GetDestructiblesInRange(transform.position, GetMechData().m_ShockWaveRange,null, (int)LayerMaskConstants.ENEMY);
         foreach(DestructableGPI gemRockRef in breakablesInRange)
         {
             DestructableGPI gpi = gemRockRef;
