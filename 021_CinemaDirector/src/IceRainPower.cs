@@ -68,7 +68,7 @@ public class IceRainPower : Power
 
             // Only the most recent shard is held in m_Ice, so ManagePowerDone can pool only that
             // one.
-            m_Ice = PlayPowerFX(mTypedPowerData.m_FallingFX, CombatEnemyUtil.GetRandomZoneTarget(mCaster, mTypedPowerData.m_RainRadius, 65536, mTypedPowerData.m_IceShardHeight), Vector3.forward, mTypedPowerData.m_IceLifeDuration); //we need to plop forward to turn off pfx rotation
+            m_Ice = PlayPowerFX(mTypedPowerData.m_FallingFX, CombatEnemyUtil.GetRandomZoneTarget(mCaster, mTypedPowerData.m_RainRadius, (int)LayerMaskConstants.ENEMY, mTypedPowerData.m_IceShardHeight), Vector3.forward, mTypedPowerData.m_IceLifeDuration); //we need to plop forward to turn off pfx rotation
             MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(mTypedPowerData.m_FallingSFX, m_Ice.transform); 
             // The impact point is the shard's x and z at y = 0, captured at spawn.
             StartCoroutine(Explode(new Vector3(m_Ice.transform.position.x, 0, m_Ice.transform.position.z)));

@@ -33,7 +33,7 @@ public class IncineratePower : Power {
     /// </summary>
     IEnumerator SpawnFireBall() {
         while (true) {
-            var targetPos = CombatEnemyUtil.GetRandomZoneTarget(mCaster, m_TypedPowerData.m_RainDiameter, 65536, 15f);
+            var targetPos = CombatEnemyUtil.GetRandomZoneTarget(mCaster, m_TypedPowerData.m_RainDiameter, (int)LayerMaskConstants.ENEMY, 15f);
 
             //forward is specified so FX isn't rotated
 

@@ -31,7 +31,7 @@ public class LifeLeechProjectile : Projectile
 
         // Chooses which layer the collision sampler tests against, based on whether the hitter is
         // an ally.
-        m_CollisionSampler.m_LayerMask = mHitter.IsAlly() ? 65536 : 32768;
+        m_CollisionSampler.m_LayerMask = (int)(mHitter.IsAlly() ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT);
     }
 
     private void Update()

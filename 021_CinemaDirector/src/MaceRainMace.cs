@@ -32,20 +32,20 @@ public class MaceRainMace : MonoBehaviour, BelmeZa.IPoolableObject
 
     private void OnTriggerEnter(Collider aCol)
     {
-        // Mask 65536 is bit 16, layer 16; the same mask selects enemies in GetEnemiesInRange.
-        bool isEnemy = ((1 << aCol.gameObject.layer) & 65536) != 0;
+        // The same mask selects enemies in GetEnemiesInRange.
+        bool isEnemy = ((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0;
 
         if (isEnemy)
         {
             isEnemy = aCol.gameObject.GetComponent<CharacterController>() != null;
         }
 
-        // Bit 10 (1024) also triggers impact, as does an enemy with a CharacterController.
-        bool shouldExplode = ((1 << aCol.gameObject.layer) & 1024) != 0 || isEnemy;
+        // The ground layer also triggers impact, as does an enemy with a CharacterController.
+        bool shouldExplode = ((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.GROUND) != 0 || isEnemy;
 
         if (shouldExplode)
         {
-            List<CharacterController> targets = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_PowerData.m_HitZoneRadius, null, 65536);
+            List<CharacterController> targets = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_PowerData.m_HitZoneRadius, null, (int)LayerMaskConstants.ENEMY);
 
             EPowerColor selectedPowerColor = m_PowerData.GenericData.PowerColor;
             var powerElements = m_PowerData.GenericData.m_PowerElement;

@@ -44,7 +44,7 @@ public class MaceRainPower : Power
         for (int i = 0; i < mTypedPowerData.m_MaceCount;++i )
         {
             // Lifetime 0 and -1 leave the mace alive until its own impact returns it to the pool.
-            PlayingFX ball = PlayPowerFX(mTypedPowerData.m_Maceball, CombatEnemyUtil.GetRandomZoneTarget(mCaster, mTypedPowerData.m_RainDiameter, 65536), Vector3.zero, 0f, -1f, false);
+            PlayingFX ball = PlayPowerFX(mTypedPowerData.m_Maceball, CombatEnemyUtil.GetRandomZoneTarget(mCaster, mTypedPowerData.m_RainDiameter, (int)LayerMaskConstants.ENEMY), Vector3.zero, 0f, -1f, false);
             MaceRainMace mace = ball.GetComponent<MaceRainMace>();
             mace.Init(mTypedPowerData, mCaster);
 

@@ -108,8 +108,7 @@ public class MaliciousMeltingPower : Power
 		maliciousMeltingGeyser.GetComponent<FXReference>().ChildFx.SetActive(true);
 
 		m_CollisionSampler = MaliciousMeltingLavaTrap.GetComponent<CollisionSampler>();
-		// Layer masks: 65536 is bit 16 and 32768 is bit 15.
-		m_CollisionSampler.m_LayerMask = (mCaster != null) ? 65536 : 32768; // enemies for the player, player for the boss
+		m_CollisionSampler.m_LayerMask = (int)((mCaster != null) ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT); // enemies for the player, player for the boss
 		m_EffectZone = MaliciousMeltingLavaTrap.GetComponent<EffectZone>();
 
 		m_EffectZone.AddStatus(mBurnData);

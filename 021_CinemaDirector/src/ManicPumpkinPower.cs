@@ -101,9 +101,8 @@ public class ManicPumpkinPower : Power
     /// </summary>
     private void FearEnemies()
     {
-        // 65536 is the layer mask passed for the enemy search.
         List< CharacterController > lEnemyList = CombatEnemyUtil.GetCharactersInRange( 
-            m_ManicPumpkinObject.transform.position, m_TypedPowerData.m_FearRange, 65536, null );
+            m_ManicPumpkinObject.transform.position, m_TypedPowerData.m_FearRange, (int)LayerMaskConstants.ENEMY, null );
 
         int lLength = lEnemyList.Count;
         for( int i = 0; i < lLength; i += 1 )

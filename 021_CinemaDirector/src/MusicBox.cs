@@ -51,8 +51,8 @@ public class MusicBox : MonoBehaviour, IPoolableObject
 
     void OnTriggerEnter(Collider aCol)
     {
-        // Reacts only to objects on layer 10 (mask 1024) or layer 16 (mask 65536).
-        if (((1 << aCol.gameObject.layer) & 1024) != 0 || ((1 << aCol.gameObject.layer) & 65536) != 0)
+        // Reacts only to objects on the ground or enemy layer.
+        if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.GROUND) != 0 || ((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0)
         {
             // Making the body kinematic pins the box where it landed; DestroyMusicBox turns
             // physics back on before pooling.

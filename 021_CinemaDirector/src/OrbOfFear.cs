@@ -95,9 +95,8 @@ public class OrbOfFear : Projectile
 			Ray ray = new Ray(randomStartPos, Vector3.down);
 			RaycastHit hit;
 
-			// 1024 is a mask of layer 10 only; a miss means no ground under that point, so another
-			// try is drawn.
-			if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1024))
+			// A miss means no ground under that point, so another try is drawn.
+			if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
 			{
 				// Clamps the landing point to the arena so the orb never lands outside it.
 				m_TargetPosition = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(GetComponent<Collider>(), hit.point, 0.0f);

@@ -30,9 +30,9 @@ public class PiranhaBitePower : Power
 
 		Ray checkRay = new Ray(position + Vector3.up, -Vector3.up);
 		RaycastHit hit;
-		// Looks down from one unit above, over m_RaycastDistance, on layer mask 1024; a miss
+		// Looks down from one unit above, over m_RaycastDistance, on the ground layer; a miss
 		// leaves hit.point at zero height.
-		Physics.Raycast(checkRay, out hit, mTypedPowerData.m_RaycastDistance, 1024);
+		Physics.Raycast(checkRay, out hit, mTypedPowerData.m_RaycastDistance, (int)LayerMaskConstants.GROUND);
 		// Both points sit 0.1 above the ground hit so the puddle does not clip into it.
 		position.y = hit.point.y + 0.1f;
 		targetPos.y = hit.point.y + 0.1f;

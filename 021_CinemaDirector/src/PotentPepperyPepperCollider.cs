@@ -11,7 +11,7 @@ public class PotentPepperyPepperCollider : MonoBehaviour
     private void OnTriggerEnter (Collider aCol) 
     {
         int bit = 1 << aCol.gameObject.layer;
-        if ((bit & 65536) != 0)
+        if ((bit & (int)LayerMaskConstants.ENEMY) != 0)
         {
             EnemyController controller = aCol.GetComponent<EnemyController> ();
             if (controller != null && controller.IsTargetable () && !controller.IsImmuneToStatusEffect && !controller.IsDead ()) 

@@ -78,7 +78,7 @@ public class PowderKegPower : Power
     {
         // Uses the same single-layer mask as the pepper trigger; every targetable enemy in range
         // takes one hit.
-        var controllers = CombatEnemyUtil.GetEnemiesInRange(aCenter.position, m_TypedPowerData.m_ExplosionRange, null, 65536);
+        var controllers = CombatEnemyUtil.GetEnemiesInRange(aCenter.position, m_TypedPowerData.m_ExplosionRange, null, (int)LayerMaskConstants.ENEMY);
 
         for (int i = 0; i < controllers.Count; i++)
         {

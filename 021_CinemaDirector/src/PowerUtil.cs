@@ -768,11 +768,11 @@ public class PowerUtil
 	#endregion
 
 	/// <summary>
-	/// Returns a raw layer mask: 65536 is bit 16, 32768 is bit 15.
+	/// Returns a raw layer mask: the enemy mask for a knight caster, the knight mask otherwise.
 	/// </summary>
 	public static int GetTargetLayer(CharacterController aCaster)
 	{
-        return aCaster.IsKnight() ? 65536 : 32768;
+        return (int)(aCaster.IsKnight() ? LayerMaskConstants.ENEMY : LayerMaskConstants.KNIGHT);
 	}
 
     public static string GetColorStringFromTranslation(EPowerColor aColor)

@@ -55,7 +55,7 @@ public class PruneJuice : MonoBehaviour
 
     private void OnTriggerEnter(Collider aCol)
     {
-        if (((1 << aCol.gameObject.layer) & 1024) != 0) // Juice hits the floor
+        if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.GROUND) != 0) // Juice hits the floor
         {
             var position = gameObject.transform.position;
             m_PruneJuiceIdleFX = MonoSingleton<FXManager>.Instance.PlayFX(m_PowerData.m_PruneJuiceIdleFX,
@@ -65,7 +65,7 @@ public class PruneJuice : MonoBehaviour
             gameObject.transform.position = position;
             SetRigidBody(true);
         }
-        else if (((1 << aCol.gameObject.layer) & 65536) != 0) // Juice hits an enemy
+        else if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0) // Juice hits an enemy
         {
             m_GazedEnemy = aCol.gameObject.GetComponent<CharacterController>();
             if (m_GazedEnemy != null)
