@@ -97,11 +97,11 @@ public class HornblowerPower : Power
         }
     }
 
-    private void OnAddToPool(PlayingFX obj)
+    private void OnAddToPool(PlayingFX aPlayingFX)
     {
       // The handler removes itself first, so a pooled and reused FX never calls back into this
       // power.
-      obj.OnAddedToPool     -= OnAddToPool;
+      aPlayingFX.OnAddedToPool     -= OnAddToPool;
       m_ActivateFX.GetComponentInChildren<Renderer>().material.SetFloat("_Dissolve", -0.5f);
     }
 

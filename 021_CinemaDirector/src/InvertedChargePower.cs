@@ -54,7 +54,7 @@ public class InvertedChargePower : Power
         mCaster.OnHitEnemy += OnEnemyHit;
     }
 
-    private void OnEnemyHit(GameObject arg1, HitData arg2)
+    private void OnEnemyHit(GameObject aEnemy, HitData aHitData)
     {
         ChangeSphereScale(m_TypedPowerData.m_IncrementingValue);
     }

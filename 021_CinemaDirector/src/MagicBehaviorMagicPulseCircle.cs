@@ -65,7 +65,7 @@ public class MagicBehaviorMagicPulseCircle : UnityBehaviour {
 	/// Children 2 and 3 of the stack effect show stage two and stage three; the first level hides
 	/// both, the second shows one, the third shows both.
 	/// </summary>
-	void OnHitIncremented(CharacterController enemy, HitData arg2)
+	void OnHitIncremented(CharacterController enemy, HitData hitData)
 	{
 		DamageOverTimeEffect dot = enemy.GetComponent<DamageOverTimeEffect>();
 		if(dot != null)

@@ -79,9 +79,9 @@ public class MechanicalGriffinFeather : UnityBehaviour, IPoolableObject
 
     }
 
-    private void OnCollided(GameObject obj)
+    private void OnCollided(GameObject aCollidedObject)
     {
-        if (obj.layer == LayerConstants.GROUND)
+        if (aCollidedObject.layer == LayerConstants.GROUND)
         {
             m_Sampler.OnCollisionStart -= OnCollided;
             m_HasHitGround = true;
