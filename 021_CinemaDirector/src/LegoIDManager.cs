@@ -454,10 +454,10 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
     public static string GetEndpointConfiguration()
     {
         var lAppSettings = LEGOSDK.ApplicationConfigurationService.ApplicationConfiguration;
-        var lAppSettings2 =  lAppSettings.RawJson;
-        var lAppSettings3 = I2.Loc.SimpleJSON.JSON.Parse(lAppSettings2.ToString());
-        var lAppSettings4 = lAppSettings3["configuration"];
-        return (string)lAppSettings4;
+        var lRawJson =  lAppSettings.RawJson;
+        var lParsedSettings = I2.Loc.SimpleJSON.JSON.Parse(lRawJson.ToString());
+        var lConfiguration = lParsedSettings["configuration"];
+        return (string)lConfiguration;
     }
 
 
