@@ -24,11 +24,11 @@ public class MagicConjuration : ComboPowerConjuration
 
 	private void AddMechGlow(Transform a_Transform)
 	{
-		PlayingFX fx = PlayComboFX(m_TypedData.m_ChargingFx, a_Transform.position, Vector3.zero, m_RemainingTime, -1f);
-		fx.transform.SetParent(a_Transform, true);
+		PlayingFX chargingFx = PlayComboFX(m_TypedData.m_ChargingFx, a_Transform.position, Vector3.zero, m_RemainingTime, -1f);
+		chargingFx.transform.SetParent(a_Transform, true);
 		
-		PlayingFX fx2 = PlayComboFX(m_TypedData.m_MechAuraFx, a_Transform.position, Vector3.zero, m_RemainingTime, -1f);
-		fx2.transform.SetParent(a_Transform, true);
+		PlayingFX mechAuraFx = PlayComboFX(m_TypedData.m_MechAuraFx, a_Transform.position, Vector3.zero, m_RemainingTime, -1f);
+		mechAuraFx.transform.SetParent(a_Transform, true);
 	}
 
 	private void AddMagicDust(Vector3 a_Pos)
