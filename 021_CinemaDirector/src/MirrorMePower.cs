@@ -66,8 +66,8 @@ public class MirrorMePower : Power
 		playingFx.SetFxColor(m_PowerData.m_CastColors);
 		playingFx.SetParent(mCaster.transform);
 		// The clone spawns m_DistanceToKnight ahead of the knight and faces back toward it.
-		PlayingFX playingFx2 = PlayPowerFX(GetCloneType(), mCaster.transform.forward * m_PowerData.m_DistanceToKnight, -mCaster.transform.forward, GetDuration() + m_PowerData.m_WaitingTimeFadeParticules, GetDuration(), m_PowerData.m_WantDissolveSpawnIn);
-		m_Clone = playingFx2.GetComponent<MirrorMeClone>();
+		PlayingFX cloneFx = PlayPowerFX(GetCloneType(), mCaster.transform.forward * m_PowerData.m_DistanceToKnight, -mCaster.transform.forward, GetDuration() + m_PowerData.m_WaitingTimeFadeParticules, GetDuration(), m_PowerData.m_WantDissolveSpawnIn);
+		m_Clone = cloneFx.GetComponent<MirrorMeClone>();
 		m_Clone.Init(m_PowerData, this);
 		m_StickToKnight = true;
 		// Started by name; ManagePowerDone stops it with StopAllCoroutines.
