@@ -505,13 +505,13 @@ public class PorcupineHugPower : Power
 			{
 				if (m_StunnedEnemies[i] != null)
 					{
-						StunnedEffect dummyStatus = m_StunnedEnemies[i].GetComponent<StunnedEffect>();
-						DamageOverTimeEffect dummyStatus2 = m_StunnedEnemies[i].GetComponent<DamageOverTimeEffect>();
+						StunnedEffect stunnedEffect = m_StunnedEnemies[i].GetComponent<StunnedEffect>();
+						DamageOverTimeEffect damageOverTimeEffect = m_StunnedEnemies[i].GetComponent<DamageOverTimeEffect>();
 
-						if (dummyStatus != null)
-							dummyStatus.EndEffect();
-						if (dummyStatus2 != null)
-							dummyStatus2.EndEffect();
+						if (stunnedEffect != null)
+							stunnedEffect.EndEffect();
+						if (damageOverTimeEffect != null)
+							damageOverTimeEffect.EndEffect();
 						
 						
 						
