@@ -153,11 +153,11 @@ public class LavaGladiator : EnemyController
     protected void OnWarCryShouted()
     {
         // The gladiator itself can be found here; it gets the effect but no extra aura.
-        Collider[] result = Physics.OverlapSphere(transform.position, mData.m_WarCryRange, 1 << 16);
+        Collider[] colliders = Physics.OverlapSphere(transform.position, mData.m_WarCryRange, 1 << 16);
 
-        for (int i = 0; i < result.Length; i++)
+        for (int i = 0; i < colliders.Length; i++)
         {
-            EnemyController enemy = result[i].GetComponent<EnemyController>();
+            EnemyController enemy = colliders[i].GetComponent<EnemyController>();
             if (enemy)
             {
                 // Several colliders on one enemy would add it more than once.
