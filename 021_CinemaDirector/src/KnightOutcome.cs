@@ -131,10 +131,10 @@ public class KnightOutcome : ComboPowerOutcome
 
     private void AddGlowFx(Transform a_Transform)
     {
-        PlayingFX go = PlayComboFX(m_TypedData.m_GlowFx, a_Transform.position, Vector3.zero, m_Duration, m_Duration + 3);
-        go.transform.SetParent(a_Transform, true);
+        PlayingFX glowFx = PlayComboFX(m_TypedData.m_GlowFx, a_Transform.position, Vector3.zero, m_Duration, m_Duration + 3);
+        glowFx.transform.SetParent(a_Transform, true);
 
-        GameObject child = go.gameObject.GetComponent<FXReference>().ChildFx;
+        GameObject child = glowFx.gameObject.GetComponent<FXReference>().ChildFx;
         FXStartColor color = child.GetComponent<FXStartColor>();
         color.SetColor(m_TypedData.m_GlowFxColorArray);
     }

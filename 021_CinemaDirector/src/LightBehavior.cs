@@ -72,9 +72,9 @@ public class LightBehavior : ComboPowerBehavior
             offsetPos.x = Mathf.Cos(angle * Mathf.Deg2Rad);
             offsetPos.z = Mathf.Sin(angle * Mathf.Deg2Rad);
 
-            PlayingFX go = PlayComboFX(m_TypedData.m_ShootDownFx, transform.position + offsetPos, Vector3.zero, m_Duration);
+            PlayingFX beamFx = PlayComboFX(m_TypedData.m_ShootDownFx, transform.position + offsetPos, Vector3.zero, m_Duration);
 
-            LightBehaviorBeam beam = go.GetComponent<LightBehaviorBeam>();
+            LightBehaviorBeam beam = beamFx.GetComponent<LightBehaviorBeam>();
             beam.m_CollisionSampler.OnCollisionStart += OnCollisionStart;
             beam.Init(m_RemainingTime, m_TypedData.m_RevolutionMaxDistance, transform.position, angle, m_TypedData.m_RevolutionAngle);
             m_BeamList.Add(beam);
@@ -95,7 +95,7 @@ public class LightBehavior : ComboPowerBehavior
         GameAudioManager.Instance.Play2DSound(m_TypedData.m_HitSfx);
 
         // Big enemies get the larger fire FX.
-        PlayingFX go = PlayComboFX(
+        PlayingFX fireFx = PlayComboFX(
                 cc.GetEnemyData().m_EnemySize != EEnemySize.BIG
                     ? m_TypedData.m_FireFx
                     : m_TypedData.m_BigFireFx
@@ -105,7 +105,7 @@ public class LightBehavior : ComboPowerBehavior
                 , m_TypedData.m_FireFxFadeDuration
             );
 
-        go.transform.SetParent(cc.VisualReference.OverheadTransform, true);
+        fireFx.transform.SetParent(cc.VisualReference.OverheadTransform, true);
 
         cc.ReceiveHit(m_HitData);
     }
