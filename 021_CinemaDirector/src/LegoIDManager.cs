@@ -168,11 +168,11 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
 			// These values are JSON documents stored as strings, so they are parsed a second time.
 			// The "ids" object maps keys to ids. When the value is absent, the dictionary stays
 			// null, and readers must check for that.
-			var deeplinkGoogleDict = (string)jsonObject["promotionvideosgoogleplay"];
+			var deeplinkGoogleJson = (string)jsonObject["promotionvideosgoogleplay"];
 
-			if (deeplinkGoogleDict != null)
+			if (deeplinkGoogleJson != null)
 			{
-				I2.Loc.SimpleJSON.JSONNode jSONDeepLinkGoogle = I2.Loc.SimpleJSON.JSON.Parse(deeplinkGoogleDict);
+				I2.Loc.SimpleJSON.JSONNode jSONDeepLinkGoogle = I2.Loc.SimpleJSON.JSON.Parse(deeplinkGoogleJson);
 				this.m_DeepLinkGoogleDict = new Dictionary<string, string>();
 				foreach (var lKey in jSONDeepLinkGoogle["ids"].Keys)
 				{
@@ -180,11 +180,11 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
 				}
 			}
 
-			var deeplinkiOSDict = (string)jsonObject["promotionvideosios"];
+			var deeplinkiOSJson = (string)jsonObject["promotionvideosios"];
 
-			if (deeplinkiOSDict != null)
+			if (deeplinkiOSJson != null)
 			{
-				I2.Loc.SimpleJSON.JSONNode jSONDeepLinkiOS = I2.Loc.SimpleJSON.JSON.Parse(deeplinkiOSDict);
+				I2.Loc.SimpleJSON.JSONNode jSONDeepLinkiOS = I2.Loc.SimpleJSON.JSON.Parse(deeplinkiOSJson);
 				this.m_DeepLinkiOSDict = new Dictionary<string, string>();
 				foreach (var lKey in jSONDeepLinkiOS["ids"].Keys)
 				{
@@ -836,9 +836,9 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
 
 		private void RequestLegoToken(string aRequest)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary.Add("Content-Type", "application/json");
-			MonoSingleton<WebRequestManager>.Instance.AddGameServerHeader(ref dictionary);
+			Dictionary<string, string> headers = new Dictionary<string, string>();
+			headers.Add("Content-Type", "application/json");
+			MonoSingleton<WebRequestManager>.Instance.AddGameServerHeader(ref headers);
 
 			string experienceId = this.m_Config.experience;
 			string url = aRequest + "/" + experienceId + ".json";
@@ -849,10 +849,10 @@ public class LegoIdManager : MonoSingleton<LegoIdManager>, ISavedGameDataApplica
 				if (success)
 				{
 					string body = response.Body;
-					I2.Loc.SimpleJSON.JSONNode jSONNode = I2.Loc.SimpleJSON.JSON.Parse(body);
+					I2.Loc.SimpleJSON.JSONNode responseJson = I2.Loc.SimpleJSON.JSON.Parse(body);
 					// The token is taken from the "Token" field of the response body. An analytics
 					// login event is logged with the recorded source after listeners run.
-					this.m_Token = (string)jSONNode["Token"];
+					this.m_Token = (string)responseJson["Token"];
 					if (this.OnTokenReceived != null)
 					{
 						this.OnTokenReceived();
