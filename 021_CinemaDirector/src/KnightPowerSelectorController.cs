@@ -32,8 +32,8 @@ public class KnightPowerSelectorController : MonoBehaviour
 		Destroy(ClayRigged.GetComponent<AIKnightController>());
 		Destroy(ClayRigged.GetComponent<Rigidbody>());
 
-		KnightPowerSelectorDummyController dummy1 = ClayRigged.AddComponent<KnightPowerSelectorDummyController>();
-		dummy1.SetKnightController(this);
+		KnightPowerSelectorDummyController dummyController = ClayRigged.AddComponent<KnightPowerSelectorDummyController>();
+		dummyController.SetKnightController(this);
 	}
 	
 	
