@@ -113,8 +113,7 @@ public class KnightVisualController : MonoBehaviour
 		// inactive.
 		if (!aActive && m_FxHandler != null)
 		{
-			List<UpgradeFx> upgradeFXs = m_FxHandler.m_UpgradeFXs;
-			foreach (UpgradeFx upgradeFx in upgradeFXs)
+			foreach (UpgradeFx upgradeFx in m_FxHandler.m_UpgradeFXs)
 			{
 				if (upgradeFx.enabled)
 				{
@@ -435,8 +434,7 @@ public class KnightVisualController : MonoBehaviour
 		m_FxHandler = aFxHandler;
 		m_FxHandler.transform.position = base.transform.position;
 		m_FxHandler.transform.rotation = base.transform.rotation;
-		List<UpgradeFx> upgradeFXs = m_FxHandler.m_UpgradeFXs;
-		foreach (UpgradeFx fx in upgradeFXs)
+		foreach (UpgradeFx fx in m_FxHandler.m_UpgradeFXs)
 		{
 			Transform partTransform = GetChild(base.transform, fx.m_TargetAttachPointName);
 			Transform volumeTransform = GetChild(base.transform, fx.m_TargetVolumeAttachPointName);
@@ -445,8 +443,7 @@ public class KnightVisualController : MonoBehaviour
 			if (partTransform != null && volumeTransform != null)
 			{
 				fx.transform.parent = partTransform;
-				List<GameObject> upgradeVolumes = fx.m_UpgradeVolumes;
-				foreach (GameObject volume in upgradeVolumes)
+				foreach (GameObject volume in fx.m_UpgradeVolumes)
 				{
 					volume.transform.parent = volumeTransform;
 				}
