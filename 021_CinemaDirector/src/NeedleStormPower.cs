@@ -33,7 +33,7 @@ public class NeedleStormPower : Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_TypedPowerData.m_LoopSFX, mCaster.transform, 1, 0);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((p_IAudioObject) =>
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_LoopSFX = null;
             });
