@@ -131,11 +131,11 @@ public class TechCritter : EnemyController
 		// The aura is spawned with no lifetime and parented to the boss, so it follows the body
 		// for as long as the boss exists.
 		m_AuraFX = PlayEnemyFX(m_Data.m_FXAuraInfection, base.transform.position, Vector3.zero, -1f, -1f, "CombatSpecific");
-		EffectZone component = m_AuraFX.GetComponent<EffectZone>();
+		EffectZone auraZone = m_AuraFX.GetComponent<EffectZone>();
 		// Pooled zones can keep statuses from earlier use, so they are cleared before the damage
 		// buff is added.
-		component.ClearAllStatuses();
-		component.AddStatus(damageDealtModifierEffectData);
+		auraZone.ClearAllStatuses();
+		auraZone.AddStatus(damageDealtModifierEffectData);
 		m_AuraFX.transform.parent = base.transform;
 	}
 
@@ -210,13 +210,13 @@ public class TechCritter : EnemyController
 	/// </summary>
 	private bool CheckForAttackConditions()
 	{
-		float num = Vector3.Distance(base.transform.position, m_Target.transform.position);
+		float distanceToTarget = Vector3.Distance(base.transform.position, m_Target.transform.position);
 		if (m_TimerBetweenAttack < 0f)
 		{
 			ChangeState(m_NextAttackIndex);
 			return true;
 		}
-		if (num <= m_Data.m_MeleeRange)
+		if (distanceToTarget <= m_Data.m_MeleeRange)
 		{
 			ChangeState(TECH_CRITTER_STATE.MELEE_ATTACK);
 			return true;
@@ -281,10 +281,10 @@ public class TechCritter : EnemyController
 	private void SpiderLaunchedAnimEvent()
 	{
 		m_NbSpiderRemaining--;
-		StickyProjectile component = PlayEnemyFX(m_Data.m_FXSpiderProjectile, m_VisualReference.m_SpiderProjectileStart.position, Vector3.zero, -1f, -1f, "CombatSpecific").gameObject.GetComponent<StickyProjectile>();
-		component.gameObject.transform.forward = m_Target.transform.position - base.transform.position;
-		component.Shoot(m_Target.transform.position, m_SpiderHitData, null, null, m_Data.m_FXSpiderExplosion, true, m_Data.m_FearEffectData.m_Duration, "TechCritter_Explode_SFX");
-		component.SetStickedCallback(OnSpiderStickedOnKnight);
+		StickyProjectile spiderProjectile = PlayEnemyFX(m_Data.m_FXSpiderProjectile, m_VisualReference.m_SpiderProjectileStart.position, Vector3.zero, -1f, -1f, "CombatSpecific").gameObject.GetComponent<StickyProjectile>();
+		spiderProjectile.gameObject.transform.forward = m_Target.transform.position - base.transform.position;
+		spiderProjectile.Shoot(m_Target.transform.position, m_SpiderHitData, null, null, m_Data.m_FXSpiderExplosion, true, m_Data.m_FearEffectData.m_Duration, "TechCritter_Explode_SFX");
+		spiderProjectile.SetStickedCallback(OnSpiderStickedOnKnight);
 		MonoSingleton<GameAudioManager>.Instance.Play3DSound("TechCritter_Attack_01_Throw_SFX", base.transform.position);
 		// The wall fades after the last spider leaves.
 		if (m_NbSpiderRemaining == 0 && m_DashWallFX != null)
@@ -296,8 +296,8 @@ public class TechCritter : EnemyController
 
 	private void OnSpiderStickedOnKnight(CharacterController aCharacter)
 	{
-		Transform transform = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXConfuseOverHead, aCharacter.VisualReference.OverheadTransform.position, Quaternion.identity.eulerAngles, m_Data.m_FearEffectData.m_Duration, "CombatSpecific", -1f).gameObject.transform;
-		transform.SetParent(aCharacter.VisualReference.OverheadTransform);
+		Transform confuseFXTransform = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_FXConfuseOverHead, aCharacter.VisualReference.OverheadTransform.position, Quaternion.identity.eulerAngles, m_Data.m_FearEffectData.m_Duration, "CombatSpecific", -1f).gameObject.transform;
+		confuseFXTransform.SetParent(aCharacter.VisualReference.OverheadTransform);
 		// AddStatusEffect can return null, and then only the overhead effect plays.
 		FearEffect fearEffect = aCharacter.AddStatusEffect<FearEffect>();
 		if (fearEffect != null)
@@ -326,7 +326,7 @@ public class TechCritter : EnemyController
 		{
 			m_CorruptionOutStarted = true;
 			mAnimator.SetTrigger(CORRUPTION_OUT);
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < NB_CORRUPTION_RAYS; i++)
 			{
 				if (!(m_CorrutionRayFX[i] == null))
 				{
@@ -334,18 +334,18 @@ public class TechCritter : EnemyController
 					// moving with the body.
 					m_CorrutionRayFX[i].transform.parent = null;
 					m_CorrutionRayFX[i].FadeAndAddToPool(1f);
-					Vector3 vector = m_VisualReference.m_RaySpawnPosition[i].position - base.transform.position;
-					vector.Normalize();
+					Vector3 rayDirection = m_VisualReference.m_RaySpawnPosition[i].position - base.transform.position;
+					rayDirection.Normalize();
 					// The explosion lands at ray range along the line from the boss centre through
 					// the spawn point; e.g. a spawn 1 unit out with range 5 explodes 6 units from
 					// the centre.
-					Vector3 vector2 = m_VisualReference.m_RaySpawnPosition[i].position + vector * m_Data.m_CorruptionRayRange;
-					PlayEnemyFX(m_Data.m_FXRayExplosion, vector2, Vector3.zero, 2f, -1f, "CombatSpecific");
-					CreateExplosion(vector2, m_CorrutionExplosionHitData, m_Data.m_CorruptionExplosionRadius, m_Data.m_CorruptionExplosionKnockback);
+					Vector3 explosionPosition = m_VisualReference.m_RaySpawnPosition[i].position + rayDirection * m_Data.m_CorruptionRayRange;
+					PlayEnemyFX(m_Data.m_FXRayExplosion, explosionPosition, Vector3.zero, 2f, -1f, "CombatSpecific");
+					CreateExplosion(explosionPosition, m_CorrutionExplosionHitData, m_Data.m_CorruptionExplosionRadius, m_Data.m_CorruptionExplosionKnockback);
 					MonoSingleton<GameAudioManager>.Instance.Play3DSound("TechCritter_Explode_SFX", base.transform.position);
-					EffectZone component = m_CorrutionRayFX[i].GetComponent<EffectZone>();
+					EffectZone rayZone = m_CorrutionRayFX[i].GetComponent<EffectZone>();
 					// The zone's damage is removed so the fading ray no longer hurts.
-					component.ClearAllStatuses();
+					rayZone.ClearAllStatuses();
 					m_CorrutionRayFX[i] = null;
 				}
 			}
@@ -364,7 +364,7 @@ public class TechCritter : EnemyController
 	/// </summary>
 	private void CorruptionDoneAnimEvent()
 	{
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < NB_CORRUPTION_RAYS; i++)
 		{
 			m_CorrutionRayFX[i] = PlayEnemyFX(m_Data.m_FXRayOfCorruption, m_VisualReference.m_RaySpawnPosition[i].position, Vector3.zero, -1f, -1f, "CombatSpecific");
 			m_CorrutionRayFX[i].transform.parent = m_VisualReference.m_RaySpawnPosition[i];
@@ -376,8 +376,8 @@ public class TechCritter : EnemyController
 				m_HitData = m_CorrutionRayHitData,
 				m_StatusClass = typeof(DamageOverTimeEffect)
 			};
-			EffectZone component = m_CorrutionRayFX[i].GetComponent<EffectZone>();
-			component.AddStatus(statusEffectData);
+			EffectZone rayZone = m_CorrutionRayFX[i].GetComponent<EffectZone>();
+			rayZone.AddStatus(statusEffectData);
 		}
 	}
 
@@ -397,10 +397,10 @@ public class TechCritter : EnemyController
 		if (!IsDead())
 		{
 			PlayingFX projectileFX = PlayEnemyFX(m_Data.m_FXWebfallProjectile, m_VisualReference.m_SpiderProjectileStart.position, base.transform.forward, -1f, -1f, "CombatSpecific");
-			WebfallProjectile component = projectileFX.GetComponent<WebfallProjectile>();
-			component.Init(this, m_Data.m_WebRadius, m_Data.m_WebStunDuration, m_WebfallHitData, m_Data.m_FXFloorWeb);
+			WebfallProjectile webfallProjectile = projectileFX.GetComponent<WebfallProjectile>();
+			webfallProjectile.Init(this, m_Data.m_WebRadius, m_Data.m_WebStunDuration, m_WebfallHitData, m_Data.m_FXFloorWeb);
 			// The lifetime argument is passed but not used by Shoot.
-			component.Shoot(m_Target.transform.position, base.transform.position, 2f);
+			webfallProjectile.Shoot(m_Target.transform.position, base.transform.position, 2f);
 			m_WebfallWallFX = PlayEnemyFX(m_Data.m_FXWebfallWall, base.transform.position, VisualTransform.forward, -1f, -1f, "CombatSpecific");
 		}
 	}
@@ -442,10 +442,10 @@ public class TechCritter : EnemyController
 	{
 		if (!(m_Target == null))
 		{
-			Quaternion b = Quaternion.LookRotation((m_Target.transform.position - base.transform.position).normalized);
+			Quaternion targetRotation = Quaternion.LookRotation((m_Target.transform.position - base.transform.position).normalized);
 			// The turn rate is Time.deltaTime per frame, so at 60 fps each frame closes about 1/60
 			// of the remaining angle.
-			VisualTransform.transform.rotation = Quaternion.Slerp(VisualTransform.transform.rotation, b, Time.deltaTime);
+			VisualTransform.transform.rotation = Quaternion.Slerp(VisualTransform.transform.rotation, targetRotation, Time.deltaTime);
 		}
 	}
 
@@ -459,22 +459,22 @@ public class TechCritter : EnemyController
 	}
 
 	/// <summary>
-	/// Hits only knights on layer mask 32768 inside the radius and pushes them directly away from
+	/// Hits only knights on the Layers.PLAYER mask inside the radius and pushes them directly away from
 	/// the boss, not from the explosion point.
 	/// </summary>
 	private void CreateExplosion(Vector3 aPosition, HitData aHitData, float aRadius, float aKnockback)
 	{
-		Collider[] array = Physics.OverlapSphere(aPosition, aRadius, 32768);
-		for (int i = 0; i < array.Length; i++)
+		Collider[] hitColliders = Physics.OverlapSphere(aPosition, aRadius, Layers.PLAYER);
+		for (int i = 0; i < hitColliders.Length; i++)
 		{
-			KnightController component = array[i].GetComponent<KnightController>();
-			if (!(component != null))
+			KnightController knight = hitColliders[i].GetComponent<KnightController>();
+			if (!(knight != null))
 			{
 				continue;
 			}
-			component.ReceiveHit(aHitData);
-			Vector3 vector = component.transform.position - base.transform.position;
-			component.KnockBack(vector.normalized, aKnockback);
+			knight.ReceiveHit(aHitData);
+			Vector3 knockbackDirection = knight.transform.position - base.transform.position;
+			knight.KnockBack(knockbackDirection.normalized, aKnockback);
 		}
 	}
 }
