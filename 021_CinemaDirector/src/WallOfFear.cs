@@ -242,11 +242,11 @@ public class WallOfFear : Projectile
 		// Returning to the pool is skipped when the object is already inactive.
 		if (base.gameObject.activeSelf)
 		{
-			PlayingFX component = GetComponent<PlayingFX>();
-			if (null != component)
+			PlayingFX playingFX = GetComponent<PlayingFX>();
+			if (null != playingFX)
 			{
-				component.AddToPool();
-				component = null;
+				playingFX.AddToPool();
+				playingFX = null;
 			}
 		}
 	}
@@ -255,9 +255,9 @@ public class WallOfFear : Projectile
 	{
 		// Picks a random horizontal direction. Normalizing makes the push strength depend only on
 		// m_PushBackForceMultiplier.
-		Vector3 vector = new Vector3(Random.Range(-100, 100), 0f, Random.Range(-100, 100));
-		vector.Normalize();
-		m_Target.GetComponent<Rigidbody>().AddForce(vector * m_Data.m_PushBackForceMultiplier, ForceMode.Impulse);
+		Vector3 pushDirection = new Vector3(Random.Range(-100, 100), 0f, Random.Range(-100, 100));
+		pushDirection.Normalize();
+		m_Target.GetComponent<Rigidbody>().AddForce(pushDirection * m_Data.m_PushBackForceMultiplier, ForceMode.Impulse);
 	}
 
 	protected override void OnHit(Collider aOther)

@@ -42,18 +42,18 @@ public class WebfallProjectile : Projectile
 	{
 		// The floor web is dropped to height 0 and lasts as long as the stun.
 		MonoSingleton<FXManager>.Instance.PlayFX(m_FloorWebRData, new Vector3(base.transform.position.x, 0f, base.transform.position.z), Vector3.zero, m_StunDuration, "CombatSpecific");
-		Collider[] array = Physics.OverlapSphere(base.transform.position, m_Radius, 32768);
-		for (int i = 0; i < array.Length; i++)
+		Collider[] hitColliders = Physics.OverlapSphere(base.transform.position, m_Radius, Layers.PLAYER);
+		for (int i = 0; i < hitColliders.Length; i++)
 		{
-			HitableObject component = array[i].gameObject.GetComponent<HitableObject>();
-			if (!(component != null))
+			HitableObject hitableObject = hitColliders[i].gameObject.GetComponent<HitableObject>();
+			if (!(hitableObject != null))
 			{
 				continue;
 			}
-			CharacterController component2 = component.GetComponent<CharacterController>();
+			CharacterController character = hitableObject.GetComponent<CharacterController>();
 			// This assumes each hitable object also has a CharacterController; without one it
 			// throws.
-			ParalyzedEffect paralyzedEffect = component2.AddStatusEffect<ParalyzedEffect>();
+			ParalyzedEffect paralyzedEffect = character.AddStatusEffect<ParalyzedEffect>();
 			if (paralyzedEffect != null)
 			{
 				ParalyzedEffectData paralyzedEffectData = new ParalyzedEffectData();
@@ -62,7 +62,7 @@ public class WebfallProjectile : Projectile
 				paralyzedEffectData.m_CCBehaviorVisual = EFX.STUNNED_FX;
 				paralyzedEffect.Init(paralyzedEffectData);
 			}
-			component.ReceiveHit(m_HitData);
+			hitableObject.ReceiveHit(m_HitData);
 		}
 		Kill();
 	}
@@ -70,11 +70,11 @@ public class WebfallProjectile : Projectile
 	public override void Kill()
 	{
 		// Returns the projectile to its pool instead of destroying it.
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 	}
 }
