@@ -108,8 +108,7 @@ public class ToolBehavior : ComboPowerBehavior
 
 	private void Attack()
 	{
-		// 65536 is passed as a layer mask to the enemy query.
-		CharacterController[] enemies = CombatEnemyUtil.GetEnemiesInRange(base.transform.position, this.m_TypedData.m_AttackRadius[this.m_Index], null, 65536).ToArray();
+		CharacterController[] enemies = CombatEnemyUtil.GetEnemiesInRange(base.transform.position, this.m_TypedData.m_AttackRadius[this.m_Index], null, Layers.ENEMY).ToArray();
 		for (int i = 0; i < enemies.Length; i++)
 		{
 			enemies[i].ReceiveHit(this.m_ToolHitData);
@@ -125,7 +124,7 @@ public class ToolBehavior : ComboPowerBehavior
 		for (int i = 0; i < this.m_TypedData.m_ProjectileCount; i++)
 		{
 			PlayingFX playingFX = base.PlayComboFX(this.m_TypedData.m_ProjectileFx, base.transform.position, Vector3.zero, this.m_RemainingTime, -1f);
-			ToolBehaviorProjectile component = playingFX.gameObject.GetComponent<ToolBehaviorProjectile>();
+			ToolBehaviorProjectile projectile = playingFX.gameObject.GetComponent<ToolBehaviorProjectile>();
 			Vector3 position = base.transform.position;
 			// The target point is 10 units out on the XZ plane, and only its direction matters.
 			position.x += Mathf.Cos(angle * 0.017453292f) * 10f;
@@ -135,13 +134,13 @@ public class ToolBehavior : ComboPowerBehavior
 			angle = ((angle / 360f <= 1f) ? angle : (angle % 360f));
 			Vector3 dir = position - base.transform.position;
 			dir.Normalize();
-			component.transform.LookAt(position);
+			projectile.transform.LookAt(position);
 			// Subscribing before Init and CreateTargetHelper means the projectile can report its
 			// end from its first Update.
-			component.OnMovingEnd += this.OnProjectileMovingEnd;
-			component.Init(this.m_TypedData.m_ProjectileFxSpeed, this.m_TypedData.m_ProjectileAccelerationTime, this.m_TypedData.m_ProjectileFxRadius, playingFX, dir, this.m_ProjectileHitData, this.m_TypedData.m_ProjectileAnimationCurve);
-			component.CreateTargetHelper();
-			this.m_ProjectileList.Add(component);
+			projectile.OnMovingEnd += this.OnProjectileMovingEnd;
+			projectile.Init(this.m_TypedData.m_ProjectileFxSpeed, this.m_TypedData.m_ProjectileAccelerationTime, this.m_TypedData.m_ProjectileFxRadius, playingFX, dir, this.m_ProjectileHitData, this.m_TypedData.m_ProjectileAnimationCurve);
+			projectile.CreateTargetHelper();
+			this.m_ProjectileList.Add(projectile);
 		}
 	}
 

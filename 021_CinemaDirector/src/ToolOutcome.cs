@@ -80,7 +80,7 @@ public class ToolOutcome : ComboPowerOutcome
 		// With no enemy, a random direction on the XZ plane is used. Its two components use
 		// separate random angles, so the vector is not unit length until normalized.
 		Vector3 direction = this.m_Caster.Position;
-		ToolOutcomeProjectile component = playingFX.gameObject.GetComponent<ToolOutcomeProjectile>();
+		ToolOutcomeProjectile projectile = playingFX.gameObject.GetComponent<ToolOutcomeProjectile>();
 		if (farthestEnemy != null)
 		{
 			direction = farthestEnemy.Position - this.m_Caster.Position;
@@ -93,10 +93,10 @@ public class ToolOutcome : ComboPowerOutcome
 			direction = position - this.m_Caster.Position;
 		}
 		direction.Normalize();
-		component.OnMovingEnd += this.OnProjectileMovingEnd;
-		component.Init(this.m_TypedData.m_ProjectileFxSpeed, this.m_TypedData.m_ProjectileFxRadius, playingFX, direction, this.m_HitData);
-		component.CreateTargetHelper();
-		this.m_ProjectileList.Add(component);
+		projectile.OnMovingEnd += this.OnProjectileMovingEnd;
+		projectile.Init(this.m_TypedData.m_ProjectileFxSpeed, this.m_TypedData.m_ProjectileFxRadius, playingFX, direction, this.m_HitData);
+		projectile.CreateTargetHelper();
+		this.m_ProjectileList.Add(projectile);
 		// Each shot restarts the cooldown, so only one firing chain runs at a time.
 		if (this.m_Cooldown != null)
 		{
