@@ -127,8 +127,8 @@ public class ToolBehavior : ComboPowerBehavior
 			ToolBehaviorProjectile projectile = playingFX.gameObject.GetComponent<ToolBehaviorProjectile>();
 			Vector3 position = base.transform.position;
 			// The target point is 10 units out on the XZ plane, and only its direction matters.
-			position.x += Mathf.Cos(angle * 0.017453292f) * 10f;
-			position.z += Mathf.Sin(angle * 0.017453292f) * 10f;
+			position.x += Mathf.Cos(angle * Mathf.Deg2Rad) * 10f;
+			position.z += Mathf.Sin(angle * Mathf.Deg2Rad) * 10f;
 			angle += angleStep;
 			// Wraps the angle back below 360 once it goes past one revolution.
 			angle = ((angle / 360f <= 1f) ? angle : (angle % 360f));

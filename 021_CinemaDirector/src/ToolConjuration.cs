@@ -22,8 +22,8 @@ public class ToolConjuration : ComboPowerConjuration
 		float angle = 0f;
 		float distance = this.m_TypedData.m_HealerDistance;
 		Vector3 position = this.m_Caster.Position;
-		position.x += Mathf.Cos(angle * 0.017453292f) * distance;
-		position.z += Mathf.Sin(angle * 0.017453292f) * distance;
+		position.x += Mathf.Cos(angle * Mathf.Deg2Rad) * distance;
+		position.z += Mathf.Sin(angle * Mathf.Deg2Rad) * distance;
 		PlayingFX playingFX = this.PlayComboFX(this.m_TypedData.m_Healer, position, Vector3.zero, this.m_RemainingTime + 3f, this.m_RemainingTime);
 		// Caps the search at one revolution. Example: 10 degree steps give 36 tries. If every spot
 		// is outside the arena, the last one is kept. An increment of 0 divides by zero here.
@@ -35,8 +35,8 @@ public class ToolConjuration : ComboPowerConjuration
 		{
 			angle += this.m_TypedData.m_HealerAngleIncrementation;
 			position = this.m_Caster.Position;
-			position.x += Mathf.Cos(angle * 0.017453292f) * distance;
-			position.z += Mathf.Sin(angle * 0.017453292f) * distance;
+			position.x += Mathf.Cos(angle * Mathf.Deg2Rad) * distance;
+			position.z += Mathf.Sin(angle * Mathf.Deg2Rad) * distance;
 			playingFX.transform.position = position;
 			if (++tries >= maxTries)
 			{

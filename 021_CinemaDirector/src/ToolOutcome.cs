@@ -88,8 +88,8 @@ public class ToolOutcome : ComboPowerOutcome
 		else
 		{
 			Vector3 position = this.m_Caster.Position;
-			position.x += Mathf.Cos(Random.value * 360f * 0.017453292f);
-			position.z += Mathf.Sin(Random.value * 360f * 0.017453292f);
+			position.x += Mathf.Cos(Random.value * 360f * Mathf.Deg2Rad);
+			position.z += Mathf.Sin(Random.value * 360f * Mathf.Deg2Rad);
 			direction = position - this.m_Caster.Position;
 		}
 		direction.Normalize();
