@@ -58,19 +58,19 @@ public class TheMaceOfMerlokMouseTrap : MonoBehaviour
 
 	private void OnTriggerEnter(Collider aCol)
 	{
-		// Layer mask 1024 is checked first; that touch freezes the trap and arms it for enemy
+		// The terrain mask is checked first; that touch freezes the trap and arms it for enemy
 		// contact.
-		if ((1 << aCol.gameObject.layer & 1024) != 0)
+		if ((1 << aCol.gameObject.layer & Layers.TERRAIN) != 0)
 		{
 			// First touch
 			SetRigidBody(true);
 			m_ImpactFX.SetActive(true);
 			m_TouchedGround = true;
 		}
-		else if (m_TouchedGround && (1 << aCol.gameObject.layer & 65536) != 0)
+		else if (m_TouchedGround && (1 << aCol.gameObject.layer & Layers.ENEMY) != 0)
 		{
 			List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(transform.position,
-				m_Data.m_Radius, null, 65536);
+				m_Data.m_Radius, null, Layers.ENEMY);
 
 			for(int i = 0; i < enemies.Count; i++)
 			{

@@ -263,7 +263,7 @@ public class TripleTroubleLance : UnityBehaviour
       ( FunctionUtil.uSetY( m_CurrentTargetVec, FLOOR_HEIGHT_OFFSET ) - FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ) ).normalized
         * ANGLE_EPSILON, FunctionUtil.uSetY( m_CurrentTargetVec, FLOOR_HEIGHT_OFFSET ) - FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ), FX_DURATION, "Power", -1f, false, false );
 
-    List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange( m_CurrentTargetVec, m_Data.m_MaxAOEHitRange, null, 65536 );
+    List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange( m_CurrentTargetVec, m_Data.m_MaxAOEHitRange, null, Layers.ENEMY );
     for ( int i = 0; i < enemiesInRange.Count; i++ )
     {
       enemiesInRange[i].ReceiveHit( m_HitData );

@@ -112,8 +112,8 @@ public class UnderWoeUnderwear : MonoBehaviour, IPoolableObject
     
     private void OnTriggerEnter(Collider aCol)
     {
-        // The layer bit is tested against a fixed mask; other layers are ignored.
-        if (((1 << aCol.gameObject.layer) & 65536) != 0)
+        // The layer bit is tested against the enemy mask; other layers are ignored.
+        if (((1 << aCol.gameObject.layer) & Layers.ENEMY) != 0)
         {
             CharacterController enemyController = aCol.GetComponent<CharacterController>();
 

@@ -182,7 +182,7 @@ public class VolcanicVengeancePower : Power
         {
             // A knight's impact stuns enemies; an enemy's impact stuns characters on the other
             // layer.
-            List<CharacterController> foes = CombatEnemyUtil.GetEnemiesInRange(aProjectile.transform.position, m_TypedPowerData.m_FireBallEffectRange, null, 65536);
+            List<CharacterController> foes = CombatEnemyUtil.GetEnemiesInRange(aProjectile.transform.position, m_TypedPowerData.m_FireBallEffectRange, null, Layers.ENEMY);
 
             for(int i = 0; i < foes.Count; i++)
             {
@@ -191,7 +191,7 @@ public class VolcanicVengeancePower : Power
         }
         else
         {
-            List<CharacterController> characters = CombatEnemyUtil.GetCharactersInRange(aProjectile.transform.position, m_TypedPowerData.m_FireBallEffectRange, 32768);
+            List<CharacterController> characters = CombatEnemyUtil.GetCharactersInRange(aProjectile.transform.position, m_TypedPowerData.m_FireBallEffectRange, Layers.PLAYER);
 
             for(int i = 0; i < characters.Count; i++)
             {

@@ -99,9 +99,9 @@ public class WaterWallPower : Power
         // camera; for example, 0.75 across a 1920-pixel HUD gives x = 1440.
         Ray lRay = MonoSingleton<CombatManager>.Instance.GetCamera.ScreenPointToRay(new Vector3(m_HudCamera.pixelWidth * a_Ratio.x, m_HudCamera.pixelHeight * a_Ratio.y, 0.0f));
         RaycastHit hit;
-        // Only layer mask 1024, layer 10, is hit; on a miss, hit.point stays at its default of
+        // Only the terrain mask, layer 10, is hit; on a miss, hit.point stays at its default of
         // zero.
-        Physics.Raycast(lRay,out hit,RAYCAST_DISTANCE,1024);
+        Physics.Raycast(lRay,out hit,RAYCAST_DISTANCE,Layers.TERRAIN);
 
         return hit.point;
     }

@@ -44,7 +44,7 @@ public class WisdomKeyPower : Power
             lRay.origin = m_BattlefieldCenter;
             lRay.direction = GetRaycastDirection(i);
             RaycastHit lRaycastHit;
-            Physics.Raycast(lRay, out lRaycastHit, 100f, 1048576);
+            Physics.Raycast(lRay, out lRaycastHit, 100f, (int)LayerMaskConstants.ARENA_LIMIT);
             // The chest is pulled back toward the center by m_DistanceFromEdge from where the ray
             // hit.
             Vector3 lPoint = lRaycastHit.point - ((lRaycastHit.point - m_BattlefieldCenter).normalized * m_Data.m_DistanceFromEdge);
