@@ -62,7 +62,7 @@ public class TargetBlasterPower : Power
         // The callback clears the reference once the loop finishes, so ManagePowerDone does not
         // stop a sound that already ended.
         if (m_LoopSfx != null)
-            m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) =>
+            m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_LoopSfx = null;
             });

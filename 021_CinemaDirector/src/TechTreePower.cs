@@ -112,7 +112,7 @@ public class TechTreePower : Power
 		m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSound(LOOP, m_BattlefieldCenter.position);
 		if (m_LoopSFX)
 		{
-			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) =>
+			m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) =>
 			{
 				m_LoopSFX = null;
 			});

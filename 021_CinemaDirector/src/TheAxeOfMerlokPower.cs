@@ -446,7 +446,7 @@ public class TheAxeOfMerlokPower : MerlokPower
             m_WhirlwindLoopingSfx.FadeIn(m_TypedPowerData.m_WhirlwindSfxFadeTime);
             // Clears the field when the sound ends by itself, so StopWhirlwindSfx does not stop a
             // finished sound.
-            m_WhirlwindLoopingSfx.SetPlayingCompleteCallback((IAudioObject) =>
+            m_WhirlwindLoopingSfx.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_WhirlwindLoopingSfx = null;
             });

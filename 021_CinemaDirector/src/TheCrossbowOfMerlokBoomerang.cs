@@ -41,7 +41,7 @@ public class TheCrossbowOfMerlokBoomerang : MonoBehaviour {
         m_AudioObj = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(FLY_SOUND, gameObject.transform, 1f,0f);
         if (m_AudioObj != null)
         {
-            m_AudioObj.SetPlayingCompleteCallback((IAudioObject) =>
+            m_AudioObj.SetPlayingCompleteCallback((aAudioObject) =>
             {
                 m_AudioObj = null;
             });

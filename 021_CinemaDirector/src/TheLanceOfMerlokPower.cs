@@ -450,7 +450,7 @@ public class TheLanceOfMerlokPower : MerlokPower
         {
             // Clearing the reference when the sound ends stops StopQuicksandSfx from stopping a
             // sound that has finished and may have been reused.
-            m_QuicksandLoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_QuicksandLoopSFX = null; });
+            m_QuicksandLoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_QuicksandLoopSFX = null; });
         }
     }
 

@@ -270,7 +270,7 @@ public class TheSwordOfMerlokPower : MerlokPower
         if (m_MaxPowerLoopSFX != null)
         {
             m_MaxPowerLoopSFX.StopAfterFadeOut = true;
-            m_MaxPowerLoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_MaxPowerLoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_MaxPowerLoopSFX = null;
             });
@@ -348,7 +348,7 @@ public class TheSwordOfMerlokPower : MerlokPower
         m_LoopingSparrowSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_TypedPowerData.m_SparrowLoopingSFX, m_SparrowTornadoFX.transform, 1, 0);
         if (m_LoopingSparrowSFX != null)
         {
-            m_LoopingSparrowSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_LoopingSparrowSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_LoopingSparrowSFX = null;
             });

@@ -113,7 +113,7 @@ public class TicTacToePower : Power
                     if (m_LoopSFX)
                     {
                         m_LoopSFX.SetPlayingCompleteCallback(
-                            delegate(IAudioObject IAudioObject)
+                            delegate(IAudioObject aAudioObject)
                             {
                                 m_LoopSFX = null;
                             });

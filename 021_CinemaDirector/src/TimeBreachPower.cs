@@ -48,7 +48,7 @@ public class TimeBreachPower : Power
         if(m_AppearSfx != null)
         {
             // The reference is cleared when playback ends so no finished audio object is kept.
-            m_AppearSfx.SetPlayingCompleteCallback((BelmeZa.IAudioObject IAudioObject) => {
+            m_AppearSfx.SetPlayingCompleteCallback((BelmeZa.IAudioObject aAudioObject) => {
                 m_AppearSfx = null;
             });
         }

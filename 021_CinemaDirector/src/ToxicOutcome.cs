@@ -146,7 +146,7 @@ public class ToxicOutcome : ComboPowerOutcome
     {
       // Clears the reference once playback ends, so the phase-done step does not stop a finished
       // sound.
-      m_LoopSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+      m_LoopSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
       {
         m_LoopSfx = null;
       });

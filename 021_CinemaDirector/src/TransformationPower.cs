@@ -57,7 +57,7 @@ public class TransformationPower : Power
             {
                 // Clears the field when the sound ends, so ManagePowerDone never stops a finished
                 // sound.
-                m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_LoopSFX = null; });
+                m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_LoopSFX = null; });
             }
 
             for (int i = 0; i < enemies.Count; i++)

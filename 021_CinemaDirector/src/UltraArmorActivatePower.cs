@@ -49,7 +49,7 @@ public class UltraArmorActivatePower : Power
 		{
 			// Clears the reference once the sound ends so ManagePowerDone does not stop a finished
 			// object.
-			m_LoopingSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+			m_LoopingSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
 			{
 				m_LoopingSfx = null;
 			});

@@ -27,7 +27,7 @@ public class UltraArmourAwesomeSaucePower : Power
         mLoopSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(mTypedPowerData.m_LoopSfxLinkage);
         if (null != mLoopSfx)
         {
-            mLoopSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            mLoopSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 mLoopSfx = null;
             });

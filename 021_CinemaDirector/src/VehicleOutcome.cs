@@ -29,7 +29,7 @@ public class VehicleOutcome : ComboPowerOutcome
 
         m_LoopSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(m_TypedData.m_LoopSfx, 1f, 0);
         // Clears the handle once the sound ends, so ManagePhaseDone never stops a finished sound.
-        if (m_LoopSfx != null) m_LoopSfx.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSfx = null; });
+        if (m_LoopSfx != null) m_LoopSfx.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSfx = null; });
         m_HitData = CreateComboHitData(m_TypedData.m_FlatDamage, m_TypedData.m_AttackPowerPercent, m_TypedData.m_AttackColor, m_PowerData.PowerColor);
     }
 

@@ -82,7 +82,7 @@ public class VolcanicVengeancePower : Power
         {
             // Drops the reference once the loop ends by itself, so ManagePowerDone does not fade a
             // finished sound.
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
         }
 
         GameAudioManager.Instance.Play3DSound(m_TypedPowerData.m_AppearSFX, m_SpawnPos, 0f, 500f);

@@ -50,7 +50,7 @@ public class WaspMissilePower : Power
         {
             // Clears the field once playback finishes so ManagePowerDone does not stop an audio
             // object that has already completed.
-            m_AudioObj.SetPlayingCompleteCallback((_IAudioObject) => m_AudioObj = null);
+            m_AudioObj.SetPlayingCompleteCallback((aAudioObject) => m_AudioObj = null);
         }
 
         m_ProjectileList = new List<Wasp>();

@@ -33,7 +33,7 @@ public class WaterOutcome : ComboPowerOutcome
         PlayComboFX(mData.m_SphereAppearFX, m_Caster.Position, Vector3.zero, m_Duration, m_Duration - 1);
         MonoSingleton<GameAudioManager>.Instance.Play2DSound(mData.m_SphereAppearSFX, 1f, 0);
         mLoopySFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(mData.m_HealLoopSFX, 1f, 0);
-        if (mLoopySFX != null) mLoopySFX.SetPlayingCompleteCallback((IAudioObject) => { mLoopySFX = null; });
+        if (mLoopySFX != null) mLoopySFX.SetPlayingCompleteCallback((aAudioObject) => { mLoopySFX = null; });
 
         StartCoroutine("HealMech");
         StartCoroutine("StartSphereFX");

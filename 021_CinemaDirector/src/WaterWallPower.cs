@@ -130,7 +130,7 @@ public class WaterWallPower : Power
         m_LoopingSfx = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(mTypedPowerData.m_LoopingSfxLinkage, m_WaveFx.transform);
         if (m_LoopingSfx != null)
         {
-            m_LoopingSfx.SetPlayingCompleteCallback((_IAudioObject) => m_LoopingSfx = null);
+            m_LoopingSfx.SetPlayingCompleteCallback((aAudioObject) => m_LoopingSfx = null);
         }
 
         // The trail outlives the wave by m_WaitingTimeFadeParticules so its particles can fade

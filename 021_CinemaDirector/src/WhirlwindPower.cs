@@ -41,7 +41,7 @@ public class WhirlwindPower : Power
         m_Sphere = m_Activate.gameObject.GetComponent<WhirlwindSphere>();
         m_LoopingSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(mTypedPowerData.m_SpinningBladeSfxLinkage);
         if (m_LoopingSfx != null)
-            m_LoopingSfx.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_LoopingSfx.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_LoopingSfx = null;
             });

@@ -44,7 +44,7 @@ public class WildBoarPower : Power
         // that is still playing.
         m_AudioObj = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent("WildBoar_Loop_SFX", mCaster.transform, 1f, GetDuration());
         if (m_AudioObj != null)
-            m_AudioObj.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_AudioObj.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_AudioObj = null;
             });

@@ -41,7 +41,7 @@ public class
 		m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(LOOP_SFX, transform, 1f, 0f);
 		if (m_LoopSFX != null)
 		{
-			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
 			{
 				m_LoopSFX = null;
 			});

@@ -40,7 +40,7 @@ public class WindConjuration : ComboPowerConjuration {
 		m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(LOOP_SFX, 1, 0);
 		if (m_LoopSFX != null)
 		{
-			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
 			{
 				m_LoopSFX = null;
 			});

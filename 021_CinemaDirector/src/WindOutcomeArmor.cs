@@ -23,7 +23,7 @@ public class
 		m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_Data.m_WindArmor_Loop_SFX, transform, 1f, m_Data.m_Duration - 1f);
 		if (m_LoopSFX != null)
 		{
-			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
 			{
 				m_LoopSFX = null;
 			});

@@ -138,14 +138,14 @@ public class WreckingWrathPower : Power
 
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
         }
 
         m_LaughSFX = MonoSingleton<GameAudioManager>.Instance.Play2DSound(LAUGH_SFX);
 
         if (m_LaughSFX != null)
         {
-            m_LaughSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LaughSFX = null; });
+            m_LaughSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LaughSFX = null; });
         }
     }
 

@@ -74,7 +74,7 @@ public class YetiSneezePower : Power
 		{
 			// Clearing the reference when the loop ends keeps ManagePowerDone from stopping a
 			// finished sound.
-			m_LoopSFX.SetPlayingCompleteCallback( (BelmeZa.IAudioObject IAudioObject) =>
+			m_LoopSFX.SetPlayingCompleteCallback( (BelmeZa.IAudioObject aAudioObject) =>
 			{
 				m_LoopSFX = null ;
 			}) ;
