@@ -47,26 +47,26 @@ public class TwirlBehaviour : CrowdControledBehaviour
     {
         Vector3 position = transform.position;
 
-        CapsuleCollider collider = m_Character.GetComponent<CapsuleCollider>();
-        if (collider != null)
+        CapsuleCollider capsuleCollider = m_Character.GetComponent<CapsuleCollider>();
+        if (capsuleCollider != null)
         {
-            position.y += collider.height * 0.5f;
+            position.y += capsuleCollider.height * 0.5f;
             transform.position = position;
             return;
         }
 
-        SphereCollider collider2 = m_Character.GetComponent<SphereCollider>();
-        if (collider2 != null)
+        SphereCollider sphereCollider = m_Character.GetComponent<SphereCollider>();
+        if (sphereCollider != null)
         {
-            position.y += collider2.radius;
+            position.y += sphereCollider.radius;
             transform.position = position;
             return;
         }
 
-        BoxCollider collider3 = m_Character.GetComponent<BoxCollider>();
-        if (collider3 != null)
+        BoxCollider boxCollider = m_Character.GetComponent<BoxCollider>();
+        if (boxCollider != null)
         {
-            position.y += collider3.size.y * 0.5f;
+            position.y += boxCollider.size.y * 0.5f;
             transform.position = position;
             return;
         }
