@@ -542,17 +542,13 @@ public class UnityScreenManagerGame : MonoSingleton<UnityScreenManagerGame>
     public Coroutine<UIScreen> ShowWidgetScreen(RData aScreen, object aParams = null)
     {
         Coroutine<UIScreen> loader = ScreenManager.Instance.ShowAndGetScreen(aScreen, aParams);
-        Coroutine<UIScreen> loader2 = this.StartCoroutine<UIScreen>(WaitAndStoreWidgetScreen(loader));
-
-        return loader2;
+        return this.StartCoroutine<UIScreen>(WaitAndStoreWidgetScreen(loader));
     }
 
     public Coroutine<UIScreen> ShowTransitionScreen(RData aScreen, object aParams = null)
     {
         Coroutine<UIScreen> loader = ScreenManager.Instance.ShowAndGetScreen(aScreen, aParams);
-        Coroutine<UIScreen> loader2 = this.StartCoroutine<UIScreen>(WaitAndStoreTransitionScreen(loader));
-
-        return loader2;
+        return this.StartCoroutine<UIScreen>(WaitAndStoreTransitionScreen(loader));
     }
 
     IEnumerator WaitAndStoreWidgetScreen(Coroutine<UIScreen> aScreenLoader)
