@@ -101,18 +101,18 @@ public class ZoneMapManager : MonoSingleton<ZoneMapManager>
                     bool lInViewport = IsInViewport(m_Config[lIndex].m_ZoneCollider);
                     // Captures lIndex, which is safe here because Find runs before the loop moves
                     // on.
-                    StreamingZone lIsLoaded = m_Zones.Find(x => x.m_Zone == m_Config[lIndex].m_Zone);
+                    StreamingZone lLoadedZone = m_Zones.Find(x => x.m_Zone == m_Config[lIndex].m_Zone);
                     bool lIsLoading = m_LoadingZones.Contains(m_Config[lIndex].m_Zone);
 
                     // Unloading destroys the scene root; StreamingZone.OnDestroy unregisters it.
                     if (!lInViewport && !m_ForceToLoad.Contains(m_Config[lIndex].m_Zone))
                     {
-                        if (lIsLoaded != null)
+                        if (lLoadedZone != null)
                         {
-                            Destroy(lIsLoaded.gameObject);
+                            Destroy(lLoadedZone.gameObject);
                         }
                     }
-                    else if (lIsLoaded == null && !lIsLoading)
+                    else if (lLoadedZone == null && !lIsLoading)
                     {
                         LoadZone(m_Config[lIndex]);
                     }
