@@ -56,9 +56,8 @@ public class WeeklyBossWorldMap : UnityBehaviour
         if(this.m_SoundToPlay != ESFX.None)
             MonoSingleton<AudioManager>.Instance.PlaySound(this.m_SoundToPlay.ToString());
 
-        TutorialManager instance = MonoSingleton<TutorialManager>.Instance;
         // Clicks do nothing until the challenge confirm tutorial step is complete.
-        if (instance.IsSingleTutorialComplete(ETutorialStep.ToChallengeConfirmTutorial))
+        if (MonoSingleton<TutorialManager>.Instance.IsSingleTutorialComplete(ETutorialStep.ToChallengeConfirmTutorial))
         {
             // The gauntlet popup needs a logged-in account; otherwise the login prompt opens
             // instead.
