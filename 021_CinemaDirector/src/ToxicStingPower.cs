@@ -81,11 +81,11 @@ public class ToxicStingPower : Power
     /// </summary>
     protected override void ManagePowerDone(bool a_IsPowerCanceled)
     {
-        var list = CombatEnemyUtil.GetAliveEnemyList();
+        var aliveEnemies = CombatEnemyUtil.GetAliveEnemyList();
 
-        for (int i = 0; i < list.Count; ++i)
+        for (int i = 0; i < aliveEnemies.Count; ++i)
         {
-            var enemy = list[i];
+            var enemy = aliveEnemies[i];
             PoisonEffect poisonEffect = enemy.GetComponent<PoisonEffect>();
             if (poisonEffect != null)
             {

@@ -19,8 +19,8 @@ public class WeeklyBossScore : MonoBehaviour
 				this.m_TrackingEnemyController.FightTimer = TimeSpan.FromSeconds(this.m_FightTimer);
 				// Hundredths of a second, e.g. 345 ms shows as 34; minutes past 59 wrap because
 				// TimeSpan.Minutes excludes hours.
-				int value = (int)(this.m_TrackingEnemyController.FightTimer.Milliseconds / 10f);
-				this.m_TimerText.text = string.Format("{0:0}:{1:00}:{2:00}", this.m_TrackingEnemyController.FightTimer.Minutes, this.m_TrackingEnemyController.FightTimer.Seconds, value);
+				int hundredths = (int)(this.m_TrackingEnemyController.FightTimer.Milliseconds / 10f);
+				this.m_TimerText.text = string.Format("{0:0}:{1:00}:{2:00}", this.m_TrackingEnemyController.FightTimer.Minutes, this.m_TrackingEnemyController.FightTimer.Seconds, hundredths);
 			}
 		}
 	}
