@@ -401,7 +401,7 @@ public class TheCrossbowOfMerlokPower : MerlokPower
         // Eagle spawns 1.5 units below and 1 unit left of the target, facing left.
         eaglePos.y -= 1.5f;
         eaglePos.x--;
-        PlayingFX g = PlayPowerFX(m_TypedPowerData.m_SoaringEagleFX, eaglePos, Vector3.left, 2f, 1.5f);
+        PlayPowerFX(m_TypedPowerData.m_SoaringEagleFX, eaglePos, Vector3.left, 2f, 1.5f);
         yield return new WaitForSeconds(SOARING_EAGLE_ANIM_TIMING);
         targetEnemy.ReceiveHit(soaringEagleHitData);
         // Hit at half time plus 0.8 seconds; this wait pads the phase to its full configured

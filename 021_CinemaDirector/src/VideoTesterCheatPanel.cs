@@ -47,8 +47,7 @@ public class VideoTesterCheatPanel : CheatSectionPanel
         // Only parse the result if there was no error.
         if (string.IsNullOrEmpty(www.error) && www.isDone)
         {
-            string a = www.text;
-            JSONNode rootNode = JSON.Parse(a);
+            JSONNode rootNode = JSON.Parse(www.text);
             JSONNode ListOfVideos = rootNode["VideoFormats"];
 
             // Buttons beyond the number of returned videos are hidden, so a button index always
