@@ -68,8 +68,8 @@ public class ToadElement : UnityBehaviour, IPoolableObject
 			newPos.y = Mathf.Lerp(initialPos.y, m_MaxJumpingY, m_YAnimationCurve.Evaluate(ratio));
 			transform.position = newPos;
 
-            Vector3 a = m_CasterTransform.position;
-            a.Set(newPos.x, m_CasterTransform.position.y, newPos.z); 
+            Vector3 casterPos = m_CasterTransform.position;
+            casterPos.Set(newPos.x, m_CasterTransform.position.y, newPos.z); 
 
             yield return null; 
 		} 

@@ -46,11 +46,11 @@ public class VehicleBehavior : ComboPowerBehavior
     TweenRotation tweenRotation = fxReference.GetSpecificScript(TWEEN_INDEX) as TweenRotation;
     tweenRotation.to = m_TypedData.m_ToRotation;
 
-    EKnightType e = MechUtil.GetKnightTypeByMechType(m_Caster.GetKnightType());
-    GameAudioManager.Instance.Play2DSound(m_TypedData.m_VehiclePrefixSfx + e.ToString());
+    EKnightType knightType = MechUtil.GetKnightTypeByMechType(m_Caster.GetKnightType());
+    GameAudioManager.Instance.Play2DSound(m_TypedData.m_VehiclePrefixSfx + knightType.ToString());
     // The enum value of the knight type is used as the child index, so the order of the effect's
     // children must match the enum order.
-    m_ChildFx = fxReference.GetSpecificChild((int)e);
+    m_ChildFx = fxReference.GetSpecificChild((int)knightType);
     m_ChildFx.SetActive(true);
 
     CreateTargetHelper();

@@ -40,11 +40,11 @@ public class WayPointWorldMap : ConfirmCube
         // With two or fewer zones unlocked, the waypoint neither lights up nor opens its prompt.
         m_HasOnlyOneWaypointInMap = MonoSingleton<ProgressionManager>.Instance.ZoneProgression.ZoneUnlockedAmount() <= NUMBERS_MINIMUM_ZONES_TO_UNLOCKED_WAYPOINTS;
 
-        bool b = distanceBetween < m_DetectionRange && !m_HasOnlyOneWaypointInMap;
+        bool shouldBeActive = distanceBetween < m_DetectionRange && !m_HasOnlyOneWaypointInMap;
 
         // Acts only on transitions. m_CurrentActivationState is updated after base.Update so that
         // the comparison uses last frame's value.
-        if (b && !m_CurrentActivationState)
+        if (shouldBeActive && !m_CurrentActivationState)
         {
             //Activate
             m_PortalPhaseBolt.SetActive(true);
@@ -54,7 +54,7 @@ public class WayPointWorldMap : ConfirmCube
             MonoSingleton<FXManager>.Instance.PlayParticleEmitters(m_PortalPhaseBolt);
             MonoSingleton<FXManager>.Instance.PlayParticleEmitters(m_PortalPhaseGiantLight);
         }
-        else if (!b && m_CurrentActivationState)
+        else if (!shouldBeActive && m_CurrentActivationState)
         {
             //Desactivate
             MonoSingleton<FXManager>.Instance.StopParticleEmitters(m_PortalPhaseBolt, false);
@@ -65,7 +65,7 @@ public class WayPointWorldMap : ConfirmCube
 
         base.Update();
 
-        m_CurrentActivationState = b;
+        m_CurrentActivationState = shouldBeActive;
     }
 
     private void RestartGlow()

@@ -252,9 +252,9 @@ public class WreckingWrathPower : Power
     /// </summary>
     private IEnumerator Attack()
     {
-        var t = m_ChompHead.transform.position;
-        t.y = m_BaseHeight;
-        m_ChompHead.transform.position = t;
+        var headPos = m_ChompHead.transform.position;
+        headPos.y = m_BaseHeight;
+        m_ChompHead.transform.position = headPos;
         m_Animator.enabled = true;
 
         MonoSingleton<GameAudioManager>.Instance.Play3DSound(ATTACK_SFX, m_ChompTransform.position);
