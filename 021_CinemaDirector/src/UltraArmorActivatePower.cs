@@ -74,8 +74,8 @@ public class UltraArmorActivatePower : Power
 	/// </summary>
 	private void AddReceivedDamageModifierEffect(CharacterController aCharacter)
 	{
-		var result = aCharacter.GetComponent<ReceivedDamageModifierEffect>();
-		if (result != null)
+		var existingEffect = aCharacter.GetComponent<ReceivedDamageModifierEffect>();
+		if (existingEffect != null)
 			return;
 
 		var effect = aCharacter.AddStatusEffect<ReceivedDamageModifierEffect>(mPowerData.PowerColor);
