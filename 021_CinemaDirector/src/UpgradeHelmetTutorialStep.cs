@@ -18,7 +18,7 @@ public class UpgradeHelmetTutorialStep: ScreenTutorialStep
 		return result;
 	}
 
-	private void OnKnightEquipmentUpgradeComplete( EBlueprintEquipmentSlotType arg1, EKnightType arg2, KnightEquipmentProgressionData aProgressionData, bool aFullEquipmentUpgrade )
+	private void OnKnightEquipmentUpgradeComplete( EBlueprintEquipmentSlotType aSlotType, EKnightType aKnightType, KnightEquipmentProgressionData aProgressionData, bool aFullEquipmentUpgrade )
 	{
 		// Only reaching exactly level 5 completes the step; upgrades to other levels are ignored.
 		if ( aProgressionData.Level == 5 )
