@@ -99,7 +99,7 @@ public class TicTacToePower : Power
             xPiece.Init(m_Data.m_PlacementDuration, m_PieceSpawnPoint, m_Data.m_VerticalAnimationCurve, m_Data.m_HorizontalAnimationCurve);
             xPiece.MoveTo(posToMove);
             m_XPieceList.Add(piece);
-            xPiece.OnMoveEnded = delegate(TicTacToeXPiece obj)
+            xPiece.OnMoveEnded = delegate(TicTacToeXPiece aPiece)
             { 
                 if (m_Cam)
                 {
@@ -144,7 +144,7 @@ public class TicTacToePower : Power
             oPiece.Init(m_Data.m_PlacementDuration, m_PieceSpawnPoint, m_Data.m_VerticalAnimationCurve, m_Data.m_HorizontalAnimationCurve);
             oPiece.MoveTo(posToMove);
             m_OPieceList.Add(piece);
-            oPiece.OnMoveEnded = delegate(TicTacToeOPiece obj)
+            oPiece.OnMoveEnded = delegate(TicTacToeOPiece aPiece)
             {
                 if (m_Cam)
                 {
