@@ -717,8 +717,7 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 	{
 		// Relies on the enum order: each power has two entries, so index 2 gives
 		// PowerSelectorClickFirstPower + 4.
-		ETutorialStep tutorialStepEnum = (ETutorialStep.PowerSelectorClickFirstPower + aUnlockedPowerIndex * 2);
-		return tutorialStepEnum;
+		return ETutorialStep.PowerSelectorClickFirstPower + aUnlockedPowerIndex * 2;
 	}
 
 	/// <summary>
