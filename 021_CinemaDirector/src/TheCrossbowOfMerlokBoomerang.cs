@@ -138,8 +138,7 @@ public class TheCrossbowOfMerlokBoomerang : MonoBehaviour {
 
     private Vector3 GetDirectionTowardsKnight()
     {
-        Vector3 direction = (m_SpawnPos + m_YOffset - m_Body.position).normalized;
-        return direction;
+        return (m_SpawnPos + m_YOffset - m_Body.position).normalized;
     }
 
     public void OnEnterPool()

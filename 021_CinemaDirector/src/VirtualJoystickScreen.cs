@@ -169,8 +169,7 @@ public class VirtualJoystickScreen : UIScreen {
 		float x = aInput.x / Screen.width * m_SizeDelta.x;
 		float y = aInput.y / Screen.height * m_SizeDelta.y;
 
-		Vector2 pos = new Vector2(x, y);
-		return pos;
+		return new Vector2(x, y);
 	}
 
 	private Vector3 GetMousePosition() {
