@@ -87,8 +87,8 @@ public class TargetBlaster : MonoBehaviour
 		Vector3 pos = Vector3.zero;
 		if (camera != null)
 		{
-			Vector2 tmp = RectTransformUtility.WorldToScreenPoint(camera, aPos);
-			pos = mHudCamera.ScreenToWorldPoint(new Vector3(tmp.x, tmp.y, 1));
+			Vector2 screenPoint = RectTransformUtility.WorldToScreenPoint(camera, aPos);
+			pos = mHudCamera.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 1));
 		}
 		return pos;
 	}
