@@ -195,23 +195,19 @@ namespace CinemaDirector
 
 			if (type == typeof(float))
 			{
-				float temp = GenericCast<float>(aValue);
-				aMaterial.SetFloat(aPropertyName, temp);
+				aMaterial.SetFloat(aPropertyName, GenericCast<float>(aValue));
 			}
 			else if (type == typeof(int))
 			{
-				int temp = GenericCast<int>(aValue);
-				aMaterial.SetInt(aPropertyName, temp);
+				aMaterial.SetInt(aPropertyName, GenericCast<int>(aValue));
 			}
 			else if (type == typeof(Color))
 			{
-				Color temp = GenericCast<Color>(aValue);
-				aMaterial.SetColor(aPropertyName, temp);
+				aMaterial.SetColor(aPropertyName, GenericCast<Color>(aValue));
 			}
 			else if (type == typeof(Vector4))
 			{
-				Vector4 temp = GenericCast<Vector4>(aValue);
-				aMaterial.SetVector(aPropertyName, temp);
+				aMaterial.SetVector(aPropertyName, GenericCast<Vector4>(aValue));
 			}
 		}
 
