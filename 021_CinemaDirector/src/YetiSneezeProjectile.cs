@@ -41,10 +41,10 @@ public class YetiSneezeProjectile : DirectProjectile
 		PlayingFX splashFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_SplashFX, transform.position, Vector3.zero, 2, "Power") ;
 		splashFX.SetFxColor(m_Data.m_FXColors)  ;
 
-		List<CharacterController> cc = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_Data.AOERange, null, ENEMY_LAYER_MASK) ;
-		for(int i = 0 ; i < cc.Count ; i++)
+		List<CharacterController> lEnemies = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_Data.AOERange, null, ENEMY_LAYER_MASK) ;
+		for(int i = 0 ; i < lEnemies.Count ; i++)
 		{
-			CharacterController lCurEnemy = cc[i] ;
+			CharacterController lCurEnemy = lEnemies[i] ;
 
 			if(lCurEnemy != null)
 			{

@@ -55,19 +55,19 @@ public class ZapZapTrap : MonoBehaviour
 			m_Animation.Play(m_AnimStates[TRAP_CLOSE_CLIP_IDX].name) ;
 			m_Snap_Light.SetActive(true);
 
-			List<CharacterController> cc = CombatEnemyUtil.GetEnemiesInRange(m_TrapSpawnHolder.transform.position, m_ZapZapData.m_Radius, null, ENEMY_LAYER_MASK) ;
-			for(int i = 0 ; i < cc.Count ; i++)
+			List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(m_TrapSpawnHolder.transform.position, m_ZapZapData.m_Radius, null, ENEMY_LAYER_MASK) ;
+			for(int i = 0 ; i < enemies.Count ; i++)
 			{
-				if(cc[i] != null)
+				if(enemies[i] != null)
 				{
-					cc[i].ReceiveHit(m_HitData) ;
+					enemies[i].ReceiveHit(m_HitData) ;
 					// Enemies killed by the hit get no gate, paralysis or hit FX.
-					if(!cc[i].IsDead())
+					if(!enemies[i].IsDead())
 					{
-						// The gate and hit FX use the entering collider, not cc[i], so each
+						// The gate and hit FX use the entering collider, not enemies[i], so each
 						// surviving enemy adds another one at the same spot.
 						AddElectricGate(aCol) ;
-						ApplyFreeze(cc[i].gameObject.GetComponent<CharacterController>()) ;
+						ApplyFreeze(enemies[i].gameObject.GetComponent<CharacterController>()) ;
 						MonoSingleton<FXManager>.Instance.PlayFX(m_ZapZapData.m_ZapZap_Hit, aCol.transform.position, Vector3.zero, m_ZapZapData.m_ParalyzedDuration) ;
 					}
 				}
