@@ -114,10 +114,10 @@ public class TrajectoryPrediction : MonoBehaviour {
 		float lHorizontalSpeed = lDistance / lTimeNeededToTravel;
 		
 		//Compute the vector speed
-		Vector3 lUaspeed = lToTargetPos.normalized * lHorizontalSpeed;
-		lUaspeed.y = lVerticalVelocity;
+		Vector3 lLaunchVelocity = lToTargetPos.normalized * lHorizontalSpeed;
+		lLaunchVelocity.y = lVerticalVelocity;
 		
-		return lUaspeed;
+		return lLaunchVelocity;
 	}
 
 	/// <summary>
