@@ -9,9 +9,6 @@ using BelmeZa;
 /// </summary>
 public class ToolBehavior : ComboPowerBehavior
 {
-	/// <summary>
-	/// Neither constant is read here. Literals 360 and 10 are used instead.
-	/// </summary>
 	private const float COMPLETE_REVOLUTION = 360f;
 
 	private const float DIRECTION_RANGE = 10f;
@@ -119,19 +116,19 @@ public class ToolBehavior : ComboPowerBehavior
 	{
 		// Spacing is 360 / count. Example: 20 projectiles gives 18 degrees each, starting from a
 		// random offset. A count of 0 skips the loop.
-		float angle = Random.value * 360f;
-		float angleStep = 360f / this.m_TypedData.m_ProjectileCount;
+		float angle = Random.value * COMPLETE_REVOLUTION;
+		float angleStep = COMPLETE_REVOLUTION / this.m_TypedData.m_ProjectileCount;
 		for (int i = 0; i < this.m_TypedData.m_ProjectileCount; i++)
 		{
 			PlayingFX playingFX = base.PlayComboFX(this.m_TypedData.m_ProjectileFx, base.transform.position, Vector3.zero, this.m_RemainingTime, -1f);
 			ToolBehaviorProjectile projectile = playingFX.gameObject.GetComponent<ToolBehaviorProjectile>();
 			Vector3 position = base.transform.position;
 			// The target point is 10 units out on the XZ plane, and only its direction matters.
-			position.x += Mathf.Cos(angle * Mathf.Deg2Rad) * 10f;
-			position.z += Mathf.Sin(angle * Mathf.Deg2Rad) * 10f;
+			position.x += Mathf.Cos(angle * Mathf.Deg2Rad) * DIRECTION_RANGE;
+			position.z += Mathf.Sin(angle * Mathf.Deg2Rad) * DIRECTION_RANGE;
 			angle += angleStep;
 			// Wraps the angle back below 360 once it goes past one revolution.
-			angle = ((angle / 360f <= 1f) ? angle : (angle % 360f));
+			angle = ((angle / COMPLETE_REVOLUTION <= 1f) ? angle : (angle % COMPLETE_REVOLUTION));
 			Vector3 dir = position - base.transform.position;
 			dir.Normalize();
 			projectile.transform.LookAt(position);
