@@ -164,7 +164,7 @@ public class Teaser2017Popup : UIScreen
         }
         else
         {
-            if(m_CurrentNews < 3)
+            if(m_CurrentNews < MAX_NUMBER_OF_NEWS)
             {
                 OnNextButtonClick();
             }
