@@ -247,23 +247,20 @@ public class TripleTroubleLance : UnityBehaviour
     this.m_AttackTimer = m_Data.m_AttackInterval;
   }
 
-  /// <summary>
-  /// The parameter hides the field of the same name, so the position passed in is used throughout.
-  /// </summary>
-  private void AttackAllEnemiesWithinRange( Vector3 m_CurrentTargetVec )
+  private void AttackAllEnemiesWithinRange( Vector3 aTargetPos )
   {
-    MonoSingleton<GameAudioManager>.Instance.Play3DSound( HIT_SFX, m_CurrentTargetVec );
+    MonoSingleton<GameAudioManager>.Instance.Play3DSound( HIT_SFX, aTargetPos );
 
-    MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_ImpactSparksFX, m_CurrentTargetVec,
-        m_CurrentTargetVec - transform.position, FX_DURATION, "Power", -1f, false, false ).transform.localScale = Vector3.one * m_Data.m_ImpactSizeModifier;
+    MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_ImpactSparksFX, aTargetPos,
+        aTargetPos - transform.position, FX_DURATION, "Power", -1f, false, false ).transform.localScale = Vector3.one * m_Data.m_ImpactSizeModifier;
 
     // The slash starts 3 units behind the weapon on the line to the target, at floor height, and
     // points toward the target.
     MonoSingleton<FXManager>.Instance.PlayFX( m_Data.m_SlashFX, FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ) -
-      ( FunctionUtil.uSetY( m_CurrentTargetVec, FLOOR_HEIGHT_OFFSET ) - FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ) ).normalized
-        * ANGLE_EPSILON, FunctionUtil.uSetY( m_CurrentTargetVec, FLOOR_HEIGHT_OFFSET ) - FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ), FX_DURATION, "Power", -1f, false, false );
+      ( FunctionUtil.uSetY( aTargetPos, FLOOR_HEIGHT_OFFSET ) - FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ) ).normalized
+        * ANGLE_EPSILON, FunctionUtil.uSetY( aTargetPos, FLOOR_HEIGHT_OFFSET ) - FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ), FX_DURATION, "Power", -1f, false, false );
 
-    List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange( m_CurrentTargetVec, m_Data.m_MaxAOEHitRange, null, Layers.ENEMY );
+    List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange( aTargetPos, m_Data.m_MaxAOEHitRange, null, Layers.ENEMY );
     for ( int i = 0; i < enemiesInRange.Count; i++ )
     {
       enemiesInRange[i].ReceiveHit( m_HitData );
