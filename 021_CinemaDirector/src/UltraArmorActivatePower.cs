@@ -181,13 +181,13 @@ public class UltraArmorActivatePower : Power
 	{
 		List<CharacterController> NewList = new List<CharacterController>();
 		{
-			int m_EnemiesAlreadyTouchedCount = m_EnemiesAlreadyTouched.Count;
-			int CurrentTouched = 0;
-			for ( int i = 0; i < m_EnemiesAlreadyTouchedCount; ++i )
+			int chainCount = m_EnemiesAlreadyTouched.Count;
+			int chainTargetCount = 0;
+			for ( int i = 0; i < chainCount; ++i )
 			{
 				{
-                    CurrentTouched = m_EnemiesAlreadyTouched[i].Count;
-					for ( int j = 0; j < CurrentTouched; ++j )
+                    chainTargetCount = m_EnemiesAlreadyTouched[i].Count;
+					for ( int j = 0; j < chainTargetCount; ++j )
 					{
 						if (!NewList.Contains(m_EnemiesAlreadyTouched[i][j]))
 						{

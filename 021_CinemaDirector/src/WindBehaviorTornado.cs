@@ -80,7 +80,7 @@ public class
 		// along pure z starts with no swing; the first bound crossing sets it.
 		m_TravelDirection.z = m_Data.m_TornadoSwingAmplitude * m_TravelDirection.x;
 
-		bool m_IsSlowedDown = false;
+		bool isSlowedDown = false;
 		while (true)
 		{
 			float zPos = m_Body.transform.position.z;
@@ -89,12 +89,12 @@ public class
 			{
 				m_TravelDirection.z = m_Data.m_TornadoSwingAmplitude;
 
-				if (!m_IsSlowedDown)
+				if (!isSlowedDown)
 				{
 					// Re-applies current speed along the new heading so the tornado reverses
 					// sharply at the lower bound.
 					m_Body.AddForce(m_TravelDirection * m_Body.velocity.magnitude, ForceMode.Impulse);
-					m_IsSlowedDown = true;
+					isSlowedDown = true;
 				}
 			}
 
@@ -102,12 +102,12 @@ public class
 			{
 				m_TravelDirection.z = -m_Data.m_TornadoSwingAmplitude;
 
-				if (!m_IsSlowedDown)
+				if (!isSlowedDown)
 				{
 					m_Body.AddForce(m_TravelDirection * m_Body.velocity.magnitude, ForceMode.Impulse);
 					// Setting this flag skips further bound kicks until speed climbs back above
 					// the threshold.
-					m_IsSlowedDown = true;
+					isSlowedDown = true;
 				}
 			}
 
@@ -117,13 +117,13 @@ public class
 			m_Body.AddForce(m_TravelDirection * m_Data.m_TornadoMoveSpeed, ForceMode.Impulse);
 
 			//Bounced off the wall, reset bool if it slowed down
-			if (m_IsSlowedDown)
+			if (isSlowedDown)
 			{
 				// Speed is compared against m_MaxDistanceFromCenter, so this distance value also
 				// acts as the speed that re-enables the bound kick.
 				if (m_Body.velocity.magnitude > m_Data.m_MaxDistanceFromCenter)
 				{
-					m_IsSlowedDown = false;
+					isSlowedDown = false;
 				}
 			}
 
