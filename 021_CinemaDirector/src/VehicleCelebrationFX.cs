@@ -29,8 +29,8 @@ public class VehicleCelebrationFX : MonoBehaviour
         {
             if (m_CelebrationFX[i] != null)
             {
-                ParticleSystem.EmissionModule emission1 = m_CelebrationFX[i].emission;
-                emission1.enabled = true;
+                ParticleSystem.EmissionModule emission = m_CelebrationFX[i].emission;
+                emission.enabled = true;
             }
         }
     }
