@@ -38,8 +38,8 @@ public class UltraArmourAwesomeSaucePower : Power
 
     private void AddOrbOnKnight()
     {
-        GameObject gameObject = new GameObject("UltraArmourAwesomeSaucePower");
-        mOrbContainer = gameObject.AddComponent<UltraArmourAwesomeSauceOrbContainer>();
+        GameObject orbContainerObject = new GameObject("UltraArmourAwesomeSaucePower");
+        mOrbContainer = orbContainerObject.AddComponent<UltraArmourAwesomeSauceOrbContainer>();
         mOrbContainer.Init(mTypedPowerData, mCaster.transform);
         StartCoroutine(WaitAndContinueSequence());
     }
