@@ -107,8 +107,8 @@ public class WallOfFear : Projectile
 	{
 		// Particles are cleared as well as stopped so the falling bolt disappears at once instead
 		// of fading out.
-		ParticleSystem[] componentsInChildren = m_BoltFX.GetComponentsInChildren<ParticleSystem>();
-		foreach (ParticleSystem particleSystem in componentsInChildren)
+		ParticleSystem[] boltParticleSystems = m_BoltFX.GetComponentsInChildren<ParticleSystem>();
+		foreach (ParticleSystem particleSystem in boltParticleSystems)
 		{
 			particleSystem.Clear();
 			particleSystem.Stop();
