@@ -61,13 +61,13 @@ public class VenomBite : MonoBehaviour
 		// If no ground is found near the target, this call drops nothing.
 		if (CalculateRandomPositions())
 		{
-			PlayingFX go = MonoSingleton<FXManager>.Instance.PlayFX(m_VenomBiteData.m_VenomBall, m_VenomBallTargetPosition + m_VenomBallHeight, Quaternion.identity.eulerAngles, m_VenomBiteData.m_VenomBallData.m_VenomBallDuration, "CombatSpecific", -1, false, false);
+			PlayingFX venomBallFX = MonoSingleton<FXManager>.Instance.PlayFX(m_VenomBiteData.m_VenomBall, m_VenomBallTargetPosition + m_VenomBallHeight, Quaternion.identity.eulerAngles, m_VenomBiteData.m_VenomBallData.m_VenomBallDuration, "CombatSpecific", -1, false, false);
 			// Unhooked in RemoveVenomBallFromList so a reused ball does not call back into this
 			// attack.
-			go.OnAddedToPool += RemoveVenomBallFromList;
-			VenomBall venomBite = go.GetComponent<VenomBall>();
-			venomBite.Init(m_VenomBiteData.m_VenomBallData, m_VenomBallExplosionDamage, m_VenomBallPoisonDamage, m_Caster, "CombatSpecific");
-			m_VenomBalls.Add(venomBite);
+			venomBallFX.OnAddedToPool += RemoveVenomBallFromList;
+			VenomBall venomBall = venomBallFX.GetComponent<VenomBall>();
+			venomBall.Init(m_VenomBiteData.m_VenomBallData, m_VenomBallExplosionDamage, m_VenomBallPoisonDamage, m_Caster, "CombatSpecific");
+			m_VenomBalls.Add(venomBall);
 		}
 	}
 
