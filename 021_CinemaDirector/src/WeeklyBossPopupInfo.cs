@@ -110,9 +110,9 @@ public class WeeklyBossPopupInfo : UIScreen
 
     BossProgressionManager.s_IsWeeklyRememberShown = true;
 
-    MissionData FightData = MonoSingleton<CombatManager>.Instance.WeeklyBossMissionData;
+    MissionData fightData = MonoSingleton<CombatManager>.Instance.WeeklyBossMissionData;
 
-    if(FightData == null)
+    if(fightData == null)
     {
       DebugNex.LogError("Weekly Boss Popup Info fightData is null");
       return;
@@ -122,7 +122,7 @@ public class WeeklyBossPopupInfo : UIScreen
     MonoSingleton<NavigationManager>.Instance.m_FortrexPos = MonoSingleton<CombatManager>.Instance.m_WeeklyBossNodePosition;
 
     MonoSingleton<UnityScreenManagerGame>.Instance.HideWidgetScreen(this);
-    MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(FightData, false);
+    MonoSingleton<CombatTransitionManager>.Instance.PrepareCombat(fightData, false);
   }
 
   public void CancelButtonClick()
