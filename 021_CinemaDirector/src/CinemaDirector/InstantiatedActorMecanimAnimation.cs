@@ -158,12 +158,12 @@ namespace CinemaDirector
             // Snaps to the start of the current frame. At 30 fps, time 0.51 gives frame 15, which
             // is 0.5 s and, for a 2 s clip, normalized 0.25. Speed stays 0 and Update(0) applies
             // the pose, so nothing moves between calls.
-            int Frame = (int)(time * m_AnimationClip.frameRate);        // Get the Current Frame
-            float time2 = (Frame) * m_FrameRateFactor;            // Convert from Frame Number back to time
-            time2 /= m_AnimationClip.length;
+            int frame = (int)(time * m_AnimationClip.frameRate);        // Get the Current Frame
+            float normalizedTime = (frame) * m_FrameRateFactor;            // Convert from Frame Number back to time
+            normalizedTime /= m_AnimationClip.length;
 
             SetAnimatorSpeed(0.0f);
-            m_Animator.Play(m_AnimationClip.name, Layer, time2);
+            m_Animator.Play(m_AnimationClip.name, Layer, normalizedTime);
             m_Animator.Update(0.0f);
         }
 

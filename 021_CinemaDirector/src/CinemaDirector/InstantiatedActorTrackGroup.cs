@@ -22,12 +22,12 @@ namespace CinemaDirector
 				{
 					return;
 				}
-				var ac = Actor.GetComponent<Animator>();
-				if (ac == null)
+				var animator = Actor.GetComponent<Animator>();
+				if (animator == null)
 				{
 					return;
 				}
-				ac.StartPlayback();
+				animator.StartPlayback();
 			}
             
 		}
