@@ -101,9 +101,9 @@ public class VideoCachingManager : MonoSingleton<VideoCachingManager>
 		// server prefix is never added twice.
 		m_ServerCachingPath = Where2GoManager.Instance.AssetServerURL + "/" + m_InitialServerCachingPath;
 
-		var hasMissionVideoInCache = HasMissingVideoInCache();
+		var hasMissingVideoInCache = HasMissingVideoInCache();
 
-		if (hasMissionVideoInCache)
+		if (hasMissingVideoInCache)
 		{
             m_PreloaderScreen = ScreenManager.Instance.GetScreen(EScreenMap.Value[EScreen.Preloader].m_Screen) as PreloaderScreen;
             if (m_PreloaderScreen == null)
@@ -248,8 +248,7 @@ public class VideoCachingManager : MonoSingleton<VideoCachingManager>
 	}
 	private IEnumerator DownloadUnityWebrequest(UnityWebRequest www)
 	{
-		DownloadHandler receiveBundle = new DownloadHandlerBuffer();
-		www.downloadHandler = receiveBundle;
+		www.downloadHandler = new DownloadHandlerBuffer();
 		yield return www.Send();
 
 		float dt = 0.0f;
