@@ -101,8 +101,7 @@ class WebRequestManager : MonoSingleton<WebRequestManager>
 		if(aPostData != null)
 		{
 			www = new UnityWebRequest(aUrl, "POST");
-			UploadHandlerRaw uploadHandler = new UploadHandlerRaw(aPostData);
-			www.uploadHandler = uploadHandler;
+			www.uploadHandler = new UploadHandlerRaw(aPostData);
 			www.downloadHandler = new DownloadHandlerBuffer();
 		}
 		else
@@ -121,12 +120,12 @@ class WebRequestManager : MonoSingleton<WebRequestManager>
 		AsyncOperation operation = www.Send();
 		// Counts frame time from the send, not time since the last byte. With the default of 20, a
 		// download still going at 20 seconds is reported as an error.
-		float timeout = 0;
+		float elapsedTime = 0;
 		while (!operation.isDone)
 		{
-			timeout += Time.deltaTime;
+			elapsedTime += Time.deltaTime;
 
-			if (timeout >= m_DownloadInactivityTimeout)
+			if (elapsedTime >= m_DownloadInactivityTimeout)
 			{
 				if (aResponseHandler != null)
 				{
