@@ -20,7 +20,7 @@ public class TargetBlasterData : PowerData
 public class TargetBlaster : MonoBehaviour
 {
 	private CharacterController mEnemyController;
-	private Transform targetPos;
+	private Transform mTargetTransform;
 	private Vector3 pos;
 	private Camera mHudCamera;
 	private float mOffsetY = 1f;
@@ -42,7 +42,7 @@ public class TargetBlaster : MonoBehaviour
 			mOffsetY = 2f;
 		}
 		mHudCamera	= aHudCamera;
-		targetPos	= mEnemyController.VisualReference.HitFXParent;
+		mTargetTransform	= mEnemyController.VisualReference.HitFXParent;
 	}
 	
 	void Update()
@@ -72,7 +72,7 @@ public class TargetBlaster : MonoBehaviour
 				return;
 			}
 			
-			pos = targetPos.position;
+			pos = mTargetTransform.position;
 			pos.y += mOffsetY;
 			pos.z += mOffsetZ;
 			transform.position = CreateUIPosition(pos);
