@@ -86,7 +86,7 @@ public class ThunderingThrashPower : Power
         {
             // Clearing the field when the sound ends keeps ManagePowerDone from stopping a
             // finished sound.
-            m_LoopSFX.SetPlayingCompleteCallback(comp => { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback(aAudioObject => { m_LoopSFX = null; });
         }
 
         yield return new WaitForSeconds(m_Data.m_IconFinishDelay);
