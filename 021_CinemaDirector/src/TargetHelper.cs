@@ -36,7 +36,7 @@ public class TargetHelper
 			{
 				int lSameIndex = this.FindIndex(lNewTargets, this.m_Targets[i]);
 				// A missing rule result means the character left and its removal event fires.
-				if (lSameIndex == -1)
+				if (lSameIndex == INDEX_NOT_FOUND)
 				{
 					this.RemoveTarget(this.m_Targets, i);
 				}
@@ -57,7 +57,7 @@ public class TargetHelper
 	public void RemoveTarget(CharacterController aCharacter)
 	{
 		int lIndex = this.FindIndex(this.m_Targets, aCharacter);
-		if (lIndex != -1)
+		if (lIndex != INDEX_NOT_FOUND)
 		{
 			this.RemoveTarget(this.m_Targets, lIndex);
 		}
@@ -82,7 +82,7 @@ public class TargetHelper
 				return i;
 			}
 		}
-		return -1;
+		return INDEX_NOT_FOUND;
 	}
 	
 	private void RemoveTarget(List<CharacterController> aList, int aIndex)
