@@ -203,7 +203,7 @@ public class TechTreePower : Power
         var fx = PlayPowerFX(m_Data.m_ShockFX, 
             aEnemy.Position, 
             Vector3.zero, 
-            1f, 
+            SHOCK_LIFETIME, 
             -1f);
 
         fx.SetFxColor(m_Data.m_ShockColours);

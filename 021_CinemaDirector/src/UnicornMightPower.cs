@@ -102,7 +102,7 @@ public class UnicornMightPower : Power
             MonoSingleton<GameAudioManager>.Instance.Play3DSound(HIT_SFX, aKnockedUpEnemy.Position);
             m_HitEnemyList.Add(aKnockedUpEnemy);
             aKnockedUpEnemy.DeathReached += OnDeathReached;
-            PlayPowerFX(m_Data.m_UnicornHitFX, aKnockedUpEnemy.Position, Vector3.zero, 1.0f, -1f, false);
+            PlayPowerFX(m_Data.m_UnicornHitFX, aKnockedUpEnemy.Position, Vector3.zero, HIT_FX_DURATION, -1f, false);
 
             // Immune enemies skip the air phase but still take the landing damage and loot.
             if (aKnockedUpEnemy.IsImmuneToCrowdControl)
