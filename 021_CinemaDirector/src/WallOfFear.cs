@@ -117,7 +117,7 @@ public class WallOfFear : Projectile
 		m_BoltImpactFX.transform.SetParent(base.transform);
 		m_WallFX = MonoSingleton<FXManager>.Instance.PlayFX(m_Wall, aWallOfFearPosition, Quaternion.identity.eulerAngles, 0f, "CombatSpecific");
 		m_WallFX.transform.SetParent(base.transform);
-		MonoSingleton<GameAudioManager>.Instance.Play3DSound("Whiparella_WallOfFear_Cracks_SFX", base.transform.position);
+		MonoSingleton<GameAudioManager>.Instance.Play3DSound(WALL_OF_FEAR_CRACKS_SFX, base.transform.position);
 		StartCoroutine(Walls());
 	}
 
@@ -138,7 +138,7 @@ public class WallOfFear : Projectile
 			StopCoroutine(m_ApplyWallCollidersRoutine);
 			m_ApplyWallCollidersRoutine = null;
 		}
-		MonoSingleton<BelmeZa.AudioManager>.Instance.StopSound("Whiparella_WallOfFear_Burning_Loop_SFX");
+		MonoSingleton<BelmeZa.AudioManager>.Instance.StopSound(WALL_OF_FEAR_BURNING_LOOP_SFX);
 		yield return new WaitForSeconds(1f);
 		Kill();
 	}
@@ -149,8 +149,8 @@ public class WallOfFear : Projectile
 		// risen.
 		yield return new WaitForSeconds(1.7f);
 		m_WallColliders.SetActive(true);
-		MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound("Whiparella_WallOfFear_Burning_Loop_SFX", base.transform);
-		m_WallHitData.HitSoundName = "Whiparella_WallOfFear_Damage_SFX";
+		MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound(WALL_OF_FEAR_BURNING_LOOP_SFX, base.transform);
+		m_WallHitData.HitSoundName = WALL_OF_FEAR_DAMAGE_SFX;
 		DamageOverTimeData data = new DamageOverTimeData();
 		data.HitFrequency = m_Data.m_WallHitFrequency;
 		data.m_StatusClass = typeof(DamageOverTimeEffect);
@@ -221,7 +221,7 @@ public class WallOfFear : Projectile
 		StopAllCoroutines();
 		if (m_WallColliders.activeSelf)
 		{
-			MonoSingleton<BelmeZa.AudioManager>.Instance.StopSound("Whiparella_WallOfFear_Burning_Loop_SFX");
+			MonoSingleton<BelmeZa.AudioManager>.Instance.StopSound(WALL_OF_FEAR_BURNING_LOOP_SFX);
 		}
 		if (null != m_BoltFX)
 		{
@@ -268,7 +268,7 @@ public class WallOfFear : Projectile
 		{
 			if (aOther.gameObject.layer == LayerConstants.GROUND)
 			{
-				MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound("Whiparella_WallOfFear_BoltImpact_Ground_SFX", base.transform);
+				MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound(WALL_OF_FEAR_BOLT_IMPACT_GROUND_SFX, base.transform);
 				m_BoltHitGround = true;
 				m_RigidBody.velocity = Vector3.zero;
 				m_RigidBody.useGravity = false;
@@ -281,7 +281,7 @@ public class WallOfFear : Projectile
 				PushBack();
 				if (!m_DamageGiven)
 				{
-					MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound("Whiparella_WallOfFear_BoltImpact_Knight_SFX", base.transform);
+					MonoSingleton<BelmeZa.AudioManager>.Instance.PlaySound(WALL_OF_FEAR_BOLT_IMPACT_KNIGHT_SFX, base.transform);
 					m_Target.ReceiveHit(m_BoltHitData);
 					m_DamageGiven = true;
 				}
@@ -298,6 +298,6 @@ public class WallOfFear : Projectile
 	/// </summary>
 	private void OnDestroy()
 	{
-		MonoSingleton<BelmeZa.AudioManager>.Instance.StopSound("Whiparella_WallOfFear_Burning_Loop_SFX");
+		MonoSingleton<BelmeZa.AudioManager>.Instance.StopSound(WALL_OF_FEAR_BURNING_LOOP_SFX);
 	}
 }
