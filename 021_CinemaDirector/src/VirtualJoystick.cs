@@ -101,24 +101,24 @@ public class VirtualJoystick : MonoBehaviour
     /// </summary>
     private bool GetInputDown()
     {
-        foreach(Touch aTouch in Input.touches)
+        foreach(Touch vTouch in Input.touches)
         {
-            if(aTouch.phase != TouchPhase.Began)
+            if(vTouch.phase != TouchPhase.Began)
                 continue;
-            if (!IsInJoystickRect(aTouch.position))
+            if (!IsInJoystickRect(vTouch.position))
                 continue;
-            bool aFoundOther = false;
-            foreach (VirtualJoystick aVirtualJoystick in m_OtherJoystick)
+            bool vFoundOther = false;
+            foreach (VirtualJoystick vOtherJoystick in m_OtherJoystick)
             {
-                if (aVirtualJoystick.m_FingerIndex != aTouch.fingerId)
+                if (vOtherJoystick.m_FingerIndex != vTouch.fingerId)
                     continue;
 
-                aFoundOther = true;
+                vFoundOther = true;
                 break;
             }
-            if(!aFoundOther)
+            if(!vFoundOther)
             {
-                m_FingerIndex = aTouch.fingerId;
+                m_FingerIndex = vTouch.fingerId;
                 return true;
             }
         }
@@ -131,9 +131,9 @@ public class VirtualJoystick : MonoBehaviour
     private bool GetInputUp()
     {
         bool vFingerPresent = false;
-        foreach (Touch aTouch in Input.touches)
+        foreach (Touch vTouch in Input.touches)
         {
-            if (aTouch.fingerId == m_FingerIndex)
+            if (vTouch.fingerId == m_FingerIndex)
                 vFingerPresent = true;
         }
         if (!vFingerPresent)
