@@ -36,7 +36,7 @@ public class ThumbDown : MonoBehaviour
 
     IEnumerator MoveUp()
     {
-        Vector3 aTarget = m_Target.transform.position + m_Target.transform.up * m_PowerData.m_ThumbDownOffset;
+        Vector3 targetPos = m_Target.transform.position + m_Target.transform.up * m_PowerData.m_ThumbDownOffset;
         float elapsedTime = 0.0f;
         // One up-and-down cycle lasts m_DamageFrequence, so hits land once per m_DamageFrequence
         // seconds. For example, 2 gives 1 s up and 1 s down.
@@ -46,10 +46,10 @@ public class ThumbDown : MonoBehaviour
         {
             // The lerp starts from the current position, so motion eases in rather than moving
             // linearly.
-            transform.position = Vector3.Lerp(transform.position, aTarget, elapsedTime / duration);
+            transform.position = Vector3.Lerp(transform.position, targetPos, elapsedTime / duration);
             // Tracks the target horizontally, but the height stays fixed where the rise began.
-            aTarget.x = m_Target.transform.position.x;
-            aTarget.z = m_Target.transform.position.z;
+            targetPos.x = m_Target.transform.position.x;
+            targetPos.z = m_Target.transform.position.z;
             elapsedTime += Time.deltaTime;
             transform.LookAt(MonoSingleton<CombatManager>.Instance.GetCamera.transform);
             yield return null;

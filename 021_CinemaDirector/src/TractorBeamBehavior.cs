@@ -31,10 +31,10 @@ public class TractorBeamBehavior : CrowdControledBehaviour
     {
         base.OnEnter(aParams);
         mDamageUpgraded = (int)aParams[0];
-        float aDurationLeft = (float)aParams[1];
+        float durationLeft = (float)aParams[1];
         // The lift uses the remaining duration minus 0.7 s, which leaves room for the 0.5 s
         // knockback and 0.2 s drop; for 3 s remaining the lift takes 2.3 s.
-        m_BeamUpTime = aDurationLeft - 0.7f;
+        m_BeamUpTime = durationLeft - 0.7f;
         // aParams: damage, remaining duration, TractorBeamData, caster.
         mTypedPowerData = aParams[2] as TractorBeamData;
         mCaster = aParams[3] as CharacterController;
@@ -129,13 +129,13 @@ public class TractorBeamBehavior : CrowdControledBehaviour
 
     private void AddHit()
     {
-        HitData aHit = new HitData(mDamageUpgraded, mCaster, mTypedPowerData.GenericData.m_PowerElement)
+        HitData hitData = new HitData(mDamageUpgraded, mCaster, mTypedPowerData.GenericData.m_PowerElement)
         {
             AttackPowerPercent = mTypedPowerData.m_AttackPowerPercent,
             PowerColor = mTypedPowerData.GenericData.PowerColor,
             HitStrength = EHitStrength.MEDIUM
         };
-        mCharacter.ReceiveHit(aHit);
+        mCharacter.ReceiveHit(hitData);
     }
 
     public override void OnUpdate()

@@ -125,12 +125,12 @@ public class Where2GoManager : MonoSingleton<Where2GoManager>
 
 	IEnumerator RequestTimeoutCoroutine(HTTPRequest aRequest, Coroutine aRequestCoroutine)
 	{
-		float aTimer = 0;
+		float timer = 0;
 		float timeoutValue = MonoSingleton<LegoIdManager>.Instance.ConnectionTimeout;
 
-		while (aTimer < 0.1f)
+		while (timer < 0.1f)
 		{
-			aTimer += Time.deltaTime;
+			timer += Time.deltaTime;
 			yield return null;
 		}
 
