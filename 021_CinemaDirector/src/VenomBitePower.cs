@@ -91,7 +91,7 @@ public class VenomBitePower : Power
       // The height replaces Y wholesale, so the ball starts at the same height whatever the
       // target's Y; with 10 it spawns at y = 10.
       bombSpawnPosition.y = m_TypedPowerData.m_VenomBallHeight;
-      PlayingFX VenomBomb = PlayPowerFX(m_TypedPowerData.m_FX_VenomBall,
+      PlayingFX venomBombFX = PlayPowerFX(m_TypedPowerData.m_FX_VenomBall,
                                        bombSpawnPosition,
                                       Vector3.forward,
                                        10.0f,
@@ -99,33 +99,33 @@ public class VenomBitePower : Power
 
       // Done after spawning because the clamp needs the ball's collider; the bomb is then moved
       // back inside the arena.
-      bombSpawnPosition = CombatManager.Instance.GetClosestPositionInArenaForObject(VenomBomb.GetComponent<Collider>(), bombSpawnPosition, 0);
-      VenomBomb.transform.position = bombSpawnPosition;
+      bombSpawnPosition = CombatManager.Instance.GetClosestPositionInArenaForObject(venomBombFX.GetComponent<Collider>(), bombSpawnPosition, 0);
+      venomBombFX.transform.position = bombSpawnPosition;
 
       // Pack ball explosion hit data
-      HitData aVenomBallExplosion = new HitData(m_TypedPowerData.m_VenomBallExplosionFlatBaseDamage,
+      HitData venomBallExplosion = new HitData(m_TypedPowerData.m_VenomBallExplosionFlatBaseDamage,
                                                 mCaster,
                                                 mPowerData.m_PowerElement);
-      aVenomBallExplosion.PowerColor = mPowerData.PowerColor;
-      aVenomBallExplosion.AttackPowerPercent = m_TypedPowerData.m_VenomBallExplosionAttackPowerPercent;
-      aVenomBallExplosion.HitSoundName = "VenomBiteExplosion_SFX";
-      aVenomBallExplosion.HitStrength = EHitStrength.MEDIUM;
+      venomBallExplosion.PowerColor = mPowerData.PowerColor;
+      venomBallExplosion.AttackPowerPercent = m_TypedPowerData.m_VenomBallExplosionAttackPowerPercent;
+      venomBallExplosion.HitSoundName = "VenomBiteExplosion_SFX";
+      venomBallExplosion.HitStrength = EHitStrength.MEDIUM;
       GameAudioManager.Instance.Play2DSound("Power_VenomBiteKnight");
 
       // Pack ball poison hit data
-      HitData aVenomBallPoisonDamage = new HitData(m_TypedPowerData.m_PoisonDotBaseDamage,
+      HitData venomBallPoisonDamage = new HitData(m_TypedPowerData.m_PoisonDotBaseDamage,
                                                   mCaster,
                                                   mPowerData.m_PowerElement);
-      aVenomBallPoisonDamage.PowerColor = mPowerData.PowerColor;
-      aVenomBallPoisonDamage.AttackPowerPercent = m_TypedPowerData.m_PoisonAttackPowerPercent;
+      venomBallPoisonDamage.PowerColor = mPowerData.PowerColor;
+      venomBallPoisonDamage.AttackPowerPercent = m_TypedPowerData.m_PoisonAttackPowerPercent;
       
       // Init component
-      VenomBall venomBall = VenomBomb.GetComponent<VenomBall>();
+      VenomBall venomBall = venomBombFX.GetComponent<VenomBall>();
       // Writes into the shared asset data, so every ball and later cast sees this element.
       m_TypedPowerData.m_VenomBallData.m_ChangeMoveSpeedEffectData.m_PowerElement = mPowerData.m_PowerElement;
       venomBall.Init(m_TypedPowerData.m_VenomBallData,
-                     aVenomBallExplosion,
-                     aVenomBallPoisonDamage,
+                     venomBallExplosion,
+                     venomBallPoisonDamage,
                      mCaster,
                      string.Empty);
       
@@ -144,10 +144,10 @@ public class VenomBitePower : Power
     List<CharacterController> enemyList = CombatEnemyUtil.GetAliveEnemyList();
     for (int i = 0; i < enemyList.Count; ++i)
     {
-      CharacterController aEnemy = enemyList[i];
+      CharacterController enemy = enemyList[i];
 
-      PoisonEffect poisonEffect = aEnemy.GetComponent<PoisonEffect>();
-      ChangeMoveSpeedEffect changeMoveSpeed = aEnemy.GetComponent<ChangeMoveSpeedEffect>();
+      PoisonEffect poisonEffect = enemy.GetComponent<PoisonEffect>();
+      ChangeMoveSpeedEffect changeMoveSpeed = enemy.GetComponent<ChangeMoveSpeedEffect>();
         
       // Already have effect
       if (poisonEffect != null)
