@@ -186,14 +186,14 @@ public class VertigoPower : Power
       // Check if they've hit ground
       for (int i = 0; i < m_Enemies.Count; ++i)
       {
-        CharacterController aEnemy = m_Enemies[i];
-        if (aEnemy != null)
+        CharacterController enemy = m_Enemies[i];
+        if (enemy != null)
         {
           // Enemies never pulled up can count as grounded at once and are hit at their spot.
-          if (aEnemy.IsGrounded(false) == true)
+          if (enemy.IsGrounded(false) == true)
           {
             // Spawn FX at the limit
-            spawnPos = aEnemy.transform.position;
+            spawnPos = enemy.transform.position;
             spawnPos.y = 0.2f;
             PlayPowerFX(m_PowerData.m_ImpactFX,
                         spawnPos,
@@ -201,10 +201,10 @@ public class VertigoPower : Power
                         IMPACT_LIFETIME);
 
             // Once target hits ground play impact and hit it
-            aEnemy.ReceiveHit(m_HitData);
+            enemy.ReceiveHit(m_HitData);
             // Removing while looping forward skips the next element that frame; it is caught on a
             // later frame.
-            m_Enemies.Remove(aEnemy);
+            m_Enemies.Remove(enemy);
           }
         }
       }
@@ -232,8 +232,8 @@ public class VertigoPower : Power
 
     for (int i = 0; i < m_Enemies.Count; ++i)
     {
-      CharacterController aEnemy = m_Enemies[i];
-      if (aEnemy != null && aEnemy.IsImmuneToCrowdControl == false)
+      CharacterController enemy = m_Enemies[i];
+      if (enemy != null && enemy.IsImmuneToCrowdControl == false)
       {
         // Turned off so falling enemies pass through each other and the knight; ManagePowerDone
         // turns it back on.
@@ -242,28 +242,28 @@ public class VertigoPower : Power
 
 
         // End shrink
-        ShrinkEffect aShrinkEffect = aEnemy.GetComponent<ShrinkEffect>();
-        if (aShrinkEffect != null)
+        ShrinkEffect shrinkEffect = enemy.GetComponent<ShrinkEffect>();
+        if (shrinkEffect != null)
         {
-          aShrinkEffect.EndEffect();
+          shrinkEffect.EndEffect();
         }
 
         // Play disapear and fall SFX
-        GameAudioManager.Instance.Play3DSound(DISSAPEAR_SFX, aEnemy.transform.position);
-        GameAudioManager.Instance.Play3DSound(WHISTLE_SFX, aEnemy.transform.position);
+        GameAudioManager.Instance.Play3DSound(DISSAPEAR_SFX, enemy.transform.position);
+        GameAudioManager.Instance.Play3DSound(WHISTLE_SFX, enemy.transform.position);
 
         // Pull them up in the air outside of screen
         // Get random pos
-        randomPos = GetRandomPositionAroundCenter(m_PowerData.m_RandomFallRadius, 0f, aEnemy.Collider, m_PowerData.m_FallingHeight);
-        aEnemy.transform.position = randomPos;
+        randomPos = GetRandomPositionAroundCenter(m_PowerData.m_RandomFallRadius, 0f, enemy.Collider, m_PowerData.m_FallingHeight);
+        enemy.transform.position = randomPos;
         
         // Shadow goes on the ground under the landing point, not at the airborne position.
         randomPos.y = 0;// ground level for shadow
         // Play FX here
         PlayPowerFX(m_PowerData.m_TrailFX,
-                    aEnemy.transform.position,
+                    enemy.transform.position,
                     Vector3.zero,
-                    1.0f).SetParent(aEnemy.transform);
+                    1.0f).SetParent(enemy.transform);
         
 
         PlayPowerFX(m_PowerData.m_ShadowFX,
@@ -273,9 +273,9 @@ public class VertigoPower : Power
         
 
         // Pull them down fast
-        Rigidbody aEnemyRB = aEnemy.GetComponent<Rigidbody>();
+        Rigidbody enemyRB = enemy.GetComponent<Rigidbody>();
         // Throws if the enemy has no Rigidbody.
-        aEnemyRB.AddForce(Vector3.down * m_PowerData.m_KnockDownForce,
+        enemyRB.AddForce(Vector3.down * m_PowerData.m_KnockDownForce,
                          ForceMode.Impulse);
       }
     }
@@ -291,35 +291,35 @@ public class VertigoPower : Power
   {
     for (int i = 0; i < m_Enemies.Count; ++i)
     {
-      CharacterController aEnemy = m_Enemies[i];
-      if (aEnemy != null)
+      CharacterController enemy = m_Enemies[i];
+      if (enemy != null)
       {
         // Runs every frame; the body only runs when crowd control is accepted, and its FX and
         // sound are played each time that happens.
-        if (aEnemy.GetCrowdControlled(new CrowdControlledInfo(CC_ID, typeof(PullEnemyBehavior), ECrowdControlPriority.STUNNED, mPowerData.PowerColor, null, m_BlackHoleFX.transform, m_PowerData.m_BlackHoleDuration)))
+        if (enemy.GetCrowdControlled(new CrowdControlledInfo(CC_ID, typeof(PullEnemyBehavior), ECrowdControlPriority.STUNNED, mPowerData.PowerColor, null, m_BlackHoleFX.transform, m_PowerData.m_BlackHoleDuration)))
         {
           // Play fall SFX
-          GameAudioManager.Instance.Play3DSound(FALL_SFX, aEnemy.transform.position);
+          GameAudioManager.Instance.Play3DSound(FALL_SFX, enemy.transform.position);
 
           // Distortion (Shader)
-          PlayingFX aDistortionThingy = PlayPowerFX(m_PowerData.m_DistortionFX,
-                                                    aEnemy.transform.position,
+          PlayingFX distortionFX = PlayPowerFX(m_PowerData.m_DistortionFX,
+                                                    enemy.transform.position,
                                                     Vector3.zero,
                                                     m_PowerData.m_BlackHoleDuration);
-          aDistortionThingy.SetParent(aEnemy.transform);
+          distortionFX.SetParent(enemy.transform);
           // Ties the distortion's scale to the enemy so it shrinks with it.
-          aDistortionThingy.GetComponent<FXReference>().m_ParentScale = aEnemy.transform;
+          distortionFX.GetComponent<FXReference>().m_ParentScale = enemy.transform;
 
           // Shrink
           // Dont shrink if he's already shrinked
-          if (aEnemy.GetComponent<ShrinkEffect>() != null)
+          if (enemy.GetComponent<ShrinkEffect>() != null)
             continue;
 
-          ShrinkEffect aShrinkEffect = aEnemy.AddStatusEffect<ShrinkEffect>(mPowerData.PowerColor, false);
-          if (aShrinkEffect != null)
+          ShrinkEffect shrinkEffect = enemy.AddStatusEffect<ShrinkEffect>(mPowerData.PowerColor, false);
+          if (shrinkEffect != null)
           {
-            m_ShrinkEffectData.m_Target = aEnemy;
-            aShrinkEffect.Init(m_ShrinkEffectData);
+            m_ShrinkEffectData.m_Target = enemy;
+            shrinkEffect.Init(m_ShrinkEffectData);
           }
         }
       }
@@ -341,22 +341,22 @@ public class VertigoPower : Power
     for (int i = 0; i < listofEnemies.Count; ++i)
     {
       // Get enemy
-      CharacterController aEnemy = listofEnemies[i];
+      CharacterController enemy = listofEnemies[i];
 
       // Safety check
-      if (aEnemy != null)
+      if (enemy != null)
       {
         // Stop pull
-        if (aEnemy.IsCrowdControlled(CC_ID))
+        if (enemy.IsCrowdControlled(CC_ID))
         {
-          aEnemy.ReleaseCrowdControl(CC_ID);
+          enemy.ReleaseCrowdControl(CC_ID);
         }
 
         // End shrink
-        ShrinkEffect aShrinkEffect = aEnemy.GetComponent<ShrinkEffect>();
-        if (aShrinkEffect != null)
+        ShrinkEffect shrinkEffect = enemy.GetComponent<ShrinkEffect>();
+        if (shrinkEffect != null)
         {
-          aShrinkEffect.EndEffect();
+          shrinkEffect.EndEffect();
         }
       }
     }
