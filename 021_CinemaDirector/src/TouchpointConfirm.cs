@@ -68,7 +68,7 @@ public class TouchpointConfirm : UIScreen {
 
         MonoSingleton<WorldMapManager>.Instance.m_Fortrex.EnableControls();
         // The touchpoint's active state is saved only when the video completes, not on error.
-        MonoSingleton<ProgressionManager>.Instance.ZoneProgression.SaveTouchPointActiveState();
+        MonoSingleton<ProgressionManager>.Instance.ZoneProgression.ClearAllTouchPointsAndSave();
     }
 
     void OnVideoError(string aVideoPath, int aStopPercent)

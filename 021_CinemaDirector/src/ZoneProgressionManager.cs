@@ -127,10 +127,9 @@ public class ZoneProgressionManager : ISavedGameDataApplicator
 
 	#region Private Methods
 	/// <summary>
-	/// Despite its name, this clears every zone's touch point on the current ProgressionManager
-	/// instance and then saves.
+	/// Clears every zone's touch point on the current ProgressionManager instance and then saves.
 	/// </summary>
-	public void SaveTouchPointActiveState()
+	public void ClearAllTouchPointsAndSave()
 	{
 		ZoneProgressionManager progression = MonoSingleton<ProgressionManager>.Instance.ZoneProgression;
 		for (int i = 0; i < progression.m_ActiveTouchPointZone.Length; i++)
