@@ -213,7 +213,7 @@ public class TheStaffOfMerlokPower : MerlokPower
 	{
 		// The heal runs for the whole computed power duration.
 		m_PassiveHealing = mCaster.AddStatusEffect<HealEffect>(m_TypedPowerData.GenericData.PowerColor ,false);
-		HealEffectData __data = new HealEffectData( m_TypedPowerData.m_PassiveHealValue , m_TypedPowerData.m_PassiveHealFrequency, 0 )
+		HealEffectData healData = new HealEffectData( m_TypedPowerData.m_PassiveHealValue , m_TypedPowerData.m_PassiveHealFrequency, 0 )
 		{
 			m_Duration = m_TypedPowerData.Duration,
 			m_Caster = mCaster,
@@ -221,7 +221,7 @@ public class TheStaffOfMerlokPower : MerlokPower
 			m_PowerColor = m_TypedPowerData.GenericData.PowerColor,
 			m_PowerElement = m_TypedPowerData.GenericData.m_PowerElement
 		};
-		m_PassiveHealing.Init(__data);
+		m_PassiveHealing.Init(healData);
 	}
 
 	protected override void DeactivatePassiveEffect()
