@@ -102,9 +102,9 @@ public class TurboKittyPower : Power
     aura.SetParent( trans );
 
     // The cast burst lasts a fixed 3 seconds, no matter how long the power runs.
-    PlayingFX fields = PlayPowerFX( m_PowerData.m_CastBurstFX, mCaster.Position, Vector3.zero, BURST_SURATION );
-    fields.SetParent( trans );
-    fields.SetFxColor( m_PowerData.m_PowerColors );
+    PlayingFX castBurstFX = PlayPowerFX( m_PowerData.m_CastBurstFX, mCaster.Position, Vector3.zero, BURST_SURATION );
+    castBurstFX.SetParent( trans );
+    castBurstFX.SetFxColor( m_PowerData.m_PowerColors );
 
     PlayingFX kitty = PlayPowerFX( m_PowerData.m_TrailFX, mCaster.Position, Vector3.zero, visualTotalDuration, duration );
     kitty.SetParent( trans );
