@@ -149,10 +149,10 @@ public class TheMaceOfMerlokMouseTrap : MonoBehaviour
 	
 	public void AddToPool()
 	{
-		PlayingFX playerFX = GetComponentInParent<PlayingFX>();
-		if(playerFX != null)
+		PlayingFX playingFX = GetComponentInParent<PlayingFX>();
+		if(playingFX != null)
 		{
-			playerFX.AddToPool();
+			playingFX.AddToPool();
 		}
 	}
 	
