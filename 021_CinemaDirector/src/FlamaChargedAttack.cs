@@ -32,11 +32,11 @@ public class FlamaChargedAttack : DirectProjectile
 	
 	public override void Kill()
 	{
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 	}
 	
@@ -46,22 +46,22 @@ public class FlamaChargedAttack : DirectProjectile
 	/// </summary>
 	private void Explode()
 	{
-		GameObject gameObject = MonoSingleton<FXManager>.Instance.PlayFX(m_ImpactRData, base.transform.position, Vector3.forward, 2f, "CombatSpecific", -1f, false, false).gameObject;
-		MonoSingleton<AudioManager>.Instance.PlaySound("Flama_LaserBeamBallHit_SFX", gameObject.transform, 1f, 0f, 0f);
+		GameObject impactObject = MonoSingleton<FXManager>.Instance.PlayFX(m_ImpactRData, base.transform.position, Vector3.forward, 2f, "CombatSpecific", -1f, false, false).gameObject;
+		MonoSingleton<AudioManager>.Instance.PlaySound("Flama_LaserBeamBallHit_SFX", impactObject.transform, 1f, 0f, 0f);
 		// Only colliders on layer mask 32768 are gathered, and only those with a KnightController
 		// are damaged.
-		Collider[] array = Physics.OverlapSphere(base.transform.position, m_AOERadius, 32768);
-		for (int i = 0; i < array.Length; i++)
+		Collider[] hitColliders = Physics.OverlapSphere(base.transform.position, m_AOERadius, 32768);
+		for (int i = 0; i < hitColliders.Length; i++)
 		{
-			KnightController component = array[i].GetComponent<KnightController>();
-			if (component != null)
+			KnightController knight = hitColliders[i].GetComponent<KnightController>();
+			if (knight != null)
 			{
-				float magnitude = (array[i].transform.position - base.transform.position).magnitude;
+				float magnitude = (hitColliders[i].transform.position - base.transform.position).magnitude;
 				// Damage falls off linearly with distance from the blast centre: with 100 max
 				// damage and a radius of 4, a knight 1 unit away takes 75 and one at the edge
 				// takes 0.
-				int aDamage = Mathf.RoundToInt(m_AOEMaxDamage * (1f - magnitude / m_AOERadius));
-				component.ReceiveHit(new HitData(aDamage, mCharacter));
+				int damage = Mathf.RoundToInt(m_AOEMaxDamage * (1f - magnitude / m_AOERadius));
+				knight.ReceiveHit(new HitData(damage, mCharacter));
 			}
 		}
 		Kill();

@@ -36,11 +36,11 @@ public class FlamaFireHammer : MonoBehaviour, IPoolableObject
 	
 	private void OnHit(Collider aOther)
 	{
-		HitableObject component = aOther.GetComponent<HitableObject>();
-		if (component != null)
+		HitableObject hitable = aOther.GetComponent<HitableObject>();
+		if (hitable != null)
 		{
 			// Damages anything hittable on every collision start; there is no per-target limit.
-			component.ReceiveHit(new HitData(m_Damage, m_Thrower));
+			hitable.ReceiveHit(new HitData(m_Damage, m_Thrower));
 		}
 	}
 }

@@ -65,15 +65,14 @@ public class FlamaFireTrapImpact : MonoBehaviour, IPoolableObject
 	private void CreateFireHammer()
 	{
 		RaycastHit raycastHit;
-		Ray aRay = new Ray(base.transform.position + Vector3.up, -Vector3.up);
+		Ray ray = new Ray(base.transform.position + Vector3.up, -Vector3.up);
 		// The column is placed on ground found on layer 1024 below the trap; with no ground, the
 		// trap stays hidden.
-		if (Physics.Raycast(aRay, out raycastHit, float.PositiveInfinity, 1024))
+		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, 1024))
 		{
 			m_FireHammerFX = MonoSingleton<FXManager>.Instance.PlayFX(m_FireColumnRData, raycastHit.point, Vector3.forward, FIRECOL_DURATION, "CombatSpecific", -1f, false, false);
 			m_FireHammerFX.OnAddedToPool += OnHammerReturnedToPool;
-			FlamaFireHammer component = m_FireHammerFX.GetComponent<FlamaFireHammer>();
-			component.Init(m_Thrower, m_Damage);
+			m_FireHammerFX.GetComponent<FlamaFireHammer>().Init(m_Thrower, m_Damage);
 			MonoSingleton<AudioManager>.Instance.PlaySound("Flama_FireTrap_Explode_SFX", m_FireHammerFX.transform, 1f, 0f, 0f);
 		}
 	}
@@ -85,24 +84,24 @@ public class FlamaFireTrapImpact : MonoBehaviour, IPoolableObject
 		{
 			m_FireHammerFX = null;
 		}
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
 			// Reactivated before pooling so the pooled object is stored active.
 			base.gameObject.SetActive(true);
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 	}
 	
 	public void Kill()
 	{
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
 			base.gameObject.SetActive(true);
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 		// Kill also returns the fire column early and unhooks it so it does not call back.
 		if (m_FireHammerFX != null)

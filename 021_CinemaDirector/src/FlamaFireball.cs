@@ -36,12 +36,12 @@ public class FlamaFireball : DirectProjectile
 		List<CharacterController> charactersInRange = CombatEnemyUtil.GetCharactersInRange(base.transform.position, m_AOERadius, 32768, null);
 		for (int i = 0; i < charactersInRange.Count; i++)
 		{
-			KnightController component = charactersInRange[i].GetComponent<KnightController>();
-			if (component != null)
+			KnightController knight = charactersInRange[i].GetComponent<KnightController>();
+			if (knight != null)
 			{
 				// Every knight in range takes the full max damage, with no distance falloff.
-				int aDamage = Mathf.RoundToInt(m_AOEMaxDamage);
-				component.ReceiveHit(new HitData(aDamage, mCharacter));
+				int damage = Mathf.RoundToInt(m_AOEMaxDamage);
+				knight.ReceiveHit(new HitData(damage, mCharacter));
 			}
 		}
 		// The fireball is only hidden here; it goes back to its pool when the impact effect does,
@@ -58,13 +58,13 @@ public class FlamaFireball : DirectProjectile
 	
 	public override void Kill()
 	{
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
 			// Reactivated before pooling so the pooled object is stored active.
 			base.gameObject.SetActive(true);
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 		// If the impact effect is still alive, it is unhooked first so pooling it does not call
 		// back into Kill.

@@ -39,15 +39,15 @@ public class FlamaFiretrap : Projectile
 	
 	private Vector3 CalculateVelocity(Vector3 a_Target, Vector3 a_Origin, float a_Time)
 	{
-		float num = GetComponent<FakeGravity>().Strength * -1f;
-		Vector3 vector = a_Target - a_Origin;
-		Vector3 vector2 = new Vector3(vector.x, 0f, vector.z);
+		float gravity = GetComponent<FakeGravity>().Strength * -1f;
+		Vector3 offset = a_Target - a_Origin;
+		Vector3 groundOffset = new Vector3(offset.x, 0f, offset.z);
 		// Vertical launch speed that reaches the target height after a_Time seconds under the fake
 		// gravity: vy = dy/t + g*t/2. With dy = 0, t = 2 and strength 10, vy = 10.
-		float y = vector.y / a_Time + 0.5f * num * a_Time;
+		float y = offset.y / a_Time + 0.5f * gravity * a_Time;
 		// Horizontal speed that covers the ground distance in a_Time seconds.
-		float d = vector2.magnitude / a_Time;
-		Vector3 result = vector2.normalized * d;
+		float d = groundOffset.magnitude / a_Time;
+		Vector3 result = groundOffset.normalized * d;
 		result.y = y;
 		return result;
 	}
@@ -76,16 +76,15 @@ public class FlamaFiretrap : Projectile
 	private void CreateTrap()
 	{
 		RaycastHit raycastHit;
-		Ray aRay = new Ray(base.transform.position + Vector3.up, -Vector3.up);
+		Ray ray = new Ray(base.transform.position + Vector3.up, -Vector3.up);
 		// Casts downward from one unit above to find ground on layer 1024; if no ground is found,
 		// no trap is created.
-		if (Physics.Raycast(aRay, out raycastHit, float.PositiveInfinity, 1024))
+		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, 1024))
 		{
 			// A duration of 0 is passed, so the trap lasts until FlamaFireTrapImpact ends it.
 			m_FireTrap = MonoSingleton<FXManager>.Instance.PlayFX(m_TrapRData, raycastHit.point, Vector3.forward, 0f, "CombatSpecific", -1f, false, false);
 			m_FireTrap.OnAddedToPool += OnTrapReturnedToPool;
-			FlamaFireTrapImpact component = m_FireTrap.GetComponent<FlamaFireTrapImpact>();
-			component.Init(m_Thrower, m_Damage, m_AutoExplodeDelay, m_FireColumnRData);
+			m_FireTrap.GetComponent<FlamaFireTrapImpact>().Init(m_Thrower, m_Damage, m_AutoExplodeDelay, m_FireColumnRData);
 			MonoSingleton<AudioManager>.Instance.PlaySound("Flama_FireTrap_Land_SFX", m_FireTrap.transform, 1f, 0f, 0f);
 		}
 	}
@@ -95,24 +94,24 @@ public class FlamaFiretrap : Projectile
 		aTrapFX.OnAddedToPool -= OnTrapReturnedToPool;
 		m_FireTrap = null;
 		StopCoroutine("FailSafeKill");
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
 			base.gameObject.SetActive(true);
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 	}
 	
 	public override void Kill()
 	{
 		StopCoroutine("FailSafeKill");
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
 			base.gameObject.SetActive(true);
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 		// The trap is unhooked before it is killed so its pooling does not call
 		// OnTrapReturnedToPool.

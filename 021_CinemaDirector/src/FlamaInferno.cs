@@ -79,18 +79,18 @@ public class FlamaInferno : MonoBehaviour, IPoolableObject
 	private void Update()
 	{
 		// With the limits as set, this is true when x is more than 15 from the zone centre.
-		bool flag = base.transform.position.x < m_LeftLimit.x || base.transform.position.x > m_RightLimit.x;
-		if (m_Active && flag && m_Speed < m_SpeedLimit)
+		bool outsideLimits = base.transform.position.x < m_LeftLimit.x || base.transform.position.x > m_RightLimit.x;
+		if (m_Active && outsideLimits && m_Speed < m_SpeedLimit)
 		{
 			// Speed grows by 1 unit/s per second up to the limit, so from 2 to 4 takes about 2 s.
 			m_Speed += Time.deltaTime;
 		}
 		Vector3 position = base.transform.position;
-		float num = m_Speed * Time.deltaTime * m_Direction;
-		position.x += num;
+		float step = m_Speed * Time.deltaTime * m_Direction;
+		position.x += step;
 		base.transform.position = position;
 		// Distance travelled, counted in absolute value so it works in either direction.
-		m_CurDist += Mathf.Abs(num);
+		m_CurDist += Mathf.Abs(step);
 	}
 	
 	private IEnumerator WaveSequence()
@@ -152,12 +152,12 @@ public class FlamaInferno : MonoBehaviour, IPoolableObject
 	{
 		if (m_CanDamage)
 		{
-			HitableObject component = aOther.GetComponent<HitableObject>();
+			HitableObject hitable = aOther.GetComponent<HitableObject>();
 			// Each target is hurt at most once per wave.
-			if (component != null && m_HitKnights.IndexOf(component) < 0)
+			if (hitable != null && m_HitKnights.IndexOf(hitable) < 0)
 			{
-				component.ReceiveHit(new HitData(m_Damage, m_Thrower));
-				m_HitKnights.Add(component);
+				hitable.ReceiveHit(new HitData(m_Damage, m_Thrower));
+				m_HitKnights.Add(hitable);
 			}
 		}
 	}
@@ -166,11 +166,11 @@ public class FlamaInferno : MonoBehaviour, IPoolableObject
 	{
 		StopAllCoroutines();
 		m_Active = false;
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 	}
 }

@@ -52,21 +52,21 @@ public class FlamaLaserBeam : MonoBehaviour, IPoolableObject
 	
 	private void OnHit(GameObject aOther)
 	{
-		HitableObject component = aOther.GetComponent<HitableObject>();
-		if (component != null)
+		HitableObject hitable = aOther.GetComponent<HitableObject>();
+		if (hitable != null)
 		{
-			component.ReceiveHit(new HitData(m_Damage, m_Thrower));
+			hitable.ReceiveHit(new HitData(m_Damage, m_Thrower));
 		}
 	}
 	
 	public void Kill()
 	{
 		StopAllCoroutines();
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 	}
 	

@@ -41,11 +41,11 @@ public class FlamaShield : MonoBehaviour, IPoolableObject
 	
 	public void Kill()
 	{
-		PlayingFX component = GetComponent<PlayingFX>();
-		if (component != null)
+		PlayingFX playingFX = GetComponent<PlayingFX>();
+		if (playingFX != null)
 		{
-			component.AddToPool();
-			component = null;
+			playingFX.AddToPool();
+			playingFX = null;
 		}
 	}
 }
