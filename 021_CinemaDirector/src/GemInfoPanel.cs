@@ -138,8 +138,8 @@ public class GemInfoPanel : SnapingScrollListItem
 		}
 		if (m_GemObj != null)
 		{
-			ParticleSystem.MainModule main2 = m_SparkleFX.main;
-			main2.startColor = m_GemObj.GetColor();
+			ParticleSystem.MainModule main = m_SparkleFX.main;
+			main.startColor = m_GemObj.GetColor();
 		}
 	}
 
@@ -181,20 +181,20 @@ public class GemInfoPanel : SnapingScrollListItem
 
 	public void UpdateState()
 	{
-		EGemInfoState eGemInfoState = EGemInfoState.Crafted;
+		EGemInfoState state = EGemInfoState.Crafted;
 		// An owned gem is always Crafted; only unowned gems are split by IsCraftable.
 		if (!m_CurrentGem.m_Owned)
 		{
 			if (m_CurrentGem.IsCraftable())
 			{
-				eGemInfoState = EGemInfoState.Craftable;
+				state = EGemInfoState.Craftable;
 			}
 			else
 			{
-				eGemInfoState = EGemInfoState.NonCraftable;
+				state = EGemInfoState.NonCraftable;
 			}
 		}
-		m_NextState = eGemInfoState;
+		m_NextState = state;
 		// While inactive only the pending state is stored; OnEnable applies it.
 		if (!gameObject.activeInHierarchy)
 		{
@@ -300,19 +300,19 @@ public class GemInfoPanel : SnapingScrollListItem
 	{
 		int gemMaxDurability = m_CurrentGem.GetMaxDurability();
 		// Unowned gems show their max durability.
-		int num = (m_CurrentGem.m_Owned ? m_CurrentGem.m_Durability : gemMaxDurability);
+		int durability = (m_CurrentGem.m_Owned ? m_CurrentGem.m_Durability : gemMaxDurability);
 		if (aInAnimationBeforeCombat)
 		{
-			num--;
+			durability--;
 		}
-		m_DurabilityTxt.text = num.ToString();
+		m_DurabilityTxt.text = durability.ToString();
 		if (m_DurabilityColor != null)
 		{
-			int num2 = m_DurabilityColors.Length;
+			int colorCount = m_DurabilityColors.Length;
 			// Maps durability to one of three sprites. With max 6: 6 gives floor(5/6*3)=2 (Full),
 			// 3 gives floor(2/6*3)=1, 1 gives 0. Values of 0 or below clamp to 0.
-			int num3 = Mathf.FloorToInt(Mathf.Max(0, num - 1) / (float)gemMaxDurability * num2);
-			m_DurabilityColor.ChangeSprite($"UI_ICO_EnergyGem" + m_DurabilityColors[num3] + "_Ui");
+			int colorIndex = Mathf.FloorToInt(Mathf.Max(0, durability - 1) / (float)gemMaxDurability * colorCount);
+			m_DurabilityColor.ChangeSprite($"UI_ICO_EnergyGem" + m_DurabilityColors[colorIndex] + "_Ui");
 		}
 	}
 
@@ -353,10 +353,9 @@ public class GemInfoPanel : SnapingScrollListItem
 
 	public void SetGemRotation(bool aReset)
 	{
-		TweenRotation component = m_GemParent.GetComponent<TweenRotation>();
+		TweenRotation spin = m_GemParent.GetComponent<TweenRotation>();
 		// Only owned gems spin; aReset always stops the spin.
-		bool enabled = !aReset && m_CurrentGem.m_Owned;
-		component.enabled = enabled;
+		spin.enabled = !aReset && m_CurrentGem.m_Owned;
 	}
 
 	public override void ReturnToPool()
