@@ -90,7 +90,7 @@ public class DebugNexSpawnMonster : UIScreen
         }
     }
 
-    public void SpawnMonster(EEnemy aEnemyData)
+    public void SpawnMonster(EEnemy aEnemy)
     {
         KnightController knightController = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
         Vector3 position = knightController.transform.position;
@@ -102,6 +102,6 @@ public class DebugNexSpawnMonster : UIScreen
             position = MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone().m_Center.transform.position;
         }
 
-        MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(aEnemyData, position);
+        MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(aEnemy, position);
     }
 }

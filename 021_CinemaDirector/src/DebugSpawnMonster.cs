@@ -93,24 +93,24 @@ public class DebugSpawnMonster : UIScreen
 		// Column index. With m_RowCount 8 the first button (count 1) goes to column 0, row 1;
 		// count 8 starts column 1 at row 0.
 		m_Row = (int)Math.Floor(m_ButtonCount / (float)m_RowCount);
-		GameObject gameObject = UnityEngine.Object.Instantiate(m_ButtonBase);
-		m_Buttons.Add(gameObject);
-		gameObject.transform.SetParent(m_ButtonBase.transform.parent);
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.GetComponentInChildren<TextMeshProUGUI>().text = (EEnemyMap.GetValue(aType).target as CharacterData).m_CharacterClassName + " (" + m_KeyboardShortcut.ToString() + ")";
-		gameObject.transform.localPosition = m_ButtonBase.transform.localPosition + new Vector3(m_Row * m_ButtonWidth, (m_ButtonCount % m_RowCount) * (0f - m_ButtonHeight), 0f);
-		DebugSpawnMonsterButton component = gameObject.GetComponent<DebugSpawnMonsterButton>();
-		component.m_Enemy = aType;
+		GameObject buttonObject = UnityEngine.Object.Instantiate(m_ButtonBase);
+		m_Buttons.Add(buttonObject);
+		buttonObject.transform.SetParent(m_ButtonBase.transform.parent);
+		buttonObject.transform.localScale = Vector3.one;
+		buttonObject.GetComponentInChildren<TextMeshProUGUI>().text = (EEnemyMap.GetValue(aType).target as CharacterData).m_CharacterClassName + " (" + m_KeyboardShortcut.ToString() + ")";
+		buttonObject.transform.localPosition = m_ButtonBase.transform.localPosition + new Vector3(m_Row * m_ButtonWidth, (m_ButtonCount % m_RowCount) * (0f - m_ButtonHeight), 0f);
+		DebugSpawnMonsterButton button = buttonObject.GetComponent<DebugSpawnMonsterButton>();
+		button.m_Enemy = aType;
 		// Shortcuts go A to Z, then keypad keys; once KeypadEquals is reached every later button
 		// gets no shortcut.
 		if (m_KeyboardShortcut != KeyCode.KeypadEquals)
 		{
-			component.m_KeyboardShortCut = m_KeyboardShortcut;
+			button.m_KeyboardShortCut = m_KeyboardShortcut;
 			m_KeyboardShortcut++;
 		}
 		else
 		{
-			component.m_KeyboardShortCut = KeyCode.None;
+			button.m_KeyboardShortCut = KeyCode.None;
 		}
 		// After Z the next shortcut jumps to Keypad0.
 		if (m_KeyboardShortcut == KeyCode.Z + 1)
@@ -119,7 +119,7 @@ public class DebugSpawnMonster : UIScreen
 		}
 	}
 
-	public void SpawnMonster(EEnemy aEnemyData)
+	public void SpawnMonster(EEnemy aEnemy)
 	{
 		KnightController controlledKnight = MonoSingleton<CombatManager>.Instance.GetControlledKnight();
 		Vector3 position = controlledKnight.transform.position;
@@ -128,6 +128,6 @@ public class DebugSpawnMonster : UIScreen
 		{
 			position = MonoSingleton<EnemySpawnManager>.Instance.GetCurrentCombatZone().m_Center.transform.position;
 		}
-		MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(aEnemyData, position, null, EPowerColor.NONE, true, true, true, false);
+		MonoSingleton<EnemySpawnManager>.Instance.CreateEnemy(aEnemy, position, null, EPowerColor.NONE, true, true, true, false);
 	}
 }
