@@ -54,11 +54,11 @@ public class GemStatsPopup : UIScreen
 		for (int i = 1; i < 6; i++)
 		{
 			EPowerColor powerColor = (EPowerColor)i;
-			int num = i - 1;
-			m_FamilyBonus[num] = MonoSingleton<CraftingManager>.Instance.GetEquippedGemPowerBoost(powerColor);
-			m_PowerStatsBonus[num].text = GetBonusString(m_FamilyBonus[num]);
+			int slot = i - 1;
+			m_FamilyBonus[slot] = MonoSingleton<CraftingManager>.Instance.GetEquippedGemPowerBoost(powerColor);
+			m_PowerStatsBonus[slot].text = GetBonusString(m_FamilyBonus[slot]);
 			int masteredPowerCountByColor = PowerUtil.GetMasteredPowerCountByColor(powerColor, true);
-			m_PowerStats[num].text = masteredPowerCountByColor.ToString();
+			m_PowerStats[slot].text = masteredPowerCountByColor.ToString();
 		}
 	}
 
