@@ -295,12 +295,12 @@ public class GoldenSheep : WorldSheep
 
     private void LookAwayFromFortrex()
     {
-        Vector3 vector = m_Fortrex.transform.position - transform.position;
-        vector.y = 0.0f;
-        vector.Normalize();
+        Vector3 toFortrex = m_Fortrex.transform.position - transform.position;
+        toFortrex.y = 0.0f;
+        toFortrex.Normalize();
 
         // Facing the point opposite the vehicle makes forward movement carry the sheep away.
-        Vector3 posToLook = transform.position + -vector;
+        Vector3 posToLook = transform.position + -toFortrex;
         transform.LookAt(posToLook);
     }
 
