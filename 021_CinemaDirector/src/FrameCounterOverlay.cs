@@ -214,28 +214,28 @@ public class FrameCounterOverlay : BelmeZa.UIScreen
 
     private void FillDisplayLabel(string aFPSString, string aActualSampledFPSString, string aLastSceneSampledFPSString, string aMemorySampledString)
     {
-        string text = string.Empty;
+        string labelText = string.Empty;
 
         // Empty leading lines push the content down so the shown lines always end at the fourth
         // line.
         if (m_FrameRateProfiler.EnableSampling && m_MemoryProfiler != null && m_MemoryProfiler.EnableMemoryProfiling)
         {
-            text = string.Format(DATA_DISPLAY_FORMAT, aFPSString, aActualSampledFPSString, aLastSceneSampledFPSString, aMemorySampledString);
+            labelText = string.Format(DATA_DISPLAY_FORMAT, aFPSString, aActualSampledFPSString, aLastSceneSampledFPSString, aMemorySampledString);
         }
         else if (m_FrameRateProfiler.EnableSampling)
         {
-            text = string.Format(DATA_DISPLAY_FORMAT, string.Empty, aFPSString, aActualSampledFPSString, aLastSceneSampledFPSString);
+            labelText = string.Format(DATA_DISPLAY_FORMAT, string.Empty, aFPSString, aActualSampledFPSString, aLastSceneSampledFPSString);
         }
         else if (m_MemoryProfiler != null && m_MemoryProfiler.EnableMemoryProfiling)
         {
-            text = string.Format(DATA_DISPLAY_FORMAT, string.Empty, string.Empty, aFPSString, aMemorySampledString);
+            labelText = string.Format(DATA_DISPLAY_FORMAT, string.Empty, string.Empty, aFPSString, aMemorySampledString);
         }
         else
         {
-            text = string.Format(DATA_DISPLAY_FORMAT, string.Empty, string.Empty, string.Empty, aFPSString);
+            labelText = string.Format(DATA_DISPLAY_FORMAT, string.Empty, string.Empty, string.Empty, aFPSString);
         }
 
-        m_FpsText.text = text;
+        m_FpsText.text = labelText;
     }
     #endregion
 }
