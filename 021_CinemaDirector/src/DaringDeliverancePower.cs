@@ -40,7 +40,7 @@ public class DaringDeliverancePower : Power
 		m_AudioObject = BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(AUDIO_NAME, mCaster.transform);
 		if(m_AudioObject != null)
 		{
-			m_AudioObject.SetPlayingCompleteCallback((IAudioObject) => { m_AudioObject = null; });
+			m_AudioObject.SetPlayingCompleteCallback((aAudioObject) => { m_AudioObject = null; });
 		}
 
 		StartCoroutine(FadeSoundAfterTime());

@@ -38,7 +38,7 @@ public class DazzlingHeroPower : Power
 		m_LoopSFX = BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play2DSound("Power_DazzlingHero", 1f, 0f);
 		if (m_LoopSFX != null)
 		{
-			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+			m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
 		}
 
 		CriticalModifierEffect vModifierEffect = mCaster.AddStatusEffect<CriticalModifierEffect>(mPowerData.PowerColor, true);

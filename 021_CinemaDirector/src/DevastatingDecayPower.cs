@@ -111,7 +111,7 @@ public class DevastatingDecayPower : Power
 		{
 			// Clears the reference once the sound completes, so ManagePowerDone only stops a live
 			// sound.
-			m_LoopSFX.SetPlayingCompleteCallback(IAudioObject => m_LoopSFX = null);
+			m_LoopSFX.SetPlayingCompleteCallback(aAudioObject => m_LoopSFX = null);
 		}
 		// An enemy caster watches the knight being hit. A knight caster watches its own hits.
 		// ManagePowerDone removes both handlers.

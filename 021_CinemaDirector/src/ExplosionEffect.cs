@@ -35,7 +35,7 @@ public class ExplosionEffect : StatusEffect
         m_LoopSFX = BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play3DSound(m_Data.m_LoopSFX, m_Knight.transform.position, 0f, 500f);
         if (m_LoopSFX != null)
         {
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
         }
 
         StartCoroutine("MakeExplosions");

@@ -74,7 +74,7 @@ public class FrogOutcome: ComboPowerOutcome
 		if (mLoopSFX != null)
 		{
 			// Cleared when playback ends so ManagePhaseDone does not stop a finished sound.
-			mLoopSFX.SetPlayingCompleteCallback((AudioObject)=>{
+			mLoopSFX.SetPlayingCompleteCallback((aAudioObject)=>{
 				mLoopSFX = null;
 			});
 		}

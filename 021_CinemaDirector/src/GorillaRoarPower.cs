@@ -51,7 +51,7 @@ public class GorillaRoarPower : Power
         {
             // Clears the handle once the loop sound finishes so ManagePowerDone never stops a
             // finished sound.
-            m_LoopSFX.SetPlayingCompleteCallback((IAudioObject) => { m_LoopSFX = null; });
+            m_LoopSFX.SetPlayingCompleteCallback((aAudioObject) => { m_LoopSFX = null; });
         }
         // Started by name so ManagePowerDone can stop it by the same name.
         StartCoroutine("MakeRoars");

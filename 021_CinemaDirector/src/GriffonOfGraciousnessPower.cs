@@ -31,7 +31,7 @@ public class GriffonOfGraciousnessPower : Power
         m_AuraAudio = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(LOOP_SFX, mCaster.transform, 1.0f, GetDuration() - SOUND_FADE_TIME_OFFSET);
         if (m_AuraAudio != null)
         {
-            m_AuraAudio.SetPlayingCompleteCallback((IAudioObject) => { m_AuraAudio = null; });
+            m_AuraAudio.SetPlayingCompleteCallback((aAudioObject) => { m_AuraAudio = null; });
         }
 
         SpawnFX();
