@@ -32,16 +32,16 @@ public class FeatherBehavior : ComboPowerBehavior
 		// 1 s gives 6 s total.
 		PlayComboFX(m_TypedData.m_FeatherBehaviorFX, base.transform.position, Vector3.zero, m_Duration + m_TypedData.m_FountainFadeoutDuration, m_Duration);
 		// Only enemies already inside the radius at activation are hit; later arrivals are not.
-		List<CharacterController> list = CombatEnemyUtil.FindEnemiesInRange(base.transform.position, m_TypedData.m_FountainRadius);
-		for (int i = 0; i < list.Count; i++)
+		List<CharacterController> enemiesInRange = CombatEnemyUtil.FindEnemiesInRange(base.transform.position, m_TypedData.m_FountainRadius);
+		for (int i = 0; i < enemiesInRange.Count; i++)
 		{
-			list[i].ReceiveHit(m_HitData);
+			enemiesInRange[i].ReceiveHit(m_HitData);
 		}
-		CameraFlashController component = CombatManager.Instance.GetCamera.GetComponent<CameraFlashController>();
+		CameraFlashController flash = CombatManager.Instance.GetCamera.GetComponent<CameraFlashController>();
 		// The flash is skipped when the camera has no CameraFlashController.
-		if ((bool)component)
+		if ((bool)flash)
 		{
-			component.WhiteFlash();
+			flash.WhiteFlash();
 		}
 	}
 

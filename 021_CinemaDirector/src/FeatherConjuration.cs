@@ -133,10 +133,10 @@ public class FeatherConjuration : ComboPowerConjuration
 				// Recorded enemies may have been destroyed since, so null entries are skipped.
 				if (!(m_AsleepEnemies[i] == null))
 				{
-					StunnedEffect component = m_AsleepEnemies[i].GetComponent<StunnedEffect>();
-					if (component != null)
+					StunnedEffect stun = m_AsleepEnemies[i].GetComponent<StunnedEffect>();
+					if (stun != null)
 					{
-						component.EndEffect();
+						stun.EndEffect();
 					}
 				}
 			}

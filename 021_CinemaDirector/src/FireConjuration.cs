@@ -43,15 +43,15 @@ public class FireConjuration : ComboPowerConjuration
 	/// </summary>
 	protected override void CoroutineUpdate()
 	{
-		CharacterController[] array = CombatEnemyUtil.GetEnemyAliveListExcept(m_EnemyList).ToArray();
-		for (int i = 0; i < array.Length; i++)
+		CharacterController[] newEnemies = CombatEnemyUtil.GetEnemyAliveListExcept(m_EnemyList).ToArray();
+		for (int i = 0; i < newEnemies.Length; i++)
 		{
-			if (!(array[i] == null) && !array[i].IsDead())
+			if (!(newEnemies[i] == null) && !newEnemies[i].IsDead())
 			{
-				m_EnemyList.Add(array[i]);
+				m_EnemyList.Add(newEnemies[i]);
 				// An enemy is recorded even when AddStatusEffect returns null, so it is not tried
 				// again.
-				MagnetEffect magnetEffect = array[i].AddStatusEffect<MagnetEffect>(EPowerColor.NONE, false);
+				MagnetEffect magnetEffect = newEnemies[i].AddStatusEffect<MagnetEffect>(EPowerColor.NONE, false);
 				if (magnetEffect != null)
 				{
 					MagnetEffectData aData = new MagnetEffectData

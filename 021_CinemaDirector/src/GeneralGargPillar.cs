@@ -98,17 +98,17 @@ public class GeneralGargPillar : RockPillar
 		}
 		// While inactive, only the latest enemy to enter is remembered; earlier ones are
 		// overwritten.
-		EnemyController component = aOther.gameObject.GetComponent<EnemyController>();
-		if (component)
+		EnemyController enemy = aOther.gameObject.GetComponent<EnemyController>();
+		if (enemy)
 		{
-			this.m_PendingEnemy = component;
+			this.m_PendingEnemy = enemy;
 		}
 	}
 
 	protected void OnTriggerExitDelegate(Collider aOther, int aId)
 	{
-		EnemyController component = aOther.gameObject.GetComponent<EnemyController>();
-		if (component && this.m_PendingEnemy == component)
+		EnemyController enemy = aOther.gameObject.GetComponent<EnemyController>();
+		if (enemy && this.m_PendingEnemy == enemy)
 		{
 			this.m_PendingEnemy = null;
 		}
