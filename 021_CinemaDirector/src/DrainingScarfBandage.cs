@@ -109,8 +109,8 @@ public class DrainingScarfBandage : MonoBehaviour, IPoolableObject
         // A bandage that reached its point without hitting dissolves right away.
         if (!m_HasHit)
         {
-            PlayingFX temp = GetComponent<PlayingFX>();
-            if (temp != null) temp.Stop();
+            PlayingFX playingFX = GetComponent<PlayingFX>();
+            if (playingFX != null) playingFX.Stop();
             if (m_Renderer != null) StartCoroutine(FadeMesh());
         }
 
@@ -225,11 +225,11 @@ public class DrainingScarfBandage : MonoBehaviour, IPoolableObject
             m_HealFXGO = null;
         }
 
-        PlayingFX temp = GetComponent<PlayingFX>();
-        if (temp != null)
+        PlayingFX playingFX = GetComponent<PlayingFX>();
+        if (playingFX != null)
         {
-            temp.AddToPool();
-            temp = null;
+            playingFX.AddToPool();
+            playingFX = null;
         }
 
         m_FXList.Remove(m_BandageFX);
@@ -240,9 +240,9 @@ public class DrainingScarfBandage : MonoBehaviour, IPoolableObject
     private IEnumerator FadeAfterTime()
     {
         yield return new WaitForSeconds(m_DmgDuration-m_FadeTime);
-        PlayingFX temp = GetComponent<PlayingFX>();
+        PlayingFX playingFX = GetComponent<PlayingFX>();
 
-        if (temp != null) temp.Stop();
+        if (playingFX != null) playingFX.Stop();
         if (m_HealFXGO != null) m_HealFXGO.Stop();
         if (m_Renderer != null) StartCoroutine(FadeMesh());
     }

@@ -78,8 +78,8 @@ public class FlameWreckPower : Power
 
     private void SetFireDamageStatus()
     {
-        DamageDealtModifier temp = mCaster.AddStatusEffect<DamageDealtModifier>(mPowerData.PowerColor);
-        if (temp != null)
+        DamageDealtModifier damageModifier = mCaster.AddStatusEffect<DamageDealtModifier>(mPowerData.PowerColor);
+        if (damageModifier != null)
         {
             DamageDealtModifierEffectData data = new DamageDealtModifierEffectData();
             data.m_Duration = GetDuration();
@@ -92,7 +92,7 @@ public class FlameWreckPower : Power
             data.m_PowerColor = mPowerData.PowerColor;
             data.m_PowerElement = mPowerData.m_PowerElement;
 
-            temp.Init(data);
+            damageModifier.Init(data);
         }
     }
 

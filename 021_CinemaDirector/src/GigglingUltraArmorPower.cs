@@ -94,12 +94,12 @@ public class GigglingUltraArmorPower : Power
 		// ends instead of being cut off.
 		PlayingFX element = PlayPowerFX(mTypedPowerData.m_ElementFx, tempPos, Vector3.zero, GetDuration() + mTypedPowerData.m_WaitingTimeFadeParticules, GetDuration());
 		
-		GigglingUltraArmorElement data = element.GetComponent<GigglingUltraArmorElement>();
+		GigglingUltraArmorElement armorElement = element.GetComponent<GigglingUltraArmorElement>();
 		
-        data.Init(mTypedPowerData, mCaster.transform);
-        data.StartRevolution();
+        armorElement.Init(mTypedPowerData, mCaster.transform);
+        armorElement.StartRevolution();
             
-		return data;
+		return armorElement;
 	}
 	
 	private void OnCasterReceiveHit(HitData aHitData)

@@ -44,9 +44,9 @@ public class GlobeObject : MonoBehaviour {
 	void OnTriggerEnter(Collider aCol) {
 		if (IsCollisionWithKnight(aCol)) {
 
-			PlayingFX data = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_BeamWideFX, m_Caster.transform.position, Vector3.zero, 0f, "Power", -1f, false, false);
-			data.transform.SetParent(m_Caster.transform);
-			m_DictBeam.Add(aCol, data);
+			PlayingFX beam = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_BeamWideFX, m_Caster.transform.position, Vector3.zero, 0f, "Power", -1f, false, false);
+			beam.transform.SetParent(m_Caster.transform);
+			m_DictBeam.Add(aCol, beam);
 			AddEffect(m_Caster, false);
 
 			aCol.GetComponent<CharacterController>().DeathReached += OnDeathReached;
@@ -70,9 +70,9 @@ public class GlobeObject : MonoBehaviour {
 
 					if(tEnemyController.IsTargetable())
 					{
-						PlayingFX data = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_BeamThinFX, tEnemyController.transform.position, Vector3.zero, 0f, "Power", -1f, false, false);
-						data.transform.SetParent(tEnemyController.transform);
-						m_DictBeam.Add(aCol, data);
+						PlayingFX beam = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_BeamThinFX, tEnemyController.transform.position, Vector3.zero, 0f, "Power", -1f, false, false);
+						beam.transform.SetParent(tEnemyController.transform);
+						m_DictBeam.Add(aCol, beam);
 						aCol.GetComponent<CharacterController>().DeathReached += OnDeathReached;
 					}
 				}
