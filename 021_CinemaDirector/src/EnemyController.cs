@@ -450,8 +450,8 @@ public abstract class EnemyController : CharacterController
             {
                 // Dissolve runs from max (1) to min (-1) over the waiting time; halfway through it
                 // is 0.
-                float lCurrentTime = Mathf.Lerp(m_MaxDissolveValue, m_MinDissolveValue, mStateMachine.StateTimer / GetEnemyData().m_SpawningWaitingTime);
-                SetDissolveValue(lCurrentTime);
+                float lDissolve = Mathf.Lerp(m_MaxDissolveValue, m_MinDissolveValue, mStateMachine.StateTimer / GetEnemyData().m_SpawningWaitingTime);
+                SetDissolveValue(lDissolve);
             }
         }
         else
@@ -497,13 +497,13 @@ public abstract class EnemyController : CharacterController
         if (mStateMachine.StateTimer < GetEnemyData().m_SpawningWaitingTime)
         {
             float lCurrentPos = Mathf.Lerp(m_BurrowDepth, 0f, mStateMachine.StateTimer / GetEnemyData().m_SpawningWaitingTime);
-            float lCurrentTime = Mathf.Lerp(m_MaxDissolveValue, m_MinDissolveValue, mStateMachine.StateTimer / GetEnemyData().m_SpawningWaitingTime);
+            float lDissolve = Mathf.Lerp(m_MaxDissolveValue, m_MinDissolveValue, mStateMachine.StateTimer / GetEnemyData().m_SpawningWaitingTime);
             VisualTransform.localPosition = new Vector3(VisualTransform.localPosition.x, lCurrentPos, VisualTransform.localPosition.z);
             // Spins UNBURROW_ROTATE_SPEED full turns per second (30 × 360° = 10800°/s) while
             // rising.
             VisualTransform.Rotate(Vector3.up, 360f * Time.deltaTime * UNBURROW_ROTATE_SPEED);
 
-            SetDissolveValue(lCurrentTime);
+            SetDissolveValue(lDissolve);
         }
         else
         {
@@ -1270,9 +1270,9 @@ public abstract class EnemyController : CharacterController
 
         // Enemies that drop more than 50 units below the player spawn point are pooled, checked
         // once per second.
-        float KillThreshold = CombatManager.Instance.GetPlayerSpawnPoint().y - 50f;
+        float lKillThreshold = CombatManager.Instance.GetPlayerSpawnPoint().y - 50f;
 
-        while (transform.position.y > KillThreshold)
+        while (transform.position.y > lKillThreshold)
         {
             yield return mWaitForASecond;
         }
@@ -1911,23 +1911,23 @@ public abstract class EnemyController : CharacterController
 
         for (int i = 0; i < lCharacterList.Count; ++i)
         {
-            CharacterController lCharactersInRange = lCharacterList[i];
-            if (lCharactersInRange != null && lCharactersInRange.IsTargetable())
+            CharacterController lCharacter = lCharacterList[i];
+            if (lCharacter != null && lCharacter.IsTargetable())
             {
                 // Only targets that accept the squish effect take damage; the hit uses this
                 // enemy's attack power, not a parameter.
-                SquishedEffect lSquashController = lCharactersInRange.AddStatusEffect<SquishedEffect>(m_PowerColorAffiliation);
-                if (lSquashController != null)
+                SquishedEffect lSquishedEffect = lCharacter.AddStatusEffect<SquishedEffect>(m_PowerColorAffiliation);
+                if (lSquishedEffect != null)
                 {
                     lPound = true;
                     StatusEffectData lStatusEffectData = new StatusEffectData();
                     lStatusEffectData.m_StatusClass = typeof(SquishedEffect);
                     lStatusEffectData.m_Duration = aPoundDuration;
-                    lSquashController.Init(lStatusEffectData);
+                    lSquishedEffect.Init(lStatusEffectData);
 
                     HitData lHitData = new HitData(Damage, this);
                     lHitData.PowerColor = m_PowerColorAffiliation;
-                    lCharactersInRange.ReceiveHit(lHitData);
+                    lCharacter.ReceiveHit(lHitData);
                 }
             }
         }
