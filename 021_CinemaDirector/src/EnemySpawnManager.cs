@@ -141,8 +141,8 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 
 	private bool StartZoneDialog(int aTileIndex) 
 	{
-		EnemyData dialogToPlay = mMissionData.m_CombatZoneConfigList[aTileIndex].GetEnemyWithDialog();
-		if(dialogToPlay == null)
+		EnemyData enemyWithDialog = mMissionData.m_CombatZoneConfigList[aTileIndex].GetEnemyWithDialog();
+		if(enemyWithDialog == null)
 			return false;
 
 		// When the combat manager is exiting no dialog plays and the caller falls through to
@@ -164,10 +164,10 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 		m_DetectAndClosePauseScreenCoroutine = DetectAndClosePauseScreen();
 		StartCoroutine(m_DetectAndClosePauseScreenCoroutine);
 
-		MonoSingleton<CutsceneManager>.Instance.GetCutscenePreloader(dialogToPlay.m_IntroCutscene).PlayCutscene(combatZone.m_Center.position, IntroDialogCutSceneEnded, MonoSingleton<ProgressionManager>.Instance.IsFirstTimeWatching(dialogToPlay.m_IntroCutscene));
+		MonoSingleton<CutsceneManager>.Instance.GetCutscenePreloader(enemyWithDialog.m_IntroCutscene).PlayCutscene(combatZone.m_Center.position, IntroDialogCutSceneEnded, MonoSingleton<ProgressionManager>.Instance.IsFirstTimeWatching(enemyWithDialog.m_IntroCutscene));
 		// First-time state is read above before this marks the cutscene watched; swapping the two
 		// would always pass false.
-		MonoSingleton<ProgressionManager>.Instance.SetCutsceneWatched(dialogToPlay.m_IntroCutscene);
+		MonoSingleton<ProgressionManager>.Instance.SetCutsceneWatched(enemyWithDialog.m_IntroCutscene);
 
 		MonoSingleton<CombatManager>.Instance.SetCharactersVisible(false, false, true);
 
