@@ -230,13 +230,13 @@ public class FXManager : MonoSingleton<FXManager>
 	{
 		if (aPoolGroup == null) return;
 		// Get all poolGroup
-		BasicPool[] btpools = aPoolGroup.GetComponentsInChildren<BasicPool>();
+		BasicPool[] basicPools = aPoolGroup.GetComponentsInChildren<BasicPool>();
 		
-		for (int i = 0; i < btpools.Length; i++)
+		for (int i = 0; i < basicPools.Length; i++)
 		{
 
 			// get all instances
-			GameObject go = btpools[i].gameObject;
+			GameObject go = basicPools[i].gameObject;
 
 			for (int j = 0; j < go.transform.childCount; j++)
 			{
