@@ -672,12 +672,11 @@ public class FortrexController : MonoBehaviour
             // Stuck detection. If the body moves less than MINIMUM_MOVEMENT for more than 5
             // consecutive fixed steps (so 6 steps), the path is dropped. This stops the vehicle
             // pushing forever against something it cannot pass.
-            Vector3 distance = transform.position - lastPosition;
-            if (distance.magnitude < MINIMUM_MOVEMENT)
+            Vector3 movement = transform.position - lastPosition;
+            if (movement.magnitude < MINIMUM_MOVEMENT)
             {
                 counter++;
-                // Matches CANCEL_MOVEMENT_MAX_COUNTER, though the literal is used here.
-                if (counter > 5)
+                if (counter > CANCEL_MOVEMENT_MAX_COUNTER)
                 {
                     this.mWaypointList.Clear();
                     HasReachDestination();
@@ -831,11 +830,11 @@ public class FortrexController : MonoBehaviour
 
     private IEnumerator FadeEffectAfterTime(GameObject aGameObject, float aFadeSpeed = 1f, bool aSetInactiveAfter = false, bool aDynamicFade = false)
     {
-        Renderer[] renderer = aGameObject.GetComponentsInChildren<Renderer>();
+        Renderer[] renderers = aGameObject.GetComponentsInChildren<Renderer>();
         // Blocks EnableControls from restarting movement. Only SpawnFXWithMat clears this flag, so
         // a fade run on its own leaves it set.
         m_InTeleportationSequence = true;
-        if (renderer != null)
+        if (renderers != null)
         {
             FXManager.Instance.StopParticleEmitters(aGameObject, false);
             float dissolve = 0f;
@@ -856,7 +855,7 @@ public class FortrexController : MonoBehaviour
                     currentDissolve -= Time.deltaTime * aFadeSpeed;
                 }
 
-                foreach (Renderer vehicleRenderer in renderer)
+                foreach (Renderer vehicleRenderer in renderers)
                 {
                     foreach (Material material in vehicleRenderer.materials)
                     {
@@ -884,8 +883,8 @@ public class FortrexController : MonoBehaviour
     private IEnumerator SpawnFXWithMat(GameObject aGameObject, float aSpawnSpeed = 1f, bool aDynamicFade = false)
     {
         aGameObject.SetActive(true);
-        Renderer[] renderer = aGameObject.GetComponentsInChildren<Renderer>();
-        if (renderer != null)
+        Renderer[] renderers = aGameObject.GetComponentsInChildren<Renderer>();
+        if (renderers != null)
         {
             float dissolve = 0f;
             // Mirror of the fade. Here values rise toward 1, and the start value only has to be
@@ -902,7 +901,7 @@ public class FortrexController : MonoBehaviour
                     currentDissolve += Time.deltaTime * aSpawnSpeed;
                 }
 
-                foreach (Renderer vehicleRenderer in renderer)
+                foreach (Renderer vehicleRenderer in renderers)
                 {
                     foreach (Material material in vehicleRenderer.materials)
                     {
