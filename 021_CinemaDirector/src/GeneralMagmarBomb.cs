@@ -21,11 +21,11 @@ public class GeneralMagmarBomb : Projectile
 		m_HitData = aHitData;
 		m_SelfHitHitData = aSelfHitHitData;
 		
-		TrajectoryPrediction t = GetComponent<TrajectoryPrediction>();
-		t.enabled = true;
-		t.Init (string.Empty, true);
+		TrajectoryPrediction trajectory = GetComponent<TrajectoryPrediction>();
+		trajectory.enabled = true;
+		trajectory.Init (string.Empty, true);
 
-		GetComponent<Rigidbody>().velocity = t.BallisticVel(aTarget.position, transform.position, 8f);
+		GetComponent<Rigidbody>().velocity = trajectory.BallisticVel(aTarget.position, transform.position, 8f);
 
 		GetComponent<Rigidbody>().AddTorque(new Vector3(Random.Range(0f,100f), Random.Range(0f,100f), Random.Range(0f,100f)));
 
@@ -106,12 +106,12 @@ public class GeneralMagmarBomb : Projectile
 	{
 		Vector3 impactPos = transform.position;
 		impactPos.y += 10f;
-		RaycastHit r;
-		if(Physics.Raycast(impactPos, -Vector3.up, out r, Mathf.Infinity, 1<<10))
+		RaycastHit hit;
+		if(Physics.Raycast(impactPos, -Vector3.up, out hit, Mathf.Infinity, 1<<10))
 		{
 			// Lifts the point 0.05 above the ground hit on layer 10; with no hit it falls back to
 			// y = 0.05.
-			return r.point.y + 0.05f;
+			return hit.point.y + 0.05f;
 		}
 
 		return 0.05f;

@@ -39,8 +39,8 @@ public class GeneralMagmarRockRipperBlade : MonoBehaviour
 
 	void Update ()
 	{
-		float s = m_Speed * Time.deltaTime;
-		m_DistTraveled += s;
+		float step = m_Speed * Time.deltaTime;
+		m_DistTraveled += step;
 
 		m_Rigidbody.velocity = transform.right * m_Speed * m_Dir;
 

@@ -50,11 +50,11 @@ public class GeneralMagmarVehicle_SweepSideways : MonoBehaviour
 			// Parenting keeps the cap effect on the wheel as it turns and moves.
 			m_WarmWheelFx[i].transform.SetParent(m_Wheels[i]);
 
-            CollisionSampler s = m_Wheels[i].GetComponent<CollisionSampler>();
-			s.enabled = true;
+            CollisionSampler sampler = m_Wheels[i].GetComponent<CollisionSampler>();
+			sampler.enabled = true;
             // Every Init adds another handler, so StopAll must run before the next Init or a hit
             // is counted twice.
-            s.OnCollisionStart += OnHit;
+            sampler.OnCollisionStart += OnHit;
         }
     }
 
@@ -87,9 +87,9 @@ public class GeneralMagmarVehicle_SweepSideways : MonoBehaviour
 				// nothing.
 				if(m_WarmWheelFx[i] != null)
 				{
-					CollisionSampler s = m_Wheels[i].GetComponent<CollisionSampler>();
-					s.enabled = false;
-                    s.OnCollisionStart -= OnHit;
+					CollisionSampler sampler = m_Wheels[i].GetComponent<CollisionSampler>();
+					sampler.enabled = false;
+                    sampler.OnCollisionStart -= OnHit;
 
                     m_WarmWheelFx[i].AddToPool();
 					m_WarmWheelFx[i] = null;

@@ -48,10 +48,10 @@ public class GeneralMagmarVehicle_Vortex : MonoBehaviour, IPoolableObject
         m_DelayStunAttack = aDelayStunAttack;
         StartCoroutine(StunAttack());
 
-        ParticleSystem[] s = GetComponentsInChildren<ParticleSystem>();
-        for (int i = 0; i < s.Length; i++)
+        ParticleSystem[] particleSystems = GetComponentsInChildren<ParticleSystem>();
+        for (int i = 0; i < particleSystems.Length; i++)
         {
-            s[i].Stop();
+            particleSystems[i].Stop();
         }
     }
 
@@ -150,10 +150,10 @@ public class GeneralMagmarVehicle_Vortex : MonoBehaviour, IPoolableObject
         // once the vortex dies.
         for (int i = 0; i < m_Knights.Count; i++)
         {
-            MagnetEffect s = m_Knights[i].GetComponent<MagnetEffect>();
-            if (s != null)
+            MagnetEffect magnet = m_Knights[i].GetComponent<MagnetEffect>();
+            if (magnet != null)
             {
-                s.EndEffect();
+                magnet.EndEffect();
             }
         }
 
