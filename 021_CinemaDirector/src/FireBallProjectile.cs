@@ -62,10 +62,10 @@ public class FireBallProjectile : Projectile
 
     private void PlayHitFX()
     {
-        Vector3 t = transform.position;
+        Vector3 impactPosition = transform.position;
         // Lifted 0.3 units so the impact effect does not clip into the ground.
-        t.y += 0.3f;
-        MonoSingleton<FXManager>.Instance.PlayFX(EFX.FIREBALL_IMPACT, t, transform.forward, 1.5f, "CombatSpecific");
+        impactPosition.y += 0.3f;
+        MonoSingleton<FXManager>.Instance.PlayFX(EFX.FIREBALL_IMPACT, impactPosition, transform.forward, 1.5f, "CombatSpecific");
     }
 
     /// <summary>
