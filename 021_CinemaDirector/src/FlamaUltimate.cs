@@ -298,7 +298,7 @@ public class FlamaUltimate : BossController
 		float maxTimeTrigger = -1;
 		// When several actions come due in the same frame, only one is launched: the one with the
 		// largest trigger interval. Because the comparison is >=, a later entry wins a tie.
-		EFLAMA_ULTIMATE_ACTION retunTriggeredAction = EFLAMA_ULTIMATE_ACTION.NONE;
+		EFLAMA_ULTIMATE_ACTION triggeredAction = EFLAMA_ULTIMATE_ACTION.NONE;
 
 		for (int i = 0; i < m_CurrentPhaseActions.Count; ++i)
 		{
@@ -325,7 +325,7 @@ public class FlamaUltimate : BossController
 
 				if (m_CurrentPhaseActions[i].m_TriggerInterval >= maxTimeTrigger)
 				{
-					retunTriggeredAction = actionToLaunch;
+					triggeredAction = actionToLaunch;
 					maxTimeTrigger = m_CurrentPhaseActions[i].m_TriggerInterval;
 				}
 
@@ -341,12 +341,12 @@ public class FlamaUltimate : BossController
 			}
 		}
 
-		if (retunTriggeredAction == EFLAMA_ULTIMATE_ACTION.NONE)
+		if (triggeredAction == EFLAMA_ULTIMATE_ACTION.NONE)
 		{
 			return;
 		}
 
-		m_CurAction = retunTriggeredAction;
+		m_CurAction = triggeredAction;
 		switch (m_CurAction)
 		{
 		case EFLAMA_ULTIMATE_ACTION.FIRE_HAMMER_1:
