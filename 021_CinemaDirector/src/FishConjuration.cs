@@ -40,13 +40,12 @@ public class FishConjuration : ComboPowerConjuration
 		// Template only; each added enemy gets its own copy, so no two enemies share one info
 		// object.
 		CrowdControlledInfo fearCCInfo = new CrowdControlledInfo(FISH_FEAR_CC, typeof(ConfusedBehaviour), ECrowdControlPriority.FEARED, m_PowerData.PowerColor, new object[] { m_TypedData.m_FearDuration, EFX.CONFUSED_ICON });
-        TargetHelper ret = new TargetHelper
+        return new TargetHelper
         {
             OnCharacterAdded = aCharacter => aCharacter.GetCrowdControlled(new CrowdControlledInfo(fearCCInfo)),
             OnCharacterRemoved = aCharacter => aCharacter.ReleaseCrowdControl(FISH_FEAR_CC),
             RefreshTargetRule = () => CombatEnemyUtil.FindEnemiesInRange(transform.position, m_TypedData.m_FearRadius),
         };
-        return ret;
 	}
 
     public override void ManagePhaseDone(bool aIsPhaseCanceled)
