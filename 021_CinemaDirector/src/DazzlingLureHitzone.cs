@@ -62,9 +62,8 @@ public class DazzlingLureHitzone : MonoBehaviour , IPoolableObject
 		//Apply the damage on the next frame because we need the hitbox to be activated...
 		if (OnCollisionDetected != null)
 		{
-			// Enemies are gathered around m_Target within m_HitDistanceNeeded, using layer mask
-			// 65536.
-			OnCollisionDetected(CombatEnemyUtil.GetEnemiesInRange(m_Target.position, m_TypedData.m_HitDistanceNeeded, null, 65536));
+			// Enemies are gathered around m_Target within m_HitDistanceNeeded, using the enemy mask.
+			OnCollisionDetected(CombatEnemyUtil.GetEnemiesInRange(m_Target.position, m_TypedData.m_HitDistanceNeeded, null, Layers.ENEMY));
 		}
 	}
 

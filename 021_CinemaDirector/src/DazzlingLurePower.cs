@@ -126,9 +126,9 @@ public class DazzlingLurePower : Power
         Ray ray = new Ray(spawnPosition + Vector3.up, -Vector3.up);
 
         RaycastHit hit;
-        // Layer mask 1024 selects layer 10 only. If nothing is hit, hit.point stays zero and both
+        // Only the terrain is hit. If nothing is hit, hit.point stays zero and both
         // heights become 0.1.
-        Physics.Raycast(ray, out hit, mTypedPowerData.m_RaycastDistance, 1024);
+        Physics.Raycast(ray, out hit, mTypedPowerData.m_RaycastDistance, Layers.TERRAIN);
 
         // Both points sit 0.1 above the ground hit so they rest just over the surface.
         spawnPosition.y = hit.point.y + 0.1f;

@@ -113,7 +113,7 @@ public class DiscoFrenzyPower : Power {
         while (true) {
             // An empty m_AnchorOrderList throws here.
             aAnchorIndex = aDetectionFloor.m_AnchorOrderList[aOrderListIndex];
-            aIsHitting = Physics.Raycast(aDetectionFloor.m_AnchorList[aAnchorIndex].m_Anchor.position, aDetectionFloor.m_AnchorList[aAnchorIndex].m_Direction, mTypedPowerData.m_RaycastDistance, 1 << 20); // 20 = Border layer
+            aIsHitting = Physics.Raycast(aDetectionFloor.m_AnchorList[aAnchorIndex].m_Anchor.position, aDetectionFloor.m_AnchorList[aAnchorIndex].m_Direction, mTypedPowerData.m_RaycastDistance, 1 << LayerConstants.ARENA_LIMIT);
             if (!aIsHitting) {
                 mRepositionFromCaster += aDetectionFloor.m_AnchorList[aAnchorIndex].m_Reposition;
                 m_ActivateFx.transform.position = mRepositionFromCaster;
@@ -220,7 +220,7 @@ public class DiscoFrenzyPower : Power {
         PlayPowerFX(mTypedPowerData.m_ImpactFx, aImpacter.transform.position, Vector3.forward, mTypedPowerData.m_ImpactFxDuration, -1.0f, false);
         // The confuse radius and the damage radius are queried separately. An enemy between the
         // explosion range and the hit range is confused but not damaged.
-        List<CharacterController> aConfusedCharacter = CombatEnemyUtil.GetEnemiesInRange(aImpacter.transform.position, mTypedPowerData.m_ProjectileHitRange, null, 1 << 16); // 16 = Enemy + Boss layer
+        List<CharacterController> aConfusedCharacter = CombatEnemyUtil.GetEnemiesInRange(aImpacter.transform.position, mTypedPowerData.m_ProjectileHitRange, null, 1 << LayerConstants.ENEMY);
 		int aSize = aConfusedCharacter.Count;
         for (int i = 0; i < aSize; i++) {
             AddConfuseEffect(aConfusedCharacter[i]);
@@ -231,7 +231,7 @@ public class DiscoFrenzyPower : Power {
 
 		MonoSingleton<GameAudioManager>.Instance.Play3DSound(aSize > 0 ? mTypedPowerData.m_HitEnemySfx : mTypedPowerData.m_HitFloorSfx, aImpacter.transform.position);
 
-		aConfusedCharacter = CombatEnemyUtil.GetEnemiesInRange(aImpacter.transform.position, mTypedPowerData.m_ExplosionHitRange, null, 1 << 16); // 16 = Enemy + Boss layer
+		aConfusedCharacter = CombatEnemyUtil.GetEnemiesInRange(aImpacter.transform.position, mTypedPowerData.m_ExplosionHitRange, null, 1 << LayerConstants.ENEMY);
 		// Add hit
 		aSize = aConfusedCharacter.Count;
 		for (int i = 0; i < aSize; i++) {

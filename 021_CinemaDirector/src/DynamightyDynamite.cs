@@ -71,10 +71,9 @@ public class DynamightyDynamite : MonoBehaviour, IPoolableObject
 	#region collision
     void OnTriggerEnter(Collider aCol)
     {
-        // Layer mask test: 1024 is bit 10 and 65536 is bit 16, so only objects on layers 10 or 16
-        // set it off.
-        if (((1 << aCol.gameObject.layer) & 1024) != 0 ||
-            ((1 << aCol.gameObject.layer) & 65536) != 0)
+        // Layer mask test: only objects on the terrain or enemy layers set it off.
+        if (((1 << aCol.gameObject.layer) & Layers.TERRAIN) != 0 ||
+            ((1 << aCol.gameObject.layer) & Layers.ENEMY) != 0)
         {
             // Only small dynamites react to triggers; the big one waits for a physical collision.
             if (m_IsBigDynamite == false)
@@ -92,8 +91,8 @@ public class DynamightyDynamite : MonoBehaviour, IPoolableObject
 	
 	void OnCollisionEnter(Collision aCol)
     {
-        if (((1 << aCol.gameObject.layer) & 1024) != 0 ||
-            ((1 << aCol.gameObject.layer) & 65536) != 0)
+        if (((1 << aCol.gameObject.layer) & Layers.TERRAIN) != 0 ||
+            ((1 << aCol.gameObject.layer) & Layers.ENEMY) != 0)
         {
 			// Damage is dealt before the big dynamite splits, so sub charges spawn after the area
 			// hit.
@@ -138,9 +137,9 @@ public class DynamightyDynamite : MonoBehaviour, IPoolableObject
 		MonoSingleton<AudioManager>.Instance.StopSound("Dynamighty_Fuse");
 		MonoSingleton<AudioManager>.Instance.PlaySound("Power_Dynamighty");
 		
-		// Only colliders on layer 16 (mask 65536) take damage, even though layer 10 also triggers
+		// Only colliders on the enemy layer take damage, even though terrain also triggers
 		// the blast.
-		Collider[] _hitEnemies = Physics.OverlapSphere(transform.position ,m_HitZoneRadius, 65536);
+		Collider[] _hitEnemies = Physics.OverlapSphere(transform.position ,m_HitZoneRadius, Layers.ENEMY);
 
 		// One HitData is shared by every enemy hit in this blast.
 		HitData _hitData           = new HitData(m_FlatBaseDamage, m_Caster, m_PowerData.GenericData.m_PowerElement);

@@ -73,8 +73,7 @@ public class ExplosionBehavior : ComboPowerBehavior
     void OnBombLanding(ExplosionBehaviorBomb aBomb)
     {
         aBomb.OnGroundTouched -= OnBombLanding;
-        // 65536 is the layer mask used to look for enemies in the blast.
-        List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(aBomb.transform.position, m_TypedData.m_ExplosionRange, null, 65536);
+        List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(aBomb.transform.position, m_TypedData.m_ExplosionRange, null, Layers.ENEMY);
 
         // The bomb is pooled before its position is read below. This is fine as long as pooling
         // leaves the transform unchanged.

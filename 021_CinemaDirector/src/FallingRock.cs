@@ -52,8 +52,8 @@ public class FallingRock : MonoBehaviour, IPoolableObject
 
     private void OnTriggerEnter(Collider aCol)
     {
-        // Reacts to objects on layer 10 (bit value 1024) or layer 16 (bit value 65536).
-        if (((1 << aCol.gameObject.layer) & 1024) != 0 || ((1 << aCol.gameObject.layer) & 65536) != 0)
+        // Reacts to objects on the terrain or enemy layers.
+        if (((1 << aCol.gameObject.layer) & Layers.TERRAIN) != 0 || ((1 << aCol.gameObject.layer) & Layers.ENEMY) != 0)
         {
             // Freezing the body and disabling the collider stop it from moving or triggering again
             // before it explodes.

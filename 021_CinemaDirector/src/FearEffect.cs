@@ -103,9 +103,8 @@ public class FearEffect : CrowdControlEffect {
 			Ray ray = new Ray(targetPos, Vector3.down);
 
 			RaycastHit hit;
-			// 1024 is a layer mask with only bit 10 set, so only colliders on layer 10 count as
-			// ground.
-			if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1024)) {
+			// Only colliders on the terrain layer count as ground.
+			if (Physics.Raycast(ray, out hit, Mathf.Infinity, Layers.TERRAIN)) {
 				calculateNewValue = false;
 
 				return hit.point;

@@ -68,8 +68,7 @@ public class FireOutcome : ComboPowerOutcome
 
 	private void CreateExplosion(Vector3 aPosition, float aRadius)
 	{
-		// The 65536 value is passed through as given to GetEnemiesInRange.
-		List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(aPosition, aRadius, null, 65536);
+		List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(aPosition, aRadius, null, Layers.ENEMY);
 		for (int i = 0; i < enemiesInRange.Count; i++)
 		{
 			if (!(enemiesInRange[i] == null))

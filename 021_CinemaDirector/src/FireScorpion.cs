@@ -247,9 +247,9 @@ public class FireScorpion : RotatingEnemy
 		// DoT
 		Ray lRay = new Ray(m_BeamFX.transform.position, m_BeamFX.transform.forward * 10f);
 		RaycastHit[] hits;
-		// Mask 32768 is layer 15; the ray stops at BEAM_DISTANCE, as the direction length does not
-		// matter.
-		hits = Physics.RaycastAll(lRay, BEAM_DISTANCE, 32768);
+		// Only the player layer is hit; the ray stops at BEAM_DISTANCE, as the direction length
+		// does not matter.
+		hits = Physics.RaycastAll(lRay, BEAM_DISTANCE, Layers.PLAYER);
 
 		HitData lHitData = new HitData(m_BeamDamage, this, null);
 		lHitData.HitStrength = EHitStrength.MEDIUM;

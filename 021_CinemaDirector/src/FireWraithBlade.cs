@@ -80,13 +80,13 @@ public class FireWraithBlade : MonoBehaviour
     {
         // Touching layer 10, the same mask Explode raycasts for ground, freezes the blade and
         // starts the countdown.
-        if ((1 << aCol.gameObject.layer & (1 << 10)) != 0)
+        if ((1 << aCol.gameObject.layer & (1 << LayerConstants.GROUND)) != 0)
         {
             m_Rigidbody.constraints = RigidbodyConstraints.FreezeAll;
         }
 
         // Layer 16 is hit when the thrower is an ally, layer 15 otherwise.
-        int characterLayer = m_Thrower.IsAlly() ? (1 << 16) : (1 << 15);
+        int characterLayer = m_Thrower.IsAlly() ? (1 << LayerConstants.ENEMY) : (1 << LayerConstants.KNIGHT);
 
         if (!m_HasHit && ((1 << aCol.gameObject.layer) & characterLayer) != 0)
         {
@@ -141,14 +141,14 @@ public class FireWraithBlade : MonoBehaviour
     {
         MonoSingleton<GameAudioManager>.Instance.Play2DSound("FireWraith_Explosion_SFX");
         Vector3 explosionFXPos = transform.position;
-        int enemyHostileLayer = (1 << 15);
+        int enemyHostileLayer = (1 << LayerConstants.KNIGHT);
 
         RaycastHit hit;
         // Starts one unit above the blade so the downward ray still finds ground when the blade is
         // resting on it.
         Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
 
-        if (Physics.Raycast(ray, out hit, float.PositiveInfinity, (1 << 10)))
+        if (Physics.Raycast(ray, out hit, float.PositiveInfinity, (1 << LayerConstants.GROUND)))
         {
             explosionFXPos = hit.point;
         }
@@ -158,7 +158,7 @@ public class FireWraithBlade : MonoBehaviour
 
         if (m_Thrower.IsAlly())
         {
-            enemyHostileLayer = (1 << 16);
+            enemyHostileLayer = (1 << LayerConstants.ENEMY);
         }
 
         List<CharacterController> targets = CombatEnemyUtil.GetCharactersInRange(explosionFXPos, m_ExplosionRadius, enemyHostileLayer);

@@ -85,8 +85,8 @@ public class FirestarterBloblin : PoundingBloblin {
         // sunk in it.
         Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
         RaycastHit hit = new RaycastHit();
-        // Layer mask 1024 is bit 10; without a hit, no pillar and no sound are produced.
-        if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1024))
+        // Without a hit on the terrain, no pillar and no sound are produced.
+        if(Physics.Raycast(ray, out hit, float.PositiveInfinity, Layers.TERRAIN))
         {
             Vector3 pos = hit.point;
            

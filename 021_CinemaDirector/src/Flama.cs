@@ -182,9 +182,9 @@ public class Flama : BossController {
 		// of its side-to-side sweep.
 		m_InitialPos.z = m_ZoneCenter.z - m_FlamaData.m_ZOffset;
 		RaycastHit hitInfo;
-		// The mask 1024 is layer 10 alone. The ray starts one unit up so it can hit the ground
+		// The ray starts one unit up so it can hit the ground
 		// directly under Flama, and the hit sets the movement height.
-		if(Physics.Raycast(transform.position + Vector3.up, -Vector3.up, out hitInfo, float.PositiveInfinity,1024)) {
+		if(Physics.Raycast(transform.position + Vector3.up, -Vector3.up, out hitInfo, float.PositiveInfinity,Layers.TERRAIN)) {
 			m_InitialPos.y = hitInfo.point.y;
 		}
 		gameObject.transform.rotation = new Quaternion(0,0,0,0);
@@ -364,12 +364,12 @@ public class Flama : BossController {
 		// layer 20 within 30 units, and enemies appear at 90% of that distance from the centre.
 		if(m_Target.transform.position.x < m_ZoneCenter.x) {
 			Ray xRay = new Ray(m_ZoneCenter + Vector3.up, -Vector3.right);
-			int layerMask = 1 << 20;
+			int layerMask = 1 << LayerConstants.ARENA_LIMIT;
 			Physics.Raycast(xRay, out hitInfo, 30, layerMask);
 		}
 		else {
 			Ray xRay = new Ray(m_ZoneCenter + Vector3.up, Vector3.right);
-			int layerMask = 1 << 20;
+			int layerMask = 1 << LayerConstants.ARENA_LIMIT;
 			Physics.Raycast(xRay, out hitInfo, 30, layerMask);
 		}
 		xDist = hitInfo.point.x - m_ZoneCenter.x;

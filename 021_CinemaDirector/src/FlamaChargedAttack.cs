@@ -48,9 +48,9 @@ public class FlamaChargedAttack : DirectProjectile
 	{
 		GameObject impactObject = MonoSingleton<FXManager>.Instance.PlayFX(m_ImpactRData, base.transform.position, Vector3.forward, 2f, "CombatSpecific", -1f, false, false).gameObject;
 		MonoSingleton<AudioManager>.Instance.PlaySound("Flama_LaserBeamBallHit_SFX", impactObject.transform, 1f, 0f, 0f);
-		// Only colliders on layer mask 32768 are gathered, and only those with a KnightController
+		// Only colliders on the player layer are gathered, and only those with a KnightController
 		// are damaged.
-		Collider[] hitColliders = Physics.OverlapSphere(base.transform.position, m_AOERadius, 32768);
+		Collider[] hitColliders = Physics.OverlapSphere(base.transform.position, m_AOERadius, Layers.PLAYER);
 		for (int i = 0; i < hitColliders.Length; i++)
 		{
 			KnightController knight = hitColliders[i].GetComponent<KnightController>();

@@ -77,9 +77,9 @@ public class FlamaFiretrap : Projectile
 	{
 		RaycastHit raycastHit;
 		Ray ray = new Ray(base.transform.position + Vector3.up, -Vector3.up);
-		// Casts downward from one unit above to find ground on layer 1024; if no ground is found,
+		// Casts downward from one unit above to find the terrain; if no ground is found,
 		// no trap is created.
-		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, 1024))
+		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, Layers.TERRAIN))
 		{
 			// A duration of 0 is passed, so the trap lasts until FlamaFireTrapImpact ends it.
 			m_FireTrap = MonoSingleton<FXManager>.Instance.PlayFX(m_TrapRData, raycastHit.point, Vector3.forward, 0f, "CombatSpecific", -1f, false, false);

@@ -478,7 +478,7 @@ public class FlamaUltimate : BossController
 		Ray r = new Ray(transform.position + Vector3.up * 1, -Vector3.up);
 		RaycastHit info;
 		// Only layer 10 is hit. If nothing is hit, the boss's own position is used as ground.
-		if (Physics.Raycast(r, out info, float.PositiveInfinity, 1 << 10))
+		if (Physics.Raycast(r, out info, float.PositiveInfinity, 1 << LayerConstants.GROUND))
 		{
 			groundPos = info.point;
 		}
@@ -579,7 +579,7 @@ public class FlamaUltimate : BossController
 		// Only layer 20 is tested. m_IceDragonCheckNewDirection latches the direction while the
 		// ray is clear, so a hit that lasts several frames reverses the direction only once and
 		// does not flip it on every frame.
-		if (Physics.Raycast(ray, out hit, m_FlamaData.m_IceDragonRayCastDistance, 1 << 20))
+		if (Physics.Raycast(ray, out hit, m_FlamaData.m_IceDragonRayCastDistance, 1 << LayerConstants.ARENA_LIMIT))
 		{
 			m_IceDragonDirection = !m_IceDragonCheckNewDirection;
 		}

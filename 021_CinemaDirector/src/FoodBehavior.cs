@@ -52,8 +52,7 @@ public class FoodBehavior : ComboPowerBehavior
 
 		PlayComboFX(mData.m_GreenGenBurstFX, mCauldronPosition, Vector3.zero, m_Duration, m_Duration - 1f);
 
-		// 65536 is a mask value handed to the enemy query as it stands.
-		List<CharacterController> mEnemies = CombatEnemyUtil.GetEnemiesInRange(mCauldronPosition, mData.m_ExplosionRange, null, 65536);
+		List<CharacterController> mEnemies = CombatEnemyUtil.GetEnemiesInRange(mCauldronPosition, mData.m_ExplosionRange, null, Layers.ENEMY);
 
 		for (int i = 0; i < mEnemies.Count; i++)
 		{

@@ -58,7 +58,7 @@ public class ForbiddenGPIAcid : ForbiddenGPI
         lAcid.Shoot(CombatEnemyUtil.GetRandomPositionAround(m_SpawnPointFX[lRand], 6.0f, 3.0f, 0.7f), m_SpawnPointFX[lRand].position, 2.0f);
 
         // The projectile collides only with layer 10.
-        lAcid.GetComponent<CollisionSampler>().m_LayerMask = 1 << 10;
+        lAcid.GetComponent<CollisionSampler>().m_LayerMask = 1 << LayerConstants.GROUND;
     }
 
     private ForbiddenGPIAcidData TypedData

@@ -108,7 +108,7 @@ public class FreeCamCheatsPanel : CheatSectionPanel
 
 	public void TeleportHero()
 	{
-		int layerMask = 1 << 10; // => environment
+		int layerMask = 1 << LayerConstants.GROUND; // => environment
 
 		RaycastHit hit;
 		// Casts from the screen centre of the input camera and moves the hero and the fortrex to

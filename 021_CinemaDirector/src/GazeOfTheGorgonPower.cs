@@ -151,7 +151,7 @@ public class GazeOfTheGorgonPower : Power
         this.m_Hitzone.Init();
 
         // Masks to layer 16 only.
-        this.m_Hitzone.m_CollisionSampler.GetCollisions(1 << 16);
+        this.m_Hitzone.m_CollisionSampler.GetCollisions(1 << LayerConstants.ENEMY);
     }
 
     private void OnCollisionStart(GameObject a_Enemy)

@@ -141,7 +141,7 @@ public class GeneralMagmarVehicle_DragonBreath : MonoBehaviour
 			if (m_CurrentDelay > m_DamageDelay)
 			{
 				// Only objects on layer 15 are queried.
-				int layers = 1 << 15;
+				int layers = 1 << LayerConstants.KNIGHT;
 				m_CurrentDelay = 0.0f;
 				List<GameObject> suggestedTargets = m_CollisionSampler.GetCollisions(layers); 
 				foreach (GameObject potentialTargetGO in suggestedTargets)

@@ -62,7 +62,7 @@ public class GeneralMagmarBomb : Projectile
 
 		// Overlap only checks physics layer 15; the knight takes m_HitData and is knocked away
 		// from the blast centre, while the boss takes m_SelfHitHitData.
-		Collider[] cols = Physics.OverlapSphere(transform.position, m_Data.m_Radius, 1<<15);
+		Collider[] cols = Physics.OverlapSphere(transform.position, m_Data.m_Radius, 1<<LayerConstants.KNIGHT);
 		for(int i = 0; i < cols.Length; i++)
 		{
 			KnightController kCon = cols[i].GetComponent<KnightController>();
@@ -107,7 +107,7 @@ public class GeneralMagmarBomb : Projectile
 		Vector3 impactPos = transform.position;
 		impactPos.y += 10f;
 		RaycastHit hit;
-		if(Physics.Raycast(impactPos, -Vector3.up, out hit, Mathf.Infinity, 1<<10))
+		if(Physics.Raycast(impactPos, -Vector3.up, out hit, Mathf.Infinity, 1<<LayerConstants.GROUND))
 		{
 			// Lifts the point 0.05 above the ground hit on layer 10; with no hit it falls back to
 			// y = 0.05.

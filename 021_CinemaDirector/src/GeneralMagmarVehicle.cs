@@ -964,7 +964,7 @@ public class GeneralMagmarVehicle : BossController
 
         // Casts up to 60 units, against layer 20 only. The destination is 10 units past the hit
         // point, in the travel direction.
-        if (Physics.Raycast (lRay, out lHitInfo, 60.0f, 1 << 20))
+        if (Physics.Raycast (lRay, out lHitInfo, 60.0f, 1 << LayerConstants.ARENA_LIMIT))
             return lHitInfo.point + OUT_OF_SCREEN_OFFSET * lRayDirection;
 
         // Fallback example: right-hand travel gives the centre x + 5 * 6 = 30 units, keeping the
@@ -988,7 +988,7 @@ public class GeneralMagmarVehicle : BossController
 
         // The 10-unit offset is applied against the ray direction, so the result lies inside the
         // hit point, back toward the centre.
-        if (Physics.Raycast(lRay, out lHitInfo, 30.0f, 1 << 20))
+        if (Physics.Raycast(lRay, out lHitInfo, 30.0f, 1 << LayerConstants.ARENA_LIMIT))
             return lHitInfo.point + OUT_OF_SCREEN_OFFSET * -lRayDirection;
 
         // Fallback example: 5 * 2 = 10 units from the top-row centre, on the vehicle's side.

@@ -107,11 +107,11 @@ public class GenericFXStoneProjectile : Projectile
             MonoSingleton<GameAudioManager>.Instance.Play3DSound(m_Sound_RockHit, transform.position, 0, 500);
         }
 
-        // Casts down from one unit above the stone against layer mask 1024 so the explosion FX
+        // Casts down from one unit above the stone against the terrain mask so the explosion FX
         // sits on the surface below; with no hit, no FX plays.
         Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
         RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1024))
+        if (Physics.Raycast(ray, out hit, Mathf.Infinity, Layers.TERRAIN))
         {
             Vector3 effectPos = hit.point;
             MonoSingleton<FXManager>.Instance.PlayFX(m_ExplosionData, effectPos, Vector3.forward, 1.5f);

@@ -174,11 +174,11 @@ public class GlobeObject : MonoBehaviour {
 	private bool IsCollisionWithEnemy(Collider aCol) {
 		// Layer 16 is treated as enemies and layer 15 as the knight; changing project layers
 		// breaks both checks.
-		return ((1 << aCol.gameObject.layer) & (1 << 16)) != 0;
+		return ((1 << aCol.gameObject.layer) & (1 << LayerConstants.ENEMY)) != 0;
 	}
 
 	private bool IsCollisionWithKnight(Collider aCol) {
-		return ((1 << aCol.gameObject.layer) & (1 << 15)) != 0;
+		return ((1 << aCol.gameObject.layer) & (1 << LayerConstants.KNIGHT)) != 0;
 	}
 
 	/// <summary>
