@@ -475,12 +475,12 @@ public class FlamaUltimate : BossController
 		// Ground
 		Vector3 forward = VisualTransform.transform.forward;
 		Vector3 groundPos = transform.position;
-		Ray r = new Ray(transform.position + Vector3.up * 1, -Vector3.up);
-		RaycastHit info;
+		Ray ray = new Ray(transform.position + Vector3.up * 1, -Vector3.up);
+		RaycastHit hit;
 		// Only layer 10 is hit. If nothing is hit, the boss's own position is used as ground.
-		if (Physics.Raycast(r, out info, float.PositiveInfinity, 1 << LayerConstants.GROUND))
+		if (Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << LayerConstants.GROUND))
 		{
-			groundPos = info.point;
+			groundPos = hit.point;
 		}
 
 		CreateFireHammerLine(groundPos, forward, m_FlamaData.m_HammerLineDist, m_FlamaData.m_HammerLineSpacing);
