@@ -134,8 +134,7 @@ public class DamageTrail : MonoBehaviour, IPoolableObject
         m_DamageZones.Add(playingFXparticle);
 
         // The first zone's collider radius sets the drop spacing for the whole trail.
-        var sp = playingFXparticle.GetComponent<SphereCollider>();
-        float radius = sp.radius;
+        float radius = playingFXparticle.GetComponent<SphereCollider>().radius;
         m_SpawnDistanceCollider = radius * radius + .5f;
 
         m_EffectZone = playingFXparticle.GetComponent<EffectZone>();
