@@ -25,17 +25,17 @@ public class FleeBehaviour : CrowdControledBehaviour
 		base.OnEnter(aParams);
 
 		// aParams[0] must be a FleeParams.
-		FleeParams p = aParams[0] as FleeParams;
+		FleeParams fleeParams = aParams[0] as FleeParams;
 
-		m_Target = p.m_CasterGO;
-		m_FleeCurrentTimer = p.m_Duration;
-		m_FleeRange = p.m_FleeRange;
+		m_Target = fleeParams.m_CasterGO;
+		m_FleeCurrentTimer = fleeParams.m_Duration;
+		m_FleeRange = fleeParams.m_FleeRange;
 
-		BelmeZa.RData trail = p.m_TrailFX;
+		BelmeZa.RData trail = fleeParams.m_TrailFX;
 
-		if (!string.IsNullOrEmpty(p.m_SFX))
+		if (!string.IsNullOrEmpty(fleeParams.m_SFX))
 		{
-			m_SFX = p.m_SFX;
+			m_SFX = fleeParams.m_SFX;
 		}
 
 		if (!BelmeZa.RData.IsNullOrEmpty(trail))
@@ -43,9 +43,9 @@ public class FleeBehaviour : CrowdControledBehaviour
 			m_TrailFX = MonoSingleton<FXManager>.Instance.PlayFX(trail, m_Character.VisualReference.HitFXParent.position,
 			Vector3.zero, m_FleeCurrentTimer, "Power", m_FleeCurrentTimer, false, false);
 
-			m_TrailFX.transform.SetParent(p.m_TrailParent != null ? p.m_TrailParent : m_Character.transform);
+			m_TrailFX.transform.SetParent(fleeParams.m_TrailParent != null ? fleeParams.m_TrailParent : m_Character.transform);
 
-			m_TrailFX.SetFxColor(p.m_TrailColors != null ? p.m_TrailColors : null);
+			m_TrailFX.SetFxColor(fleeParams.m_TrailColors != null ? fleeParams.m_TrailColors : null);
 		}
 
 		if (!string.IsNullOrEmpty(m_SFX))

@@ -204,11 +204,11 @@ public class GeneralMagmarVehicle_DriveBy : MonoBehaviour
 	    {
 		    // Effects from other sources are ignored; only spikes this component launched are
 		    // taken out.
-		    VehicleSpike sp = m_Spikes.Find(x => x.m_Fx == aFx);
-		    if (sp != null)
+		    VehicleSpike spike = m_Spikes.Find(x => x.m_Fx == aFx);
+		    if (spike != null)
 		    {
-			    sp.m_Fx.OnAddedToPool -= AddedToPool;
-			    m_Spikes.Remove(sp);					    
+			    spike.m_Fx.OnAddedToPool -= AddedToPool;
+			    m_Spikes.Remove(spike);					    
 		    }		    
 	    }
     }

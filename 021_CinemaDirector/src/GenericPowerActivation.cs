@@ -194,9 +194,9 @@ public abstract class GenericPowerActivation : MonoBehaviour
 			renders[i].gameObject.layer = aLayer;
 		}
 
-		KnightVisualController kc = m_Caster.GetComponent<KnightVisualController>();
-		if(kc)
-			kc.ChangeGemLayer(aLayer);
+		KnightVisualController visualController = m_Caster.GetComponent<KnightVisualController>();
+		if(visualController)
+			visualController.ChangeGemLayer(aLayer);
 
 	}
 

@@ -38,8 +38,8 @@ public class GuardDogPower : Power
 
         // The FX lives for the power duration plus the particle fade time, so the dog house can
         // fade out after the power ends.
-        FXReference fX = PlayPowerFX( m_TypedPowerData.m_DogHouseFX, m_SpawnPoint, Vector3.zero, GetDuration() + m_TypedPowerData.m_WaitingTimeFadeParticules, GetDuration(), false).GetComponent<FXReference>();
-        m_DogHouseAnimator = fX.GetSpecificChild(0).GetComponent<Animator>();
+        FXReference dogHouseFX = PlayPowerFX( m_TypedPowerData.m_DogHouseFX, m_SpawnPoint, Vector3.zero, GetDuration() + m_TypedPowerData.m_WaitingTimeFadeParticules, GetDuration(), false).GetComponent<FXReference>();
+        m_DogHouseAnimator = dogHouseFX.GetSpecificChild(0).GetComponent<Animator>();
 
         // The loop sound handle is kept so the bark coroutine can duck its volume and the power
         // end can stop it.
@@ -49,7 +49,7 @@ public class GuardDogPower : Power
         m_FleeParams.m_Duration = m_TypedPowerData.m_FearDuration;
         m_FleeParams.m_Icon = EFX.FEAR_ICON;
         m_FleeParams.m_PoolName = "Power";
-        m_FleeParams.m_CasterGO = fX.gameObject;
+        m_FleeParams.m_CasterGO = dogHouseFX.gameObject;
         m_FleeParams.m_FleeRange = m_TypedPowerData.m_FearFleeDistance;
         StartCoroutine("ActivateGuard");
     }
