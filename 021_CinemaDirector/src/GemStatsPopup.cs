@@ -62,9 +62,9 @@ public class GemStatsPopup : UIScreen
 		}
 	}
 
-	public string GetBonusString(int aData)
+	public string GetBonusString(int aBonus)
 	{
-		return string.Format(BONUS_FORMAT, aData);
+		return string.Format(BONUS_FORMAT, aBonus);
 	}
 
 	/// <summary>
