@@ -295,9 +295,9 @@ public class EffectZone : MonoBehaviour
         {
             // The character receives a copy, while the original is stored for release by ID on
             // exit.
-            CrowdControlledInfo lTemp = new CrowdControlledInfo(aCrowdControl.ID, aCrowdControl.BehaviourType, aCrowdControl.Priority, aCrowdControl.PowerColor, aCrowdControl.Params);
+            CrowdControlledInfo lCopy = new CrowdControlledInfo(aCrowdControl.ID, aCrowdControl.BehaviourType, aCrowdControl.Priority, aCrowdControl.PowerColor, aCrowdControl.Params);
 
-            aCharacter.GetCrowdControlled(lTemp);
+            aCharacter.GetCrowdControlled(lCopy);
 
             if (!this.mCrowdControlByGameCharacter.ContainsKey(aCharacter))
                 this.mCrowdControlByGameCharacter[aCharacter] = new List<CrowdControlledInfo>();

@@ -173,11 +173,11 @@ public class GeneralMagmarVehicle : BossController
         // Moves the centre to the z = -13 row. Entry, sweep and exit paths all run along this row.
         m_TopCombatCenter.z = -13.0f;
 
-        Collider GeneralMagmarVehicleCollider = GetComponent<BoxCollider> ();
+        Collider lCollider = GetComponent<BoxCollider> ();
         // The camera's left and right combat colliders and the arena-limit layer would otherwise
         // stop the vehicle at the screen edge. It has to drive fully off screen and back in.
-        Physics.IgnoreCollision (MonoSingleton<CombatManager> .Instance.GetCombatCamera.m_LeftCombatCollider.GetComponentInChildren<Collider> (), GeneralMagmarVehicleCollider, true);
-        Physics.IgnoreCollision (MonoSingleton<CombatManager> .Instance.GetCombatCamera.m_RightCombatCollider.GetComponentInChildren<Collider> (), GeneralMagmarVehicleCollider, true);
+        Physics.IgnoreCollision (MonoSingleton<CombatManager> .Instance.GetCombatCamera.m_LeftCombatCollider.GetComponentInChildren<Collider> (), lCollider, true);
+        Physics.IgnoreCollision (MonoSingleton<CombatManager> .Instance.GetCombatCamera.m_RightCombatCollider.GetComponentInChildren<Collider> (), lCollider, true);
         Physics.IgnoreLayerCollision (LayerConstants.ENEMY, LayerConstants.ARENA_LIMIT, true);
 
         base.OnExitSpawning();
