@@ -54,7 +54,7 @@ public class FireConjuration : ComboPowerConjuration
 				MagnetEffect magnetEffect = newEnemies[i].AddStatusEffect<MagnetEffect>(EPowerColor.NONE, false);
 				if (magnetEffect != null)
 				{
-					MagnetEffectData aData = new MagnetEffectData
+					MagnetEffectData magnetData = new MagnetEffectData
 					{
 						m_Force = m_TypedData.m_MagnetForce,
 						m_Magnet = m_GlowFx.transform,
@@ -63,7 +63,7 @@ public class FireConjuration : ComboPowerConjuration
 						m_PowerColor = m_PowerData.PowerColor,
 						m_PowerElement = m_PowerData.m_PowerElement
 					};
-					magnetEffect.Init(aData);
+					magnetEffect.Init(magnetData);
 					m_MagnetEffectList.Add(magnetEffect);
 				}
 			}

@@ -29,14 +29,14 @@ public class FlamaShield : MonoBehaviour, IPoolableObject
 	private void SetEffectZone()
 	{
 		// The shield's zone applies damage over time every 0.5 s.
-		HitData aHitData = new HitData(m_Damage, m_Thrower);
-		DamageOverTimeData aStatusData = new DamageOverTimeData
+		HitData hitData = new HitData(m_Damage, m_Thrower);
+		DamageOverTimeData statusData = new DamageOverTimeData
 		{
 			HitFrequency = 0.5f,
-			m_HitData = aHitData,
+			m_HitData = hitData,
 			m_StatusClass = typeof(DamageOverTimeEffect)
 		};
-		GetComponent<EffectZone>().AddStatus(aStatusData);
+		GetComponent<EffectZone>().AddStatus(statusData);
 	}
 	
 	public void Kill()
