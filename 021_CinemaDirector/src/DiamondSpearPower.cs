@@ -122,11 +122,11 @@ public class DiamondSpearPower : Power
 	/// </summary>
 	private void OnCollisionStart(GameObject aEnemy)
    	{
-      	CharacterController mCharacter = aEnemy.GetComponent<CharacterController>();
-      	if (mCharacter != null && mCharacter.IsTargetable()) 
+      	CharacterController character = aEnemy.GetComponent<CharacterController>();
+      	if (character != null && character.IsTargetable()) 
       	{
-         	PlayPowerFX(m_TypedPowerData.m_KnightImpactFX, mCharacter.Position, Vector3.zero, IMPACT_DURATION);
-         	mCharacter.ReceiveHit(m_HitData);
+         	PlayPowerFX(m_TypedPowerData.m_KnightImpactFX, character.Position, Vector3.zero, IMPACT_DURATION);
+         	character.ReceiveHit(m_HitData);
          	AddHealEffect(mCaster);
       	}
    	}

@@ -104,8 +104,8 @@ public class DiscoFrenzyPower : Power {
         DiscoFrenzyDetectionFloor aDetectionFloor = m_ActivateFx.GetComponent<DiscoFrenzyDetectionFloor>();
         
         // Reposition all the range
-        Vector3 mRepositionFromCaster = mCaster.transform.position;
-        m_ActivateFx.transform.position = mRepositionFromCaster;
+        Vector3 aRepositionFromCaster = mCaster.transform.position;
+        m_ActivateFx.transform.position = aRepositionFromCaster;
         bool aIsHitting;
         int aOrderListIndex = 0;
         int aAnchorIndex = 0;
@@ -115,8 +115,8 @@ public class DiscoFrenzyPower : Power {
             aAnchorIndex = aDetectionFloor.m_AnchorOrderList[aOrderListIndex];
             aIsHitting = Physics.Raycast(aDetectionFloor.m_AnchorList[aAnchorIndex].m_Anchor.position, aDetectionFloor.m_AnchorList[aAnchorIndex].m_Direction, mTypedPowerData.m_RaycastDistance, 1 << LayerConstants.ARENA_LIMIT);
             if (!aIsHitting) {
-                mRepositionFromCaster += aDetectionFloor.m_AnchorList[aAnchorIndex].m_Reposition;
-                m_ActivateFx.transform.position = mRepositionFromCaster;
+                aRepositionFromCaster += aDetectionFloor.m_AnchorList[aAnchorIndex].m_Reposition;
+                m_ActivateFx.transform.position = aRepositionFromCaster;
             }
             else if(++aOrderListIndex >= aDetectionFloor.m_AnchorOrderList.Length) {
                 break;
@@ -128,7 +128,7 @@ public class DiscoFrenzyPower : Power {
             }
         }
       
-        m_ActivateFx.transform.position = mRepositionFromCaster;
+        m_ActivateFx.transform.position = aRepositionFromCaster;
 
         // Default position
         CreateDefaultPosition();

@@ -52,15 +52,15 @@ public class FoodBehavior : ComboPowerBehavior
 
 		PlayComboFX(mData.m_GreenGenBurstFX, mCauldronPosition, Vector3.zero, m_Duration, m_Duration - 1f);
 
-		List<CharacterController> mEnemies = CombatEnemyUtil.GetEnemiesInRange(mCauldronPosition, mData.m_ExplosionRange, null, Layers.ENEMY);
+		List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(mCauldronPosition, mData.m_ExplosionRange, null, Layers.ENEMY);
 
-		for (int i = 0; i < mEnemies.Count; i++)
+		for (int i = 0; i < enemies.Count; i++)
 		{
-			mEnemies[i].ReceiveHit(mHitData);
+			enemies[i].ReceiveHit(mHitData);
 			// An enemy standing exactly at the cauldron gives a zero vector, and normalized then
 			// yields zero, so it gets no push.
-			Vector3 knockbackDir = mEnemies[i].Position - mCauldronPosition;
-			mEnemies[i].KnockBack(knockbackDir.normalized, mData.m_KnockbackStrength);
+			Vector3 knockbackDir = enemies[i].Position - mCauldronPosition;
+			enemies[i].KnockBack(knockbackDir.normalized, mData.m_KnockbackStrength);
 		}
 	}
 

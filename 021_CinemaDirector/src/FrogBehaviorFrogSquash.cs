@@ -176,7 +176,7 @@ public class FrogBehaviorFrogSquash : UnityBehaviour, IPoolableObject
 
 	void AddShakeAndCrackFX()
 	{
-		Vector3 mPosition = new Vector3()
+		Vector3 lPosition = new Vector3()
 		{
 			x = mBody.transform.position.x,
 			y = GROUND_OFFSET,
@@ -185,7 +185,7 @@ public class FrogBehaviorFrogSquash : UnityBehaviour, IPoolableObject
 
 		MonoSingleton<FXManager>.Instance.PlayFX(
 			mData.m_SmashFX,
-			mPosition,
+			lPosition,
 			Vector3.zero,
 			mData.m_CrackDuration,
 			"Power");
@@ -230,19 +230,19 @@ public class FrogBehaviorFrogSquash : UnityBehaviour, IPoolableObject
 	{
 		AddShakeAndCrackFX();
 
-		List<CharacterController> mCharacters = CombatEnemyUtil.GetEnemiesInRange(
+		List<CharacterController> lCharacters = CombatEnemyUtil.GetEnemiesInRange(
 			mBody.transform.position, 
 			mData.m_ImpactRadius);
 		
-		for(int i = 0; i < mCharacters.Count;i++)
+		for(int i = 0; i < lCharacters.Count;i++)
 		{
-			CharacterController lCharacter = mCharacters[i];
+			CharacterController lCharacter = lCharacters[i];
 
 			lCharacter.ReceiveHit(mJumpImpact);
 			AddSquashEffect(lCharacter);
 		}
-		mCharacters.Clear();
-		mCharacters = null;
+		lCharacters.Clear();
+		lCharacters = null;
 	}
 
 	/// <summary>

@@ -60,14 +60,14 @@ public class GazeOfTheGorgonPower : Power
 
     private IEnumerator WaitAuraFx()
     {
-        float m_Time = 0f;
+        float time = 0f;
 
         // The caster stays invincible with input disabled until the hitzone exists.
         this.IsCasterLocked(true);
 
-        while(m_Time < m_TypedPowerData.m_AuraFxDelay)
+        while(time < m_TypedPowerData.m_AuraFxDelay)
         {            
-            m_Time += Time.deltaTime;
+            time += Time.deltaTime;
             yield return 0;
         }
 
@@ -78,20 +78,20 @@ public class GazeOfTheGorgonPower : Power
         casterAnimator.SetTrigger(GazeOfTheGorgonPower.START_POWER_TRIGGER);
         casterAnimator.SetTrigger(GazeOfTheGorgonPower.POWER_SHIELD_SHOOT_TRIGGER);
 
-        m_Time = 0f;
+        time = 0f;
 
-        while(m_Time < m_TypedPowerData.m_ShieldCreationDelay)
+        while(time < m_TypedPowerData.m_ShieldCreationDelay)
         {
-            m_Time += Time.deltaTime;
+            time += Time.deltaTime;
             yield return 0;
         }
         this.InitShieldFx();
 
-        m_Time = 0f;
+        time = 0f;
 
-        while(m_Time < m_TypedPowerData.m_HitzoneCreationDelay)
+        while(time < m_TypedPowerData.m_HitzoneCreationDelay)
         {
-            m_Time += Time.deltaTime;
+            time += Time.deltaTime;
             yield return 0;
         }
         this.InitHitzone();

@@ -39,7 +39,7 @@ public class GiantGrowthPower : Power
         m_InitialWeaponMatColor = mCaster.KnightVisualRef.WeaponPart.GetComponent<SkinnedMeshRenderer>().materials[0].color;
 
         AudioManager.Instance.PlaySound("Power_GiantGrowth", 1.0f, 0.0f, 0.0f);
-        var m_GiantGrowthEffect = this.mCaster.AddStatusEffect<GiantGrowthEffect>(this.mPowerData.PowerColor, true);
+        var growthEffect = this.mCaster.AddStatusEffect<GiantGrowthEffect>(this.mPowerData.PowerColor, true);
         PlayingFX fx = base.PlayPowerFX(mTypedPowerData.m_GrowthFX, this.mCaster.transform.position, Vector3.zero, 1.0f, -1f, false);
         fx.SetParent(this.mCaster.transform);
 
@@ -47,7 +47,7 @@ public class GiantGrowthPower : Power
 
         // Skips all scaling and glow if the status effect could not be added, but the hit
         // resistance stays raised until the power ends.
-        if(m_GiantGrowthEffect != null)
+        if(growthEffect != null)
         {
             GiantGrowthEffectData data = new GiantGrowthEffectData();
 
@@ -67,7 +67,7 @@ public class GiantGrowthPower : Power
             data.m_PowerColor = this.mPowerData.PowerColor;
             data.m_PowerElement = this.mPowerData.m_PowerElement;
 
-            m_GiantGrowthEffect.Init(data);
+            growthEffect.Init(data);
 
             this.mCaster.AddGlowEffect(false, GetDuration(), GetGlowColor());
 
@@ -79,49 +79,49 @@ public class GiantGrowthPower : Power
 
     private void AdjustKnightFullGlowColor()
     {
-        Material m_MatHelmet = this.mCaster.KnightVisualRef.m_HelmetPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material m_MatChest = this.mCaster.KnightVisualRef.ChestPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material m_MatBase = this.mCaster.KnightVisualRef.m_BasePart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material m_MatWeapon = this.mCaster.KnightVisualRef.WeaponPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatHelmet = this.mCaster.KnightVisualRef.m_HelmetPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatChest = this.mCaster.KnightVisualRef.ChestPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatBase = this.mCaster.KnightVisualRef.m_BasePart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatWeapon = this.mCaster.KnightVisualRef.WeaponPart.GetComponent<SkinnedMeshRenderer>().materials[0];
 
-        m_MatHelmet.SetFloat("_FullGlow",mTypedPowerData.m_fullGlow);
-        m_MatChest.SetFloat("_FullGlow",mTypedPowerData.m_fullGlow);
-        m_MatBase.SetFloat("_FullGlow",mTypedPowerData.m_fullGlow);
-        m_MatWeapon.SetColor("_GlowColor",GetGlowColor());
-        m_MatWeapon.SetFloat("_FullGlow",mTypedPowerData.m_fullGlow);
+        tMatHelmet.SetFloat("_FullGlow",mTypedPowerData.m_fullGlow);
+        tMatChest.SetFloat("_FullGlow",mTypedPowerData.m_fullGlow);
+        tMatBase.SetFloat("_FullGlow",mTypedPowerData.m_fullGlow);
+        tMatWeapon.SetColor("_GlowColor",GetGlowColor());
+        tMatWeapon.SetFloat("_FullGlow",mTypedPowerData.m_fullGlow);
     }
 
     private void PowerGlowShield(Color aColor)
     {
-        Material m_MatShield = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material m_MatShieldPanel = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[1];
+        Material tMatShield = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatShieldPanel = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[1];
 
         Color tCol = aColor;
         // Alpha is set after copying so the caller's color is left unchanged.
         tCol.a = mTypedPowerData.m_SheildAlpha/255;
-        m_MatShield.SetColor("_Color",tCol);
-        m_MatShieldPanel.SetColor("_Color",tCol);
+        tMatShield.SetColor("_Color",tCol);
+        tMatShieldPanel.SetColor("_Color",tCol);
     }
 
     private void StopGlow()
     {
-        Material m_MatShield = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material m_MatShieldPanel = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[1];
-        Material m_MatHelmet = this.mCaster.KnightVisualRef.m_HelmetPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material m_MatChest = this.mCaster.KnightVisualRef.ChestPart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material m_MatBase = this.mCaster.KnightVisualRef.m_BasePart.GetComponent<SkinnedMeshRenderer>().materials[0];
-        Material m_MatWeapon = this.mCaster.KnightVisualRef.WeaponPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatShield = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatShieldPanel = this.mCaster.KnightVisualRef.m_ShieldPart.GetComponent<SkinnedMeshRenderer>().materials[1];
+        Material tMatHelmet = this.mCaster.KnightVisualRef.m_HelmetPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatChest = this.mCaster.KnightVisualRef.ChestPart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatBase = this.mCaster.KnightVisualRef.m_BasePart.GetComponent<SkinnedMeshRenderer>().materials[0];
+        Material tMatWeapon = this.mCaster.KnightVisualRef.WeaponPart.GetComponent<SkinnedMeshRenderer>().materials[0];
 
         // Alpha is forced back to fully opaque, whatever the captured color held.
         Color tNewCol = m_InitialShieldMatColor;
         tNewCol.a = 1.0f;
-        m_MatShield.SetColor("_Color", tNewCol);
-        m_MatShieldPanel.SetColor("_Color", tNewCol);
-        m_MatHelmet.SetFloat("_FullGlow",0);
-        m_MatChest.SetFloat("_FullGlow",0);
-        m_MatBase.SetFloat("_FullGlow",0);
-        m_MatWeapon.SetFloat("_FullGlow",0);
-        m_MatWeapon.SetColor("_GlowColor",m_InitialWeaponMatColor);
+        tMatShield.SetColor("_Color", tNewCol);
+        tMatShieldPanel.SetColor("_Color", tNewCol);
+        tMatHelmet.SetFloat("_FullGlow",0);
+        tMatChest.SetFloat("_FullGlow",0);
+        tMatBase.SetFloat("_FullGlow",0);
+        tMatWeapon.SetFloat("_FullGlow",0);
+        tMatWeapon.SetColor("_GlowColor",m_InitialWeaponMatColor);
     }
 
     private Color GetGlowColor()
