@@ -46,13 +46,13 @@ public class FoodConjuration : ComboPowerConjuration
 		AttractEnemies(mImpactPoint, aPowerData.PowerColor);
 	}
 
-	void AttractEnemies(Transform mImpactPoint, EPowerColor powerColor)
+	void AttractEnemies(Transform aImpactPoint, EPowerColor aPowerColor)
 	{
 		// The caster's physics stays off for the whole phase, and ManagePhaseDone turns it back
 		// on.
 		m_Caster.DisablePhysics(true, true, true);	
 		
-		List<CharacterController> enemies = CombatEnemyUtil.FindEnemiesInRange(mImpactPoint.position, mData.m_AttractionRange);
+		List<CharacterController> enemies = CombatEnemyUtil.FindEnemiesInRange(aImpactPoint.position, mData.m_AttractionRange);
 
 		for (int i = 0; i < enemies.Count; i++)
 		{
@@ -63,7 +63,7 @@ public class FoodConjuration : ComboPowerConjuration
 			trailFXRef.ChildFx.GetComponent<FXStartColor>().SetColor(mData.m_MechCastColorArray);
 			trail.transform.SetParent(enemies[i].transform);
 			
-			PullEffect pullEffect = enemies[i].AddStatusEffect<PullEffect>(powerColor);
+			PullEffect pullEffect = enemies[i].AddStatusEffect<PullEffect>(aPowerColor);
 			// AddStatusEffect may return nothing, so enemies that cannot take the pull are still
 			// knocked up but are not pulled.
 			if (pullEffect)
