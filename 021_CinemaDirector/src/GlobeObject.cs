@@ -187,16 +187,16 @@ public class GlobeObject : MonoBehaviour {
 	/// </summary>
 	public void ClearAll() {
 		foreach (KeyValuePair<Collider, PlayingFX> item in m_DictBeam) {
-			BurnEffect aEffect = item.Key.gameObject.GetComponent<BurnEffect>();
-			if(aEffect != null) {
-				aEffect.EndEffect();
+			BurnEffect burnEffect = item.Key.gameObject.GetComponent<BurnEffect>();
+			if(burnEffect != null) {
+				burnEffect.EndEffect();
 			}
 
-			PlayingFX clone = item.Value.gameObject.GetComponent<PlayingFX>();
-			if( clone != null )
+			PlayingFX beam = item.Value.gameObject.GetComponent<PlayingFX>();
+			if( beam != null )
 			{
-				clone.AddToPool();
-				clone = null;
+				beam.AddToPool();
+				beam = null;
 			}
 
 			item.Key.GetComponent<CharacterController>().DeathReached -= OnDeathReached;
