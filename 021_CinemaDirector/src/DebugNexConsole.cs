@@ -50,7 +50,7 @@ public class DebugNexConsole : UIScreen
 		RefreshSectionNameDisplay();
 		StartCoroutine(WaitAndActivateConsoleText());
 		// Forces the console camera to draw above other screen cameras.
-		m_ScreenCameras[0].depth = 200f;
+		m_ScreenCameras[0].depth = CAMERA_FORCED_DEPTH;
 	}
 
 	protected void OnDestroy()

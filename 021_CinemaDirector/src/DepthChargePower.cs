@@ -164,7 +164,7 @@ public class DepthChargePower : Power
 			timer += Time.deltaTime;
 			// The visual sinks 8 units over m_DiggingDuration. With a 0.5 s duration it is 4 units
 			// down at 0.25 s. Lerp clamps t at 1, so the last frame cannot overshoot.
-			mCaster.VisualTransform.localPosition = Vector3.Lerp(initialPos, initialPos - Vector3.up * 8f, timer / mTypedPowerData.m_DiggingDuration);
+			mCaster.VisualTransform.localPosition = Vector3.Lerp(initialPos, initialPos - Vector3.up * DIGGING_DEPTH, timer / mTypedPowerData.m_DiggingDuration);
 			// m_SpinningSpeed is in turns per second: a speed of 2 gives 720 degrees per second.
 			mCaster.transform.Rotate(Vector3.up, 360f * Time.deltaTime * mTypedPowerData.m_SpinningSpeed);
 			yield return null;

@@ -102,7 +102,7 @@ public class FallenHeroPower : Power
         Transform _KnightTransform = mCaster.gameObject.transform;
 
         PlayingFX _DespawnFX = MonoSingleton<FXManager>.Instance
-            .PlayFX(EFX.KNIGHT_SWITCH_OUT, mCaster.transform.position, Vector3.zero, 2f, "CombatGeneric", FADE_TIME);
+            .PlayFX(EFX.KNIGHT_SWITCH_OUT, mCaster.transform.position, Vector3.zero, FX_LIFETIME, "CombatGeneric", FADE_TIME);
         _DespawnFX.SetParent(mCaster.transform);
 
         FXStartColor _FXStartColor = _DespawnFX.GetComponent<FXStartColor>();
@@ -112,7 +112,7 @@ public class FallenHeroPower : Power
         }
 
         PlayingFX _DespawnHitFX = MonoSingleton<FXManager>.Instance
-            .PlayFX(mCaster.GetKnightData().m_SwitchKnightImpactFX, mCaster.transform.position, Vector3.zero, 2f, "CombatSpecific", FADE_TIME);
+            .PlayFX(mCaster.GetKnightData().m_SwitchKnightImpactFX, mCaster.transform.position, Vector3.zero, FX_LIFETIME, "CombatSpecific", FADE_TIME);
         _DespawnHitFX.SetParent(mCaster.transform);
 
         _FXStartColor = _DespawnFX.GetComponent<FXStartColor>();
@@ -180,7 +180,7 @@ public class FallenHeroPower : Power
         Transform _KnightTransform = mCaster.gameObject.transform;
 
         PlayingFX _SpawnFX = MonoSingleton<FXManager>.Instance
-            .PlayFX(mCaster.GetKnightData().m_SwitchKnightFX, mCaster.Position, Vector3.zero, 2f, "CombatSpecific", FADE_TIME);
+            .PlayFX(mCaster.GetKnightData().m_SwitchKnightFX, mCaster.Position, Vector3.zero, FX_LIFETIME, "CombatSpecific", FADE_TIME);
         FXStartColor _FXStartColor = _SpawnFX.GetComponent<FXStartColor>();
         if (_FXStartColor != null)
         {
@@ -188,7 +188,7 @@ public class FallenHeroPower : Power
         }
 
         PlayingFX _SpawnHitFX = MonoSingleton<FXManager>.Instance
-            .PlayFX(mCaster.GetKnightData().m_SwitchKnightImpactFX, mCaster.Position, Vector3.zero, 2f, "CombatSpecific", FADE_TIME);
+            .PlayFX(mCaster.GetKnightData().m_SwitchKnightImpactFX, mCaster.Position, Vector3.zero, FX_LIFETIME, "CombatSpecific", FADE_TIME);
         _SpawnHitFX.SetParent(mCaster.transform);
 
         _FXStartColor = _SpawnFX.GetComponent<FXStartColor>();

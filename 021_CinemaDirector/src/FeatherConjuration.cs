@@ -160,7 +160,7 @@ public class FeatherConjuration : ComboPowerConjuration
 
 	private CrowdControlledInfo GenerateVortexCCInfo()
 	{
-		return new CrowdControlledInfo("FEATHER_VORTEX_CC", typeof(TwisterSpinBehavior), ECrowdControlPriority.TRAPPED_IN_TORNADO, m_PowerData.PowerColor, new TwisterSpinBehavior.Params(m_TypedData.m_VortexParameters)
+		return new CrowdControlledInfo(VORTEX_CC, typeof(TwisterSpinBehavior), ECrowdControlPriority.TRAPPED_IN_TORNADO, m_PowerData.PowerColor, new TwisterSpinBehavior.Params(m_TypedData.m_VortexParameters)
 		{
 			m_SpinCenter = m_FeatherVortexTransform,
 			GetSpinRemainingTime = GetVortexRemainingTime
@@ -179,7 +179,7 @@ public class FeatherConjuration : ComboPowerConjuration
 
 	private void RemoveVortexCC(CharacterController aCharacter)
 	{
-		aCharacter.ReleaseCrowdControl("FEATHER_VORTEX_CC");
+		aCharacter.ReleaseCrowdControl(VORTEX_CC);
 	}
 
 	/// <summary>
@@ -205,7 +205,7 @@ public class FeatherConjuration : ComboPowerConjuration
 
 	private CrowdControlledInfo GeneratePullCCInfo()
 	{
-		return new CrowdControlledInfo("FEATHER_PULL_CC", typeof(DraggedBehavior), ECrowdControlPriority.MAGNETIZED, m_PowerData.PowerColor, new DraggedBehavior.Params(m_TypedData.m_DragParameters)
+		return new CrowdControlledInfo(PULL_CC, typeof(DraggedBehavior), ECrowdControlPriority.MAGNETIZED, m_PowerData.PowerColor, new DraggedBehavior.Params(m_TypedData.m_DragParameters)
 		{
 			m_DragSource = m_FeatherVortexTransform,
 			GetDragRemainingTime = GetVortexRemainingTime
@@ -219,7 +219,7 @@ public class FeatherConjuration : ComboPowerConjuration
 
 	private void RemovePullCC(CharacterController aCharacter)
 	{
-		aCharacter.ReleaseCrowdControl("FEATHER_PULL_CC");
+		aCharacter.ReleaseCrowdControl(PULL_CC);
 	}
 
 	/// <summary>

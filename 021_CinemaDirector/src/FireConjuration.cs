@@ -75,7 +75,7 @@ public class FireConjuration : ComboPowerConjuration
 	/// </summary>
 	private IEnumerator DelayCallLoopingGlow()
 	{
-		yield return new WaitForSeconds(1.5f);
+		yield return new WaitForSeconds(LOOP_DELAY);
 		m_ShieldGlowFX = PlayComboFX(m_TypedData.m_ShieldLoop, m_Caster.transform.position + m_Caster.VisualReference.m_VisualParent.forward * 3f, Vector3.zero, PowerUtil.CONJURATION_DURATION, PowerUtil.CONJURATION_DURATION - 1.5f);
 	}
 

@@ -74,7 +74,7 @@ public class FlamaLaserBeam : MonoBehaviour, IPoolableObject
 	{
 		float dist = 0f;
 		// The tip travels 4 units (LINE_LENGTH) at the beam speed, and the line is then hidden.
-		while (dist < 4f)
+		while (dist < LINE_LENGTH)
 		{
 			float delta = m_BeamSpeed * Time.deltaTime;
 			m_Tip.transform.position += delta * base.transform.forward;

@@ -63,7 +63,7 @@ public class FlamaUltimateHammerBomb : Projectile
             timer -= Time.deltaTime;
             yield return null;
         }
-        m_ExplosionFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BombFX, transform.position, Vector3.forward, 2f, "CombatSpecific");
+        m_ExplosionFX = MonoSingleton<FXManager>.Instance.PlayFX(m_BombFX, transform.position, Vector3.forward, EXPLOSION_DURATION, "CombatSpecific");
         FlamaUltimateHammerBombImpact impact = m_ExplosionFX.GetComponent<FlamaUltimateHammerBombImpact>();
         impact.Init(m_Thrower, m_Damage);
         MonoSingleton<AudioManager>.Instance.PlaySound("FlamaUltimate_HammerBombExplosion_SFX", m_ExplosionFX.transform);

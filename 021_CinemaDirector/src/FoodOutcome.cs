@@ -75,7 +75,7 @@ public class FoodOutcome : ComboPowerOutcome
 			// Spawn points land between the min and max distance around the caster, and each one
 			// is then snapped inside the arena collider.
 			Vector3 randLoc = CombatEnemyUtil.GetRandomPositionAround(m_Caster.transform, mData.m_MaxVegeSpawnDistance, mData.m_MinVegeSpawnDistance, 0.7f);
-			PlayingFX Vege = BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX( mData.m_VegeFX, randLoc, Vector3.zero, mData.m_VegeDuration, "Power", mData.m_VegeDuration - 1f);
+			PlayingFX Vege = BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX( mData.m_VegeFX, randLoc, Vector3.zero, mData.m_VegeDuration, "Power", mData.m_VegeDuration - VEGE_DESPAWN_TIME);
 			Vege.transform.position = BelmeZa.MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject( Vege.Collider, Vege.transform.position, 0.0f );
 			RandomizeDisplayedVege(Vege);
 			FoodOutcomeProduce vege = Vege.GetComponent<FoodOutcomeProduce>();

@@ -39,7 +39,7 @@ public class FoodOutcomeProduce : UnityBehaviour, IPoolableObject
 	{
 		// The crack effect begins fading one second before its duration ends, e.g. a 2 second
 		// crack fades over its last second.
-		MonoSingleton<FXManager>.Instance.PlayFX(mData.m_CrackFX, transform.position, Vector3.zero, mData.m_CrackDuration, "Power", mData.m_CrackDuration-1);
+		MonoSingleton<FXManager>.Instance.PlayFX(mData.m_CrackFX, transform.position, Vector3.zero, mData.m_CrackDuration, "Power", mData.m_CrackDuration-DEFAULT_FADE_TIME);
 	}
 
 	void OnPickUp(GameObject aMech)

@@ -549,8 +549,8 @@ public class FortrexController : MonoBehaviour
         // Order matters. The next vehicle starts dissolving in before the current one fades out.
         // The reference is swapped only after both coroutines have captured their objects. When
         // both are the Fortrex, the same object gets both effects.
-        this.SpawnVehiculeWithDissolve(this.m_NextVehicule.gameObject, 2f, true);
-        this.FadeVehicule(this.m_CurrentVehicule.gameObject, true, 2f, true);
+        this.SpawnVehiculeWithDissolve(this.m_NextVehicule.gameObject, SPEED_FADE, true);
+        this.FadeVehicule(this.m_CurrentVehicule.gameObject, true, SPEED_FADE, true);
         this.m_CurrentVehicule = this.m_NextVehicule;
         this.m_Rigidbody.velocity = Vector3.zero;
     }

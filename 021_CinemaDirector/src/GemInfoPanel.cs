@@ -148,7 +148,7 @@ public class GemInfoPanel : SnapingScrollListItem
 		UpdateColor(true);
 		if (m_Animator.isInitialized)
 		{
-			m_Animator.SetTrigger("AlreadyCrafted");
+			m_Animator.SetTrigger(ALREADY_CRAFTED_ANIM);
 		}
 	}
 
@@ -157,7 +157,7 @@ public class GemInfoPanel : SnapingScrollListItem
 		UpdateColor(false);
 		if (m_Animator.isInitialized)
 		{
-			m_Animator.SetTrigger("NotCraftable");
+			m_Animator.SetTrigger(NOT_CRAFTABLE_ANIM);
 		}
 	}
 
@@ -166,7 +166,7 @@ public class GemInfoPanel : SnapingScrollListItem
 		UpdateColor(true);
 		if (m_Animator.isInitialized)
 		{
-			m_Animator.SetTrigger("Reset");
+			m_Animator.SetTrigger(IDLE_ANIM);
 		}
 	}
 

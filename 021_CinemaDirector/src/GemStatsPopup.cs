@@ -81,11 +81,11 @@ public class GemStatsPopup : UIScreen
 
 	private IEnumerator DelayBonusVisual()
 	{
-		yield return new WaitForSeconds(0.5f);
+		yield return new WaitForSeconds(DELAY_BONUS_TIME);
 		for (int i = 0; i < m_PowerStatsBonus.Length; i++)
 		{
 			// Bonus labels below 1 stay hidden once the delay ends.
-			bool active = m_FamilyBonus[i] >= 1;
+			bool active = m_FamilyBonus[i] >= MINIMUM_BONUS_VALUE;
 			m_PowerStatsBonus[i].gameObject.SetActive(active);
 		}
 	}
