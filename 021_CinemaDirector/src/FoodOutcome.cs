@@ -75,12 +75,12 @@ public class FoodOutcome : ComboPowerOutcome
 			// Spawn points land between the min and max distance around the caster, and each one
 			// is then snapped inside the arena collider.
 			Vector3 randLoc = CombatEnemyUtil.GetRandomPositionAround(m_Caster.transform, mData.m_MaxVegeSpawnDistance, mData.m_MinVegeSpawnDistance, 0.7f);
-			PlayingFX Vege = BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX( mData.m_VegeFX, randLoc, Vector3.zero, mData.m_VegeDuration, "Power", mData.m_VegeDuration - VEGE_DESPAWN_TIME);
-			Vege.transform.position = BelmeZa.MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject( Vege.Collider, Vege.transform.position, 0.0f );
-			RandomizeDisplayedVege(Vege);
-			FoodOutcomeProduce vege = Vege.GetComponent<FoodOutcomeProduce>();
-			vege.Init( mData, mPowerData, mBoostHealData, mData.m_ProduceLifeTime);
-			BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(FOOD_GROW_SFX, Vege.transform);
+			PlayingFX vegeFX = BelmeZa.MonoSingleton<FXManager>.Instance.PlayFX( mData.m_VegeFX, randLoc, Vector3.zero, mData.m_VegeDuration, "Power", mData.m_VegeDuration - VEGE_DESPAWN_TIME);
+			vegeFX.transform.position = BelmeZa.MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject( vegeFX.Collider, vegeFX.transform.position, 0.0f );
+			RandomizeDisplayedVege(vegeFX);
+			FoodOutcomeProduce produce = vegeFX.GetComponent<FoodOutcomeProduce>();
+			produce.Init( mData, mPowerData, mBoostHealData, mData.m_ProduceLifeTime);
+			BelmeZa.MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(FOOD_GROW_SFX, vegeFX.transform);
 			yield return new WaitForSeconds(mData.m_VegeSpawnDelay);
 		}
 	}
