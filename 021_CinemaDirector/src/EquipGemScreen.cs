@@ -138,17 +138,17 @@ public class EquipGemScreen : UIScreen
 		// still inside its container.
 		SetKnightPartsVisibleInMech(false);
 
-		MechVisualReference refit = m_Mech.gameObject.GetComponent<MechVisualReference>();
+		MechVisualReference mechVisualRef = m_Mech.gameObject.GetComponent<MechVisualReference>();
 		m_LeftSlot.gameObject.SetActive(true);
 		m_RightSlot.gameObject.SetActive(true);
 		
 		// Index 0 of m_GemParent is the left gem socket and index 1 the right one.
-		m_LeftSlot.transform.parent         = refit.m_GemParent[0].transform;
+		m_LeftSlot.transform.parent         = mechVisualRef.m_GemParent[0].transform;
 		m_LeftSlot.transform.localPosition  = Vector3.zero;
 		m_LeftSlot.transform.localRotation  = Quaternion.identity;
 		m_LeftSlot.transform.localScale     = Vector3.one;
 
-		m_RightSlot.transform.parent        = refit.m_GemParent[1].transform;
+		m_RightSlot.transform.parent        = mechVisualRef.m_GemParent[1].transform;
 		m_RightSlot.transform.localRotation = Quaternion.identity;
 		m_RightSlot.transform.localPosition = Vector3.zero;
 		m_RightSlot.transform.localScale    = Vector3.one;
@@ -189,26 +189,26 @@ public class EquipGemScreen : UIScreen
 		m_Mech.gameObject.GetComponent<Rigidbody>().useGravity = aVisible;
 		m_Mech.gameObject.GetComponent<MechController>().SetPaused(!aVisible);
 
-		MechVisualReference refit = m_Mech.gameObject.GetComponent<MechVisualReference>();
-		refit.m_HelmetPart.gameObject.SetActive(aVisible);
-		refit.m_ShoulderTopPart.gameObject.SetActive(aVisible);
-		refit.m_LeftGemCap.gameObject.SetActive(aVisible);
-		refit.m_RightGemCap.gameObject.SetActive(aVisible);
-		refit.m_WeaponPart.gameObject.SetActive(aVisible);
-		refit.m_ShieldPart.gameObject.SetActive(aVisible);
-		refit.m_Power1ShieldPart.gameObject.SetActive(aVisible);
-		refit.m_Power2ShieldPart.gameObject.SetActive(aVisible);
-		refit.m_Power3ShieldPart.gameObject.SetActive(aVisible);
+		MechVisualReference mechVisualRef = m_Mech.gameObject.GetComponent<MechVisualReference>();
+		mechVisualRef.m_HelmetPart.gameObject.SetActive(aVisible);
+		mechVisualRef.m_ShoulderTopPart.gameObject.SetActive(aVisible);
+		mechVisualRef.m_LeftGemCap.gameObject.SetActive(aVisible);
+		mechVisualRef.m_RightGemCap.gameObject.SetActive(aVisible);
+		mechVisualRef.m_WeaponPart.gameObject.SetActive(aVisible);
+		mechVisualRef.m_ShieldPart.gameObject.SetActive(aVisible);
+		mechVisualRef.m_Power1ShieldPart.gameObject.SetActive(aVisible);
+		mechVisualRef.m_Power2ShieldPart.gameObject.SetActive(aVisible);
+		mechVisualRef.m_Power3ShieldPart.gameObject.SetActive(aVisible);
 		ShowAxlVisualReference(aVisible);
 	}
 
 	private void ShowAxlVisualReference(bool aShow)
 	{
-		var refit = m_Mech.gameObject.GetComponent<MechVisualReference>();
-		if(refit is AxlMechVisualReference)
+		var mechVisualRef = m_Mech.gameObject.GetComponent<MechVisualReference>();
+		if(mechVisualRef is AxlMechVisualReference)
 		{
-			(refit as AxlMechVisualReference).m_AxlBasePart.gameObject.SetActive(aShow);
-			(refit as AxlMechVisualReference).m_AxlChestPart.gameObject.SetActive(aShow);
+			(mechVisualRef as AxlMechVisualReference).m_AxlBasePart.gameObject.SetActive(aShow);
+			(mechVisualRef as AxlMechVisualReference).m_AxlChestPart.gameObject.SetActive(aShow);
 		}
 	}
 
