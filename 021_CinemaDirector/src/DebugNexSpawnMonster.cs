@@ -70,8 +70,8 @@ public class DebugNexSpawnMonster : UIScreen
         buttonObject.transform.localScale = Vector3.one;
 
         TextMeshProUGUI buttonText = buttonObject.GetComponentInChildren<TextMeshProUGUI>();
-        CharacterData eCD = EEnemyMap.GetValue(aType).target as CharacterData;
-        buttonText.text = eCD.m_CharacterClassName + " ("+ m_KeyboardShortcut + ")";
+        CharacterData characterData = EEnemyMap.GetValue(aType).target as CharacterData;
+        buttonText.text = characterData.m_CharacterClassName + " ("+ m_KeyboardShortcut + ")";
 
         // Columns step 350 units right and rows step 150 units down; count 7 lands at (350, -300)
         // from the template.
