@@ -115,7 +115,7 @@ public class AcidProjectile : Projectile
         Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
         RaycastHit hit;
         // When the ray hits no ground, neither a puddle nor a splash appears.
-        if (Physics.Raycast(ray, out hit, Mathf.Infinity, Layers.TERRAIN))
+        if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
         {
             Vector3 pos = hit.point;
 
@@ -132,7 +132,7 @@ public class AcidProjectile : Projectile
         Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
         RaycastHit hit;
 
-        if (Physics.Raycast(ray, out hit, Mathf.Infinity, Layers.TERRAIN))
+        if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
         {
             Vector3 pos = hit.point;
             MonoSingleton<FXManager>.Instance.PlayFX(EFX.ACID_SPIDER_SPLASH, pos, Vector3.forward, 5.0f);

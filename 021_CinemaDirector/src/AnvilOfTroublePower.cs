@@ -123,7 +123,7 @@ public class AnvilOfTroublePower : Power
 
         // Casts 2 units down from 1 unit above the point, on the ground layer mask (layer 10 only).
         // On a miss, hit.point is zero, so the anvil lands at height 0.1.
-        Physics.Raycast(ray, out hit, 2, Layers.TERRAIN);
+        Physics.Raycast(ray, out hit, 2, (int)LayerMaskConstants.GROUND);
         anvilFXPos.y = (hit.point.y + ELEVATION_RAYCAST);
         fallPos.y = (hit.point.y + ELEVATION_RAYCAST);
 

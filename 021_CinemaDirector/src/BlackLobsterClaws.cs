@@ -179,7 +179,7 @@ public class BlackLobsterClawsPower : Power
 		if(!isSecondHit || mEnemyList == null)
 		{
         	// The enemy layer mask is passed directly to GetEnemiesInRange.
-        	mEnemyList = CombatEnemyUtil.GetEnemiesInRange(aTarget, m_Data.m_ImpactRange, null, GameConstants.ENEMY_LAYER_MASK);
+        	mEnemyList = CombatEnemyUtil.GetEnemiesInRange(aTarget, m_Data.m_ImpactRange, null, (int)LayerMaskConstants.ENEMY);
 		}
         if (mEnemyList != null)
         {

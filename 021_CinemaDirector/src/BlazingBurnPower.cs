@@ -87,7 +87,7 @@ public class BlazingBurnPower : Power {
         m_BlazeFX.GetComponent<SphereCollider>().radius = m_PowerData.m_BlazeEffectRange;
         // Layer mask picks the opposite side: a player cast samples one layer set, an enemy cast
         // samples the other.
-        m_BlazeFX.GetComponent<CollisionSampler>().m_LayerMask = mCaster == null ? GameConstants.ALLY_LAYER_MASK : GameConstants.ENEMY_LAYER_MASK;
+        m_BlazeFX.GetComponent<CollisionSampler>().m_LayerMask = mCaster == null ? (int)LayerMaskConstants.KNIGHT : (int)LayerMaskConstants.ENEMY;
     }
 
     IEnumerator WaitAndStartBlaze() {

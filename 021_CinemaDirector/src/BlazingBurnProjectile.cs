@@ -36,7 +36,7 @@ public class BlazingBurnProjectile : Projectile {
         m_CollisionSampler.m_LayerMask = (1 << LayerConstants.GROUND | 1 << ((lTargetIsAlly) ? LayerConstants.ENEMY : LayerConstants.KNIGHT));
         // Explosion damage targets the side opposite the hitter, matching the collision layer
         // picked just above.
-        m_HitableLayer = (lTargetIsAlly) ? GameConstants.ENEMY_LAYER_MASK : GameConstants.ALLY_LAYER_MASK;
+        m_HitableLayer = (lTargetIsAlly) ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT;
         m_TrajectoryPred.m_IsAlly = lTargetIsAlly;
         m_TrajectoryPred.Init(string.Empty, false);
         if (m_Target != null) {

@@ -20,13 +20,13 @@ public class BombBlastBomb : MonoBehaviour, IPoolableObject
         if (m_IsColliding) return;
         // Any collider on the team layer shakes the camera, but only one with a
         // CharacterController sets off the explosion.
-        bool lColEnteredIsTeam = ((1 << aCol.gameObject.layer) & GameConstants.ENEMY_LAYER_MASK) != 0;
+        bool lColEnteredIsTeam = ((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0;
 
         if (lColEnteredIsTeam) {
             MonoSingleton<CombatManager>.Instance.AddCameraShake(new CamShake(m_Data.m_CamShakeDuration, m_Data.m_CamShakeIntensity, m_Data.m_CamShakeDamping));
             lColEnteredIsTeam = aCol.gameObject.GetComponent<CharacterController>() != null;
         }
-        if (((1 << aCol.gameObject.layer) & Layers.TERRAIN) != 0 || lColEnteredIsTeam)
+        if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.GROUND) != 0 || lColEnteredIsTeam)
         {
             m_IsColliding = true;
             Explode();
@@ -36,7 +36,7 @@ public class BombBlastBomb : MonoBehaviour, IPoolableObject
     void Explode() {
         // Replaces the list rather than filling it; OnEnterPool clears whichever list the bomb
         // holds when pooled.
-        m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_Data.m_ExplosionRadius, null, GameConstants.ENEMY_LAYER_MASK);
+        m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_Data.m_ExplosionRadius, null, (int)LayerMaskConstants.ENEMY);
         ApplyDamageToAllEnemies();
         Camera.main.transform.parent.GetComponent<CombatCamera>().AddCameraShake(m_BombCamShake);
         MonoSingleton<CombatManager>.Instance.AddCameraShake(m_BombCamShake);

@@ -232,7 +232,7 @@ public class BoneShakerPower : Power {
 	
 	private void PushbackEnemies() {		
 		// Push enemies in the surrounding area
-		List<CharacterController> enemyList = CombatEnemyUtil.GetEnemiesInRange(mCaster.Position, mData.m_EnemyPushbackRange, null, GameConstants.ENEMY_LAYER_MASK);
+		List<CharacterController> enemyList = CombatEnemyUtil.GetEnemiesInRange(mCaster.Position, mData.m_EnemyPushbackRange, null, (int)LayerMaskConstants.ENEMY);
 		for(int i = 0; i < enemyList.Count; i++) {
 			DoKnockBack(enemyList[i], mCaster.Position);
 		}
@@ -249,7 +249,7 @@ public class BoneShakerPower : Power {
 	private void HitSurroundingEnemies(Vector3 enemyPos) {
 		
 		// Push enemies in the surrounding area
-		List<CharacterController> enemyList = CombatEnemyUtil.GetEnemiesInRange(enemyPos, mData.m_SecondaryImpactRange, mHitEnemyList, GameConstants.ENEMY_LAYER_MASK);
+		List<CharacterController> enemyList = CombatEnemyUtil.GetEnemiesInRange(enemyPos, mData.m_SecondaryImpactRange, mHitEnemyList, (int)LayerMaskConstants.ENEMY);
 		for(int i = 0; i < enemyList.Count; i++) {
 			CharacterController enemy = enemyList[i];
 			

@@ -68,11 +68,11 @@ public class BoomerangProjectile : MonoBehaviour, IPoolableObject
     private void OnTriggerEnter(Collider aCol)
     {
         // Only colliders on the enemy layer (16) trigger a hit.
-        if ((1 << aCol.gameObject.layer & GameConstants.ENEMY_LAYER_MASK) == 0)
+        if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.ENEMY) == 0)
             return;
         // Every enemy on that layer inside the radius is hit, not just the one touched, so one
         // contact can damage a group; the list is rebuilt on every trigger.
-        this.m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(this.transform.position, this.m_Data.m_BoomerangRadius, null, GameConstants.ENEMY_LAYER_MASK);
+        this.m_EnemiesToHit = CombatEnemyUtil.GetEnemiesInRange(this.transform.position, this.m_Data.m_BoomerangRadius, null, (int)LayerMaskConstants.ENEMY);
         this.ApplyDamageToAllEnemies();
         MonoSingleton<AudioManager>.Instance.PlaySound(HIT_SOUND, 1f, 0.0f, 0.0f);
     }

@@ -182,7 +182,7 @@ public class BrokenHeartPower : Power
     private void DoAOEDamage()
     {
         // Only enemies within half the range are hit, the same radius used for the spawn spread.
-        List<CharacterController> effectiveEnemies = CombatEnemyUtil.GetEnemiesInRange(m_ActivateFX.transform.position, m_TypedPowerData.m_AOERange / 2, null, GameConstants.ENEMY_LAYER_MASK);
+        List<CharacterController> effectiveEnemies = CombatEnemyUtil.GetEnemiesInRange(m_ActivateFX.transform.position, m_TypedPowerData.m_AOERange / 2, null, (int)LayerMaskConstants.ENEMY);
         for (int i = 0; i < effectiveEnemies.Count; ++i)
         {
             effectiveEnemies[i].ReceiveHit(m_HitData);

@@ -59,7 +59,7 @@ public class BrokenHeartSmallHeart : UnityBehaviour
     {
         // Bit mask test on the layer: only a collider whose layer bit is set in the knight layer mask
         // counts as a pickup.
-        if ((1 << aCol.gameObject.layer & GameConstants.ALLY_LAYER_MASK) != 0)
+        if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.KNIGHT) != 0)
         {
             AddHealEffect(m_Caster);
             PlayingFX playingFX = base.GetComponent<PlayingFX>();

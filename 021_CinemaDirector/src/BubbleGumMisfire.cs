@@ -80,7 +80,7 @@ public class BubbleGumMisfire : MonoBehaviour
     private void OnTriggerEnter(Collider aCol)
     {
         // Only layers whose bit is set in the enemy layer mask are slowed.
-        if ((1 << aCol.gameObject.layer & GameConstants.ENEMY_LAYER_MASK) != 0)
+        if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.ENEMY) != 0)
         {
             CharacterController aCharacter = aCol.GetComponent<CharacterController>();
 
@@ -120,7 +120,7 @@ public class BubbleGumMisfire : MonoBehaviour
 
     private void OnTriggerExit(Collider aCol)
     {
-        if ((1 << aCol.gameObject.layer & GameConstants.ENEMY_LAYER_MASK) != 0)
+        if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.ENEMY) != 0)
         {
             CharacterController aCharacter = aCol.GetComponent<CharacterController>();
 

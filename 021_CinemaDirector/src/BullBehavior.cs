@@ -79,7 +79,7 @@ public class BullBehavior : ComboPowerBehavior
         do
 		{
 			// Get enemies within AOE
-			List<CharacterController> l_EnemyArray = CombatEnemyUtil.GetCharactersInRange(m_Caster.Position, m_TypedData.m_AOERange, GameConstants.ENEMY_LAYER_MASK, m_EnemyList);
+			List<CharacterController> l_EnemyArray = CombatEnemyUtil.GetCharactersInRange(m_Caster.Position, m_TypedData.m_AOERange, (int)LayerMaskConstants.ENEMY, m_EnemyList);
 
 			// Flag if we have enemies
 			if(isEnemyFound == false && l_EnemyArray.Count > 0)

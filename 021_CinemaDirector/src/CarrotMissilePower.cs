@@ -83,7 +83,7 @@ public class CarrotMissilePower : Power
             m_Carrots.Add(   PlayPowerFX(m_PowerData.m_CarrotFX, 
                                          CombatEnemyUtil.GetRandomZoneTarget(mCaster, 
                                                                              m_PowerData.m_RainRange, 
-                                                                             GameConstants.ENEMY_LAYER_MASK), 
+                                                                             (int)LayerMaskConstants.ENEMY), 
                                          Vector3.zero, 
                                          GetDuration())
             );

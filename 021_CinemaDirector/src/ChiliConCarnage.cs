@@ -138,7 +138,7 @@ public class ChiliConCarnage : MonoBehaviour
     /// </summary>
     private void ApplyPepperDamage()
     {
-        List<CharacterController> pEnemiesInRange = CombatEnemyUtil.GetEnemiesInRange(gameObject.transform.position, m_PowerData.m_explodeRadius, null, GameConstants.ENEMY_LAYER_MASK);
+        List<CharacterController> pEnemiesInRange = CombatEnemyUtil.GetEnemiesInRange(gameObject.transform.position, m_PowerData.m_explodeRadius, null, (int)LayerMaskConstants.ENEMY);
 
         for (int i = 0; i < pEnemiesInRange.Count; i++)
         {

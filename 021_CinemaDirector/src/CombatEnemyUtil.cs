@@ -240,10 +240,10 @@ public class CombatEnemyUtil
     public static CharacterController GetRandomEnemyInRange(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedEnemies = null)
     {
         // The enemy layer mask is the same one used by the other range helpers below.
-        return GetRandomCharacterInRange(aOriginPosition, aRange, GameConstants.ENEMY_LAYER_MASK, aExceptedEnemies);
+        return GetRandomCharacterInRange(aOriginPosition, aRange, (int)LayerMaskConstants.ENEMY, aExceptedEnemies);
     }
 
-    public static CharacterController GetRandomCharacterInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = GameConstants.ENEMY_LAYER_MASK, List<CharacterController> aExceptedEnemies = null)
+    public static CharacterController GetRandomCharacterInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = (int)LayerMaskConstants.ENEMY, List<CharacterController> aExceptedEnemies = null)
     {
         return PickInListRandomCharacter(GetCharactersInRange(aOriginPosition, aRange, aLayerMask), aExceptedEnemies);
     }
@@ -279,15 +279,15 @@ public class CombatEnemyUtil
 
     public static List<CharacterController> GetEnemiesInRangeExcept(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedEnnemies = null)
     {
-        return GetCharactersInRange(aOriginPosition, aRange, GameConstants.ENEMY_LAYER_MASK, aExceptedEnnemies);
+        return GetCharactersInRange(aOriginPosition, aRange, (int)LayerMaskConstants.ENEMY, aExceptedEnnemies);
     }
 
-    public static List<CharacterController> GetEnemiesInRange(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedCharacter = null, int aLayerMask = GameConstants.ENEMY_LAYER_MASK)
+    public static List<CharacterController> GetEnemiesInRange(Vector3 aOriginPosition, float aRange, List<CharacterController> aExceptedCharacter = null, int aLayerMask = (int)LayerMaskConstants.ENEMY)
     {
         return GetCharactersInRange(aOriginPosition, aRange, aLayerMask, aExceptedCharacter);
     }
 
-    public static List<DestructableGPI> GetDestructiblesInRange(Vector3 aOriginPosition, float aRange, List<DestructableGPI> aExceptedGPI = null, int aLayerMask = GameConstants.ENEMY_LAYER_MASK)
+    public static List<DestructableGPI> GetDestructiblesInRange(Vector3 aOriginPosition, float aRange, List<DestructableGPI> aExceptedGPI = null, int aLayerMask = (int)LayerMaskConstants.ENEMY)
     {
         Collider[] col = Physics.OverlapSphere(aOriginPosition, aRange, aLayerMask);
         List<DestructableGPI> destructibles = new List<DestructableGPI>();
@@ -311,7 +311,7 @@ public class CombatEnemyUtil
         return destructibles;
     }
 
-    public static List<CharacterController> GetCharactersInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = GameConstants.ENEMY_LAYER_MASK, List<CharacterController> aExceptedCharacter = null)
+    public static List<CharacterController> GetCharactersInRange(Vector3 aOriginPosition, float aRange, int aLayerMask = (int)LayerMaskConstants.ENEMY, List<CharacterController> aExceptedCharacter = null)
     {
         // OverlapSphere tests colliders, so a character whose collider only touches the sphere is
         // included. One character with several colliders can appear more than once.
@@ -385,7 +385,7 @@ public class CombatEnemyUtil
         return result;
     }
 
-    public static Vector3 GetRandomZoneTarget(CharacterController aFrom, float aRadius, int aLayerMask = GameConstants.ENEMY_LAYER_MASK, float aYOffset = 0)
+    public static Vector3 GetRandomZoneTarget(CharacterController aFrom, float aRadius, int aLayerMask = (int)LayerMaskConstants.ENEMY, float aYOffset = 0)
     {
         Vector3 result = Vector3.zero;
         CharacterController lRandomEnnemy = GetRandomCharacterInRange(aFrom.transform.position, aRadius, aLayerMask);
@@ -604,7 +604,7 @@ public class CombatEnemyUtil
         // The cast starts one unit above the position and goes down up to 50 units on the ground
         // layer mask. The result includes that extra unit. For example, ground 2 below gives 3. A
         // miss returns 0.
-        if (Physics.Raycast((aPosition + Vector3.up), -Vector3.up, out lRayhit, 50, Layers.TERRAIN))
+        if (Physics.Raycast((aPosition + Vector3.up), -Vector3.up, out lRayhit, 50, (int)LayerMaskConstants.GROUND))
         {
             return Vector3.Magnitude((aPosition + Vector3.up) - lRayhit.point);
         }
@@ -682,7 +682,7 @@ public class CombatEnemyUtil
         // The return value is ignored. On a miss lHit is still default and the point is
         // Vector3.zero. The pixel size comes from the HUD camera, but the ray comes from the
         // combat camera.
-        Physics.Raycast(lArenaCenterRay, out lHit, a_RaycastDistance, Layers.TERRAIN);
+        Physics.Raycast(lArenaCenterRay, out lHit, a_RaycastDistance, (int)LayerMaskConstants.GROUND);
 
         return lHit.point;
     }

@@ -99,7 +99,7 @@ public class CrystalBall : MonoBehaviour
     {
         // Bit test of the touching object's layer against a fixed mask. The same mask is passed to
         // GetEnemiesInRange in ApplyDamage.
-        if (((1 << aCol.gameObject.layer) & GameConstants.ENEMY_LAYER_MASK) != 0)
+        if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0)
         {
             // Turning the trigger off stops further contacts from starting a second countdown.
             m_Collider.isTrigger = false;
@@ -179,7 +179,7 @@ public class CrystalBall : MonoBehaviour
 
     private void ApplyDamage()
     {
-        List<CharacterController> lCharacterControllerList = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_PowerData.m_ExplosionRadius, null, GameConstants.ENEMY_LAYER_MASK);
+        List<CharacterController> lCharacterControllerList = CombatEnemyUtil.GetEnemiesInRange(transform.position, m_PowerData.m_ExplosionRadius, null, (int)LayerMaskConstants.ENEMY);
         if (lCharacterControllerList != null)
         {
             for (int i = 0; i < lCharacterControllerList.Count; i++)

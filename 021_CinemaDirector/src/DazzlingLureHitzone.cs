@@ -63,7 +63,7 @@ public class DazzlingLureHitzone : MonoBehaviour , IPoolableObject
 		if (OnCollisionDetected != null)
 		{
 			// Enemies are gathered around m_Target within m_HitDistanceNeeded, using the enemy mask.
-			OnCollisionDetected(CombatEnemyUtil.GetEnemiesInRange(m_Target.position, m_TypedData.m_HitDistanceNeeded, null, Layers.ENEMY));
+			OnCollisionDetected(CombatEnemyUtil.GetEnemiesInRange(m_Target.position, m_TypedData.m_HitDistanceNeeded, null, (int)LayerMaskConstants.ENEMY));
 		}
 	}
 

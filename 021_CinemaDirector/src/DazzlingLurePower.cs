@@ -128,7 +128,7 @@ public class DazzlingLurePower : Power
         RaycastHit hit;
         // Only the terrain is hit. If nothing is hit, hit.point stays zero and both
         // heights become 0.1.
-        Physics.Raycast(ray, out hit, mTypedPowerData.m_RaycastDistance, Layers.TERRAIN);
+        Physics.Raycast(ray, out hit, mTypedPowerData.m_RaycastDistance, (int)LayerMaskConstants.GROUND);
 
         // Both points sit 0.1 above the ground hit so they rest just over the surface.
         spawnPosition.y = hit.point.y + 0.1f;

@@ -72,8 +72,8 @@ public class DynamightyDynamite : MonoBehaviour, IPoolableObject
     void OnTriggerEnter(Collider aCol)
     {
         // Layer mask test: only objects on the terrain or enemy layers set it off.
-        if (((1 << aCol.gameObject.layer) & Layers.TERRAIN) != 0 ||
-            ((1 << aCol.gameObject.layer) & Layers.ENEMY) != 0)
+        if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.GROUND) != 0 ||
+            ((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0)
         {
             // Only small dynamites react to triggers; the big one waits for a physical collision.
             if (m_IsBigDynamite == false)
@@ -91,8 +91,8 @@ public class DynamightyDynamite : MonoBehaviour, IPoolableObject
 	
 	void OnCollisionEnter(Collision aCol)
     {
-        if (((1 << aCol.gameObject.layer) & Layers.TERRAIN) != 0 ||
-            ((1 << aCol.gameObject.layer) & Layers.ENEMY) != 0)
+        if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.GROUND) != 0 ||
+            ((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0)
         {
 			// Damage is dealt before the big dynamite splits, so sub charges spawn after the area
 			// hit.
@@ -139,7 +139,7 @@ public class DynamightyDynamite : MonoBehaviour, IPoolableObject
 		
 		// Only colliders on the enemy layer take damage, even though terrain also triggers
 		// the blast.
-		Collider[] _hitEnemies = Physics.OverlapSphere(transform.position ,m_HitZoneRadius, Layers.ENEMY);
+		Collider[] _hitEnemies = Physics.OverlapSphere(transform.position ,m_HitZoneRadius, (int)LayerMaskConstants.ENEMY);
 
 		// One HitData is shared by every enemy hit in this blast.
 		HitData _hitData           = new HitData(m_FlatBaseDamage, m_Caster, m_PowerData.GenericData.m_PowerElement);

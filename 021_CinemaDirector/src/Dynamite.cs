@@ -141,7 +141,7 @@ public class Dynamite : Projectile
         m_ExplosionSFX = GameAudioManager.Instance.Play3DSound("DynamiteScurrier_Dynamite_Explosion_SFX", this.transform.position);
 
         // Targets listed in m_ExceptedTarget, including the thrower, are skipped.
-        List<CharacterController> CharaList = CombatEnemyUtil.GetCharactersInRange(this.transform.position, m_ExplostionRadius, (mThrower != null && mThrower.IsAlly()) ? Layers.ENEMY : Layers.PLAYER, m_ExceptedTarget);
+        List<CharacterController> CharaList = CombatEnemyUtil.GetCharactersInRange(this.transform.position, m_ExplostionRadius, (mThrower != null && mThrower.IsAlly()) ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT, m_ExceptedTarget);
         HitData hitData = new HitData(mDamage, mThrower);
         hitData.HitStrength = m_HitStrength;
         for (int i = 0; i < CharaList.Count; i++)

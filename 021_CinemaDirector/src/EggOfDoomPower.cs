@@ -157,7 +157,7 @@ public class EggOfDoomPower : Power
         _hitData.AttackPowerPercent = m_TypedPowerData.m_ExplosionAttackPowerPercent;
         _hitData.HitStrength        = EHitStrength.MEDIUM;
         // Only enemies on layer 16 are hit, centred on the chicken's last position.
-        List<CharacterController> _ennemies = CombatEnemyUtil.GetEnemiesInRange(m_Chicken.transform.position, m_TypedPowerData.m_ExplosionRadius, null, Layers.ENEMY);
+        List<CharacterController> _ennemies = CombatEnemyUtil.GetEnemiesInRange(m_Chicken.transform.position, m_TypedPowerData.m_ExplosionRadius, null, (int)LayerMaskConstants.ENEMY);
         for(int i = 0; i < _ennemies.Count; i++)
         {
             _ennemies[i].ReceiveHit(_hitData);

@@ -722,7 +722,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 
 			// A blocked position skips the enemy for good rather than retrying elsewhere, so a
 			// wave can spawn fewer enemies than listed.
-			if (Physics.OverlapSphere (spawnPos, 1f, Layers.ENEMY).Length > 0) 
+			if (Physics.OverlapSphere (spawnPos, 1f, (int)LayerMaskConstants.ENEMY).Length > 0) 
 			{ // We don't want to spawn into an obstacle..
 				indexToSpawn++;
 				amountToSpawn--;
@@ -768,7 +768,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
 
         // A blocked position returns before the counter is decremented, so the crowd total is
         // kept; the caller simply tries again on a later frame with a new random angle and radius.
-        if (Physics.OverlapSphere(spawnPos, 1f, Layers.ENEMY).Length > 0)
+        if (Physics.OverlapSphere(spawnPos, 1f, (int)LayerMaskConstants.ENEMY).Length > 0)
             return;
 
         m_CrowdQuantityLeft--;
@@ -789,7 +789,7 @@ public class EnemySpawnManager : MonoSingleton<EnemySpawnManager>
         }
 
         //Don't spawn in flying area
-        if (!Physics.Raycast(origin, -Vector3.up, 10f, Layers.TERRAIN))
+        if (!Physics.Raycast(origin, -Vector3.up, 10f, (int)LayerMaskConstants.GROUND))
         {
             return false;
         }

@@ -117,7 +117,7 @@ public class ExplodingGloblin : EnemyController
         HitData hitData = new HitData(m_ExplosionDamage, this);
         hitData.HitStrength = EHitStrength.STRONG;
         // The layer is picked from the goblin's side, so its own side is not hit.
-        int iLayerMask = IsAlly()? Layers.ENEMY : Layers.PLAYER;
+        int iLayerMask = IsAlly()? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT;
         List<CharacterController> characters = CombatEnemyUtil.GetCharactersInRange(transform.position, m_ExplosionRadius, iLayerMask);
         
         for (int i = 0; i < characters.Count; i++)

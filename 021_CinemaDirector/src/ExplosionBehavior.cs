@@ -73,7 +73,7 @@ public class ExplosionBehavior : ComboPowerBehavior
     void OnBombLanding(ExplosionBehaviorBomb aBomb)
     {
         aBomb.OnGroundTouched -= OnBombLanding;
-        List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(aBomb.transform.position, m_TypedData.m_ExplosionRange, null, Layers.ENEMY);
+        List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(aBomb.transform.position, m_TypedData.m_ExplosionRange, null, (int)LayerMaskConstants.ENEMY);
 
         // The bomb is pooled before its position is read below. This is fine as long as pooling
         // leaves the transform unchanged.

@@ -148,7 +148,7 @@ public class FallenHeroPower : Power
         }
 
         // damage
-        List<CharacterController> _Enemies = CombatEnemyUtil.GetEnemiesInRange(mCaster.transform.position, m_PowerData.m_ExplosionRange, null, Layers.ENEMY);
+        List<CharacterController> _Enemies = CombatEnemyUtil.GetEnemiesInRange(mCaster.transform.position, m_PowerData.m_ExplosionRange, null, (int)LayerMaskConstants.ENEMY);
 
         for (int i = 0; i < _Enemies.Count; i++)
         {

@@ -53,7 +53,7 @@ public class FallingRock : MonoBehaviour, IPoolableObject
     private void OnTriggerEnter(Collider aCol)
     {
         // Reacts to objects on the terrain or enemy layers.
-        if (((1 << aCol.gameObject.layer) & Layers.TERRAIN) != 0 || ((1 << aCol.gameObject.layer) & Layers.ENEMY) != 0)
+        if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.GROUND) != 0 || ((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0)
         {
             // Freezing the body and disabling the collider stop it from moving or triggering again
             // before it explodes.

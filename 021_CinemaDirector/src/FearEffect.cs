@@ -104,7 +104,7 @@ public class FearEffect : CrowdControlEffect {
 
 			RaycastHit hit;
 			// Only colliders on the terrain layer count as ground.
-			if (Physics.Raycast(ray, out hit, Mathf.Infinity, Layers.TERRAIN)) {
+			if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND)) {
 				calculateNewValue = false;
 
 				return hit.point;

@@ -232,7 +232,7 @@ public class FightingFrenzyPower : Power
 	private void SetTargetFor(CharacterController aEnemy)
 	{
 		(aEnemy as EnemyController).SetTarget(CombatEnemyUtil.GetClosestCharacterInRange(aEnemy.Position, FULL_ARENA_RANGE,
-		                                                                     Layers.ENEMY, new List<CharacterController>(){aEnemy}));
+		                                                                     (int)LayerMaskConstants.ENEMY, new List<CharacterController>(){aEnemy}));
 	}
 
 	/// <summary>

@@ -68,7 +68,7 @@ public class FireOutcome : ComboPowerOutcome
 
 	private void CreateExplosion(Vector3 aPosition, float aRadius)
 	{
-		List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(aPosition, aRadius, null, Layers.ENEMY);
+		List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange(aPosition, aRadius, null, (int)LayerMaskConstants.ENEMY);
 		for (int i = 0; i < enemiesInRange.Count; i++)
 		{
 			if (!(enemiesInRange[i] == null))

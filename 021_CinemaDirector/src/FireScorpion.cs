@@ -249,7 +249,7 @@ public class FireScorpion : RotatingEnemy
 		RaycastHit[] hits;
 		// Only the player layer is hit; the ray stops at BEAM_DISTANCE, as the direction length
 		// does not matter.
-		hits = Physics.RaycastAll(lRay, BEAM_DISTANCE, Layers.PLAYER);
+		hits = Physics.RaycastAll(lRay, BEAM_DISTANCE, (int)LayerMaskConstants.KNIGHT);
 
 		HitData lHitData = new HitData(m_BeamDamage, this, null);
 		lHitData.HitStrength = EHitStrength.MEDIUM;

@@ -86,7 +86,7 @@ public class FirestarterBloblin : PoundingBloblin {
         Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
         RaycastHit hit = new RaycastHit();
         // Without a hit on the terrain, no pillar and no sound are produced.
-        if(Physics.Raycast(ray, out hit, float.PositiveInfinity, Layers.TERRAIN))
+        if(Physics.Raycast(ray, out hit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
         {
             Vector3 pos = hit.point;
            

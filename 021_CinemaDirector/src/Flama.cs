@@ -184,7 +184,7 @@ public class Flama : BossController {
 		RaycastHit hitInfo;
 		// The ray starts one unit up so it can hit the ground
 		// directly under Flama, and the hit sets the movement height.
-		if(Physics.Raycast(transform.position + Vector3.up, -Vector3.up, out hitInfo, float.PositiveInfinity,Layers.TERRAIN)) {
+		if(Physics.Raycast(transform.position + Vector3.up, -Vector3.up, out hitInfo, float.PositiveInfinity,(int)LayerMaskConstants.GROUND)) {
 			m_InitialPos.y = hitInfo.point.y;
 		}
 		gameObject.transform.rotation = new Quaternion(0,0,0,0);

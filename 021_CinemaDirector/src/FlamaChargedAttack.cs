@@ -50,7 +50,7 @@ public class FlamaChargedAttack : DirectProjectile
 		MonoSingleton<AudioManager>.Instance.PlaySound("Flama_LaserBeamBallHit_SFX", impactObject.transform, 1f, 0f, 0f);
 		// Only colliders on the player layer are gathered, and only those with a KnightController
 		// are damaged.
-		Collider[] hitColliders = Physics.OverlapSphere(base.transform.position, m_AOERadius, Layers.PLAYER);
+		Collider[] hitColliders = Physics.OverlapSphere(base.transform.position, m_AOERadius, (int)LayerMaskConstants.KNIGHT);
 		for (int i = 0; i < hitColliders.Length; i++)
 		{
 			KnightController knight = hitColliders[i].GetComponent<KnightController>();

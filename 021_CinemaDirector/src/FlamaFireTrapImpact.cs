@@ -68,7 +68,7 @@ public class FlamaFireTrapImpact : MonoBehaviour, IPoolableObject
 		Ray ray = new Ray(base.transform.position + Vector3.up, -Vector3.up);
 		// The column is placed on the terrain found below the trap; with no ground, the
 		// trap stays hidden.
-		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, Layers.TERRAIN))
+		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
 		{
 			m_FireHammerFX = MonoSingleton<FXManager>.Instance.PlayFX(m_FireColumnRData, raycastHit.point, Vector3.forward, FIRECOL_DURATION, "CombatSpecific", -1f, false, false);
 			m_FireHammerFX.OnAddedToPool += OnHammerReturnedToPool;

@@ -33,7 +33,7 @@ public class FlamaFireball : DirectProjectile
 		m_ImpactFX = MonoSingleton<FXManager>.Instance.PlayFX(m_ImpactRData, base.transform.position, Vector3.forward, 2f, "CombatSpecific", -1f, false, false);
 		m_ImpactFX.OnAddedToPool += OnImpactReturnedToPool;
 		MonoSingleton<AudioManager>.Instance.PlaySound("Flama_FireBall_Explosion_SFX", m_ImpactFX.transform, 1f, 0f, 0f);
-		List<CharacterController> charactersInRange = CombatEnemyUtil.GetCharactersInRange(base.transform.position, m_AOERadius, Layers.PLAYER, null);
+		List<CharacterController> charactersInRange = CombatEnemyUtil.GetCharactersInRange(base.transform.position, m_AOERadius, (int)LayerMaskConstants.KNIGHT, null);
 		for (int i = 0; i < charactersInRange.Count; i++)
 		{
 			KnightController knight = charactersInRange[i].GetComponent<KnightController>();

@@ -79,7 +79,7 @@ public class FlamaFiretrap : Projectile
 		Ray ray = new Ray(base.transform.position + Vector3.up, -Vector3.up);
 		// Casts downward from one unit above to find the terrain; if no ground is found,
 		// no trap is created.
-		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, Layers.TERRAIN))
+		if (Physics.Raycast(ray, out raycastHit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
 		{
 			// A duration of 0 is passed, so the trap lasts until FlamaFireTrapImpact ends it.
 			m_FireTrap = MonoSingleton<FXManager>.Instance.PlayFX(m_TrapRData, raycastHit.point, Vector3.forward, 0f, "CombatSpecific", -1f, false, false);

@@ -52,7 +52,7 @@ public class FoodBehavior : ComboPowerBehavior
 
 		PlayComboFX(mData.m_GreenGenBurstFX, mCauldronPosition, Vector3.zero, m_Duration, m_Duration - 1f);
 
-		List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(mCauldronPosition, mData.m_ExplosionRange, null, Layers.ENEMY);
+		List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(mCauldronPosition, mData.m_ExplosionRange, null, (int)LayerMaskConstants.ENEMY);
 
 		for (int i = 0; i < enemies.Count; i++)
 		{

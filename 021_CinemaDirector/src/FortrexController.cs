@@ -280,7 +280,7 @@ public class FortrexController : MonoBehaviour
             rayStart.y += 200f;
 
             RaycastHit hit;
-            bool hitGround = Physics.Raycast(rayStart, -Vector3.up, out hit, float.PositiveInfinity, Layers.TERRAIN);
+            bool hitGround = Physics.Raycast(rayStart, -Vector3.up, out hit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND);
             // Landing on the collider named WaterCollision counts as being off the ground.
             if (!hitGround || hit.collider.name == "WaterCollision")
             {
@@ -350,7 +350,7 @@ public class FortrexController : MonoBehaviour
         if (Camera.main == null)
             return;
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-        int layerMask = Layers.TERRAIN;
+        int layerMask = (int)LayerMaskConstants.GROUND;
         RaycastHit rhInfo;
         if (Physics.Raycast(ray, out rhInfo, float.PositiveInfinity, layerMask))
         {
@@ -718,13 +718,13 @@ public class FortrexController : MonoBehaviour
             bool useSamplerHit = true;
 
             RaycastHit hitInfo;
-            if (Physics.Raycast(rayStart, -Vector3.up, out hitInfo, float.PositiveInfinity, Layers.TERRAIN))
+            if (Physics.Raycast(rayStart, -Vector3.up, out hitInfo, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
             {
                 rayStart = transform.position;
                 rayStart.y += 200f;
 
                 RaycastHit centerHit;
-                if (Physics.Raycast(rayStart, -Vector3.up, out centerHit, float.PositiveInfinity, Layers.TERRAIN))
+                if (Physics.Raycast(rayStart, -Vector3.up, out centerHit, float.PositiveInfinity, (int)LayerMaskConstants.GROUND))
                 {
                     // Uses the higher of the two ground hits, front or centre. If the centre ray
                     // misses, centerHit stays default and the front hit is used.

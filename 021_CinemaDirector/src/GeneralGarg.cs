@@ -113,7 +113,7 @@ public class GeneralGarg : ForbiddenBoss
 
 		// The flying height is taken from the first destructible found near the spawn point, which
 		// is cast as a pillar.
-		List<DestructableGPI> lPillars = CombatEnemyUtil.GetDestructiblesInRange(transform.position, 30f, null, Layers.ENEMY);
+		List<DestructableGPI> lPillars = CombatEnemyUtil.GetDestructiblesInRange(transform.position, 30f, null, (int)LayerMaskConstants.ENEMY);
 
 		if( lPillars.Count > 0 )
 		{
@@ -640,7 +640,7 @@ public class GeneralGarg : ForbiddenBoss
 
 	protected GeneralGargPillar FindRandomPillar()
 	{
-		List<DestructableGPI> lPillars = CombatEnemyUtil.GetDestructiblesInRange(GetScreenCenterPos(), 30f, null, Layers.ENEMY);
+		List<DestructableGPI> lPillars = CombatEnemyUtil.GetDestructiblesInRange(GetScreenCenterPos(), 30f, null, (int)LayerMaskConstants.ENEMY);
 		Shuffle(lPillars);
 
 		while (lPillars.Count > 0 && !(lPillars[0] is GeneralGargPillar))

@@ -111,7 +111,7 @@ public class GenericFXStoneProjectile : Projectile
         // sits on the surface below; with no hit, no FX plays.
         Ray ray = new Ray(transform.position + Vector3.up, -Vector3.up);
         RaycastHit hit;
-        if (Physics.Raycast(ray, out hit, Mathf.Infinity, Layers.TERRAIN))
+        if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
         {
             Vector3 effectPos = hit.point;
             MonoSingleton<FXManager>.Instance.PlayFX(m_ExplosionData, effectPos, Vector3.forward, 1.5f);

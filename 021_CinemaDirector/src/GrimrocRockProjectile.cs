@@ -80,7 +80,7 @@ public class GrimrocRockProjectile : Projectile
         MonoSingleton<GameAudioManager>.Instance.Play3DSound(ROCKEXPLODE_SFX, transform.position);
         // Dereferences m_Thrower without a null check, so Shoot must have been given a thrower
         // before the rock breaks.
-        Collider[] characters = Physics.OverlapSphere(transform.position, 2f, (m_Thrower.IsAlly()) ? Layers.ENEMY : Layers.PLAYER);
+        Collider[] characters = Physics.OverlapSphere(transform.position, 2f, (m_Thrower.IsAlly()) ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT);
         HitData ourHit = new HitData(m_Damage, m_Thrower);
         ourHit.PowerColor = EPowerColor.NONE;
         ourHit.HitStrength = EHitStrength.STRONG;

@@ -52,7 +52,7 @@ public class QuicksandPower : Power
         RaycastHit hit;
         // If the ray misses, hit stays default and the point's y is 0, so the pit sits at y 0.1.
         // Layer mask 1024 selects layer 10 only.
-        Physics.Raycast(ray, out hit, m_TypedPowerData.m_RaycastDistance, Layers.TERRAIN);
+        Physics.Raycast(ray, out hit, m_TypedPowerData.m_RaycastDistance, (int)LayerMaskConstants.GROUND);
         
         // Raised 0.1 above the ground to keep the pit visible.
         char_pos.y = hit.point.y + 0.1f;

@@ -59,7 +59,7 @@ public class RaptorBiteTrap : UnityBehaviour
     void OnTriggerEnter(Collider col)
     {
         // Only colliders on layer 16 (mask 65536) trigger the bite; any other layer is ignored.
-        if (m_AlreadyAttacked || ((1 << col.gameObject.layer & GameConstants.ENEMY_LAYER_MASK) == 0)) { return; }
+        if (m_AlreadyAttacked || ((1 << col.gameObject.layer & (int)LayerMaskConstants.ENEMY) == 0)) { return; }
 
         // Play Sound when skull is hurting enemy
         MonoSingleton<AudioManager>.Instance.PlaySound("RaptorBite_Hit");
@@ -75,7 +75,7 @@ public class RaptorBiteTrap : UnityBehaviour
         hitData.PowerColor = m_PowerData.PowerColor;
 
         // Damages every living foe within 1 unit of the one that entered, not only that foe.
-        List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(col.transform.position, 1, null, GameConstants.ENEMY_LAYER_MASK);
+        List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(col.transform.position, 1, null, (int)LayerMaskConstants.ENEMY);
         for (int i = 0; i < enemies.Count; i++)
         {
             CharacterController enemy = enemies[i];

@@ -22,7 +22,7 @@ public class RoaringRighteousnessPower : Power {
 
 		// Characters in range on layer mask 65536 are knocked back away from the power's position
 		// and stunned.
-		m_ToKnockBack = CombatEnemyUtil.GetCharactersInRange(mCaster.transform.position, mTypedPowerData.m_KnockbackRadius, GameConstants.ENEMY_LAYER_MASK);
+		m_ToKnockBack = CombatEnemyUtil.GetCharactersInRange(mCaster.transform.position, mTypedPowerData.m_KnockbackRadius, (int)LayerMaskConstants.ENEMY);
 
 		for( int i = m_ToKnockBack.Count - 1; i >= 0; i-- ) {
 			Vector3 dir = m_ToKnockBack[i].transform.position - this.transform.position;

@@ -91,7 +91,7 @@ public class RockNRumblePower : Power {
 			float fallingTimer = FALLING_DURATION;
 			// Rocks spawn on layer mask 65536 targets within 10 units, FALLING_HEIGHT above the
 			// zone.
-			PlayingFX rocks = PlayPowerFX(m_TypedPowerData.m_StoneProjectileFX, CombatEnemyUtil.GetRandomZoneTarget(mCaster, 10, GameConstants.ENEMY_LAYER_MASK, FALLING_HEIGHT), Vector3.zero, 0, -1);
+			PlayingFX rocks = PlayPowerFX(m_TypedPowerData.m_StoneProjectileFX, CombatEnemyUtil.GetRandomZoneTarget(mCaster, 10, (int)LayerMaskConstants.ENEMY, FALLING_HEIGHT), Vector3.zero, 0, -1);
 			m_Rocks = rocks.GetComponent<RockNRumbleRocks>();
 			m_Rocks.Init(m_TypedPowerData, hitData);
 			MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(m_TypedPowerData.m_FallSFX, rocks.transform, 1.0f, 0);

@@ -22,8 +22,8 @@ public class RockNRumbleRock : MonoBehaviour {
 		if(m_IsInit) {
 			// Reacts only to layers 10 and 16 (masks 1024 and 65536); the collider is disabled
 			// first so one rock hits only once.
-			if (((1 << aCol.gameObject.layer) & Layers.TERRAIN) != 0 ||
-				((1 << aCol.gameObject.layer) & GameConstants.ENEMY_LAYER_MASK) != 0) {
+			if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.GROUND) != 0 ||
+				((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0) {
 				if(m_Collider != null ) {			
 					m_Collider.enabled = false;
 				}

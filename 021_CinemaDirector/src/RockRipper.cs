@@ -82,7 +82,7 @@ public class RockRipper : UnityBehaviour, IPoolableObject
 	private void OnTriggerEnter(Collider aCol)
 	{
 		// Only objects on layer 16 (bit value 65536) are considered.
-		if (((1 << aCol.gameObject.layer) & GameConstants.ENEMY_LAYER_MASK) != 0)
+		if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0)
 		{
 			EnemyController enemy = aCol.GetComponent<EnemyController>();
 			if (enemy != null &&  !enemy.IsDead())

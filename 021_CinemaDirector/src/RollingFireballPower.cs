@@ -56,7 +56,7 @@ public class RollingFireballPower : Power
             if(m_Timer >= 0.5f)
             {
                 // Layer mask 65536 is a single bit (1 << 16); radius 2 around the ball.
-                Collider[] euCollider = Physics.OverlapSphere(mfireballGO.transform.position, 2f, GameConstants.ENEMY_LAYER_MASK);
+                Collider[] euCollider = Physics.OverlapSphere(mfireballGO.transform.position, 2f, (int)LayerMaskConstants.ENEMY);
 
                 for (int i = euCollider.Length - 1; i >= 0; i--)
                 {

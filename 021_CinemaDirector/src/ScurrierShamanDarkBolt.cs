@@ -95,7 +95,7 @@ public class ScurrierShamanDarkBolt : Projectile
         // Casts down from one unit above, so the impact FX lands on the ground below even when the
         // hit was in the air.
         Ray lineCheck = new Ray(this.transform.position + Vector3.up, -Vector3.up);
-        if (Physics.Raycast(lineCheck, out var hit, Mathf.Infinity, Layers.TERRAIN))
+        if (Physics.Raycast(lineCheck, out var hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
         {
             Vector3 pos = hit.point;
             PlayingFX explosionFx = BelmeZa.MonoSingleton<FXManager>.Instance

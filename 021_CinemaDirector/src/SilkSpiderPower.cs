@@ -97,7 +97,7 @@ public class SilkSpiderPower : Power
     {
         // Only colliders on the layer matching mask 65536 (bit 16) are hit, the same mask the web
         // uses for its trigger checks.
-        List<CharacterController> L_HitEnemies = CombatEnemyUtil.GetEnemiesInRange(m_WebFX.transform.position, mTypedPowerData.m_ExplodeRadius, null, GameConstants.ENEMY_LAYER_MASK);
+        List<CharacterController> L_HitEnemies = CombatEnemyUtil.GetEnemiesInRange(m_WebFX.transform.position, mTypedPowerData.m_ExplodeRadius, null, (int)LayerMaskConstants.ENEMY);
         HitData L_HitData = new HitData(mTypedPowerData.m_FlatBaseDamage, mCaster, mPowerData.m_PowerElement);
         L_HitData.PowerColor = mPowerData.PowerColor;
         L_HitData.AttackPowerPercent = mTypedPowerData.m_ExplosionAttackPercent;

@@ -52,7 +52,7 @@ public class SilkSpiderWeb : MonoBehaviour, IPoolableObject
     private void OnTriggerEnter(Collider aCol)
     {
         // Layer check: 1 << layer must overlap mask 65536, i.e. only layer 16 objects react.
-        if ((1 << aCol.gameObject.layer & GameConstants.ENEMY_LAYER_MASK) != 0)
+        if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.ENEMY) != 0)
         {
             AddParalyzedEffect(aCol.GetComponent<CharacterController>());
         }
@@ -60,7 +60,7 @@ public class SilkSpiderWeb : MonoBehaviour, IPoolableObject
 
     private void OnTriggerExit(Collider aCol)
     {
-        if ((1 << aCol.gameObject.layer & GameConstants.ENEMY_LAYER_MASK) != 0)
+        if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.ENEMY) != 0)
         {
             RemoveParalysedEffect(aCol.GetComponent<CharacterController>());
             // An enemy that walks out of the web loses paralysis and will not be poisoned.

@@ -43,7 +43,7 @@ public class SnakeDenPower : Power
         // mask 1024.
         Ray tmpRay = new Ray(spawnPosition + Vector3.up, -Vector3.up);
         RaycastHit hitInfo;
-        Physics.Raycast(tmpRay, out hitInfo, m_TypedPowerData.m_RaycastDistance, Layers.TERRAIN);
+        Physics.Raycast(tmpRay, out hitInfo, m_TypedPowerData.m_RaycastDistance, (int)LayerMaskConstants.GROUND);
         // The pool sits 0.1 above the hit ground to avoid clipping into it; both points share that
         // height.
         spawnPosition.y = hitInfo.point.y + 0.1f;

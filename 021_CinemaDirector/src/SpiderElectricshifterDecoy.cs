@@ -32,7 +32,7 @@ public class SpiderElectricshifterDecoy : SpiderFireshifterDecoy
         explosionHit.HitStrength = EHitStrength.STRONG;
 
         // Only colliders on layer mask 32768 are hit.
-        Collider[] colliders = Physics.OverlapSphere(this.transform.position, m_Data.m_ExplosionRadius, GameConstants.ALLY_LAYER_MASK);
+        Collider[] colliders = Physics.OverlapSphere(this.transform.position, m_Data.m_ExplosionRadius, (int)LayerMaskConstants.KNIGHT);
         for (int i = 0; i < colliders.Length; ++i)
         {
             if (colliders[i].GetComponent<HitableObject>() != null)

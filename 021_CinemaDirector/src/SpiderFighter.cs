@@ -39,7 +39,7 @@ public class SpiderFighter : SpiderFlamewalker
         RData aFx = null, string aFxPoolName = "CombatSpecific", List<FXColor> aHitFXColors = null)
     {
         // Allies hit layer mask 65536, others 32768; it must match the layer the base hit targets.
-        int layer = IsAlly() ? GameConstants.ENEMY_LAYER_MASK : GameConstants.ALLY_LAYER_MASK;
+        int layer = IsAlly() ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT;
 
         // Always plays the generic impact untinted, whatever effect or colours the caller passes.
         base.MeleeHit(aCollisionSampler, aDamage, aCreateByPower, FXToRDataMapper.GetValue(EFX.GENERIC_IMPACT), null, null);

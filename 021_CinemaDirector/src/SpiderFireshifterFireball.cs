@@ -88,7 +88,7 @@ public class SpiderFireshifterFireball : Projectile
         Ray r1 = new Ray(transform.position + Vector3.up, -Vector3.up);
         
         // Only layer mask 1024 is tested; with no ground hit there is no impact effect.
-        if (Physics.Raycast(r1, out RaycastHit hit, Mathf.Infinity, Layers.TERRAIN))
+        if (Physics.Raycast(r1, out RaycastHit hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
         {
             Vector3 impactPos = hit.point;
             PlayingFX fireballImpactFX = MonoSingleton<FXManager>.Instance.

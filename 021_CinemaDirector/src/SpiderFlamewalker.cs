@@ -151,7 +151,7 @@ public class SpiderFlamewalker : EnemyController
         HitData explosionHit        = new(m_ExplosionDamage, this);
         explosionHit.HitStrength    = EHitStrength.STRONG;
 
-        Collider[] colliders        = Physics.OverlapSphere(this.transform.position, m_Data.m_ExplosionRadius, GameConstants.ALLY_LAYER_MASK);
+        Collider[] colliders        = Physics.OverlapSphere(this.transform.position, m_Data.m_ExplosionRadius, (int)LayerMaskConstants.KNIGHT);
         for (int i = 0; i < colliders.Length; ++i)
         {
             if (colliders[i].GetComponent<HitableObject>() != null)

@@ -63,7 +63,7 @@ public class StoneBurstSpike : MonoBehaviour, IPoolableObject, IBreakableRock
 		// The warning feedback is hidden the moment spikes erupt.
 		m_ExplosionFeedback.SetActive(false);
 		// Only colliders on layer bit 15 are tested.
-		Collider[] colliders = Physics.OverlapSphere(transform.position, aRadius, GameConstants.ALLY_LAYER_MASK);
+		Collider[] colliders = Physics.OverlapSphere(transform.position, aRadius, (int)LayerMaskConstants.KNIGHT);
 		for(int i = 0; i < colliders.Length; ++i)
 		{	
 			KnightController knight = colliders[i].GetComponent<KnightController>();

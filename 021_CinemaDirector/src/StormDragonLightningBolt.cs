@@ -73,7 +73,7 @@ public class StormDragonLightningBolt : MonoBehaviour, IPoolableObject
     {
         StormDragonData typedData = (PowerUtil.GetPowerData(EPower.STORM_DRAGON).SpecificData as StormDragonData);
         // The 65536 mask selects physics layer 16 only.
-        Collider[] colliders = Physics.OverlapSphere(transform.position, typedData.m_OrbExplosionRadius, GameConstants.ENEMY_LAYER_MASK);
+        Collider[] colliders = Physics.OverlapSphere(transform.position, typedData.m_OrbExplosionRadius, (int)LayerMaskConstants.ENEMY);
 
         HitData hitData = new HitData(typedData.m_OrbExplosionFlatBaseDamage, aCaster, typedData.GenericData.m_PowerElement);
 

@@ -50,7 +50,7 @@ public class StormEyeCyclone : MonoBehaviour, IPoolableObject
 
 			// The same layer choice is used by the fireball and the graveller, so an allied owner
 			// hits the other side.
-			int layerMask = m_Controller.IsAlly() ? GameConstants.ENEMY_LAYER_MASK : GameConstants.ALLY_LAYER_MASK;
+			int layerMask = m_Controller.IsAlly() ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT;
 			Collider[] characters = Physics.OverlapSphere(transform.position, 3f, layerMask);
 
 			foreach (Collider col in characters)

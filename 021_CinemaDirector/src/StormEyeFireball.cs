@@ -27,7 +27,7 @@ public class StormEyeFireball : DirectProjectile
 		m_ImpactRData = aImpactRData;
 		m_StormEyeData = aData;
 
-		m_CollisionSampler.m_LayerMask = m_Character.IsAlly() ? GameConstants.ENEMY_LAYER_MASK : GameConstants.ALLY_LAYER_MASK;
+		m_CollisionSampler.m_LayerMask = m_Character.IsAlly() ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT;
 
 		m_ExceptedTarget = new List<CharacterController>();
 		m_ExceptedTarget.Add(m_Character);

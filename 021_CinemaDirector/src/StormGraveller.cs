@@ -62,7 +62,7 @@ public class StormGraveller : GloblinCombustor
 
 		HitData hitData = new HitData(m_SpitterExplosionDamage, this);
 		hitData.HitStrength = EHitStrength.STRONG;
-		int layerMask = IsAlly() ? GameConstants.ENEMY_LAYER_MASK : GameConstants.ALLY_LAYER_MASK;
+		int layerMask = IsAlly() ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT;
 		List<CharacterController> characters = CombatEnemyUtil.GetCharactersInRange(transform.position, m_ExplosionRadius, layerMask, null);
 		for (int i = 0; i < characters.Count; i++)
 		{

@@ -66,7 +66,7 @@ public class SwissCheeseProjectile : DirectProjectile
             MonoSingleton<FXManager>.Instance.PlayFX(m_PData.m_CheesePuddleFX, aOther.transform.position, Vector3.zero, m_PData.m_ProjectileImpactDuration + m_PData.m_WaitingTimeFadeParticules, "Power", m_PData.m_ProjectileImpactDuration, false, false);
 
             // Hit Enemies
-            System.Collections.Generic.List<CharacterController> targets = CombatEnemyUtil.GetEnemiesInRange(aOther.transform.position, m_PData.m_ProjectileImpactRadius, null, GameConstants.ENEMY_LAYER_MASK);
+            System.Collections.Generic.List<CharacterController> targets = CombatEnemyUtil.GetEnemiesInRange(aOther.transform.position, m_PData.m_ProjectileImpactRadius, null, (int)LayerMaskConstants.ENEMY);
             for (int i = 0; i < targets.Count; ++i)
             {
                 targets[i].ReceiveHit(m_HitData);

@@ -128,7 +128,7 @@ public class TailBomb : Projectile
 	{
 		// Allied throwers hit layer 16, others layer 15, so the blast only damages the opposing
 		// side.
-		Collider[] lColliders = Physics.OverlapSphere(transform.position, m_ExplostionRadius, mThrower.IsAlly() ? Layers.ENEMY : Layers.PLAYER);
+		Collider[] lColliders = Physics.OverlapSphere(transform.position, m_ExplostionRadius, mThrower.IsAlly() ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT);
 		HitData lHitData = new HitData(mDamage, mThrower, null);
 		lHitData.HitStrength = EHitStrength.STRONG;
 

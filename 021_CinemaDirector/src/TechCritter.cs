@@ -459,12 +459,12 @@ public class TechCritter : EnemyController
 	}
 
 	/// <summary>
-	/// Hits only knights on the Layers.PLAYER mask inside the radius and pushes them directly away from
+	/// Hits only knights on the LayerMaskConstants.KNIGHT mask inside the radius and pushes them directly away from
 	/// the boss, not from the explosion point.
 	/// </summary>
 	private void CreateExplosion(Vector3 aPosition, HitData aHitData, float aRadius, float aKnockback)
 	{
-		Collider[] hitColliders = Physics.OverlapSphere(aPosition, aRadius, Layers.PLAYER);
+		Collider[] hitColliders = Physics.OverlapSphere(aPosition, aRadius, (int)LayerMaskConstants.KNIGHT);
 		for (int i = 0; i < hitColliders.Length; i++)
 		{
 			KnightController knight = hitColliders[i].GetComponent<KnightController>();

@@ -60,17 +60,17 @@ public class TheMaceOfMerlokMouseTrap : MonoBehaviour
 	{
 		// The terrain mask is checked first; that touch freezes the trap and arms it for enemy
 		// contact.
-		if ((1 << aCol.gameObject.layer & Layers.TERRAIN) != 0)
+		if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.GROUND) != 0)
 		{
 			// First touch
 			SetRigidBody(true);
 			m_ImpactFX.SetActive(true);
 			m_TouchedGround = true;
 		}
-		else if (m_TouchedGround && (1 << aCol.gameObject.layer & Layers.ENEMY) != 0)
+		else if (m_TouchedGround && (1 << aCol.gameObject.layer & (int)LayerMaskConstants.ENEMY) != 0)
 		{
 			List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(transform.position,
-				m_Data.m_Radius, null, Layers.ENEMY);
+				m_Data.m_Radius, null, (int)LayerMaskConstants.ENEMY);
 
 			for(int i = 0; i < enemies.Count; i++)
 			{

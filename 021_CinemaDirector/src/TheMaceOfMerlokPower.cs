@@ -279,7 +279,7 @@ public class TheMaceOfMerlokPower : MerlokPower
 		};
 
 		// Find enemies
-		List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(m_CenterPosition, m_TypedPowerData.m_MaceEndAttackRadius, null, Layers.ENEMY);
+		List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(m_CenterPosition, m_TypedPowerData.m_MaceEndAttackRadius, null, (int)LayerMaskConstants.ENEMY);
 
 		// Deal damage to all of them
 		foreach (CharacterController enemy in enemies)
@@ -319,7 +319,7 @@ public class TheMaceOfMerlokPower : MerlokPower
             m_PowderKegPlayingFX.transform.position,
             m_TypedPowerData.m_PowderKegExplosionRadius,
             null,
-            Layers.ENEMY);
+            (int)LayerMaskConstants.ENEMY);
 
         for (int i = 0; i < enemies.Count; ++i)
         {
@@ -377,7 +377,7 @@ public class TheMaceOfMerlokPower : MerlokPower
     {
         CharacterController targetChar = CombatEnemyUtil.GetRandomCharacterInRange(
             m_CenterPosition, m_TypedPowerData.m_MechanicalGriffinRadius, 
-            Layers.ENEMY, null);
+            (int)LayerMaskConstants.ENEMY, null);
 
         // With no enemy in range, the feather lands at a random spot so it still falls.
         Vector3 position = (targetChar != null) ? (targetChar.transform.position) 
@@ -408,7 +408,7 @@ public class TheMaceOfMerlokPower : MerlokPower
             aPosition,
             m_TypedPowerData.m_MechanicalGriffinExplosionRadius,
             null,
-            Layers.ENEMY);
+            (int)LayerMaskConstants.ENEMY);
 
         // Deal damage to all of them
         for (int i = 0; i < enemies.Count; ++i)
@@ -460,7 +460,7 @@ public class TheMaceOfMerlokPower : MerlokPower
         m_GazeHitzone.m_CollisionSampler.OnCollisionStart += OnGazeBeamCollisionStart;
         m_GazeHitzone.Init();
         // Samples enemies already inside the beam at start, not only new entries.
-        m_GazeHitzone.m_CollisionSampler.GetCollisions(Layers.ENEMY);
+        m_GazeHitzone.m_CollisionSampler.GetCollisions((int)LayerMaskConstants.ENEMY);
     }
 
     private void OnGazeBeamCollisionStart(GameObject a_Enemy)
@@ -509,7 +509,7 @@ public class TheMaceOfMerlokPower : MerlokPower
 		};
 
 		// Find enemies
-		List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(m_CenterPosition, m_TypedPowerData.m_GauntletRadius, null, Layers.ENEMY);
+		List<CharacterController> enemies = CombatEnemyUtil.GetEnemiesInRange(m_CenterPosition, m_TypedPowerData.m_GauntletRadius, null, (int)LayerMaskConstants.ENEMY);
 
 		// Deal damage to all of them
 		foreach (CharacterController enemy in enemies)

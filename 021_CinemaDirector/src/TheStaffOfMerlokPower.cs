@@ -308,7 +308,7 @@ public class TheStaffOfMerlokPower : MerlokPower
 		RaycastHit hitInfos;
 		// Only colliders on layer 10 count. If the ray hits nothing, the ground impact keeps its
 		// previous position.
-		bool objectTouched = Physics.Raycast(m_BeamFx.transform.position, m_BeamFx.transform.forward, out hitInfos, Mathf.Infinity, Layers.TERRAIN);
+		bool objectTouched = Physics.Raycast(m_BeamFx.transform.position, m_BeamFx.transform.forward, out hitInfos, Mathf.Infinity, (int)LayerMaskConstants.GROUND);
 
 		if(objectTouched)
 		{

@@ -105,7 +105,7 @@ public class ToolBehavior : ComboPowerBehavior
 
 	private void Attack()
 	{
-		CharacterController[] enemies = CombatEnemyUtil.GetEnemiesInRange(base.transform.position, this.m_TypedData.m_AttackRadius[this.m_Index], null, Layers.ENEMY).ToArray();
+		CharacterController[] enemies = CombatEnemyUtil.GetEnemiesInRange(base.transform.position, this.m_TypedData.m_AttackRadius[this.m_Index], null, (int)LayerMaskConstants.ENEMY).ToArray();
 		for (int i = 0; i < enemies.Length; i++)
 		{
 			enemies[i].ReceiveHit(this.m_ToolHitData);

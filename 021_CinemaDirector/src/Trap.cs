@@ -48,7 +48,7 @@ public class Trap : MonoBehaviour
 
         // Reacts only to colliders on layer 16; everything else passes through without closing the
         // trap.
-        if ((1 << aCol.gameObject.layer & Layers.ENEMY) != 0)
+        if ((1 << aCol.gameObject.layer & (int)LayerMaskConstants.ENEMY) != 0)
         {
             MonoSingleton<AudioManager>.Instance.PlaySound("Hit_SFX");
             m_Animation.Play(m_AnimStates[TRAP_CLOSE_CLIP_IDX].name);

@@ -260,7 +260,7 @@ public class TripleTroubleLance : UnityBehaviour
       ( FunctionUtil.uSetY( aTargetPos, FLOOR_HEIGHT_OFFSET ) - FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ) ).normalized
         * ANGLE_EPSILON, FunctionUtil.uSetY( aTargetPos, FLOOR_HEIGHT_OFFSET ) - FunctionUtil.uSetY( m_Angler.position, FLOOR_HEIGHT_OFFSET ), FX_DURATION, "Power", -1f, false, false );
 
-    List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange( aTargetPos, m_Data.m_MaxAOEHitRange, null, Layers.ENEMY );
+    List<CharacterController> enemiesInRange = CombatEnemyUtil.GetEnemiesInRange( aTargetPos, m_Data.m_MaxAOEHitRange, null, (int)LayerMaskConstants.ENEMY );
     for ( int i = 0; i < enemiesInRange.Count; i++ )
     {
       enemiesInRange[i].ReceiveHit( m_HitData );

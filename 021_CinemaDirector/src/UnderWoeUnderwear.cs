@@ -113,7 +113,7 @@ public class UnderWoeUnderwear : MonoBehaviour, IPoolableObject
     private void OnTriggerEnter(Collider aCol)
     {
         // The layer bit is tested against the enemy mask; other layers are ignored.
-        if (((1 << aCol.gameObject.layer) & Layers.ENEMY) != 0)
+        if (((1 << aCol.gameObject.layer) & (int)LayerMaskConstants.ENEMY) != 0)
         {
             CharacterController enemyController = aCol.GetComponent<CharacterController>();
 

@@ -93,8 +93,8 @@ public class VenomBite : MonoBehaviour
 			Ray ray = new Ray(randomStartPos, Vector3.down);
 			RaycastHit hit;
 
-			// Layers.TERRAIN is a mask of layer 10 only; a miss means no ground under that point.
-			if (Physics.Raycast(ray, out hit, Mathf.Infinity, Layers.TERRAIN))
+			// LayerMaskConstants.GROUND is a mask of layer 10 only; a miss means no ground under that point.
+			if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)LayerMaskConstants.GROUND))
 			{
 				m_VenomBallTargetPosition = MonoSingleton<CombatManager>.Instance.GetClosestPositionInArenaForObject(GetComponent<Collider>(), hit.point, 0);
 				return true;

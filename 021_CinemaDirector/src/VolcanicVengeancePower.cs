@@ -182,7 +182,7 @@ public class VolcanicVengeancePower : Power
         {
             // A knight's impact stuns enemies; an enemy's impact stuns characters on the other
             // layer.
-            List<CharacterController> foes = CombatEnemyUtil.GetEnemiesInRange(aProjectile.transform.position, m_TypedPowerData.m_FireBallEffectRange, null, Layers.ENEMY);
+            List<CharacterController> foes = CombatEnemyUtil.GetEnemiesInRange(aProjectile.transform.position, m_TypedPowerData.m_FireBallEffectRange, null, (int)LayerMaskConstants.ENEMY);
 
             for(int i = 0; i < foes.Count; i++)
             {
@@ -191,7 +191,7 @@ public class VolcanicVengeancePower : Power
         }
         else
         {
-            List<CharacterController> characters = CombatEnemyUtil.GetCharactersInRange(aProjectile.transform.position, m_TypedPowerData.m_FireBallEffectRange, Layers.PLAYER);
+            List<CharacterController> characters = CombatEnemyUtil.GetCharactersInRange(aProjectile.transform.position, m_TypedPowerData.m_FireBallEffectRange, (int)LayerMaskConstants.KNIGHT);
 
             for(int i = 0; i < characters.Count; i++)
             {

@@ -101,7 +101,7 @@ public class WaterWallPower : Power
         RaycastHit hit;
         // Only the terrain mask, layer 10, is hit; on a miss, hit.point stays at its default of
         // zero.
-        Physics.Raycast(lRay,out hit,RAYCAST_DISTANCE,Layers.TERRAIN);
+        Physics.Raycast(lRay,out hit,RAYCAST_DISTANCE,(int)LayerMaskConstants.GROUND);
 
         return hit.point;
     }

@@ -42,7 +42,7 @@ public class WebfallProjectile : Projectile
 	{
 		// The floor web is dropped to height 0 and lasts as long as the stun.
 		MonoSingleton<FXManager>.Instance.PlayFX(m_FloorWebRData, new Vector3(base.transform.position.x, 0f, base.transform.position.z), Vector3.zero, m_StunDuration, "CombatSpecific");
-		Collider[] hitColliders = Physics.OverlapSphere(base.transform.position, m_Radius, Layers.PLAYER);
+		Collider[] hitColliders = Physics.OverlapSphere(base.transform.position, m_Radius, (int)LayerMaskConstants.KNIGHT);
 		for (int i = 0; i < hitColliders.Length; i++)
 		{
 			HitableObject hitableObject = hitColliders[i].gameObject.GetComponent<HitableObject>();

@@ -96,7 +96,7 @@ public class WreckingWrathPower : Power
         };
         
         // Layer mask used to pick targets, and it depends on which side cast the power.
-        m_CurrentLayer = IsCasterKnight ? Layers.ENEMY : Layers.PLAYER;
+        m_CurrentLayer = IsCasterKnight ? (int)LayerMaskConstants.ENEMY : (int)LayerMaskConstants.KNIGHT;
         m_SpawnPos = GetRandomPositionAroundCenter(0, 0, null, .2f);
         m_ChompFX = PlayPowerFX(m_PowerData.m_ChompChompFX, m_SpawnPos, Vector3.zero, GetDuration() + m_PowerData.m_WaitingTimeFadeParticules, GetDuration());
         FXReference refScript = m_ChompFX.GetComponent<FXReference>();
