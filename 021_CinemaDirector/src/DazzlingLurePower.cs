@@ -53,7 +53,7 @@ public class DazzlingLurePower : Power
         if (m_PulseFx != null)
         {
             // Cleared on completion so the later Stop calls never touch a finished sound.
-            m_PulseFx.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_PulseFx.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                 m_PulseFx = null;
             });

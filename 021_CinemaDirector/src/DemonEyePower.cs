@@ -250,7 +250,7 @@ public class DemonEyePower : Power
         if (m_ChargeSfx != null)
         {
             // Clears the reference once the sound ends, so later Stop calls skip a finished sound.
-            m_ChargeSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            m_ChargeSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 m_ChargeSfx = null;
             });

@@ -118,7 +118,7 @@ public class DragonOutcome : ComboPowerOutcome
 		{
 			// The callback clears the field when the sound finishes, so ManagePhaseDone never
 			// stops a sound that has already ended.
-			m_LoopSfx.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_LoopSfx = null; }
+			m_LoopSfx.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_LoopSfx = null; }
 				);
 		}
 

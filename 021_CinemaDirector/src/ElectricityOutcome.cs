@@ -61,7 +61,7 @@ public class ElectricityOutcome : ComboPowerOutcome
         {
             // The callback clears the field once the sound finishes, so later code never touches a
             // finished audio object.
-            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+            m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
             {
                m_LoopSFX = null;
             });

@@ -54,7 +54,7 @@ public class EndOfTimePower : Power
         {
             // Cleared when the sound ends on its own so ManagePowerDone does not stop a finished
             // object.
-            m_AudioObj.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject) { m_AudioObj = null; });
+            m_AudioObj.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject) { m_AudioObj = null; });
         }
     }
 

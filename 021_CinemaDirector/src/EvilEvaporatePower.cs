@@ -59,7 +59,7 @@ public class EvilEvaporatePower: Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSound(LOOP_SFX, m_SpawnPos);
 		if (m_LoopSFX)
 		{
-			m_LoopSFX.SetPlayingCompleteCallback(delegate(BelmeZa.IAudioObject IAudioObject)
+			m_LoopSFX.SetPlayingCompleteCallback(delegate(BelmeZa.IAudioObject aAudioObject)
 			{
 				// A finished audio object returns to the pool on its own, so only the reference
 				// needs clearing.

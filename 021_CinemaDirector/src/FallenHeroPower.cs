@@ -85,7 +85,7 @@ public class FallenHeroPower : Power
         m_LoopSFX = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(LOOP_SFX, mCaster.transform);
         // Clears the reference when the loop finishes so ManagePowerDone does not stop a finished
         // sound.
-        m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject AudioObject) { m_LoopSFX = null; });
+        m_LoopSFX.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject) { m_LoopSFX = null; });
 
         m_AuraFX = PlayPowerFX(m_PowerData.m_AuraFX, mCaster.transform.position, Vector3.zero,
             MonoSingleton<PowerActivationManager>.Instance.RemainingTime + m_PowerData.m_WaitingTimeFadeParticules,

@@ -58,7 +58,7 @@ public class FightingFrenzyPower : Power
 		{
 			// Clears the handle once the loop ends by itself, so ManagePowerDone never stops a
 			// sound that has already finished.
-			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_LoopSFX = null; } );
+			m_LoopSFX.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_LoopSFX = null; } );
 		}
 
 		// The lifetime adds the fade time to RemainingTime so the particles can fade out after the

@@ -36,7 +36,7 @@ public class FirefliesPower : Power
 		m_Loop = MonoSingleton<GameAudioManager>.Instance.Play2DSound("Power_Fireflies_Loop", 1, MonoSingleton<PowerActivationManager>.Instance.RemainingTime);
 		if(m_Loop != null)
 		{
-			m_Loop.SetPlayingCompleteCallback((IAudioObject IAudioObject) => { m_Loop = null; } );
+			m_Loop.SetPlayingCompleteCallback((IAudioObject aAudioObject) => { m_Loop = null; } );
 		}
 
 

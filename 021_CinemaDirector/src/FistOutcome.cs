@@ -43,7 +43,7 @@ public class FistOutcome : ComboPowerOutcome
 		
 		if(m_LoopSfx != null)
 		{
-			m_LoopSfx.SetPlayingCompleteCallback( delegate(IAudioObject IAudioObject){ m_LoopSfx = null;} );
+			m_LoopSfx.SetPlayingCompleteCallback( delegate(IAudioObject aAudioObject){ m_LoopSfx = null;} );
 		}
 	}
 	

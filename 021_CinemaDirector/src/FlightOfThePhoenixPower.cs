@@ -68,7 +68,7 @@ public class FlightOfThePhoenixPower : Power
         if(m_HitzoneSfx != null)
         {
             m_HitzoneSfx.SetPlayingCompleteCallback
-            ((IAudioObject IAudioObject) =>
+            ((IAudioObject aAudioObject) =>
                 {
                     m_HitzoneSfx = null;
                 }

@@ -56,7 +56,7 @@ public class FoodOutcome : ComboPowerOutcome
 		
 		if(m_LoopySound != null)
 		{
-			m_LoopySound.SetPlayingCompleteCallback( delegate(IAudioObject AudioObject){ m_LoopySound = null;} );
+			m_LoopySound.SetPlayingCompleteCallback( delegate(IAudioObject aAudioObject){ m_LoopySound = null;} );
 		}
 	}
 

@@ -44,7 +44,7 @@ public class ForceFieldPower : Power
         mAudioObj = MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(POWER_SOUND_NAME, this.mCaster.transform); 
         if (mAudioObj != null)
         {
-            mAudioObj.SetPlayingCompleteCallback((IAudioObject IAudioObject) =>
+            mAudioObj.SetPlayingCompleteCallback((IAudioObject aAudioObject) =>
             {
                 mAudioObj = null;
             });

@@ -81,7 +81,7 @@ public class FormationOfFortitudePower : Power
         {
             // Clearing the reference when playback ends keeps the fade coroutine and
             // ManagePowerDone from touching a finished sound.
-            m_AudioObj.SetPlayingCompleteCallback( delegate(IAudioObject IAudioObject)
+            m_AudioObj.SetPlayingCompleteCallback( delegate(IAudioObject aAudioObject)
             {
                 m_AudioObj = null;
             } );

@@ -47,7 +47,7 @@ public class GazeOfTheGorgonPower : Power
         this.m_LoopingSfx = MonoSingleton<GameAudioManager>.Instance.Play2DSound(this.m_TypedPowerData.m_AuraSfxLinkage, 1.0f, 0f);
         if (this.m_LoopingSfx != null)
         {
-            this.m_LoopingSfx.SetPlayingCompleteCallback(delegate(IAudioObject IAudioObject)
+            this.m_LoopingSfx.SetPlayingCompleteCallback(delegate(IAudioObject aAudioObject)
             {
                 this.m_LoopingSfx = null;
             });

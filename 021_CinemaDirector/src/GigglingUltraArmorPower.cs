@@ -50,7 +50,7 @@ public class GigglingUltraArmorPower : Power
 		
 		if(m_RevolutionAudioObj != null)
 		{
-			m_RevolutionAudioObj.SetPlayingCompleteCallback(delegate (IAudioObject IAudioObject)
+			m_RevolutionAudioObj.SetPlayingCompleteCallback(delegate (IAudioObject aAudioObject)
 			{
             	m_RevolutionAudioObj = null;
 			});

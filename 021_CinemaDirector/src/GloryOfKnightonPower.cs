@@ -45,7 +45,7 @@ public class GloryOfKnightonPower : Power
 			
 			if( m_LoopingSFX != null)
 			{
-				m_LoopingSFX.SetPlayingCompleteCallback( delegate(IAudioObject IAudioObject)
+				m_LoopingSFX.SetPlayingCompleteCallback( delegate(IAudioObject aAudioObject)
 				{
 					m_LoopingSFX = null;
 				});

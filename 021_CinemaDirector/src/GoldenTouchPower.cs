@@ -70,7 +70,7 @@ public class GoldenTouchPower : Power
 		
 		if( m_AudioObj != null)
 		{
-			m_AudioObj.SetPlayingCompleteCallback( delegate(IAudioObject IAudioObject)
+			m_AudioObj.SetPlayingCompleteCallback( delegate(IAudioObject aAudioObject)
 			{
 				m_AudioObj = null;
 			});
