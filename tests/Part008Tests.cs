@@ -62,4 +62,22 @@ public class Part008Tests : IDisposable
 		Assert.StartsWith(new string('a', LogMessageUtils.mMaxLengthMessage) + "\nThis message was too long", lPieces[0]);
 		Assert.StartsWith(new string('a', 20000 - LogMessageUtils.mMaxLengthMessage) + "\n", lPieces[1]);
 	}
+
+	// A logged message is written as it is, braces and all, not read as a format.
+	[Fact]
+	public void LoggedMessageWithBracesIsWrittenAsItIs()
+	{
+		var lSeen = new List<string>();
+		Application.LogCallback lLog = (aCondition, aStackTrace, aType) => lSeen.Add(aCondition);
+		Application.logMessageReceived += lLog;
+		try
+		{
+			LogMessageUtils.CropAndLog("{\"id\":1}", Debug.unityLogger.logHandler, LogType.Log);
+		}
+		finally
+		{
+			Application.logMessageReceived -= lLog;
+		}
+		Assert.Equal(new[] { "{\"id\":1}" }, lSeen);
+	}
 }

@@ -68,13 +68,13 @@ namespace BelmeZa
             // Short messages are logged once; longer ones go through Crop.
             if (aStr.Length <= mMaxLengthMessage)
             {
-                aLogHandler.LogFormat(aLogType, aParam, aStr);
+                aLogHandler.LogFormat(aLogType, aParam, "{0}", aStr);
                 return;
             }
 
             foreach (var str in Crop(aStr))
             {
-                aLogHandler.LogFormat(aLogType, aParam, str);
+                aLogHandler.LogFormat(aLogType, aParam, "{0}", str);
             }
         }
     }
