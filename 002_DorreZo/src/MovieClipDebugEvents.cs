@@ -26,12 +26,6 @@ namespace DorreZo {
 				// Binds to the two-argument overload, which logs the frame event's own name.
 				mc.FrameEvent += Handler;
 			}
-
-			if (style == null) {
-				// Shared by all instances and created lazily, since GUIStyle must be built on the
-				// main thread.
-				style = new GUIStyle("label") { richText = true };
-			}
 		}
 
 		MovieClipSkeleton.EventHandler Handler(string name) {
@@ -52,6 +46,12 @@ namespace DorreZo {
 		void OnGUI() {
 			if (!enabled || mc == null) {
 				return;
+			}
+
+			if (style == null) {
+				// Shared by all instances and created lazily in OnGUI, since the named style is
+				// looked up in the current GUI skin, which only exists there.
+				style = new GUIStyle("label") { richText = true };
 			}
 
 			// Keeps only the newest count entries, e.g. 15 entries with count 10 drop the oldest

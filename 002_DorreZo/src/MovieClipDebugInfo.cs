@@ -124,6 +124,12 @@ namespace DorreZo {
 					}
 				};
 			}
+		}
+
+		void OnGUI() {
+			if (mc == null || !mc.isCreated) {
+				return;
+			}
 
 			if (colorStyle == null) {
 				colorStyle = new GUIStyle("button") {
@@ -131,12 +137,6 @@ namespace DorreZo {
 					focused = { background = Texture2D.whiteTexture },
 					hover = { background = Texture2D.whiteTexture },
 				};
-			}
-		}
-
-		void OnGUI() {
-			if (mc == null || !mc.isCreated) {
-				return;
 			}
 
 			// Latched for one frame and cleared after the Repaint pass below, because Layout,
