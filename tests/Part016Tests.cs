@@ -191,6 +191,20 @@ public class Part016Tests : IDisposable
     }
 
     [Fact]
+    public void AQueuedUpdateAloneTakesNewBundlesAndNewerVersions()
+    {
+        // Without UpdateRData first: the check queues a bundle never seen, then a newer version of it once valid.
+        ResourcesLoader loader = StartLoader();
+        Run(loader.CheckForUpdates(PublishConfig(3, Publish("en", 3, "Texts", "hello"))));
+        Run(loader.UpdateAllBundle());
+        Assert.True(loader.IsBundleAvailable("Bundled/Texts"));
+        Run(loader.CheckForUpdates(PublishConfig(4, Publish("en", 4, "Texts", "hello again"))));
+        Run(loader.UpdateAllBundle());
+        Assert.Equal("hello again", TextOf("Texts"));
+        Assert.Empty(m_Errors);
+    }
+
+    [Fact]
     public void FailedUpdatesAreReported()
     {
         ResourcesLoader loader = StartLoader();

@@ -766,10 +766,10 @@ else
 				
 				foreach(KeyValuePair<string, BundleInfos> bundle in aAssetbundleUpdate.m_BundlesInfoToUpdate)
 				{
-					// A bundle is fetched when it has an MD5 and is missing or invalid locally. It
-					// is also fetched when its streamed-scene companion entry is missing or
+					// A bundle is fetched when it has an MD5 and this update has not made it valid
+					// yet. It is also fetched when its streamed-scene companion entry is missing or
 					// invalid.
-					if((!string.IsNullOrEmpty(bundle.Value.m_MD5) && (!m_BundlesInfo.ContainsKey(bundle.Key) || !m_BundlesInfo[bundle.Key].Valid)) ||
+					if((!string.IsNullOrEmpty(bundle.Value.m_MD5) && !bundle.Value.Valid) ||
 					   (bundle.Value.m_LinkedToStreamedScene && (!m_BundlesInfo.ContainsKey(bundle.Key+STREAMED_SCENE_TAG) || !m_BundlesInfo[bundle.Key+STREAMED_SCENE_TAG].Valid)))
 					{
 						string fullPath = GetAssetBundleTempDiskPosition(bundle.Value.m_Path);
@@ -1319,9 +1319,9 @@ else
 		{
 			foreach (KeyValuePair<string, BundleInfos> currentBundlePair in aUpdateContent.m_BundlesInfoToUpdate)
 			{
-				// Entries that are already valid are skipped, so repeating a finished run changes
-				// nothing.
-				if (!m_BundlesInfo[currentBundlePair.Key].Valid)
+				// Entries this update already made valid are skipped, so repeating a finished run
+				// changes nothing.
+				if (!currentBundlePair.Value.Valid)
 				{
 					UpdateResourcesInfos(currentBundlePair.Key, currentBundlePair.Value);
 				
