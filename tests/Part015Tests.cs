@@ -147,6 +147,16 @@ public class Part015Tests : IDisposable
 	}
 
 	[Fact]
+	public void PartialLoad_OfAnUnregisteredManager_IsNoRegistration()
+	{
+		SaveMethodAdvanced lAdvanced = ProfileManager.InstanceAdvanced;
+		lAdvanced.Register(Reg("/", "Shared", "A", false, false));
+		m_Value = "a1";
+		lAdvanced.SaveDataToFile("/", "Shared", false);
+		Assert.Equal(ELoadResult.NoRegistrationForFile, lAdvanced.LoadPartialFromFile("/", "Shared", "B", false));
+	}
+
+	[Fact]
 	public void Load_OfMissingFile_ResetsTheSections()
 	{
 		ProfileManager.InstanceQuick.Register("Missing", Load, Save, Reset, 1, false, false);

@@ -560,10 +560,17 @@ namespace BelmeZa
 
     /// <summary>
     /// Handles one section. If its id is not in the file, the reset callback runs instead, so a
-    /// newly added manager still gets a defined state.
+    /// newly added manager still gets a defined state. With no registration, nothing is loaded and
+    /// the result is NoRegistrationForFile.
     /// </summary>
     private IEnumerator InvokeLoadCallbacks(string aPath, SaveMethodGlobal.RegistrationInfo aRegistrationInfo, IDictionary<string, byte[]> aManagerMap, bool aIsAsync)
     {
+      if (aRegistrationInfo == null)
+      {
+        m_LastLoadResult = ELoadResult.NoRegistrationForFile;
+        yield break;
+      }
+
       byte[] data;
       if (!aManagerMap.TryGetValue(aRegistrationInfo.m_ManagerId, out data))
       {
