@@ -189,6 +189,20 @@ public class Part013Tests : IDisposable
 	}
 
 	[Fact]
+	public void SetAnimPositionPlaysOnFromTheKeyShowingThatFrame()
+	{
+		// The keys show the frames in reverse order: frame 2 is the first key's.
+		AnimInfo lInfo = LoadAnim();
+		for (int i = 0; i < 3; i++) lInfo.m_FramePool[i].m_Data.m_Index = (uint)(2 - i);
+		MultiSprite lSprite = Sprite();
+		var lController = new AnimationController(lSprite, lInfo, 1f);
+		lController.Play(PlayMode.PLAYMODE_ONCE);
+		Assert.Equal(new[] { 2, 1, 0 }, Run(lController, lSprite, 13));
+		lController.SetAnimPosition(2);
+		Assert.Equal(new[] { 2, 1, 0 }, Run(lController, lSprite, 25));
+	}
+
+	[Fact]
 	public void LongAttachPointNamesAreCutWithoutShiftingTheReadsAfterThem()
 	{
 		var lInfo = new AnimInfo();

@@ -117,9 +117,9 @@ public class AnimationController
 
                 if (_keyFrame.m_Data.m_Index == aFrameIndex)
                 {
-                    _animRun.m_CurrentFrame = (ushort)_keyFrame.m_Data.m_Index;
+                    _animRun.m_CurrentFrame = (ushort)_keyIdx;
                     m_AnimPosition = _keyFrame.m_Time;
-                    m_MultiSprite.SetFrame(_animRun.m_CurrentFrame);
+                    m_MultiSprite.SetFrame((ushort)_keyFrame.m_Data.m_Index);
                     break;
                 }
             }
