@@ -3065,6 +3065,49 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // General Magmar's vacuum holds Clay: a SetIdle event then keeps him in it, Clay pulled against him sets off his
+    // mighty blow, and its end takes him back to idle, with no error.
+    [Fact]
+    public void GeneralMagmarsVacuumHoldingClayEndsInTheMightyBlowThenIdle()
+    {
+        System.Collections.Generic.List<string> vErrors = new System.Collections.Generic.List<string>();
+        Application.LogCallback vOnLog = (aText, aStack, aType) => { if (IsFightError(aText, aType)) vErrors.Add(aText.Split('\n')[0]); };
+        KnightController vKnight = SpawnClayAgainst(EEnemy.GENERAL_MAGMAR);
+        ShowCombatHud();
+        FXManager.Instance.LoadCombatSpecificPool();
+        EngineLoop.Step(100);
+        CombatZone vZone = Object.FindObjectOfType<CombatZone>();
+        typeof(EnemySpawnManager).GetField("mCurrentCombatZone", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EnemySpawnManager.Instance, vZone);
+        EnemyController vBoss = EnemySpawnManager.Instance.CreateEnemy(EEnemy.GENERAL_MAGMAR, new Vector3(-14f, 0f, 0f));
+        EngineLoop.Step(2);
+        vKnight.transform.position = vBoss.transform.position + new Vector3(6f, 0f, 0f);
+        StateMachineGame vMachine = (StateMachineGame)typeof(CharacterController).GetField("mStateMachine", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBoss);
+        FieldInfo vVortex = typeof(GeneralMagmar).GetField("m_CurrentVortex", BindingFlags.NonPublic | BindingFlags.Instance);
+        bool vBlow = false;
+        vMachine.AddState(GeneralMagmar.GENERALMAGMAR_STATE.MIGHTYBLOW, StateMachineGame.TypeActionState.OnEnter, () => vBlow = true);
+        Application.logMessageReceived += vOnLog;
+        try
+        {
+            vMachine.SetState(GeneralMagmar.GENERALMAGMAR_STATE.VACCUM);
+            for (int i = 0; i < 300 && !((GeneralMagmarVehicle_Vortex)vVortex.GetValue(vBoss)).IsKnightCaught(); i++)
+            {
+                EngineLoop.Step();
+            }
+            vBoss.SendMessage("SetIdle");
+            for (int i = 0; i < 600 && !(vBlow && vMachine.CompareState(CHARACTER_STATE.IDLE)); i++)
+            {
+                EngineLoop.Step();
+            }
+        }
+        finally
+        {
+            Application.logMessageReceived -= vOnLog;
+        }
+        Assert.Empty(vErrors);
+        Assert.True(vBlow);
+        Assert.True(vMachine.CompareState(CHARACTER_STATE.IDLE));
+    }
+
     // The Wind combo cast from the mech HUD: its conjuration holds the goblin in the air at its last frame, and when
     // it ends it lets him fall: his body is not left frozen (kinematic) in the air.
     [Fact]

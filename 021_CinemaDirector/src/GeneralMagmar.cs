@@ -469,6 +469,7 @@ public class GeneralMagmar : BossController
         }
         
         KillCurrentFX();
+        m_CurrentVortex = null;
         mAnimator.SetBool("Vaccum", false);
     }
 
@@ -523,11 +524,9 @@ public class GeneralMagmar : BossController
     void SetIdle()
     {
         // With the knight caught in the vortex, the collision path drives the next state, so going
-        // idle here is skipped; the vortex reference is dropped so the next call goes idle
-        // normally.
+        // idle here is skipped.
         if (m_CurrentVortex != null && m_CurrentVortex.IsKnightCaught())
         {
-            m_CurrentVortex = null;
             return;
         }
 
@@ -542,8 +541,8 @@ public class GeneralMagmar : BossController
     void OnCollisionEnter(Collision aOther)
     {
         KnightController knightController = aOther.gameObject.GetComponent<KnightController>();
-        // m_CurrentVortex is never cleared on leaving VACCUM except in SetIdle, so this check
-        // relies on IsKnightCaught rather than on the current state.
+        // m_CurrentVortex is cleared on leaving VACCUM, so only a knight caught during the vacuum
+        // sets off the blow.
         if (knightController != null && m_CurrentVortex != null)
         {
             if (m_CurrentVortex.IsKnightCaught())
