@@ -378,14 +378,12 @@ public class KnightSelectorScreen : UIScreen
         // Back presses are ignored until the soundbanks have loaded.
         if (IsInitialized)
         {
-            // The fight is unloaded even when the back button is not interactable and the method
-            // then returns early.
-            MonoSingleton<CombatManager>.Instance.UnloadFight();
-
             if (m_BackButton.interactable == false)
             {
                 return;
             }
+
+            MonoSingleton<CombatManager>.Instance.UnloadFight();
 
             OnBackRequested();
 
