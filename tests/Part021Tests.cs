@@ -2648,6 +2648,14 @@ public class Part021Tests : IDisposable
         Assert.Equal(16, ChallengeManager.Instance.ScrollListMissionData.MissionOrder);
         Assert.Equal(EScene.WorldMap, UnityScreenManagerGame.Instance.CurrentLevel);
         Assert.NotNull(UnityScreenManagerGame.Instance.GetScreen(EScreen.WorldMapHUD));
+
+        // A compass whose visual names no atlas of its own takes its sprites in the atlas it already has.
+        Compass vCompass = Object.Instantiate(WorldMapManager.Instance.WorldMapHud.m_CompassPrefab);
+        vCompass.m_CompassVisualArray = new[] { new Compass.CompassVisual { m_Type = Compass.EType.CHALLENGE, m_ArrowLinkage = "UiCompassChallenge_Ui", m_IconLinkage = "UiIconChallengeBlack_Ui" } };
+        vCompass.SetCompassType(Compass.EType.CHALLENGE);
+        EngineLoop.Step(5);
+        Assert.Equal("UiCompassChallenge_Ui", vCompass.m_Sprite.SpriteName);
+        Assert.Equal("UiIconChallengeBlack_Ui", vCompass.m_Icon.SpriteName);
     }
 
     // The garage's scan button goes to the shield scan (the scan level and its scanner screen).

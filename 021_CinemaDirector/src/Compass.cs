@@ -121,11 +121,11 @@ public class Compass : MonoBehaviour {
         if (this.m_CompassVisual.m_Atlas != null)
         {
             yield return this.m_CompassVisual.m_Atlas.Load();
+            // Reads the atlas after the load has completed and then disposes the handle. Sprites are
+            // swapped inside the atlas already assigned to m_Sprite.
+            this.m_Sprite.SetAtlas((this.m_CompassVisual.m_Atlas.target as AtlasIgloo));
+            this.m_CompassVisual.m_Atlas.Dispose();
         }
-        // Reads the atlas after the load has completed and then disposes the handle. Sprites are
-        // swapped inside the atlas already assigned to m_Sprite.
-        this.m_Sprite.SetAtlas((this.m_CompassVisual.m_Atlas.target as AtlasIgloo));
-        this.m_CompassVisual.m_Atlas.Dispose();
         switch (this.m_CompassType)
         {
             case Compass.EType.LAST_MISSION:
