@@ -3073,6 +3073,24 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // The debug console's next and previous buttons go from one debug section to the next and back.
+    [Fact]
+    public void TheDebugConsolesNextAndPreviousButtonsChangeTheSection()
+    {
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--frames", "1000"));
+        DebugUtil.RefreshDebugDisplaySections();
+        GameObject vObject = new GameObject("DebugConsole");
+        vObject.SetActive(false);
+        DebugConsole vConsole = vObject.AddComponent<DebugConsole>();
+        vConsole.m_SectionLabel = vObject.AddComponent<UnityEngine.UI.Text>();
+        string vFirst = DebugDisplayManager.Instance.GetCurrentSectionName();
+
+        vConsole.OnNextButtonClick();
+        Assert.NotEqual(vFirst, vConsole.m_SectionLabel.text);
+        vConsole.OnPreviousButtonClick();
+        Assert.Equal(vFirst, vConsole.m_SectionLabel.text);
+    }
+
     // General Magmar's vacuum holds Clay: a SetIdle event then keeps him in it, Clay pulled against him sets off his
     // mighty blow, and its end takes him back to idle, with no error.
     [Fact]

@@ -75,11 +75,13 @@ public class DebugConsole : UIScreen
 	// Button Callbacks
     public void OnNextButtonClick()
 	{
+        DebugDisplayManager.NextSection();
         RefreshSectionNameDisplay();
 	}
 
     public void OnPreviousButtonClick()
     {
+        DebugDisplayManager.PreviousSection();
         RefreshSectionNameDisplay();
     }
     
