@@ -2848,6 +2848,19 @@ public class Part021Tests : IDisposable
         aResumed();
     }
 
+    // Pie Guard cast from the combat HUD: its pies that hit the knight go back to their pool at once, and the pool gives them
+    // to the guard again; when the power ends every pie is back in its pool, under the pool's object.
+    [Fact]
+    public void PieGuardsPiesAreAllBackInTheirPoolWhenThePowerEnds()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        Assert.Null(CastFromTheHud(vButton, EPower.PIE_GUARD, 900));
+        BasicPool[] vPools = Object.FindObjectsOfType<BasicPool>();
+        PieGuardPie[] vPies = Resources.FindObjectsOfTypeAll<PieGuardPie>().Where(aPie => vPools.Any(aPool => aPool.IsOwner(aPie.gameObject))).ToArray();
+        Assert.NotEmpty(vPies);
+        Assert.All(vPies, aPie => Assert.NotNull(aPie.transform.parent.GetComponent<BasicPool>()));
+    }
+
     // Transformation cast on the goblins, one of them a boss (confused but not turned into a chicken); after the power
     // the boss is killed: it dies back to its pool with no error.
     [Fact]

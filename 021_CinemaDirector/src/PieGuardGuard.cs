@@ -60,8 +60,9 @@ public class PieGuardGuard : MonoBehaviour
                 {
                     if (m_Pies[i] != null)
                     {
-                        // Pooled pies that already hit were returned by Kill; this returns
-                        // whatever is still tracked.
+                        // Pies that hit or expired left the list as they went back to the pool;
+                        // the rest are unhooked first so pooling them here leaves the list alone.
+                        m_Pies[i].OnAddedToPool -= OnPiePooled;
                         m_Pies[i].AddToPool();
                         m_Pies[i] = null;
                     }
@@ -71,6 +72,12 @@ public class PieGuardGuard : MonoBehaviour
                 m_Pies = null;
             }
         }
+    }
+
+    void OnPiePooled(PlayingFX aPie)
+    {
+        aPie.OnAddedToPool -= OnPiePooled;
+        m_Pies.Remove(aPie);
     }
 
     IEnumerator ShootPies()
@@ -85,6 +92,7 @@ public class PieGuardGuard : MonoBehaviour
 
             PlayingFX pie = MonoSingleton<FXManager>.Instance.PlayFX(m_Data.m_PieFX, this.m_PieSpawn.transform.position, Vector3.zero, this.m_Data.m_PieDuration, "Power");
             m_Pies.Add(pie);
+            pie.OnAddedToPool += OnPiePooled;
             MonoSingleton<GameAudioManager>.Instance.Play3DSoundWithParent(SHOOT_SFX, m_PieSpawn);
                 
             PieGuardPie bullet = pie.GetComponent<PieGuardPie>();
