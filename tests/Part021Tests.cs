@@ -2861,6 +2861,26 @@ public class Part021Tests : IDisposable
         Assert.All(vPies, aPie => Assert.NotNull(aPie.transform.parent.GetComponent<BasicPool>()));
     }
 
+    // A Ninja Strike target whose effect has an FX reference, shaken by a hit: the shake trigger is left set for the effect's
+    // animator to play at its next update.
+    [Fact]
+    public void ANinjaStrikeTargetsShakeIsLeftForItsAnimatorToPlay()
+    {
+        ResetGame();
+        GameObject vShake = new GameObject("Shake");
+        vShake.AddComponent<Animator>();
+        vShake.AddComponent<FXReferenceChild>().m_GameObjectByIdArray = new[] { new FXReferenceChild.GameObjectById { m_Id = 0, m_GameObject = vShake } };
+        GameObject vPin = new GameObject("PinFx");
+        vPin.SetActive(false);
+        NinjaStrikeTarget vTarget = vPin.AddComponent<NinjaStrikeTarget>();
+        vTarget.m_FxReference = vPin.AddComponent<FXReference>();
+        vTarget.m_FxReference.m_FXRef = vShake;
+        vPin.SetActive(true);
+        vTarget.OnExitPool();
+        vTarget.PlayAnimation();
+        Assert.True(vTarget.m_FxReference.GetSpecificChild(0).GetComponent<Animator>().GetBool("shake"));
+    }
+
     // Transformation cast on the goblins, one of them a boss (confused but not turned into a chicken); after the power
     // the boss is killed: it dies back to its pool with no error.
     [Fact]

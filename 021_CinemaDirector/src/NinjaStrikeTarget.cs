@@ -87,15 +87,13 @@ public class NinjaStrikeTarget : UnityBehaviour, IPoolableObject {
 
 
 	/// <summary>
-	/// The trigger is reset right after being set, so a shake only fires if the animator consumes
-	/// it in the same update.
+	/// The trigger stays set until the animator's next update plays the shake; the pool callbacks
+	/// reset it.
 	/// </summary>
 	public void PlayAnimation(){
 
 		if (m_FxReference != null) {
 			m_Animator.SetTrigger (ANIMATION_TRIGGER);
-
-			m_Animator.ResetTrigger(ANIMATION_TRIGGER);
 		}
 	}
 
