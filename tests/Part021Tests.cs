@@ -2881,6 +2881,22 @@ public class Part021Tests : IDisposable
         Assert.True(vTarget.m_FxReference.GetSpecificChild(0).GetComponent<Animator>().GetBool("shake"));
     }
 
+    // A news image whose texture is 200x100 in a 300x100 rect whose parent is 250 wide: it takes the width its height gives,
+    // 200, and fits in its parent.
+    [Fact]
+    public void ARawImageResizedFromItsTextureKeepsItsAspectWithinItsParent()
+    {
+        ResetGame();
+        RectTransform vParent = new GameObject("Parent", typeof(RectTransform)).GetComponent<RectTransform>();
+        vParent.sizeDelta = new Vector2(250f, 100f);
+        GameObject vImage = new GameObject("Image", typeof(RectTransform));
+        vImage.transform.SetParent(vParent, false);
+        vImage.GetComponent<RectTransform>().sizeDelta = new Vector2(300f, 100f);
+        vImage.AddComponent<UnityEngine.UI.RawImage>().texture = new Texture2D(200, 100);
+        vImage.AddComponent<RawImageResize>().ResizeFromImage();
+        Assert.Equal(new Vector2(200f, 100f), vImage.GetComponent<RectTransform>().sizeDelta);
+    }
+
     // Transformation cast on the goblins, one of them a boss (confused but not turned into a chicken); after the power
     // the boss is killed: it dies back to its pool with no error.
     [Fact]

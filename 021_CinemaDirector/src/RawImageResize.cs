@@ -29,14 +29,14 @@ public class RawImageResize : MonoBehaviour
             float lHeight = m_RawImage.texture.height * m_RectTransform.sizeDelta.x / m_RawImage.texture.width; // height formula with the given width
             
             // Example: a 200x100 texture in a 300x100 rect gives width 200. If the parent is 250
-            // wide, the height becomes 100*300/200 = 150.
+            // wide, the width becomes 200; if it is 150 wide, the height becomes 100*300/200 = 150.
             if (lWidth < m_ParentRectTransform.sizeDelta.x)
             {
-                m_RectTransform.sizeDelta = new Vector2(m_RectTransform.sizeDelta.x, lHeight); // resize height
+                m_RectTransform.sizeDelta = new Vector2(lWidth, m_RectTransform.sizeDelta.y); // resize width
             }
             else
             {
-                m_RectTransform.sizeDelta = new Vector2(lWidth, m_RectTransform.sizeDelta.y); // resize width
+                m_RectTransform.sizeDelta = new Vector2(m_RectTransform.sizeDelta.x, lHeight); // resize height
             }
         }
     }
