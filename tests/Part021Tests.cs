@@ -2897,6 +2897,41 @@ public class Part021Tests : IDisposable
         Assert.Equal(new Vector2(200f, 100f), vImage.GetComponent<RectTransform>().sizeDelta);
     }
 
+    // Relentless Rust cast from the combat HUD (its zone's floor tinted opaque, as the floor's material is), cancelled once the
+    // floor has appeared and before it fades: the zone goes back to its pool with its floor as opaque as it was.
+    [Fact]
+    public void AZoneCancelledBeforeItsFadeGoesBackToItsPoolWithItsFloorOpaque()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        Material vFloor = null;
+        CoroutineManager.Instance.StartCoroutine(TintTheZoneFloorThenCancel(aFloor => vFloor = aFloor));
+        Assert.Null(CastFromTheHud(vButton, EPower.RELENTLESS_RUST, 600));
+        Assert.Equal(1f, vFloor.GetColor("_TintColor").a);
+    }
+
+    /// <summary>
+    /// Once Relentless Rust plays its zone, the zone's floor tinted opaque and given to aFloor; once the power holds the floor,
+    /// the power cancelled.
+    /// </summary>
+    static System.Collections.IEnumerator TintTheZoneFloorThenCancel(Action<Material> aFloor)
+    {
+        FieldInfo vZone = typeof(RelentlessRustPower).GetField("m_EffectZone", BindingFlags.NonPublic | BindingFlags.Instance);
+        FieldInfo vFloorMat = typeof(Power).GetField("m_ZoneFloorMat", BindingFlags.NonPublic | BindingFlags.Instance);
+        RelentlessRustPower vPower;
+        while ((vPower = Object.FindObjectOfType<RelentlessRustPower>()) == null || vZone.GetValue(vPower) == null)
+        {
+            yield return null;
+        }
+        Material vFloor = ((Component)vZone.GetValue(vPower)).GetComponentInChildren<MeshRenderer>().materials[1];
+        vFloor.SetColor("_TintColor", Color.white);
+        aFloor(vFloor);
+        while (vFloorMat.GetValue(vPower) == null)
+        {
+            yield return null;
+        }
+        PowerActivationManager.Instance.CancelAllPower();
+    }
+
     // Transformation cast on the goblins, one of them a boss (confused but not turned into a chicken); after the power
     // the boss is killed: it dies back to its pool with no error.
     [Fact]

@@ -367,7 +367,7 @@ public abstract class Power : UnityBehaviour
 	}
 
 	/// <summary>
-	/// Resets the floor alpha saved when the fade began, once WaitAndFadeZone has stored
+	/// Resets the floor alpha saved when the floor appeared, once WaitAndFadeZone has stored
 	/// m_ZoneFloorMat (a zone pooled before its floor appeared has none to reset).
 	/// </summary>
 	private void OnZonePooled(PlayingFX aZoneFX)
@@ -391,8 +391,10 @@ public abstract class Power : UnityBehaviour
 		// Waits for the scale-in tween plus the floor delay before grabbing the floor material.
 		yield return new WaitForSeconds(m_TweenScale.duration + FLOOR_APPARITION_DELAY);
 		
-		// Uses the second material of the first child MeshRenderer as the zone floor.
+		// Uses the second material of the first child MeshRenderer as the zone floor; its alpha is
+		// kept so a zone pooled before the fade gets it back.
 		m_ZoneFloorMat = aFX.GetComponentInChildren<MeshRenderer>().materials[1];
+		m_ZoneAlphaBaseValue = m_ZoneFloorMat.GetColor("_TintColor").a;
 		
 		yield return new WaitForSeconds(aDuration - aFadingTime);
 		
