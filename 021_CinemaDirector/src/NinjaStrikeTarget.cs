@@ -87,12 +87,14 @@ public class NinjaStrikeTarget : UnityBehaviour, IPoolableObject {
 
 
 	/// <summary>
-	/// The trigger stays set until the animator's next update plays the shake; the pool callbacks
-	/// reset it.
+	/// A trigger left from an earlier hit is reset before the new one is set, which stays set until
+	/// the animator's next update plays the shake.
 	/// </summary>
 	public void PlayAnimation(){
 
 		if (m_FxReference != null) {
+			m_Animator.ResetTrigger(ANIMATION_TRIGGER);
+
 			m_Animator.SetTrigger (ANIMATION_TRIGGER);
 		}
 	}
