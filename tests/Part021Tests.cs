@@ -2741,6 +2741,22 @@ public class Part021Tests : IDisposable
         Assert.True(vFailed.Count == 0, string.Join("\n", vFailed.ToArray()));
     }
 
+    // A bundle check asked for again while the last one still runs takes its place: the check's result is reported once.
+    [Fact]
+    public void ABundleCheckAskedForAgainWhileTheLastStillRunsReportsOnce()
+    {
+        using (BootToSplash("BundleCheckTwice"))
+        {
+            int vReports = 0;
+            AssetBundleManager.Instance.OnAssetBundleCheckDone += (aSuccess, aError) => vReports++;
+            AssetBundleManager.Instance.CheckAssetBundleUpdate();
+            AssetBundleManager.Instance.CheckAssetBundleUpdate();
+            EngineLoop.Step(300);
+
+            Assert.Equal(1, vReports);
+        }
+    }
+
     // Brainfreeze, whose loop sound starts at its unleash, cast from the combat HUD and cancelled two frames later, during
     // the knight's cast: the cancel ends it and no power is left on the knight.
     [Fact]

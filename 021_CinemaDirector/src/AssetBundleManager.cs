@@ -255,8 +255,8 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager>
 		
         if (AssetBundleActive)
         {
-            StopCoroutine(UpdateCheckAssetBundleUpdate(aChangeLanguage));
-            StartCoroutine(UpdateCheckAssetBundleUpdate(aChangeLanguage));
+            StopCoroutine("UpdateCheckAssetBundleUpdate");
+            StartCoroutine("UpdateCheckAssetBundleUpdate", aChangeLanguage);
         }
         else
         {
