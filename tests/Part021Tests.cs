@@ -2757,6 +2757,24 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // Centaur Charge, the fight's first cast: its centaur stays on the field, jumping at the goblin, for as long as the power
+    // runs.
+    [Fact]
+    public void TheCentaurOfAFightsFirstCentaurChargeStaysAsLongAsThePowerRuns()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        float vProgress = 0f, vCentaurSeen = 0f;
+        PowerActivationManager.Instance.PowerDecrease += (aPower, aProgress) =>
+        {
+            vProgress = aProgress;
+            vCentaurSeen = Object.FindObjectsOfType<CentaurChargeHorseman>().Any(h => h.gameObject.activeInHierarchy) ? aProgress : vCentaurSeen;
+        };
+
+        Assert.Null(CastFromTheHud(vButton, EPower.CENTAUR_CHARGE, 1000));
+        Assert.True(vProgress > 5f);
+        Assert.Equal(vProgress, vCentaurSeen);
+    }
+
     // Brainfreeze, whose loop sound starts at its unleash, cast from the combat HUD and cancelled two frames later, during
     // the knight's cast: the cancel ends it and no power is left on the knight.
     [Fact]

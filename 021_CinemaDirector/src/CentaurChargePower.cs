@@ -22,14 +22,14 @@ public class CentaurChargePower : Power {
     }
 
     public override void UnleashPower() {
-        base.UnleashPower();
         // Duration estimate: 3 jumps with 1 s cooldown, 0.5 s leap timing and 0.5 s start timing
         // give 3 × 2 + 2 = 8 s; this counts the leap timing once per jump, although the horseman
-        // waits for it only once.
+        // waits for it only once. Set before the base reads it, so GetDuration() gives it.
         this.m_Data.Duration = this.m_Data.m_MaxJumps * (this.m_Data.m_CentaurLeapCooldown
                                                         + this.m_Data.m_CentaurLeapTiming
                                                         + this.m_Data.m_CentaurStartLeapTiming)
         + FX_DURATION;
+        base.UnleashPower();
 
         // Spawns three units in front of the caster along its forward direction.
         this.m_CentaurFX = PlayPowerFX(this.m_Data.m_CentaurFX, this.mCaster.Position + this.mCaster.transform.forward.normalized * CENTAUR_SPAWN_DISTANCE, Vector3.zero, this.GetDuration());
