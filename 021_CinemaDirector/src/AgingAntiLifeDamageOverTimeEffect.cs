@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Deals damage over a certain period at a certain frequency based on a percentage of the controller's max hp.
+/// Deals damage over a certain period at a certain frequency based on a percentage of the controller's current hp.
 /// </summary>
 public class AgingAntiLifeDamageOverTimeEffect : DamageOverTimeEffect
 {
@@ -11,7 +11,7 @@ public class AgingAntiLifeDamageOverTimeEffect : DamageOverTimeEffect
     }
 
     /// <summary>
-    /// Gets or sets the percent of the controller's max hp to deal each tick.
+    /// Gets or sets the percent of the controller's current hp to deal each tick.
     /// Check DamageIsPercent for if this should factor into the damage dealt.
     /// </summary>
     public override float DamagePercent
