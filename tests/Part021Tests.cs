@@ -3714,4 +3714,38 @@ public class Part021Tests : IDisposable
         Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--input", Example("GauntletBoss7.txt")));
         AssertGauntletBossWonAndPosted(7);
     }
+
+    // Living Glue cast from the combat HUD with one goblin targetable: after its first landing, every bounce of the glue
+    // goes to that goblin.
+    [Fact]
+    public void LivingGlueWithOneGoblinBouncesOnItEveryTime()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        EnemyController vGoblin = (EnemyController)CombatManager.Instance.GetEnemyList()[0];
+        foreach (CharacterController vOther in CombatManager.Instance.GetEnemyList().Skip(1))
+        {
+            ((EnemyController)vOther).SetTargetable(false);
+        }
+        System.Collections.Generic.List<CharacterController> vTargets = new System.Collections.Generic.List<CharacterController>();
+        CoroutineManager.Instance.StartCoroutine(WatchTheGluesLandings(vTargets));
+        Assert.Null(CastFromTheHud(vButton, EPower.LIVING_GLUE, 900));
+        Assert.True(vTargets.Count > 2);
+        Assert.All(vTargets.Skip(1), aTarget => Assert.Same(vGoblin, aTarget));
+    }
+
+    /// <summary>
+    /// Once Living Glue's element is out, aTargets gets the element's target at each of its landings.
+    /// </summary>
+    static System.Collections.IEnumerator WatchTheGluesLandings(System.Collections.Generic.List<CharacterController> aTargets)
+    {
+        FieldInfo vElement = typeof(LivingGluePower).GetField("m_Element", BindingFlags.NonPublic | BindingFlags.Instance);
+        FieldInfo vTarget = typeof(LivingGlueElement).GetField("m_CurrentTarget", BindingFlags.NonPublic | BindingFlags.Instance);
+        LivingGluePower vPower;
+        while ((vPower = Object.FindObjectOfType<LivingGluePower>()) == null || vElement.GetValue(vPower) == null)
+        {
+            yield return null;
+        }
+        LivingGlueElement vGlue = (LivingGlueElement)vElement.GetValue(vPower);
+        vGlue.OnJumpEnd += aPos => aTargets.Add((CharacterController)vTarget.GetValue(vGlue));
+    }
 }

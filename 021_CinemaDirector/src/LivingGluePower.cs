@@ -179,15 +179,15 @@ public class LivingGluePower : Power {
 
             if (time <= movingDelay && isMoving == false) {
                 isMoving = true;
-                // Enemies already visited are left out, so the glue goes round every enemy before
-                // it returns to one.
-                CharacterController closestEnemy = CombatEnemyUtil.GetClosestEnemy(m_Element.transform.position, m_LastEnemies, true);
-
                 // Once every targetable enemy has been visited the history clears and a new round
                 // starts.
                 if (m_LastEnemies.Count >= CombatEnemyUtil.GetTargetableEnemyList().Count) {
                     m_LastEnemies.Clear();
                 }
+
+                // Enemies already visited are left out, so the glue goes round every enemy before
+                // it returns to one.
+                CharacterController closestEnemy = CombatEnemyUtil.GetClosestEnemy(m_Element.transform.position, m_LastEnemies, true);
 
                 if (closestEnemy != null) {
                     m_LastEnemies.Add(closestEnemy);
