@@ -3748,4 +3748,31 @@ public class Part021Tests : IDisposable
         LivingGlueElement vGlue = (LivingGlueElement)vElement.GetValue(vPower);
         vGlue.OnJumpEnd += aPos => aTargets.Add((CharacterController)vTarget.GetValue(vGlue));
     }
+
+    // MechMission's script up to its fight; the mech (a 6 s repair) is knocked out and, before its repair FX shows, repaired
+    // at once by the battle cheat; Clay, set down beside it, is sent back in by the HUD's button: the mech has no repair FX.
+    // It is knocked out again: during this second repair, once the first one's time has passed, its collider is still off
+    // and its repair FX still on.
+    [Fact]
+    public void AMechRepairedAtOnceKeepsItsNextRepairToItself()
+    {
+        string vScript = Path.Combine(TEMP, "MechRepairFight.txt");
+        File.WriteAllLines(vScript, File.ReadLines(Example("MechMission.txt")).Skip(1).TakeWhile(aLine => !aLine.StartsWith("hold ")));
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--save", Example("MechReady.bytes"), "--input", vScript }));
+        MechController vMech = CombatManager.Instance.GetControlledMech();
+        ((MechData)vMech.GetKnightData()).m_ResurectionTime = new[] { 6f };
+        FieldInfo vRepairFX = typeof(MechController).GetField("m_RepairFX", BindingFlags.NonPublic | BindingFlags.Instance);
+        vMech.GoKO();
+        EngineLoop.Step(30);
+        CombatManager.Instance.RepairMech();
+        EngineLoop.Step();
+        CombatManager.Instance.GetControlledKnight().transform.position = vMech.transform.position + new Vector3(3f, 0f, 0f);
+        Shown<MechCombatHUD>().ComboPowerButtonPressed();
+        RunUntil(() => CombatManager.Instance.GetControlledMech() == vMech, 300);
+        Assert.Null(vRepairFX.GetValue(vMech));
+        vMech.GoKO();
+        EngineLoop.Step(280);
+        Assert.False(vMech.GetComponent<Collider>().enabled);
+        Assert.NotNull(vRepairFX.GetValue(vMech));
+    }
 }

@@ -710,7 +710,7 @@ public class MechController : KnightController
     {
         ChangeCamera(false);
 
-        StartCoroutine(AddRepairCallback());
+        StartCoroutine("AddRepairCallback");
 
         SetKnightActive(false);
 
@@ -769,16 +769,18 @@ public class MechController : KnightController
 
     public void RepairInstantly()
     {
-        // StopCoroutine is given a new enumerator here, not the one StartCoroutine got in
-        // OnEnterKO. The running repair coroutine keeps going and will still stop its sound and
-        // restore the camera later.
-        StopCoroutine(AddRepairCallback());
+        // The repair coroutines are stopped by name, so the loop sound is stopped and the camera
+        // restored here.
+        StopCoroutine("AddRepairCallback");
+        StopCoroutine("StartRepairFX");
+        AudioManager.Instance.StopSound("MechRepair_Loop_SFX");
 
         // Setting the timer to the current time makes IsRepairReady true on the next frame,
         // because the check needs the stored time to be earlier than now.
         m_RepairTimer = Time.time;
         GetComponent<Collider>().enabled = true;
 
+        ChangeCamera(true);
         StopRepairFX();
     }
 
@@ -978,7 +980,7 @@ public class MechController : KnightController
         PlayingFX fx = FXManager.Instance.PlayFX(GetMechData().m_ExplosionFX, transform.position, Vector3.zero, 0f, FXManager.COMBAT_SPECIFIC_POOL_GROUP_NAME);
         ChangeFxColor(fx);
 
-        StartCoroutine(StartRepairFX());
+        StartCoroutine("StartRepairFX");
     }
 
     private IEnumerator StartRepairFX()
