@@ -3775,4 +3775,19 @@ public class Part021Tests : IDisposable
         Assert.False(vMech.GetComponent<Collider>().enabled);
         Assert.NotNull(vRepairFX.GetValue(vMech));
     }
+
+    // On the world map, a bird whose Fortrex (WorldMapFortrex) comes within 8 units of it after its first frame is
+    // frightened (it plays the birds' sound).
+    [Fact]
+    public void AMapBirdIsFrightenedWhenTheFortrexComesNear()
+    {
+        Assert.Equal(0, Program.Main(new[] { "--fresh", "--input", Example("WorldMap.txt") }));
+        Transform vFortrex = new GameObject("WorldMapFortrex").transform;
+        vFortrex.position = new Vector3(50f, 0f, 0f);
+        MapBird vBird = new GameObject("Bird").AddComponent<MapBird>();
+        EngineLoop.Step(2);
+        vFortrex.position = new Vector3(5f, 0f, 0f);
+        EngineLoop.Step(2);
+        Assert.True((bool)typeof(MapBird).GetField("mAlreadyFrightened", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vBird));
+    }
 }

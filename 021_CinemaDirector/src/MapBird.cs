@@ -8,10 +8,8 @@ public class MapBird : MonoBehaviour
 
     private void Start()
     {
-        // Expects an object named WorldMapFortrex in the scene. The script then destroys itself on
-        // the first frame.
+        // Expects an object named WorldMapFortrex in the scene.
         mFrightener = GameObject.Find("WorldMapFortrex").transform;
-        Destroy(this);
     }
 
     private void Update()
