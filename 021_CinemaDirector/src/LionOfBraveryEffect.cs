@@ -52,9 +52,6 @@ public class LionOfBraveryEffect : StatusEffect
     }
 
 	protected override void EffectDone() {
-        base.EffectDone();
-
-        // Runs after the first base.EffectDone call.
         if (m_Knight != null && m_BuffAdded ) {
             m_Knight.m_PowerElement = null;
             m_Knight.AddCritChance(-m_CriticalMultiplier);
@@ -62,7 +59,6 @@ public class LionOfBraveryEffect : StatusEffect
             m_Knight.AddFlatDamage(-m_FlatBaseDamage);
         }
 
-        // base.EffectDone is called a second time after this.
         BelmeZa.AudioManager.Instance.StopSound("Power_LionOfBravery" ) ;
 
         base.EffectDone();
