@@ -21,6 +21,8 @@ public class MapBird : MonoBehaviour
             mAlreadyFrightened = true;
             //SFX_Bird
             AudioManager.Instance.PlaySound(GameAudioManager.eGameSFX.Birds, transform);
+            // The script then destroys itself: the bird has nothing more to do.
+            Destroy(this);
         }
     }
 }
