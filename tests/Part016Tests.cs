@@ -239,4 +239,16 @@ public class Part016Tests : IDisposable
         Application.logMessageReceived -= count;
         Assert.Equal(0, logs);
     }
+
+    [Fact]
+    public void ABundleTheServerAnswersWithAnHttpErrorIsNotTaken()
+    {
+        // The config lists a bundle the server does not have: its 404 fails the download.
+        ResourcesLoader loader = StartLoader();
+        AssetBundleSettings settings = PublishConfig(3, Publish("en", 3, "Texts", "hello"));
+        m_Server.m_Files.Remove("en/V3/Bundled/Texts.assetbundle");
+        Update(loader, settings);
+        Assert.Equal(ResourcesLoader.AssetBundleError.DownloadFailed, Assert.Single(m_Errors));
+        Assert.False(loader.IsBundleAvailable("Bundled/Texts"));
+    }
 }

@@ -872,7 +872,8 @@ else
 					{
 						m_Logger.Log("ResourcesLoader::m_WWWRequest.isDone : " + download.m_WWWRequest.url + ", error = " + download.m_WWWRequest.error);
 						m_ParallelDownloads.RemoveAt(i);
-						if (download.m_WWWRequest.isError)
+						// isError covers transport failures only; an HTTP error status fails too.
+						if (download.m_WWWRequest.isError || download.m_WWWRequest.responseCode >= 400)
 						{
 							// Error
 							error = download.m_WWWRequest.error;

@@ -45,6 +45,8 @@ namespace UnityEngine.Networking
 		public bool isError { get { return error != null; } }
 		public string error { get { return m_Aborted ? "Request aborted" : m_Transfer != null ? m_Transfer.m_Error : null; } }
 		public float downloadProgress { get { return isDone ? 1f : 0f; } }
+		/// The HTTP status of the response; 0 while none came back.
+		public long responseCode { get { return m_Transfer != null ? m_Transfer.m_Status : 0; } }
 
 		/// A request is over once sent, so only one not sent yet can be aborted.
 		public void Abort() { m_Aborted = m_Transfer == null; }
