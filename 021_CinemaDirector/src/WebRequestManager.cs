@@ -157,16 +157,14 @@ class WebRequestManager : MonoSingleton<WebRequestManager>
 			{
 				if (www.error.Contains("java.io.FileNotFoundException") || www.error.Contains("404") || www.error.Contains("not found"))
 				{
-					// These branches exit without calling the handler.
+					// These branches also fall through to the handler, with their own result.
 					requestResult = EAsyncResult.FILE_NOT_FOUND;
 					operation = null;
-					yield break;
 				}
 				else if(www.error.Contains("401") || www.error.Contains("unauthorized"))
 				{
 					requestResult = EAsyncResult.TOKEN_EXPIRED;
 					operation = null;
-					yield break;
 				}
 				else
 				{
@@ -207,7 +205,7 @@ class WebRequestManager : MonoSingleton<WebRequestManager>
 	{
 		EAsyncResult requestResult = EAsyncResult.SUCCESS;
 
-		// This WWW is used only for its bytes, which are passed to the handler on success. The SDK
+		// This WWW is used only for its bytes, which are passed to the handler. The SDK
 		// call always uses GET, whatever aPostData holds.
 		WWW request = new WWW(aUrl, aPostData, aHeaders);
 		LEGO.LEGOIDSDK.ModulesLEGOID.LEGOID(LEGO.LEGOSDK.Modules).PerformWebRequest(aUrl, LEGO.LEGOIDSDK.NetworkLayer.HttpMethod.GET, (result, response) =>
@@ -230,11 +228,12 @@ class WebRequestManager : MonoSingleton<WebRequestManager>
 					{
 						requestResult = EAsyncResult.ERROR;
 					}
+					aResponseHandler(requestResult, response.Body, request.bytes);
 				}
 				else
 				{
-					// The handler is called only with no error message. Error results are worked
-					// out but never delivered, and a null handler throws here.
+					// The handler gets the error results above and SUCCESS here; a null handler
+					// throws.
 					aResponseHandler(requestResult, response.Body, request.bytes);
 				}
 			}
