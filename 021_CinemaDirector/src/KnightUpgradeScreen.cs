@@ -139,9 +139,9 @@ public class KnightUpgradeScreen : UIScreen
                                 m_ScreenCameras[0], TutorialArrowScreen.ArrowOrientation.Down);
         
         
-            // Slot 0 is set up again after its upgrade button was disabled, so its state comes
-            // from UpdateButtonDisplay instead of the blanket disable above.
-            int slotIndex = 0;
+            // The arrowed slot 3 is set up again after its upgrade button was disabled, so its state
+            // comes from UpdateButtonDisplay instead of the blanket disable above.
+            int slotIndex = 3;
 
             KnightEquipmentProgression progData = mProgressionManager.GetKnightProgression(mCurrentKnightType);
 
