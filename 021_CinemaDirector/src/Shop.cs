@@ -128,7 +128,8 @@ public class Shop
       for (int i = 0; i < _AllDatas.Length; i++) { _ValidItemsIndex.Add(i); }
 
       // When fewer valid items exist than slots, the order list comes out shorter and later slots
-      // get no data.
+      // get no data; when refreshing the current items, a slot left without one gets -1 so the
+      // later slots keep their place.
       for (int i = 0; i < aItemCount; i++)
       {
         int _IndexToCheck = -1;
@@ -146,9 +147,9 @@ public class Shop
         }
 
         int _RandomIndex = GetValidItemIndex(_AllDatas, _ValidItemsIndex, _IndexToCheck);
-        if (_RandomIndex != -1)
+        if (_RandomIndex != -1 || aRefreshCurrentItems)
         {
-          m_OrderList.Add(_RandomIndex); //if random index is valid add to list...
+          m_OrderList.Add(_RandomIndex); //if random index is valid add to list, or keep the slot empty when refreshing...
         }
 
       }
@@ -454,6 +455,11 @@ public class Shop
 
         for (int i = 0; i < listIndexed.Count; i++)
         {
+            if (listIndexed[i] == -1)
+            {
+                continue;
+            }
+
             ShopItemData _ItemData = aShopItemDataArray[listIndexed[i]];
             ShopItem _Item = m_CurrentShopItem[i];
             _Item.Init(_ItemData, m_ShopData);
