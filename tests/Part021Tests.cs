@@ -3541,6 +3541,31 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // A first launch's boot caches its video (NexoKnights_2018) under the preloader: the bar shows the video's share of the
+    // loading, from 0.3 at its start to 0.95 once it is downloaded, below full.
+    [Fact]
+    public void TheFirstBootsVideoDownloadFillsThePreloaderBarFromItsShareBelowFull()
+    {
+        using (StartServers())
+        {
+            ResetGame();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TEMP, "Part021Video"));
+            Program.LoadBootScene();
+            System.Collections.Generic.List<float> vFills = new System.Collections.Generic.List<float>();
+            for (int i = 0; i < 1000 && !(ApplicationManager.IsInstantiated && ApplicationManager.Instance.m_GameLaunched); i++)
+            {
+                EngineLoop.Step();
+                PreloaderScreen vPreloader = Shown<PreloaderScreen>();
+                if (vPreloader != null && vPreloader.m_LoadingBarText.text == VideoCachingManager.Instance.m_PreloadingVideoText.Text)
+                {
+                    vFills.Add(vPreloader.m_LoadingBar.fillAmount);
+                }
+            }
+            Assert.Contains(0.3f, vFills);
+            Assert.Equal(0.95, vFills.Last(), 3);
+        }
+    }
+
     // ChallengeMission.txt's challenge won, back on the map the won challenge button's feedback clip
     // (ChallengeFeedbackCallback) gives the confirm's buttons and the Fortrex back: the Fortrex drives away to mission 18
     // and back, and the confirm's next challenge (the first not done) is fought at once from its fight button.

@@ -113,9 +113,9 @@ public class VideoCachingManager : MonoSingleton<VideoCachingManager>
                 m_PreloaderScreen = coroutine.Value as PreloaderScreen;
             }
 		
-			// The base is set to 1.0 before any video is fetched, so the loading bar starts past
-			// the earlier loading stage.
-			m_ProgressInitialDownload = 1.0f;
+			// The base is set to 0.3 before any video is fetched, so the videos fill the bar from
+			// 0.3 up to 0.95, or to 1.0 on a language change.
+			m_ProgressInitialDownload = 0.3f;
 			if(aChangeLanguage)
 			{
 				m_ProgressVideoDownload = 0.7f;
@@ -335,8 +335,8 @@ public class VideoCachingManager : MonoSingleton<VideoCachingManager>
     {
 		if(m_PreloaderScreen != null)
 		{
-			// The displayed value is the base plus a scaled share; with base 1.0 and scale 0.65,
-			// half the videos done shows 1.325.
+			// The displayed value is the base plus a scaled share; with base 0.3 and scale 0.65,
+			// half the videos done shows 0.625.
 			m_PreloaderScreen.UpdateProgressionData(m_ProgressInitialDownload + (aProgressionPercent * m_ProgressVideoDownload));
 		}
 	}
