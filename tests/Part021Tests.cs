@@ -3566,6 +3566,15 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // WorldMap.txt's Play goes to the world map through the loading screen: its analytics event reports the seconds it
+    // lasted.
+    [Fact]
+    public void TheLoadingScreensAnalyticsEventReportsItsDurationInSeconds()
+    {
+        string vLog = PlayerLog("--fresh", "--input", Example("WorldMap.txt"));
+        Assert.Contains("Duration (sec): 1}", vLog);
+    }
+
     // ChallengeMission.txt's challenge won, back on the map the won challenge button's feedback clip
     // (ChallengeFeedbackCallback) gives the confirm's buttons and the Fortrex back: the Fortrex drives away to mission 18
     // and back, and the confirm's next challenge (the first not done) is fought at once from its fight button.

@@ -562,15 +562,15 @@ public class ScreenAnalytics
 	[System.Diagnostics.Conditional("ENABLE_ANALYTICS")]
 	public void EndLogLoadingScreenEvent()
 	{
-		// Loading time stays in seconds, unlike the minute-based screens, yet it is still passed
-		// to the minute buckets.
+		// Loading time stays in seconds, unlike the minute-based screens, and is reported as
+		// seconds, not put in the minute buckets.
 		int _duration = MonoSingleton<AnalyticsManager>.Instance.GetEventDuration(AnalyticsEvent.LoadingScreen);
 
 		//New Event Parameters data setup to reuduce calls and improve optimisation
 		string[] _parameterPairArray;
 		m_Manager.CreateParameterArray(2, out _parameterPairArray);
 
-		m_Manager.SetupParameter("Duration (sec)", TimeGrouping(_duration).ToString(), 2, ref _parameterPairArray);
+		m_Manager.SetupParameter("Duration (sec)", _duration.ToString(), 2, ref _parameterPairArray);
 		m_Manager.EndLogEventWithParameters(AnalyticsEvent.LoadingScreen, _parameterPairArray);
 	}
 
