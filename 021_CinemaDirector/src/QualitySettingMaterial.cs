@@ -48,9 +48,9 @@ public class QualitySettingMaterial : MonoBehaviour
             {
                 m_Renderer.sharedMaterial = GetMaterialFromQualitySetting((EQualitySettings)aQuality);
                 m_Renderer.material = m_Renderer.sharedMaterial;
+                // The previous shared material is unloaded only once it is swapped out.
+                Resources.UnloadAsset(l_MatToClear);
             }
-            // The previous shared material is unloaded even when it equals the new one.
-            Resources.UnloadAsset(l_MatToClear);
         }
     }
 

@@ -27,10 +27,10 @@ class VPaintQualitySettingMaterial : QualitySettingMaterial
             {
                 base.OnQualityChanged(aQuality, aQualitySetting);
                 m_VPaintObject.SetInstanceMaterial(l_NewMaterial);
+                // Unloads the previous material only when it was swapped out, again after the base
+                // call has already unloaded it.
+                Resources.UnloadAsset(l_MatToClear);
             }
-            // Unloads the previous material even when no swap happened, and again after the base
-            // call has already unloaded it.
-            Resources.UnloadAsset(l_MatToClear);
         }
     }
 }
