@@ -3542,7 +3542,8 @@ public class Part021Tests : IDisposable
     }
 
     // A first launch's boot caches its video (NexoKnights_2018) under the preloader: the bar shows the video's share of the
-    // loading, from 0.3 at its start to 0.95 once it is downloaded, below full.
+    // loading, from 0.3 at its start to 0.95 once it is downloaded, below full; the calibration after it fills the bar's
+    // last share, from 0.95.
     [Fact]
     public void TheFirstBootsVideoDownloadFillsThePreloaderBarFromItsShareBelowFull()
     {
@@ -3552,6 +3553,7 @@ public class Part021Tests : IDisposable
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TEMP, "Part021Video"));
             Program.LoadBootScene();
             System.Collections.Generic.List<float> vFills = new System.Collections.Generic.List<float>();
+            System.Collections.Generic.List<float> vCalibrationFills = new System.Collections.Generic.List<float>();
             for (int i = 0; i < 1000 && !(ApplicationManager.IsInstantiated && ApplicationManager.Instance.m_GameLaunched); i++)
             {
                 EngineLoop.Step();
@@ -3560,9 +3562,14 @@ public class Part021Tests : IDisposable
                 {
                     vFills.Add(vPreloader.m_LoadingBar.fillAmount);
                 }
+                else if (vPreloader != null && vFills.Count > 0)
+                {
+                    vCalibrationFills.Add(vPreloader.m_LoadingBar.fillAmount);
+                }
             }
             Assert.Contains(0.3f, vFills);
             Assert.Equal(0.95, vFills.Last(), 3);
+            Assert.InRange(vCalibrationFills.Last(), 0.95f, 0.99f);
         }
     }
 

@@ -267,8 +267,8 @@ public class QualityManagerNex : MonoSingleton<QualityManagerNex>
             l_Preloader = l_AsyncShowPreloader.Value as PreloaderScreen;
         }
 
-        // Updating the preloader
-        m_ProgressInitialDownload = 1.65f;
+        // Updating the preloader: the calibration fills the bar's last share, from 0.95 to 1.0
+        m_ProgressInitialDownload = 0.95f;
         l_Preloader.SetLoadingTextAndBG(I2.Loc.LocalizationManager.GetTermTranslation(CALIBRATION_PROGRESS_LOC_ID), false);
 
         // Real Calibration
