@@ -3817,6 +3817,37 @@ public class Part021Tests : IDisposable
         Assert.NotNull(vRepairFX.GetValue(vMech));
     }
 
+    // Honey Bees cast from the combat HUD on the try-it-now goblin and run to its end, the goblin still slowed then: the power
+    // is gone from the knight as its time runs out.
+    [Fact]
+    public void HoneyBeesEndingWithTheGoblinStillSlowedLeavesTheKnight()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        bool[] vLeftOn = new bool[1];
+        CoroutineManager.Instance.StartCoroutine(WatchTheBeesEnd(vLeftOn));
+        Assert.Null(CastFromTheHud(vButton, EPower.HONEY_BEES, 600));
+        Assert.False(vLeftOn[0]);
+    }
+
+    /// <summary>
+    /// Once Honey Bees has slowed a goblin, aLeftOn[0] is set if the power is still on the knight two frames after its time ran
+    /// out.
+    /// </summary>
+    static System.Collections.IEnumerator WatchTheBeesEnd(bool[] aLeftOn)
+    {
+        while (Object.FindObjectsOfType<ChangeGlobalSpeedEffect>().Length == 0)
+        {
+            yield return null;
+        }
+        while (PowerActivationManager.Instance.PowerIsCurrentlyActive)
+        {
+            yield return null;
+        }
+        yield return null;
+        yield return null;
+        aLeftOn[0] = CombatManager.Instance.GetControlledKnight().GetComponent<HoneyBeesPower>() != null;
+    }
+
     // On the world map, a bird whose Fortrex (WorldMapFortrex) comes within 8 units of it after its first frame is
     // frightened (it plays the birds' sound).
     [Fact]

@@ -76,6 +76,9 @@ public class HoneyBeesPower : Power
 
                 if (_Effect != null)
                 {
+                    // Unregistered first, so ending the slow does not remove the enemy from the list
+                    // this loop walks.
+                    _Effect.UnregisterEffectDone(OnSpeedEffectDone);
                     _Effect.EndEffect();
                 }
 
