@@ -3848,6 +3848,53 @@ public class Part021Tests : IDisposable
         aLeftOn[0] = CombatManager.Instance.GetControlledKnight().GetComponent<HoneyBeesPower>() != null;
     }
 
+    // Honey Bees cast from the combat HUD on the try-it-now goblin, its slows tuned to 1 s: the bees slow the goblin again once
+    // a slow has ended, and a goblin whose later slow has ended is not left on the power's slowed list, so it can be slowed
+    // again.
+    [Fact]
+    public void AGoblinWhoseSecondHoneyBeesSlowEndedLeavesTheSlowedList()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        System.Collections.Generic.List<ChangeGlobalSpeedEffect> vSlows = new System.Collections.Generic.List<ChangeGlobalSpeedEffect>();
+        bool[] vLeftListed = new bool[1];
+        CoroutineManager.Instance.StartCoroutine(WatchTheBeesSlowedList(vSlows, vLeftListed));
+        Assert.Null(CastFromTheHud(vButton, EPower.HONEY_BEES, 600));
+        Assert.True(vSlows.Count > 1);
+        Assert.False(vLeftListed[0]);
+    }
+
+    /// <summary>
+    /// Once Honey Bees is loaded, its slows last 1 s; while it runs, aSlows gets each slow on its slowed goblins, and
+    /// aLeftListed[0] is set if a goblin is on its slowed list with no slow on it.
+    /// </summary>
+    static System.Collections.IEnumerator WatchTheBeesSlowedList(System.Collections.Generic.List<ChangeGlobalSpeedEffect> aSlows, bool[] aLeftListed)
+    {
+        FieldInfo vList = typeof(HoneyBeesPower).GetField("m_SlowedEmemies", BindingFlags.NonPublic | BindingFlags.Instance);
+        while (PowerUtil.GetPowerData(EPower.HONEY_BEES) == null || PowerUtil.GetPowerData(EPower.HONEY_BEES).SpecificData == null)
+        {
+            yield return null;
+        }
+        ((HoneyBeesData)PowerUtil.GetPowerData(EPower.HONEY_BEES).SpecificData).m_SlowDownDuration = 1f;
+        HoneyBeesPower vPower;
+        while ((vPower = Object.FindObjectOfType<HoneyBeesPower>()) == null || vList.GetValue(vPower) == null)
+        {
+            yield return null;
+        }
+        while (vPower != null && PowerActivationManager.Instance.PowerIsCurrentlyActive)
+        {
+            foreach (CharacterController vGoblin in (System.Collections.Generic.List<CharacterController>)vList.GetValue(vPower))
+            {
+                ChangeGlobalSpeedEffect vSlow = vGoblin.GetComponent<ChangeGlobalSpeedEffect>();
+                aLeftListed[0] |= vSlow == null;
+                if (vSlow != null && !aSlows.Contains(vSlow))
+                {
+                    aSlows.Add(vSlow);
+                }
+            }
+            yield return null;
+        }
+    }
+
     // On the world map, a bird whose Fortrex (WorldMapFortrex) comes within 8 units of it after its first frame is
     // frightened (it plays the birds' sound).
     [Fact]

@@ -290,9 +290,10 @@ public class HoneyBeesPower : Power
                     m_ChangeGlobalSpeedEffectData.m_StatusClass = typeof(ChangeGlobalSpeedEffect);
                     m_ChangeGlobalSpeedEffectData.m_PowerColor = mPowerData.PowerColor;
                     m_ChangeGlobalSpeedEffectData.m_PowerElement = mPowerData.m_PowerElement;
-                    // Only the effect that created the shared data registers the done callback.
-                    _Effect.RegisterEffectDone(OnSpeedEffectDone);
                 }
+                // Every new slow registers the done callback, so each slowed enemy leaves the list when its
+                // slow ends.
+                _Effect.RegisterEffectDone(OnSpeedEffectDone);
                 _Effect.Init(m_ChangeGlobalSpeedEffectData);
             }
         }
