@@ -3895,6 +3895,57 @@ public class Part021Tests : IDisposable
         }
     }
 
+    // Stunning Showmanship cast from the combat HUD on the try-it-now goblin, its clone tuned to one attack: the clone, set beside
+    // the goblin, charges and dashes once; put out of its reach, it runs after the goblin and, beside it once more, dissolves out
+    // with no second charge.
+    [Fact]
+    public void TheStunningShowmanshipCloneChargesNoMoreThanItsAttacksAfterRunningAfterItsTarget()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        int[] vCharges = new int[1];
+        CoroutineManager.Instance.StartCoroutine(MoveTheCloneAndCountItsCharges(CombatManager.Instance.GetEnemyList()[0].transform, vCharges));
+        Assert.Null(CastFromTheHud(vButton, EPower.STUNNING_SHOWMANSHIP, 600));
+        Assert.Equal(1, vCharges[0]);
+    }
+
+    /// <summary>
+    /// Once Stunning Showmanship is loaded, its clone has one attack; once the clone is out, it is set beside aGoblin, and after its
+    /// first dash has landed, 5 units away until it runs after the goblin, then beside it again. aCharges[0] counts its charges
+    /// until it is pooled.
+    /// </summary>
+    static System.Collections.IEnumerator MoveTheCloneAndCountItsCharges(Transform aGoblin, int[] aCharges)
+    {
+        FieldInfo vLeft = typeof(StunningShowmanshipClone).GetField("m_NbOfAttacks", BindingFlags.NonPublic | BindingFlags.Instance);
+        FieldInfo vStateMachine = typeof(StunningShowmanshipClone).GetField("m_StateMachine", BindingFlags.NonPublic | BindingFlags.Instance);
+        while (PowerUtil.GetPowerData(EPower.STUNNING_SHOWMANSHIP) == null || PowerUtil.GetPowerData(EPower.STUNNING_SHOWMANSHIP).SpecificData == null)
+        {
+            yield return null;
+        }
+        ((StunningShowmanshipData)PowerUtil.GetPowerData(EPower.STUNNING_SHOWMANSHIP).SpecificData).m_NbOfAttacks = 1;
+        StunningShowmanshipClone vClone;
+        while ((vClone = Object.FindObjectsOfType<StunningShowmanshipClone>().FirstOrDefault(c => c.gameObject.activeInHierarchy)) == null)
+        {
+            yield return null;
+        }
+        vClone.transform.position = aGoblin.position + new Vector3(0.5f, 0f, 0f);
+        bool vCharging = false, vLanded = false;
+        while (vClone.gameObject.activeInHierarchy)
+        {
+            aCharges[0] += !vCharging && vClone.m_ChargeUp.activeSelf ? 1 : 0;
+            vCharging = vClone.m_ChargeUp.activeSelf;
+            if (!vLanded && (int)vLeft.GetValue(vClone) == 0 && aCharges[0] == 1)
+            {
+                vLanded = true;
+                vClone.transform.position = aGoblin.position + new Vector3(5f, 0f, 0f);
+            }
+            if (vLanded && ((StateMachineGame)vStateMachine.GetValue(vClone)).CompareState(CHARGE_KNIGHTCLONE_STATE.SEEK))
+            {
+                vClone.transform.position = aGoblin.position + new Vector3(0.5f, 0f, 0f);
+            }
+            yield return null;
+        }
+    }
+
     // On the world map, a bird whose Fortrex (WorldMapFortrex) comes within 8 units of it after its first frame is
     // frightened (it plays the birds' sound).
     [Fact]

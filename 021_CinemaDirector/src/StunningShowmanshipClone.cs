@@ -80,6 +80,9 @@ public class StunningShowmanshipClone : MonoBehaviour, IPoolableObject
 	#region Public
 	public void Init() {
 		m_Knight = m_Data.m_Caster;
+		// The attack count is set once per spawn, and ChargeAttackHit decrements it after each dash
+		// lands.
+		m_NbOfAttacks = m_Data.m_NbOfAttacks;
 
 		InitStateMachine();
 
@@ -360,9 +363,6 @@ public class StunningShowmanshipClone : MonoBehaviour, IPoolableObject
 
 	#region Attack
 	private IEnumerator Attack() {
-		// The count is reset on every entry into ATTACK, and ChargeAttackHit decrements it after
-		// each dash lands.
-		m_NbOfAttacks = m_Data.m_NbOfAttacks;
 		while(m_CurrentTarget != null) {
 			// When no attacks are left the clone despawns; when the target has died it goes back
 			// to idle.
