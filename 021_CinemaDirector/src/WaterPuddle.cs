@@ -31,11 +31,11 @@ public class WaterPuddle : MonoBehaviour, IPoolableObject
 
     private void OnDurationDone(EPower aPower)
     {
-        // Unsubscribes on any power's end, so an end of another power also stops listening without
-        // marking this one done.
-        MonoSingleton<PowerActivationManager>.Instance.PowerDurationDone -= OnDurationDone;
+        // Only this puddle's own power end stops listening and marks it done; another power's end
+        // is ignored.
         if(aPower == EPower.PIRANHA_BITE)
         {
+            MonoSingleton<PowerActivationManager>.Instance.PowerDurationDone -= OnDurationDone;
             mPowerDone = true;
         }
     }
