@@ -3790,6 +3790,32 @@ public class Part021Tests : IDisposable
         vGlue.OnJumpEnd += aPos => aTargets.Add((CharacterController)vTarget.GetValue(vGlue));
     }
 
+    // Shocking Scare cast from the combat HUD with its default delays (its zone after 3 s, its zap 0.5 s later): its zap's
+    // icon shows 0.5 s after its forbidden zone, not with it.
+    [Fact]
+    public void ShockingScaresZapComesItsDelayAfterItsZone()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        float vZone = -1f, vIcon = -1f;
+        CoroutineManager.Instance.StartCoroutine(WatchTheFirstShowing("ForbiddenZoneFX", aTime => vZone = aTime));
+        CoroutineManager.Instance.StartCoroutine(WatchTheFirstShowing("IconFX", aTime => vIcon = aTime));
+        Assert.Null(CastFromTheHud(vButton, EPower.SHOCKING_SCARE, 600));
+        Assert.True(vZone > 0f);
+        Assert.InRange(vIcon - vZone, 0.45f, 0.55f);
+    }
+
+    /// <summary>
+    /// aShown gets the time at which an active object whose name starts with aName first shows.
+    /// </summary>
+    static System.Collections.IEnumerator WatchTheFirstShowing(string aName, Action<float> aShown)
+    {
+        while (!Object.FindObjectsOfType<Transform>().Any(aObject => aObject.gameObject.activeInHierarchy && aObject.name.StartsWith(aName)))
+        {
+            yield return null;
+        }
+        aShown(Time.time);
+    }
+
     // MechMission's script up to its fight; the mech (a 6 s repair) is knocked out and, before its repair FX shows, repaired
     // at once by the battle cheat; Clay, set down beside it, is sent back in by the HUD's button: the mech has no repair FX.
     // It is knocked out again: during this second repair, once the first one's time has passed, its collider is still off

@@ -85,9 +85,8 @@ public class ShockingScarePower : Power
 	{
 		yield return new WaitForSeconds(m_CasterParams.m_DelayBeforeZoneAppear);
 		PlayZoneFX(m_TypedPowerData.m_ForbiddenZoneFX, m_TypedPowerData.m_ForbiddenFXColors, m_SpawnPoint);
-		// Both delays are measured from the start of the sequence, so only the difference is
-		// waited here; it is clamped to zero when the zap is set earlier than the zone.
-		yield return new WaitForSeconds(Mathf.Max(m_CasterParams.m_DelayBeforeZap - m_CasterParams.m_DelayBeforeZoneAppear, 0));
+		// The zap delay is measured from the zone's appearance.
+		yield return new WaitForSeconds(m_CasterParams.m_DelayBeforeZap);
 
 		//4th : Icon alert
 		PlayPowerFX(m_TypedPowerData.m_IconFX, m_SpawnPoint, Vector3.zero, RemainingTime + m_TypedPowerData.m_WaitingTimeFadeParticules, RemainingTime);
