@@ -3790,6 +3790,43 @@ public class Part021Tests : IDisposable
         vGlue.OnJumpEnd += aPos => aTargets.Add((CharacterController)vTarget.GetValue(vGlue));
     }
 
+    // Shield of Schooling cast from the combat HUD: when its duration ends its shield fades with its deactivate owls shown
+    // and its activate and loop owls hidden, and back in its pool it has its activate and loop owls again for its next cast.
+    [Fact]
+    public void ShieldOfSchoolingsOwlsFadeOutAtItsEndAndAreBackInItsPool()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        ShieldOfSchoolingShieldFX vShield = null;
+        bool vFaded = false;
+        CoroutineManager.Instance.StartCoroutine(WatchTheShieldsOwls(aShield => vShield = aShield, () => vFaded = true));
+        Assert.Null(CastFromTheHud(vButton, EPower.SHIELD_OF_SCHOOLING, 900));
+        RunUntil(() => !vShield.gameObject.activeSelf, 120);
+        Assert.True(vFaded);
+        Assert.True(vShield.m_OwlsActivate[0].activeSelf && vShield.m_OwlsLoop[0].activeSelf && !vShield.m_OwlsDeactivate[0].activeSelf);
+    }
+
+    /// <summary>
+    /// Once Shield of Schooling's shield shows, aShield gets it; aFaded is called if, still shown, it has its deactivate owl on
+    /// and its activate and loop owls off.
+    /// </summary>
+    static System.Collections.IEnumerator WatchTheShieldsOwls(Action<ShieldOfSchoolingShieldFX> aShield, Action aFaded)
+    {
+        ShieldOfSchoolingShieldFX vShield;
+        while ((vShield = Object.FindObjectOfType<ShieldOfSchoolingShieldFX>()) == null)
+        {
+            yield return null;
+        }
+        aShield(vShield);
+        while (vShield.gameObject.activeSelf)
+        {
+            if (vShield.m_OwlsDeactivate[0].activeSelf && !vShield.m_OwlsActivate[0].activeSelf && !vShield.m_OwlsLoop[0].activeSelf)
+            {
+                aFaded();
+            }
+            yield return null;
+        }
+    }
+
     // Shocking Scare cast from the combat HUD with its default delays (its zone after 3 s, its zap 0.5 s later): its zap's
     // icon shows 0.5 s after its forbidden zone, not with it.
     [Fact]

@@ -66,7 +66,7 @@ public class ShieldOfSchoolingShieldFX : MonoBehaviour, IPoolableObject
         m_Shield.Stop();
         m_Aura.Stop();
 
-        SetOwlsActive(false);
+        SetOwlsActive(true);
 
         // Waits for particles to fade before pooling; the object goes back only if it has a
         // PlayingFX.
@@ -82,7 +82,7 @@ public class ShieldOfSchoolingShieldFX : MonoBehaviour, IPoolableObject
     {
         StopAllCoroutines();
         // Resets owl visibility while pooled.
-        SetOwlsActive(true);
+        SetOwlsActive(false);
     }
 
     public void OnExitPool()
