@@ -114,11 +114,11 @@ public class StormDragonTrailEffect : TrailEffect
 
     IEnumerator HitEnemies()
     {
-        // HitData is changed in place here, so these settings stay on m_ExplodeDamage for later
-        // hits.
+        // HitData is changed in place here, so these settings stay on m_ElectrocuteDamage for
+        // later hits.
         m_HittingEnemies = true;
 
-        HitData hitData = m_TypedData.m_ExplodeDamage;
+        HitData hitData = m_TypedData.m_ElectrocuteDamage;
         hitData.PowerColor = m_Data.GenericData.PowerColor;
         hitData.HitStrength = EHitStrength.WEAK;
         hitData.HitSoundName = "Sound_TODO";
