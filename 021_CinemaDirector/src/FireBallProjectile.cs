@@ -28,10 +28,10 @@ public class FireBallProjectile : Projectile
         m_LifeTimeLeft = aLifetime;
         TrajectoryPrediction traj = GetComponent<TrajectoryPrediction>();
         traj.enabled = true;
-        // The velocity is set before the body turns non-kinematic, so it starts moving on the
-        // computed arc right away.
-        GetComponent<Rigidbody>().velocity = traj.BallisticVel(aTarget, this.transform.position, aBalisticHeight);
+        // The body turns non-kinematic before its velocity is set, since a kinematic body ignores
+        // it; it then starts moving on the computed arc right away.
         GetComponent<Rigidbody>().isKinematic = false;
+        GetComponent<Rigidbody>().velocity = traj.BallisticVel(aTarget, this.transform.position, aBalisticHeight);
         traj.Init(string.Empty, true);
     }
 
