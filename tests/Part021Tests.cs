@@ -3756,6 +3756,25 @@ public class Part021Tests : IDisposable
         AssertGauntletBossWonAndPosted(7);
     }
 
+    // The gauntlet's boss 4 fight up to Reex's entrance, which brings Roog: Roog blocking (as Reex's clothesline has him do),
+    // Clay's plain hit (its element list empty) is blocked and sent back at Clay; Reex, who takes Roog's hits, loses no life.
+    [Fact]
+    public void RoogBlockingBlocksClaysPlainHit()
+    {
+        string vScript = Path.Combine(TEMP, "GauntletBoss4Entrance.txt");
+        File.WriteAllLines(vScript, File.ReadLines(Example("GauntletBoss4.txt")).Skip(1).TakeWhile(aLine => !aLine.StartsWith("tapwhile ")));
+        Assert.Equal(0, RunWithDebugIni(Example("AppDebug.ini"), "--save", Example("ThreeMissionsWon.bytes"), "--input", vScript));
+        Roog vRoog = Object.FindObjectOfType<Roog>();
+        Reex vReex = Object.FindObjectOfType<Reex>();
+        KnightController vKnight = CombatManager.Instance.GetControlledKnight();
+        int vReexHP = vReex.HP;
+        int vKnightHP = vKnight.HP;
+        vRoog.SetBlockDuration(5f);
+        vRoog.ReceiveHit(vKnight.CreateNewMeleeHitData(EHitStrength.MEDIUM, new System.Collections.Generic.List<EElement>()));
+        Assert.Equal(vReexHP, vReex.HP);
+        Assert.True(vKnight.HP < vKnightHP);
+    }
+
     // Living Glue cast from the combat HUD with one goblin targetable: after its first landing, every bounce of the glue
     // goes to that goblin.
     [Fact]

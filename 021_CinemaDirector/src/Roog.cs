@@ -606,9 +606,8 @@ public class Roog : ForbiddenBoss
 
     private bool IsAttackPhysical(HitData aHitData)
     {
-        // A null element list or one with entries counts as physical; only an empty non-null list
-        // does not.
-        return aHitData.DamageElement == null || aHitData.DamageElement.Count > 0;
+        // A null or empty element list counts as physical; a list with entries does not.
+        return aHitData.DamageElement == null || aHitData.DamageElement.Count == 0;
     }
 
     private void OnEnterEscape()
