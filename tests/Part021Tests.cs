@@ -3775,6 +3775,43 @@ public class Part021Tests : IDisposable
         Assert.True(vKnight.HP < vKnightHP);
     }
 
+    // Evil Evaporate cast from the combat HUD in the try-it-now fight: its spirit head, wandering by its potion or chasing the
+    // goblins that come near, flies at the head speed of the power's data (m_HeadMoveSpeed, 5 units a second), no faster.
+    [Fact]
+    public void EvilEvaporatesHeadFliesAtItsHeadSpeed()
+    {
+        CombatPowerUI vButton = BuildTryItNowFight();
+        System.Collections.Generic.List<float> vSpeeds = new System.Collections.Generic.List<float>();
+        CoroutineManager.Instance.StartCoroutine(WatchTheVapeHeadsSpeed(vSpeeds));
+        Assert.Null(CastFromTheHud(vButton, EPower.EVIL_EVAPORATE, 1500));
+        Assert.InRange(vSpeeds.Max(), 4.9f, 5.1f);
+    }
+
+    /// <summary>
+    /// Once Evil Evaporate's head is out, aSpeeds gets its speed in each frame it moves in, while the power lasts.
+    /// </summary>
+    static System.Collections.IEnumerator WatchTheVapeHeadsSpeed(System.Collections.Generic.List<float> aSpeeds)
+    {
+        FieldInfo vHead = typeof(EvilEvaporatePower).GetField("m_Head", BindingFlags.NonPublic | BindingFlags.Instance);
+        EvilEvaporatePower vPower;
+        while ((vPower = Object.FindObjectOfType<EvilEvaporatePower>()) == null || vHead.GetValue(vPower) == null)
+        {
+            yield return null;
+        }
+        Transform vTransform = ((EvilEvaporateVapeHead)vHead.GetValue(vPower)).transform;
+        Vector3 vLast = vTransform.position;
+        while (PowerActivationManager.Instance.PowerIsCurrentlyActive)
+        {
+            yield return null;
+            float vMoved = Vector3.Distance(vTransform.position, vLast);
+            if (vMoved > 0f)
+            {
+                aSpeeds.Add(vMoved / Time.deltaTime);
+            }
+            vLast = vTransform.position;
+        }
+    }
+
     // Living Glue cast from the combat HUD with one goblin targetable: after its first landing, every bounce of the glue
     // goes to that goblin.
     [Fact]

@@ -179,10 +179,9 @@ public class EvilEvaporateVapeHead : UnityBehaviour, IPoolableObject
             Vector3 _EndingPos = CombatEnemyUtil.GetRandomPositionAroundPosition(m_StartingPos, m_Data.m_RandomHeadRange,
                 m_Data.m_RandomHeadRange / 2f, 0.7f);
 
-            // Leg duration equals distance divided by m_ZoneFxRadius, so speed is one radius per
-            // second: 6 units with a radius of 3 takes 2 seconds. A zero distance gives zero
-            // duration and the inner loop is skipped.
-            float _Ratio = Vector3.Distance(_StartingPos, _EndingPos) / m_Data.m_ZoneFxRadius;
+            // Leg duration equals distance divided by m_HeadMoveSpeed: 6 units at a speed of 3
+            // takes 2 seconds. A zero distance gives zero duration and the inner loop is skipped.
+            float _Ratio = Vector3.Distance(_StartingPos, _EndingPos) / m_Data.m_HeadMoveSpeed;
 
             float _Duration = _Ratio;
             float _Time = 0f;
@@ -221,7 +220,7 @@ public class EvilEvaporateVapeHead : UnityBehaviour, IPoolableObject
             // target is followed only between legs.
             Vector3 _EndingPos = m_CurrentTarget.VisualReference.OverheadTransform.position;
 
-            float _Ratio = Vector3.Distance(_StartingPos, _EndingPos) / m_Data.m_ZoneFxRadius;
+            float _Ratio = Vector3.Distance(_StartingPos, _EndingPos) / m_Data.m_HeadMoveSpeed;
 
             float _Duration = _Ratio;
             float _Time = 0f;
