@@ -163,12 +163,9 @@ public class Whiparella : BossController
         m_Data = GetEnemyData() as WhiparellaData;
     }
 
-    /// <summary>
-    /// m_ToxicPerfumeDamage is not read from the stats here, so the perfume trail receives whatever
-    /// value the field already holds.
-    /// </summary>
     protected virtual void SetStats()
     {
+        m_ToxicPerfumeDamage            = GetEnemyStat("Toxic_Perfume");
         m_TailSlashDamage               = GetEnemyStat("Tail_Slash");
         m_OrbsOfFearDamage              = GetEnemyStat("Orbs_Of_Fear");
         m_WallsOfFear_OrbDamage         = GetEnemyStat("Walls_Of_Fear_Orb");
