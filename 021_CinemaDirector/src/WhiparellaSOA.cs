@@ -74,9 +74,7 @@ public class WhiparellaSOA : Whiparella {
 		m_FearStormArrowDamage = GetEnemyStat("Fear_Storm_Arrow");
 		m_FearStormEnergyBallDamage = GetEnemyStat("Fear_Storm_Energy_Ball");
 		m_VenomBiteExplosionDamage = GetEnemyStat("Venom_Bite_Explosion");
-		// Poison damage reads the same stat key as the explosion, so both hits deal the same
-		// value.
-		m_VenomBitePoisonDamage = GetEnemyStat("Venom_Bite_Explosion");
+		m_VenomBitePoisonDamage = GetEnemyStat("Venom_Bite_Poison");
 	}
 
 	#region WhipStrike
