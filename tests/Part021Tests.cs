@@ -1944,6 +1944,12 @@ public class Part021Tests : IDisposable
             }
             Assert.True(lKnight.HP < lKnight.MaxHP, lEnemy + " hurts Clay");
             Assert.True(lPhaseAttacksLeft(0) == "", lEnemy + "'s first phase attacks not seen starting and ending: " + lPhaseAttacksLeft(0));
+            if (lBoss is Whiparella)
+            {
+                // Her toxic perfume trail, laid after its start delay, hurts with her Toxic_Perfume stat.
+                FieldInfo lTrailDamage = typeof(DamageTrail).GetField("m_Damage", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.InRange((int)lTrailDamage.GetValue(Object.FindObjectOfType<DamageTrail>()), 1, int.MaxValue);
+            }
             FieldInfo lPhase = lForbidden != null ? typeof(ForbiddenBoss).GetField("m_CurrentBossPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : lBoss is Flama ? typeof(Flama).GetField("m_FlamaPhase", BindingFlags.NonPublic | BindingFlags.Instance)
                 : lBoss is Lavaria ? typeof(Lavaria).GetField("m_CurPhase", BindingFlags.NonPublic | BindingFlags.Instance)
