@@ -265,9 +265,9 @@ public class HubItem : VirtualScrollItem
         }
         else
         {
-            // At low quality the fallback URL is played even when it is empty; VideoUrl only
-            // controls whether the button is shown.
-            url = MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQualitySettings.Fastest ? m_VideoFallbackUrl : m_VideoUrl;
+            // At low quality the fallback URL is played when there is one; VideoUrl only controls
+            // whether the button is shown.
+            url = MonoSingleton<QualityManagerNex>.Instance.GetQuality() == EQualitySettings.Fastest && !string.IsNullOrEmpty(m_VideoFallbackUrl) ? m_VideoFallbackUrl : m_VideoUrl;
         }
 
         MonoSingleton<PopupManagerGame>.Instance.CloseLoadingPopup();
