@@ -33,10 +33,11 @@ public class HubItem : VirtualScrollItem
     private bool m_VideoFallbackStarted;
     private HubItemsLoader m_HubItemsLoader;
     private bool m_WasDestroyed;
+    private Texture m_DownloadedTexture;
 
     /// <summary>
-    /// Shared by every item: counts destroyed thumbnails so a full garbage collection runs once per
-    /// UNLOAD_UNUSED_ASSET_TRIGGER destroys rather than on each one.
+    /// Shared by every item: counts cleared thumbnails so a full garbage collection runs once per
+    /// UNLOAD_UNUSED_ASSET_TRIGGER clears rather than on each one.
     /// </summary>
     private static int m_UnloadedImageCount = 0;
     private const int UNLOAD_UNUSED_ASSET_TRIGGER = 3;
@@ -74,14 +75,18 @@ public class HubItem : VirtualScrollItem
     {
         if (m_Image != null && m_Image.texture != null)
         {
-            // Destroys the texture asset itself, not just the reference, so a downloaded thumbnail
-            // does not stay in memory after the item is pooled or reloaded.
-            Object.DestroyImmediate(m_Image.texture, true);
+            // Destroys a downloaded texture itself, not just the reference, so the thumbnail does
+            // not stay in memory after the item is pooled or reloaded; a texture from the data or
+            // the prefab is shared, so only its reference is cleared.
+            if (m_Image.texture == m_DownloadedTexture)
+            {
+                Object.DestroyImmediate(m_Image.texture, true);
+            }
             m_Image.texture = null;
            
             m_UnloadedImageCount++;
 
-            // With a trigger of 3, the third, sixth, ninth destroy (and so on) forces a collection
+            // With a trigger of 3, the third, sixth, ninth clear (and so on) forces a collection
             // and resets the count to 0.
             if (m_UnloadedImageCount >= UNLOAD_UNUSED_ASSET_TRIGGER)
             {
@@ -340,7 +345,8 @@ public class HubItem : VirtualScrollItem
                     // Frees the previous texture before assigning the new one so a reloaded item
                     // does not keep both.
                     ClearLoadedTexture();
-                    m_Image.texture = lRequest.texture;
+                    m_DownloadedTexture = lRequest.texture;
+                    m_Image.texture = m_DownloadedTexture;
                 }
                 RawImageResize lRawImageResize = m_Image.gameObject.GetComponent<RawImageResize>();
                 if (lRawImageResize != null)
