@@ -123,9 +123,8 @@ public class Quest : SnapingScrollListItem
         if (m_ProcessOwnRewardQuest)
         {
             m_ProcessOwnRewardQuest = false;
-            // The check reads the current reward, but the power that is given is the one saved
-            // when the claim was clicked.
-            if (m_PowerReward != EPower.NONE)
+            // The power is the one saved when the claim was clicked.
+            if (m_LastPowerReward != EPower.NONE)
             {
                 ((LongTermQuestData)m_QuestData).GiveReward(m_LastPowerReward);
             }
