@@ -1553,7 +1553,7 @@ else
 						if (ShouldWeGetThisBundle(key))
 						{
 							string localPath;
-							if (!Application.isWebPlayer && 
+							if (!Application.isWebPlayer && m_BundlesInfo.ContainsKey(key) &&
 							    m_BundlesInfo[key].m_Version  == serverBundle.m_Version && 
 							    !string.IsNullOrEmpty(serverBundle.m_MD5))
 							{
