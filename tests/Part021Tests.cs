@@ -2238,6 +2238,17 @@ public class Part021Tests : IDisposable
         int vDucked = vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 0.5", vCallout);
         Assert.True(vDucked > 0);
         Assert.True(vText.IndexOf("Audio: bank InFortexMenuMusic(Clone) volume 1", vDucked) > 0);
+
+        // A second callout from the same bank cuts the first one short; the bank stays loaded while the second
+        // plays and is unloaded once it ends.
+        RData vBank = PowerUtil.GetPowerVOSoundBank(EPowerMap.GetPowerData(EPower.MINIFY_SURPRISE));
+        GameAudioManager.Instance.PlayPowerCalloutSoundASynch(EPower.MINIFY_SURPRISE);
+        EngineLoop.Step(30);
+        GameAudioManager.Instance.PlayPowerCalloutSoundASynch(EPower.MINIFY_SURPRISE);
+        EngineLoop.Step(30);
+        Assert.True(AudioManager.Instance.IsSoundBankLoaded(vBank));
+        EngineLoop.Step(200);
+        Assert.False(AudioManager.Instance.IsSoundBankLoaded(vBank));
     }
 
     // On the main menu's Options screen the quality drop-down opens its list and a choice sets the quality, which the

@@ -46,6 +46,8 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>, ExternalAudioIn
 	private List<string> m_SecondaryQueue = new List<string>();
 	
 	private List<RData> m_MusicSoundBankLoaded = new List<RData>();
+	// One entry per VO line playing from a bank loaded for it, so the bank outlives all its lines.
+	private List<RData> m_VOSoundBankInUse = new List<RData>();
 
 	private EAmbientSounds m_EAmbientSoundPlaying = EAmbientSounds.NONE;
 	
@@ -304,6 +306,7 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>, ExternalAudioIn
 			
 			if (voAudioObject != null)
 			{
+				m_VOSoundBankInUse.Add(aSoundBankToLoad);
 				StartCoroutine(UnloadAsyncSoundBank(voAudioObject, aSoundBankToLoad));				
 			}
 			else
@@ -317,13 +320,15 @@ public class GameAudioManager : MonoSingleton<GameAudioManager>, ExternalAudioIn
 	
 	private IEnumerator UnloadAsyncSoundBank(AudioObject aAudioObject, RData aSoundBankToUnload)
 	{
-		// The bank stays loaded until the VO stops or its object is destroyed.
+		// The bank stays loaded until the VO stops or its object is destroyed, and while another
+		// line from it still plays.
 		while (aAudioObject != null && aAudioObject.IsPlaying())
 		{
 			yield return null;
 		}
 
-		if (!RData.IsNullOrEmpty(aSoundBankToUnload))
+		m_VOSoundBankInUse.Remove(aSoundBankToUnload);
+		if (!RData.IsNullOrEmpty(aSoundBankToUnload) && !m_VOSoundBankInUse.Contains(aSoundBankToUnload))
 		{
 			MonoSingleton<BelmeZa.AudioManager>.Instance.UnloadSoundBank(aSoundBankToUnload);
 		}
